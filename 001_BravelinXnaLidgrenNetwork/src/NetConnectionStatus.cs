@@ -1,0 +1,8 @@
+namespace Bravelin.XnaLidgren.Network
+{
+    public enum NetConnectionStatus
+    {
+        Connected,
+        Disconnected
+    }
+}

@@ -1,0 +1,10 @@
+namespace Bravelin.XnaLidgren.Network
+{
+    public enum NetDeliveryMethod
+    {
+        ReliableOrdered,
+        Unreliable,
+        UnreliableSequenced,
+        ReliableSequenced
+    }
+}

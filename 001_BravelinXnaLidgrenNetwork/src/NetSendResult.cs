@@ -1,0 +1,7 @@
+namespace Bravelin.XnaLidgren.Network
+{
+    public enum NetSendResult
+    {
+        Sent
+    }
+}

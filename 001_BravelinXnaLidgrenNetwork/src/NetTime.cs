@@ -1,0 +1,7 @@
+namespace Bravelin.XnaLidgren.Network
+{
+    public class NetTime
+    {
+        public static float Now;
+    }
+}

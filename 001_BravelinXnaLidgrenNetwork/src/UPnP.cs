@@ -1,0 +1,6 @@
+namespace Bravelin.XnaLidgren.Network
+{
+    public class UPnP
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+
+sealed class DescendingComparer : IComparer<PlayerCharacter>
+{
+    public int Compare(PlayerCharacter z1, PlayerCharacter z2)
+    {
+        return -z1.eor().CompareTo(z2.eor());
+    }
+}

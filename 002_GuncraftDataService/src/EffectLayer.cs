@@ -1,0 +1,96 @@
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+
+internal sealed class EffectLayer : Layer
+{
+    private readonly List<Vector3Tween> effects;
+    private readonly List<EffectConfigBase> foregroundSprites;
+    private readonly List<EffectConfigBase> backgroundSprites;
+
+    internal EffectLayer(GameSession2 session) : base(session)
+    {
+        effects = new List<Vector3Tween>();
+        foregroundSprites = new List<EffectConfigBase>();
+        backgroundSprites = new List<EffectConfigBase>();
+    }
+
+    internal List<EffectConfigBase> GetForegroundSprites()
+    {
+        return foregroundSprites;
+    }
+
+    internal List<Vector3Tween> GetEffects()
+    {
+        return effects;
+    }
+
+    internal List<EffectConfigBase> GetBackgroundSprites()
+    {
+        return backgroundSprites;
+    }
+
+    internal override void Unload()
+    {
+    }
+
+    internal override void ResetSprites()
+    {
+        foreach (EffectConfigBase sprite in foregroundSprites)
+        {
+            sprite.kfs();
+        }
+        foreach (EffectConfigBase sprite in backgroundSprites)
+        {
+            sprite.kfs();
+        }
+    }
+
+    internal override void Update(GameTime gameTime)
+    {
+        int index = 0;
+        while (index < effects.Count)
+        {
+            Vector3Tween tween = effects[index];
+            tween.Update(gameTime, tween.GetValue());
+            if (tween.Remaining <= 0f)
+            {
+                effects.RemoveAt(index);
+            }
+            else
+            {
+                index++;
+            }
+        }
+        foreach (EffectConfigBase sprite in foregroundSprites)
+        {
+            sprite.kfz(GameContext.Session.Camera.azr(), GameContext.Session.Camera.azt());
+            sprite.kfu(gameTime);
+        }
+        foreach (EffectConfigBase sprite in backgroundSprites)
+        {
+            sprite.kfz(GameContext.Session.Camera.azr(), GameContext.Session.Camera.azt());
+            sprite.kfu(gameTime);
+        }
+    }
+
+    internal void UpdateForeground(GameTime gameTime)
+    {
+        foreach (EffectConfigBase sprite in foregroundSprites)
+        {
+            sprite.kfx(gameTime);
+        }
+    }
+
+    internal void UpdateBackground(GameTime gameTime)
+    {
+        foreach (EffectConfigBase sprite in backgroundSprites)
+        {
+            sprite.kfx(gameTime);
+        }
+    }
+
+    internal void AddEffect(Vector3Tween tween)
+    {
+        effects.Add(tween);
+    }
+}

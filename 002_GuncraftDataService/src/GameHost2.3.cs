@@ -1,0 +1,347 @@
+#define LOG
+using System.Collections.Generic;
+using System.IO;
+using Lidgren.Network;
+
+internal sealed partial class GameHost2
+{
+    private void ResetPlayer(byte playerId)
+    {
+        this.dns.players[playerId].IsBot = false;
+        this.dns.players[playerId].IsAiming = true;
+        this.ghostPending = true;
+        this.RemoveFromGroups(this.dns.players[playerId].Name);
+        if (playerId == GameState.CurrentStage)
+        {
+            this.dns.ElectControllingPlayer();
+        }
+    }
+
+    private void RemoveFromGroups(string name)
+    {
+        if (this.aliases.ContainsKey(name))
+        {
+            this.aliases.Remove(name);
+        }
+        foreach (List<string> group in this.aliases.Values)
+        {
+            if (group.Contains(name))
+            {
+                group.Remove(name);
+            }
+        }
+    }
+
+    private void WriteSlotFlag(byte slot, NetOutgoingMessage message)
+    {
+        message.Write(slot);
+        message.Write(true);
+    }
+
+    private void LogPlayerEvent(byte playerId, string name, bool flag)
+    {
+        this.byteListB.Add(playerId);
+        this.names.Add(name);
+        this.flags.Add(flag);
+        GameHost2.Log.BufferInfo(name + ResourceStrings.ResolveString(474052218) + playerId + ResourceStrings.ResolveString(474052106) + flag + ResourceStrings.ResolveString(474071202));
+    }
+
+    private void SendChatMessage(byte playerId, string text, bool flag, NetConnection connection)
+    {
+        NetOutgoingMessage message = this.Server.CreateMessage();
+        message.Write((byte)2);
+        message.Write(playerId);
+        message.Write(text);
+        message.Write(flag);
+        if (connection == null)
+        {
+            this.Broadcast(MessageType.XYZ_Chat, message, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 13);
+            return;
+        }
+        this.SendTo(MessageType.XYZ_Chat, message, connection, NetDeliveryMethod.ReliableOrdered, 13);
+    }
+
+    private void ResetMatch(long gameId, byte mapIndex, uint numbertoset)
+    {
+        this.TimerPending = false;
+        this.frozenPlayers.Clear();
+        this.entryListD.Clear();
+        foreach (RemotePlayer player in this.dns.players.Values)
+        {
+            player.SendExtendedInfo = false;
+            player.SendClassData = false;
+            player.SendWeaponData = false;
+            player.SkinChangePending = false;
+            player.IsFrozen = false;
+            if (GameState.Session.hnk == GameMode.Race || GameState.Session.hnk == GameMode.Spleef)
+            {
+                player.IsSpectator = true;
+            }
+        }
+        this.deaths.Clear();
+        this.buildQueues.Clear();
+        this.entryListB.Clear();
+        this.entryListA.Clear();
+        this.pendingFlush = false;
+        this.payloadA.Clear();
+        this.dot.Clear();
+        this.deactivatedPlayers.Clear();
+        this.deactivatedPerkIds.Clear();
+        this.dns.Ticker.atg();
+        this.dns.Ticker.Clear();
+        this.deferredCalls.Clear();
+        this.dns.GameId = gameId;
+        this.dns.MapIndex = mapIndex;
+        uint blockstogo = numbertoset;
+        this.dns.State = MatchPhase.Ready;
+        this.SpawnSlots.Clear();
+        this.PlayerLimit = 0;
+        this.SendDataSync(blockstogo);
+        this.waitingForPlayers = false;
+        this.abandonClock.Reset();
+        this.countdownSeconds = 0;
+    }
+
+    private void ApplyGameMode(GameMode mode, int setting1, bool setting2, int setting3, int setting4, int setting5, bool setting6, bool setting7, bool setting8, bool setting9, int setting10, bool setting11, bool setting12, bool setting13, bool setting14, bool setting15, bool setting16, bool setting17, bool setting18, bool setting19, bool setting20, int setting21, float setting22, float setting23, bool setting24, int setting25, float setting26, bool setting27)
+    {
+        GameSettings2 settings;
+        GameSettings2 created = new GameSettings2();
+        created.hnk = mode;
+        created.hmg = setting1;
+        created.hmh = setting2;
+        settings = created;
+        settings.hmd[(int)settings.hnk] = setting3;
+        settings.hma[(int)settings.hnk] = setting4;
+        settings.hmk = setting5;
+        settings.hlz[(int)settings.hnk] = setting6;
+        settings.hmf = setting7;
+        settings.hly[(int)settings.hnk] = setting8;
+        settings.hmb[(int)settings.hnk] = setting9;
+        settings.hmc[(int)settings.hnk] = setting10;
+        settings.hmi = setting11;
+        settings.hmj = setting12;
+        settings.hml = setting13;
+        settings.hmr = setting14;
+        settings.hmo = setting15;
+        settings.hmq = setting16;
+        settings.hms = setting17;
+        settings.hmn = setting18;
+        settings.hmy = setting19;
+        settings.hmp = setting20;
+        settings.hmx = setting21;
+        settings.hmm = setting22;
+        settings.hmu = setting23;
+        settings.hmt = setting24;
+        settings.hmw = setting25;
+        settings.hmv = setting26;
+        settings.hmz = setting27;
+        settings.hna = new List<ClassLoadout>(GameState.Session.hna);
+        this.pendingSettings.Add(settings);
+        bool hadFlag = GameState.Session.hmf;
+        GameState.Session = settings;
+        if (!GameState.Session.hnn())
+        {
+            this.isRunning = true;
+            foreach (RemotePlayer player in this.dns.players.Values)
+            {
+                if (player.CurrentTeam == Team.XYZ_Blue || player.CurrentTeam == Team.XYZ_Red)
+                {
+                    player.CurrentTeam = Team.XYZ_Solo;
+                    player.PendingTeam = Team.XYZ_Solo;
+                    player.Loadout = LoadoutData.XYZ_Default;
+                    this.TeamsAssigned = true;
+                }
+            }
+        }
+        else if (this.isRunning)
+        {
+            this.AssignTeams();
+            this.isRunning = false;
+        }
+        if (!hadFlag && settings.hmf)
+        {
+            this.AssignTeams();
+        }
+        if (GameState.Session.hnk == GameMode.Onslaught)
+        {
+            foreach (RemotePlayer player in this.dns.players.Values)
+            {
+                if (!player.IsVisible)
+                {
+                    this.ResetPlayer(player.PlayerId);
+                }
+            }
+        }
+        if (GameState.Session.hnk == GameMode.Race && !GameState.Session.hmi)
+        {
+            foreach (RemotePlayer player in this.dns.players.Values)
+            {
+                if (player.Loadout != LoadoutData.Racing)
+                {
+                    player.Loadout = LoadoutData.XYZ_Default;
+                    player.CurrentTeam = Team.XYZ_Solo;
+                    player.PendingTeam = Team.XYZ_Solo;
+                }
+            }
+            this.TeamsAssigned = true;
+        }
+        this.SendGameMode();
+    }
+
+    private void LoadMap(uint mapId, string mapName)
+    {
+        this.AllowWeapons = false;
+        this.Options = ColorChoice.mp_RandomClassic;
+        this.doc = mapId;
+        GameState2.NextId = mapId;
+        this.MapName = mapName;
+        this.MapChanged = true;
+        this.SendGameMode();
+        MapInfo info = GameState2.ModPackages.GetByNumber(mapId);
+        if (GameState.Session.hnk == GameMode.Race && (info == null || !info.hyd || info.hye))
+        {
+            foreach (RemotePlayer player in this.dns.players.Values)
+            {
+                if (player.Loadout != LoadoutData.Racing)
+                {
+                    player.Loadout = LoadoutData.XYZ_Default;
+                    player.CurrentTeam = Team.XYZ_Solo;
+                    player.PendingTeam = Team.XYZ_Solo;
+                }
+            }
+            this.TeamsAssigned = true;
+        }
+    }
+
+    private void ReceiveMapChunk(NetIncomingMessage message)
+    {
+        if (this.joinQueue[0].Stamp == 0uL)
+        {
+            this.joinQueue[0].Stamp = message.ReadUInt64();
+            GameHost2 host = this;
+            string directory = this.dataDirectory;
+            uint id = this.joinQueue[0].Id;
+            host.logStream = new FileStream(Path.Combine(directory, id.ToString()), FileMode.Create, FileAccess.Write);
+        }
+        else
+        {
+            int length = message.LengthBytes - 2;
+            if (length < 0)
+            {
+                length = 0;
+            }
+            if ((ulong)length > this.joinQueue[0].Stamp)
+            {
+                length = (int)this.joinQueue[0].Stamp;
+            }
+            byte[] array = message.ReadBytes(length);
+            this.joinQueue[0].Stamp -= (ulong)((long)length);
+            this.logStream.Write(array, 0, array.Length);
+            if (this.joinQueue[0].Stamp == 0uL)
+            {
+                this.joinQueue[0].Link = JoinState.Uploaded;
+                if (!this.mapNames.ContainsKey(this.joinQueue[0].Id))
+                {
+                    this.mapNames.Add(this.joinQueue[0].Id, Path.Combine(this.dataDirectory, this.joinQueue[0].Id.ToString()));
+                }
+                this.logStream.Close();
+                this.logStream.Dispose();
+            }
+        }
+    }
+
+    private void SendDataSync(uint blockstogo)
+    {
+        GameHost2.Log.BufferInfo(ResourceStrings.ResolveString(474052123));
+        foreach (RemotePlayer player in this.dns.players.Values)
+        {
+            if (!player.IsBot)
+            {
+                player.IsDown = true;
+                continue;
+            }
+            player.IsDown = false;
+        }
+        NetOutgoingMessage message = this.Server.CreateMessage();
+        message.Write((byte)34);
+        message.Write(this.AllowWeapons);
+        message.Write((byte)this.Options);
+        if (this.AllowWeapons)
+        {
+            message.Write(this.MapWidth);
+            message.Write(this.CurrentVersion);
+            message.Write(this.HasPlayers);
+        }
+        else if (this.Options != ColorChoice.mp_RandomClassic)
+        {
+            message.Write(this.MapWidth);
+            message.Write(this.CurrentVersion);
+            message.Write(this.HasPlayers);
+            message.Write(this.dom);
+        }
+        else
+        {
+            message.Write(blockstogo);
+        }
+        this.Broadcast(MessageType.XYZ_DataSyncStart, message, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 15);
+    }
+
+    private void ClearStatCache()
+    {
+        this.buildQueues.Clear();
+    }
+
+    private void SendClassChoices(byte playerId)
+    {
+        NetOutgoingMessage message;
+        foreach (RemotePlayer player in this.dns.players.Values)
+        {
+            message = this.Server.CreateMessage();
+            message.Write((byte)22);
+            message.Write(playerId);
+            message.Write(this.dns.players[playerId].HasCustomSkin);
+            if (!this.dns.players[playerId].HasCustomSkin)
+            {
+                message.Write(this.dns.players[playerId].SkinId);
+            }
+            else
+            {
+                message.Write(this.dns.players[playerId].CustomSkinId);
+            }
+            this.SendTo(MessageType.XYZ_ChooseInitialClass, message, player.Connection, NetDeliveryMethod.ReliableOrdered, 3);
+        }
+    }
+
+    private void SendIndexReply(byte index, NetIncomingMessage request)
+    {
+        NetOutgoingMessage message = this.Server.CreateMessage();
+        message.Write((byte)8);
+        message.Write(index);
+        this.SendTo(MessageType.XYZ_Index, message, request.SenderConnection, NetDeliveryMethod.ReliableOrdered, 7);
+    }
+
+    private void SendFlagMessage(byte flagId, short value)
+    {
+        NetOutgoingMessage message;
+        foreach (RemotePlayer player in this.dns.players.Values)
+        {
+            message = this.Server.CreateMessage();
+            message.Write((byte)40);
+            message.Write(flagId);
+            message.Write(value);
+            this.SendTo(MessageType.XYZ_FlagMessage, message, player.Connection, NetDeliveryMethod.ReliableOrdered, 12);
+        }
+    }
+
+    private void RelayItemUse(NetIncomingMessage request)
+    {
+        short itemId = request.ReadInt16();
+        foreach (RemotePlayer player in this.dns.players.Values)
+        {
+            NetOutgoingMessage message = this.Server.CreateMessage();
+            message.Write((byte)42);
+            message.Write(itemId);
+            this.SendTo(MessageType.XYZ_GameItemUsed, message, player.Connection, NetDeliveryMethod.ReliableOrdered, 30);
+        }
+    }
+}

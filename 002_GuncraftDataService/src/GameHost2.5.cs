@@ -1,0 +1,637 @@
+using System;
+using System.Collections.Generic;
+using Lidgren.Network;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+internal sealed partial class GameHost2
+{
+    #region Methods
+
+    internal void SendUpdates()
+    {
+        if (this.Server.ConnectionsCount == 0)
+        {
+            return;
+        }
+
+        NetOutgoingMessage netOutgoingMessage0 = null;
+        if (this.isClosing)
+        {
+            netOutgoingMessage0 = this.Server.CreateMessage();
+            netOutgoingMessage0.Write((byte)MessageType.XYZ_ServerDied);
+            this.Broadcast(MessageType.XYZ_ServerDied, netOutgoingMessage0, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 15);
+            this.isClosing = false;
+
+            if (!this.Persistent)
+            {
+                this.SendServerInfo(false);
+            }
+        }
+
+        if (this.isDisposed)
+        {
+            foreach (byte key0 in this.dns.players.Keys)
+            {
+                netOutgoingMessage0 = this.Server.CreateMessage();
+                netOutgoingMessage0.Write((byte)MessageType.XYZ_Locked);
+                netOutgoingMessage0.Write(key0);
+                netOutgoingMessage0.Write(this.dns.players[key0].IsSprinting);
+                this.Broadcast(MessageType.XYZ_Locked, netOutgoingMessage0, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 8);
+            }
+
+            this.isDisposed = false;
+        }
+
+        NetOutgoingMessage netOutgoingMessage1;
+
+        if (this.MapChanged)
+        {
+            netOutgoingMessage1 = this.Server.CreateMessage();
+
+            if (this.AllowWeapons)
+            {
+                netOutgoingMessage1.Write((byte)MessageType.XYZ_EmptyMap);
+                netOutgoingMessage1.Write(this.MapWidth);
+                netOutgoingMessage1.Write(this.CurrentVersion);
+                netOutgoingMessage1.Write(this.HasPlayers);
+                netOutgoingMessage1.Write(this.AllowBuilds);
+                netOutgoingMessage1.Write(this.AllowVehicles);
+                this.Broadcast(MessageType.XYZ_EmptyMap, netOutgoingMessage1, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 7);
+            }
+            else if (this.Options != ColorChoice.Bakehouse)
+            {
+                netOutgoingMessage1 = this.Server.CreateMessage();
+                netOutgoingMessage1.Write((byte)MessageType.XYZ_RandomTerrain);
+                netOutgoingMessage1.Write((byte)this.Options);
+                netOutgoingMessage1.Write(this.MapWidth);
+                netOutgoingMessage1.Write(this.CurrentVersion);
+                netOutgoingMessage1.Write(this.HasPlayers);
+                netOutgoingMessage1.Write(this.dom);
+                this.Broadcast(MessageType.XYZ_RandomTerrain, netOutgoingMessage1, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 7);
+            }
+            else
+            {
+                netOutgoingMessage1.Write((byte)MessageType.XYZ_Map);
+                netOutgoingMessage1.Write(this.doc);
+                netOutgoingMessage1.Write(this.MapName);
+                this.Broadcast(MessageType.XYZ_Map, netOutgoingMessage1, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 7);
+            }
+
+            this.MapChanged = false;
+        }
+
+        if (this.ghostPending)
+        {
+            foreach (byte key1 in this.dns.players.Keys)
+            {
+                if (!this.dns.players[key1].IsBot)
+                {
+                    netOutgoingMessage1 = this.Server.CreateMessage();
+                    netOutgoingMessage1.Write((byte)MessageType.XYZ_Ghost);
+                    netOutgoingMessage1.Write(key1);
+                    this.Broadcast(MessageType.XYZ_Ghost, netOutgoingMessage1, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 4);
+
+                    if (this.dns.players[key1].IsAiming)
+                    {
+                        netOutgoingMessage1 = this.Server.CreateMessage();
+                        netOutgoingMessage1.Write((byte)MessageType.XYZ_Kicked);
+                        netOutgoingMessage1.Write(key1);
+                        netOutgoingMessage1.Write((GameState.Session.hnk != GameMode.Onslaught || this.dns.players[key1].IsVisible) ? ResourceStrings.ResolveString(474050689) : ResourceStrings.ResolveString(474050712));
+                        this.Broadcast(MessageType.XYZ_Kicked, netOutgoingMessage1, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 4);
+                    }
+
+                    this.Server.Connections.Remove(this.dns.players[key1].Connection);
+                }
+            }
+
+            this.ghostPending = false;
+        }
+
+        int index;
+        for (index = 0; index < this.pendingSettings.Count; index++)
+        {
+            netOutgoingMessage1 = this.Server.CreateMessage();
+            netOutgoingMessage1.Write((byte)MessageType.XYZ_GameSettings);
+            netOutgoingMessage1.Write((byte)this.pendingSettings[index].hnk);
+            netOutgoingMessage1.Write(this.pendingSettings[index].hmg);
+            netOutgoingMessage1.Write(this.pendingSettings[index].hmh);
+            netOutgoingMessage1.Write(this.pendingSettings[index].hmd[(int)this.pendingSettings[index].hnk]);
+            netOutgoingMessage1.Write(this.pendingSettings[index].hma[(int)this.pendingSettings[index].hnk]);
+            netOutgoingMessage1.Write(this.pendingSettings[index].hmk);
+            netOutgoingMessage1.Write(this.pendingSettings[index].hlz[(int)this.pendingSettings[index].hnk]);
+            netOutgoingMessage1.Write(this.pendingSettings[index].hmf);
+            netOutgoingMessage1.Write(this.pendingSettings[index].hly[(int)this.pendingSettings[index].hnk]);
+            netOutgoingMessage1.Write(this.pendingSettings[index].hmb[(int)this.pendingSettings[index].hnk]);
+            netOutgoingMessage1.Write(this.pendingSettings[index].hmc[(int)this.pendingSettings[index].hnk]);
+            netOutgoingMessage1.Write(this.pendingSettings[index].hmi);
+            netOutgoingMessage1.Write(this.pendingSettings[index].hmj);
+            netOutgoingMessage1.Write(this.pendingSettings[index].hml);
+            netOutgoingMessage1.Write(this.pendingSettings[index].hmr);
+            netOutgoingMessage1.Write(this.pendingSettings[index].hmo);
+            netOutgoingMessage1.Write(this.pendingSettings[index].hmq);
+            netOutgoingMessage1.Write(this.pendingSettings[index].hms);
+            netOutgoingMessage1.Write(this.pendingSettings[index].hmn);
+            netOutgoingMessage1.Write(this.pendingSettings[index].hmy);
+            netOutgoingMessage1.Write(this.pendingSettings[index].hmp);
+            netOutgoingMessage1.Write(this.pendingSettings[index].hmx);
+            netOutgoingMessage1.Write(this.pendingSettings[index].hmm);
+            netOutgoingMessage1.Write(this.pendingSettings[index].hmu);
+            netOutgoingMessage1.Write(this.pendingSettings[index].hmt);
+            netOutgoingMessage1.Write(this.pendingSettings[index].hmw);
+            netOutgoingMessage1.Write(this.pendingSettings[index].hmv);
+            netOutgoingMessage1.Write(this.pendingSettings[index].hmz);
+            netOutgoingMessage1.Write(this.pendingSettings[index].hnb);
+
+            if (this.pendingSettings[index].hnb)
+            {
+                netOutgoingMessage1.Write(this.pendingSettings[index].hnd);
+            }
+            else
+            {
+                netOutgoingMessage1.Write((byte)this.pendingSettings[index].hnc);
+            }
+
+            netOutgoingMessage1.Write(this.pendingSettings[index].hne);
+
+            if (this.pendingSettings[index].hne)
+            {
+                netOutgoingMessage1.Write(this.pendingSettings[index].hng);
+            }
+            else
+            {
+                netOutgoingMessage1.Write((byte)this.pendingSettings[index].hnf);
+            }
+
+            netOutgoingMessage1.Write(this.pendingSettings[index].hnh);
+
+            if (this.pendingSettings[index].hnh)
+            {
+                netOutgoingMessage1.Write(this.pendingSettings[index].hnj);
+            }
+            else
+            {
+                netOutgoingMessage1.Write((byte)this.pendingSettings[index].hni);
+            }
+
+            this.Broadcast(MessageType.XYZ_GameSettings, netOutgoingMessage1, this.Server.Connections, NetDeliveryMethod.UnreliableSequenced, 29);
+            netOutgoingMessage1 = this.Server.CreateMessage();
+            netOutgoingMessage1.Write((byte)MessageType.XYZ_ClassOverride);
+
+            foreach (ClassLoadout current in this.pendingSettings[index].hna)
+            {
+                netOutgoingMessage1.Write(current.gkj);
+                netOutgoingMessage1.Write(current.gkl);
+                if (current.gkl)
+                {
+                    netOutgoingMessage1.Write(current.gkm);
+                }
+                else
+                {
+                    netOutgoingMessage1.Write((byte)current.gkk);
+                }
+                netOutgoingMessage1.Write((byte)current.gkn);
+                netOutgoingMessage1.Write((byte)current.gko);
+                netOutgoingMessage1.Write((byte)current.gkp[0]);
+                netOutgoingMessage1.Write((byte)current.gkp[1]);
+                netOutgoingMessage1.Write((byte)current.gkq);
+                netOutgoingMessage1.Write((byte)current.gkr);
+                netOutgoingMessage1.Write(current.gkt);
+                if (current.gkt)
+                {
+                    netOutgoingMessage1.Write(current.gku);
+                }
+                else
+                {
+                    netOutgoingMessage1.Write((byte)current.gks);
+                }
+                netOutgoingMessage1.Write((byte)current.gkv[0].wv);
+                netOutgoingMessage1.Write((byte)current.gkv[1].wv);
+                netOutgoingMessage1.Write((byte)current.gkv[2].wv);
+            }
+
+            this.Broadcast(MessageType.XYZ_ClassOverride, netOutgoingMessage1, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 3);
+        }
+
+        this.pendingSettings.Clear();
+
+        foreach (byte key2 in this.byteListA)
+        {
+            netOutgoingMessage0 = this.Server.CreateMessage();
+            netOutgoingMessage0.Write((byte)MessageType.XYZ_Ready);
+            netOutgoingMessage0.Write(key2);
+            netOutgoingMessage0.Write(this.dns.players[key2].IsPerkActive);
+            this.Broadcast(MessageType.XYZ_Ready, netOutgoingMessage0, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 5);
+        }
+
+        this.byteListA.Clear();
+        for (index = 0; index < this.names.Count; index++)
+        {
+            this.SendChatMessage(this.byteListB[index], this.names[index], this.flags[index], null);
+        }
+
+        this.names.Clear();
+        this.byteListB.Clear();
+        this.flags.Clear();
+
+        if (this.TeamsAssigned)
+        {
+            foreach (byte current2 in this.dns.players.Keys)
+            {
+                netOutgoingMessage1 = this.Server.CreateMessage();
+                netOutgoingMessage1.Write((byte)MessageType.XYZ_Team);
+                netOutgoingMessage1.Write(current2);
+                netOutgoingMessage1.Write((byte)this.dns.players[current2].CurrentTeam);
+                netOutgoingMessage1.Write((byte)this.dns.players[current2].Loadout);
+                this.Broadcast(MessageType.XYZ_Team, netOutgoingMessage1, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 7);
+            }
+        }
+
+        this.TeamsAssigned = false;
+
+        if (this.dns.State != 0 || this.ForceSync)
+        {
+            int num0 = 2147483647;
+
+            foreach (NetConnection current3 in this.Server.Connections)
+            {
+                if (current3.Peer.Configuration.MaximumTransmissionUnit < num0)
+                {
+                    num0 = current3.Peer.Configuration.MaximumTransmissionUnit;
+                }
+            }
+
+            for (int lap = 0; lap < this.entryListD.Count; lap++)
+            {
+                if (lap <= 0 || this.entryListD[lap].Red != this.entryListD[lap - 1].Red || this.entryListD[lap].Green != this.entryListD[lap - 1].Green)
+                {
+                    netOutgoingMessage1 = this.Server.CreateMessage();
+                    netOutgoingMessage1.Write((byte)MessageType.XYZ_Kill);
+                    netOutgoingMessage1.Write(this.entryListD[lap].Red);
+                    netOutgoingMessage1.Write(this.entryListD[lap].Green);
+                    netOutgoingMessage1.Write(this.entryListD[lap].Blue);
+                    netOutgoingMessage1.Write(this.entryListD[lap].Flags);
+                    netOutgoingMessage1.Write(this.entryListD[lap].IsSet);
+
+                    if (this.entryListD[lap].IsSet)
+                    {
+                        netOutgoingMessage1.Write(this.entryListD[lap].Stamp);
+                    }
+                    else
+                    {
+                        netOutgoingMessage1.Write(this.entryListD[lap].Alpha);
+                    }
+
+                    this.Broadcast(MessageType.XYZ_Kill, netOutgoingMessage1, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 2);
+                }
+            }
+
+            this.entryListD.Clear();
+            NetOutgoingMessage netOutgoingMessage2 = null;
+
+            foreach (RemotePlayer current4 in this.dns.players.Values)
+            {
+                if (current4.IsBot)
+                {
+                    if (current4.SendExtendedInfo || current4.SendClassData || current4.SendWeaponData)
+                    {
+                        if (netOutgoingMessage2 == null)
+                        {
+                            netOutgoingMessage2 = this.Server.CreateMessage();
+                            netOutgoingMessage2.Write((byte)MessageType.XYZ_PlayerState);
+                        }
+
+                        current4.WriteExtendedState(netOutgoingMessage2, false);
+
+                        if (current4.SendExtendedInfo)
+                        {
+                            current4.SendExtendedInfo = false;
+                        }
+
+                        if (current4.SendClassData)
+                        {
+                            current4.SendClassData = false;
+                        }
+
+                        if (current4.SendWeaponData)
+                        {
+                            current4.SendWeaponData = false;
+                        }
+
+                        if (netOutgoingMessage2.LengthBits > num0 - 16)
+                        {
+                            this.Broadcast(MessageType.XYZ_PlayerState, netOutgoingMessage2, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 20);
+                            netOutgoingMessage2 = null;
+                        }
+                    }
+                }
+
+                if (current4.SkinChangePending)
+                {
+                    current4.SendSkinChange(NetDeliveryMethod.ReliableSequenced, null);
+                }
+
+                if (current4.IsFrozen)
+                {
+                    current4.SendState(NetDeliveryMethod.ReliableSequenced, null);
+                    current4.IsFrozen = false;
+                }
+            }
+
+            if (netOutgoingMessage2 != null)
+            {
+                this.Broadcast(MessageType.XYZ_PlayerState, netOutgoingMessage2, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 20);
+            }
+
+            this.dns.Ticker.atb();
+            foreach (DeferredCall userCommand in this.deferredCalls)
+            {
+                if (this.dns.Ticker.ContainsKey(userCommand.Offset) && this.dns.players.ContainsKey(this.dns.Ticker[userCommand.Offset].jye))
+                {
+                    this.dns.Ticker[userCommand.Offset].jyv(userCommand.Length, userCommand.IsEnabled);
+                }
+            }
+
+            this.deferredCalls.Clear();
+            foreach (DeathEvent current5 in this.deaths)
+            {
+                netOutgoingMessage1 = this.Server.CreateMessage();
+                netOutgoingMessage1.Write((byte)MessageType.XYZ_Death);
+                netOutgoingMessage1.Write(current5.Major);
+                netOutgoingMessage1.Write(current5.Minor);
+
+                if (current5.Minor == 1)
+                {
+                    netOutgoingMessage1.Write(current5.Patch);
+                    netOutgoingMessage1.Write(current5.IsStable);
+
+                    if (current5.IsStable)
+                    {
+                        netOutgoingMessage1.Write(current5.Revision);
+                    }
+                    else
+                    {
+                        netOutgoingMessage1.Write(current5.Build);
+                    }
+                }
+
+                this.Broadcast(MessageType.XYZ_Death, netOutgoingMessage1, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 2);
+            }
+
+            this.deaths.Clear();
+            NetOutgoingMessage netOutgoingMessage3 = null;
+
+            foreach (uint current6 in this.buildQueues.Keys)
+            {
+                ListPoolHandle current7 = this.buildQueues[current6];
+                while (current7.UseCount < current7.Items.Count)
+                {
+                    if (netOutgoingMessage3 == null)
+                    {
+                        netOutgoingMessage3 = this.Server.CreateMessage();
+                        netOutgoingMessage3.Write((byte)MessageType.XYZ_Build);
+                        netOutgoingMessage3.Write((byte)0);
+                    }
+
+                    byte b = (byte)System.Math.Min(
+                        System.Math.Min(255, current7.Items.Count - current7.UseCount),
+                        (num0 - 7 - netOutgoingMessage3.LengthBytes) / 4);
+                    netOutgoingMessage3.Write(current7.CellX);
+                    netOutgoingMessage3.Write(current7.CellY);
+                    netOutgoingMessage3.Write(b);
+
+                    for (int i = 0; i < (int)b; i++)
+                    {
+                        netOutgoingMessage3.Write(current7.Items[i + current7.UseCount].grs);
+                        netOutgoingMessage3.Write(current7.Items[i + current7.UseCount].grt);
+                        netOutgoingMessage3.Write(current7.Items[i + current7.UseCount].grv);
+                        netOutgoingMessage3.Write(current7.Items[i + current7.UseCount].grw);
+                    }
+
+                    current7.UseCount += (int)b;
+
+                    if (netOutgoingMessage3.LengthBytes > num0 - 10)
+                    {
+                        this.Broadcast(MessageType.XYZ_Build, netOutgoingMessage3, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 1);
+                        netOutgoingMessage3 = null;
+                    }
+                }
+            }
+
+            if (netOutgoingMessage3 != null)
+            {
+                this.Broadcast(MessageType.XYZ_Build, netOutgoingMessage3, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 1);
+            }
+
+            NetOutgoingMessage netOutgoingMessage4 = null;
+            for (int j = 0; j < this.entryListB.Count; j++)
+            {
+                if (netOutgoingMessage4 == null)
+                {
+                    netOutgoingMessage4 = this.Server.CreateMessage();
+                    netOutgoingMessage4.Write((byte)MessageType.XYZ_Fire);
+                }
+
+                if (this.entryListB[j].IsLocked)
+                {
+                    this.WriteSlotFlag(this.entryListB[j].Kind, netOutgoingMessage4);
+                }
+                else
+                {
+                    this.WriteEntity(this.entryListB[j], netOutgoingMessage4);
+                }
+
+                if (netOutgoingMessage4.LengthBits > num0 - 64)
+                {
+                    this.Broadcast(MessageType.XYZ_Fire, netOutgoingMessage4, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 0);
+                    netOutgoingMessage4 = null;
+                }
+            }
+
+            if (netOutgoingMessage4 != null)
+            {
+                this.Broadcast(MessageType.XYZ_Fire, netOutgoingMessage4, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 0);
+            }
+
+            this.entryListB.Clear();
+            for (int k = 0; k < this.entryListA.Count; k++)
+            {
+                netOutgoingMessage1 = this.Server.CreateMessage();
+                netOutgoingMessage1.Write((byte)MessageType.XYZ_Hit);
+                netOutgoingMessage1.Write(this.entryListA[k].Angle);
+                netOutgoingMessage1.Write(this.entryListA[k].IsFlipped);
+                netOutgoingMessage1.Write(this.entryListA[k].Direction);
+                netOutgoingMessage1.Write(this.entryListA[k].IsHidden);
+
+                if (this.entryListA[k].IsHidden)
+                {
+                    netOutgoingMessage1.Write(this.entryListA[k].Tick);
+                }
+                else
+                {
+                    netOutgoingMessage1.Write(this.entryListA[k].Slot);
+                }
+
+                netOutgoingMessage1.Write(this.entryListA[k].Team);
+                netOutgoingMessage1.Write(this.entryListA[k].Score);
+                netOutgoingMessage1.Write(this.entryListA[k].IsDefault);
+                this.Broadcast(MessageType.XYZ_Hit, netOutgoingMessage1, this.Server.Connections, NetDeliveryMethod.Unreliable, 0);
+            }
+
+            this.entryListA.Clear();
+            for (int l = 0; l < this.payloadA.Count; l++)
+            {
+                netOutgoingMessage0 = this.Server.CreateMessage();
+                netOutgoingMessage0.Write((byte)MessageType.XYZ_ActivatePerk);
+                netOutgoingMessage0.Write(this.payloadA[l]);
+                netOutgoingMessage0.Write(this.dot[l]);
+                this.Broadcast(MessageType.XYZ_ActivatePerk, netOutgoingMessage0, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 16);
+            }
+
+            this.payloadA.Clear();
+            this.dot.Clear();
+            if (this.deactivatedPlayers.Count > 0)
+            {
+                for (int m = 0; m < this.deactivatedPlayers.Count; m++)
+                {
+                    netOutgoingMessage0 = this.Server.CreateMessage();
+                    netOutgoingMessage0.Write((byte)MessageType.XYZ_DeactivatePerk);
+                    netOutgoingMessage0.Write(this.deactivatedPlayers[m]);
+                    netOutgoingMessage0.Write(this.deactivatedPerkIds[m]);
+                    this.Broadcast(MessageType.XYZ_DeactivatePerk, netOutgoingMessage0, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 16);
+                }
+
+                this.deactivatedPlayers.Clear();
+                this.deactivatedPerkIds.Clear();
+            }
+
+            if (this.pendingFlush)
+            {
+                this.dns.SendSiegeState();
+                this.pendingFlush = false;
+            }
+
+            foreach (Tuple<byte, byte> current8 in this.frozenPlayers)
+            {
+                netOutgoingMessage0 = this.Server.CreateMessage();
+                netOutgoingMessage0.Write((byte)MessageType.XYZ_Frozen);
+                netOutgoingMessage0.Write(current8.Item1);
+                netOutgoingMessage0.Write(current8.Item2);
+                this.Broadcast(MessageType.XYZ_Frozen, netOutgoingMessage0, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 12);
+            }
+
+            this.frozenPlayers.Clear();
+
+            if (this.TimerPending && this.NextTimerTime <= this.frameClock.Elapsed.TotalSeconds)
+            {
+                this.dns.SendScoreboard();
+                this.TimerPending = false;
+                this.NextTimerTime = (float)this.dns.FreeBuildTimer.Elapsed.TotalSeconds + 1f;
+            }
+
+            if (GameState.Session.hnk == GameMode.MeteorSurvival && !this.dns.IsPreparing)
+            {
+                TimeSpan elapsed = this.dns.GameClock.Elapsed;
+                if (elapsed.TotalSeconds >= (double)this.elapsedTime)
+                {
+                    int b2 = 0;
+                    foreach (RemotePlayer current9 in this.dns.players.Values)
+                    {
+                        if (current9.IsBot)
+                        {
+                            b2++;
+                        }
+                    }
+
+                    byte b3 = (byte)(16 % b2);
+                    this.maxTeamSize = (byte)((int)this.maxTeamSize % b2);
+                    netOutgoingMessage0 = this.Server.CreateMessage();
+                    netOutgoingMessage0.Write((byte)MessageType.XYZ_SpawnMeteors);
+                    netOutgoingMessage0.Write((byte)b2);
+                    netOutgoingMessage0.Write(this.maxTeamSize);
+                    netOutgoingMessage0.Write((double)this.meteorLockTime <= this.dns.GameClock.Elapsed.TotalSeconds);
+                    this.Broadcast(MessageType.XYZ_SpawnMeteors, netOutgoingMessage0, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 12);
+                    this.maxTeamSize += b3;
+                    this.elapsedTime = (float)this.dns.GameClock.Elapsed.TotalSeconds + this.GetMeteorInterval();
+                    if ((double)this.meteorLockTime <= this.dns.GameClock.Elapsed.TotalSeconds)
+                    {
+                        this.meteorLockTime = (float)this.dns.GameClock.Elapsed.TotalSeconds + 30f;
+                    }
+                }
+            }
+        }
+    }
+
+    internal float GetMeteorInterval()
+    {
+        TimeSpan elapsed = this.dns.GameClock.Elapsed;
+        return (float)System.Math.Max(1.0, 5.0 * (1.0 - elapsed.TotalMinutes / (double)GameState.Session.hmd[11]));
+    }
+
+    internal void AppendLog(string text)
+    {
+        this.logLines.Add(text);
+        Log.BufferInfo(text);
+    }
+
+    internal void LoadContent()
+    {
+        this.debugFont = GameContext.GetContent().Load<SpriteFont>(ResourceStrings.ResolveString(474080264));
+        this.panelBounds.X = 32;
+        this.panelBounds.Y = 32;
+        this.panelBounds.Width = 1216;
+        this.panelBounds.Height = 656;
+    }
+
+    internal void DrawOverlay(GameTime gt0, SpriteBatch spriteBatch)
+    {
+        spriteBatch.Begin();
+        this.DrawPanel(spriteBatch);
+        spriteBatch.End();
+    }
+
+    private void DrawPanel(SpriteBatch spriteBatch)
+    {
+        this.DrawStatsPanel(spriteBatch);
+        this.DrawHud(spriteBatch);
+    }
+
+    private void DrawStatsPanel(SpriteBatch spriteBatch)
+    {
+        this.bannerArea.X = this.panelBounds.X;
+        this.bannerArea.Y = this.panelBounds.Y;
+        this.bannerArea.Width = this.panelBounds.Width / 2 - 16;
+        this.bannerArea.Height = this.panelBounds.Height;
+        spriteBatch.Draw(SpriteHelper.GetPixelTexture(), this.bannerArea, Microsoft.Xna.Framework.Color.Black * 0.75f);
+
+        int num0 = 0;
+
+        foreach (RemotePlayer current0 in this.dns.players.Values)
+        {
+            if (current0.IsBot)
+            {
+                continue;
+            }
+            num0++;
+        }
+
+        spriteBatch.DrawString(this.debugFont, this.logLines[0], new Vector2((float)(this.bannerArea.X + 32), (float)(this.bannerArea.Y + 24)), Microsoft.Xna.Framework.Color.White);
+        spriteBatch.DrawString(this.debugFont, this.logLines[1], new Vector2((float)(this.bannerArea.X + 32), (float)(this.bannerArea.Y + 48)), Microsoft.Xna.Framework.Color.White);
+        spriteBatch.DrawString(this.debugFont, ResourceStrings.ResolveString(474050744) + this.dns.players.Count + ResourceStrings.ResolveString(474050645) + num0, new Vector2((float)(this.bannerArea.X + 32), (float)(this.bannerArea.Y + 72)), Microsoft.Xna.Framework.Color.White);
+        spriteBatch.Draw(SpriteHelper.GetPixelTexture(), new Rectangle(this.bannerArea.X + 32, this.bannerArea.Y + 96, this.bannerArea.Width - 64, 2), Microsoft.Xna.Framework.Color.White);
+        int num1 = 100;
+        int num2 = 2;
+        if (this.logLines.Count > 24)
+        {
+            num2 = this.logLines.Count - 23;
+        }
+        for (int index = num2; index < this.logLines.Count; index++)
+        {
+            spriteBatch.DrawString(this.debugFont, this.logLines[index], new Vector2((float)(this.bannerArea.X + 32), (float)(this.bannerArea.Y + num1)), Microsoft.Xna.Framework.Color.White * 0.75f);
+            num1 += 24;
+        }
+    }
+
+    #endregion
+
+}

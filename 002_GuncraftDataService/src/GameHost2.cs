@@ -1,0 +1,827 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Threading;
+using Lidgren.Network;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+internal sealed partial class GameHost2
+{
+    internal NetState NetState;
+    private byte lastMessageKind;
+    internal GameRoundManager roundManager;
+    internal bool TeamsAssigned;
+    internal uint lastPackageId;
+    internal bool MapChanged;
+    internal string MapName;
+    internal bool AllowWeapons;
+    internal bool HasPlayers;
+    internal bool AllowBuilds;
+    internal bool AllowVehicles;
+    internal ColorChoice Options;
+    internal int optionIndex;
+    private bool ghostPending;
+    private bool isClosing;
+    private readonly NetPeerConfiguration networkConfig;
+    internal readonly NetServer Server;
+    private readonly IPEndPoint masterEndPoint;
+    private readonly string serverHost;
+    private SpriteFont debugFont;
+    private Rectangle panelBounds;
+    private Rectangle hudArea;
+    private Rectangle bannerArea;
+    private int nextPingSeconds;
+    private int nextTickMs;
+    internal readonly bool Persistent;
+    internal bool ForceSync;
+    internal bool isLocalOnly;
+    private bool stopRequested;
+    private bool wasStarted;
+    internal bool IsPaused;
+    internal int PlayerLimit;
+    internal static BufferedLogger Log;
+    private bool isDisposed;
+    private readonly string dataDirectory;
+    private FileStream logStream;
+    private FileTransferSender activeVote;
+    private IdentifiedRecord activeRequest;
+    private bool pendingFlush;
+    internal GameOptions Access;
+    internal bool TimerPending;
+    internal float NextTimerTime;
+    internal WaveSpawner Onslaught;
+    private bool waitingForPlayers;
+    private int countdownSeconds;
+    private uint defaultMapId;
+    private bool isTeamMode;
+    private float elapsedTime;
+    private float meteorLockTime;
+    private byte maxTeamSize;
+    private byte unassignedTeam = 255;
+    private readonly List<IdentifiedRecord> pendingJoins = new List<IdentifiedRecord>();
+    private readonly List<IdentifiedRecord> joinQueue = new List<IdentifiedRecord>();
+    private readonly Dictionary<uint, string> mapNames = new Dictionary<uint, string>();
+    private readonly List<HitRecord> entryListA = new List<HitRecord>();
+    private readonly List<ChatEntry> entryListB = new List<ChatEntry>();
+    private readonly List<DeathEvent> deaths = new List<DeathEvent>();
+    private readonly Dictionary<uint, ListPoolHandle> buildQueues = new Dictionary<uint, ListPoolHandle>();
+    private readonly List<KeyframeData> entryListD = new List<KeyframeData>();
+    private readonly List<Tuple<byte, byte>> frozenPlayers = new List<Tuple<byte, byte>>();
+    private readonly List<byte> byteListA = new List<byte>();
+    private readonly List<byte> byteListB = new List<byte>();
+    private readonly List<bool> flags = new List<bool>();
+    private readonly List<string> names = new List<string>();
+    private readonly List<DeferredCall> deferredCalls = new List<DeferredCall>();
+    internal uint MapWidth = 5u;
+    internal uint CurrentVersion = 5u;
+    private readonly List<GameSettings2> pendingSettings = new List<GameSettings2>();
+    private readonly List<string> logLines = new List<string>();
+    private readonly List<byte> payloadA = new List<byte>();
+    private readonly List<byte> deactivatedPlayers = new List<byte>();
+    private readonly List<byte> byteListC = new List<byte>();
+    private readonly List<byte> deactivatedPerkIds = new List<byte>();
+    private readonly Stopwatch uptime = new Stopwatch();
+    private readonly string displayName = string.Empty;
+    private bool isRunning = true;
+    internal readonly object syncLock = new object();
+    private List<byte> pendingBytes = new List<byte>();
+    private readonly Stopwatch frameClock = new Stopwatch();
+    internal Dictionary<string, List<string>> aliases = new Dictionary<string, List<string>>();
+    private List<IPEndPoint> knownEndPoints = new List<IPEndPoint>();
+    internal List<byte> SpawnSlots = new List<byte>();
+    internal Stopwatch SyncClock = new Stopwatch();
+    private Stopwatch abandonClock = new Stopwatch();
+    internal List<NetConnection> Connections = new List<NetConnection>();
+    private Dictionary<byte, List<uint>> gunIdsByPlayer = new Dictionary<byte, List<uint>>();
+    private Dictionary<byte, List<byte>> sentGunKeys = new Dictionary<byte, List<byte>>();
+    private Dictionary<byte, List<uint>> skinIdsByPlayer = new Dictionary<byte, List<uint>>();
+    private Dictionary<byte, List<byte>> sentSkinKeys = new Dictionary<byte, List<byte>>();
+
+    internal GameHost2(GameOptions options, bool localOnly)
+    {
+        Access = options;
+        isLocalOnly = localOnly;
+        DateTime now = DateTime.Now;
+        GameState2.PendingText = Path.Combine(Path.Combine(Path.GetTempPath(), ResourceStrings.ResolveString(474058967)), Path.Combine(GameState2.GetShortVersion(), string.Format(ResourceStrings.ResolveString(474048818), now)));
+        Log = new BufferedLogger(GameState2.PendingText);
+        Log.BufferStatus(ResourceStrings.ResolveString(474046930));
+        Log.BufferStatus(ResourceStrings.ResolveString(474048758));
+        Log.BufferStatus(ResourceStrings.ResolveString(474046930));
+        if (!options.IsLocal)
+        {
+            masterEndPoint = NetUtility.Resolve(NetworkDiagnostics.LocalAddress, 28960);
+        }
+        networkConfig = new NetPeerConfiguration(ResourceStrings.ResolveString(474073142));
+        networkConfig.EnableMessageType(NetIncomingMessageType.DiscoveryRequest);
+        networkConfig.EnableMessageType(NetIncomingMessageType.ConnectionApproval);
+        networkConfig.EnableMessageType(NetIncomingMessageType.NatIntroductionSuccess);
+        networkConfig.EnableMessageType(NetIncomingMessageType.ConnectionLatencyUpdated);
+        networkConfig.EnableMessageType(NetIncomingMessageType.UnconnectedData);
+        serverHost = options.Host;
+        networkConfig.Port = options.Port;
+        networkConfig.EnableUPnP = true;
+        networkConfig.MaximumConnections = 16;
+        networkConfig.DefaultOutgoingMessageCapacity = 1408;
+        networkConfig.UseMessageRecycling = true;
+        if (Debugger.IsAttached)
+        {
+            networkConfig.ConnectionTimeout = 1800f;
+        }
+        AppendLog(string.Concat(ResourceStrings.ResolveString(474048672), options.ServerName, ResourceStrings.ResolveString(474048696), options.Port, ResourceStrings.ResolveString(474048578)));
+        dataDirectory = Path.Combine(Path.GetTempPath(), ResourceStrings.ResolveString(474048605));
+        Directory.CreateDirectory(dataDirectory);
+        mapNames.Clear();
+        if (GameState2.ModPackages == null)
+        {
+            GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474048631));
+        }
+        else if (GameState2.ModPackages.Ids == null)
+        {
+            GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474048529));
+            GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474048571) + GameState2.ModPackages.Count());
+        }
+        foreach (uint id in GameState2.ModPackages.Ids)
+        {
+            mapNames.Add(id, GameState2.ModPackages.Get(id).FilePath);
+        }
+        Server = new NetServer(networkConfig);
+        Server.Start();
+        roundManager = new GameRoundManager(Server, this);
+        NetState = NetState.Active;
+        if (!options.IsLocal)
+        {
+            Server.UPnP.ForwardPort(networkConfig.Port, ResourceStrings.ResolveString(474049511));
+            NetOutgoingMessage message = Server.CreateMessage();
+            message.Write((byte)0);
+            message.Write(new IPEndPoint(Access.Address, Access.Port));
+            message.Write(Access.ServerKey);
+            message.Write(options.ServerName);
+            message.Write(GameState2.GetShortVersion());
+            message.Write(roundManager.GameId);
+            AppendLog(ResourceStrings.ResolveString(474049533));
+            Server.SendUnconnectedMessage(message, masterEndPoint);
+        }
+        Persistent = options.IsLocal;
+        displayName = options.ServerName;
+        ThreadPool.QueueUserWorkItem(new WaitCallback(GameLoop));
+        if (GameState2.ModPackages.Count() > 0)
+        {
+            MapInfo map = GameState2.ModPackages.Get(GameState2.ModPackages.GetIds()[0]);
+            defaultMapId = map.Id;
+            MapName = map.Name;
+        }
+        else
+        {
+            defaultMapId = 0u;
+            MapName = string.Empty;
+        }
+        GameState.CurrentInput = this;
+        ProjectileManager.ResetProjectiles();
+    }
+
+    internal void RequestStop()
+    {
+        stopRequested = true;
+    }
+
+    internal void GameLoop(object state)
+    {
+        Log.BufferInfo(ResourceStrings.ResolveString(474049441));
+        Thread.CurrentThread.Name = ResourceStrings.ResolveString(474049349);
+        uptime.Reset();
+        uptime.Start();
+        double frameStart = 0d;
+        TimeSpan frameTime = TimeSpan.Zero;
+        while (!stopRequested)
+        {
+            lock (syncLock)
+            {
+                frameStart = uptime.Elapsed.TotalSeconds;
+                Thread.Sleep(10);
+                UpdateNetState();
+                ProcessIncomingMessages();
+                if (stopRequested)
+                {
+                    break;
+                }
+                ProcessJoinQueue();
+                GameMode mode = GameState.Session.Mode;
+                if (roundManager.RoundTimer != null && roundManager.RoundTimer.Elapsed.TotalMilliseconds >= roundManager.PingIntervalSeconds * 1000 && roundManager.IsPreparing)
+                {
+                    roundManager.FreeBuildTimer.Reset();
+                    if (mode == GameMode.Onslaught || mode == GameMode.HideAndACeek || GameState.Session.PrepTimeMinutes > 0 && (mode == GameMode.SiegeMode || mode == GameMode.CaptureTheFlag))
+                    {
+                        roundManager.IsEnding = true;
+                        roundManager.IsPreparing = false;
+                        roundManager.PauseTimer.Reset();
+                        roundManager.PauseTimer.Start();
+                    }
+                    else
+                    {
+                        roundManager.IsPreparing = false;
+                        if (mode == GameMode.Spleef)
+                        {
+                            roundManager.IsSpleefActive = true;
+                            roundManager.SpleefTimer.Start();
+                            roundManager.SpleefAlive.Clear();
+                            foreach (RemotePlayer player in roundManager.players.Values)
+                            {
+                                if (player.IsSpectator && player.IsBot && player.CurrentTeam == Team.XYZ_Solo)
+                                {
+                                    roundManager.SpleefAlive.Add(player.PlayerId);
+                                }
+                            }
+                        }
+                        else if (GameState.Session.TimeLimitEnabled)
+                        {
+                            roundManager.FreeBuildTimer.Start();
+                        }
+                    }
+                    roundManager.Tick();
+                    roundManager.RoundTimer.Stop();
+                    roundManager.RoundTimer.Reset();
+                    roundManager.GameClock.Reset();
+                    roundManager.GameClock.Start();
+                }
+                else if (roundManager.IsEnding && roundManager.PauseTimer != null && roundManager.PauseTimer.Elapsed.TotalMinutes >= GameState.Session.PrepTimeMinutes)
+                {
+                    roundManager.FreeBuildTimer.Reset();
+                    if (GameState.Session.TimeLimitEnabled || mode == GameMode.Onslaught)
+                    {
+                        roundManager.FreeBuildTimer.Start();
+                    }
+                    roundManager.IsEnding = false;
+                    if (mode == GameMode.HideAndACeek)
+                    {
+                        foreach (RemotePlayer player in roundManager.players.Values)
+                        {
+                            if (player.IsBot && player.CurrentTeam != Team.XYZ_Spectator && player.IsSpectator)
+                            {
+                                MonsterActor monster = new MonsterActor(player.PlayerId, (ushort)1, (ushort)1, (ushort)1, CreatureKind.Hunter, this);
+                                roundManager.Ticker.Add(monster);
+                            }
+                        }
+                    }
+                    roundManager.Tick();
+                    roundManager.PauseTimer.Stop();
+                    roundManager.GameClock.Reset();
+                    roundManager.GameClock.Start();
+                }
+                else if (roundManager.IsSpleefActive && roundManager.SpleefTimer.Elapsed.TotalSeconds >= 10d)
+                {
+                    roundManager.IsSpleefActive = false;
+                    roundManager.SpleefTimer.Reset();
+                    roundManager.FreeBuildTimer.Start();
+                    roundManager.Tick();
+                }
+                if (GameState.Session.TimeLimitEnabled || roundManager.IsEnding)
+                {
+                    if (roundManager.RoundTimer.IsRunning && roundManager.RoundTimer.Elapsed.TotalMilliseconds > roundManager.LastTickTime)
+                    {
+                        roundManager.Tick();
+                        roundManager.LastTickTime += roundManager.ThrottleMs;
+                    }
+                }
+                if (GameState.Session.TimeLimitEnabled && roundManager.FreeBuildTimer.IsRunning)
+                {
+                    if (roundManager.FreeBuildTimer.Elapsed.TotalMilliseconds < GameState.Session.TimeLimits[(int)mode] * 60 * 1000)
+                    {
+                        if (roundManager.FreeBuildTimer.Elapsed.TotalMilliseconds > roundManager.RoundTime)
+                        {
+                            roundManager.Tick();
+                            roundManager.RoundTime += roundManager.ThrottleMsLong;
+                        }
+                    }
+                    else if (mode == GameMode.Spleef && !roundManager.IsSpleefActive)
+                    {
+                        roundManager.StartSpleefRound();
+                        roundManager.FreeBuildTimer.Reset();
+                    }
+                    else
+                    {
+                        roundManager.FreeBuildTimer.Stop();
+                        roundManager.EndGame(true);
+                    }
+                }
+                if (roundManager.PauseTimer.IsRunning && roundManager.PauseTimer.Elapsed.TotalMilliseconds > roundManager.Accumulator)
+                {
+                    roundManager.Tick();
+                    roundManager.Accumulator += roundManager.ThrottleMsLong;
+                }
+                if (uptime.Elapsed.TotalMilliseconds > nextTickMs)
+                {
+                    SendUpdates();
+                    nextTickMs += 33;
+                }
+                if (!Persistent && uptime.Elapsed.TotalSeconds > nextPingSeconds)
+                {
+                    SendServerInfo(true);
+                    nextPingSeconds += 30;
+                }
+                if (roundManager.IsFinished)
+                {
+                    ghostPending = true;
+                    roundManager.IsFinished = false;
+                }
+                if (roundManager.State == MatchPhase.Playing || ForceSync)
+                {
+                    if ((!roundManager.IsPreparing || ForceSync) && mode != GameMode.LavaSurvival && (mode != GameMode.HideAndACeek || roundManager.IsEnding) && mode != GameMode.MeteorSurvival)
+                    {
+                        foreach (RemotePlayer player in roundManager.players.Values)
+                        {
+                            if (player.RespawnPending && (player.IsSpectator && (GameState.Session.LivesLimit == 0 || player.SpawnPointIndex > 0) || ForceSync) && uptime.Elapsed.TotalSeconds >= player.Health)
+                            {
+                                player.Respawn((float)uptime.Elapsed.TotalSeconds);
+                            }
+                        }
+                    }
+                    if ((mode == GameMode.LavaSurvival || mode == GameMode.HideAndACeek || mode == GameMode.MeteorSurvival) && !roundManager.IsPreparing && !roundManager.IsEnding)
+                    {
+                        if (ShouldEndRound())
+                        {
+                            if (mode == GameMode.MeteorSurvival)
+                            {
+                                foreach (RemotePlayer player in roundManager.players.Values)
+                                {
+                                    if (!roundManager.Eliminated.Contains(player.PlayerId) && player.IsBot && player.CurrentTeam != Team.XYZ_Spectator && player.IsSpectator)
+                                    {
+                                        player.ObjectiveCount += 100;
+                                    }
+                                }
+                            }
+                            roundManager.EndGame(true);
+                        }
+                        if (mode == GameMode.LavaSurvival)
+                        {
+                            GameState.Volume = GameState2.ComputeFalloff((float)roundManager.FreeBuildTimer.Elapsed.TotalMinutes / GameState.Session.TimeLimits[(int)mode]);
+                        }
+                    }
+                    else if (mode == GameMode.Spleef && !roundManager.IsPreparing && !roundManager.IsSpleefActive)
+                    {
+                        int index = 0;
+                        while (index < roundManager.SpleefAlive.Count)
+                        {
+                            byte playerId = roundManager.SpleefAlive[index];
+                            if (roundManager.players.ContainsKey(playerId) && roundManager.players[playerId].IsBot && roundManager.players[playerId].CurrentTeam == Team.XYZ_Solo)
+                            {
+                                index++;
+                            }
+                            else
+                            {
+                                roundManager.SpleefAlive.RemoveAt(index);
+                            }
+                        }
+                        if (index <= 1)
+                        {
+                            if (index == 1)
+                            {
+                                RemotePlayer winner = roundManager.players[roundManager.SpleefAlive[0]];
+                                winner.ObjectiveCount++;
+                                TimerPending = true;
+                                if (winner.ObjectiveCount >= GameState.Session.ScoreLimits[(int)mode])
+                                {
+                                    roundManager.EndGame(true);
+                                }
+                            }
+                            buildQueues.Clear();
+                            roundManager.StartSpleefRound();
+                        }
+                    }
+                    else if (mode == GameMode.Race && !roundManager.IsPreparing && roundManager.State == MatchPhase.Playing)
+                    {
+                        bool allFinished = true;
+                        foreach (RemotePlayer player in roundManager.players.Values)
+                        {
+                            if (player.CurrentTeam != Team.XYZ_Spectator && player.IsSpectator)
+                            {
+                                allFinished = false;
+                                break;
+                            }
+                        }
+                        if (allFinished)
+                        {
+                            roundManager.EndGame(true);
+                        }
+                    }
+                    else if (mode == GameMode.Onslaught && Onslaught != null)
+                    {
+                        Onslaught.Update((float)roundManager.FreeBuildTimer.Elapsed.TotalSeconds);
+                    }
+                    WorldManager.UpdateTimers(uptime);
+                    ProjectileManager.UpdateHitscanProjectiles(new GameTime(uptime.Elapsed, frameTime));
+                }
+                else if (roundManager.State == MatchPhase.Lobby && waitingForPlayers)
+                {
+                    if (abandonClock.Elapsed.TotalSeconds > 10d)
+                    {
+                        foreach (RemotePlayer player in roundManager.players.Values)
+                        {
+                            if (!player.IsPerkActive)
+                            {
+                                roundManager.players[player.PlayerId].IsBot = false;
+                                roundManager.players[player.PlayerId].IsAiming = true;
+                                ghostPending = true;
+                                RemoveFromGroups(roundManager.players[player.PlayerId].Name);
+                                if (player.PlayerId == GameState.CurrentStage)
+                                {
+                                    roundManager.ElectControllingPlayer();
+                                }
+                                NetOutgoingMessage message = Server.CreateMessage();
+                                message.Write((byte)30);
+                                message.Write(player.PlayerId);
+                                message.Write(ResourceStrings.ResolveString(474049360));
+                                Broadcast(MessageType.XYZ_Kicked, message, Server.Connections, NetDeliveryMethod.ReliableOrdered, 4);
+                            }
+                        }
+                        ResetMatch(roundManager.GameId, unassignedTeam, defaultMapId);
+                    }
+                    else if ((int)abandonClock.Elapsed.TotalSeconds > countdownSeconds && countdownSeconds < 10)
+                    {
+                        countdownSeconds = (int)abandonClock.Elapsed.TotalSeconds;
+                        LogPlayerEvent(255, string.Format(ResourceStrings2.GetCountdownFormat(), 10 - countdownSeconds), false);
+                    }
+                }
+            }
+            if (GameState2.ShutdownRequested)
+            {
+                mapNames.Clear();
+                foreach (uint id in GameState2.ModPackages.Ids)
+                {
+                    if (GameState2.ModPackages.Get(id) == null)
+                    {
+                        Log.BufferInfo(ResourceStrings.ResolveString(474049390) + id);
+                        continue;
+                    }
+                    mapNames.Add(id, GameState2.ModPackages.Get(id).FilePath);
+                }
+                GameState2.ShutdownRequested = false;
+            }
+            if (lastPackageId != GameState2.NextId)
+            {
+                lastPackageId = GameState2.NextId;
+                buildQueues.Clear();
+            }
+            frameTime = TimeSpan.FromSeconds(uptime.Elapsed.TotalSeconds - frameStart);
+        }
+        if (!Persistent)
+        {
+            SendShutdownNotice();
+        }
+        lock (syncLock)
+        {
+            roundManager = null;
+        }
+        Server.Shutdown(ResourceStrings.ResolveString(474049291));
+        Log.BufferStatus(ResourceStrings.ResolveString(474049880));
+        Log.BufferStatus(ResourceStrings.ResolveString(474049313));
+        Log.BufferStatus(ResourceStrings.ResolveString(474049880));
+        Log.BufferStatus(string.Empty);
+        Log.BufferStatus(string.Empty);
+    }
+
+    private void SendShutdownNotice()
+    {
+        NetOutgoingMessage message = Server.CreateMessage();
+        message.Write((byte)5);
+        message.Write(Access.ServerKey);
+        Server.SendUnconnectedMessage(message, masterEndPoint);
+    }
+
+    private void UpdateNetState()
+    {
+        if (GameContext.GetGame().IsSuspended())
+        {
+            NetState = NetState.Inactive;
+            return;
+        }
+        NetState = NetState.Active;
+    }
+
+    private void ProcessJoinQueue()
+    {
+        if (roundManager.State == MatchPhase.Loading)
+        {
+            bool allReady = true;
+            foreach (RemotePlayer player in roundManager.players.Values)
+            {
+                if (!player.IsBot)
+                {
+                    continue;
+                }
+                if (!player.IsDown || !player.IsHidden)
+                {
+                    allReady = false;
+                }
+            }
+            if (allReady && joinQueue.Count == 0)
+            {
+                joinQueue.Clear();
+                pendingJoins.Clear();
+                StartRound();
+            }
+        }
+        if (joinQueue.Count > 0)
+        {
+            JoinState joinState = joinQueue[0].Link;
+            if (joinState == JoinState.Pending)
+            {
+                RequestNextJoin();
+            }
+            else if (joinState == JoinState.Completed)
+            {
+                joinQueue.RemoveAt(0);
+            }
+        }
+        for (int i = pendingJoins.Count - 1; i >= 0; i--)
+        {
+            if (pendingJoins[i].Link == JoinState.Completed)
+            {
+                pendingJoins.RemoveAt(i);
+            }
+        }
+        foreach (IdentifiedRecord record in pendingJoins)
+        {
+            switch (record.Link)
+            {
+                case JoinState.Requested:
+                    if (mapNames.ContainsKey(record.Id) && activeVote == null)
+                    {
+                        record.Link = JoinState.Transferring;
+                        activeVote = new FileTransferSender(roundManager.players[record.Tag].Connection, mapNames[record.Id]);
+                        activeRequest = record;
+                    }
+                    break;
+                case JoinState.Pending:
+                    if (mapNames.ContainsKey(record.Id))
+                    {
+                        if (activeVote == null)
+                        {
+                            record.Link = JoinState.Transferring;
+                            activeVote = new FileTransferSender(roundManager.players[record.Tag].Connection, mapNames[record.Id]);
+                            activeRequest = record;
+                        }
+                    }
+                    else
+                    {
+                        record.Link = JoinState.Requested;
+                        bool queued = false;
+                        foreach (IdentifiedRecord queuedRecord in joinQueue)
+                        {
+                            if (queuedRecord.Id == record.Id)
+                            {
+                                queued = true;
+                                break;
+                            }
+                        }
+                        if (!queued)
+                        {
+                            joinQueue.Add(new IdentifiedRecord(record.Tag, record.Id));
+                        }
+                    }
+                    break;
+            }
+        }
+        if (activeVote != null && activeVote.SendNextChunk(255))
+        {
+            activeRequest.Link = JoinState.Completed;
+            activeVote = null;
+        }
+    }
+
+    private void RequestNextJoin()
+    {
+        joinQueue[0].Link = JoinState.Requested;
+        NetOutgoingMessage message = Server.CreateMessage();
+        message.Write((byte)35);
+        message.Write(joinQueue[0].Id);
+        SendTo(MessageType.XYZ_DataSyncRequest, message, roundManager.players[roundManager.MapIndex].Connection, NetDeliveryMethod.ReliableOrdered, 10);
+    }
+
+    private void AssignTeams()
+    {
+        if (isTeamMode)
+        {
+            int redScore = 0;
+            int blueScore = 0;
+            int redSlots = 0;
+            int blueSlots = 0;
+            List<RemotePlayer> ranked = new List<RemotePlayer>();
+            foreach (RemotePlayer player in roundManager.players.Values)
+            {
+                if (player.IsBot)
+                {
+                    ranked.Add(player);
+                }
+            }
+            ranked.Sort(default(DescendingRankComparer));
+            if (ranked.Count == 0)
+            {
+                return;
+            }
+            if (ranked.Count % 2 != 0)
+            {
+                if (ranked[0].CurrentTeam == Team.XYZ_Blue)
+                {
+                    redSlots = ranked.Count / 2 + 1;
+                    blueSlots = ranked.Count / 2;
+                }
+                else
+                {
+                    blueSlots = ranked.Count / 2 + 1;
+                    redSlots = ranked.Count / 2;
+                }
+            }
+            else
+            {
+                redSlots = ranked.Count / 2;
+                blueSlots = ranked.Count / 2;
+            }
+            foreach (RemotePlayer player in ranked)
+            {
+                if (player.IsBot)
+                {
+                    if (player.IsSprinting && player.CurrentTeam != Team.XYZ_Solo)
+                    {
+                        if (player.CurrentTeam == Team.XYZ_Red)
+                        {
+                            redSlots--;
+                            redScore += player.TargetIndex;
+                        }
+                        if (player.CurrentTeam == Team.XYZ_Blue)
+                        {
+                            blueSlots--;
+                            blueScore += player.TargetIndex;
+                        }
+                    }
+                    else if (player.CurrentTeam == Team.XYZ_Spectator)
+                    {
+                        if (redSlots > blueSlots)
+                        {
+                            redSlots--;
+                        }
+                        else
+                        {
+                            blueSlots--;
+                        }
+                    }
+                }
+            }
+            for (int i = 0; i < ranked.Count; i++)
+            {
+                RemotePlayer player = ranked[i];
+                if ((!player.IsSprinting || player.CurrentTeam == Team.XYZ_Solo) && player.CurrentTeam != Team.XYZ_Spectator && player.IsBot)
+                {
+                    Team team;
+                    if (redScore > blueScore)
+                    {
+                        team = Team.XYZ_Red;
+                    }
+                    else
+                    {
+                        team = Team.XYZ_Blue;
+                    }
+                    if (team == Team.XYZ_Red)
+                    {
+                        if (redSlots <= 0)
+                        {
+                            team = Team.XYZ_Blue;
+                            blueScore += player.TargetIndex;
+                            blueSlots--;
+                        }
+                        else
+                        {
+                            redSlots--;
+                            redScore += player.TargetIndex;
+                        }
+                    }
+                    else if (blueSlots <= 0)
+                    {
+                        team = Team.XYZ_Red;
+                        redSlots--;
+                        redScore += player.TargetIndex;
+                    }
+                    else
+                    {
+                        blueSlots--;
+                        blueScore += player.TargetIndex;
+                    }
+                    player.CurrentTeam = team;
+                    player.PendingTeam = team;
+                }
+            }
+        }
+        else
+        {
+            NetRandom random = new NetRandom();
+            int redSlots = 0;
+            int blueSlots = 0;
+            int activeCount = 0;
+            bool? firstIsBlue = null;
+            foreach (RemotePlayer player in roundManager.players.Values)
+            {
+                if (player.IsBot)
+                {
+                    if (!firstIsBlue.HasValue)
+                    {
+                        firstIsBlue = player.CurrentTeam == Team.XYZ_Blue;
+                    }
+                    activeCount++;
+                }
+            }
+            if (activeCount % 2 != 0)
+            {
+                if (firstIsBlue.HasValue && firstIsBlue.Value)
+                {
+                    redSlots = activeCount / 2 + 1;
+                    blueSlots = activeCount / 2;
+                }
+                else
+                {
+                    blueSlots = activeCount / 2 + 1;
+                    redSlots = activeCount / 2;
+                }
+            }
+            else
+            {
+                redSlots = activeCount / 2;
+                blueSlots = activeCount / 2;
+            }
+            foreach (RemotePlayer player in roundManager.players.Values)
+            {
+                if (player.IsBot)
+                {
+                    if (player.IsSprinting && player.CurrentTeam != Team.XYZ_Solo)
+                    {
+                        if (player.CurrentTeam == Team.XYZ_Red)
+                        {
+                            redSlots--;
+                        }
+                        if (player.CurrentTeam == Team.XYZ_Blue)
+                        {
+                            blueSlots--;
+                        }
+                    }
+                    else if (player.CurrentTeam == Team.XYZ_Spectator)
+                    {
+                        if (redSlots > blueSlots)
+                        {
+                            redSlots--;
+                        }
+                        else
+                        {
+                            blueSlots--;
+                        }
+                    }
+                }
+            }
+            foreach (byte playerId in roundManager.players.Keys)
+            {
+                RemotePlayer player = roundManager.players[playerId];
+                if ((!player.IsSprinting || player.CurrentTeam == Team.XYZ_Solo) && player.CurrentTeam != Team.XYZ_Spectator && player.IsBot)
+                {
+                    Team team = (Team)random.Next(1, 3);
+                    if (team == Team.XYZ_Red)
+                    {
+                        if (redSlots <= 0)
+                        {
+                            team = Team.XYZ_Blue;
+                            blueSlots--;
+                        }
+                        else
+                        {
+                            redSlots--;
+                        }
+                    }
+                    else if (blueSlots <= 0)
+                    {
+                        team = Team.XYZ_Red;
+                        redSlots--;
+                    }
+                    else
+                    {
+                        blueSlots--;
+                    }
+                    player.CurrentTeam = team;
+                    player.PendingTeam = team;
+                }
+            }
+        }
+        TeamsAssigned = true;
+    }
+
+    internal void SendServerInfo(bool isOpen)
+    {
+        NetOutgoingMessage message = Server.CreateMessage();
+        message.Write((byte)3);
+        message.Write(new IPEndPoint(Access.Address, Access.Port));
+        message.Write(Access.ServerKey);
+        message.Write(displayName);
+        message.Write(isOpen);
+        message.Write(GameState2.GetShortVersion());
+        message.Write(roundManager.GameId);
+        Server.SendUnconnectedMessage(message, masterEndPoint);
+    }
+}

@@ -1,0 +1,385 @@
+using System;
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using System.Net.Sockets;
+
+internal sealed class HostScreen : Screen
+{
+
+    private static bool GameIsON = false;
+    private GameOptions options;
+    internal GameSettings2 config = new GameSettings2();
+    private bool GameActive = false;
+    internal readonly ChatConsole cursor;
+    private bool GameHasBegun = false;
+    private readonly bool Server;
+    private readonly GameLobbyScreen lobby;
+
+    internal HostScreen(GameOptions menu, bool ser)
+    {
+
+        GameState.IsPaused = false;
+
+        GameSession.IsPrerelease = false;
+
+        GameContext.GetGame().gpy(true);
+
+        if (!menu.fez)
+        {
+            AuthenticationService.Start(menu.fff);
+        }
+
+        this.options = menu;
+        this.Server = ser;
+
+        ChatConsole ui = new ChatConsole();
+        ui.IsTeamChat = false;
+        ui.SetOpen(false);
+        ui.UsePageKeys = true;
+        this.cursor = ui;
+        this.cursor.SetOpen(GameContext.GetGame().IsMouseVisible);
+
+        try
+        {
+            GameContext.Session = new GameSession2(this.options, this.Server);
+        }
+        catch (System.Exception ex)
+        {
+            System.Net.Sockets.SocketException ufo = ex as System.Net.Sockets.SocketException;
+
+            if (ufo != null)
+            {
+                if (ufo.ErrorCode == 10048 || ufo.ErrorCode == 10013)
+                {
+                    GameContext.GetGame().gpy(false);
+                    throw new NetworkException();
+                }
+                else
+                {
+                    GameState2.Log.iec("FAILED TO FIND SOCKET, ERROR CODE: " + (System.Net.Sockets.SocketError)ufo.ErrorCode);
+                }
+            }
+
+            throw;
+        }
+
+        GameContext.Session.ResetMatch(false);
+
+        GameContext.Session.GetLocalPlayer().eid = cursor.IsOpen();
+
+        if (!this.options.fey)
+        {
+            config = GameState.Session;
+        }
+
+        this.lobby = new GameLobbyScreen();
+
+        GameSession.GameChat = null;
+    }
+
+    internal Dictionary<uint, Microsoft.Xna.Framework.Graphics.Texture2D> GetTextures()
+    {
+        return this.lobby.MapImages;
+    }
+
+    internal override void UnloadContent()
+    {
+        this.cursor.LoadContent();
+
+        foreach (Screen accumulatedState in hpp().jsv())
+        {
+            if (!(accumulatedState is HostScreen))
+            {
+                hpp().jsu(accumulatedState);
+            }
+        }
+
+        GameContext.Session.LoadContent();
+        this.lobby.LoadContent();
+    }
+
+    internal override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
+    {
+        base.Update(gameTime, otherScreenHasFocus, false);
+
+        if (GameContext.Session.IsDebugView || GameContext.Session.IsBusy())
+        {
+            ReturnToMenu();
+            return;
+        }
+
+        if (GameContext.Session.IsActive)
+        {
+            GameIsON = GameContext.Session.IsWireframe;
+            cursor.UsePageKeys = false;
+
+            if (GameContext.Session.IsChatVisible)
+            {
+                foreach (PlayerCharacter e in GameContext.Session.Players.Values)
+                {
+                    e.IsInvulnerable = false;
+                }
+
+                GameContext.Session.IsChatVisible = false;
+            }
+
+            if (GameHasBegun && GameIsON)
+            {
+                ShowRoundScreen();
+            }
+        }
+        else
+        {
+            cursor.UsePageKeys = true;
+            GameContext.ShowMouse();
+
+            lobby.ProcessInput(hpo());
+        }
+
+
+        if (!GameContext.Session.IsActive)
+        {
+            if (GameContext.GetGame().IsMouseVisible && hpo())
+            {
+                cursor.SetOpen(true);
+            }
+            else if (!hpo())
+            {
+                cursor.SetOpen(false);
+            }
+        }
+
+        if (GameContext.Session.MatchSecondsLeft <= 0f)
+        {
+            GameActive = false;
+            GameContext.ShowMouse();
+        }
+
+        if (GameContext.Session.IsDiscovering && !GameActive)
+        {
+            GameContext.GetGame().gpy(false);
+            GameActive = true;
+            cursor.SetOpen(true);
+
+            GameContext.Session.GetLocalPlayer().eid = true;
+
+            if (this.options.fey)
+            {         
+                GameContext.Session.SendStatusUpdate();  
+                lobby.RefitNameButton();
+            }
+          
+        }
+
+        if (!GameHasBegun && GameContext.Session.IsDiscovering)
+        {
+            cursor.CanSend = false;
+            cursor.IsFading = false;
+            PollKeyboard();
+        }
+
+        if (GameContext.Session.IsDiscovering)
+        {
+            cursor.Update(gameTime);
+        }
+
+        // update
+        GameContext.Session.UpdateMatch(gameTime, this);
+        this.config = GameState.Session;
+
+        GameHasBegun = GameContext.Session.RoundStarted;
+
+        if (GameContext.Session.GetGameState() >= 2)
+        {
+            ShowMessage(ResourceStrings2.daf());
+        }
+
+        if (GameContext.Session.IsPaused && !GameContext.Session.IsFullscreen)
+        {
+            GameContext.Session.IsFullscreen = true;
+            hpp().jst(new TitleScreen3(), hpr().Value);
+        }
+    }
+
+    internal void ShowMessage(string v)
+    {
+        GameContext.GetGame().gpy(false);
+
+        if (!this.options.fez)
+        {
+            GameState2.Log.iec(v);
+            GameState2.Log.ief();
+            DebugOverlay ip = new DebugOverlay();
+            hpp().jst(ip, PlayerIndex.One);
+            LobbyScreen lobbyScreen = new LobbyScreen();
+            lobbyScreen.StatusText = v;
+            hpp().jst(lobbyScreen, PlayerIndex.One);
+
+            hpu();
+            
+
+            return;
+        }
+
+        DebugOverlay ip2 = new DebugOverlay();
+        hpp().jst(ip2, PlayerIndex.One);
+
+        ServerBrowserScreen res = new ServerBrowserScreen();
+        hpp().jst(res, PlayerIndex.One);
+        hpu();
+        
+    }
+
+    internal override void ApplyInput(InputSnapshot input)
+    {
+        if (input == null)
+        {
+            throw new ArgumentNullException(ResourceStrings.ResolveString(474044235));
+        }
+
+
+        if (hpr().HasValue)
+        {
+            InputSnapshot snapshot = input;
+            Microsoft.Xna.Framework.PlayerIndex? playerIndex = hpr();
+
+            if (playerIndex != null)
+            {
+                HandlePlayerInput(snapshot, playerIndex.Value);
+            }
+        }
+    }
+
+    private void HandlePlayerInput(InputSnapshot support, PlayerIndex i)
+    {
+        Microsoft.Xna.Framework.Input.GamePadState gamePadState = support.GamePadStates[(int)i];
+        bool flag = !gamePadState.IsConnected && support.Connected[(int)i];
+        if (support.WasStartOrEscapePressed(new PlayerIndex?(i)) || flag)
+        {
+            GameContext.Session.GetLocalPlayer().Batcher.fuo();
+            GameContext.Session.GetLocalPlayer().eid = flag;
+
+            this.cursor.SetOpen(false);
+            this.cursor.IsFading = true;
+            if (GameContext.Session.IsActive || !this.lobby.IsTeamDropdownClosed())
+            {
+                hpp().jst(new MainMenuScreen3(), new PlayerIndex?(i));
+            }
+            if (flag)
+            {
+                support.Connected[(int)i] = false;
+            }
+        }
+    }
+
+    internal void PollKeyboard()
+    {
+        Keyboard.GetState();
+    }
+
+
+
+    private void ShowRoundScreen()
+    {
+        if (!GameContext.Session.IsPaused)
+        {
+            GameContext.Session.IsWireframe = false;
+            hpp().jst(new RoundScreen(), PlayerIndex.One);
+        }
+    }
+
+    internal override void Draw(GameTime fwy)
+    {
+        SpriteBatch rlg = hpp().jso();
+
+        if (GameHasBegun)
+        {
+            GameContext.Session.RenderFrame(fwy, rlg);
+        }
+        else if (GameActive)
+        {
+            this.lobby.Draw(rlg, fwy);
+        }
+
+        if (!GameSession.IsUpdateAvailable && !GameSession.IsRegistering)
+        {
+            this.cursor.Draw(rlg, fwy);
+        }
+
+    }
+
+
+    internal void ReturnToMenu()
+    {
+
+        ((ChunkRenderer)GameContext.Session.Hud).StopWorker();
+
+        Screen[] acv = hpp().jsv();
+
+        for (int p = acv.Length - 1; p >= 0; p--)
+        {
+            hpp().jsu(acv[p]);
+            if (acv[p] is HostScreen)
+            {
+                break;
+            }
+        }
+
+        if (GameContext.Session.Config.fez)
+        {
+            ServerBrowserScreen resumer2 = new ServerBrowserScreen();
+            DebugOverlay resume = new DebugOverlay();
+            hpp().jst(resume, PlayerIndex.One);
+            hpp().jst(resumer2, PlayerIndex.One);
+        }
+        else
+        {
+            DebugOverlay resume = new DebugOverlay();
+            hpp().jst(resume, PlayerIndex.One);
+            LobbyScreen lobbyScreen = new LobbyScreen();
+            hpp().jst(lobbyScreen, PlayerIndex.One);
+            lobbyScreen.StatusText = GameContext.Session.ChatLog;
+        }
+
+        GameContext.GetGame().gpy(false);
+    }
+
+    internal override void OnLeave()
+    {
+        if (GameContext.Session != null)
+        {
+
+
+            if (GameState.Session.hml && GameContext.Session.GameId != -1L)
+            {
+                if (GameContext.Session.GetLocalPlayer().Team != Team.XYZ_Spectator)
+                {
+                    GameContext.LastTick = GameContext.Session.GameId;
+                }
+                else
+                {
+                    GameContext.LastTick = -1L;
+                }
+            }
+            else
+            {
+                GameContext.LastTick = -1L;
+            }
+
+            GameState2.Log.iec("D");
+            GameContext.Session.Disconnect("DEALLOCATING RESOURCES...");
+        }
+
+        GameContext.SoundPlayer = null;
+
+        base.OnLeave();
+
+    }
+
+    internal override void OnDispose()
+    {
+        this.lobby.LayoutButtons();
+    }
+}

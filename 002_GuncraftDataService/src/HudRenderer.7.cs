@@ -1,0 +1,388 @@
+using BitFactory.Logging;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+internal sealed partial class HudRenderer
+{
+    private void DrawScoreboard(SpriteBatch spriteBatch)
+    {
+        if (Font == null)
+        {
+            GameState2.Log.iec(ResourceStrings.ResolveString(474062575));
+        }
+
+        switch (GameContext.Session.ija().dvm)
+        {
+            default:
+                return;
+            case GameMode.DeathMatch:
+                leftPlayers.Clear();
+                foreach (var player in GameContext.Session.iek.Values)
+                {
+                    leftPlayers.Add(player);
+                }
+
+                if (GameContext.Session.iek.Count > 0)
+                {
+                    fbg(GameMode.DeathMatch, leftPlayers);
+                    fadeTimer = (barBounds.Width - 5) * GetLocalPlayer().eon() / (float)GameContext.Session.ija().dvu;
+                    if (GetLocalPlayer() == leftPlayers[0])
+                    {
+                        SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, barBounds.Width - 5, 24),
+                                  Color.White * 0.1f);
+                        SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, (int)fadeTimer, 24), Color.Green);
+                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GetLocalPlayer().eon().ToString(),
+                               new Vector2(barBounds.Right - 15 - Font.MeasureString(GetLocalPlayer().eon().ToString()).X, barBounds.Top - 64),
+                               Color.Yellow, Color.Black);
+                        spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 70), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
+                        if (GameContext.Session.iek.Count > 1)
+                        {
+                            pulseTimer = (barBounds.Width - 5) * leftPlayers[1].eon() / (float)GameContext.Session.ija().dvu;
+                            SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 32, barBounds.Width - 5, 24),
+                                      Color.White * 0.1f);
+                            SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 32, (int)pulseTimer, 24), Color.Red);
+                            SpriteHelper.DrawOutlinedString(spriteBatch, Font, leftPlayers[1].eon().ToString(),
+                                   new Vector2(barBounds.Right - 15 - Font.MeasureString(leftPlayers[1].eon().ToString()).X, barBounds.Top - 32),
+                                   Color.Yellow, Color.Black);
+                            spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 38), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
+                        }
+
+                        break;
+                    }
+
+                    pulseTimer = (barBounds.Width - 5) * leftPlayers[0].eon() / (float)GameContext.Session.ija().dvu;
+                    SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, barBounds.Width - 5, 24),
+                              Color.White * 0.1f);
+                    SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, (int)pulseTimer, 24), Color.Red);
+                    SpriteHelper.DrawOutlinedString(spriteBatch, Font, leftPlayers[0].eon().ToString(),
+                           new Vector2(barBounds.Right - 15 - Font.MeasureString(leftPlayers[0].eon().ToString()).X, barBounds.Top - 64),
+                           Color.Yellow, Color.Black);
+                    spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 70), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
+                    SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 20, barBounds.Width - 5, 24),
+                              Color.White * 0.1f);
+                    SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 20, (int)fadeTimer, 24), Color.Green);
+                    SpriteHelper.DrawOutlinedString(spriteBatch, Font, GetLocalPlayer().eon().ToString(),
+                           new Vector2(barBounds.Right - 15 - Font.MeasureString(GetLocalPlayer().eon().ToString()).X, barBounds.Top - 20),
+                           Color.Yellow, Color.Black);
+                    spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 26), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
+                }
+
+                break;
+            case GameMode.TeamDeathMatch:
+            case GameMode.CaptureTheFlag:
+                if (GameContext.Session.iek.Count > 0)
+                {
+                    var redWidth = (barBounds.Width - 5) * (float)GameContext.Session.iji() / GameContext.Session.ija().dvu;
+                    var blueWidth = (barBounds.Width - 5) * (float)GameContext.Session.ijk() / GameContext.Session.ija().dvu;
+                    if (GameContext.Session.iji() < GameContext.Session.ijk())
+                    {
+                        SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 20, barBounds.Width - 5, 24),
+                                  Color.White * 0.1f);
+                        SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 20, (int)redWidth, 24), Color.Red);
+                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GameContext.Session.iji().ToString(),
+                               new Vector2(
+                                   barBounds.Right - 15 - Font.MeasureString(GameContext.Session.iji().ToString()).X, barBounds.Top - 20),
+                               Color.LightSalmon, Color.Black);
+                        spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 26), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
+                        SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, barBounds.Width - 5, 24),
+                                  Color.White * 0.1f);
+                        SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, (int)blueWidth, 24), Color.Blue);
+                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GameContext.Session.ijk().ToString(),
+                               new Vector2(
+                                   barBounds.Right - 15 - Font.MeasureString(GameContext.Session.ijk().ToString()).X, barBounds.Top - 64),
+                               Color.LightBlue, Color.Black);
+                        spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 70), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
+                    }
+                    else
+                    {
+                        SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 20, barBounds.Width - 5, 24),
+                                  Color.White * 0.1f);
+                        SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 20, (int)blueWidth, 24), Color.Blue);
+                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GameContext.Session.ijk().ToString(),
+                               new Vector2(
+                                   barBounds.Right - 15 - Font.MeasureString(GameContext.Session.ijk().ToString()).X, barBounds.Top - 20),
+                               Color.LightBlue, Color.Black);
+                        spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 26), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
+                        SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, barBounds.Width - 5, 24),
+                                  Color.White * 0.1f);
+                        SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, (int)redWidth, 24), Color.Red);
+                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GameContext.Session.iji().ToString(),
+                               new Vector2(
+                                   barBounds.Right - 15 - Font.MeasureString(GameContext.Session.iji().ToString()).X, barBounds.Top - 64),
+                               Color.LightSalmon, Color.Black);
+                        spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 70), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
+                    }
+                }
+
+                break;
+            case GameMode.SiegeMode:
+                if (GameContext.Session.iek.Count > 0 && GameContext.Session.igo != null)
+                {
+                    var redSiegeWidth = (barBounds.Width - 5) * (float)GameContext.Session.igo.hzy / GameState2.ConfigFileNames.Length;
+                    var blueSiegeWidth = (barBounds.Width - 5) * (float)GameContext.Session.igo.hzz / GameState2.ConfigFileNames.Length;
+                    if (GameContext.Session.igo.hzy < GameContext.Session.igo.hzz)
+                    {
+                        SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 20, barBounds.Width - 5, 24),
+                                  Color.White * 0.1f);
+                        SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 20, (int)redSiegeWidth, 24), Color.Red);
+                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GameContext.Session.igo.hzy.ToString(),
+                               new Vector2(
+                                   barBounds.Right - 15 - Font.MeasureString(GameContext.Session.iji().ToString()).X, barBounds.Top - 20),
+                               Color.LightSalmon, Color.Black);
+                        spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 26), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
+                        SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, barBounds.Width - 5, 24),
+                                  Color.White * 0.1f);
+                        SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, (int)blueSiegeWidth, 24), Color.Blue);
+                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GameContext.Session.igo.hzz.ToString(),
+                               new Vector2(
+                                   barBounds.Right - 15 - Font.MeasureString(GameContext.Session.ijk().ToString()).X, barBounds.Top - 64),
+                               Color.LightBlue, Color.Black);
+                        spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 70), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
+                    }
+                    else
+                    {
+                        SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 20, barBounds.Width - 5, 24),
+                                  Color.White * 0.1f);
+                        SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 20, (int)blueSiegeWidth, 24), Color.Blue);
+                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GameContext.Session.igo.hzz.ToString(),
+                               new Vector2(
+                                   barBounds.Right - 15 - Font.MeasureString(GameContext.Session.ijk().ToString()).X, barBounds.Top - 20),
+                               Color.LightBlue, Color.Black);
+                        spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 26), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
+                        SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, barBounds.Width - 5, 24),
+                                  Color.White * 0.1f);
+                        SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, (int)redSiegeWidth, 24), Color.Red);
+                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GameContext.Session.igo.hzy.ToString(),
+                               new Vector2(
+                                   barBounds.Right - 15 - Font.MeasureString(GameContext.Session.iji().ToString()).X, barBounds.Top - 64),
+                               Color.LightSalmon, Color.Black);
+                        spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 70), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
+                    }
+                }
+
+                break;
+            case GameMode.Onslaught:
+            case GameMode.MeteorSurvival:
+                leftPlayers.Clear();
+                foreach (var player in GameContext.Session.iek.Values)
+                {
+                    leftPlayers.Add(player);
+                }
+
+                if (GameContext.Session.iek.Count > 0)
+                {
+                    fbg(GameMode.Spleef, leftPlayers);
+                    fadeTimer = (barBounds.Width - 5) * (float)GetLocalPlayer().eor() / leftPlayers[0].eor();
+                    if (GetLocalPlayer() == leftPlayers[0])
+                    {
+                        SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, barBounds.Width - 5, 24),
+                                  Color.White * 0.1f);
+                        SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, (int)fadeTimer, 24), Color.Green);
+                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GetLocalPlayer().eor().ToString(),
+                               new Vector2(barBounds.Right - 15 - Font.MeasureString(GetLocalPlayer().eor().ToString()).X,
+                                           barBounds.Top - 64), Color.Yellow, Color.Black);
+                        spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 70), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
+                        if (GameContext.Session.iek.Count > 1)
+                        {
+                            pulseTimer = (barBounds.Width - 5) * (float)leftPlayers[1].eor() / GetLocalPlayer().eor();
+                            SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 32, barBounds.Width - 5, 24),
+                                      Color.White * 0.1f);
+                            SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 32, (int)pulseTimer, 24), Color.Red);
+                            SpriteHelper.DrawOutlinedString(spriteBatch, Font, leftPlayers[1].eor().ToString(),
+                                   new Vector2(
+                                       barBounds.Right - 15 - Font.MeasureString(leftPlayers[1].eor().ToString()).X,
+                                       barBounds.Top - 32), Color.Yellow, Color.Black);
+                            spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 38), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
+                        }
+                    }
+                    else
+                    {
+                        pulseTimer = barBounds.Width - 5;
+                        SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, barBounds.Width - 5, 24),
+                                  Color.White * 0.1f);
+                        SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, (int)pulseTimer, 24), Color.Red);
+                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, leftPlayers[0].eor().ToString(),
+                               new Vector2(barBounds.Right - 15 - Font.MeasureString(leftPlayers[0].eor().ToString()).X,
+                                           barBounds.Top - 64), Color.Yellow, Color.Black);
+                        spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 70), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
+                        SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 32, barBounds.Width - 5, 24),
+                                  Color.White * 0.1f);
+                        SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 32, (int)fadeTimer, 24), Color.Green);
+                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GetLocalPlayer().eor().ToString(),
+                               new Vector2(barBounds.Right - 15 - Font.MeasureString(GetLocalPlayer().eor().ToString()).X,
+                                           barBounds.Top - 32), Color.Yellow, Color.Black);
+                        spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 38), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
+                    }
+                }
+
+                break;
+            case GameMode.Spleef:
+                leftPlayers.Clear();
+                foreach (var player in GameContext.Session.iek.Values)
+                {
+                    leftPlayers.Add(player);
+                }
+
+                if (GameContext.Session.iek.Count > 0)
+                {
+                    fbg(GameMode.Spleef, leftPlayers);
+                    fadeTimer = (barBounds.Width - 5) * GetLocalPlayer().eor() / (float)GameContext.Session.ija().dvu;
+                    if (GetLocalPlayer() == leftPlayers[0])
+                    {
+                        SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, barBounds.Width - 5, 24),
+                                  Color.White * 0.1f);
+                        SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, (int)fadeTimer, 24), Color.Green);
+                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GetLocalPlayer().eor().ToString(),
+                               new Vector2(barBounds.Right - 15 - Font.MeasureString(GetLocalPlayer().eon().ToString()).X,
+                                           barBounds.Top - 64), Color.Yellow, Color.Black);
+                        spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 70), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
+                        if (GameContext.Session.iek.Count > 1)
+                        {
+                            pulseTimer = (barBounds.Width - 5) * leftPlayers[1].eor() / (float)GameContext.Session.ija().dvu;
+                            SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 32, barBounds.Width - 5, 24),
+                                      Color.White * 0.1f);
+                            SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 32, (int)pulseTimer, 24), Color.Red);
+                            SpriteHelper.DrawOutlinedString(spriteBatch, Font, leftPlayers[1].eor().ToString(),
+                                   new Vector2(
+                                       barBounds.Right - 15 - Font.MeasureString(leftPlayers[1].eon().ToString()).X,
+                                       barBounds.Top - 32), Color.Yellow, Color.Black);
+                            spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 38), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
+                        }
+                    }
+                    else
+                    {
+                        pulseTimer = (barBounds.Width - 5) * leftPlayers[0].eor() / (float)GameContext.Session.ija().dvu;
+                        SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, barBounds.Width - 5, 24),
+                                  Color.White * 0.1f);
+                        SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, (int)pulseTimer, 24), Color.Red);
+                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, leftPlayers[0].eor().ToString(),
+                               new Vector2(barBounds.Right - 15 - Font.MeasureString(leftPlayers[0].eon().ToString()).X,
+                                           barBounds.Top - 64), Color.Yellow, Color.Black);
+                        spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 70), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
+                        SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 20, barBounds.Width - 5, 24),
+                                  Color.White * 0.1f);
+                        SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 20, (int)fadeTimer, 24), Color.Green);
+                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GetLocalPlayer().eor().ToString(),
+                               new Vector2(barBounds.Right - 15 - Font.MeasureString(GetLocalPlayer().eon().ToString()).X,
+                                           barBounds.Top - 20), Color.Yellow, Color.Black);
+                        spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 26), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
+                    }
+                }
+
+                break;
+            case GameMode.Race:
+                leftPlayers.Clear();
+                foreach (var player in GameContext.Session.iek.Values)
+                {
+                    if (!player.IsEliminated && !player.IsPaused && player.Team != Team.XYZ_Spectator)
+                    {
+                        leftPlayers.Add(player);
+                    }
+                }
+
+                if (leftPlayers.Count > 0)
+                {
+                    fbg(GameMode.Race, leftPlayers);
+                    fadeTimer = (barBounds.Width - 5) * (GetLocalPlayer().ems.Count - 1) / (float)GameContext.Session.ija().dvu;
+                    if (GetLocalPlayer() == leftPlayers[0])
+                    {
+                        string label;
+                        if (GetLocalPlayer().ems.Count > GameContext.Session.ija().dvu)
+                        {
+                            label = ResourceStrings2.cbo();
+                            fadeTimer = barBounds.Width - 5;
+                        }
+                        else
+                        {
+                            label = string.Format(ResourceStrings2.cij(), GetLocalPlayer().ems.Count.ToString(), GameContext.Session.ija().dvu);
+                            fadeTimer = (barBounds.Width - 5) * (GetLocalPlayer().ems.Count - 1) / (float)GameContext.Session.ija().dvu;
+                        }
+
+                        SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, barBounds.Width - 5, 24),
+                                  Color.White * 0.1f);
+                        SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, (int)fadeTimer, 24), Color.Green);
+                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, label, new Vector2(barBounds.Left + 20, barBounds.Top - 64), Color.Yellow, Color.Black);
+                        spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 70), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
+                        if (leftPlayers.Count > 1)
+                        {
+                            if (leftPlayers[0].ems.Count > GameContext.Session.ija().dvu)
+                            {
+                                label = ResourceStrings2.cbo();
+                                pulseTimer = barBounds.Width - 5;
+                            }
+                            else
+                            {
+                                label = string.Format(ResourceStrings2.cii(), leftPlayers[1].ems.Count.ToString());
+                                pulseTimer = (barBounds.Width - 5) * (leftPlayers[1].ems.Count - 1) / (float)GameContext.Session.ija().dvu;
+                            }
+
+                            SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 32, barBounds.Width - 5, 24),
+                                      Color.White * 0.1f);
+                            SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 32, (int)pulseTimer, 24), Color.Red);
+                            SpriteHelper.DrawOutlinedString(spriteBatch, Font, label, new Vector2(barBounds.Left + 20, barBounds.Top - 32), Color.Yellow,
+                                   Color.Black);
+                            spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 38), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
+                        }
+                    }
+                    else
+                    {
+                        string label;
+                        if (leftPlayers[0].ems.Count > GameContext.Session.ija().dvu)
+                        {
+                            label = ResourceStrings2.cbo();
+                            pulseTimer = barBounds.Width - 5;
+                        }
+                        else
+                        {
+                            label = string.Format(ResourceStrings2.cii(), leftPlayers[0].ems.Count.ToString());
+                            pulseTimer = (barBounds.Width - 5) * (leftPlayers[0].ems.Count - 1) / (float)GameContext.Session.ija().dvu;
+                        }
+
+                        SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, barBounds.Width - 5, 24),
+                                  Color.White * 0.1f);
+                        SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, (int)pulseTimer, 24), Color.Red);
+                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, label, new Vector2(barBounds.Left + 20, barBounds.Top - 64), Color.Yellow, Color.Black);
+                        spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 70), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
+                        if (GetLocalPlayer().Team != Team.XYZ_Spectator)
+                        {
+                            if (GetLocalPlayer().ems.Count > GameContext.Session.ija().dvu)
+                            {
+                                label = ResourceStrings2.cbo();
+                                fadeTimer = barBounds.Width - 5;
+                            }
+                            else
+                            {
+                                label = string.Format(ResourceStrings2.cii(), GetLocalPlayer().ems.Count.ToString());
+                                fadeTimer = (barBounds.Width - 5) * (GetLocalPlayer().ems.Count - 1) / (float)GameContext.Session.ija().dvu;
+                            }
+
+                            SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 20, barBounds.Width - 5, 24),
+                                      Color.White * 0.1f);
+                            SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 20, (int)fadeTimer, 24), Color.Green);
+                            SpriteHelper.DrawOutlinedString(spriteBatch, Font, label, new Vector2(barBounds.Left + 20, barBounds.Top - 20), Color.Yellow,
+                                   Color.Black);
+                            spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 26), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
+                        }
+                    }
+                }
+
+                var labelIndex = 0;
+                for (var i = 0; i < leftPlayers.Count; i++)
+                {
+                    if (leftPlayers[i] == GameContext.Session.iiy())
+                    {
+                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, labelNames[labelIndex], new Vector2(barBounds.Left, barBounds.Bottom - 30), Color.White,
+                               Color.Black);
+                        continue;
+                    }
+
+                    if (i > 0 && leftPlayers[i - 1].TeamIndex != leftPlayers[i].TeamIndex && leftPlayers[i].TeamIndex != 0)
+                    {
+                        labelIndex++;
+                    }
+                }
+
+                break;
+        }
+    }
+}

@@ -1,0 +1,24 @@
+internal sealed class LocalizedLabel
+{
+    internal readonly GrenadeKind owner;
+    internal string text;
+    private readonly string resourceKey;
+    internal readonly qi category;
+    internal readonly WeaponKind layout;
+    internal readonly bool isVisible;
+
+    internal LocalizedLabel(GrenadeKind owner, string resourceKey, qi category, WeaponKind layout, bool isVisible)
+    {
+        this.owner = owner;
+        this.resourceKey = resourceKey;
+        ResolveText();
+        this.category = category;
+        this.layout = layout;
+        this.isVisible = isVisible;
+    }
+
+    internal void ResolveText()
+    {
+        this.text = ResourceStrings2.GetResourceManager().GetString(this.resourceKey, ResourceStrings2.GetResourceCulture());
+    }
+}

@@ -1,0 +1,188 @@
+using System;
+using Lidgren.Network;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+internal sealed class RoundScreen : CaptionPanel
+   {
+    /// <summary>Initializes a new instance of the <see cref="RoundScreen" /> class.</summary>
+    internal RoundScreen() : base(ResourceStrings2.buc())
+      {
+      if (GameState.Session.hna.Count>0)
+         {
+         foreach (ClassLoadout loadout in GameState.Session.hna)
+            {
+            this.AddItem(loadout.gkj, new EventHandler<ClickEventArgs>(this.OnLoadoutSelected));
+            }
+         }
+      else
+         {
+         foreach (ClassLoadout loadout in GameSession.Profile.fvk)
+            {
+            this.AddItem(loadout.gkj, new EventHandler<ClickEventArgs>(this.OnLoadoutSelected));
+            }
+         }
+      this.AddItem(ResourceStrings2.cru(), new EventHandler<ClickEventArgs>(this.OnRoundEnded));
+      if (GameContext.Session.iiy().ejh)
+         {
+         this.AddItem(ResourceStrings2.ResourceText057(), new EventHandler<ClickEventArgs>(this.OnMainMenuSelected));
+         }
+      else
+         {
+         this.AddItem(ResourceStrings2.cxf(), new EventHandler<ClickEventArgs>(this.OnSpectateSelected));
+         }
+      this.Menu.bfa=new ScrollBar(368, Vector2.Zero);
+      this.Menu.bfb=new Vector2(-14f, this.Menu.bex.Y - 14f);
+      }
+
+    private void OnMainMenuSelected(Object sender, ClickEventArgs e)
+      {
+      this.hpp().RemoveScreen(this);
+      this.hpp().AddScreen(new MainMenuScreen3(), this.hpr());
+      }
+
+    private void OnLoadoutSelected(Object sender, ClickEventArgs e)
+      {
+      if (!GameContext.Session.ifa&&!GameContext.Session.iiy().ejh)
+         {
+         if (GameState.Session.hnk==GameMode.LavaSurvival||GameState.Session.hnk==GameMode.Race||GameState.Session.hnk==GameMode.MeteorSurvival)
+            {
+            float elapsed=GameContext.Session.ija().dvy;
+            TimeSpan roundLength=TimeSpan.FromMinutes(GameContext.Session.ija().dvo);
+            if (elapsed<(float)(roundLength.TotalSeconds-60.0))
+               {
+               this.OnSpectateSelected(sender, e);
+               return;
+               }
+            }
+         if (GameState.Session.hnk==GameMode.HideAndACeek&&!GameContext.Session.ifc)
+            {
+            this.OnSpectateSelected(sender, e);
+            return;
+            }
+         }
+      GameContext.Session.iiy().eiu=this.Menu.bew;
+      this.EnterSpectatorMode();
+      this.ReturnToMenu();
+      }
+
+    private void OnSpectateSelected(Object sender, ClickEventArgs e)
+      {
+      GameContext.Session.iiy().eiu=0;
+      if (!GameContext.Session.iiy().ejh)
+         {
+         GameContext.Session.iiy().ehq=Team.XYZ_Spectator;
+         }
+      NetOutgoingMessage message=GameContext.Session.ilj();
+      message.Write((byte)16);
+      message.Write(GameContext.Session.iiw());
+      message.Write((byte)3);
+      message.Write((byte)GameContext.Session.iiy().emt);
+      message.Write(true);
+      GameContext.Session.ilk(message, NetDeliveryMethod.ReliableSequenced, 31);
+      this.EnterSpectatorMode();
+      this.ReturnToMenu();
+      }
+
+    internal void ReturnToMenu()
+      {
+      GameContext.HideMouse();
+      this.hpp().RemoveScreen(this);
+      }
+
+    internal void EnterSpectatorMode()
+      {
+      if (!GameContext.Session.iiy().ejh)
+         {
+         GameContext.Session.iiy().eqq(false);
+         GameContext.Session.iiy().ejh=true;
+         GameContext.Session.ild();
+         }
+      }
+
+    protected override void HandleBack(PlayerIndex index)
+      {
+      if (GameContext.Session.iiy().ejh)
+         {
+         base.HandleBack(index);
+         this.hpp().AddScreen(new MainMenuScreen3(), this.hpr());
+         }
+      }
+
+    internal override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
+      {
+      base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
+      if (GameContext.Session.iiy().ehq==Team.XYZ_Spectator)
+         {
+         this.OnSpectateSelected(this, new ClickEventArgs(PlayerIndex.One));
+         }
+      }
+
+    /// <summary>Draw format text on the given sprite batch.</summary>
+    /// <param name="spriteBatch">A sprite batch to draw on.</param>
+    private void DrawLoadoutDetails(SpriteBatch spriteBatch)
+      {
+      this.DrawShadowedString(spriteBatch, ResourceStrings2.crg()+ResourceStrings.ResolveString(474071618), new Vector2(600f, 196f), Color.OrangeRed);
+      string text;
+      if (GameSession.Profile.fvk[this.Menu.bew].gkl)
+         {
+         text=GameState2.SkinPackages.alp(GameSession.Profile.fvk[this.Menu.bew].gkm).jbl;
+         }
+      else
+         {
+         text=GameState2.WeaponDefinitions[GameSession.Profile.fvk[this.Menu.bew].gkk].fgk;
+         }
+      this.DrawShadowedString(spriteBatch, text, new Vector2(835f, 196f), Color.White);
+      this.DrawShadowedString(spriteBatch, ResourceStrings2.cve()+ResourceStrings.ResolveString(474071618), new Vector2(600f, 228f), Color.OrangeRed);
+      text=GameState2.WeaponDefinitions[GameSession.Profile.fvk[this.Menu.bew].gkn].fgk;
+      this.DrawShadowedString(spriteBatch, text, new Vector2(835f, 228f), Color.White);
+      this.DrawShadowedString(spriteBatch, ResourceStrings2.ckn()+ResourceStrings.ResolveString(474071618), new Vector2(600f, 260f), Color.OrangeRed);
+      text=GameState2.WeaponDefinitions[GameSession.Profile.fvk[this.Menu.bew].gko].fgk;
+      this.DrawShadowedString(spriteBatch, text, new Vector2(835f, 260f), Color.White);
+      this.DrawShadowedString(spriteBatch, ResourceStrings2.bvi()+ResourceStrings.ResolveString(474071618), new Vector2(600f, 292f), Color.OrangeRed);
+      this.DrawShadowedString(spriteBatch, GameState2.GrenadeDefinitions[GameSession.Profile.fvk[this.Menu.bew].gkp[0]].arb, new Vector2(835f, 292f), Color.White);
+      this.DrawShadowedString(spriteBatch, ResourceStrings2.bvj()+ResourceStrings.ResolveString(474071618), new Vector2(600f, 324f), Color.OrangeRed);
+      this.DrawShadowedString(spriteBatch, GameState2.GrenadeDefinitions[GameSession.Profile.fvk[this.Menu.bew].gkp[1]].arb, new Vector2(835f, 324f), Color.White);
+      this.DrawShadowedString(spriteBatch, ResourceStrings2.buz()+ResourceStrings.ResolveString(474071618), new Vector2(600f, 356f), Color.OrangeRed);
+      this.DrawShadowedString(spriteBatch, GameState2.ClassDefinitions[(int)GameSession.Profile.fvk[this.Menu.bew].gkq].kwk, new Vector2(835f, 356f), Color.White);
+      this.DrawShadowedString(spriteBatch, ResourceStrings2.bvh()+ResourceStrings.ResolveString(474071618), new Vector2(600f, 388f), Color.OrangeRed);
+      this.DrawShadowedString(spriteBatch, GameState2.TradeDefinitions[(int)GameSession.Profile.fvk[this.Menu.bew].gkr].ada, new Vector2(835f, 388f), Color.White);
+      this.DrawShadowedString(spriteBatch, ResourceStrings2.cox(), new Vector2(600f, 420f), Color.OrangeRed);
+      for (int index=GameSession.Profile.fvk[this.Menu.bew].gkv.Length-1; index>=0; index--)
+         {
+         this.DrawShadowedString(spriteBatch, index+1+ResourceStrings.ResolveString(474073590)+GameSession.Profile.fvk[this.Menu.bew].gkv[index].ww, new Vector2(835f, (float)(196+(GameSession.Profile.fvk[this.Menu.bew].gkv.Length-1-index+7)*32)), Color.White);
+         }
+      }
+
+    /// <summary>Draw a string to the screen with a shadow.</summary>
+    /// <param name="spriteBatch">A sprite batch to draw on.</param>
+    /// <param name="s">String to display.</param>
+    /// <param name="pos">Position to display at.</param>
+    /// <param name="color">Color to display in.</param>
+    private void DrawShadowedString(SpriteBatch spriteBatch, string s, Vector2 pos, Color color)
+      {
+      spriteBatch.DrawString(this.HighlightFont, s, new Vector2(pos.X+2f, pos.Y+2f), Color.Black);
+      spriteBatch.DrawString(this.HighlightFont, s, new Vector2(pos.X+1f, pos.Y+1f), Color.Black);
+      spriteBatch.DrawString(this.HighlightFont, s, pos, color);
+      }
+
+    /// <param name="gameTime">The current game time.</param>
+    internal override void Draw3(GameTime gameTime)
+      {
+      base.Draw3(gameTime);
+      SpriteBatch spriteBatch=this.hpp().GetSpriteBatch();
+      spriteBatch.Begin();
+      if (this.Menu.bew<GameSession.Profile.fvk.Count)
+         {
+         this.DrawLoadoutDetails(spriteBatch);
+         }
+      spriteBatch.End();
+      }
+
+    internal void OnRoundEnded(Object sender, ClickEventArgs e)
+      {
+      GameContext.Session.iiy().eiu=-1;
+      this.EnterSpectatorMode();
+      this.ReturnToMenu();
+      }
+    }

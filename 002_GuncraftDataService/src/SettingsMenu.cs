@@ -1,0 +1,116 @@
+internal sealed class SettingsMenu : MenuScreen3
+{
+	private DropdownMenu colorDropdown;
+
+	private TextInputField firstLimitField;
+
+	private TextInputField secondLimitField;
+
+	private TextInputField seedField;
+
+	private GameLobbyScreen lobbyScreen;
+
+	private ColorChoice[] colorChoices;
+
+	private ColorChoice selectedColor;
+
+	internal override void LoadContent()
+	{
+		UseAltFont = true;
+		base.LoadContent();
+		Menu.Position.X = (1280f - Menu.GetWidth()) / 2f;
+		Menu.Position.Y = (720 - Menu.GetHeight()) / 2;
+		colorDropdown.SetPosition(new Microsoft.Xna.Framework.Vector2(Menu.Position.X + HighlightFont.MeasureString(ResourceStrings2.GetColorLabel()).X + 25f, Menu.Position.Y));
+	}
+
+	internal void CycleColor(object sender, ClickEventArgs e)
+	{
+		selectedColor = (ColorChoice)((int)selectedColor + 1);
+		if ((int)selectedColor >= 8)
+		{
+			selectedColor = (ColorChoice)1;
+		}
+		colorDropdown.SelectedValue = CategoryLabels.Names[(int)selectedColor];
+	}
+
+	internal void StartGame(object sender, ClickEventArgs e)
+	{
+		GameContext.Session.Color = selectedColor;
+		uint parsed;
+		if (uint.TryParse(firstLimitField.Text, out parsed))
+		{
+			if (parsed > 25u)
+			{
+				parsed = 25u;
+			}
+			GameContext.Session.FirstLimit = parsed;
+		}
+		if (uint.TryParse(secondLimitField.Text, out parsed))
+		{
+			if (parsed > 25u)
+			{
+				parsed = 25u;
+			}
+			GameContext.Session.SecondLimit = parsed;
+		}
+		int seed;
+		if (int.TryParse(seedField.Text, out seed))
+		{
+			WorldManager.Seed = seed;
+		}
+		GameContext.Session.IsNetworked = false;
+		GameContext.Session.ServerId = 0u;
+		GameContext.Session.IsRanked = false;
+		GameContext.Session.IsPaused = false;
+		GameContext.Session.Apply();
+		lobbyScreen.RefitNameButton();
+		HandleBack(Microsoft.Xna.Framework.PlayerIndex.One);
+	}
+
+	internal override void Update(Microsoft.Xna.Framework.GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
+	{
+		colorDropdown.Update();
+		colorDropdown.SetPosition(new Microsoft.Xna.Framework.Vector2(colorDropdown.GetPosition().X, Menu.Position.Y + ScrollOffset));
+		System.Nullable<int> clickedIndex = colorDropdown.GetClickedIndex();
+		if (clickedIndex.HasValue)
+		{
+			selectedColor = colorChoices[clickedIndex.Value];
+		}
+		if (colorDropdown.IsCollapsed())
+		{
+			base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
+		}
+	}
+
+	internal override void Draw3(Microsoft.Xna.Framework.GameTime gameTime)
+	{
+		Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch = GetScreenManager().GetSpriteBatch();
+		spriteBatch.Begin();
+		Microsoft.Xna.Framework.Rectangle panel = new Microsoft.Xna.Framework.Rectangle((int)Menu.Position.X - 10, (int)Menu.Position.Y - 20 + (int)ScrollOffset, (int)Menu.GetWidth() + 20, Menu.Items.Count * Menu.Items[0].GetHeight() + 30);
+		SpriteHelper.FillRect(spriteBatch, panel, Microsoft.Xna.Framework.Color.Black);
+		SpriteHelper.DrawNineSlice(spriteBatch, SpriteHelper.atlasTexture, new Microsoft.Xna.Framework.Rectangle(panel.X - 4, panel.Y - 4, panel.Width + 8, panel.Height + 8), 4, 4, Microsoft.Xna.Framework.Color.Lime, HudSourceRects.SlotSquareLarge);
+		SpriteHelper.DrawTiledRect(spriteBatch, panel);
+		spriteBatch.End();
+		base.Draw3(gameTime);
+		spriteBatch.Begin();
+		colorDropdown.Draw(spriteBatch, HighlightFont, Microsoft.Xna.Framework.Color.ForestGreen, Microsoft.Xna.Framework.Color.Black, Microsoft.Xna.Framework.Color.White);
+		spriteBatch.End();
+	}
+
+	protected internal override void DrawTitle(Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch)
+	{
+		if (string.IsNullOrEmpty(Text))
+		{
+			return;
+		}
+		Microsoft.Xna.Framework.Vector2 size = Font.MeasureString(Text);
+		Microsoft.Xna.Framework.Rectangle box = new Microsoft.Xna.Framework.Rectangle((1280 - (int)size.X) / 2 - 5, (int)(Menu.Position.Y - Font.LineSpacing + ScrollOffset - 10f), (int)size.X + 10, Font.LineSpacing);
+		SpriteHelper.FillRect(spriteBatch, box, Microsoft.Xna.Framework.Color.Black);
+		SpriteHelper.DrawNineSlice(spriteBatch, SpriteHelper.atlasTexture, new Microsoft.Xna.Framework.Rectangle(box.X - 4, box.Y - 4, box.Width + 8, box.Height + 8), 4, 4, Microsoft.Xna.Framework.Color.Lime, HudSourceRects.SlotSquareLarge);
+		SpriteHelper.DrawCenteredString(spriteBatch, Font, Text, new Microsoft.Xna.Framework.Vector2((float)box.Center.X, (float)box.Center.Y), Microsoft.Xna.Framework.Color.White, default(System.Nullable<Microsoft.Xna.Framework.Color>));
+	}
+
+	internal override void DrawConnectors(Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch)
+	{
+	}
+}

@@ -1,0 +1,35 @@
+using Microsoft.Xna.Framework;
+
+internal sealed class SpectateRule : Entity
+{
+
+    internal SpectateRule(VehicleKind assets, string name, int amount, string iconName, bool enabled) : base(assets, name, amount, iconName, enabled)
+    {
+        this.maxStock = 400;
+    }
+
+    internal override void SendPickupRequest(PlayerCharacter assets, bool notify)
+    {
+        if (GameContext.Session.GetLocalPlayer() != assets)
+            return;
+
+        if (assets.RangedAbility.GetItem() is Catapult)
+        {
+            assets.SetItem(null, 0);
+            if (GameContext.Session.GetServerInfo().IsHost && notify)
+            {
+                assets.AddPoints(this.maxStock, false);
+            }
+            return;
+        }
+
+        if (GameContext.Session.GetServerInfo().IsHost && assets.Points < this.maxStock && !GameSession.IsPrerelease)
+            return;
+
+        assets.SetItem(new Catapult(assets.PlayerId, 0, true), 0);
+        if (GameContext.Session.GetServerInfo().IsHost && notify)
+        {
+            assets.SpendPoints(this.maxStock);
+        }
+    }
+}

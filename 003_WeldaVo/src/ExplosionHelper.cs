@@ -1,0 +1,151 @@
+using WeldaVo.Guncraft.model;
+using Lidgren.Network;
+using Microsoft.Xna.Framework;
+using System;
+
+internal partial class ExplosionHelper
+{
+	internal static ushort NextId;
+
+	internal int Team;
+
+	internal Vector3 Position;
+
+	internal Vector3 Origin;
+
+	internal Vector3 Velocity;
+
+	internal float Radius;
+
+	internal Microsoft.Xna.Framework.Color Tint;
+
+	internal MapInfo Owner;
+
+	internal int ItemId;
+
+	internal int ItemCount;
+
+	internal int ItemKind;
+
+	internal byte PlayerId;
+
+	internal double Remaining;
+
+	internal bool Expired;
+
+	internal bool IsFriendly;
+
+	internal Vector3 ZonePosition;
+
+	internal int Index;
+
+	internal bool Active;
+
+	internal ushort Id;
+
+	internal bool Visible;
+
+	internal float Progress;
+
+	internal Matrix Transform;
+
+	internal ushort Score;
+
+	public ExplosionHelper()
+	{
+		this.Transform = Matrix.Identity;
+		this.Id = ExplosionHelper.NextId;
+		ExplosionHelper.NextId = (ushort)(ExplosionHelper.NextId + 1);
+	}
+
+	internal virtual void Initialize(MapInfo map)
+	{
+		this.Visible = false;
+		this.IsFriendly = map.Rules.ags;
+		this.Active = false;
+	}
+
+	internal virtual bool Update(GameTime gameTime, bool send)
+	{
+		if (this.Remaining > 0)
+		{
+			this.Remaining -= gameTime.ElapsedGameTime.TotalSeconds;
+			if (this.Remaining < 0 || GlobalState.DefaultInput.sz == GameMode.LavaSurvival && this.Position.Y < GlobalState.Volume)
+			{
+				this.Finish(send, gameTime);
+				return false;
+			}
+		}
+		return true;
+	}
+
+	internal virtual void Finish(bool send, GameTime gameTime)
+	{
+		ExplosionHelper.Explode(this.Position, this.PlayerId, this.Team, this.Owner, this.ItemId, this.ItemCount, this.ItemKind, this.Id, this.Score, (float)NetTime.Now, send, false, gameTime);
+	}
+
+	private static float ComputeDecayFactor()
+	{
+		return System.Math.Min(0.8f, 0.2f + 0.8f * (1f - (float)GlobalState.Current.wn.uc.Elapsed.TotalSeconds / (GlobalState.DefaultInput.rs[11] * 60)));
+	}
+
+	private static float ComputeDrainRate()
+	{
+		return 0.4f * (float)GlobalState.Current.wn.uc.Elapsed.TotalSeconds / (GlobalState.DefaultInput.rs[11] * 60);
+	}
+
+	internal static bool CrossesFlagLine(Vector3 from, Vector3 to)
+	{
+		if ((GlobalState.DefaultInput.sz == GameMode.SiegeMode || GlobalState.DefaultInput.sz == GameMode.CaptureTheFlag) && GlobalState.Current.wn.ul && (ChunkQueries.SpawnAxis == ChunkQueries.Axis.Z ? (from.Z <= (float)ChunkQueries.SpawnAnchor.nd && to.Z >= (float)ChunkQueries.SpawnAnchor.nd || from.Z >= (float)ChunkQueries.SpawnAnchor.nd && to.Z <= (float)ChunkQueries.SpawnAnchor.nd) : (from.X <= (float)ChunkQueries.SpawnAnchor.nb && to.X >= (float)ChunkQueries.SpawnAnchor.nb || from.X >= (float)ChunkQueries.SpawnAnchor.nb && to.X <= (float)ChunkQueries.SpawnAnchor.nb)))
+		{
+			return true;
+		}
+		return false;
+	}
+
+	internal static void SendObjectiveUpdate(int playerId, Vector3 position, byte team, MapInfo map, ushort setting1, ushort setting2, ushort setting3, float time, ushort objectiveId, ushort score)
+	{
+		NetOutgoingMessage netOutgoingMessage = GlobalState.Current.xr.CreateMessage();
+		netOutgoingMessage.Write((byte)4);
+		netOutgoingMessage.Write((byte)playerId);
+		netOutgoingMessage.Write((short)(position.X - (float)ChunkQueries.MapCenter.X));
+		netOutgoingMessage.Write((short)(position.Y - (float)ChunkQueries.MapCenter.Y));
+		netOutgoingMessage.Write((short)(position.Z - (float)ChunkQueries.MapCenter.Z));
+		netOutgoingMessage.Write(team);
+		netOutgoingMessage.Write(map.IsCustom);
+		if (map.IsCustom)
+		{
+			netOutgoingMessage.Write(map.Id);
+		}
+		else
+		{
+			netOutgoingMessage.Write((byte)map.Weapon);
+		}
+		netOutgoingMessage.Write(setting1);
+		netOutgoingMessage.Write(setting2);
+		netOutgoingMessage.Write(setting3);
+		netOutgoingMessage.Write(time);
+		netOutgoingMessage.Write(score);
+		GlobalState.Current.zn(MessageType.ObjectiveUpdate, netOutgoingMessage, GlobalState.Current.xr.Connections, NetDeliveryMethod.ReliableOrdered, 19);
+	}
+
+	internal static bool IsTargetInSight(Vector3 target, float power, Vector3 origin, WeaponKind kind)
+	{
+		if (!GlobalState.DefaultInput.ry)
+		{
+			return false;
+		}
+		BlockState state = ChunkQueries.GetBlockAt(target);
+		if (BlockTable.pc[(byte)state.BlockType].pz || state.IsVisible())
+		{
+			return false;
+		}
+		float item = BlockTable.pc[(byte)state.BlockType].pd * GlobalState.DefaultInput.sm;
+		float single = Vector3.DistanceSquared(origin, target);
+		if (power * (1f / single) >= item)
+		{
+			return true;
+		}
+		return false;
+	}
+}

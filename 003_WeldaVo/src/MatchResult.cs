@@ -1,0 +1,7 @@
+internal enum MatchResult : int
+{
+	IndividualWin = 0,
+	BlueWin,
+	RedWin,
+	Tie
+}

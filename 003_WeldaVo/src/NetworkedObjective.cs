@@ -1,0 +1,23 @@
+using WeldaVo.Guncraft.model;
+using Lidgren.Network;
+using Microsoft.Xna.Framework;
+
+internal sealed class NetworkedObjective : Objective
+{
+	public NetworkedObjective()
+	{
+	}
+
+	internal override void Initialize(MapInfo map)
+	{
+		base.Initialize(map);
+	}
+
+	internal override void Finish(bool send, GameTime gameTime)
+	{
+		if (send)
+		{
+			ExplosionHelper.SendObjectiveUpdate(this.PlayerId, this.Position, (byte)this.Team, this.Owner, (ushort)this.Owner.Rules.agl, (ushort)this.Owner.Rules.agm, (ushort)this.Owner.Rules.agn, (float)NetTime.Now, this.Id, this.Score);
+		}
+	}
+}

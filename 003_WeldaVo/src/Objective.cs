@@ -1,0 +1,10 @@
+using WeldaVo.Guncraft.model;
+using Lidgren.Network;
+using Microsoft.Xna.Framework;
+
+internal class Objective : ExplosionHelper
+{
+	public Objective()
+	{
+	}
+}

@@ -1,0 +1,69 @@
+using WeldaVo.Guncraft;
+using WeldaVo.Guncraft.model;
+using Lidgren.Network;
+using Microsoft.Xna.Framework;
+
+internal sealed class ProximityObjective : Objective
+{
+	internal Vector3 ContestPoint;
+
+	private float triggerRadius;
+
+	internal bool Contested;
+
+	public ProximityObjective()
+	{
+	}
+
+	internal override void Initialize(MapInfo map)
+	{
+		base.Initialize(map);
+		this.ContestPoint = Vector3.Zero;
+		this.triggerRadius = 2.5f;
+		this.Contested = false;
+	}
+
+	internal override bool Update(GameTime gameTime, bool send)
+	{
+		BlockState state = ChunkQueries.GetBlockAt(this.Position);
+		BlockType blockType = state.BlockType;
+		if (blockType == BlockType.XYZ_RedFlagCapture || blockType == BlockType.XYZ_BlueFlagCapture || BlockTable.pc[(byte)blockType].pg && state.IsVisible())
+		{
+			this.Finish(send, gameTime);
+			return false;
+		}
+		if (this.Active && !this.Contested)
+		{
+			if (!BlockTable.pc[(byte)ChunkQueries.GetBlockAt(this.ZonePosition).BlockType].pg)
+			{
+				this.Finish(send, gameTime);
+				return false;
+			}
+			foreach (NetworkPlayer value in GlobalState.Current.wn.ux.Values)
+			{
+				if ((GlobalState.DefaultInput.cxj() && value.CurrentClass == GlobalState.Current.wn.ux[this.PlayerId].CurrentClass || value == GlobalState.Current.wn.ux[this.PlayerId]) || (this.Position - value.cix).LengthSquared() > this.triggerRadius * this.triggerRadius)
+				{
+					continue;
+				}
+				this.Velocity = this.ContestPoint * 10f;
+				float single = 0.0001f;
+				this.Remaining = (GlobalState.DefaultInput.sz == GameMode.Race ? single : 0.22f);
+				this.Contested = true;
+				this.Active = false;
+			}
+			foreach (Entity value1 in GlobalState.Current.wn.uy.Values)
+			{
+				if (value1.mk == EffectSource.Thrown || value1.mk == EffectSource.Dropped || !GlobalState.Current.wn.ux.ContainsKey(value1.mq) || GlobalState.DefaultInput.cxj() && GlobalState.Current.wn.ux[value1.mq].CurrentClass == GlobalState.Current.wn.ux[this.PlayerId].CurrentClass || GlobalState.DefaultInput.sz == GameMode.Race && GlobalState.Current.wn.ux[value1.mq].CurrentEquipment == GlobalState.Current.wn.ux[this.PlayerId].CurrentEquipment || (value1.cix - this.Position).LengthSquared() > this.triggerRadius * this.triggerRadius)
+				{
+					continue;
+				}
+				this.Velocity = this.ContestPoint * 10f;
+				float single1 = 0.0001f;
+				this.Remaining = (GlobalState.DefaultInput.sz == GameMode.Race ? single1 : 0.22f);
+				this.Contested = true;
+				this.Active = false;
+			}
+		}
+		return base.Update(gameTime, send);
+	}
+}

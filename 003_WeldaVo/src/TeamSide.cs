@@ -1,0 +1,8 @@
+internal enum TeamSide : byte
+{
+	Solo = 0,
+	Red,
+	Blue,
+	Spectator,
+	Max
+}
