@@ -9,6 +9,11 @@ using System.ServiceModel;
 [System.Diagnostics.DebuggerStepThrough]
 public class ContentSubmissionClient : ClientBase<IContentSubmission>, IContentSubmission
 {
+    public ContentSubmissionClient(string endpointConfigurationName, string remoteAddress)
+        : base(endpointConfigurationName, remoteAddress)
+    {
+    }
+
     #region IContentSubmission
     public GuncraftDataService.GetApprovedGunsResult[] GetApprovedGuns(string auth_token)
     {

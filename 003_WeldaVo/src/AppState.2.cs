@@ -61,12 +61,12 @@ internal static partial class AppState {
                 }
             }
         }
-        WatchedFolders.Clear();
-        WatchedFolders.Add(GetActiveFolder());
-        WatchedFolders.Add(GetTempFolder());
-        WatchedFolders.Add(GetDataFolder());
-        TempArchives.aet();
-        DataArchives.aet();
+        archiveFolders.Clear();
+        archiveFolders.Add(GetActiveFolder());
+        archiveFolders.Add(GetTempFolder());
+        archiveFolders.Add(GetDataFolder());
+        TempArchives.Clear();
+        DataArchives.Clear();
         string timings = string.Empty;
         System.Diagnostics.Stopwatch stopwatch = new System.Diagnostics.Stopwatch();
         stopwatch.Reset();
@@ -115,7 +115,7 @@ internal static partial class AppState {
         }
     }
     internal static bool InstallPackage(uint packageId) {
-        if (ModArchives.aev(packageId) == null) {
+        if (ModArchives.Get(packageId) == null) {
             StorageFile.LogInfo(StringTable.ckg(-916700371) + packageId);
             string archivePath = Path.Combine(GetTempFolder(), Path.Combine(StringTable.ckg(-916685158), packageId.ToString() + StringTable.ckg(-916700347)));
             using (WebClient webClient = new WebClient()) {
@@ -129,8 +129,8 @@ internal static partial class AppState {
                 foreach (ZipEntry entry in archive) {
                     entry.Extract(Path.GetDirectoryName(archivePath), Ionic.Zip.ExtractExistingFileAction.OverwriteSilently);
                     if (Path.GetExtension(entry.FileName) == StringTable.ckg(-916700310)) {
-                        ModArchives.aeu(packageId, new MapFile {
-                            afl = Path.Combine(Path.GetDirectoryName(archivePath), entry.FileName)
+                        ModArchives.Set(packageId, new MapFile {
+                            Path = Path.Combine(Path.GetDirectoryName(archivePath), entry.FileName)
                         });
                     }
                 }
@@ -140,5 +140,21 @@ internal static partial class AppState {
             StorageFile.LogInfo(StringTable.ckg(-916700297) + packageId);
         }
         return true;
+    }
+    // How FilterProfanity treats a listed word: Whitelist passes the text unchanged, Enforce refuses it.
+    internal enum FilterMode {
+        Whitelist,
+        Enforce
+    }
+    // The persistent state is the ban and admin lists: LoadNameLists reads them and each change writes them,
+    // SaveState writes them once more at close, exit or crash.
+    internal static void LoadState() {
+    }
+    internal static void SaveState() {
+        try {
+            File.WriteAllLines(Path.Combine(GetDataFolder(), StringTable.ckg(-916685020)), FlaggedNames);
+            File.WriteAllLines(Path.Combine(GetDataFolder(), StringTable.ckg(-916684994)), ApprovedNames);
+        } catch (DirectoryNotFoundException) {
+        }
     }
 }

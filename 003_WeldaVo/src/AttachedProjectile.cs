@@ -34,7 +34,7 @@ internal sealed class AttachedProjectile : Objective
                 {
                     NetworkPlayer author;
 
-                    if (GlobalState.Current.Match.ux.TryGetValue((byte)Attachment.Value.TargetId, out author) &&
+                    if (GlobalState.Current.Match.players.TryGetValue((byte)Attachment.Value.TargetId, out author) &&
                         author.IsAlive &&
                         !author.IsDirty)
                     {
@@ -51,7 +51,7 @@ internal sealed class AttachedProjectile : Objective
                 else
                 {
                     Entity entity;
-                    if (GlobalState.Current.Match.uy.TryGetValue(Attachment.Value.TargetId, out entity))
+                    if (GlobalState.Current.Match.leaderboard.TryGetValue(Attachment.Value.TargetId, out entity))
                     {
                         Position = Vector3.Transform(Attachment.Value.LocalPosition, ((Actor)entity).GetWorldMatrix());
                     }

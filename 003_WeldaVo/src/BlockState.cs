@@ -4,7 +4,7 @@ using WeldaVo.Guncraft.model;
 /*
  * NEVER-EVER add reference-objects into this struct!
 */
-struct BlockState
+partial struct BlockState
 {
     public BlockType BlockType;
     public byte Bits;

@@ -1,4 +1,5 @@
 using WeldaVo.Guncraft.model;
+using WeldaVo.Guncraft;
 
 internal sealed class CheckerArenaGenerator : IMessageHandler
 {
@@ -7,9 +8,9 @@ internal sealed class CheckerArenaGenerator : IMessageHandler
     }
     public void HandleMessage(Chunk map)
     {
-        int width = Chunk.DefaultSize.mf;
-        int length = Chunk.DefaultSize.mh;
-        int height = Chunk.DefaultSize.mg;
+        int width = Chunk.Size.X;
+        int length = Chunk.Size.Z;
+        int height = Chunk.Size.Y;
         for (byte y = 0; y < height; y++)
         {
             for (byte x = 0; x < width; x++)
@@ -20,16 +21,16 @@ internal sealed class CheckerArenaGenerator : IMessageHandler
                     if (y < 1)
                     {
                         type = ((x + z) % 2 == 0)? BlockType.XYZ_Metal : BlockType.XYZ_Obsidian;
-                        if ((map.Coordinate.nb == 1000 || map.Coordinate.nd == 1000))
+                        if ((map.Index.X == 1000 || map.Index.Z == 1000))
                         {
-                            if(map.Coordinate.nb == 1000)
+                            if(map.Index.X == 1000)
                             {
                                 if (x == 0 || x == width - 1)
                                 {
                                     type = BlockType.XYZ_Stone;
                                 }
                             }
-                            if (map.Coordinate.nd == 1000 && (z == 0 || z == length - 1))
+                            if (map.Index.Z == 1000 && (z == 0 || z == length - 1))
                             {
                                 type = BlockType.XYZ_Stone;
                             }
@@ -43,7 +44,7 @@ internal sealed class CheckerArenaGenerator : IMessageHandler
                 }
             }
         }
-        if ((map.Coordinate.nb == 1000 && map.Coordinate.nd == 1000))
+        if ((map.Index.X == 1000 && map.Index.Z == 1000))
         {
             byte centerx = (byte)(width / 2);
             byte centerz = (byte)(length / 2);

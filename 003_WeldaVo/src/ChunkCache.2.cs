@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using Ionic.Zlib;
 using Microsoft.Xna.Framework;
+using WeldaVo.Guncraft;
 
 internal sealed partial class ChunkCache : KeyedChunkMap<Chunk>
 {
@@ -11,13 +12,13 @@ internal sealed partial class ChunkCache : KeyedChunkMap<Chunk>
         ResetChunks();
         using (FileStream file = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.Read))
         {
-            using (GZipStream zip = new GZipStream(file, CompressionMode.Decompress, CompressionLevel.Default, false, true))
+            using (GZipStream zip = new GZipStream(file, CompressionMode.Decompress, CompressionLevel.Default, false))
             {
                 BinaryReader reader = new BinaryReader(zip);
                 try
                 {
                     uint version = reader.ReadUInt32();
-                    AppState.Log.LogStatus(StringTable.Get(-916700250) + version + StringTable.Get(-916700234) + path + StringTable.Get(-916700219));
+                    AppState.StorageFile.LogStatus(StringTable.Get(-916700250) + version + StringTable.Get(-916700234) + path + StringTable.Get(-916700219));
 
                     ChunkQueries.MapName = version >= 4 ? reader.ReadString() : Path.GetFileNameWithoutExtension(path);
                     if (version >= 5)
@@ -41,7 +42,7 @@ internal sealed partial class ChunkCache : KeyedChunkMap<Chunk>
                     }
 
                     // light sources
-                    ChunkQueries.LightSources.Clear();
+                    ChunkQueries.PendingCells.Clear();
                     if (version >= 14)
                     {
                         int lightCount = reader.ReadInt32();
@@ -53,7 +54,7 @@ internal sealed partial class ChunkCache : KeyedChunkMap<Chunk>
                             cell.Position = version >= 16
                                 ? new BlockPos(reader.ReadUInt32(), reader.ReadUInt32(), reader.ReadUInt32())
                                 : new BlockPos(0u, 4u, 3u);
-                            ChunkQueries.LightSources.Add(Tuple.Create(pos, cell));
+                            ChunkQueries.PendingCells.Add(Tuple.Create(pos, cell));
                         }
                     }
 
@@ -121,10 +122,10 @@ internal sealed partial class ChunkCache : KeyedChunkMap<Chunk>
                     }
 
                     byte size = version >= 7 ? reader.ReadByte() : (byte)128;
-                    if (Chunk.ChunkSize.Value != size)
+                    if (Chunk.Size.Y != size)
                     {
-                        Chunk.ReleasePool();
-                        Chunk.ResizeAll(size);
+                        Chunk.ClearChunkPool();
+                        Chunk.SetChunkHeight(size);
                     }
 
                     int chunkCount = reader.ReadInt32();
@@ -144,15 +145,15 @@ internal sealed partial class ChunkCache : KeyedChunkMap<Chunk>
                             EffectSource source = (EffectSource)reader.ReadByte();
                             BlockPos effectPos = new BlockPos(reader.ReadUInt32(), reader.ReadUInt32(), reader.ReadUInt32());
                             byte parameter = version >= 23 ? reader.ReadByte() : (byte)0;
-                            if (!ChunkQueries.Effects.ContainsKey(effectPos))
-                                ChunkQueries.Effects.Add(effectPos, new ChunkQueries.EffectSlot(source, parameter));
+                            if (!ChunkQueries.EffectSlots.ContainsKey(effectPos))
+                                ChunkQueries.EffectSlots.Add(effectPos, new ChunkQueries.EffectSlot(source, parameter));
                         }
                     }
                 }
                 catch (Exception ex)
                 {
-                    AppState.Log.LogError(ex);
-                    AppState.Log.ExportToFile();
+                    AppState.StorageFile.LogError(ex);
+                    AppState.StorageFile.ExportToFile();
                 }
                 reader.Close();
                 zip.Close();

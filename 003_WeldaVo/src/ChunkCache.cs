@@ -1,8 +1,9 @@
 using System;
 using System.IO;
 using System.Windows.Forms;
+using WeldaVo.Guncraft;
 
-sealed class ChunkCache : KeyedChunkMap<Chunk>
+sealed partial class ChunkCache : KeyedChunkMap<Chunk>
 {
     public ChunkCache() { }
     internal override void RemoveChunkAt(uint x, uint z)
@@ -21,19 +22,19 @@ sealed class ChunkCache : KeyedChunkMap<Chunk>
 
     internal Chunk ChunkAt(BlockPos position)
     {
-        return GetChunk(position.nb, position.nd);
+        return GetChunk(position.X, position.Z);
     }
 
     void ReadChunkData(BlockPos position, BinaryReader reader, uint version)
     {
         int blockIndex;
-        var chunk = Chunk.Acquire(position);
+        var chunk = Chunk.Create(position);
         var compressedByteIndex = 0;
         blockIndex = 0;
         var height = version >= 3
-                     ? Chunk.DefaultSize.mg
+                     ? Chunk.Size.Y
                      : 255;
-        var data = reader.ReadBytes(Chunk.DefaultSize.mf*height*Chunk.DefaultSize.mh);
+        var data = reader.ReadBytes(Chunk.Size.X*height*Chunk.Size.Z);
         for (var byteIndex = 0; byteIndex < data.Length; byteIndex++)
         {
             chunk.Blocks[blockIndex++].BlockType = (WeldaVo.Guncraft.model.BlockType)data[byteIndex];
@@ -54,7 +55,7 @@ sealed class ChunkCache : KeyedChunkMap<Chunk>
         {
             blockIndex = 0;
             compressedByteIndex = 0;
-            data = reader.ReadBytes(Chunk.DefaultSize.mf*height*Chunk.DefaultSize.mh);
+            data = reader.ReadBytes(Chunk.Size.X*height*Chunk.Size.Z);
             for (var byteIndex = 0; byteIndex < data.Length; byteIndex++, blockIndex++)
             {
                 chunk.Blocks[blockIndex].Bits = data[byteIndex];
@@ -70,7 +71,7 @@ sealed class ChunkCache : KeyedChunkMap<Chunk>
                         chunk.Blocks[blockIndex].SetLevel(1);
                     }
                 }
-                if (GlobalState.DefaultInput.sz == GameMode.HideAndACeek || GlobalState.DefaultInput.sz == GameMode.MeteorSurvival)
+                if (GlobalState.DefaultInput.Mode == GameMode.HideAndACeek || GlobalState.DefaultInput.Mode == GameMode.MeteorSurvival)
                 {
                     chunk.Blocks[blockIndex].SetVisible(false);
                 }
@@ -104,7 +105,7 @@ sealed class ChunkCache : KeyedChunkMap<Chunk>
     {
         ChunkQueries.DelayedBlocks.Clear();
 
-        ChunkQueries.css.Clear();
+        ChunkQueries.EffectSlots.Clear();
 
         ChunkQueries.ScheduledEffects.Clear();
 
@@ -114,7 +115,7 @@ sealed class ChunkCache : KeyedChunkMap<Chunk>
 
         ChunkQueries.CompletedRegions.Clear();
 
-        ChunkQueries.csv.Clear();
+        ChunkQueries.PendingCells.Clear();
         Clear();
 
         Chunk.ResetPool();
@@ -130,12 +131,12 @@ sealed class ChunkCache : KeyedChunkMap<Chunk>
         int columnStart;
         foreach (var chunk in Values)
         {
-            for (x = 0; x < Chunk.DefaultSize.mf; x++)
+            for (x = 0; x < Chunk.Size.X; x++)
             {
-                for (z = 0; z < Chunk.DefaultSize.mh; z++)
+                for (z = 0; z < Chunk.Size.Z; z++)
                 {
-                    columnStart = x*Chunk.LayerStride + z*Chunk.DefaultSize.mg;
-                    for (var y = 0; y < Chunk.DefaultSize.mg; y++)
+                    columnStart = x*Chunk.FlattenOffset + z*Chunk.Size.Y;
+                    for (var y = 0; y < Chunk.Size.Y; y++)
                     {
                         if ( chunk.Blocks[columnStart + y].BlockType != WeldaVo.Guncraft.model.BlockType.XYZ_RedSpawn && chunk.Blocks[columnStart + y].BlockType !=
                              WeldaVo.Guncraft.model.BlockType.XYZ_BlueSpawn)
@@ -150,7 +151,7 @@ sealed class ChunkCache : KeyedChunkMap<Chunk>
             }
         }
 
-        AppState.ShowMessage(string.Format(DenyMessages.bxp(), spawnBlockCount), string.Empty, MessageBoxButtons.OK, MessageBoxIcon.None);
+        AppState.ShowMessage(string.Format(DenyMessages.Message1000(), spawnBlockCount), string.Empty, MessageBoxButtons.OK, MessageBoxIcon.None);
     }
 
     internal void LinkNeighbours()
@@ -159,7 +160,7 @@ sealed class ChunkCache : KeyedChunkMap<Chunk>
         {
             if (chunk.EastChunk == null)
             {
-                var east = GetChunk(chunk.Coordinate.nb, chunk.Coordinate.nd + 1);
+                var east = GetChunk(chunk.Index.X, chunk.Index.Z + 1);
                 if (east != null)
                 {
                     chunk.EastChunk = east;
@@ -169,7 +170,7 @@ sealed class ChunkCache : KeyedChunkMap<Chunk>
 
             if (chunk.NorthEastChunk == null)
             {
-                var northEast = GetChunk(chunk.Coordinate.nb - 1, chunk.Coordinate.nd + 1);
+                var northEast = GetChunk(chunk.Index.X - 1, chunk.Index.Z + 1);
                 if (northEast != null)
                 {
                     chunk.NorthEastChunk = northEast;
@@ -179,7 +180,7 @@ sealed class ChunkCache : KeyedChunkMap<Chunk>
 
             if (chunk.NorthChunk == null)
             {
-                var north = GetChunk(chunk.Coordinate.nb - 1, chunk.Coordinate.nd);
+                var north = GetChunk(chunk.Index.X - 1, chunk.Index.Z);
                 if (north != null)
                 {
                     chunk.NorthChunk = north;
@@ -189,7 +190,7 @@ sealed class ChunkCache : KeyedChunkMap<Chunk>
 
             if (chunk.NorthWestChunk == null)
             {
-                var northWest = GetChunk(chunk.Coordinate.nb - 1, chunk.Coordinate.nd - 1);
+                var northWest = GetChunk(chunk.Index.X - 1, chunk.Index.Z - 1);
                 if (northWest != null)
                 {
                     chunk.NorthWestChunk = northWest;
@@ -199,7 +200,7 @@ sealed class ChunkCache : KeyedChunkMap<Chunk>
 
             if (chunk.WestChunk == null)
             {
-                var west = GetChunk(chunk.Coordinate.nb, chunk.Coordinate.nd - 1);
+                var west = GetChunk(chunk.Index.X, chunk.Index.Z - 1);
                 if (west != null)
                 {
                     chunk.WestChunk = west;
@@ -209,7 +210,7 @@ sealed class ChunkCache : KeyedChunkMap<Chunk>
 
             if (chunk.SouthWestChunk == null)
             {
-                var southWest = GetChunk(chunk.Coordinate.nb + 1, chunk.Coordinate.nd - 1);
+                var southWest = GetChunk(chunk.Index.X + 1, chunk.Index.Z - 1);
                 if (southWest != null)
                 {
                     chunk.SouthWestChunk = southWest;
@@ -219,7 +220,7 @@ sealed class ChunkCache : KeyedChunkMap<Chunk>
 
             if (chunk.SouthChunk == null)
             {
-                var south = GetChunk(chunk.Coordinate.nb + 1, chunk.Coordinate.nd);
+                var south = GetChunk(chunk.Index.X + 1, chunk.Index.Z);
                 if (south != null)
                 {
                     chunk.SouthChunk = south;
@@ -232,7 +233,7 @@ sealed class ChunkCache : KeyedChunkMap<Chunk>
                 continue;
             }
 
-            var southEast = GetChunk(chunk.Coordinate.nb + 1, chunk.Coordinate.nd + 1);
+            var southEast = GetChunk(chunk.Index.X + 1, chunk.Index.Z + 1);
             if (southEast != null)
             {
                 chunk.SouthEastChunk = southEast;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
+using WeldaVo.Guncraft;
 
 internal static partial class ChunkQueries
 {
@@ -13,23 +14,23 @@ internal static partial class ChunkQueries
         {
             BlockPos position = StepVoxelRay(ref segment);
             BlockState state;
-            if (position.Y > Chunk.MaxLocal.Y)
+            if (position.Y > Chunk.Max.Y)
             {
                 state = BlockState.EmptyState;
             }
             else
             {
-                uint x = position.X / Chunk.DefaultSize.X;
-                uint z = position.Z / Chunk.DefaultSize.Z;
+                uint x = position.X / Chunk.Size.X;
+                uint z = position.Z / Chunk.Size.Z;
                 if (x != chunkX || z != chunkZ)
                 {
                     chunkX = x;
                     chunkZ = z;
-                    chunk = Chunks.RemoveChunkAt(chunkX, chunkZ);
+                    chunk = Chunks.GetChunk(chunkX, chunkZ);
                 }
                 state = chunk != null
-                          ? chunk.GetBlockLocal((byte)(position.X % Chunk.DefaultSize.X), (byte)(position.Y % Chunk.DefaultSize.Y),
-                                   (byte)(position.Z % Chunk.DefaultSize.Z), false)
+                          ? chunk.BlockAt((byte)(position.X % Chunk.Size.X), (byte)(position.Y % Chunk.Size.Y),
+                                   (byte)(position.Z % Chunk.Size.Z), false)
                           : BlockState.EmptyState;
             }
             yield return new BlockPlacement(position, state);

@@ -5,6 +5,7 @@ using WeldaVo.Guncraft.model;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics.PackedVector;
 using System.Reflection;
+using WeldaVo.Guncraft;
 
 static partial class ChunkQueries
 {
@@ -139,14 +140,14 @@ static partial class ChunkQueries
         uint zMax = 0;
         foreach (Chunk block in Chunks.Values)
         {
-            if (xMax < block.Coordinate.nb)
-                xMax = block.Coordinate.nb;
-            if (zMax < block.Coordinate.nd)
-                zMax = block.Coordinate.nd;
-            if (xMin > block.Coordinate.nb)
-                xMin = block.Coordinate.nb;
-            if (zMin > block.Coordinate.nd)
-                zMin = block.Coordinate.nd;
+            if (xMax < block.Index.X)
+                xMax = block.Index.X;
+            if (zMax < block.Index.Z)
+                zMax = block.Index.Z;
+            if (xMin > block.Index.X)
+                xMin = block.Index.X;
+            if (zMin > block.Index.Z)
+                zMin = block.Index.Z;
         }
         for (x1 = xMin; x1 <= xMax; ++x1)
         {
@@ -161,14 +162,14 @@ static partial class ChunkQueries
         uint minX = uint.MaxValue, maxX = 0, minZ = uint.MaxValue, maxZ = 0, tempMinX, tempMinZ;
         foreach (Chunk block in Chunks.Values)
         {
-            if (block.Coordinate.nb > maxX)
-                maxX = block.Coordinate.nb;
-            if (block.Coordinate.nd > maxZ)
-                maxZ = block.Coordinate.nd;
-            if (block.Coordinate.nb < minX)
-                minX = block.Coordinate.nb;
-            if (block.Coordinate.nd < minZ)
-                minZ = block.Coordinate.nd;
+            if (block.Index.X > maxX)
+                maxX = block.Index.X;
+            if (block.Index.Z > maxZ)
+                maxZ = block.Index.Z;
+            if (block.Index.X < minX)
+                minX = block.Index.X;
+            if (block.Index.Z < minZ)
+                minZ = block.Index.Z;
         }
         tempMinX = minX;
         tempMinZ = minZ;
@@ -186,7 +187,7 @@ static partial class ChunkQueries
     }
     internal static BlockState GetBlockAtPosition(BlockPos position)
     {
-        return GetBlockState(position.nb, position.nc, position.nd);
+        return GetBlockState(position.X, position.Y, position.Z);
     }
     internal static bool TryGetBlockAt(Vector3 position, ref BlockState fill)
     {
@@ -195,8 +196,8 @@ static partial class ChunkQueries
         uint z = (uint)position.Z;
         if (IsInsideLoadedChunk(x, y, z))
         {
-            Chunk chunk = ((KeyedChunkMap<Chunk>)Chunks).RemoveChunkAt(x / Chunk.DefaultSize.Red, z / Chunk.DefaultSize.Blue);
-            fill = chunk.GetBlockLocal((byte)(x % Chunk.DefaultSize.Red), (byte)(y % Chunk.DefaultSize.Green), (byte)(z % Chunk.DefaultSize.Blue), false);
+            Chunk chunk = ((KeyedChunkMap<Chunk>)Chunks).GetChunk(x / Chunk.Size.X, z / Chunk.Size.Z);
+            fill = chunk.BlockAt((byte)(x % Chunk.Size.X), (byte)(y % Chunk.Size.Y), (byte)(z % Chunk.Size.Z), false);
             return true;
         }
         return false;
@@ -209,50 +210,50 @@ static partial class ChunkQueries
     }
     internal static Chunk GetChunkForPosition(BlockPos position)
     {
-        return GetChunkByXZ(position.nb, position.nd);
+        return GetChunkByXZ(position.X, position.Z);
     }
     internal static Chunk GetChunkByXZ(uint x, uint z)
     {
-        uint cX = x / Chunk.DefaultSize.Red;
-        uint cZ = z / Chunk.DefaultSize.Blue;
-        Chunk chunk = ((KeyedChunkMap<Chunk>)Chunks).RemoveChunkAt(cX, cZ);
+        uint cX = x / Chunk.Size.X;
+        uint cZ = z / Chunk.Size.Z;
+        Chunk chunk = ((KeyedChunkMap<Chunk>)Chunks).GetChunk(cX, cZ);
         return chunk;
     }
     internal static BlockPos GetChunkCoordinates(Vector3 position)
     {
-        return new BlockPos((uint)position.X / Chunk.DefaultSize.Red, 0, (uint)position.Z / Chunk.DefaultSize.Blue);
+        return new BlockPos((uint)position.X / Chunk.Size.X, 0, (uint)position.Z / Chunk.Size.Z);
     }
     internal static BlockPos SnapToChunkOrigin(Vector3 position)
     {
         var chunk = GetChunkCoordinates(position);
-        return new BlockPos(chunk.nb * Chunk.DefaultSize.Red, chunk.nc * Chunk.DefaultSize.Green, chunk.nd * Chunk.DefaultSize.Blue);
+        return new BlockPos(chunk.X * Chunk.Size.X, chunk.Y * Chunk.Size.Y, chunk.Z * Chunk.Size.Z);
     }
     internal static BlockState GetBlockState(uint x, uint y, uint z)
     {
         if (IsInsideLoadedChunk(x, y, z))
         {
-            Chunk chunk = ((KeyedChunkMap<Chunk>)Chunks).RemoveChunkAt(x / Chunk.DefaultSize.Red, z / Chunk.DefaultSize.Blue);
-            return chunk.GetBlockLocal((byte)(x % Chunk.DefaultSize.Red), (byte)y, (byte)(z % Chunk.DefaultSize.Blue), false);
+            Chunk chunk = ((KeyedChunkMap<Chunk>)Chunks).GetChunk(x / Chunk.Size.X, z / Chunk.Size.Z);
+            return chunk.BlockAt((byte)(x % Chunk.Size.X), (byte)y, (byte)(z % Chunk.Size.Z), false);
         }
         else
             return BlockState.NullState;
     }
-    internal static Rgb GetLocalBlockIndex(Vector3 position)
+    internal static Vector3byte GetLocalBlockIndex(Vector3 position)
     {
-        return new Rgb((byte)((uint)position.X % Chunk.DefaultSize.Red), (byte)((uint)position.Y % Chunk.DefaultSize.Green), (byte)((uint)position.Z % Chunk.DefaultSize.Blue));
+        return new Vector3byte((byte)((uint)position.X % Chunk.Size.X), (byte)((uint)position.Y % Chunk.Size.Y), (byte)((uint)position.Z % Chunk.Size.Z));
     }
     internal static void SetBlockState(BlockPos position, BlockState block)
     {
-        SetBlockStateAt(position.nb, position.nc, position.nd, block);
+        SetBlockStateAt(position.X, position.Y, position.Z, block);
     }
     internal static void SetBlockStateAt(uint x, uint y, uint z, BlockState block)
     {
         if (IsInsideLoadedChunk(x, y, z))
         {
-            Chunk chunk = ((KeyedChunkMap<Chunk>)Chunks).RemoveChunkAt(x / Chunk.DefaultSize.Red, z / Chunk.DefaultSize.Blue);
-            byte lX = (byte)(x % Chunk.DefaultSize.Red);
-            byte lY = (byte)(y % Chunk.DefaultSize.Green);
-            byte lZ = (byte)(z % Chunk.DefaultSize.Blue);
+            Chunk chunk = ((KeyedChunkMap<Chunk>)Chunks).GetChunk(x / Chunk.Size.X, z / Chunk.Size.Z);
+            byte lX = (byte)(x % Chunk.Size.X);
+            byte lY = (byte)(y % Chunk.Size.Y);
+            byte lZ = (byte)(z % Chunk.Size.Z);
             GetBlockState(x, y, z);
             chunk.SetBlock(lX, lY, lZ, new BlockState(block.BlockType) { Bits = block.Bits });
             if (!BlockTable.pc[(int)block.BlockType].pe)
@@ -266,22 +267,22 @@ static partial class ChunkQueries
     }
     internal static void SetBlockByte(BlockPos position, byte blockId)
     {
-        SetBlockByteAt(position.nb, position.nc, position.nd, blockId);
+        SetBlockByteAt(position.X, position.Y, position.Z, blockId);
     }
     internal static void SetBlockByteAt(uint x, uint y, uint z, byte blockId)
     {
         if (IsInsideLoadedChunk(x, y, z))
         {
-            Chunk chunk = ((KeyedChunkMap<Chunk>)Chunks).RemoveChunkAt(x / Chunk.DefaultSize.Red, z / Chunk.DefaultSize.Blue);
-            byte lX = (byte)(x % Chunk.DefaultSize.Red);
-            byte lY = (byte)(y % Chunk.DefaultSize.Green);
-            byte lZ = (byte)(z % Chunk.DefaultSize.Blue);
-            chunk.SetLight(lX, lY, lZ, blockId);
+            Chunk chunk = ((KeyedChunkMap<Chunk>)Chunks).GetChunk(x / Chunk.Size.X, z / Chunk.Size.Z);
+            byte lX = (byte)(x % Chunk.Size.X);
+            byte lY = (byte)(y % Chunk.Size.Y);
+            byte lZ = (byte)(z % Chunk.Size.Z);
+            chunk.SetBlockAttributes(lX, lY, lZ, blockId);
         }
     }
     internal static bool IsInsideLoadedChunk(uint x, uint y, uint z)
     {
-        return y < Chunk.DefaultSize.Green && Chunks.ContainsKey(Chunks.ComputeKey(x / Chunk.DefaultSize.Red, z / Chunk.DefaultSize.Blue));
+        return y < Chunk.Size.Y && Chunks.ContainsKey(Chunks.ComputeKey(x / Chunk.Size.X, z / Chunk.Size.Z));
     }
     internal static float GetDistanceOutsideBounds(Vector3 position)
     {
@@ -344,7 +345,7 @@ static partial class ChunkQueries
         foreach (var list in FlagCapturePoints.Values)
             list.Clear();
         TrebuchetPoints.Clear();
-        if (GlobalState.DefaultInput.sz == GameMode.Onslaught)
+        if (GlobalState.DefaultInput.Mode == GameMode.Onslaught)
             DelayedBlocks.Clear();
         RacePowerUpTimers.Clear();
         foreach (Chunk block in Chunks.Values)
@@ -354,8 +355,8 @@ static partial class ChunkQueries
                 if (block.Blocks[i].BlockType == BlockType.XYZ_BlueSpawn ||
                     block.Blocks[i].BlockType == BlockType.XYZ_RedSpawn)
                 {
-                    SpawnPoints[block.Blocks[i].BlockType].Add(block.WorldCoordinateOf(i));
-                    BlockPos a = block.WorldCoordinateOf(i);
+                    SpawnPoints[block.Blocks[i].BlockType].Add(block.GetWorldBlockPosition(i));
+                    BlockPos a = block.GetWorldBlockPosition(i);
                     BlockState block1 = new BlockState(BlockType.XYZ_None);
                     block1.SetLevel(block.Blocks[i].GetLevel());
                     SetBlockState(a, block1);
@@ -366,31 +367,31 @@ static partial class ChunkQueries
                     if (!FlagPoints.ContainsKey(block.Blocks[i].BlockType))
                     {
                         BlockType t = block.Blocks[i].BlockType;
-                        FlagPoints.Add(t, block.WorldCoordinateOf(i));
-                        if (GlobalState.DefaultInput.sz == GameMode.CaptureTheFlag)
+                        FlagPoints.Add(t, block.GetWorldBlockPosition(i));
+                        if (GlobalState.DefaultInput.Mode == GameMode.CaptureTheFlag)
                         {
-                            var flagPos = block.WorldCoordinateOf(i);
+                            var flagPos = block.GetWorldBlockPosition(i);
                             for (int j = -2; j <= 1; ++j)
                             {
-                                if ((long)flagPos.nb + j >= 0)
+                                if ((long)flagPos.X + j >= 0)
                                 {
                                     for (int k = -2; k <= 1; ++k)
                                     {
-                                        if ((long)flagPos.nd + k >= 0)
+                                        if ((long)flagPos.Z + k >= 0)
                                         {
-                                            BlockPos pos = new BlockPos((uint)((long)flagPos.nb + j), flagPos.nc, (uint)((long)flagPos.nd + k));
+                                            BlockPos pos = new BlockPos((uint)((long)flagPos.X + j), flagPos.Y, (uint)((long)flagPos.Z + k));
                                             FlagCapturePoints[t].Add(pos);
                                             BlockState cblock = t == BlockType.XYZ_RedFlag ? new BlockState(BlockType.XYZ_RedFlagCapture) : new BlockState(BlockType.XYZ_BlueFlagCapture);
                                             cblock.SetVisible(true);
-                                            RegisterSpawnPoint(pos.ne());
+                                            RegisterSpawnPoint(pos.asVector3());
                                             SetBlockState(pos, cblock);
-                                            if (pos.nc > 0)
+                                            if (pos.Y > 0)
                                             {
-                                                var posUp = new BlockPos(pos.nb, pos.nc - 1, pos.nd);
-                                                var upBlock = GetBlockState(posUp.nb, posUp.nc, posUp.nd);
+                                                var posUp = new BlockPos(pos.X, pos.Y - 1, pos.Z);
+                                                var upBlock = GetBlockState(posUp.X, posUp.Y, posUp.Z);
                                                 upBlock.SetVisible(true);
                                                 upBlock.BlockType = BlockType.XYZ_FlagPlatform;
-                                                RegisterSpawnPoint(posUp.ne());
+                                                RegisterSpawnPoint(posUp.asVector3());
                                                 SetBlockState(posUp, upBlock);
                                             }
                                         }
@@ -400,74 +401,74 @@ static partial class ChunkQueries
                         }
                         else
                         {
-                            SetBlockState(block.WorldCoordinateOf(i), BlockState.EmptyState);
+                            SetBlockState(block.GetWorldBlockPosition(i), BlockState.EmptyState);
                         }
                     }
                     else
                     {
-                        SetBlockState(block.WorldCoordinateOf(i), BlockState.EmptyState);
+                        SetBlockState(block.GetWorldBlockPosition(i), BlockState.EmptyState);
                     }
                 }
                 else if (block.Blocks[i].BlockType == BlockType.XYZ_RedFlagCapture ||
                     block.Blocks[i].BlockType == BlockType.XYZ_BlueFlagCapture)
                 {
-                    if (GlobalState.DefaultInput.sz == GameMode.CaptureTheFlag)
+                    if (GlobalState.DefaultInput.Mode == GameMode.CaptureTheFlag)
                     {
-                        FlagCapturePoints[block.Blocks[i].BlockType == BlockType.XYZ_RedFlagCapture ? BlockType.XYZ_RedFlag : BlockType.XYZ_BlueFlag].Add(block.WorldCoordinateOf(i));
+                        FlagCapturePoints[block.Blocks[i].BlockType == BlockType.XYZ_RedFlagCapture ? BlockType.XYZ_RedFlag : BlockType.XYZ_BlueFlag].Add(block.GetWorldBlockPosition(i));
                         block.Blocks[i].SetVisible(true);
                     }
                     else
                     {
-                        SetBlockState(block.WorldCoordinateOf(i), BlockState.EmptyState);
+                        SetBlockState(block.GetWorldBlockPosition(i), BlockState.EmptyState);
                     }
                 }
                 else if (block.Blocks[i].BlockType == BlockType.XYZ_MonsterSpawn)
                 {
-                    if (GlobalState.DefaultInput.sz == GameMode.Onslaught)
+                    if (GlobalState.DefaultInput.Mode == GameMode.Onslaught)
                     {
-                        SpawnPoints[BlockType.XYZ_MonsterSpawn].Add(block.WorldCoordinateOf(i));
+                        SpawnPoints[BlockType.XYZ_MonsterSpawn].Add(block.GetWorldBlockPosition(i));
                     }
-                    SetBlockState(block.WorldCoordinateOf(i), BlockState.EmptyState);
+                    SetBlockState(block.GetWorldBlockPosition(i), BlockState.EmptyState);
                 }
                 else if (block.Blocks[i].BlockType == BlockType.XYZ_RedTrebuchet ||
                     block.Blocks[i].BlockType == BlockType.XYZ_BlueTrebuchet)
                 {
-                    if (GlobalState.DefaultInput.sz == GameMode.SiegeMode)
+                    if (GlobalState.DefaultInput.Mode == GameMode.SiegeMode)
                     {
                         if (!TrebuchetPoints.ContainsKey(block.Blocks[i].BlockType))
-                            TrebuchetPoints.Add(block.Blocks[i].BlockType, block.WorldCoordinateOf(i));
+                            TrebuchetPoints.Add(block.Blocks[i].BlockType, block.GetWorldBlockPosition(i));
                     }
-                    SetBlockState(block.WorldCoordinateOf(i), BlockState.EmptyState);
+                    SetBlockState(block.GetWorldBlockPosition(i), BlockState.EmptyState);
                 }
                 else if (block.Blocks[i].BlockType == BlockType.XYZ_Spleef)
                 {
-                    if (GlobalState.DefaultInput.sz == GameMode.Spleef)
+                    if (GlobalState.DefaultInput.Mode == GameMode.Spleef)
                     {
-                        SpawnPoints[BlockType.XYZ_Spleef].Add(block.WorldCoordinateOf(i));
+                        SpawnPoints[BlockType.XYZ_Spleef].Add(block.GetWorldBlockPosition(i));
                     }
-                    SetBlockState(block.WorldCoordinateOf(i), BlockState.EmptyState);
+                    SetBlockState(block.GetWorldBlockPosition(i), BlockState.EmptyState);
                 }
-                else if (GlobalState.DefaultInput.sz == GameMode.Onslaught)
+                else if (GlobalState.DefaultInput.Mode == GameMode.Onslaught)
                 {
                     if (block.Blocks[i].IsVisible() || block.Blocks[i].IsLocked())
-                        SetBlockState(block.WorldCoordinateOf(i), new BlockState(block.Blocks[i].BlockType));
+                        SetBlockState(block.GetWorldBlockPosition(i), new BlockState(block.Blocks[i].BlockType));
                 }
                 else if (block.Blocks[i].BlockType == BlockType.XYZ_Checkpoint)
                 {
-                    SetBlockState(block.WorldCoordinateOf(i), BlockState.EmptyState);
+                    SetBlockState(block.GetWorldBlockPosition(i), BlockState.EmptyState);
                 }
                 else if (block.Blocks[i].BlockType == BlockType.XYZ_RacePowerUp)
                 {
-                    if (GlobalState.DefaultInput.sz == GameMode.Race)
+                    if (GlobalState.DefaultInput.Mode == GameMode.Race)
                     {
-                        if (GlobalState.DefaultInput.rx)
-                            RacePowerUpTimers.Add(block.WorldCoordinateOf(i), 0f);
+                        if (GlobalState.DefaultInput.IsTeamBased)
+                            RacePowerUpTimers.Add(block.GetWorldBlockPosition(i), 0f);
                         else
-                            SetBlockState(block.WorldCoordinateOf(i), BlockState.EmptyState);
+                            SetBlockState(block.GetWorldBlockPosition(i), BlockState.EmptyState);
                     }
                     else
                     {
-                        SetBlockState(block.WorldCoordinateOf(i), BlockState.EmptyState);
+                        SetBlockState(block.GetWorldBlockPosition(i), BlockState.EmptyState);
                     }
                 }
             }
@@ -484,11 +485,11 @@ static partial class ChunkQueries
         var min = new BlockPos((uint)Math.Floor(largeBox.Center.X - largeBox.Radius), (uint)Math.Floor(largeBox.Center.Y - largeBox.Radius), (uint)Math.Floor(largeBox.Center.Z - largeBox.Radius));
         var max = new BlockPos((uint)Math.Floor(largeBox.Center.X + largeBox.Radius), (uint)Math.Floor(largeBox.Center.Y + largeBox.Radius), (uint)Math.Floor(largeBox.Center.Z + largeBox.Radius));
         float radiusSq = largeBox.Radius * largeBox.Radius;
-        for (x = min.nb; x <= max.nb; ++x)
+        for (x = min.X; x <= max.X; ++x)
         {
-            for (y = min.nc; y <= max.nc; ++y)
+            for (y = min.Y; y <= max.Y; ++y)
             {
-                for (z = min.nd; z <= max.nd; ++z)
+                for (z = min.Z; z <= max.Z; ++z)
                 {
                     var vecAAA = new Vector3(MathHelper.Clamp(largeBox.Center.X, x, x + 1), MathHelper.Clamp(largeBox.Center.Y, y, y + 1), MathHelper.Clamp(largeBox.Center.Z, z, z + 1));
                     var dif = largeBox.Center - vecAAA;
@@ -528,42 +529,42 @@ static partial class ChunkQueries
                 if (block.Blocks[i].BlockType == BlockType.XYZ_RedFlag)
                 {
                     if (!FlagPoints.ContainsKey(BlockType.XYZ_RedFlag))
-                        FlagPoints.Add(BlockType.XYZ_RedFlag, block.WorldCoordinateOf(i));
+                        FlagPoints.Add(BlockType.XYZ_RedFlag, block.GetWorldBlockPosition(i));
                     else
                         block.Blocks[i].BlockType = BlockType.XYZ_None;
                 }
                 else if (block.Blocks[i].BlockType == BlockType.XYZ_BlueFlag)
                 {
                     if (!FlagPoints.ContainsKey(BlockType.XYZ_BlueFlag))
-                        FlagPoints.Add(BlockType.XYZ_BlueFlag, block.WorldCoordinateOf(i));
+                        FlagPoints.Add(BlockType.XYZ_BlueFlag, block.GetWorldBlockPosition(i));
                     else
                         block.Blocks[i].BlockType = BlockType.XYZ_None;
                 }
                 else if (block.Blocks[i].BlockType == BlockType.XYZ_RedSpawn)
                 {
-                    SpawnPoints[BlockType.XYZ_RedSpawn].Add(block.WorldCoordinateOf(i));
+                    SpawnPoints[BlockType.XYZ_RedSpawn].Add(block.GetWorldBlockPosition(i));
                 }
                 else if (block.Blocks[i].BlockType == BlockType.XYZ_BlueSpawn)
                 {
-                    SpawnPoints[BlockType.XYZ_BlueSpawn].Add(block.WorldCoordinateOf(i));
+                    SpawnPoints[BlockType.XYZ_BlueSpawn].Add(block.GetWorldBlockPosition(i));
                 }
                 else if (block.Blocks[i].BlockType == BlockType.XYZ_RedTrebuchet)
                 {
                     if (!TrebuchetPoints.ContainsKey(BlockType.XYZ_RedTrebuchet))
-                        TrebuchetPoints.Add(BlockType.XYZ_RedTrebuchet, block.WorldCoordinateOf(i));
+                        TrebuchetPoints.Add(BlockType.XYZ_RedTrebuchet, block.GetWorldBlockPosition(i));
                     else
                         block.Blocks[i].BlockType = BlockType.XYZ_None;
                 }
                 else if (block.Blocks[i].BlockType == BlockType.XYZ_BlueTrebuchet)
                 {
                     if (!TrebuchetPoints.ContainsKey(BlockType.XYZ_BlueTrebuchet))
-                        TrebuchetPoints.Add(BlockType.XYZ_BlueTrebuchet, block.WorldCoordinateOf(i));
+                        TrebuchetPoints.Add(BlockType.XYZ_BlueTrebuchet, block.GetWorldBlockPosition(i));
                     else
                         block.Blocks[i].BlockType = BlockType.XYZ_None;
                 }
                 else if (block.Blocks[i].BlockType == BlockType.XYZ_Spleef)
                 {
-                    SpawnPoints[BlockType.XYZ_Spleef].Add(block.WorldCoordinateOf(i));
+                    SpawnPoints[BlockType.XYZ_Spleef].Add(block.GetWorldBlockPosition(i));
                 }
             }
         }
@@ -580,7 +581,7 @@ static partial class ChunkQueries
                 if (fb.Countdown <= sw.Elapsed.TotalSeconds)
                 {
                     SetBlockState(lockedBlockPos, fb.BlockState);
-                    GlobalState.Current.zn(fb.BlockState, lockedBlockPos);
+                    GlobalState.Current.RecordBlockChange(fb.BlockState, lockedBlockPos);
                     scratchPositions.Add(lockedBlockPos);
                 }
             }
@@ -605,7 +606,7 @@ static partial class ChunkQueries
             {
                 block = new BlockState(BlockType.XYZ_RacePowerUp);
                 SetBlockState(powerUpPos, block);
-                GlobalState.Current.zn(block, powerUpPos);
+                GlobalState.Current.RecordBlockChange(block, powerUpPos);
                 RacePowerUpTimers[powerUpPos] = 0.0f;
             }
         }
@@ -620,16 +621,16 @@ static partial class ChunkQueries
             if (sw.Elapsed.TotalSeconds >= ScheduledEffects[i].Item2)
             {
                 runner = EffectSlots[ScheduledEffects[i].Item1];
-                HalfSingle x = new HalfSingle(((float)ScheduledEffects[i].Item1.nb) - MapCenter.X);
-                HalfSingle y = new HalfSingle(((float)ScheduledEffects[i].Item1.nc) - MapCenter.Y);
-                HalfSingle z = new HalfSingle(((float)ScheduledEffects[i].Item1.nd) - MapCenter.Z);
+                HalfSingle x = new HalfSingle(((float)ScheduledEffects[i].Item1.X) - MapCenter.X);
+                HalfSingle y = new HalfSingle(((float)ScheduledEffects[i].Item1.Y) - MapCenter.Y);
+                HalfSingle z = new HalfSingle(((float)ScheduledEffects[i].Item1.Z) - MapCenter.Z);
                 gd = new Entity(GlobalState.Mode, x.PackedValue, y.PackedValue, z.PackedValue, runner.Source, GlobalState.Current);
-                gd.no = runner.Variant;
-                gd.ciy = AppState.DecodeAngle(gd.no);
-                runner.ElapsedFrames = gd.ml;
-                if (GlobalState.Current.wn.uo == GamePhase.Active || GlobalState.Current.xx)
+                gd.newRotX = runner.Variant;
+                gd.rotZ = AppState.DecodeAngle(gd.newRotX);
+                runner.ElapsedFrames = gd.Id;
+                if (GlobalState.Current.Match.phase == GamePhase.XYZ_MatchStarted || GlobalState.Current.ForceBroadcast)
                 {
-                    GlobalState.Current.wn.uy.oa(gd);
+                    GlobalState.Current.Match.leaderboard.AddEntity(gd);
                 }
                 ScheduledEffects.RemoveAt(i);
             }
@@ -644,7 +645,7 @@ static partial class ChunkQueries
     {
         UpdateDelayedBlocks(sw);
         UpdateScheduledEffects(sw);
-        if (GlobalState.DefaultInput.sz == GameMode.Race)
+        if (GlobalState.DefaultInput.Mode == GameMode.Race)
             UpdateRacePowerUps(sw);
     }
     internal static void RecalculateMapBounds()
@@ -655,16 +656,16 @@ static partial class ChunkQueries
         uint maxZ = 0;
         foreach (Chunk chunk in Chunks.Values)
         {
-            if (chunk.Origin.nb < minX)
-                minX = chunk.Origin.nb;
-            if (chunk.Origin.nb + Chunk.DefaultSize.Red > maxX)
-                maxX = chunk.Origin.nb + Chunk.DefaultSize.Red;
-            if (chunk.Origin.nd < minZ)
-                minZ = chunk.Origin.nd;
-            if (chunk.Origin.nd + Chunk.DefaultSize.Blue > maxZ)
-                maxZ = chunk.Origin.nd + Chunk.DefaultSize.Blue;
+            if (chunk.Position.X < minX)
+                minX = chunk.Position.X;
+            if (chunk.Position.X + Chunk.Size.X > maxX)
+                maxX = chunk.Position.X + Chunk.Size.X;
+            if (chunk.Position.Z < minZ)
+                minZ = chunk.Position.Z;
+            if (chunk.Position.Z + Chunk.Size.Z > maxZ)
+                maxZ = chunk.Position.Z + Chunk.Size.Z;
         }
-        MapBounds = new BoundingBox(new Vector3(minX, 0, minZ), new Vector3(maxX, Chunk.DefaultSize.Green, maxZ));
+        MapBounds = new BoundingBox(new Vector3(minX, 0, minZ), new Vector3(maxX, Chunk.Size.Y, maxZ));
         MapCenter = (MapBounds.Max + MapBounds.Min) / 2.0f;
     }
     internal static bool IsOutsideBoundsFacing(Vector3 position, Vector3 forward)
@@ -724,12 +725,12 @@ ChunkQueries.SpawnPoints[BlockType.XYZ_RedSpawn].Count == 0 || ChunkQueries.Spaw
         {
             if (redbigger == null)
             {
-                redbigger = ChunkQueries.SpawnAxis == Axis.Z && spawn.nd > ChunkQueries.SpawnAnchor.nd ||
-                    spawn.nb > ChunkQueries.SpawnAnchor.nb;
+                redbigger = ChunkQueries.SpawnAxis == Axis.Z && spawn.Z > ChunkQueries.SpawnAnchor.Z ||
+                    spawn.X > ChunkQueries.SpawnAnchor.X;
             }
-            else if ((redbigger == true && (ChunkQueries.SpawnAxis == Axis.Z && spawn.nd < ChunkQueries.SpawnAnchor.nd ||
-                spawn.nb < ChunkQueries.SpawnAnchor.nb)) || (redbigger == false && (ChunkQueries.SpawnAxis == Axis.Z && spawn.nd > ChunkQueries.SpawnAnchor.nd ||
-                spawn.nb > ChunkQueries.SpawnAnchor.nb)))
+            else if ((redbigger == true && (ChunkQueries.SpawnAxis == Axis.Z && spawn.Z < ChunkQueries.SpawnAnchor.Z ||
+                spawn.X < ChunkQueries.SpawnAnchor.X)) || (redbigger == false && (ChunkQueries.SpawnAxis == Axis.Z && spawn.Z > ChunkQueries.SpawnAnchor.Z ||
+                spawn.X > ChunkQueries.SpawnAnchor.X)))
             {
                 ChunkQueries.SpawnStatus = SetupStatus.Misplaced;
                 return false;
@@ -737,9 +738,9 @@ ChunkQueries.SpawnPoints[BlockType.XYZ_RedSpawn].Count == 0 || ChunkQueries.Spaw
         }
         foreach (BlockPos spawn in ChunkQueries.SpawnPoints[BlockType.XYZ_BlueSpawn])
         {
-            if ((redbigger == true && (ChunkQueries.SpawnAxis == Axis.Z && spawn.nd > ChunkQueries.SpawnAnchor.nd ||
-                spawn.nb > ChunkQueries.SpawnAnchor.nb)) || (redbigger == false && (ChunkQueries.SpawnAxis == Axis.Z && spawn.nd < ChunkQueries.SpawnAnchor.nd ||
-                spawn.nb < ChunkQueries.SpawnAnchor.nb)))
+            if ((redbigger == true && (ChunkQueries.SpawnAxis == Axis.Z && spawn.Z > ChunkQueries.SpawnAnchor.Z ||
+                spawn.X > ChunkQueries.SpawnAnchor.X)) || (redbigger == false && (ChunkQueries.SpawnAxis == Axis.Z && spawn.Z < ChunkQueries.SpawnAnchor.Z ||
+                spawn.X < ChunkQueries.SpawnAnchor.X)))
             {
                 ChunkQueries.SpawnStatus = SetupStatus.Misplaced;
                 return false;
@@ -749,15 +750,15 @@ ChunkQueries.SpawnPoints[BlockType.XYZ_RedSpawn].Count == 0 || ChunkQueries.Spaw
     }
     internal static void EnsureChunksLoaded()
     {
-        for (uint x = (uint)MapBounds.Min.X / Chunk.DefaultSize.Red; x < (uint)(MapBounds.Max.X + Chunk.DefaultSize.Red - 1) / Chunk.DefaultSize.Red; ++x)
+        for (uint x = (uint)MapBounds.Min.X / Chunk.Size.X; x < (uint)(MapBounds.Max.X + Chunk.Size.X - 1) / Chunk.Size.X; ++x)
         {
-            for (uint z = (uint)MapBounds.Min.Z / Chunk.DefaultSize.Blue; z < (uint)(MapBounds.Max.Z + Chunk.DefaultSize.Blue - 1) / Chunk.DefaultSize.Blue; ++z)
+            for (uint z = (uint)MapBounds.Min.Z / Chunk.Size.Z; z < (uint)(MapBounds.Max.Z + Chunk.Size.Z - 1) / Chunk.Size.Z; ++z)
             {
-                Chunk chunk = ((KeyedChunkMap<Chunk>)ChunkQueries.Chunks).RemoveChunkAt(x, z);
+                Chunk chunk = ((KeyedChunkMap<Chunk>)ChunkQueries.Chunks).GetChunk(x, z);
                 if (chunk == null)
                 {
-                    chunk = Chunk.Acquire(new BlockPos(x, 0, z));
-                    Chunks.SetChunk(chunk.Coordinate.nb, chunk.Coordinate.nd, chunk);
+                    chunk = Chunk.Create(new BlockPos(x, 0, z));
+                    Chunks.SetChunk(chunk.Index.X, chunk.Index.Z, chunk);
                     Partitioner.HandleMessage(chunk);
                 }
             }
@@ -787,7 +788,7 @@ ChunkQueries.SpawnPoints[BlockType.XYZ_RedSpawn].Count == 0 || ChunkQueries.Spaw
             if (t.CurrentVoxel.Y < 0.0f)
             {
                 t.Finished = true;
-                return BlockPos.my;
+                return new BlockPos();
             }
             if (t.RayOrigin == t.RayTarget)
             {
@@ -806,12 +807,12 @@ ChunkQueries.SpawnPoints[BlockType.XYZ_RedSpawn].Count == 0 || ChunkQueries.Spaw
         {
             if (t.RayOrigin == t.RayTarget || t.CurrentVoxel.Y < 0f)
             {
-                t.Finished = true;return BlockPos.my;
+                t.Finished = true;return new BlockPos();
             }
 
             if (t.RayTarget.X >= t.CurrentVoxel.X && t.RayTarget.X <= t.CurrentVoxel.X + 1.0f && t.RayTarget.Y >= t.CurrentVoxel.Y && t.RayTarget.Y <= t.CurrentVoxel.Y + 1 && t.RayTarget.Z >= t.CurrentVoxel.Z && t.RayTarget.Z <= t.CurrentVoxel.Z + 1)
             {
-                t.Finished = true;return BlockPos.my;
+                t.Finished = true;return new BlockPos();
             }
 
             if (t.TMax.X < t.TMax.Y)
@@ -900,59 +901,59 @@ ChunkQueries.SpawnPoints[BlockType.XYZ_RedSpawn].Count == 0 || ChunkQueries.Spaw
             ClearCollections();
             GenerateChunks();
             RecalculateMapBounds();
-            if (GlobalState.DefaultInput.sz == GameMode.CaptureTheFlag)
+            if (GlobalState.DefaultInput.Mode == GameMode.CaptureTheFlag)
             {
                 Vector3 max = ChunkQueries.MapBounds.Max - new Vector3(5, 10, 5);
                 Vector3 min = ChunkQueries.MapBounds.Min + new Vector3(4, 10, 4);
                 var minCk = ChunkQueries.GetChunkAt(min);
                 var maxCk = ChunkQueries.GetChunkAt(max);
-                ChunkQueries.SetBlockStateAt((uint)min.X, minCk.FindHighestSolid((byte)((uint)min.X % Chunk.DefaultSize.Red), (byte)((uint)min.Z % Chunk.DefaultSize.Blue)) + 1u, (uint)min.Z, new BlockState(BlockType.XYZ_RedFlag));
-                ChunkQueries.SetBlockStateAt((uint)max.X, maxCk.FindHighestSolid((byte)((uint)max.X % Chunk.DefaultSize.Red), (byte)((uint)max.Z % Chunk.DefaultSize.Blue)) + 1u, (uint)max.Z, new BlockState(BlockType.XYZ_BlueFlag));
+                ChunkQueries.SetBlockStateAt((uint)min.X, minCk.HighestSolidBlockInColumn((byte)((uint)min.X % Chunk.Size.X), (byte)((uint)min.Z % Chunk.Size.Z)) + 1u, (uint)min.Z, new BlockState(BlockType.XYZ_RedFlag));
+                ChunkQueries.SetBlockStateAt((uint)max.X, maxCk.HighestSolidBlockInColumn((byte)((uint)max.X % Chunk.Size.X), (byte)((uint)max.Z % Chunk.Size.Z)) + 1u, (uint)max.Z, new BlockState(BlockType.XYZ_BlueFlag));
             }
-            else if (GlobalState.DefaultInput.sz == GameMode.SiegeMode)
+            else if (GlobalState.DefaultInput.Mode == GameMode.SiegeMode)
             {
                 Vector3 max = ChunkQueries.MapBounds.Max - new Vector3(16, 10, 16);
                 Vector3 min = ChunkQueries.MapBounds.Min + new Vector3(15, 10, 15);
                 var minCk = ChunkQueries.GetChunkAt(min);
                 var maxCk = ChunkQueries.GetChunkAt(max);
-                ChunkQueries.SetBlockStateAt((uint)min.X, minCk.FindHighestSolid((byte)((uint)min.X % Chunk.DefaultSize.Red), (byte)((uint)min.Z % Chunk.DefaultSize.Blue)) + 1u, (uint)min.Z, new BlockState(BlockType.XYZ_RedTrebuchet));
-                ChunkQueries.SetBlockStateAt((uint)max.X, maxCk.FindHighestSolid((byte)((uint)max.X % Chunk.DefaultSize.Red), (byte)((uint)max.Z % Chunk.DefaultSize.Blue)) + 1u, (uint)max.Z, new BlockState(BlockType.XYZ_BlueTrebuchet));
+                ChunkQueries.SetBlockStateAt((uint)min.X, minCk.HighestSolidBlockInColumn((byte)((uint)min.X % Chunk.Size.X), (byte)((uint)min.Z % Chunk.Size.Z)) + 1u, (uint)min.Z, new BlockState(BlockType.XYZ_RedTrebuchet));
+                ChunkQueries.SetBlockStateAt((uint)max.X, maxCk.HighestSolidBlockInColumn((byte)((uint)max.X % Chunk.Size.X), (byte)((uint)max.Z % Chunk.Size.Z)) + 1u, (uint)max.Z, new BlockState(BlockType.XYZ_BlueTrebuchet));
             }
             RebuildSpecialBlockLists();
         }
         else
         {
-            Chunks.LoadLevel(AppState.TempArchives.aev(rand).afl);
+            Chunks.LoadLevel(AppState.TempArchives.Get(rand).Path);
         }
-        if (GlobalState.DefaultInput.sz == GameMode.MeteorSurvival)
+        if (GlobalState.DefaultInput.Mode == GameMode.MeteorSurvival)
             BoundsRegions.Clear();
-        if (GlobalState.DefaultInput.rz > 0)
+        if (GlobalState.DefaultInput.StartingKitIndex > 0)
         {
-            if (GlobalState.DefaultInput.sz == GameMode.SiegeMode || GlobalState.DefaultInput.sz == GameMode.CaptureTheFlag)
+            if (GlobalState.DefaultInput.Mode == GameMode.SiegeMode || GlobalState.DefaultInput.Mode == GameMode.CaptureTheFlag)
                 ComputeSpawnAnchor();
         }
         RecalculateMapBounds();
     }
     static void GenerateChunks()
     {
-        int chunkHeight = GlobalState.Current.xd ? 255 : 128;
-        if (Chunk.DefaultSize.Green != chunkHeight)
+        int chunkHeight = GlobalState.Current.ShowScores ? 255 : 128;
+        if (Chunk.Size.Y != chunkHeight)
         {
-            Chunk.ReleasePool();
-            Chunk.ResizeAll((byte)chunkHeight);
+            Chunk.ClearChunkPool();
+            Chunk.SetChunkHeight((byte)chunkHeight);
         }
         VisitRectangle(new Func<BlockPos, Chunk>(CreateChunkAt), GlobalState.Current.xb, GlobalState.Current.xc);
         Chunks.LinkNeighbours();
     }
     static Chunk RegisterChunk(Chunk argument)
     {
-        Chunks.SetChunk(argument.Coordinate.nb, argument.Coordinate.nd, argument);
+        Chunks.SetChunk(argument.Index.X, argument.Index.Z, argument);
         Partitioner.HandleMessage(argument);
         return argument;
     }
     static Chunk CreateChunkAt(BlockPos argument)
     {
-        Chunk b = Chunk.Acquire(argument);
+        Chunk b = Chunk.Create(argument);
         return RegisterChunk(b);
     }
 }

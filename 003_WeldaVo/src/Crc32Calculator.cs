@@ -36,4 +36,29 @@ internal sealed partial class Crc32Calculator
 	private uint crc;
 	private bool stateFlag;
 	private bool modeFlag;
+
+	/// <summary>
+	/// Starts a new checksum.
+	/// </summary>
+	internal void Reset()
+	{
+		crc = 0xffffffff;
+	}
+
+	/// <summary>
+	/// Adds count bytes of buffer, from offset on, to the checksum.
+	/// </summary>
+	internal void ih(byte[] buffer, int offset, int count)
+	{
+		for (int i = offset; i < offset + count; i++)
+			crc = CrcTable[(crc ^ buffer[i]) & 0xff] ^ (crc >> 8);
+	}
+
+	/// <summary>
+	/// The checksum of all bytes added since the last Reset.
+	/// </summary>
+	internal uint cwh()
+	{
+		return crc ^ 0xffffffff;
+	}
 }

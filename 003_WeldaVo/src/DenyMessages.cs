@@ -1299,4 +1299,14 @@ internal sealed class DenyMessages
     internal static string Message1259() { return Lookup(-916655003); }
     internal static string Message1260() { return Lookup(-916654987); }
     internal static string Message1261() { return Lookup(-916654976); }
+    internal static string GameLogInIncorrect() { return GetResourceManager().GetString("GameLogInIncorrect", resourceCulture); }
+    internal static string GameLogInNoKey() { return GetResourceManager().GetString("GameLogInNoKey", resourceCulture); }
+    internal static string GameLogInKeyInvalid() { return GetResourceManager().GetString("GameLogInKeyInvalid", resourceCulture); }
+    internal static string GameLogInAlreadyLoggedIn() { return GetResourceManager().GetString("GameLogInAlreadyLoggedIn", resourceCulture); }
+    internal static string GameLogInGeneric() { return GetResourceManager().GetString("GameLogInGeneric", resourceCulture); }
+    internal static string UserLogInPermanentlyBanned() { return GetResourceManager().GetString("UserLogInPermanentlyBanned", resourceCulture); }
+    internal static string IPLogInPermanentlyBanned() { return GetResourceManager().GetString("IPLogInPermanentlyBanned", resourceCulture); }
+    internal static string UserLogInTemporarilyBanned() { return GetResourceManager().GetString("UserLogInTemporarilyBanned", resourceCulture); }
+    internal static string IPLogInTemporarilyBanned() { return GetResourceManager().GetString("IPLogInTemporarilyBanned", resourceCulture); }
+    internal static string GetStageNumberFormat() { return GetResourceManager().GetString("GetStageNumberFormat", resourceCulture); }
 }

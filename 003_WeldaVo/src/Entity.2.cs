@@ -5,6 +5,6 @@ internal sealed partial class Entity : NetEntity {
         NetOutgoingMessage message = host.Server.CreateMessage();
         message.Write((byte)27);
         message.Write(Id);
-        SendTo(MessageType.EntityPayload, message, NetDeliveryMethod.ReliableOrdered, 30, host, null);
+        SendTo(MessageType.ItemRemove, message, NetDeliveryMethod.ReliableOrdered, 30, host, null);
     }
 }

@@ -1,6 +1,6 @@
 /*
  * Keeps the server's copy of each movable object. An object is created either from a message or
- * from explicit coordinates, ReadState folds in later network updates, and BuildWorldMatrix turns
+ * from explicit coordinates, ReadState folds in later network updates, and GetWorldMatrix turns
  * the stored position and angles into a transform whose rotation steps depend on the kind. Each
  * object gets collision spheres from a per-kind table, except the two chained turret kinds, which
  * get a run of segment spheres that ReadState drags along behind the first one as the object
@@ -18,10 +18,10 @@ using Microsoft.Xna.Framework.Graphics.PackedVector;
 
 /// <summary>
 /// Per-object state built on the NetEntity base, whose packed fields (newX1, oldX1, newRot*, rot*),
-/// decoded pos and collisionComponents list this class fills and reads; the Shapes table below is
+/// decoded Position and collisionComponents list this class fills and reads; the Shapes table below is
 /// shared by every instance and is looked up by the kind's byte value.
 /// </summary>
-internal sealed class Entity : NetEntity
+internal sealed partial class Entity : NetEntity
 {
     // Collision spheres for each kind, indexed by the kind's number
     private static readonly HitBox[][] Shapes = new[]
@@ -355,7 +355,7 @@ internal sealed class Entity : NetEntity
     private static short nextId;
 
     /// <summary>
-    /// Selects the collision shape, the passenger limit and the rotation steps in BuildWorldMatrix;
+    /// Selects the collision shape, the passenger limit and the rotation steps in GetWorldMatrix;
     /// its byte value indexes Shapes and is sent in control messages and snapshots.
     /// </summary>
     internal EffectSource Kind;
@@ -367,7 +367,7 @@ internal sealed class Entity : NetEntity
     internal short Id;
     /// <summary>
     /// State and Turn are raw bytes taken from updates; ToSnapshot sends them as newHealth and
-    /// newFuel, and for Windmill Turn is also decoded as an angle in BuildWorldMatrix.
+    /// newFuel, and for Windmill Turn is also decoded as an angle in GetWorldMatrix.
     /// </summary>
     internal byte State;
     internal byte Turn;
@@ -464,7 +464,7 @@ internal sealed class Entity : NetEntity
         newRotX = newRotY = newRotZ = AppState.EncodeAngle(0f);
 
         // Each coordinate is a 16-bit half-precision float; HalfSingle unpacks it to a float.
-        pos = new Vector3(new HalfSingle { PackedValue = newX1 }.ToSingle(),
+        Position = new Vector3(new HalfSingle { PackedValue = newX1 }.ToSingle(),
             new HalfSingle { PackedValue = newY1 }.ToSingle(), new HalfSingle { PackedValue = newZ1 }.ToSingle());
         State = 0;
 
@@ -509,15 +509,15 @@ internal sealed class Entity : NetEntity
         Turn = message.ReadByte();
 
         // Kept so the chain code below can measure how far the object moved in this update.
-        Vector3 previousPos = pos;
-        // Decoded coordinates are offsets from ChunkQueries.MapCenter, so pos ends up in map
+        Vector3 previousPos = Position;
+        // Decoded coordinates are offsets from ChunkQueries.MapCenter, so Position ends up in map
         // space.
-        pos = new Vector3(new HalfSingle { PackedValue = newX1 }.ToSingle() + ChunkQueries.MapCenter.X,
+        Position = new Vector3(new HalfSingle { PackedValue = newX1 }.ToSingle() + ChunkQueries.MapCenter.X,
             new HalfSingle { PackedValue = newY1 }.ToSingle() + ChunkQueries.MapCenter.Y,
             new HalfSingle { PackedValue = newZ1 }.ToSingle() + ChunkQueries.MapCenter.Z);
 
         // The first angle byte goes to rotZ, the second to rotX and the third to rotY;
-        // BuildWorldMatrix uses these names as they stand, turning about the Y axis by rotZ.
+        // GetWorldMatrix uses these names as they stand, turning about the Y axis by rotZ.
         rotZ = AppState.DecodeAngle(newRotX);
         rotX = AppState.DecodeAngle(newRotY);
         rotY = AppState.DecodeAngle(newRotZ);
@@ -526,7 +526,7 @@ internal sealed class Entity : NetEntity
         {
             // Movement since the previous update, applied in reverse to the trailing segments
             // below.
-            Vector3 deltaPos = pos - previousPos; //calculate difference
+            Vector3 deltaPos = Position - previousPos; //calculate difference
 
             // Starts at index 1, so the first segment is never moved by this method; every later
             // segment is shifted back by the movement.
@@ -660,7 +660,7 @@ internal sealed class Entity : NetEntity
         {
             Owner = playerID;
             Controller = playerID;
-            GlobalState.Current.Match.Players[playerID].activeVehicleID = Id;
+            GlobalState.Current.Match.players[playerID].PendingAckId = Id;
             // The null recipient makes Broadcast send to all clients.
             Broadcast(playerID, isPassenger, null);
             return;
@@ -669,7 +669,7 @@ internal sealed class Entity : NetEntity
         if (isPassenger && Queue.Count < AppState.GetRewardGroup(Kind))
         {
             Queue.Add(playerID);
-            GlobalState.Current.Match.Players[playerID].activeVehicleID = Id;
+            GlobalState.Current.Match.players[playerID].PendingAckId = Id;
             Broadcast(playerID, isPassenger, null);
         }
     }
@@ -684,7 +684,7 @@ internal sealed class Entity : NetEntity
     {
         if (Owner != 255 && !isPassenger || Queue.Count > 0 && isPassenger)
         {
-            SendTo(MessageType.VehicleRequest, CreateControlMessage(playerID, isPassenger),
+            SendTo(MessageType.Enter, CreateControlMessage(playerID, isPassenger),
                    NetDeliveryMethod.ReliableOrdered, 14, host, recipient);
         }
     }
@@ -696,7 +696,7 @@ internal sealed class Entity : NetEntity
     internal NetOutgoingMessage CreateControlMessage(byte playerID, bool isPassenger)
     {
         NetOutgoingMessage m = host.Server.CreateMessage();
-        m.Write((byte) MessageType.VehicleRequest); //Packet type
+        m.Write((byte) MessageType.Enter); //Packet type
         m.Write(Id);
         m.Write(playerID);
         m.Write(isPassenger);
@@ -717,8 +717,8 @@ internal sealed class Entity : NetEntity
             {
                 Owner = playerID;
                 Controller = playerID;
-                GlobalState.Current.Match.Players[playerID].activeVehicleID = Id;
-                SendTo(MessageType.VehicleRequest, CreateControlMessage(playerID, isPassenger),
+                GlobalState.Current.Match.players[playerID].PendingAckId = Id;
+                SendTo(MessageType.Enter, CreateControlMessage(playerID, isPassenger),
                        NetDeliveryMethod.ReliableOrdered, 30, host, null);
                 return;
             }
@@ -727,8 +727,8 @@ internal sealed class Entity : NetEntity
         if (isPassenger && Queue.Count < AppState.GetRewardGroup(Kind))
         {
             Queue.Add(playerID);
-            GlobalState.Current.Match.Players[playerID].activeVehicleID = Id;
-            SendTo(MessageType.VehicleRequest, CreateControlMessage(playerID, isPassenger),
+            GlobalState.Current.Match.players[playerID].PendingAckId = Id;
+            SendTo(MessageType.Enter, CreateControlMessage(playerID, isPassenger),
                    NetDeliveryMethod.ReliableOrdered, 30, host, null);
         }
     }
@@ -743,7 +743,7 @@ internal sealed class Entity : NetEntity
         if (Owner == playerID)
         {
             Owner = 255;
-            GlobalState.Current.Match.Players[playerID].activeVehicleID = -1;
+            GlobalState.Current.Match.players[playerID].PendingAckId = -1;
             SendRelease(Id, playerID, host);
         }
         // IndexOf finds only the first entry, so one call removes a single occurrence of the
@@ -752,7 +752,7 @@ internal sealed class Entity : NetEntity
         if (queueIndex != -1)
         {
             Queue.RemoveAt(queueIndex);
-            GlobalState.Current.Match.Players[playerID].activeVehicleID = -1;
+            GlobalState.Current.Match.players[playerID].PendingAckId = -1;
             SendRelease(Id, playerID, host);
         }
     }
@@ -764,21 +764,21 @@ internal sealed class Entity : NetEntity
     internal static void SendRelease(short id, byte playerWhoIsLeaving, GameServer mainGame)
     {
         NetOutgoingMessage m = mainGame.Server.CreateMessage();
-        m.Write((byte) MessageType.PlayerRequestVehicle); //Packet type
+        m.Write((byte) MessageType.Exit); //Packet type
         m.Write(playerWhoIsLeaving);
         m.Write(id);
 
-        SendTo(MessageType.PlayerRequestVehicle, m, NetDeliveryMethod.ReliableOrdered, 14, mainGame, null);
+        SendTo(MessageType.Exit, m, NetDeliveryMethod.ReliableOrdered, 14, mainGame, null);
     }
 
     /// <summary>
-    /// Builds the world transform from pos and the decoded angles. XNA matrices apply left to
+    /// Builds the world transform from Position and the decoded angles. XNA matrices apply left to
     /// right, so each rotation multiplied on the left acts before those already in m, and the
     /// translation always comes last.
     /// </summary>
-    protected internal override Matrix BuildWorldMatrix()
+    protected internal override Matrix GetWorldMatrix()
     {
-        Matrix m = Matrix.CreateTranslation(pos);
+        Matrix m = Matrix.CreateTranslation(Position);
         switch (Kind)
         {
             case EffectSource.Windmill:

@@ -12,13 +12,13 @@ internal partial class ExplosionHelper
         tntZ = (int)position.Z;
         Vector3 center = new Vector3(tntX, tntY, tntZ);
         if(wd == null)
-            AppState.Log.LogInfo(@"wd == null");
+            AppState.StorageFile.LogInfo(@"wd == null");
         if(GlobalState.Current == null)
-            AppState.Log.LogInfo(@"LogicManager == null");
+            AppState.StorageFile.LogInfo(@"LogicManager == null");
         if (forceBreak)
         {
 
-            NetworkPlayer owner = GlobalState.Current.World.Players[(byte)playerID];
+            NetworkPlayer owner = GlobalState.Current.Match.players[(byte)playerID];
             // remove blocks in range
             for (int i = tntX - range + 1; i < tntX + range; ++i)
             {
@@ -29,11 +29,11 @@ internal partial class ExplosionHelper
                         Vector3 VecBlock = new Vector3(i, j, k);
 
                         if (CrossesFlagLine(center, VecBlock)) continue;
-                        if (!IsTargetInSight(VecBlock, blockDamage * owner.MoveAction.GetFactor(), center,
+                        if (!IsTargetInSight(VecBlock, blockDamage * owner.MoveAction.GetTotalFireRate(), center,
                             wd.Weapon))
                             continue;
 
-                        GlobalState.Current.SetBlock(BlockState.EmptyState, new BlockPos((uint)i, (uint)j, (uint)k));
+                        GlobalState.Current.RecordBlockChange(BlockState.EmptyState, new BlockPos((uint)i, (uint)j, (uint)k));
 
                         if (AppState.IsHazardKind(wd.Weapon))
                             owner.ItemIndex++;
@@ -64,7 +64,7 @@ internal partial class ExplosionHelper
                                     new BlockState(BlockType.XYZ_Lava);
                                 BlockPos c = new BlockPos((uint)i,
                                     (uint)j, (uint)(tntZ - range));
-                                GlobalState.Current.SetBlock(bType, c);
+                                GlobalState.Current.RecordBlockChange(bType, c);
                                 ChunkQueries.SetBlockState(c, bType);
                             }
                             else if (rand < percentageObsidian)
@@ -73,7 +73,7 @@ internal partial class ExplosionHelper
                                     new BlockState(BlockType.XYZ_Obsidian);
                                 BlockPos c = new BlockPos((uint)i,
                                     (uint)j, (uint)(tntZ - range));
-                                GlobalState.Current.SetBlock(bType, c);
+                                GlobalState.Current.RecordBlockChange(bType, c);
                                 ChunkQueries.SetBlockState(c, bType);
                             }
                         }
@@ -86,7 +86,7 @@ internal partial class ExplosionHelper
                                     new BlockState(BlockType.XYZ_Lava);
                                 BlockPos c = new BlockPos((uint)i,
                                     (uint)j, (uint)(tntZ + range));
-                                GlobalState.Current.SetBlock(bType, c);
+                                GlobalState.Current.RecordBlockChange(bType, c);
                                 ChunkQueries.SetBlockState(c, bType);
                             }
                             else if (rand < percentageObsidian)
@@ -95,7 +95,7 @@ internal partial class ExplosionHelper
                                     new BlockState(BlockType.XYZ_Obsidian);
                                 BlockPos c = new BlockPos((uint)i,
                                     (uint)j, (uint)(tntZ + range));
-                                GlobalState.Current.SetBlock(bType, c);
+                                GlobalState.Current.RecordBlockChange(bType, c);
                                 ChunkQueries.SetBlockState(c, bType);
                             }
                         }
@@ -112,7 +112,7 @@ internal partial class ExplosionHelper
                                 BlockState bType = new BlockState(BlockType.XYZ_Lava);
                                 BlockPos c = new BlockPos((uint)i,
                                     (uint)(tntY - range), (uint)j);
-                                GlobalState.Current.SetBlock(bType, c);
+                                GlobalState.Current.RecordBlockChange(bType, c);
                                 ChunkQueries.SetBlockState(c, bType);
                             }
                             else if (rand < percentageObsidian)
@@ -121,7 +121,7 @@ internal partial class ExplosionHelper
                                     new BlockState(BlockType.XYZ_Obsidian);
                                 BlockPos c = new BlockPos((uint)i,
                                     (uint)(tntY - range), (uint)j);
-                                GlobalState.Current.SetBlock(bType, c);
+                                GlobalState.Current.RecordBlockChange(bType, c);
                                 ChunkQueries.SetBlockState(c, bType);
                             }
                         }
@@ -134,7 +134,7 @@ internal partial class ExplosionHelper
                                     new BlockState(BlockType.XYZ_Lava);
                                 BlockPos c = new BlockPos((uint)i,
                                     (uint)(tntY + range), (uint)j);
-                                GlobalState.Current.SetBlock(bType, c);
+                                GlobalState.Current.RecordBlockChange(bType, c);
                                 ChunkQueries.SetBlockState(c, bType);
                             }
                             else if (rand < percentageObsidian)
@@ -143,7 +143,7 @@ internal partial class ExplosionHelper
                                     new BlockState(BlockType.XYZ_Obsidian);
                                 BlockPos c = new BlockPos((uint)i,
                                     (uint)(tntY + range), (uint)j);
-                                GlobalState.Current.SetBlock(bType, c);
+                                GlobalState.Current.RecordBlockChange(bType, c);
                                 ChunkQueries.SetBlockState(c, bType);
                             }
                         }
@@ -164,7 +164,7 @@ internal partial class ExplosionHelper
                                 BlockState bType = new BlockState(BlockType.XYZ_Lava);
                                 BlockPos c = new BlockPos((uint)(tntX - range),
                                     (uint)i, (uint)j);
-                                GlobalState.Current.SetBlock(bType, c);
+                                GlobalState.Current.RecordBlockChange(bType, c);
                                 ChunkQueries.SetBlockState(c, bType);
                             }
                             else if (rand < percentageObsidian)
@@ -173,7 +173,7 @@ internal partial class ExplosionHelper
                                     new BlockState(BlockType.XYZ_Obsidian);
                                 BlockPos c = new BlockPos((uint)(tntX - range),
                                     (uint)i, (uint)j);
-                                GlobalState.Current.SetBlock(bType, c);
+                                GlobalState.Current.RecordBlockChange(bType, c);
                                 ChunkQueries.SetBlockState(c, bType);
                             }
                         }
@@ -186,7 +186,7 @@ internal partial class ExplosionHelper
                                     new BlockState(BlockType.XYZ_Lava);
                                 BlockPos c = new BlockPos((uint)(tntX + range),
                                     (uint)i, (uint)j);
-                                GlobalState.Current.SetBlock(bType, c);
+                                GlobalState.Current.RecordBlockChange(bType, c);
                                 ChunkQueries.SetBlockState(c, bType);
                             }
                             else if (rand < percentageObsidian)
@@ -194,7 +194,7 @@ internal partial class ExplosionHelper
                                 BlockState bType = new BlockState(BlockType.XYZ_Obsidian);
                                 BlockPos c = new BlockPos((uint)(tntX + range),
                                     (uint)i, (uint)j);
-                                GlobalState.Current.SetBlock(bType, c);
+                                GlobalState.Current.RecordBlockChange(bType, c);
                                 ChunkQueries.SetBlockState(c, bType);
                             }
                         }
@@ -202,22 +202,22 @@ internal partial class ExplosionHelper
                 }
             }
 
-            foreach (NetworkPlayer b in GlobalState.Current.World.Players.Values)
+            foreach (NetworkPlayer b in GlobalState.Current.Match.players.Values)
             {
                 if (b.IsDirty || !b.IsAlive)
                     continue;
 
-                if (GlobalState.Current.World.Entities.ContainsKey(b.PendingAckId) &&
-                    (GlobalState.Current.World.Entities[b.PendingAckId].Kind == EffectSource.None ||
-                    GlobalState.Current.World.Entities[b.PendingAckId].Kind == EffectSource.Crane))
+                if (GlobalState.Current.Match.leaderboard.ContainsKey(b.PendingAckId) &&
+                    (GlobalState.Current.Match.leaderboard[b.PendingAckId].Kind == EffectSource.None ||
+                    GlobalState.Current.Match.leaderboard[b.PendingAckId].Kind == EffectSource.Crane))
                 {
                     continue;
                 }
 
                 if (b.CurrentClass != TeamSide.XYZ_Spectator
                     && !CrossesFlagLine(position, b.Position)
-                    && GlobalState.Current.World.Players.ContainsKey((byte)playerID)
-                    && (!GlobalState.DefaultInput.IsCampaign()
+                    && GlobalState.Current.Match.players.ContainsKey((byte)playerID)
+                    && (!GlobalState.DefaultInput.IsModeEnabled()
                     || b.CurrentClass != owner.CurrentClass
                     || b.PlayerId == playerID)
                     && (GlobalState.DefaultInput.Mode != GameMode.Race
@@ -228,28 +228,28 @@ internal partial class ExplosionHelper
                     AppState.IsEnemyKind(wd.Weapon) ||
                     b.PlayerId == playerID)
                     && (GlobalState.DefaultInput.Mode != GameMode.Race
-                    || !GlobalState.Current.World.Entities.ContainsKey(b.PendingAckId)
-                    || GlobalState.Current.World.Entities[b.PendingAckId].Kind != EffectSource.Runner))
+                    || !GlobalState.Current.Match.leaderboard.ContainsKey(b.PendingAckId)
+                    || GlobalState.Current.Match.leaderboard[b.PendingAckId].Kind != EffectSource.Runner))
                 {
                     HitBox[] OCs = b.GetHitBoxes(dimension);
 
                     if (OCs == null)
-                        AppState.Log.LogInfo(@"OCs == null");
+                        AppState.StorageFile.LogInfo(@"OCs == null");
 
                     float MinDistOC = float.MaxValue;
 
                     foreach (HitBox oc in OCs)
                     {
                         MinDistOC = Math.Max(Math.Min(Vector3.Distance(
-                            oc.Sphere.Center, position) - oc.Sphere.Radius, MinDistOC), 0);
+                            oc.BoundingBSphere.Center, position) - oc.BoundingBSphere.Radius, MinDistOC), 0);
                     }
 
                     if (MinDistOC < range &&
-                        wd.Rules.Damage != 0)
+                        wd.Rules.Ammo != 0)
                     {
                         if (b.NextSyncTime < gameTime.TotalGameTime.TotalSeconds && !b.IsSprinting)
                         {
-                            GlobalState.Current.Damage((Actor)b, 0, (byte)playerID, wd,
+                            GlobalState.Current.QueueEffectEvent((Actor)b, 0, (byte)playerID, wd,
                                 (int)(damage * (1f - MinDistOC / range)));
                         }
                     }
@@ -260,17 +260,17 @@ internal partial class ExplosionHelper
             if (wd.Weapon != WeaponKind.XYZ_ItemExplode)
             {
                 // objects caught in the explosion
-                foreach (Entity pca in GlobalState.Current.World.Entities.Values)
+                foreach (Entity pca in GlobalState.Current.Match.leaderboard.Values)
                 {
                     if (CrossesFlagLine(position, pca.Position))
                         continue;
                     if (
-                        !GlobalState.Current.World.Players.ContainsKey((byte)playerID) ||
-                        !GlobalState.Current.World.Players.ContainsKey(pca.OwnerId) ||
-                        ((!GlobalState.DefaultInput.IsCampaign() || GlobalState.Current.World.Players[pca.OwnerId].CurrentClass != GlobalState.Current.World.Players[(byte)playerID].CurrentClass) &&
-                        (GlobalState.DefaultInput.Mode != GameMode.Race || GlobalState.Current.World.Players[pca.OwnerId].CurrentEquipment != GlobalState.Current.World.Players[(byte)playerID].CurrentEquipment ||
-                        (int)(GlobalState.Current.World.Players[pca.OwnerId].CurrentEquipment) == 0)))
-                        if (pca.OwnerId == 255 ||
+                        !GlobalState.Current.Match.players.ContainsKey((byte)playerID) ||
+                        !GlobalState.Current.Match.players.ContainsKey(pca.Owner) ||
+                        ((!GlobalState.DefaultInput.IsModeEnabled() || GlobalState.Current.Match.players[pca.Owner].CurrentClass != GlobalState.Current.Match.players[(byte)playerID].CurrentClass) &&
+                        (GlobalState.DefaultInput.Mode != GameMode.Race || GlobalState.Current.Match.players[pca.Owner].CurrentEquipment != GlobalState.Current.Match.players[(byte)playerID].CurrentEquipment ||
+                        (int)(GlobalState.Current.Match.players[pca.Owner].CurrentEquipment) == 0)))
+                        if (pca.Owner == 255 ||
                              (GlobalState.DefaultInput.Mode != GameMode.Onslaught ||
                             AppState.IsEnemyKind(wd.Weapon)))
                             if (!AppState.IsEnemyKind(wd.Weapon) || pca == null || (pca.Kind != EffectSource.Turret &&
@@ -286,19 +286,19 @@ internal partial class ExplosionHelper
                             {
                                 HitBox[] OCs = pca.GetHitBoxes(dimension);
 
-                                if (OCs == null) AppState.Log.LogInfo(@"OCs == null");
+                                if (OCs == null) AppState.StorageFile.LogInfo(@"OCs == null");
 
                                 float MinDistOC = float.MaxValue;
 
                                 foreach (HitBox oc in OCs)
                                 {
                                     MinDistOC = Math.Max(Math.Min(Vector3.Distance(
-                                        oc.Sphere.Center, position) - oc.Sphere.Radius, MinDistOC), 0);
+                                        oc.BoundingBSphere.Center, position) - oc.BoundingBSphere.Radius, MinDistOC), 0);
                                 }
 
                                 if (MinDistOC <= range)
                                 {
-                                    GlobalState.Current.Damage((Actor)pca, 0, (byte)playerID, wd,
+                                    GlobalState.Current.QueueEffectEvent((Actor)pca, 0, (byte)playerID, wd,
                                         (int)(entityDamage * (1f - MinDistOC / range)));
                                 }
 
@@ -308,10 +308,10 @@ internal partial class ExplosionHelper
 
             if (wd.Weapon == WeaponKind.C4 || wd.Weapon == WeaponKind.XYZ_BouncingBetty)
             {
-                if (GlobalState.Current.World.Bombs.ContainsKey((byte)playerID) &&
-                    GlobalState.Current.World.Bombs[(byte)playerID].ContainsKey(itemID))
+                if (GlobalState.Current.Match.playerChannels.ContainsKey((byte)playerID) &&
+                    GlobalState.Current.Match.playerChannels[(byte)playerID].ContainsKey(itemID))
                 {
-                    GlobalState.Current.World.Bombs[(byte)playerID].Remove(itemID);
+                    GlobalState.Current.Match.playerChannels[(byte)playerID].Remove(itemID);
                 }
             }
             SendObjectiveUpdate(playerID, position, (byte)range, wd,

@@ -61,7 +61,7 @@ internal partial class ExplosionHelper
 	internal virtual void Initialize(MapInfo map)
 	{
 		this.Visible = false;
-		this.IsFriendly = map.Rules.ags;
+		this.IsFriendly = map.Rules.Silent;
 		this.Active = false;
 	}
 
@@ -70,7 +70,7 @@ internal partial class ExplosionHelper
 		if (this.Remaining > 0)
 		{
 			this.Remaining -= gameTime.ElapsedGameTime.TotalSeconds;
-			if (this.Remaining < 0 || GlobalState.DefaultInput.sz == GameMode.LavaSurvival && this.Position.Y < GlobalState.Volume)
+			if (this.Remaining < 0 || GlobalState.DefaultInput.Mode == GameMode.LavaSurvival && this.Position.Y < GlobalState.Volume)
 			{
 				this.Finish(send, gameTime);
 				return false;
@@ -86,17 +86,17 @@ internal partial class ExplosionHelper
 
 	private static float ComputeDecayFactor()
 	{
-		return System.Math.Min(0.8f, 0.2f + 0.8f * (1f - (float)GlobalState.Current.wn.uc.Elapsed.TotalSeconds / (GlobalState.DefaultInput.rs[11] * 60)));
+		return System.Math.Min(0.8f, 0.2f + 0.8f * (1f - (float)GlobalState.Current.Match.freeBuildTimer.Elapsed.TotalSeconds / (GlobalState.DefaultInput.RespawnLimits[11] * 60)));
 	}
 
 	private static float ComputeDrainRate()
 	{
-		return 0.4f * (float)GlobalState.Current.wn.uc.Elapsed.TotalSeconds / (GlobalState.DefaultInput.rs[11] * 60);
+		return 0.4f * (float)GlobalState.Current.Match.freeBuildTimer.Elapsed.TotalSeconds / (GlobalState.DefaultInput.RespawnLimits[11] * 60);
 	}
 
 	internal static bool CrossesFlagLine(Vector3 from, Vector3 to)
 	{
-		if ((GlobalState.DefaultInput.sz == GameMode.SiegeMode || GlobalState.DefaultInput.sz == GameMode.CaptureTheFlag) && GlobalState.Current.wn.ul && (ChunkQueries.SpawnAxis == ChunkQueries.Axis.Z ? (from.Z <= (float)ChunkQueries.SpawnAnchor.nd && to.Z >= (float)ChunkQueries.SpawnAnchor.nd || from.Z >= (float)ChunkQueries.SpawnAnchor.nd && to.Z <= (float)ChunkQueries.SpawnAnchor.nd) : (from.X <= (float)ChunkQueries.SpawnAnchor.nb && to.X >= (float)ChunkQueries.SpawnAnchor.nb || from.X >= (float)ChunkQueries.SpawnAnchor.nb && to.X <= (float)ChunkQueries.SpawnAnchor.nb)))
+		if ((GlobalState.DefaultInput.Mode == GameMode.SiegeMode || GlobalState.DefaultInput.Mode == GameMode.CaptureTheFlag) && GlobalState.Current.Match.isIntermission && (ChunkQueries.SpawnAxis == Axis.Z ? (from.Z <= (float)ChunkQueries.SpawnAnchor.Z && to.Z >= (float)ChunkQueries.SpawnAnchor.Z || from.Z >= (float)ChunkQueries.SpawnAnchor.Z && to.Z <= (float)ChunkQueries.SpawnAnchor.Z) : (from.X <= (float)ChunkQueries.SpawnAnchor.X && to.X >= (float)ChunkQueries.SpawnAnchor.X || from.X >= (float)ChunkQueries.SpawnAnchor.X && to.X <= (float)ChunkQueries.SpawnAnchor.X)))
 		{
 			return true;
 		}
@@ -105,7 +105,7 @@ internal partial class ExplosionHelper
 
 	internal static void SendObjectiveUpdate(int playerId, Vector3 position, byte team, MapInfo map, ushort setting1, ushort setting2, ushort setting3, float time, ushort objectiveId, ushort score)
 	{
-		NetOutgoingMessage netOutgoingMessage = GlobalState.Current.xr.CreateMessage();
+		NetOutgoingMessage netOutgoingMessage = GlobalState.Current.Server.CreateMessage();
 		netOutgoingMessage.Write((byte)4);
 		netOutgoingMessage.Write((byte)playerId);
 		netOutgoingMessage.Write((short)(position.X - (float)ChunkQueries.MapCenter.X));
@@ -126,12 +126,12 @@ internal partial class ExplosionHelper
 		netOutgoingMessage.Write(setting3);
 		netOutgoingMessage.Write(time);
 		netOutgoingMessage.Write(score);
-		GlobalState.Current.zn(MessageType.ObjectiveUpdate, netOutgoingMessage, GlobalState.Current.xr.Connections, NetDeliveryMethod.ReliableOrdered, 19);
+		GlobalState.Current.SendToConnections(MessageType.Explode, netOutgoingMessage, GlobalState.Current.Server.Connections, NetDeliveryMethod.ReliableOrdered, 19);
 	}
 
 	internal static bool IsTargetInSight(Vector3 target, float power, Vector3 origin, WeaponKind kind)
 	{
-		if (!GlobalState.DefaultInput.ry)
+		if (!GlobalState.DefaultInput.destroyableBlocks)
 		{
 			return false;
 		}
@@ -140,7 +140,7 @@ internal partial class ExplosionHelper
 		{
 			return false;
 		}
-		float item = BlockTable.pc[(byte)state.BlockType].pd * GlobalState.DefaultInput.sm;
+		float item = BlockTable.pc[(byte)state.BlockType].pd * GlobalState.DefaultInput.BlockStrengthModifier;
 		float single = Vector3.DistanceSquared(origin, target);
 		if (power * (1f / single) >= item)
 		{

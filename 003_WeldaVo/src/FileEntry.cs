@@ -16,15 +16,14 @@ abstract class FileEntry
     protected internal DateTime LastWriteTime;
 
     static readonly Crc32Calculator crc = new Crc32Calculator();
-    static readonly ByteBuffer buffer = new ByteBuffer(10000);
+    static readonly WeldaVo.Framework.Collections.ByteBuffer buffer = new WeldaVo.Framework.Collections.ByteBuffer(10000);
     internal void ComputeHash()
     {
-        buffer.im();
-        crc.ih();
+        buffer.Clear();
+        crc.Reset();
         using (var stream = File.Open(Path, FileMode.Open, FileAccess.Read, FileShare.Read))
         {
-            var gzip = new GZipStream(stream, CompressionMode.Decompress, CompressionLevel.Default, false,
-                                    true);
+            var gzip = new GZipStream(stream, CompressionMode.Decompress, CompressionLevel.Default, false);
 
             try
             {
@@ -33,9 +32,9 @@ abstract class FileEntry
                 do
                 {
                     bytes = reader.ReadBytes(10000);
-                    buffer.im(bytes);
-                    crc.ih(buffer.Data, 0, buffer.cwl());
-                    buffer.im();
+                    buffer.Pack(bytes);
+                    crc.ih(buffer.Buffer, 0, buffer.Length);
+                    buffer.Clear();
                 } while (bytes.Length > 0);
 
                 reader.Close();
@@ -49,7 +48,7 @@ abstract class FileEntry
 
             stream.Close();
         }
-        crc.ih(buffer.Data, 0, buffer.cwl());
+        crc.ih(buffer.Buffer, 0, buffer.Length);
         Hash = crc.cwh();
     }
 }

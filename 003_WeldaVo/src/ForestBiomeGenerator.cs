@@ -1,4 +1,6 @@
 using WeldaVo.Guncraft.model;
+using WeldaVo.Guncraft;
+using WeldaVo.Guncraft.Managers.Terrain;
 
 internal sealed class ForestBiomeGenerator : TerrainGeneratorBase
 {
@@ -21,7 +23,7 @@ internal sealed class ForestBiomeGenerator : TerrainGeneratorBase
         oreMegaNoise = GetRockHeight(map, xPos, zPos);
         TopHeight = GetHeight(map, xPos, zPos, oreMegaNoise);
         bool first = true;
-        for (int y = Chunk.MaxLocal.mg; y >= 0; y--)
+        for (int y = Chunk.Max.Y; y >= 0; y--)
         {
             BlockType blockType;
             if (y > TopHeight)
@@ -30,9 +32,9 @@ internal sealed class ForestBiomeGenerator : TerrainGeneratorBase
             }
             else if (y >= oreMegaNoise)
             {
-                float heightNoise = Noise.cqp(xPos * 0.01f, zPos * 0.01f, y * 0.01f) * (0.015f * y) + 0.1f;
-                heightNoise += Noise.cqp(xPos * 0.01f, zPos * 0.01f, y * 0.1f) * 0.06f + 0.1f;
-                heightNoise += Noise.cqp(xPos * 0.2f, zPos * 0.2f, y * 0.2f) * 0.03f + 0.01f;
+                float heightNoise = PerlinSimplexNoise.noise(xPos * 0.01f, zPos * 0.01f, y * 0.01f) * (0.015f * y) + 0.1f;
+                heightNoise += PerlinSimplexNoise.noise(xPos * 0.01f, zPos * 0.01f, y * 0.1f) * 0.06f + 0.1f;
+                heightNoise += PerlinSimplexNoise.noise(xPos * 0.2f, zPos * 0.2f, y * 0.2f) * 0.03f + 0.01f;
                 if (heightNoise > 0.2f)
                 {
                     blockType =  BlockType.XYZ_None; 
@@ -85,11 +87,11 @@ internal sealed class ForestBiomeGenerator : TerrainGeneratorBase
 
     private void MakeWaterPonds(Chunk map)
     {
-        for (byte x = 0; x < Chunk.DefaultSize.mf; x++)
+        for (byte x = 0; x < Chunk.Size.X; x++)
         {
-            for (byte z = 0; z < Chunk.DefaultSize.mh; z++)
+            for (byte z = 0; z < Chunk.Size.Z; z++)
             {
-                int blockpos = x * Chunk.LayerStride + z * Chunk.DefaultSize.mg;
+                int blockpos = x * Chunk.FlattenOffset + z * Chunk.Size.Y;
                 byte idx;
                 for (idx = 14; idx >= 6; idx--)
                 {
@@ -111,11 +113,11 @@ internal sealed class ForestBiomeGenerator : TerrainGeneratorBase
 
     private void MakeFlowers(Chunk map)
     {
-        for (byte x = 0; x < Chunk.DefaultSize.mf; x++)
+        for (byte x = 0; x < Chunk.Size.X; x++)
         {
-            for (byte z = 0; z < Chunk.DefaultSize.mh; z++)
+            for (byte z = 0; z < Chunk.Size.Z; z++)
             {
-                int column = x * Chunk.LayerStride + z * Chunk.DefaultSize.mg;
+                int column = x * Chunk.FlattenOffset + z * Chunk.Size.Y;
                 for (int y = TopHeight + 1; y > 14; y--)
                 {
                     if (map.Blocks[column + y].BlockType == BlockType.XYZ_Grass)
@@ -137,18 +139,18 @@ internal sealed class ForestBiomeGenerator : TerrainGeneratorBase
 
     private static int GetHeight(Chunk map, uint x, uint z, float simplex)
     {
-        float noise = Noise.cqp((x + 100) * 0.001f, z * 0.001f) * 0.5f;
-        noise += Noise.cqp((x + 100) * 0.002f, z * 0.002f) * 0.25f;
-        noise += Noise.cqp((x + 100) * 0.01f, z * 0.01f) * 0.25f;
+        float noise = PerlinSimplexNoise.noise((x + 100) * 0.001f, z * 0.001f) * 0.5f;
+        noise += PerlinSimplexNoise.noise((x + 100) * 0.002f, z * 0.002f) * 0.25f;
+        noise += PerlinSimplexNoise.noise((x + 100) * 0.01f, z * 0.01f) * 0.25f;
         float f = noise;
-        return (int)(f * (Chunk.DefaultSize.mg * 0.25f)) + (int)simplex;
+        return (int)(f * (Chunk.Size.Y * 0.25f)) + (int)simplex;
     }
 
     private static float GetRockHeight(Chunk map, uint x, uint z)
     {
-        float noise1 = Noise.cqp(x * 0.0001f, z * 0.0001f) * 0.5f;
-        noise1 += Noise.cqp(x * 0.0005f, z * 0.0005f) * 0.35f;
-        noise1 += Noise.cqp((x * 0.02f), (z * 0.02f)) * 0.15f;
+        float noise1 = PerlinSimplexNoise.noise(x * 0.0001f, z * 0.0001f) * 0.5f;
+        noise1 += PerlinSimplexNoise.noise(x * 0.0005f, z * 0.0005f) * 0.35f;
+        noise1 += PerlinSimplexNoise.noise((x * 0.02f), (z * 0.02f)) * 0.15f;
         float simplex = noise1;
         simplex = simplex * 12f + 6;
         return simplex;

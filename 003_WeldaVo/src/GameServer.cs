@@ -1,16 +1,19 @@
+using WeldaVo.Guncraft;
 using WeldaVo.Guncraft.model;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using Ionic.Zip;
 using Lidgren.Network;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics.PackedVector;
 
 internal sealed partial class GameServer
 {
-  internal RoomInfo Room;
+  internal LocalServerState Room;
   private byte nextPlayerId;
   internal RoundController Match;
   internal bool TeamsDirty;
@@ -42,8 +45,8 @@ internal sealed partial class GameServer
   private bool deathStatesDirty;
   private readonly string downloadDirectory;
   private FileStream downloadStream;
-  private FileSender fileSender;
-  private Handle currentUpload;
+  private FileTransferSender fileSender;
+  private DataRequest currentUpload;
   private bool siegeStateDirty;
   internal ServerInfo Listing;
   internal bool IsTimerPending;
@@ -57,6 +60,373 @@ internal sealed partial class GameServer
   private float nextWaveTime;
   private byte meteorOffset;
   private bool filesReady;
+  // Members the copy A code calls; the copy B Server (Server.cs) name of each is in the comment.
+  internal readonly object SyncRoot = new object(); // ServerLock
+  internal readonly List<byte> PendingClients = new List<byte>(); // SkipMapVotes
+  internal readonly List<NetConnection> PendingDisconnects = new List<NetConnection>(); // CheaterList
+  internal readonly Stopwatch GameTimer = new Stopwatch(); // GameLengthStopwatch
+  internal uint xb = 5U; // MapSizeX
+  internal uint xc = 5U; // MapSizeZ
+  private readonly string yf; // Name
+  private bool yh;
+  private readonly List<GameSettings2> xi = new List<GameSettings2>(); // gList
+  private readonly List<DataRequest> wh = new List<DataRequest>(); // _serverFetchRequests
+  private readonly List<DataRequest> wg = new List<DataRequest>(); // _serverSendRequests
+  private readonly Dictionary<uint, string> wi = new Dictionary<uint, string>(); // _serverContentCache
+  private readonly List<DamageRecord> wk = new List<DamageRecord>(); // hitInfoList
+  private readonly List<PhysicsState> wl = new List<PhysicsState>(); // projectileInfo
+  private readonly List<StatusUpdate> wm = new List<StatusUpdate>(); // DeathList
+  private readonly Dictionary<uint, ChunkBuffer> wo = new Dictionary<uint, ChunkBuffer>(); // _buildCommands
+  private readonly List<ChunkUpdate> wp = new List<ChunkUpdate>(); // killInfoList
+  private readonly List<Tuple<byte, byte>> wq = new List<Tuple<byte, byte>>(); // freezerPlayerIndex
+  private readonly List<byte> wr = new List<byte>(); // readyPlayerIndex
+  private readonly List<byte> ws = new List<byte>(); // chatPlayerIndex
+  private readonly List<bool> wt = new List<bool>(); // cTeamFlag
+  private readonly List<string> wu = new List<string>(); // cList
+  private readonly List<PendingInteraction> wv = new List<PendingInteraction>(); // RaceVehiclesEnter
+  private readonly List<string> serverLog = new List<string>(); // serverLog
+  private readonly List<byte> xm = new List<byte>(); // perkActivationPlayer
+  private readonly List<byte> xn = new List<byte>(); // perkDeactivationPlayer
+  private readonly List<byte> xo = new List<byte>(); // perkActivation
+  private readonly List<byte> xp = new List<byte>(); // perkDeactivation
+  private readonly Stopwatch ye = new Stopwatch(); // _timer
+  private readonly Stopwatch ys = new Stopwatch(); // _scoreStopwatch
+  private readonly Dictionary<string, List<string>> yt = new Dictionary<string, List<string>>(); // KickVotes
+  private readonly List<IPEndPoint> yv = new List<IPEndPoint>(); // _clientWhiteList
+  private readonly Stopwatch za = new Stopwatch(); // _forceStartTimer
+  private readonly Dictionary<byte, List<uint>> ze = new Dictionary<byte, List<uint>>(); // PlayerCustomGuns
+  private readonly Dictionary<byte, List<byte>> zf = new Dictionary<byte, List<byte>>(); // PlayerGunDownloads
+  private readonly Dictionary<byte, List<uint>> zg = new Dictionary<byte, List<uint>>(); // PlayerCustomSkins
+  private readonly Dictionary<byte, List<byte>> zh = new Dictionary<byte, List<byte>>(); // PlayerSkinDownloads
+  private readonly List<byte> zl = new List<byte>(); // _failedGunDownloads
+
+  internal GameServer(ServerInfo listing, bool standalone)
+  {
+    Listing = listing;
+    IsStarted = standalone;
+    SharedClock = new GameLogger(AppState.SessionPath);
+    if (!listing.IsPasswordProtected)
+      masterEndPoint = NetUtility.Resolve(ClientUtilities.CurrentText, NetworkHelper.MasterServerPort);
+    config = new NetPeerConfiguration(NetworkHelper.AppName);
+    config.EnableMessageType(NetIncomingMessageType.DiscoveryRequest);
+    config.EnableMessageType(NetIncomingMessageType.ConnectionApproval);
+    config.EnableMessageType(NetIncomingMessageType.NatIntroductionSuccess);
+    config.EnableMessageType(NetIncomingMessageType.ConnectionLatencyUpdated);
+    config.EnableMessageType(NetIncomingMessageType.UnconnectedData);
+    password = listing.GameVersion;
+    config.Port = listing.Port;
+    config.EnableUPnP = true;
+    config.MaximumConnections = 16;
+    config.DefaultOutgoingMessageCapacity = 1408;
+    config.UseMessageRecycling = true;
+    if (Debugger.IsAttached)
+      config.ConnectionTimeout = 1800f;
+    downloadDirectory = Path.Combine(Path.GetTempPath(), "GunCraftServerCache");
+    Directory.CreateDirectory(downloadDirectory);
+    wi.Clear();
+    foreach (uint key in AppState.TempArchives.GetKeys())
+      wi.Add(key, AppState.TempArchives.Get(key).Path);
+    Server = new NetServer(config);
+    Server.Start();
+    Match = new RoundController(Server, this);
+    if (!listing.IsPasswordProtected)
+    {
+      Server.UPnP.ForwardPort(config.Port, "Guncraft Server");
+      NetOutgoingMessage nom = Server.CreateMessage();
+      nom.Write((byte) 0);
+      nom.Write(new IPEndPoint(listing.Address, listing.Port));
+      nom.Write(listing.MapName);
+      nom.Write(listing.HostName);
+      nom.Write(AppState.GetMajorMinorVersion());
+      nom.Write(Match.gameId);
+      Server.SendUnconnectedMessage(nom, masterEndPoint);
+    }
+    IsLocalOnly = listing.IsPasswordProtected;
+    yf = listing.HostName;
+    Room = LocalServerState.XYZ_Running;
+    if (AppState.TempArchives.GetCount() > 0)
+    {
+      MapInfo2 map = AppState.TempArchives.Get(AppState.TempArchives.GetKeys()[0]);
+      storedValue = map.Hash;
+      MapName = map.Name;
+    }
+    else
+    {
+      storedValue = 0U;
+      MapName = string.Empty;
+    }
+    GlobalState.Current = this;
+    ProjectileSystem.ResetEntities();
+  }
+
+  private void zo(string text) // Log
+  {
+    serverLog.Add(text);
+    SharedClock.LogInfo(text);
+  }
+
+  private void zn(byte id, string text, bool team) // Chat: queued for the next Update
+  {
+    ws.Add(id);
+    wu.Add(text);
+    wt.Add(team);
+  }
+
+  private void zn(uint mapSeed) // tells every client which map to load (DataSyncStart)
+  {
+    foreach (NetworkPlayer player in Match.players.Values)
+      player.IsBoosting = !player.IsAlive;
+    NetOutgoingMessage nom = Server.CreateMessage();
+    nom.Write((byte) 34);
+    nom.Write(IsCustomMap);
+    nom.Write((byte) ModeKind);
+    if (IsCustomMap)
+    {
+      nom.Write(xb);
+      nom.Write(xc);
+      nom.Write(ShowScores);
+    }
+    else if (ModeKind != EndReason.XYZ_Unknown)
+    {
+      nom.Write(xb);
+      nom.Write(xc);
+      nom.Write(ShowScores);
+      nom.Write(ModeIndex);
+    }
+    else
+      nom.Write(mapSeed);
+    SendToConnections((MessageType) 34, nom, Server.Connections, NetDeliveryMethod.ReliableOrdered, 15);
+  }
+
+  internal Vector3 zn(NetworkPlayer player) // ChooseSpawnPosition
+  {
+    if (player.CurrentClass == TeamSide.XYZ_Spectator)
+      return ChunkQueries.MapCenter;
+    if (GlobalState.DefaultInput.Mode == GameMode.Race && player.SpawnCount != 0 || player.KillStreak != 0)
+    {
+      if (player.KillStreak == 0)
+        return ChunkQueries.PendingCells[ChunkQueries.PendingCells.Count - 1].Item1.asVector3();
+      return ChunkQueries.PendingCells[player.KillStreak - 1].Item1.asVector3();
+    }
+    BlockPos spawnPoint;
+    if (ChunkQueries.SpawnPoints.ContainsKey(BlockType.XYZ_RedSpawn) || ChunkQueries.SpawnPoints.ContainsKey(BlockType.XYZ_BlueSpawn))
+    {
+      List<BlockPos> candidates = new List<BlockPos>();
+      if (ChunkQueries.SpawnPoints.ContainsKey(BlockType.XYZ_RedSpawn) && (!GlobalState.DefaultInput.IsModeEnabled() || player.CurrentClass == TeamSide.XYZ_Red))
+        candidates.AddRange(ChunkQueries.SpawnPoints[BlockType.XYZ_RedSpawn]);
+      if (ChunkQueries.SpawnPoints.ContainsKey(BlockType.XYZ_BlueSpawn) && (!GlobalState.DefaultInput.IsModeEnabled() || player.CurrentClass == TeamSide.XYZ_Blue))
+        candidates.AddRange(ChunkQueries.SpawnPoints[BlockType.XYZ_BlueSpawn]);
+      if (candidates.Count == 0)
+      {
+        if (AllowSpectators || Locked)
+          spawnPoint = new BlockPos((uint) (1000 * Chunk.Size.X + Chunk.Size.X / 2), 1U, (uint) (1000 * Chunk.Size.Z + Chunk.Size.Z / 2));
+        else if (ModeKind != EndReason.XYZ_Unknown)
+          spawnPoint = FindSurfacePoint();
+        else
+          spawnPoint = FindCenterSpawn();
+        return spawnPoint.asVector3();
+      }
+      if (GlobalState.DefaultInput.Mode == GameMode.Race)
+        return candidates[player.PlayerId % candidates.Count].asVector3();
+      BlockPos best = candidates[0];
+      float bestMinDistance = float.MinValue;
+      float bestNearestDistance = float.MinValue;
+      BlockPos bestNearestPoint = new BlockPos(0U, 0U, 0U);
+      while (candidates.Count > 0)
+      {
+        BlockPos candidate = candidates[AppState.RandomSource.Next(candidates.Count)];
+        bool enemyClose = false;
+        float minDistance = float.MaxValue;
+        float nearestDistance = float.MaxValue;
+        BlockPos nearestPoint = new BlockPos(0U, 0U, 0U);
+        foreach (NetworkPlayer other in Match.players.Values)
+        {
+          if (player != other && (!GlobalState.DefaultInput.IsModeEnabled() || player.CurrentClass != other.CurrentClass))
+          {
+            float distance = Vector3.DistanceSquared(candidate.asVector3(), other.Position);
+            if (distance < nearestDistance)
+            {
+              nearestDistance = distance;
+              nearestPoint = new BlockPos((uint) other.Position.X, (uint) other.Position.Y, (uint) other.Position.Z);
+            }
+            if (distance < minDistance)
+              minDistance = distance;
+            if (distance < 256f)
+              enemyClose = true;
+          }
+        }
+        if (!enemyClose)
+        {
+          best = candidate;
+          bestNearestDistance = nearestDistance;
+          bestNearestPoint = nearestPoint;
+          break;
+        }
+        candidates.Remove(candidate);
+        if (minDistance > bestMinDistance)
+        {
+          best = candidate;
+          bestMinDistance = minDistance;
+          bestNearestDistance = nearestDistance;
+          bestNearestPoint = nearestPoint;
+        }
+      }
+      if (bestNearestDistance <= 4f)
+      {
+        Vector3 away = bestNearestPoint.asVector3() - best.asVector3();
+        away.Y = 0f;
+        if (away == Vector3.Zero)
+          away = Vector3.Forward;
+        away.Normalize();
+        int step = 3;
+        do
+        {
+          best = new BlockPos(best.asVector3() - away * step);
+          --step;
+        }
+        while (!ChunkQueries.IsInsideLoadedChunk(best.X, best.Y, best.Z) && step >= 0);
+      }
+      spawnPoint = best;
+    }
+    else if (ModeKind != EndReason.XYZ_Unknown)
+      spawnPoint = FindSurfacePoint();
+    else
+      spawnPoint = FindCenterSpawn();
+    return spawnPoint.asVector3();
+  }
+
+  private static BlockPos FindSurfacePoint()
+  {
+    Vector3 position = ChunkQueries.RandomPointInBounds();
+    Chunk chunk = ChunkQueries.GetChunkAt(position);
+    if (chunk == null)
+      return new BlockPos((uint) position.X, 15U, (uint) position.Z);
+    return new BlockPos((uint) position.X, chunk.HighestSolidBlockInColumn((byte) ((uint) position.X % Chunk.Size.X), (byte) ((uint) position.Z % Chunk.Size.Z)) + 1U, (uint) position.Z);
+  }
+
+  private BlockPos FindCenterSpawn()
+  {
+    BlockPos spawnPoint = new BlockPos((uint) ChunkQueries.MapCenter.X, 15U, (uint) ChunkQueries.MapCenter.Z);
+    float nearestDistance = float.MaxValue;
+    BlockPos nearestPoint = new BlockPos(0U, 0U, 0U);
+    foreach (NetworkPlayer player in Match.players.Values)
+    {
+      Vector3 offset = player.Position - spawnPoint.asVector3();
+      if (offset.LengthSquared() < nearestDistance)
+      {
+        nearestDistance = offset.LengthSquared();
+        nearestPoint = new BlockPos((uint) player.Position.X, (uint) player.Position.Y, (uint) player.Position.Z);
+      }
+    }
+    if (nearestDistance <= 4f)
+    {
+      Vector3 away = nearestPoint.asVector3() - spawnPoint.asVector3();
+      away.Y = 0f;
+      if (away == Vector3.Zero)
+        away = Vector3.Forward;
+      away.Normalize();
+      spawnPoint = new BlockPos(spawnPoint.asVector3() - away * 3f);
+    }
+    return spawnPoint;
+  }
+
+  private void zx() // GameStart: every client has the map, the match begins
+  {
+    ClearChunkBuffers();
+    Match.phase = GamePhase.XYZ_MatchStarted;
+    Match.ResetRound();
+    ys.Reset();
+    ys.Start();
+    Scores = GlobalState.DefaultInput.Mode == GameMode.Onslaught ? new ReplayRecorder(this) : null;
+    foreach (NetworkPlayer player in Match.players.Values)
+      player.TeamIndex = GlobalState.DefaultInput.RoundCount;
+    nextMeteorTime = 0f;
+    nextWaveTime = (float) GlobalState.DefaultInput.RespawnLimits[11] / 2f * 60f;
+    ChunkQueries.LoadMap(IsCustomMap, AllowSpectators, Locked, ModeKind, MapId);
+    if (GlobalState.DefaultInput.ShowHud)
+    {
+      foreach (BlockPos point in ChunkQueries.EffectSlots.Keys)
+      {
+        ChunkQueries.EffectSlot slot = ChunkQueries.EffectSlots[point];
+        Entity entity = new Entity(GlobalState.Mode, new HalfSingle((float) point.X - ChunkQueries.MapCenter.X).PackedValue, new HalfSingle((float) point.Y - ChunkQueries.MapCenter.Y).PackedValue, new HalfSingle((float) point.Z - ChunkQueries.MapCenter.Z).PackedValue, slot.Source, this);
+        entity.newRotX = slot.Variant;
+        entity.rotZ = AppState.DecodeAngle(entity.newRotX);
+        slot.ElapsedFrames = entity.Id;
+        Match.leaderboard.AddEntity(entity);
+      }
+    }
+    if (GlobalState.DefaultInput.Mode == GameMode.CaptureTheFlag)
+    {
+      AddFlag(BlockType.XYZ_RedFlag, 1);
+      AddFlag(BlockType.XYZ_BlueFlag, 2);
+    }
+    foreach (NetworkPlayer player in Match.players.Values)
+      player.SendPosition(0f);
+    GameTimer.Start();
+    NetOutgoingMessage nom = Server.CreateMessage();
+    nom.Write((byte) 15);
+    nom.Write(Match.gameId);
+    SendToConnections((MessageType) 15, nom, Server.Connections, NetDeliveryMethod.ReliableOrdered, 15);
+  }
+
+  private void AddFlag(BlockType flag, byte team)
+  {
+    if (!ChunkQueries.FlagPoints.ContainsKey(flag))
+      return;
+    BlockPos point = ChunkQueries.FlagPoints[flag];
+    Entity entity = new Entity(GlobalState.Mode, new HalfSingle((float) point.X - ChunkQueries.MapCenter.X).PackedValue, new HalfSingle((float) point.Y - ChunkQueries.MapCenter.Y).PackedValue, new HalfSingle((float) point.Z - ChunkQueries.MapCenter.Z).PackedValue, EffectSource.Dropped, this);
+    entity.Turn = team;
+    Match.leaderboard.AddEntity(entity);
+  }
+
+  internal void RefreshRankings() // SendRanksToPlayers: asks the web service for the ranks not known yet
+  {
+    List<string> names = new List<string>();
+    foreach (NetworkPlayer player in Match.players.Values)
+    {
+      if (player.IsAlive && player.LastAckIndex == -1)
+        names.Add(player.DisplayName);
+    }
+    try
+    {
+      using (GameStatsClient statsClient = new GameStatsClient(StringTable.ckg(-916696559), AppState.GetServiceEndpoint()))
+      {
+        Dictionary<string, int> ranks = statsClient.GetRanksForPlayers(AppState.LogUser, names.ToArray());
+        foreach (string rankedName in ranks.Keys)
+        {
+          foreach (NetworkPlayer player in Match.players.Values)
+          {
+            if (rankedName.ToUpperInvariant() == player.DisplayName.ToUpperInvariant())
+            {
+              player.LastAckIndex = ranks[rankedName];
+              break;
+            }
+          }
+        }
+      }
+      balanceByScore = true;
+    }
+    catch (Exception ex)
+    {
+      SharedClock.LogInfo(ex);
+      foreach (NetworkPlayer player in Match.players.Values)
+        player.LastAckIndex = -1;
+      balanceByScore = false;
+    }
+    NetOutgoingMessage nom = Server.CreateMessage();
+    nom.Write((byte) 64);
+    foreach (NetworkPlayer player in Match.players.Values)
+    {
+      if (player.IsAlive)
+      {
+        nom.Write(player.PlayerId);
+        nom.Write(player.LastAckIndex);
+      }
+    }
+    SendToConnections((MessageType) 64, nom, Server.Connections, NetDeliveryMethod.ReliableSequenced, 26);
+    if (Match.phase == GamePhase.XYZ_InLobby && GlobalState.DefaultInput.IsModeEnabled() && GlobalState.DefaultInput.RespawnEnabled)
+      BalanceTeams();
+  }
 
   internal void RequestRestart()
   {
@@ -78,7 +448,7 @@ internal sealed partial class GameServer
   private void UpdateFileTransfers()
   {
     bool flag1;
-    if (Match.phase == GamePhase.Playing)
+    if (Match.phase == GamePhase.XYZ_WaitingForData)
     {
       flag1 = true;
       foreach (NetworkPlayer player in Match.players.Values)
@@ -97,49 +467,49 @@ internal sealed partial class GameServer
     }
     if (wh.Count > 0)
     {
-      switch (wh[0].Owner)
+      switch (wh[0].Status)
       {
-        case Node.XYZ_Ready:
+        case DataRequestStatus.XYZ_Complete:
           wh.RemoveAt(0);
           break;
-        case Node.XYZ_NotSent:
+        case DataRequestStatus.XYZ_Pending:
           RequestNextDownload();
           break;
       }
     }
     for (int index = wg.Count - 1; index >= 0; --index)
     {
-      if (wg[index].Owner == Node.XYZ_Ready)
+      if (wg[index].Status == DataRequestStatus.XYZ_Complete)
         wg.RemoveAt(index);
     }
-    foreach (Handle handle in wg)
+    foreach (DataRequest handle in wg)
     {
-      switch (handle.Owner)
+      switch (handle.Status)
       {
-        case Node.XYZ_Waiting:
+        case DataRequestStatus.XYZ_WaitingForTransfer:
           if (wi.ContainsKey(handle.Id) && fileSender == null)
           {
-            handle.Owner = Node.XYZ_Working;
-            fileSender = new FileSender(Match.players[handle.Group].Connection, wi[handle.Id]);
+            handle.Status = DataRequestStatus.XYZ_Sending;
+            fileSender = new FileTransferSender(Match.players[handle.PlayerIndex].Connection, wi[handle.Id]);
             currentUpload = handle;
             break;
           }
           break;
-        case Node.XYZ_NotSent:
+        case DataRequestStatus.XYZ_Pending:
           if (wi.ContainsKey(handle.Id))
           {
             if (fileSender == null)
             {
-              handle.Owner = Node.XYZ_Working;
-              fileSender = new FileSender(Match.players[handle.Group].Connection, wi[handle.Id]);
+              handle.Status = DataRequestStatus.XYZ_Sending;
+              fileSender = new FileTransferSender(Match.players[handle.PlayerIndex].Connection, wi[handle.Id]);
               currentUpload = handle;
               break;
             }
             break;
           }
-          handle.Owner = Node.XYZ_Waiting;
+          handle.Status = DataRequestStatus.XYZ_WaitingForTransfer;
           bool flag2 = false;
-          foreach (Handle download in wh)
+          foreach (DataRequest download in wh)
           {
             if (download.Id == handle.Id)
             {
@@ -149,21 +519,21 @@ internal sealed partial class GameServer
           }
           if (!flag2)
           {
-            wh.Add(new Handle(handle.Group, handle.Id));
+            wh.Add(new DataRequest(handle.PlayerIndex, handle.Id));
             break;
           }
           break;
       }
     }
-    if (fileSender == null || !fileSender.oh((byte) 255))
+    if (fileSender == null || !fileSender.SendNextChunk((byte) 255))
       return;
-    currentUpload.Owner = Node.XYZ_Ready;
+    currentUpload.Status = DataRequestStatus.XYZ_Complete;
     fileSender = null;
   }
 
   private void RequestNextDownload()
   {
-    wh[0].Owner = Node.XYZ_Waiting;
+    wh[0].Status = DataRequestStatus.XYZ_WaitingForTransfer;
     NetOutgoingMessage nom = Server.CreateMessage();
     nom.Write((byte) 35);
     nom.Write(wh[0].Id);
@@ -271,7 +641,7 @@ internal sealed partial class GameServer
     }
     else
     {
-      NetRandom netRandom = new NetRandom();
+      NetRandom netRandom = NetRandom.Instance;
       int num1 = 0;
       int num2 = 0;
       int num3 = 0;
@@ -431,13 +801,13 @@ internal sealed partial class GameServer
       bool flag = connection.RemoteHailMessage.ReadBoolean();
       if (Server.ConnectionsCount >= GlobalState.DefaultInput.MaxPlayers)
       {
-        connection.Deny(DenyMessages.bzy());
+        connection.Deny(DenyMessages.Message1061());
       }
       else
       {
         if (IsBanned(input))
         {
-          connection.Deny(DenyMessages.anp());
+          connection.Deny(DenyMessages.Message064());
         }
         else
         {
@@ -449,7 +819,7 @@ internal sealed partial class GameServer
           if (Listing.IsPasswordProtected || string.IsNullOrEmpty(Listing.GameVersion) || (yv.Contains(connection.RemoteEndPoint) || input == Listing.MapName && connection.RemoteEndPoint.Address.Equals((object) Listing.Address)))
             connection.Approve();
           else
-            connection.Deny(DenyMessages.bjt());
+            connection.Deny(DenyMessages.Message640());
         }
       }
     }
@@ -522,14 +892,14 @@ internal sealed partial class GameServer
     xo.Clear();
     xn.Clear();
     xp.Clear();
-    Match.leaderboard.ob();
+    Match.leaderboard.ClearUpdates();
     Match.leaderboard.Clear();
     wv.Clear();
     Match.gameId = gameId;
     Match.winnerCode = winnerCode;
     uint seed = mapSeed;
-    Match.phase = GamePhase.Playing;
-    yw.Clear();
+    Match.phase = GamePhase.XYZ_WaitingForData;
+    PendingClients.Clear();
     RoundIndex = 0;
     zn(seed);
     roundFlag = false;
@@ -578,7 +948,7 @@ internal sealed partial class GameServer
         {
           player.CurrentClass = TeamSide.XYZ_Solo;
           player.RequestedClass = TeamSide.XYZ_Solo;
-          player.CurrentEquipment = Equipment.XYZ_Alive;
+          player.CurrentEquipment = Equipment.XYZ_Solo;
           TeamsDirty = true;
         }
       }
@@ -602,9 +972,9 @@ internal sealed partial class GameServer
     {
       foreach (NetworkPlayer player in Match.players.Values)
       {
-        if (player.CurrentEquipment != Equipment.XYZ_Dead)
+        if (player.CurrentEquipment != Equipment.XYZ_Spectator)
         {
-          player.CurrentEquipment = Equipment.XYZ_Alive;
+          player.CurrentEquipment = Equipment.XYZ_Solo;
           player.CurrentClass = TeamSide.XYZ_Solo;
           player.RequestedClass = TeamSide.XYZ_Solo;
         }
@@ -623,14 +993,14 @@ internal sealed partial class GameServer
     MapName = seedName;
     MapPending = true;
     SendServerAdvertisement();
-    MapInfo2 mapInfo = AppState.TempArchives.aev(seed);
-    if (GlobalState.DefaultInput.Mode != GameMode.Race || mapInfo != null && mapInfo.cjr && !mapInfo.cjs)
+    MapInfo2 mapInfo = AppState.TempArchives.Get(seed);
+    if (GlobalState.DefaultInput.Mode != GameMode.Race || mapInfo != null && mapInfo.VehiclesOnly && !mapInfo.HoverDrones)
       return;
     foreach (NetworkPlayer player in Match.players.Values)
     {
-      if (player.CurrentEquipment != Equipment.XYZ_Dead)
+      if (player.CurrentEquipment != Equipment.XYZ_Spectator)
       {
-        player.CurrentEquipment = Equipment.XYZ_Alive;
+        player.CurrentEquipment = Equipment.XYZ_Solo;
         player.CurrentClass = TeamSide.XYZ_Solo;
         player.RequestedClass = TeamSide.XYZ_Solo;
       }
@@ -640,19 +1010,19 @@ internal sealed partial class GameServer
 
   private void ReceiveFileChunk(NetIncomingMessage im)
   {
-    if (wh[0].Token == 0UL)
+    if (wh[0].Length == 0UL)
     {
-      wh[0].Token = im.ReadUInt64();
+      wh[0].Length = im.ReadUInt64();
       downloadStream = new FileStream(Path.Combine(downloadDirectory, wh[0].Id.ToString()), FileMode.Create, FileAccess.Write);
     }
     else
     {
       byte[] buffer = im.ReadBytes(im.LengthBytes - 2);
-      wh[0].Token -= (ulong) (im.LengthBytes - 2);
+      wh[0].Length -= (ulong) (im.LengthBytes - 2);
       downloadStream.Write(buffer, 0, buffer.Length);
-      if (wh[0].Token != 0UL)
+      if (wh[0].Length != 0UL)
         return;
-      wh[0].Owner = Node.XYZ_Ready;
+      wh[0].Status = DataRequestStatus.XYZ_Complete;
       if (!wi.ContainsKey(wh[0].Id))
         wi.Add(wh[0].Id, Path.Combine(downloadDirectory, wh[0].Id.ToString()));
       downloadStream.Close();
@@ -733,7 +1103,7 @@ internal sealed partial class GameServer
     if ((int) GlobalState.Mode == (int) byte.MaxValue || Match.players.Count == 0)
       Match.BroadcastRoundLevel();
     TeamSide team = TeamSide.XYZ_Solo;
-    if ((GlobalState.DefaultInput.Mode == GameMode.LavaSurvival || GlobalState.DefaultInput.Mode == GameMode.Race || GlobalState.DefaultInput.AllowDrops || GlobalState.DefaultInput.Mode == GameMode.HideAndACeek || GlobalState.DefaultInput.Mode == GameMode.MeteorSurvival) && Match.phase == GamePhase.PlayingSpectator)
+    if ((GlobalState.DefaultInput.Mode == GameMode.LavaSurvival || GlobalState.DefaultInput.Mode == GameMode.Race || GlobalState.DefaultInput.AllowDrops || GlobalState.DefaultInput.Mode == GameMode.HideAndACeek || GlobalState.DefaultInput.Mode == GameMode.MeteorSurvival) && Match.phase == GamePhase.XYZ_MatchStarted)
       team = TeamSide.XYZ_Spectator;
     else if (GlobalState.DefaultInput.IsModeEnabled())
     {
@@ -760,19 +1130,19 @@ internal sealed partial class GameServer
       zo(Match.players[existingId].Connection.RemoteEndPoint.Address.ToString() + StringTable.ckg(-916696634));
       zo(StringTable.ckg(-916696609) + nextPlayerId.ToString());
       foreach (NetworkPlayer player in Match.players.Values)
-        zo(player.PlayerId.ToString() + StringTable.ckg(-916699061) + player.nl.ToString() + StringTable.ckg(-916697381) + player.nm.ToString() + StringTable.ckg(-916697381) + player.nn.ToString());
+        zo(player.PlayerId.ToString() + StringTable.ckg(-916699061) + player.newX1.ToString() + StringTable.ckg(-916697381) + player.newY1.ToString() + StringTable.ckg(-916697381) + player.newZ1.ToString());
       Match.players[existingId].IsReady = false;
       Match.players[existingId].IsAlive = true;
-      Match.players[existingId].nn = (ushort) 0;
-      Match.players[existingId].nm = (ushort) 0;
-      Match.players[existingId].nl = (ushort) 0;
+      Match.players[existingId].newZ1 = (ushort) 0;
+      Match.players[existingId].newY1 = (ushort) 0;
+      Match.players[existingId].newX1 = (ushort) 0;
       Match.players[existingId].Connection = hm.SenderConnection;
       Match.players[existingId].IsInvisible = false;
       Match.players[existingId].IsBoosting = false;
       Match.players[existingId].IsShielded = gmod;
       Match.players[existingId].CurrentClass = team;
       Match.players[existingId].RequestedClass = team;
-      Match.players[existingId].CurrentEquipment = team == TeamSide.XYZ_Spectator ? Equipment.XYZ_Dead : Equipment.XYZ_Alive;
+      Match.players[existingId].CurrentEquipment = team == TeamSide.XYZ_Spectator ? Equipment.XYZ_Spectator : Equipment.XYZ_Solo;
       Match.players[existingId].NeedsSpawn = false;
       Match.players[existingId].IsMarked = false;
       index1 = existingId;
@@ -787,10 +1157,10 @@ internal sealed partial class GameServer
         NetworkPlayer player = new NetworkPlayer(nextPlayerId, this);
         player.CurrentClass = team;
         player.RequestedClass = team;
-        player.CurrentEquipment = team == TeamSide.XYZ_Spectator ? Equipment.XYZ_Dead : Equipment.XYZ_Alive;
-        player.nl = (ushort) 0;
-        player.nm = (ushort) 0;
-        player.nn = (ushort) 0;
+        player.CurrentEquipment = team == TeamSide.XYZ_Spectator ? Equipment.XYZ_Spectator : Equipment.XYZ_Solo;
+        player.newX1 = (ushort) 0;
+        player.newY1 = (ushort) 0;
+        player.newZ1 = (ushort) 0;
         player.Connection = hm.SenderConnection;
         player.DisplayName = nickname;
         player.IsAlive = true;
@@ -812,10 +1182,10 @@ internal sealed partial class GameServer
             NetworkPlayer player = new NetworkPlayer(index1, this);
             player.CurrentClass = team;
             player.RequestedClass = team;
-            player.CurrentEquipment = team == TeamSide.XYZ_Spectator ? Equipment.XYZ_Dead : Equipment.XYZ_Alive;
-            player.nl = (ushort) 0;
-            player.nm = (ushort) 0;
-            player.nn = (ushort) 0;
+            player.CurrentEquipment = team == TeamSide.XYZ_Spectator ? Equipment.XYZ_Spectator : Equipment.XYZ_Solo;
+            player.newX1 = (ushort) 0;
+            player.newY1 = (ushort) 0;
+            player.newZ1 = (ushort) 0;
             player.Connection = hm.SenderConnection;
             player.DisplayName = nickname;
             player.IsAlive = true;
@@ -832,7 +1202,7 @@ internal sealed partial class GameServer
       zo(newPlayer.Connection.RemoteUniqueIdentifier.ToString() + StringTable.ckg(-916696581) + (object) newPlayer.Connection.RemoteEndPoint.Address + StringTable.ckg(-916697786));
       zo(StringTable.ckg(-916696609) + nextPlayerId.ToString());
       foreach (NetworkPlayer player in Match.players.Values)
-        zo(player.PlayerId.ToString() + StringTable.ckg(-916699061) + player.nl.ToString() + StringTable.ckg(-916697381) + player.nm.ToString() + StringTable.ckg(-916697381) + player.nn.ToString());
+        zo(player.PlayerId.ToString() + StringTable.ckg(-916699061) + player.newX1.ToString() + StringTable.ckg(-916697381) + player.newY1.ToString() + StringTable.ckg(-916697381) + player.newZ1.ToString());
       playerConnection = newPlayer.Connection;
       SendPlayerIdAssigned(index1, hm);
     }
@@ -980,7 +1350,7 @@ internal sealed partial class GameServer
       nom2.Write((byte) 70);
       foreach (PlayerLoadout current in GlobalState.DefaultInput.Spawns)
       {
-        nom2.Write(current.cos);
+        nom2.Write(current.Name);
         nom2.Write(current.IsDefault);
         if (current.IsDefault)
           nom2.Write(current.Cost);
@@ -1035,7 +1405,7 @@ internal sealed partial class GameServer
         SendToConnection((MessageType) 11, nom, playerConnection, NetDeliveryMethod.ReliableOrdered, 1);
       }
     }
-    if (Match.phase != GamePhase.NotPlaying)
+    if (Match.phase != GamePhase.XYZ_InLobby)
     {
       Match.players[index1].IsBoosting = false;
       NetOutgoingMessage nom = Server.CreateMessage();
@@ -1065,7 +1435,7 @@ internal sealed partial class GameServer
     if (IsAdmin(nickname.ToUpperInvariant()))
       SendPlayerList();
     if (!Listing.IsPasswordProtected)
-      zz();
+      RefreshRankings();
     return index1;
   }
 
@@ -1076,7 +1446,7 @@ internal sealed partial class GameServer
     {
       ChunkBuffer buffer = wo[key];
       int index = 0;
-      while (index < buffer.cum.Count)
+      while (index < buffer.Items.Count)
       {
         if (nom == null)
         {
@@ -1084,16 +1454,16 @@ internal sealed partial class GameServer
           nom.Write((byte) 0);
           nom.Write((byte) 1);
         }
-        byte num = (byte) Math.Min(Math.Min((int) byte.MaxValue, buffer.cum.Count - index), (hm.Peer.Configuration.MaximumTransmissionUnit - 7 - nom.LengthBytes) / 4);
-        nom.Write(buffer.cuj);
-        nom.Write(buffer.cuk);
+        byte num = (byte) Math.Min(Math.Min((int) byte.MaxValue, buffer.Items.Count - index), (hm.Peer.Configuration.MaximumTransmissionUnit - 7 - nom.LengthBytes) / 4);
+        nom.Write(buffer.Major);
+        nom.Write(buffer.Minor);
         nom.Write(num);
         for (int index1 = 0; index1 < (int) num; ++index1)
         {
-          nom.Write(buffer.cum[index1 + index].FirstByte);
-          nom.Write(buffer.cum[index1 + index].SecondByte);
-          nom.Write(buffer.cum[index1 + index].FourthByte);
-          nom.Write(buffer.cum[index1 + index].FifthByte);
+          nom.Write(buffer.Items[index1 + index].FirstByte);
+          nom.Write(buffer.Items[index1 + index].SecondByte);
+          nom.Write(buffer.Items[index1 + index].FourthByte);
+          nom.Write(buffer.Items[index1 + index].FifthByte);
         }
         index += (int) num;
         if (nom.LengthBytes > hm.Peer.Configuration.MaximumTransmissionUnit - 10)
@@ -1246,7 +1616,7 @@ internal sealed partial class GameServer
       nom1.Write((byte) 70);
       foreach (PlayerLoadout current in xi[index].Spawns)
       {
-        nom1.Write(current.cos);
+        nom1.Write(current.Name);
         nom1.Write(current.IsDefault);
         if (current.IsDefault)
           nom1.Write(current.Cost);
@@ -1299,7 +1669,7 @@ internal sealed partial class GameServer
       }
     }
     TeamsDirty = false;
-    if (Match.phase != GamePhase.NotPlaying || ForceBroadcast)
+    if (Match.phase != GamePhase.XYZ_InLobby || ForceBroadcast)
     {
       int minMtu = int.MaxValue;
       foreach (NetConnection connection in Server.Connections)
@@ -1362,11 +1732,11 @@ internal sealed partial class GameServer
       }
       if (stateMessage != null)
         SendToConnections((MessageType) 39, stateMessage, Server.Connections, NetDeliveryMethod.ReliableOrdered, 20);
-      Match.leaderboard.oa();
+      Match.leaderboard.SendUpdates();
       foreach (PendingInteraction interaction in wv)
       {
-        if (Match.leaderboard.ContainsKey(interaction.PlayerId) && Match.players.ContainsKey(Match.leaderboard[interaction.PlayerId].mp))
-          Match.leaderboard[interaction.PlayerId].mx(interaction.Code, interaction.Flag);
+        if (Match.leaderboard.ContainsKey(interaction.PlayerId) && Match.players.ContainsKey(Match.leaderboard[interaction.PlayerId].Controller))
+          Match.leaderboard[interaction.PlayerId].TryAcquire(interaction.Code, interaction.Flag);
       }
       wv.Clear();
       foreach (StatusUpdate update in wm)
@@ -1391,7 +1761,7 @@ internal sealed partial class GameServer
       foreach (uint key in wo.Keys)
       {
         ChunkBuffer buffer = wo[key];
-        while (buffer.cul < buffer.cum.Count)
+        while (buffer.Position < buffer.Items.Count)
         {
           if (nom1 == null)
           {
@@ -1399,18 +1769,18 @@ internal sealed partial class GameServer
             nom1.Write((byte) 0);
             nom1.Write((byte) 0);
           }
-          byte num2 = (byte) Math.Min(Math.Min((int) byte.MaxValue, buffer.cum.Count - buffer.cul), (minMtu - 7 - nom1.LengthBytes) / 4);
-          nom1.Write(buffer.cuj);
-          nom1.Write(buffer.cuk);
+          byte num2 = (byte) Math.Min(Math.Min((int) byte.MaxValue, buffer.Items.Count - buffer.Position), (minMtu - 7 - nom1.LengthBytes) / 4);
+          nom1.Write(buffer.Major);
+          nom1.Write(buffer.Minor);
           nom1.Write(num2);
           for (int index = 0; index < (int) num2; ++index)
           {
-            nom1.Write(buffer.cum[index + buffer.cul].FirstByte);
-            nom1.Write(buffer.cum[index + buffer.cul].SecondByte);
-            nom1.Write(buffer.cum[index + buffer.cul].FourthByte);
-            nom1.Write(buffer.cum[index + buffer.cul].FifthByte);
+            nom1.Write(buffer.Items[index + buffer.Position].FirstByte);
+            nom1.Write(buffer.Items[index + buffer.Position].SecondByte);
+            nom1.Write(buffer.Items[index + buffer.Position].FourthByte);
+            nom1.Write(buffer.Items[index + buffer.Position].FifthByte);
           }
-          buffer.cul += (int) num2;
+          buffer.Position += (int) num2;
           if (nom1.LengthBytes > minMtu - 10)
           {
             SendToConnections((MessageType) 0, nom1, Server.Connections, NetDeliveryMethod.ReliableOrdered, 1);
@@ -1559,7 +1929,7 @@ internal sealed partial class GameServer
 
   internal void WriteBlockEntry(PhysicsState projectile, NetOutgoingMessage nom)
   {
-    if (Match.phase != GamePhase.PlayingSpectator)
+    if (Match.phase != GamePhase.XYZ_MatchStarted)
       return;
     nom.Write(projectile.Id);
     nom.Write(false);
@@ -1648,7 +2018,7 @@ internal sealed partial class GameServer
   {
     NetOutgoingMessage nom = Server.CreateMessage();
     nom.Write((byte) 55);
-    nom.Write(yw.Count);
+    nom.Write(PendingClients.Count);
     nom.Write(RoundIndex < 2);
     if (hm != null)
       SendToConnection((MessageType) 55, nom, hm, NetDeliveryMethod.ReliableOrdered, 31);
@@ -1692,7 +2062,7 @@ internal sealed partial class GameServer
 
   internal void SendPlayerDump(NetConnection hm)
   {
-    if (Match.phase == GamePhase.Playing)
+    if (Match.phase == GamePhase.XYZ_WaitingForData)
     {
       foreach (NetworkPlayer player in Match.players.Values)
       {
@@ -1749,15 +2119,15 @@ internal sealed partial class GameServer
 
   internal void RecordBlockChange(BlockState state, BlockPos pos)
   {
-    short num1 = (short) ((int) pos.nb / Chunk.DefaultSize.mf);
-    short num2 = (short) ((int) pos.nd / Chunk.DefaultSize.mh);
+    short num1 = (short) ((int) pos.X / Chunk.Size.X);
+    short num2 = (short) ((int) pos.Z / Chunk.Size.Z);
     uint key = (uint) (((int) num1 << 16) + (int) num2);
     if (!wo.ContainsKey(key))
       wo.Add(key, new ChunkBuffer(num1, num2));
-    byte num3 = (byte) ((uint) pos.nb % (uint) Chunk.DefaultSize.mf);
-    byte num4 = (byte) ((uint) pos.nd % (uint) Chunk.DefaultSize.mh);
+    byte num3 = (byte) ((uint) pos.X % (uint) Chunk.Size.X);
+    byte num4 = (byte) ((uint) pos.Z % (uint) Chunk.Size.Z);
     byte num5 = (byte) ((uint) ((int) num3 << 4) + (uint) num4);
-    wo[key].cum.Add(new ByteQuintet(num5, (byte) pos.nc, (byte) 0, (byte) state.BlockType, state.Bits));
+    wo[key].Items.Add(new ByteQuintet(num5, (byte) pos.Y, (byte) 0, (byte) state.BlockType, state.Bits));
     BlockState previous = ChunkQueries.GetBlockAtPosition(pos);
     if (previous.IsLocked() && !ChunkQueries.DelayedBlocks.ContainsKey(pos))
       ChunkQueries.DelayedBlocks.Add(pos, new ChunkQueries.TimedBlockChange(previous)
@@ -1772,7 +2142,7 @@ internal sealed partial class GameServer
   internal void QueueDamageEvent(Actor actor, byte value, ExplosionHelper element)
   {
     DamageRecord record = new DamageRecord();
-    record.ActorId = actor is NetworkPlayer ? ((NetworkPlayer) actor).PlayerId : ((Entity) actor).ml;
+    record.ActorId = actor is NetworkPlayer ? ((NetworkPlayer) actor).PlayerId : ((Entity) actor).Id;
     record.Type = element.PlayerId;
     record.IsPlayer = actor is NetworkPlayer;
     record.Weapon = (byte) element.Owner.Weapon;
@@ -1780,13 +2150,13 @@ internal sealed partial class GameServer
     record.Special = element.Owner.Id;
     record.Target = value;
     record.Critical = element.Expired;
-    record.Damage = (int) ((actor is NetworkPlayer ? element.ItemId : element.ItemKind) * actor.cjb[(int) value].cjf);
+    record.Damage = (int) ((actor is NetworkPlayer ? element.ItemId : element.ItemKind) * actor.collisionComponents[(int) value].DamageRatio);
     wk.Add(record);
   }
 
   internal void QueueEffectEvent(Actor actor, byte value, byte value2, MapInfo value3, int value4)
   {
-    DamageRecord record = new DamageRecord() { ActorId = actor is NetworkPlayer ? ((NetworkPlayer) actor).PlayerId : ((Entity) actor).ml, Type = value2, IsPlayer = actor is NetworkPlayer, Weapon = (byte) value3.Weapon, HasSpecial = value3.IsCustom, Special = value3.Id, Target = value, Critical = false, Damage = value4 };
+    DamageRecord record = new DamageRecord() { ActorId = actor is NetworkPlayer ? ((NetworkPlayer) actor).PlayerId : ((Entity) actor).Id, Type = value2, IsPlayer = actor is NetworkPlayer, Weapon = (byte) value3.Weapon, HasSpecial = value3.IsCustom, Special = value3.Id, Target = value, Critical = false, Damage = value4 };
     wk.Add(record);
   }
 
@@ -1800,7 +2170,7 @@ internal sealed partial class GameServer
     }
     foreach (uint fileId in uintList)
     {
-      if (!AppState.kd(fileId))
+      if (!AppState.InstallPackage(fileId))
       {
         lock (zl)
         {
@@ -1814,7 +2184,7 @@ internal sealed partial class GameServer
 
   internal void BroadcastLockedChat(string message)
   {
-    lock (ym)
+    lock (SyncRoot)
     {
       zn(byte.MaxValue, message, false);
     }
@@ -1822,7 +2192,7 @@ internal sealed partial class GameServer
 
   internal void SetMapLocked(uint seed, string seedName)
   {
-    lock (ym)
+    lock (SyncRoot)
     {
       SetMap(seed, seedName);
     }
@@ -1830,7 +2200,7 @@ internal sealed partial class GameServer
 
   internal void ApplyGameSettingsLocked(GameMode mode, int value, bool value2, int value3, int value4, int value5, bool value6, bool value7, bool value8, bool value9, int value10, bool value11, bool value12, bool value13, float value14)
   {
-    lock (ym)
+    lock (SyncRoot)
     {
       ApplyGameSettings(mode, value, value2, value3, value4, value5, value6, value7, value8, value9, value10, value11, value12, value13, true, true, true, true, true, true, true, 1, 1f, 5f, false, 0, 1f, true);
     }
@@ -1838,7 +2208,7 @@ internal sealed partial class GameServer
 
   internal void StartNewMatchLocked(long value, byte value2, uint value3)
   {
-    lock (ym)
+    lock (SyncRoot)
     {
       StartNewMatch(value, value2, value3);
     }

@@ -1,3 +1,5 @@
+using WeldaVo.Guncraft;
+
 static class GlobalState
 {
     public static bool IsEnabled;

@@ -3,7 +3,7 @@ using System;
 sealed class Handle
 {
     public readonly uint Id;
-    public Node Owner;
+    public WeldaVo.Guncraft.DataRequestStatus Owner;
     public UInt64 Token;
     public readonly byte Group = Byte.MaxValue;
 

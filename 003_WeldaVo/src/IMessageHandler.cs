@@ -1,3 +1,5 @@
+using WeldaVo.Guncraft;
+
 internal interface IMessageHandler
 {
 	void HandleMessage(Chunk incomingMessage);

@@ -1,4 +1,5 @@
 using WeldaVo.Guncraft.model;
+using WeldaVo.Guncraft;
 
 internal sealed class LayeredArenaGenerator : IMessageHandler
 {
@@ -8,9 +9,9 @@ internal sealed class LayeredArenaGenerator : IMessageHandler
 
     public void HandleMessage(Chunk map)
     {
-        int wmap = Chunk.DefaultSize.mg;
-        int hmap = Chunk.DefaultSize.mf;
-        int lmap = Chunk.DefaultSize.mh;
+        int wmap = Chunk.Size.Y;
+        int hmap = Chunk.Size.X;
+        int lmap = Chunk.Size.Z;
         for (byte x = 0; x < wmap; x++)
         {
             for (byte z = 0; z < hmap; z++)
@@ -29,7 +30,7 @@ internal sealed class LayeredArenaGenerator : IMessageHandler
                     }
                     else if (x == wmap / 2)
                     {
-                        uint number = (map.Coordinate.nb & 1) == 0 ? map.Coordinate.nb ^ map.Coordinate.nc : map.Coordinate.nb / (map.Coordinate.nc + 1);
+                        uint number = (map.Index.X & 1) == 0 ? map.Index.X ^ map.Index.Y : map.Index.X / (map.Index.Y + 1);
                         type = (BlockType)(byte)(number % 253);
                     }
                     else if (x == (wmap / 2) + 1)
@@ -47,7 +48,7 @@ internal sealed class LayeredArenaGenerator : IMessageHandler
                     {
                         type = BlockType.XYZ_None;
                     }
-                    byte dropy = (byte)((map.Coordinate.nd & 1) == 0 && (x > 1) ? x - 1 : x);
+                    byte dropy = (byte)((map.Index.Z & 1) == 0 && (x > 1) ? x - 1 : x);
                     BlockState block = BlockState.EmptyState;
                     block.BlockType = type;
                     map.SetBlock(z, dropy, y, block); //note every other losange is 1 y lower

@@ -1,4 +1,5 @@
 using WeldaVo.Guncraft.model;
+using WeldaVo.Guncraft;
 
 internal sealed class LayeredStrataGenerator : IMessageHandler
 {
@@ -19,9 +20,9 @@ internal sealed class LayeredStrataGenerator : IMessageHandler
 
     public void HandleMessage(Chunk map)
     {
-        int height = Chunk.DefaultSize.mg;
-        int width = Chunk.DefaultSize.mf;
-        int length = Chunk.DefaultSize.mh;
+        int height = Chunk.Size.Y;
+        int width = Chunk.Size.X;
+        int length = Chunk.Size.Z;
         for (byte y = 0; y < height; y++)
         {
             for (byte x = 0; x < width; x++)

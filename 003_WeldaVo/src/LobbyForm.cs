@@ -13,6 +13,7 @@ using System.Windows.Forms;
 using System.Security.Cryptography;
 using System.Text;
 using GuncraftDataService;
+using WeldaVo.Guncraft;
 #endregion
 
 public sealed class LobbyForm : Form
@@ -1321,7 +1322,7 @@ public sealed class LobbyForm : Form
     private void HostButtonClick (object sender, EventArgs e)
     {
         string filtered;
-        if (!AppState.FilterProfanity (game_name.Text, AppState.FilterMode.Strict, out filtered))
+        if (!AppState.FilterProfanity (game_name.Text, AppState.FilterMode.Enforce, out filtered))
         {
             host_status_label.Text = StringTable.Get (-916652902);
             return;
@@ -1395,7 +1396,7 @@ public sealed class LobbyForm : Form
         avaliable_game_types.SelectedItems.Add (GameMode.Spleef);
         avaliable_game_types.SelectedItems.Add (GameMode.MeteorSurvival);
         List<string> worlds = getSelectedWorldsForFile ();
-        foreach (MapInfo2 map in AppState.TempArchives.GetMaps ())
+        foreach (MapInfo2 map in AppState.TempArchives.GetValues ())
         {
             worlds_choice.Items.Add (map);
             if (worlds == null || worlds.Contains (map.Name))
@@ -1506,7 +1507,7 @@ public sealed class LobbyForm : Form
     internal void CheckGameSession ()
     {
         host_status_label.Text = string.Empty;
-        if (server_obj.Match.Players.Count == 0)
+        if (server_obj.Match.players.Count == 0)
         {
             host_status_label.Text = StringTable.Get (-916652241);
             return;
@@ -1545,7 +1546,7 @@ public sealed class LobbyForm : Form
                 return;
             }
 
-            foreach (NetworkPlayer player in server_obj.Match.Players.Values)
+            foreach (NetworkPlayer player in server_obj.Match.players.Values)
             {
                 if (!player_status.Items.Contains (player.DisplayName))
                     player_status.Items.Add (player.DisplayName);
@@ -1553,7 +1554,7 @@ public sealed class LobbyForm : Form
             for (i = player_status.Items.Count - 1; i >= 0; i--)
             {
                 bool keep = false;
-                foreach (NetworkPlayer player in server_obj.Match.Players.Values)
+                foreach (NetworkPlayer player in server_obj.Match.players.Values)
                 {
                     if (player.DisplayName == player_status.Items[i].ToString () && player.IsAlive)
                     {
@@ -1567,7 +1568,7 @@ public sealed class LobbyForm : Form
                 }
             }
 
-            if (server_obj.Match.State == MatchState.Lobby)
+            if (server_obj.Match.phase == GamePhase.XYZ_InLobby)
             {
                 if (player_status.Items.Count == 0)
                 {
@@ -1657,12 +1658,12 @@ public sealed class LobbyForm : Form
 
         currentGameType = (GameMode)avaliable_game_types.SelectedItems [game_type];
         currentMapHash = ((MapInfo2)worlds_choice.SelectedItems [map]).Hash;
-        while (currentGameType == GameMode.CaptureTheFlag && !AppState.TempArchives.GetMapInfo (currentMapHash).SupportsCaptureTheFlag ||
-            currentGameType == GameMode.SiegeMode && !AppState.TempArchives.GetMapInfo (currentMapHash).SupportsSiegeMode ||
-            (currentGameType == GameMode.Spleef && !AppState.TempArchives.GetMapInfo (currentMapHash).IsSpleefMap) ||
-            (currentGameType != GameMode.Spleef && AppState.TempArchives.GetMapInfo (currentMapHash).IsSpleefMap) ||
-            (currentGameType == GameMode.Race && !AppState.TempArchives.GetMapInfo (currentMapHash).IsRaceMap) ||
-            (currentGameType != GameMode.Race && AppState.TempArchives.GetMapInfo (currentMapHash).IsRaceMap))
+        while (currentGameType == GameMode.CaptureTheFlag && !AppState.TempArchives.Get (currentMapHash).CanBeCTF ||
+            currentGameType == GameMode.SiegeMode && !AppState.TempArchives.Get (currentMapHash).CanBeSiegeMode ||
+            (currentGameType == GameMode.Spleef && !AppState.TempArchives.Get (currentMapHash).CanBeSpleefMode) ||
+            (currentGameType != GameMode.Spleef && AppState.TempArchives.Get (currentMapHash).CanBeSpleefMode) ||
+            (currentGameType == GameMode.Race && !AppState.TempArchives.Get (currentMapHash).CanBeRaceMode) ||
+            (currentGameType != GameMode.Race && AppState.TempArchives.Get (currentMapHash).CanBeRaceMode))
         {
             map++;
             if (map >= worlds_choice.SelectedItems.Count)
@@ -1688,7 +1689,7 @@ public sealed class LobbyForm : Form
                 currentGameType = (GameMode)avaliable_game_types.SelectedItems [game_type];
             }
         }
-        currentMapName = AppState.TempArchives.GetMapInfo (currentMapHash).Name;
+        currentMapName = AppState.TempArchives.Get (currentMapHash).Name;
         AppState.NextFileId = currentMapHash;
         current_set_label.Text = currentGameType.ToString ();
         worldCurrentlyBeingPlayed.Text = currentMapName;
@@ -1754,7 +1755,7 @@ public sealed class LobbyForm : Form
                 allow_third_person = o_third_person.Checked;
                 use_default_rules = false;
                 match_time_limit = (int)o_time_limit.Value;
-                GlobalState.DefaultInput.ModeLimits [6] = 1000;
+                GlobalState.DefaultInput.TimeLimits [6] = 1000;
                 break;
             case GameMode.MeteorSurvival:
                 allow_third_person = meteor_third_person.Checked;
@@ -1763,7 +1764,7 @@ public sealed class LobbyForm : Form
         }
 
         byte game_type = (byte)currentGameType;
-        server_obj.ApplyGameSettingsLocked (currentGameType, (int)player_count.Value, use_default_rules, player_required, cpu_controlled, match_time_limit, GlobalState.DefaultInput.ModeFlagsA [game_type], big_head_mode, GlobalState.DefaultInput.ModeFlagsB [game_type], GlobalState.DefaultInput.ModeFlagsC [game_type], GlobalState.DefaultInput.ModeLimits [game_type], allow_third_person, allow_scope, allow_gunblade_PC.Checked, sim_quality);
+        server_obj.ApplyGameSettingsLocked (currentGameType, (int)player_count.Value, use_default_rules, player_required, cpu_controlled, match_time_limit, GlobalState.DefaultInput.ShowAmmo [game_type], big_head_mode, GlobalState.DefaultInput.EnabledByMode [game_type], GlobalState.DefaultInput.IsScoreBased [game_type], GlobalState.DefaultInput.TimeLimits [game_type], allow_third_person, allow_scope, allow_gunblade_PC.Checked, sim_quality);
     }
     #endregion Server setup helpers
 

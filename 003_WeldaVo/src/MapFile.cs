@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using WeldaVo.Guncraft.model;
+using WeldaVo.Guncraft;
 using Ionic.Zlib;
 using Microsoft.Xna.Framework;
 
@@ -33,7 +34,7 @@ sealed class MapFile : FileEntry
     internal override void ReadHeader()
     {
         using var stream = File.Open(Path, FileMode.Open, FileAccess.Read, FileShare.Read);
-        var gzip = new GZipStream(stream, CompressionMode.Decompress, CompressionLevel.Default, false, false);
+        var gzip = new GZipStream(stream, CompressionMode.Decompress, CompressionLevel.Default, false);
         try
         {
             var reader = new BinaryReader(gzip);
@@ -58,7 +59,7 @@ sealed class MapFile : FileEntry
         using var stream = File.Open(Path, FileMode.Open, FileAccess.Read,
                                               FileShare.Read);
         var gzip = new GZipStream(stream, CompressionMode.Decompress,
-                                             CompressionLevel.Default, false, true);
+                                             CompressionLevel.Default, false);
         try
         {
             var reader = new BinaryReader(gzip);

@@ -1,3 +1,4 @@
+using WeldaVo.Guncraft;
 using WeldaVo.Guncraft.model;
 using Microsoft.Xna.Framework;
 

@@ -110,7 +110,7 @@ internal sealed class NetworkPlayer : NetEntity
 
     internal WeaponProfile ActionStateValue;
 
-    internal HookState Loadout;
+    internal WeldaVo.Guncraft.HookShotState Loadout;
 
     internal int ItemIndex;
 
@@ -123,8 +123,8 @@ internal sealed class NetworkPlayer : NetEntity
         this.PlayerId = playerId;
         this.gameServer = server;
         this.Score = 0;
-        this.cjb.AddRange((System.Collections.Generic.IEnumerable<HitBox>)NetworkPlayer.HitBoxSets[0]);
-        this.nx((float)Lidgren.Network.NetTime.Now);
+        this.collisionComponents.AddRange((System.Collections.Generic.IEnumerable<HitBox>)NetworkPlayer.HitBoxSets[0]);
+        this.markUpdated((float)Lidgren.Network.NetTime.Now);
     }
 
     static NetworkPlayer()
@@ -465,8 +465,8 @@ internal sealed class NetworkPlayer : NetEntity
     internal void SetStance(byte value)
     {
         this.stance = value;
-        this.cjb.Clear();
-        this.cjb.AddRange((System.Collections.Generic.IEnumerable<HitBox>)NetworkPlayer.HitBoxSets[(int)this.stance]);
+        this.collisionComponents.Clear();
+        this.collisionComponents.AddRange((System.Collections.Generic.IEnumerable<HitBox>)NetworkPlayer.HitBoxSets[(int)this.stance]);
     }
 
     internal void SendFlags(Lidgren.Network.NetDeliveryMethod method, Lidgren.Network.NetConnection connection)
@@ -481,7 +481,7 @@ internal sealed class NetworkPlayer : NetEntity
         message.Write(this.IsReloading);
         message.Write(this.IsSwimming);
         message.Write(this.IsGrounded);
-        this.Send(MessageType.PlayerFlags, message, method, 28, connection);
+        this.Send(MessageType.Flags, message, method, 28, connection);
     }
 
     internal void SendPendingFlags(Lidgren.Network.NetDeliveryMethod method, Lidgren.Network.NetConnection connection)
@@ -492,7 +492,7 @@ internal sealed class NetworkPlayer : NetEntity
             message.Write((byte)20);
             message.Write(this.PlayerId);
             message.Write(flag);
-            this.Send(MessageType.PlayerFlag, message, method, 16, connection);
+            this.Send(MessageType.ActivatePerk, message, method, 16, connection);
         }
     }
 
@@ -502,11 +502,11 @@ internal sealed class NetworkPlayer : NetEntity
         message.Write(this.HasLoadout || full);
         if (this.HasLoadout || full)
         {
-            message.Write(this.nl);
-            message.Write(this.nm);
-            message.Write(this.nn);
-            message.Write(this.no);
-            message.Write(this.np);
+            message.Write(this.newX1);
+            message.Write(this.newY1);
+            message.Write(this.newZ1);
+            message.Write(this.newRotX);
+            message.Write(this.newRotY);
         }
         message.Write(this.HasStance || full);
         if (this.HasStance || full)
@@ -545,7 +545,7 @@ internal sealed class NetworkPlayer : NetEntity
         {
             message.Write(this.AmmoCount);
         }
-        this.Send(MessageType.AmmoUpdate, message, method, (int)this.PlayerId, connection);
+        this.Send(MessageType.SkinChange, message, method, (int)this.PlayerId, connection);
         this.PendingAmmoSync = false;
     }
 
@@ -565,7 +565,7 @@ internal sealed class NetworkPlayer : NetEntity
         message.Write(this.Frags);
         message.Write(this.Deaths);
         message.Write(this.Assists);
-        if (GlobalState.DefaultInput.sz == GameMode.Onslaught || GlobalState.DefaultInput.sz == GameMode.Spleef || GlobalState.DefaultInput.sz == GameMode.MeteorSurvival)
+        if (GlobalState.DefaultInput.Mode == GameMode.Onslaught || GlobalState.DefaultInput.Mode == GameMode.Spleef || GlobalState.DefaultInput.Mode == GameMode.MeteorSurvival)
         {
             message.Write(this.BonusPoints);
         }
@@ -595,21 +595,21 @@ internal sealed class NetworkPlayer : NetEntity
             this.CurrentClass = this.RequestedClass;
             this.gameServer.TeamsDirty = true;
         }
-        this.cix = this.gameServer.zn(this);
+        this.Position = this.gameServer.zn(this);
         Lidgren.Network.NetOutgoingMessage message = this.gameServer.Server.CreateMessage();
         message.Write((byte)69);
         message.Write((byte)this.CurrentClass);
         message.Write(this.TeamIndex);
-        message.Write(this.cix.X);
-        message.Write(this.cix.Y);
-        message.Write(this.cix.Z);
-        this.gameServer.SendToConnection(MessageType.SpawnPosition, message, this.Connection, Lidgren.Network.NetDeliveryMethod.ReliableOrdered, 20);
-        this.NextSyncTime = time + GlobalState.DefaultInput.sj;
+        message.Write(this.Position.X);
+        message.Write(this.Position.Y);
+        message.Write(this.Position.Z);
+        this.gameServer.SendToConnection(MessageType.Respawn, message, this.Connection, Lidgren.Network.NetDeliveryMethod.ReliableOrdered, 20);
+        this.NextSyncTime = time + GlobalState.DefaultInput.SpawnProtection;
     }
 
     protected internal override Microsoft.Xna.Framework.Matrix GetWorldMatrix()
     {
-        return Microsoft.Xna.Framework.Matrix.CreateRotationY(this.ciy) * Microsoft.Xna.Framework.Matrix.CreateTranslation(this.cix - new Microsoft.Xna.Framework.Vector3(0f, 1.5f, 0f));
+        return Microsoft.Xna.Framework.Matrix.CreateRotationY(this.rotZ) * Microsoft.Xna.Framework.Matrix.CreateTranslation(this.Position - new Microsoft.Xna.Framework.Vector3(0f, 1.5f, 0f));
     }
 
     internal void SendRespawn()

@@ -17,7 +17,7 @@ internal sealed class NetworkedObjective : Objective
 	{
 		if (send)
 		{
-			ExplosionHelper.SendObjectiveUpdate(this.PlayerId, this.Position, (byte)this.Team, this.Owner, (ushort)this.Owner.Rules.agl, (ushort)this.Owner.Rules.agm, (ushort)this.Owner.Rules.agn, (float)NetTime.Now, this.Id, this.Score);
+			ExplosionHelper.SendObjectiveUpdate(this.PlayerId, this.Position, (byte)this.Team, this.Owner, (ushort)this.Owner.Rules.Ammo, (ushort)this.Owner.Rules.Spread, (ushort)this.Owner.Rules.Delay, (float)NetTime.Now, this.Id, this.Score);
 		}
 	}
 }

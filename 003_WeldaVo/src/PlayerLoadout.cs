@@ -15,7 +15,7 @@ internal sealed class PlayerLoadout
 
 	internal string Name;
 	internal ClassKind Skin;
-	internal Cosmetic Emblem;
+	internal WeldaVo.Guncraft.SkinId Emblem;
 	internal bool IsEquipped;
 	internal uint Rank;
 	internal WeaponKind PrimaryWeapon = WeaponKind.XYZ_AssaultRifle;
@@ -25,5 +25,5 @@ internal sealed class PlayerLoadout
 		(GameContext)1,
 		(GameContext)5
 	};
-	internal readonly Perk[] Perks = new Perk[3];
+	internal readonly WeldaVo.Guncraft.model.Perks.PerkId[] Perks = new WeldaVo.Guncraft.model.Perks.PerkId[3];
 }

@@ -30,4 +30,11 @@ internal sealed partial class ProfilePart
 	{
 		Text = DenyMessages.GetResourceManager().GetString(textKey, DenyMessages.GetResourceCulture());
 	}
+
+	/// <summary>
+	/// Bits of Flags: each value a distinct power of two, so one profile part can carry several.
+	/// </summary>
+	internal enum Feature
+	{
+	}
 }

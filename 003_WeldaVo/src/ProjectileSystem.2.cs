@@ -1,4 +1,5 @@
 using System;
+using WeldaVo.Guncraft;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics.PackedVector;
 
@@ -26,7 +27,7 @@ internal static partial class ProjectileSystem
                 break;
             case WeaponKind.C4:
                 TimedObjective timed = Rent<TimedObjective>();
-                timed.Elapsed = owner.Timer;
+                timed.Elapsed = owner.rotZ;
                 projectile = timed;
                 break;
             case WeaponKind.XYZ_GunkGrenade:
@@ -49,13 +50,13 @@ internal static partial class ProjectileSystem
         projectile.Position = position;
         if (info.Weapon == WeaponKind.XYZ_HookShot && owner is NetworkPlayer)
         {
-            ((NetworkPlayer)owner).Loadout = HookState.Fired;
+            ((NetworkPlayer)owner).Loadout = HookShotState.XYZ_Shooting;
         }
         if (info.Spawn == null)
         {
             AppState.StorageFile.LogInfo(StringTable.Get(-916700080));
         }
-        if (info.Spawn.FixedVelocity)
+        if (info.Spawn.IsLocked)
         {
             projectile.Velocity = direction;
         }
@@ -67,40 +68,40 @@ internal static partial class ProjectileSystem
         {
             AppState.StorageFile.LogInfo(StringTable.Get(-916700046));
         }
-        projectile.Tint = info.Appearance.Tint;
+        projectile.Tint = info.Appearance.TeamColor;
         if (info.Rules == null)
         {
             AppState.StorageFile.LogInfo(StringTable.Get(-916700020));
         }
-        projectile.Radius = info.Rules.Radius;
+        projectile.Radius = info.Rules.Multiplier;
         projectile.Owner = info;
-        if (info.Balance == null)
+        if (info.Round == null)
         {
             AppState.StorageFile.LogInfo(StringTable.Get(-916699984));
         }
-        if (info.Balance.Scaled)
+        if (info.Round.IsFinal)
         {
-            projectile.ItemId = (int)Math.Round((double)((float)info.Rules.ItemId / (float)info.Balance.Divisor));
-            projectile.ItemCount = (int)Math.Round((double)(info.Rules.ItemCount / info.Balance.Divisor));
-            projectile.ItemKind = (int)Math.Round((double)((float)info.Rules.ItemKind / (float)info.Balance.Divisor));
+            projectile.ItemId = (int)Math.Round((double)((float)info.Rules.Ammo / (float)info.Round.TeamCount));
+            projectile.ItemCount = (int)Math.Round((double)(info.Rules.Spread / info.Round.TeamCount));
+            projectile.ItemKind = (int)Math.Round((double)((float)info.Rules.Delay / (float)info.Round.TeamCount));
         }
         else
         {
-            projectile.ItemId = info.Rules.ItemId;
-            projectile.ItemCount = (int)info.Rules.ItemCount;
-            projectile.ItemKind = info.Rules.ItemKind;
+            projectile.ItemId = info.Rules.Ammo;
+            projectile.ItemCount = (int)info.Rules.Spread;
+            projectile.ItemKind = info.Rules.Delay;
         }
-        if (info.Rules.Lifetime > 0f)
+        if (info.Rules.Recoil > 0f)
         {
-            projectile.Remaining = info.Rules.Lifetime - elapsed;
+            projectile.Remaining = info.Rules.Recoil - elapsed;
         }
         projectile.Progress = progress;
         NetworkPlayer player = owner as NetworkPlayer;
         projectile.PlayerId = player.PlayerId;
         projectile.Expired = isServer;
         projectile.ZonePosition = Vector3.Zero;
-        projectile.Team = info.Rules.Team;
-        projectile.Index = info.Rules.Penetration;
+        projectile.Team = info.Rules.Reload;
+        projectile.Index = info.Rules.Limit;
         projectile.Visible = false;
         projectile.Transform = Matrix.CreateRotationX(-1.57079637f) * Matrix.CreateWorld(Vector3.Zero, projectile.Velocity, Vector3.Up);
         projectile.Score = score;
@@ -112,18 +113,18 @@ internal static partial class ProjectileSystem
     }
     private static void Detonate(ExplosionHelper projectile, GameTime gameTime)
     {
-        NetworkPlayer shooter = GlobalState.Current.World.Players[projectile.PlayerId];
+        NetworkPlayer shooter = GlobalState.Current.Match.players[projectile.PlayerId];
         Actor hit;
-        Vector3 offset = projectile.Position - shooter.Location;
+        Vector3 offset = projectile.Position - shooter.Position;
         if (TryDestroyOnImpact(projectile, shooter, offset))
         {
             return;
         }
         else
         {
-            if (projectile.Owner.Weapon == WeaponKind.XYZ_HookShot && shooter.Loadout == HookState.Reeling && offset.Length() < 2f)
+            if (projectile.Owner.Weapon == WeaponKind.XYZ_HookShot && shooter.Loadout == HookShotState.XYZ_Returning && offset.Length() < 2f)
             {
-                shooter.Loadout = HookState.Idle;
+                shooter.Loadout = HookShotState.XYZ_None;
                 MarkForRemoval(projectile);
                 return;
             }
@@ -145,18 +146,17 @@ internal static partial class ProjectileSystem
                 }
                 else
                 {
-                    if (projectile.Owner.Rules.HitsActors || projectile is AttachedProjectile || projectile is ProximityObjective)
+                    if (projectile.Owner.Rules.Friendly || projectile is AttachedProjectile || projectile is ProximityObjective)
                     {
                         hit = null;
                         HitBox hitBox = null;
                         ray = new Ray(projectile.Origin, projectile.Position - projectile.Origin);
-                        foreach (NetworkPlayer target in GlobalState.Current.World.Players.Values)
+                        foreach (NetworkPlayer target in GlobalState.Current.Match.players.Values)
                         {
                             if (!target.IsDirty && target.CurrentClass != TeamSide.XYZ_Spectator && target.IsAlive &&
                                 !(target.IsDirty && (projectile.Owner.Weapon == WeaponKind.XYZ_Meteor ||
                                               projectile.Owner.Weapon == WeaponKind.XYZ_SuperMeteor)) && (AppState.IsEnemyKind(projectile.Owner.Weapon) ||
-                                                                                       shooter != target && (!GlobalState.DefaultInput.TeamsEnabled(
-                                                                                                                           ) ||
+                                                                                       shooter != target && (!GlobalState.DefaultInput.IsModeEnabled() ||
                                                                                                      shooter.CurrentClass !=
                                                                                                      target.CurrentClass) &&
                                                                  (GlobalState.DefaultInput.Mode != GameMode.Race ||
@@ -172,16 +172,16 @@ internal static partial class ProjectileSystem
                                 break;
                             }
                         }
-                        foreach (Entity entity in GlobalState.Current.World.Entities.Values)
+                        foreach (Entity entity in GlobalState.Current.Match.leaderboard.Values)
                         {
                             if (AppState.IsEnemyKind(projectile.Owner.Weapon) ||
-                                shooter.PlayerId != entity.OwnerId && !entity.IgnoredIds.Contains(shooter.PlayerId) &&
-                                (entity.OwnerId == 255 || !GlobalState.DefaultInput.TeamsEnabled() ||
-                                 shooter.CurrentClass != GlobalState.Current.World.Players[entity.OwnerId].CurrentClass) &&
-                                (GlobalState.DefaultInput.Mode != GameMode.Race || entity.OwnerId == 255 ||
-                                 GlobalState.Current.World.Players[entity.OwnerId].CurrentEquipment != shooter.CurrentEquipment ||
+                                shooter.PlayerId != entity.Owner && !entity.Queue.Contains(shooter.PlayerId) &&
+                                (entity.Owner == 255 || !GlobalState.DefaultInput.IsModeEnabled() ||
+                                 shooter.CurrentClass != GlobalState.Current.Match.players[entity.Owner].CurrentClass) &&
+                                (GlobalState.DefaultInput.Mode != GameMode.Race || entity.Owner == 255 ||
+                                 GlobalState.Current.Match.players[entity.Owner].CurrentEquipment != shooter.CurrentEquipment ||
                                  shooter.CurrentEquipment == 0) &&
-                                (entity.OwnerId == 255 || GlobalState.DefaultInput.Mode != GameMode.Onslaught) &&
+                                (entity.Owner == 255 || GlobalState.DefaultInput.Mode != GameMode.Onslaught) &&
                                 (GlobalState.DefaultInput.Mode != GameMode.HideAndACeek || entity.Kind != EffectSource.HiddenProp))
                             {
                                 if (!AppState.IsEnemyKind(projectile.Owner.Weapon) ||
@@ -208,7 +208,7 @@ internal static partial class ProjectileSystem
                             {
                                 if (random.Next(2) == 0)
                                 {
-                                    GlobalState.Current.World.Entities.AddEntity(new Entity(GlobalState.Mode,
+                                    GlobalState.Current.Match.leaderboard.AddEntity(new Entity(GlobalState.Mode,
                                                          new HalfSingle(projectile.Position.X - ChunkQueries.MapCenter.X).
                                                              PackedValue,
                                                          new HalfSingle(projectile.Position.Y - ChunkQueries.MapCenter.Y).
@@ -218,21 +218,21 @@ internal static partial class ProjectileSystem
                                 }
                                 else
                                 {
-                                    GlobalState.Current.World.Entities.AddEntity(new Entity(GlobalState.Mode,
+                                    GlobalState.Current.Match.leaderboard.AddEntity(new Entity(GlobalState.Mode,
                                                          new HalfSingle(projectile.Position.X - ChunkQueries.MapCenter.X + 1f).
                                                              PackedValue,
                                                          new HalfSingle(projectile.Position.Y - ChunkQueries.MapCenter.Y).
                                                              PackedValue,
                                                          new HalfSingle(projectile.Position.Z - ChunkQueries.MapCenter.Z).
                                                              PackedValue, EffectSource.MonsterMinion, GlobalState.Current));
-                                    GlobalState.Current.World.Entities.AddEntity(new Entity(GlobalState.Mode,
+                                    GlobalState.Current.Match.leaderboard.AddEntity(new Entity(GlobalState.Mode,
                                                          new HalfSingle(projectile.Position.X - ChunkQueries.MapCenter.X - 1f).
                                                              PackedValue,
                                                          new HalfSingle(projectile.Position.Y - ChunkQueries.MapCenter.Y).
                                                              PackedValue,
                                                          new HalfSingle(projectile.Position.Z - ChunkQueries.MapCenter.Z).
                                                              PackedValue, EffectSource.MonsterMinion, GlobalState.Current));
-                                    GlobalState.Current.World.Entities.AddEntity(new Entity(GlobalState.Mode,
+                                    GlobalState.Current.Match.leaderboard.AddEntity(new Entity(GlobalState.Mode,
                                                          new HalfSingle(projectile.Position.X - ChunkQueries.MapCenter.X).
                                                              PackedValue,
                                                          new HalfSingle(projectile.Position.Y - ChunkQueries.MapCenter.Y).
@@ -241,7 +241,7 @@ internal static partial class ProjectileSystem
                                                              PackedValue, EffectSource.MonsterMinion, GlobalState.Current));
                                 }
                             }
-                            else if (projectile.Owner.Rules.ExplodesOnImpact)
+                            else if (projectile.Owner.Rules.Respawns)
                             {
                                 projectile.Finish(true, gameTime);
                             }
@@ -258,15 +258,15 @@ internal static partial class ProjectileSystem
         NetworkPlayer player;
         if (isServer)
         {
-            player = GlobalState.Current.World.Players[projectile.PlayerId];
+            player = GlobalState.Current.Match.players[projectile.PlayerId];
         }
         else
         {
             player = null;
         }
-        if (isServer && GlobalState.Current.World.IsBounded)
+        if (isServer && GlobalState.Current.Match.isIntermission)
         {
-            if ((ChunkQueries.SpawnAxis == ChunkQueries.Axis.Z && (uint)point.Z == ChunkQueries.SpawnAnchor.Z || ChunkQueries.SpawnAxis == ChunkQueries.Axis.X &&
+            if ((ChunkQueries.SpawnAxis == Axis.Z && (uint)point.Z == ChunkQueries.SpawnAnchor.Z || ChunkQueries.SpawnAxis == Axis.X &&
                                                                           (uint)point.X == ChunkQueries.SpawnAnchor.X))
             {
                 projectile.Finish(isServer, gameTime);
@@ -275,7 +275,7 @@ internal static partial class ProjectileSystem
                     AppState.StorageFile.LogInfo(StringTable.Get(-916699320));
                     if (player != null)
                     {
-                        player.Loadout = HookState.Idle;
+                        player.Loadout = HookShotState.XYZ_None;
                     }
                 }
                 else
@@ -287,7 +287,7 @@ internal static partial class ProjectileSystem
         BlockState block = ChunkQueries.GetBlockAt(point);
         if (BlockTable.Blocks[(byte)block.BlockType].IsSolid)
         {
-            if (projectile.Owner.Mode == AttackMode.Sticky || projectile.Owner.Weapon == WeaponKind.XYZ_HookShot)
+            if (projectile.Owner.Mode == AttackMode.XYZ_Grenade || projectile.Owner.Weapon == WeaponKind.XYZ_HookShot)
             {
                 Vector3 contact;
                 if (TryCollideBlock(projectile, point, out contact))
@@ -319,7 +319,7 @@ internal static partial class ProjectileSystem
                         projectile.Active = true;
                         if (player != null)
                         {
-                            player.Loadout = HookState.Attached;
+                            player.Loadout = HookShotState.XYZ_Retracting;
                         }
                         projectile.Position = contact;
                     }
@@ -333,27 +333,27 @@ internal static partial class ProjectileSystem
                 {
                     projectile.Index = 0;
                 }
-                if (!block.IsVisible() && GlobalState.DefaultInput.DestructibleBlocks)
+                if (!block.IsVisible() && GlobalState.DefaultInput.destroyableBlocks)
                 {
                     if (isServer)
                     {
-                        GlobalState.Current.BroadcastBlockChange(BlockState.EmptyState, new BlockPos(point));
+                        GlobalState.Current.RecordBlockChange(BlockState.EmptyState, new BlockPos(point));
                         ChunkQueries.SetBlockState(new BlockPos(point), BlockState.EmptyState);
                     }
                 }
                 if (projectile.Index <= 0)
                 {
                     MarkForRemoval(projectile);
-                    if (projectile.Owner.Rules.ExplodesOnImpact)
+                    if (projectile.Owner.Rules.Respawns)
                     {
                         if (isServer && (projectile.Owner.Weapon == WeaponKind.XYZ_Meteor || projectile.Owner.Weapon == WeaponKind.XYZ_SuperMeteor))
                         {
-                            foreach (NetworkPlayer target in GlobalState.Current.World.Players.Values)
+                            foreach (NetworkPlayer target in GlobalState.Current.Match.players.Values)
                             {
                                 if (target.CurrentClass != TeamSide.XYZ_Spectator && target.IsAlive && !target.IsDirty &&
-                                    target.Location.Y < projectile.Position.Y - 3f &&
-                                    Math.Abs(target.Location.X - projectile.Position.X) <= 4f &&
-                                    Math.Abs(target.Location.Z - projectile.Position.Z) <= 4f)
+                                    target.Position.Y < projectile.Position.Y - 3f &&
+                                    Math.Abs(target.Position.X - projectile.Position.X) <= 4f &&
+                                    Math.Abs(target.Position.Z - projectile.Position.Z) <= 4f)
                                 {
                                     point.Y = point.Y - 2f;
                                     break;
@@ -366,7 +366,7 @@ internal static partial class ProjectileSystem
                         {
                             if (random.Next(2) == 0)
                             {
-                                GlobalState.Current.World.Entities.AddEntity(new Entity(GlobalState.Mode,
+                                GlobalState.Current.Match.leaderboard.AddEntity(new Entity(GlobalState.Mode,
                                                      new HalfSingle(projectile.Position.X - ChunkQueries.MapCenter.X).
                                                          PackedValue,
                                                      new HalfSingle(projectile.Position.Y - ChunkQueries.MapCenter.Y).
@@ -376,21 +376,21 @@ internal static partial class ProjectileSystem
                             }
                             else
                             {
-                                GlobalState.Current.World.Entities.AddEntity(new Entity(GlobalState.Mode,
+                                GlobalState.Current.Match.leaderboard.AddEntity(new Entity(GlobalState.Mode,
                                                      new HalfSingle(projectile.Position.X - ChunkQueries.MapCenter.X + 1f).
                                                          PackedValue,
                                                      new HalfSingle(projectile.Position.Y - ChunkQueries.MapCenter.Y).
                                                          PackedValue,
                                                      new HalfSingle(projectile.Position.Z - ChunkQueries.MapCenter.Z).
                                                          PackedValue, EffectSource.MonsterMinion, GlobalState.Current));
-                                GlobalState.Current.World.Entities.AddEntity(new Entity(GlobalState.Mode,
+                                GlobalState.Current.Match.leaderboard.AddEntity(new Entity(GlobalState.Mode,
                                                      new HalfSingle(projectile.Position.X - ChunkQueries.MapCenter.X - 1f).
                                                          PackedValue,
                                                      new HalfSingle(projectile.Position.Y - ChunkQueries.MapCenter.Y).
                                                          PackedValue,
                                                      new HalfSingle(projectile.Position.Z - ChunkQueries.MapCenter.Z).
                                                          PackedValue, EffectSource.MonsterMinion, GlobalState.Current));
-                                GlobalState.Current.World.Entities.AddEntity(new Entity(GlobalState.Mode,
+                                GlobalState.Current.Match.leaderboard.AddEntity(new Entity(GlobalState.Mode,
                                                      new HalfSingle(projectile.Position.X - ChunkQueries.MapCenter.X).
                                                          PackedValue,
                                                      new HalfSingle(projectile.Position.Y - ChunkQueries.MapCenter.Y).

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using WeldaVo.Guncraft;
 using WeldaVo.Guncraft.model;
 using Microsoft.Xna.Framework;
 
@@ -123,7 +124,7 @@ internal static partial class ProjectileSystem
         GlobalState.Current.RecordBlockChange(plr, field.blockPos);
         if (countItem)
         {
-            GlobalState.Current.Match.ux[index].ItemIndex++;
+            GlobalState.Current.Match.players[index].ItemIndex++;
         }
         ChunkQueries.SetBlockState(field.blockPos, plr);
     }
@@ -145,25 +146,25 @@ internal static partial class ProjectileSystem
             return false;
         }
 
-        foreach (BlockPlacement raycastResult in ChunkQueries.WalkSegment(shotByGunRay.Position, closestIntersectPoint))
+        foreach (BlockPlacement raycastResult in ChunkQueries.GetBlocksAlong(shotByGunRay.Position, closestIntersectPoint))
         {
             BlockPos block = raycastResult.Owner;
             BlockState blockState = raycastResult.Block;
 
             if (applyDamage
-                && GlobalState.Current.Match.ul
-                && GlobalState.DefaultInput.sz != GameMode.Onslaught)
+                && GlobalState.Current.Match.isIntermission
+                && GlobalState.DefaultInput.Mode != GameMode.Onslaught)
             {
-                if (ChunkQueries.SpawnAxis == ChunkQueries.Axis.Z
-                    && block.nd == ChunkQueries.SpawnAnchor.nd)
+                if (ChunkQueries.SpawnAxis == Axis.Z
+                    && block.Z == ChunkQueries.SpawnAnchor.Z)
                 {
-                    hitDistance = Vector3.Distance(block.ne(),
+                    hitDistance = Vector3.Distance(block.asVector3(),
                                                    shotByGunRay.Position);
                     return true;
                 }
-                if (block.nb == ChunkQueries.SpawnAnchor.nb)
+                if (block.X == ChunkQueries.SpawnAnchor.X)
                 {
-                    hitDistance = Vector3.Distance(block.ne(),
+                    hitDistance = Vector3.Distance(block.asVector3(),
                                                    shotByGunRay.Position);
                     return true;
                 }
@@ -174,9 +175,9 @@ internal static partial class ProjectileSystem
                 continue;
             }
 
-            if (!GlobalState.DefaultInput.ry || blockState.IsVisible())
+            if (!GlobalState.DefaultInput.destroyableBlocks || blockState.IsVisible())
             {
-                hitDistance = Vector3.Distance(block.ne(),
+                hitDistance = Vector3.Distance(block.asVector3(),
                                                shotByGunRay.Position);
                 return true;
             }
@@ -211,23 +212,23 @@ internal static partial class ProjectileSystem
                 }
                 if (stuckSlots[id][num6] == null || stuckSlots[id][num6].blockPos != block)
                 {
-                    stuckSlots[id][num6] = new StuckSlot((long)BlockTable.pc[(byte)blockState.BlockType].pd * GlobalState.DefaultInput.sm,
+                    stuckSlots[id][num6] = new StuckSlot((long)BlockTable.pc[(byte)blockState.BlockType].pd * GlobalState.DefaultInput.BlockStrengthModifier,
                                                          block);
                 }
-                float num7 = gun.Rules.agm;
-                if (gun.Rules.agp)
+                float num7 = gun.Rules.Spread;
+                if (gun.Rules.Respawns)
                 {
-                    num7 *= shotByPlayer.MoveAction.cnd();
+                    num7 *= shotByPlayer.MoveAction.GetTotalFireRate();
                 }
                 else
                 {
-                    num7 *= shotByPlayer.MoveAction.cyh();
+                    num7 *= shotByPlayer.MoveAction.GetTotalDamage();
                 }
                 stuckSlots[id][num6].charge -= num7;
                 stuckSlots[id][num6].age = 0f;
                 ReleaseStuck(stuckSlots[id][num6], AppState.IsHazardKind(gun.Weapon), id);
             }
-            hitDistance = Vector3.Distance(block.ne(),
+            hitDistance = Vector3.Distance(block.asVector3(),
                                            shotByGunRay.Position);
             return true;
         }
@@ -245,10 +246,10 @@ internal static partial class ProjectileSystem
         byte num                = 255;
         Actor cR                = null;
 
-        float combatRange       = projectile.Owner.Rules.agh;
+        float combatRange       = projectile.Owner.Rules.Health;
 
-        NetworkPlayer shooter = GlobalState.Current.Match.ux[projectile.PlayerId];
-        foreach (NetworkPlayer author in GlobalState.Current.Match.ux.Values)
+        NetworkPlayer shooter = GlobalState.Current.Match.players[projectile.PlayerId];
+        foreach (NetworkPlayer author in GlobalState.Current.Match.players.Values)
         {
             if (TryHitActor(projectile, author, shooter, ref combatRange, ref num))
             {
@@ -256,7 +257,7 @@ internal static partial class ProjectileSystem
             }
         }
 
-        foreach (Entity playerSpawn in GlobalState.Current.Match.uy.Values)
+        foreach (Entity playerSpawn in GlobalState.Current.Match.leaderboard.Values)
         {
             if (TryHitActor(projectile, playerSpawn, shooter, ref combatRange, ref num))
             {
@@ -264,7 +265,7 @@ internal static partial class ProjectileSystem
             }
         }
 
-        float num6 = projectile.Owner.Rules.agh;
+        float num6 = projectile.Owner.Rules.Health;
         if (cR != null)
         {
             num6 = combatRange;
@@ -309,11 +310,11 @@ internal static partial class ProjectileSystem
             return false;
         }
 
-        HitBox[] hitBoxes    = author.__nb9ca36211cb7211922f9132a(projectile.Progress);
+        HitBox[] hitBoxes    = author.GetHitBoxes(projectile.Progress);
         for (int i = 0; i < hitBoxes.Length; i++)
         {
             HitBox hitBox = hitBoxes[i];
-            BoundingSphere boundingSphere = hitBox.cjd;
+            BoundingSphere boundingSphere = hitBox.BoundingBSphere;
 
             float? num;
             if (AppState.IsToolKind(projectile.Owner.Weapon))
@@ -351,9 +352,9 @@ internal static partial class ProjectileSystem
             if (targetPlayer.IsDirty
                 || targetPlayer.CurrentClass == TeamSide.XYZ_Spectator
                 || !targetPlayer.IsAlive
-                || (GlobalState.Current.Match.uy.ContainsKey(targetPlayer.PendingAckId)
-                    && (GlobalState.Current.Match.uy[targetPlayer.PendingAckId].mk == EffectSource.XYZ_None
-                        || GlobalState.Current.Match.uy[targetPlayer.PendingAckId].mk == EffectSource.XYZ_Bonus))
+                || (GlobalState.Current.Match.leaderboard.ContainsKey(targetPlayer.PendingAckId)
+                    && (GlobalState.Current.Match.leaderboard[targetPlayer.PendingAckId].Kind == EffectSource.XYZ_None
+                        || GlobalState.Current.Match.leaderboard[targetPlayer.PendingAckId].Kind == EffectSource.XYZ_Bonus))
                 || (shooter.IsDirty && (gun.Weapon == WeaponKind.XYZ_Meteor || gun.Weapon == WeaponKind.XYZ_SuperMeteor))
                 || !shooter.IsReady)
             {
@@ -361,7 +362,7 @@ internal static partial class ProjectileSystem
             }
             if (!AppState.IsEnemyKind(gun.Weapon))
             {
-                if (GlobalState.DefaultInput.sz == GameMode.Onslaught)
+                if (GlobalState.DefaultInput.Mode == GameMode.Onslaught)
                 {
                     return false;
                 }
@@ -369,15 +370,15 @@ internal static partial class ProjectileSystem
                 {
                     return false;
                 }
-                if (GlobalState.DefaultInput.cxj() && shooter.CurrentClass == targetPlayer.CurrentClass)
+                if (GlobalState.DefaultInput.IsModeEnabled() && shooter.CurrentClass == targetPlayer.CurrentClass)
                 {
                     return false;
                 }
-                if (GlobalState.DefaultInput.sz == GameMode.Race && targetPlayer.CurrentEquipment != at.XYZ_None)
+                if (GlobalState.DefaultInput.Mode == GameMode.Race && targetPlayer.CurrentEquipment != Equipment.XYZ_None)
                 {
                     if (shooter.CurrentEquipment == targetPlayer.CurrentEquipment
-                        || (GlobalState.Current.Match.uy.ContainsKey(targetPlayer.PendingAckId)
-                            && GlobalState.Current.Match.uy[targetPlayer.PendingAckId].mk == EffectSource.XYZ_Shield))
+                        || (GlobalState.Current.Match.leaderboard.ContainsKey(targetPlayer.PendingAckId)
+                            && GlobalState.Current.Match.leaderboard[targetPlayer.PendingAckId].Kind == EffectSource.XYZ_Shield))
                     {
                         return false;
                     }
@@ -387,28 +388,28 @@ internal static partial class ProjectileSystem
         Entity entity = target as Entity;
         if (entity != null)
         {
-            if (!AppState.IsEnemyKind(gun.Weapon) || GlobalState.DefaultInput.sz != GameMode.Onslaught)
+            if (!AppState.IsEnemyKind(gun.Weapon) || GlobalState.DefaultInput.Mode != GameMode.Onslaught)
             {
-                if (shooter.PlayerId == entity.mq
-                    || entity.mr.Contains(shooter.PlayerId)
-                    || (GlobalState.Current.Match.ux.ContainsKey(entity.mq)
-                        && GlobalState.DefaultInput.cxj()
-                        && shooter.CurrentClass == GlobalState.Current.Match.ux[entity.mq].CurrentClass))
+                if (shooter.PlayerId == entity.Owner
+                    || entity.Queue.Contains(shooter.PlayerId)
+                    || (GlobalState.Current.Match.players.ContainsKey(entity.Owner)
+                        && GlobalState.DefaultInput.IsModeEnabled()
+                        && shooter.CurrentClass == GlobalState.Current.Match.players[entity.Owner].CurrentClass))
                 {
                     return false;
                 }
-                if (GlobalState.Current.Match.ux.ContainsKey(entity.mq)
-                    && GlobalState.DefaultInput.sz == GameMode.Race
-                    && GlobalState.Current.Match.ux[entity.mq].CurrentEquipment == shooter.CurrentEquipment
-                    && shooter.CurrentEquipment != at.XYZ_None)
+                if (GlobalState.Current.Match.players.ContainsKey(entity.Owner)
+                    && GlobalState.DefaultInput.Mode == GameMode.Race
+                    && GlobalState.Current.Match.players[entity.Owner].CurrentEquipment == shooter.CurrentEquipment
+                    && shooter.CurrentEquipment != Equipment.XYZ_None)
                 {
                     return false;
                 }
-                if (GlobalState.Current.Match.ux.ContainsKey(entity.mq) && GlobalState.DefaultInput.sz == GameMode.Onslaught)
+                if (GlobalState.Current.Match.players.ContainsKey(entity.Owner) && GlobalState.DefaultInput.Mode == GameMode.Onslaught)
                 {
                     return false;
                 }
-                if (GlobalState.DefaultInput.sz == GameMode.HideAndACeek && entity.mk == EffectSource.XYZ_HAC_Star)
+                if (GlobalState.DefaultInput.Mode == GameMode.HideAndACeek && entity.Kind == EffectSource.XYZ_HAC_Star)
                 {
                     return false;
                 }
@@ -416,16 +417,16 @@ internal static partial class ProjectileSystem
         }
         if (AppState.IsEnemyKind(gun.Weapon) && entity != null)
         {
-            if (entity.mk == EffectSource.XYZ_MinigunAmmo
-                || entity.mk == EffectSource.XYZ_GrenadeAmmo
-                || entity.mk == EffectSource.XYZ_RifleAmmo
-                || entity.mk == EffectSource.XYZ_PistolAmmo
-                || entity.mk == EffectSource.XYZ_HealthKit
-                || entity.mk == EffectSource.XYZ_MinigunAmmo
-                || entity.mk == EffectSource.XYZ_ShotgunAmmo
-                || entity.mk == EffectSource.XYZ_HookShotAmmo
-                || entity.mk == EffectSource.XYZ_LaserBeamAmmo
-                || entity.mk == EffectSource.XYZ_SniperAmmo)
+            if (entity.Kind == EffectSource.XYZ_MinigunAmmo
+                || entity.Kind == EffectSource.XYZ_GrenadeAmmo
+                || entity.Kind == EffectSource.XYZ_RifleAmmo
+                || entity.Kind == EffectSource.XYZ_PistolAmmo
+                || entity.Kind == EffectSource.XYZ_HealthKit
+                || entity.Kind == EffectSource.XYZ_MinigunAmmo
+                || entity.Kind == EffectSource.XYZ_ShotgunAmmo
+                || entity.Kind == EffectSource.XYZ_HookShotAmmo
+                || entity.Kind == EffectSource.XYZ_LaserBeamAmmo
+                || entity.Kind == EffectSource.XYZ_SniperAmmo)
             {
                 return false;
             }
@@ -439,7 +440,7 @@ internal static partial class ProjectileSystem
     {
         // Too far away
         if ((boundingSphere.Center - projectile.Position).Length() >
-            projectile.Owner.Rules.agh)
+            projectile.Owner.Rules.Health)
         {
             return null;
         }
@@ -470,16 +471,16 @@ internal static partial class ProjectileSystem
         if ((!ChunkQueries.IsInsideLoadedChunk((uint)cr1.Position.X, (uint)cr1.Position.Y, (uint)cr1.Position.Z) &&
              ChunkQueries.IsOutsideBoundsFacing(cr1.Position, cr1.Velocity) &&
              ChunkQueries.GetDistanceOutsideBounds(cr1.Position) > 16) ||
-            position.Length() > cr1.Owner.Rules.agh)
+            position.Length() > cr1.Owner.Rules.Health)
         {
             if (WeaponKind.XYZ_HookShot == cr1.Owner.Weapon)
             {
                 if (projectileAuthor != null &&
-                    projectileAuthor.Loadout != HookState.XYZ_Pull_Back)
+                    projectileAuthor.Loadout != HookShotState.XYZ_Returning)
                 {
                     // x -2 to the velocity and set pull back mode
                     cr1.Velocity *= -2;
-                    projectileAuthor.Loadout = HookState.XYZ_Pull_Back;
+                    projectileAuthor.Loadout = HookShotState.XYZ_Returning;
                 }
             }
             else
@@ -507,12 +508,12 @@ internal static partial class ProjectileSystem
 
             if (WeaponKind.XYZ_Cannon == projectile.Owner.Weapon)
             {
-                float num       = (float)Math.Floor(vector3.nb + -projectile.Radius / 2);
-                float num2      = (float)Math.Ceiling(vector3.nb + projectile.Radius / 2);
-                float num3      = (float)Math.Floor(vector3.nc + -projectile.Radius / 2);
-                float num4      = (float)Math.Ceiling(vector3.nc + projectile.Radius / 2);
-                float num5      = (float)Math.Floor(vector3.nd + -projectile.Radius / 2);
-                float num6      = (float)Math.Ceiling(vector3.nd + projectile.Radius / 2);
+                float num       = (float)Math.Floor(vector3.X + -projectile.Radius / 2);
+                float num2      = (float)Math.Ceiling(vector3.X + projectile.Radius / 2);
+                float num3      = (float)Math.Floor(vector3.Y + -projectile.Radius / 2);
+                float num4      = (float)Math.Ceiling(vector3.Y + projectile.Radius / 2);
+                float num5      = (float)Math.Floor(vector3.Z + -projectile.Radius / 2);
+                float num6      = (float)Math.Ceiling(vector3.Z + projectile.Radius / 2);
 
                 for (float num7 = num; num7 < num2; num7 += 1)
                 {
@@ -534,7 +535,7 @@ internal static partial class ProjectileSystem
                 }
             }
             else if (TryHitRayTarget(projectile,
-                                     vector3.ne(),
+                                     vector3.asVector3(),
                                      (float) gameTime.ElapsedGameTime.TotalSeconds,
                                      arg4,
                                      gameTime))
@@ -551,13 +552,13 @@ internal static partial class ProjectileSystem
                                      ref HitBox       output)
     {
         var boundingSphere = new BoundingSphere(projectile.Position,
-                                                 projectile.Owner.Rules.agi / 2);
+                                                 projectile.Owner.Rules.Multiplier / 2);
 
         Matrix model_matrix = actor.GetWorldMatrix();
 
-        foreach (HitBox model in actor.cjb)
+        foreach (HitBox model in actor.collisionComponents)
         {
-            BoundingSphere sphere = model.cjd.Transform(model_matrix);
+            BoundingSphere sphere = model.BoundingBSphere.Transform(model_matrix);
             bool flag;
             if (projectile.Owner.Weapon == WeaponKind.XYZ_TankGun)
             {
@@ -595,7 +596,7 @@ internal static partial class ProjectileSystem
                 else
                 {
                     isPlayer = false;
-                    targetId = ((Entity)actor).ml;
+                    targetId = ((Entity)actor).Id;
                 }
 
                 questa.Attachment = new AttachedProjectile.AttachData
@@ -603,7 +604,7 @@ internal static partial class ProjectileSystem
                     TargetIsBlock = isPlayer,
                     TargetId = targetId,
                     LocalPosition = localPosition,
-                    Range = actor.ciy
+                    Range = actor.rotZ
                 };
                 return false;
             }
@@ -848,7 +849,7 @@ internal static partial class ProjectileSystem
                     MarkForRemoval(projectile);
                     continue;
                 }
-                if (projectile.Owner.Spawn.tp)
+                if (projectile.Owner.Spawn.IsLocked)
                 {
                     ResolveHits(projectile, gameTime);
                     MarkForRemoval(projectile);
@@ -858,18 +859,18 @@ internal static partial class ProjectileSystem
                 {
                     projectile.Origin = projectile.Position;
                     if (WeaponKind.XYZ_HookShot == projectile.Owner.Weapon &&
-                        GlobalState.Current.Match.ux.ContainsKey(projectile.PlayerId) &&
-                        GlobalState.Current.Match.ux[projectile.PlayerId].Loadout == HookState.XYZ_Pull_Back)
+                        GlobalState.Current.Match.players.ContainsKey(projectile.PlayerId) &&
+                        GlobalState.Current.Match.players[projectile.PlayerId].Loadout == HookShotState.XYZ_Returning)
                     {
-                        NetworkPlayer author = GlobalState.Current.Match.ux[projectile.PlayerId];
-                        Vector3 vector = projectile.Position - author.cix;
+                        NetworkPlayer author = GlobalState.Current.Match.players[projectile.PlayerId];
+                        Vector3 vector = projectile.Position - author.Position;
                         if (vector.LengthSquared() > 1)
                         {
-                            projectile.Position -= (float)gameTime.ElapsedGameTime.TotalSeconds * projectile.Owner.Rules.agu() * Vector3.Normalize(vector);
+                            projectile.Position -= (float)gameTime.ElapsedGameTime.TotalSeconds * projectile.Owner.Rules.GetSpeed() * Vector3.Normalize(vector);
                         }
                         else
                         {
-                            projectile.Position = author.cix;
+                            projectile.Position = author.Position;
                         }
                     }
                     else
@@ -878,7 +879,7 @@ internal static partial class ProjectileSystem
                     }
                     if (projectile.IsFriendly)
                     {
-                        projectile.Velocity += new Vector3(0, -9.8f * (float)gameTime.ElapsedGameTime.TotalSeconds * GlobalState.DefaultInput.sb, 0);
+                        projectile.Velocity += new Vector3(0, -9.8f * (float)gameTime.ElapsedGameTime.TotalSeconds * GlobalState.DefaultInput.GravityModifier, 0);
                     }
                     Detonate(projectile, gameTime);
                 }
@@ -891,7 +892,7 @@ internal static partial class ProjectileSystem
                     {
                         continue;
                     }
-                    if (ChunkQueries.GetBlockState(slots[i].blockPos.nb, slots[i].blockPos.nc, slots[i].blockPos.nd).BlockType != slots[i].blockType)
+                    if (ChunkQueries.GetBlockState(slots[i].blockPos.X, slots[i].blockPos.Y, slots[i].blockPos.Z).BlockType != slots[i].blockType)
                     {
                         slots[i] = null;
                         continue;
@@ -941,7 +942,7 @@ internal static partial class ProjectileSystem
             charge = obstaclePenetration;
             blockPos = position;
             age = 0;
-            blockType = ChunkQueries.GetBlockState(blockPos.nb, blockPos.nc, blockPos.nd).BlockType;
+            blockType = ChunkQueries.GetBlockState(blockPos.X, blockPos.Y, blockPos.Z).BlockType;
         }
     }
 }

@@ -39,27 +39,27 @@ internal sealed class ProximityObjective : Objective
 				this.Finish(send, gameTime);
 				return false;
 			}
-			foreach (NetworkPlayer value in GlobalState.Current.wn.ux.Values)
+			foreach (NetworkPlayer value in GlobalState.Current.Match.players.Values)
 			{
-				if ((GlobalState.DefaultInput.cxj() && value.CurrentClass == GlobalState.Current.wn.ux[this.PlayerId].CurrentClass || value == GlobalState.Current.wn.ux[this.PlayerId]) || (this.Position - value.cix).LengthSquared() > this.triggerRadius * this.triggerRadius)
+				if ((GlobalState.DefaultInput.IsModeEnabled() && value.CurrentClass == GlobalState.Current.Match.players[this.PlayerId].CurrentClass || value == GlobalState.Current.Match.players[this.PlayerId]) || (this.Position - value.Position).LengthSquared() > this.triggerRadius * this.triggerRadius)
 				{
 					continue;
 				}
 				this.Velocity = this.ContestPoint * 10f;
 				float single = 0.0001f;
-				this.Remaining = (GlobalState.DefaultInput.sz == GameMode.Race ? single : 0.22f);
+				this.Remaining = (GlobalState.DefaultInput.Mode == GameMode.Race ? single : 0.22f);
 				this.Contested = true;
 				this.Active = false;
 			}
-			foreach (Entity value1 in GlobalState.Current.wn.uy.Values)
+			foreach (Entity value1 in GlobalState.Current.Match.leaderboard.Values)
 			{
-				if (value1.mk == EffectSource.Thrown || value1.mk == EffectSource.Dropped || !GlobalState.Current.wn.ux.ContainsKey(value1.mq) || GlobalState.DefaultInput.cxj() && GlobalState.Current.wn.ux[value1.mq].CurrentClass == GlobalState.Current.wn.ux[this.PlayerId].CurrentClass || GlobalState.DefaultInput.sz == GameMode.Race && GlobalState.Current.wn.ux[value1.mq].CurrentEquipment == GlobalState.Current.wn.ux[this.PlayerId].CurrentEquipment || (value1.cix - this.Position).LengthSquared() > this.triggerRadius * this.triggerRadius)
+				if (value1.Kind == EffectSource.Thrown || value1.Kind == EffectSource.Dropped || !GlobalState.Current.Match.players.ContainsKey(value1.Owner) || GlobalState.DefaultInput.IsModeEnabled() && GlobalState.Current.Match.players[value1.Owner].CurrentClass == GlobalState.Current.Match.players[this.PlayerId].CurrentClass || GlobalState.DefaultInput.Mode == GameMode.Race && GlobalState.Current.Match.players[value1.Owner].CurrentEquipment == GlobalState.Current.Match.players[this.PlayerId].CurrentEquipment || (value1.Position - this.Position).LengthSquared() > this.triggerRadius * this.triggerRadius)
 				{
 					continue;
 				}
 				this.Velocity = this.ContestPoint * 10f;
 				float single1 = 0.0001f;
-				this.Remaining = (GlobalState.DefaultInput.sz == GameMode.Race ? single1 : 0.22f);
+				this.Remaining = (GlobalState.DefaultInput.Mode == GameMode.Race ? single1 : 0.22f);
 				this.Contested = true;
 				this.Active = false;
 			}

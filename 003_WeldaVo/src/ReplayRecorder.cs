@@ -44,9 +44,9 @@ internal sealed class ReplayRecorder
 		float frameTime = totalSeconds - StartingTime; 
 		StartingTime= totalSeconds;
 		delta += frameTime; bool blocking = false;
-		foreach (Entity entity in gameServer.Match.Entities.Values)
+		foreach (Entity entity in gameServer.Match.leaderboard.Values)
 		{
-			if (entity.Source == (EffectSource)13 || entity.Source == (EffectSource)14 || entity.Source == (EffectSource)15 || entity.Source == (EffectSource)16 || entity.Source == (EffectSource)19 || entity.Source == (EffectSource)17 || entity.Source == (EffectSource)18 || entity.Source == (EffectSource)24 || entity.Source == (EffectSource)25)
+			if (entity.Kind == (EffectSource)13 || entity.Kind == (EffectSource)14 || entity.Kind == (EffectSource)15 || entity.Kind == (EffectSource)16 || entity.Kind == (EffectSource)19 || entity.Kind == (EffectSource)17 || entity.Kind == (EffectSource)18 || entity.Kind == (EffectSource)24 || entity.Kind == (EffectSource)25)
 			{
 				blocking= true; break;
 			}
@@ -58,7 +58,7 @@ internal sealed class ReplayRecorder
 			{
 				if (!clipFinished)
 				{
-					gameServer.Match.FinishClip(Clips[(int)ClipIndex].ClipId);
+					gameServer.Match.SendSeed(Clips[(int)ClipIndex].ClipId);
 					clipFinished = true;
 				}
 				__WaitTimeAfterFinalStage += frameTime;

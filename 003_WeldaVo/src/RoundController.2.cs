@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System;
-internal sealed class RoundController {
-    private void SendSiegeState(object sender, System.ComponentModel.DoWorkEventArgs e) {
+internal sealed partial class RoundController {
+    private void SubmitRankings(object sender, System.ComponentModel.DoWorkEventArgs e) {
         try {
             GameStatsClient client = new GameStatsClient(StringTable.ckg(-916696559), AppState.GetServiceEndpoint());
             try {

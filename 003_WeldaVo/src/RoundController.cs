@@ -104,7 +104,7 @@ internal sealed partial class RoundController
         }
 
         this.leaderboard.Clear();
-        Entity.ClearAll();
+        Entity.ResetIds();
 
         this.StartCountdown();
 
@@ -117,7 +117,7 @@ internal sealed partial class RoundController
 
         this.SendRoundState();
 
-        if (GlobalState.DefaultInput.GameMode == GameMode.SiegeMode)
+        if (GlobalState.DefaultInput.Mode == GameMode.SiegeMode)
         {
             this.SendSiegeState();
             this.redSiegeState = new SiegeScore { Captured = false, Points = 0 };
@@ -143,10 +143,10 @@ internal sealed partial class RoundController
     {
         NetOutgoingMessage msg = this.group.CreateMessage();
         msg.Write((byte)44);
-        msg.Write((byte)GlobalState.DefaultInput.GameMode);
+        msg.Write((byte)GlobalState.DefaultInput.Mode);
         msg.Write(this.mapRound);
         msg.Write(this.mapSubRound);
-        this.owner.SendToConnections(MessageType.ModeProgress, msg, this.group.Connections, NetDeliveryMethod.ReliableOrdered, 18);
+        this.owner.SendToConnections(MessageType.Resources, msg, this.group.Connections, NetDeliveryMethod.ReliableOrdered, 18);
     }
 
     internal void BroadcastRoundLevel()
@@ -177,11 +177,11 @@ internal sealed partial class RoundController
             msg.Write(GlobalState.Mode);
             if (conn != null)
             {
-                this.owner.SendToConnection(MessageType.HostChanged, msg, conn, NetDeliveryMethod.ReliableOrdered, 15);
+                this.owner.SendToConnection(MessageType.ControllingPlayerIndex, msg, conn, NetDeliveryMethod.ReliableOrdered, 15);
             }
             else
             {
-                this.owner.SendToConnections(MessageType.HostChanged, msg, group.Connections, NetDeliveryMethod.ReliableOrdered, 15);
+                this.owner.SendToConnections(MessageType.ControllingPlayerIndex, msg, group.Connections, NetDeliveryMethod.ReliableOrdered, 15);
             }
         }
     }
@@ -203,14 +203,14 @@ internal sealed partial class RoundController
         msg.Write((byte)43);
         msg.Write(player.PlayerId);
         msg.Write(player.Connection.AverageRoundtripTime * 1000f);
-        this.owner.SendToConnections(MessageType.PlayerPing, msg, group.Connections, NetDeliveryMethod.ReliableOrdered, 7);
+        this.owner.SendToConnections(MessageType.Ping, msg, group.Connections, NetDeliveryMethod.ReliableOrdered, 7);
     }
 
     internal void SendRoundState()
     {
         NetOutgoingMessage msg = group.CreateMessage();
         msg.Write((byte)24);
-        msg.Write((byte)GlobalState.DefaultInput.GameMode);
+        msg.Write((byte)GlobalState.DefaultInput.Mode);
         msg.Write(this.redScore);
         msg.Write(this.blueScore);
         msg.Write((byte)this.players.Count);
@@ -219,9 +219,9 @@ internal sealed partial class RoundController
             player.WriteStats(msg);
         }
 
-        this.owner.SendToConnections(MessageType.RoundState, msg, group.Connections, NetDeliveryMethod.ReliableOrdered, 6);
+        this.owner.SendToConnections(MessageType.Score, msg, group.Connections, NetDeliveryMethod.ReliableOrdered, 6);
 
-        if (GlobalState.DefaultInput.GameMode == GameMode.Onslaught)
+        if (GlobalState.DefaultInput.Mode == GameMode.Onslaught)
         {
             foreach (NetworkPlayer player in this.players.Values)
             {
@@ -229,9 +229,9 @@ internal sealed partial class RoundController
                 {
                     msg = group.CreateMessage();
                     msg.Write((byte)44);
-                    msg.Write((byte)GlobalState.DefaultInput.GameMode);
+                    msg.Write((byte)GlobalState.DefaultInput.Mode);
                     msg.Write(player.RespawnTimer);
-                    this.owner.SendToConnection(MessageType.ModeProgress, msg, player.Connection, NetDeliveryMethod.ReliableOrdered, 12);
+                    this.owner.SendToConnection(MessageType.Resources, msg, player.Connection, NetDeliveryMethod.ReliableOrdered, 12);
                     player.RespawnTimer = 0;
                 }
             }
@@ -240,14 +240,14 @@ internal sealed partial class RoundController
 
     internal void EndRound(bool v2Ended)
     {
-        if (this.phase != GamePhase.Ended)
+        if (this.phase != GamePhase.XYZ_MatchStarted)
         {
             return;
         }
 
         this.owner.GameTimer.Stop();
 
-        this.phase = GamePhase.NotEnded;
+        this.phase = GamePhase.XYZ_InLobby;
 
         // Kick Pending
         foreach (NetConnection connection in this.owner.PendingDisconnects)
@@ -256,7 +256,7 @@ internal sealed partial class RoundController
         }
 
         // Balance Teams
-        if (GlobalState.DefaultInput.IsTeamMode())
+        if (GlobalState.DefaultInput.IsModeEnabled())
         {
             int redT = 0;
             int blueT = 0;
@@ -264,7 +264,7 @@ internal sealed partial class RoundController
             {
                 if (player.IsAlive)
                 {
-                    if (player.CurrentClass == TeamSide.Red)
+                    if (player.CurrentClass == TeamSide.XYZ_Red)
                     {
                         if (redT < 8)
                         {
@@ -272,13 +272,13 @@ internal sealed partial class RoundController
                         }
                         else
                         {
-                            player.CurrentClass = TeamSide.Blue;
-                            player.RequestedClass = TeamSide.Red;
+                            player.CurrentClass = TeamSide.XYZ_Blue;
+                            player.RequestedClass = TeamSide.XYZ_Red;
                             blueT++;
                             owner.TeamsDirty = true;
                         }
                     }
-                    else if (player.CurrentClass == TeamSide.Blue)
+                    else if (player.CurrentClass == TeamSide.XYZ_Blue)
                     {
                         if (blueT < 8)
                         {
@@ -286,8 +286,8 @@ internal sealed partial class RoundController
                         }
                         else
                         {
-                            player.CurrentClass = TeamSide.Red;
-                            player.RequestedClass = TeamSide.Blue;
+                            player.CurrentClass = TeamSide.XYZ_Red;
+                            player.RequestedClass = TeamSide.XYZ_Blue;
                             redT++;
                             owner.TeamsDirty = true;
                         }
@@ -308,7 +308,7 @@ internal sealed partial class RoundController
         // Find winning team/player
         MatchResult winner = MatchResult.Tie;
         NetworkPlayer individualWinner = null;
-        switch (GlobalState.DefaultInput.GameMode)
+        switch (GlobalState.DefaultInput.Mode)
         {
             case GameMode.DeathMatch:
                 {
@@ -434,7 +434,7 @@ internal sealed partial class RoundController
                     // Anyone alive wins
                     foreach (NetworkPlayer player in this.players.Values)
                     {
-                        if (player.CurrentClass != TeamSide.Spectator && player.IsReady && player.IsAlive && !eliminatedIds.Contains(player.PlayerId))
+                        if (player.CurrentClass != TeamSide.XYZ_Spectator && player.IsReady && player.IsAlive && !eliminatedIds.Contains(player.PlayerId))
                         {
                             if (individualWinner == null)
                             {
@@ -460,8 +460,8 @@ internal sealed partial class RoundController
                 GameSettings gSettings = new GameSettings();
                 gSettings.game_id = this.gameId;
                 gSettings.game_length = (float)owner.GameTimer.Elapsed.TotalMinutes;
-                gSettings.game_type = (GameSettings.GameType)GlobalState.DefaultInput.GameMode;
-                MapInfo2 gm = AppState.TempArchives.FindMap(owner.MapId);
+                gSettings.game_type = (GameSettings.GameType)GlobalState.DefaultInput.Mode;
+                MapInfo2 gm = AppState.TempArchives.Get(owner.MapId);
                 if (gm != null)
                 {
                     gSettings.map_name = gm.Name;
@@ -489,19 +489,19 @@ internal sealed partial class RoundController
                 bw.RunWorkerAsync(gSettings);
 
                 // Ranking
-                if (GlobalState.DefaultInput.IsRanked && !this.owner.Listing.IsPrivate && GlobalState.DefaultInput.GameMode != GameMode.Onslaught && GlobalState.DefaultInput.GameMode != GameMode.Spleef)
+                if (GlobalState.DefaultInput.AllowDrops && !this.owner.Listing.IsPasswordProtected && GlobalState.DefaultInput.Mode != GameMode.Onslaught && GlobalState.DefaultInput.Mode != GameMode.Spleef)
                 {
                     // Score Calulations
                     if (winner != MatchResult.Tie)
                     {
-                        if (GlobalState.DefaultInput.IsTeamMode())
+                        if (GlobalState.DefaultInput.IsModeEnabled())
                         {
                             List<AppState.PlayerEntry> playersSortable = new List<AppState.PlayerEntry>();
                             foreach (NetworkPlayer player in this.players.Values)
                             {
                                 if (player.IsAlive || player.NeedsSpawn)
                                 {
-                                    if (player.CurrentClass != TeamSide.Spectator && player.LastAckIndex != -1)
+                                    if (player.CurrentClass != TeamSide.XYZ_Spectator && player.LastAckIndex != -1)
                                     {
                                         playersSortable.Add(new AppState.PlayerEntry { PlayerId = player.PlayerId, Team = player.CurrentClass, Score = player.LastAckIndex });
                                     }
@@ -514,14 +514,14 @@ internal sealed partial class RoundController
                             {
                                 foreach (NetworkPlayer player in this.players.Values)
                                 {
-                                    if (player.LastAckIndex != -1 && player.CurrentClass != TeamSide.Spectator && ratingChanges.ContainsKey(player.PlayerId))
+                                    if (player.LastAckIndex != -1 && player.CurrentClass != TeamSide.XYZ_Spectator && ratingChanges.ContainsKey(player.PlayerId))
                                     {
                                         if (player.NeedsSpawn)
                                         {
                                             player.LastAckIndex -= ratingChanges[player.PlayerId].Item2;
                                         }
 
-                                        if (player.CurrentClass == TeamSide.Red)
+                                        if (player.CurrentClass == TeamSide.XYZ_Red)
                                         {
                                             if (winner == MatchResult.RedWin)
                                             {
@@ -555,11 +555,11 @@ internal sealed partial class RoundController
                             {
                                 if (player.IsAlive)
                                 {
-                                    if (player.CurrentClass != TeamSide.Spectator || GlobalState.DefaultInput.GameMode == GameMode.Race)
+                                    if (player.CurrentClass != TeamSide.XYZ_Spectator || GlobalState.DefaultInput.Mode == GameMode.Race)
                                     {
                                         if (player.LastAckIndex != -1)
                                         {
-                                            switch (GlobalState.DefaultInput.GameMode)
+                                            switch (GlobalState.DefaultInput.Mode)
                                             {
                                                 case GameMode.DeathMatch:
                                                     {
@@ -610,7 +610,7 @@ internal sealed partial class RoundController
                                 {
                                     foreach (NetworkPlayer player in this.players.Values)
                                     {
-                                        if (player.NeedsSpawn && player.CurrentClass != TeamSide.Spectator)
+                                        if (player.NeedsSpawn && player.CurrentClass != TeamSide.XYZ_Spectator)
                                         {
                                             // Roughly Average
                                             player.LastAckIndex = Math.Max((int)(player.LastAckIndex - (AppState.WeightCurves[playersSortable.Count][playersSortable.Count - 1] * 50.0f * playersSortable.Count)), 0);
@@ -625,7 +625,7 @@ internal sealed partial class RoundController
                     Dictionary<string, int> scoreList = new Dictionary<string, int>();
                     foreach (NetworkPlayer player in this.players.Values)
                     {
-                        if (player.LastAckIndex != -1 && player.CurrentClass != TeamSide.Spectator && !scoreList.ContainsKey(player.DisplayName.ToLowerInvariant()))
+                        if (player.LastAckIndex != -1 && player.CurrentClass != TeamSide.XYZ_Spectator && !scoreList.ContainsKey(player.DisplayName.ToLowerInvariant()))
                         {
                             //player name will never be the actual name being used ingame due to client's display of lowercase
                             scoreList.Add(player.DisplayName.ToLowerInvariant(), player.LastAckIndex);
@@ -662,7 +662,7 @@ internal sealed partial class RoundController
             msg.Write(individualWinner.PlayerId);
         }
 
-        this.owner.SendToConnections(MessageType.RoundEnd, msg, this.group.Connections, NetDeliveryMethod.ReliableOrdered, 6);
+        this.owner.SendToConnections(MessageType.GameOver, msg, this.group.Connections, NetDeliveryMethod.ReliableOrdered, 6);
 
         // Reset some player variables
         foreach (NetworkPlayer player in this.players.Values)
@@ -673,13 +673,13 @@ internal sealed partial class RoundController
             }
 
             // Race/Infection Players Go Back to Solo
-            if (GlobalState.DefaultInput.GameMode == GameMode.LavaSurvival || GlobalState.DefaultInput.GameMode == GameMode.Race || GlobalState.DefaultInput.GameMode == GameMode.HideAndACeek || GlobalState.DefaultInput.GameMode == GameMode.MeteorSurvival)
+            if (GlobalState.DefaultInput.Mode == GameMode.LavaSurvival || GlobalState.DefaultInput.Mode == GameMode.Race || GlobalState.DefaultInput.Mode == GameMode.HideAndACeek || GlobalState.DefaultInput.Mode == GameMode.MeteorSurvival)
             {
-                if (player.CurrentClass != TeamSide.Solo)
+                if (player.CurrentClass != TeamSide.XYZ_Solo)
                 {
-                    player.CurrentClass = TeamSide.Solo;
-                    player.RequestedClass = TeamSide.Solo;
-                    player.CurrentEquipment = Equipment.None;
+                    player.CurrentClass = TeamSide.XYZ_Solo;
+                    player.RequestedClass = TeamSide.XYZ_Solo;
+                    player.CurrentEquipment = Equipment.XYZ_None;
                     owner.TeamsDirty = true;
                 }
             }
@@ -698,7 +698,7 @@ internal sealed partial class RoundController
         this.freeBuildTimer.Reset();
         this.leaderboard.Clear();
         ProjectileSystem.ResetEntities();
-        GlobalState.DefaultInput.Settings[6] = 1000;
+        GlobalState.DefaultInput.TimeLimits[6] = 1000;
     }
 
     private void SubmitGameSettings(object sender, DoWorkEventArgs e)
@@ -723,7 +723,7 @@ internal sealed partial class RoundController
 
             if (killer != null && killer != killee)
             {
-                if (!GlobalState.DefaultInput.IsTeamMode() || killer.CurrentClass != killee.CurrentClass)
+                if (!GlobalState.DefaultInput.IsModeEnabled() || killer.CurrentClass != killee.CurrentClass)
                 {
                     killer.Deaths++;
                 }
@@ -732,35 +732,35 @@ internal sealed partial class RoundController
 
         if (killer != null)
         {
-            if (GlobalState.DefaultInput.GameMode == GameMode.TeamDeathMatch)
+            if (GlobalState.DefaultInput.Mode == GameMode.TeamDeathMatch)
             {
                 if (killee != null && killer != killee && killee.CurrentClass != killer.CurrentClass)
                 {
-                    if (killer.CurrentClass == TeamSide.Red)
+                    if (killer.CurrentClass == TeamSide.XYZ_Red)
                     {
                         this.redScore++;
                     }
-                    else if (killer.CurrentClass == TeamSide.Blue)
+                    else if (killer.CurrentClass == TeamSide.XYZ_Blue)
                     {
                         this.blueScore++;
                     }
                 }
             }
-            else if (GlobalState.DefaultInput.GameMode == GameMode.CaptureTheFlag)
+            else if (GlobalState.DefaultInput.Mode == GameMode.CaptureTheFlag)
             {
                 if (killee == null && damager == null)
                 {
-                    if (killer.CurrentClass == TeamSide.Red)
+                    if (killer.CurrentClass == TeamSide.XYZ_Red)
                     {
                         this.redScore++;
                     }
-                    else if (killer.CurrentClass == TeamSide.Blue)
+                    else if (killer.CurrentClass == TeamSide.XYZ_Blue)
                     {
                         this.blueScore++;
                     }
                 }
             }
-            else if (GlobalState.DefaultInput.GameMode == GameMode.LavaSurvival)
+            else if (GlobalState.DefaultInput.Mode == GameMode.LavaSurvival)
             {
                 killer.Deaths++;
             }
@@ -775,9 +775,9 @@ internal sealed partial class RoundController
 
         if (killer != null)
         {
-            int maximum = GlobalState.DefaultInput.ScoreLimits[(byte)GlobalState.DefaultInput.GameMode];
+            int maximum = GlobalState.DefaultInput.KillLimits[(byte)GlobalState.DefaultInput.Mode];
 
-            switch (GlobalState.DefaultInput.GameMode)
+            switch (GlobalState.DefaultInput.Mode)
             {
                 case GameMode.DeathMatch:
                     if (killer.Deaths >= maximum)
@@ -833,7 +833,7 @@ internal sealed partial class RoundController
         this.freeBuildTimer.Reset();
 
         // No Reason For Freebuild Countdown
-        if (GlobalState.DefaultInput.GameMode == GameMode.FreeBuild)
+        if (GlobalState.DefaultInput.Mode == GameMode.FreeBuild)
         {
             // Start Freebuild Immediatly
             this.freeBuildTimer.Start();
@@ -915,7 +915,7 @@ internal sealed partial class RoundController
 
         foreach (NetworkPlayer player in this.players.Values)
         {
-            if (player.IsAlive && player.IsReady && player.CurrentClass == TeamSide.Solo && player.GetStance() != 10 && player.GetStance() != 11 && player.GetStance() != 16 && player.GetStance() != 9)
+            if (player.IsAlive && player.IsReady && player.CurrentClass == TeamSide.XYZ_Solo && player.GetStance() != 10 && player.GetStance() != 11 && player.GetStance() != 16 && player.GetStance() != 9)
             {
                 return false;
             }
@@ -937,7 +937,7 @@ internal sealed partial class RoundController
         {
             NetOutgoingMessage msg = this.owner.Server.CreateMessage();
             msg.Write((byte)53);
-            this.owner.SendToConnections(MessageType.RoundPaused, msg, this.owner.Server.Connections, NetDeliveryMethod.ReliableOrdered, 20);
+            this.owner.SendToConnections(MessageType.StartSpleefRound, msg, this.owner.Server.Connections, NetDeliveryMethod.ReliableOrdered, 20);
         }
 
         this.isCountingDown = true;
@@ -947,7 +947,7 @@ internal sealed partial class RoundController
         this.alivePlayerIds.Clear();
         foreach (NetworkPlayer player in this.players.Values)
         {
-            if (player.IsReady && player.IsAlive && player.CurrentClass == TeamSide.Solo)
+            if (player.IsReady && player.IsAlive && player.CurrentClass == TeamSide.XYZ_Solo)
             {
                 this.alivePlayerIds.Add(player.PlayerId);
             }

@@ -1,4 +1,6 @@
 using WeldaVo.Guncraft.model;
+using WeldaVo.Guncraft;
+using WeldaVo.Guncraft.Managers.Terrain;
 
 internal sealed class SandBiomeGenerator : TerrainGeneratorBase
 {
@@ -16,7 +18,7 @@ internal sealed class SandBiomeGenerator : TerrainGeneratorBase
         float height = GetRockHeight(map, xPos, zPos);
         int dstoneHeight = GetHeight(map, xPos, zPos, height);
         BlockType blockType;
-        for (int y = Chunk.MaxLocal.mg; y >= 0; y--)
+        for (int y = Chunk.Max.Y; y >= 0; y--)
         {
             blockType = BlockType.XYZ_None;
 
@@ -35,11 +37,11 @@ internal sealed class SandBiomeGenerator : TerrainGeneratorBase
 
     private void MakeSand(Chunk map)
     {
-        for (byte x = 0; x < Chunk.DefaultSize.mf; x++)
+        for (byte x = 0; x < Chunk.Size.X; x++)
         {
-            for (byte z = 0; z < Chunk.DefaultSize.mh; z++)
+            for (byte z = 0; z < Chunk.Size.Z; z++)
             {
-                int blockpos = x * Chunk.LayerStride + z * Chunk.DefaultSize.mg;
+                int blockpos = x * Chunk.FlattenOffset + z * Chunk.Size.Y;
                 byte idx;
                 for (idx = 22; idx >= 6; idx--)
                 {
@@ -77,20 +79,20 @@ internal sealed class SandBiomeGenerator : TerrainGeneratorBase
 
     private static int GetHeight(Chunk map, uint x, uint z, float simplex)
     {
-        float sand = Noise.cqp((x + 50) * 0.0002f, z * 0.0002f) * 0.05f;
-        sand += Noise.cqp((x + 50) * 0.0005f, z * 0.0005f) * 0.135f;
-        sand += Noise.cqp((x + 50) * 0.0025f, z * 0.0025f) * 0.15f;
-        sand += Noise.cqp((x + 50) * 0.0125f, z * 0.0125f) * 0.05f;
-        sand += Noise.cqp((x + 50) * 0.025f, z * 0.025f) * 0.015f;
-        sand += Noise.cqp((x + 50) * 0.0125f, z * 0.0125f) * 0.04f;
+        float sand = PerlinSimplexNoise.noise((x + 50) * 0.0002f, z * 0.0002f) * 0.05f;
+        sand += PerlinSimplexNoise.noise((x + 50) * 0.0005f, z * 0.0005f) * 0.135f;
+        sand += PerlinSimplexNoise.noise((x + 50) * 0.0025f, z * 0.0025f) * 0.15f;
+        sand += PerlinSimplexNoise.noise((x + 50) * 0.0125f, z * 0.0125f) * 0.05f;
+        sand += PerlinSimplexNoise.noise((x + 50) * 0.025f, z * 0.025f) * 0.015f;
+        sand += PerlinSimplexNoise.noise((x + 50) * 0.0125f, z * 0.0125f) * 0.04f;
 
-        return (int)(sand * (Chunk.DefaultSize.mg / 2f)) + (int)simplex;
+        return (int)(sand * (Chunk.Size.Y / 2f)) + (int)simplex;
     }
 
     private static float GetRockHeight(Chunk map, uint x, uint z)
     {
-        float noise = Noise.cqp(x * 0.0001f, z * 0.0001f) * 0.5f;
-        noise += Noise.cqp(x * 0.0005f, z * 0.0005f) * 0.35f;
+        float noise = PerlinSimplexNoise.noise(x * 0.0001f, z * 0.0001f) * 0.5f;
+        noise += PerlinSimplexNoise.noise(x * 0.0005f, z * 0.0005f) * 0.35f;
         float simplex = noise;
         simplex = simplex * 18 + 6;
         return simplex;

@@ -16,7 +16,7 @@ internal struct ByteQuintet {
 	}
 }
 
-internal static class ClientUtilities {
+internal static partial class ClientUtilities {
 	private static readonly Random Rng;
     internal static string CurrentText;
 

@@ -5,7 +5,7 @@ internal static partial class StatusUpdater {
             UserAuthenticationClient client = new UserAuthenticationClient(StringTable.ckg(-916684977), AppState.GetServiceEndpoint());
             try {
                 GameServer.SharedClock.LogInfo(StringTable.ckg(-916699640));
-                GuncraftDataService.SystemMessage message = client.CheckIn(sessionToken, status, statusMessage);
+                GuncraftDataService.SystemMessage message = client.CheckIn(sessionToken, currentStatus, currentState);
                 if (message != null) {
                     GameServer.SharedClock.LogError(StringTable.ckg(-916699614) + message.MessageBody);
                     return false;

@@ -44,7 +44,7 @@ static partial class StatusUpdater
                 e.Cancel = true;
                 return;
             }
-            StatusUpdater.updateService((string)e.Argument);
+            StatusUpdater.ValidateSession((string)e.Argument);
             if (signaled) signal.Reset();
         }
     }

@@ -1,4 +1,6 @@
 using WeldaVo.Guncraft.model;
+using WeldaVo.Guncraft;
+using WeldaVo.Guncraft.Managers.Terrain;
 
 internal sealed class TerrainGenerator : TerrainGeneratorBase
 {
@@ -23,10 +25,10 @@ internal sealed class TerrainGenerator : TerrainGeneratorBase
         uint num2 = 0;
         bool flag = true;
         blockType = BlockType.XYZ_None;
-        int num3 = x * Chunk.LayerStride + z * Chunk.DefaultSize.mg;
+        int num3 = x * Chunk.FlattenOffset + z * Chunk.Size.Y;
         chunk.Blocks[num3 + num] = new BlockState(BlockType.XYZ_Rock);
         chunk.Blocks[num3 + 0] = new BlockState(BlockType.XYZ_Rock);
-        for (i = Chunk.MaxLocal.mg; i >= 0; i--)
+        for (i = Chunk.Max.Y; i >= 0; i--)
         {
             if (i > num)
             {
@@ -35,9 +37,9 @@ internal sealed class TerrainGenerator : TerrainGeneratorBase
             else if (i < num)
             {
                 num2 = blockX + (ushort)ChunkQueries.RandomSeed;
-                float single1 = Noise.cqp((float)(num2 * 0.009f), (float)(blockZ * 0.009f), (float)(i * 0.009f)) * 0.25f;
-                single1 = single1 + Noise.cqp(num2 * 0.04f, blockZ * 0.04f, i * 0.04f) * 0.15f;
-                single1 = single1 + Noise.cqp(num2 * 0.08f, blockZ * 0.08f, i * 0.08f) * 0.05f;
+                float single1 = PerlinSimplexNoise.noise((float)(num2 * 0.009f), (float)(blockZ * 0.009f), (float)(i * 0.009f)) * 0.25f;
+                single1 = single1 + PerlinSimplexNoise.noise(num2 * 0.04f, blockZ * 0.04f, i * 0.04f) * 0.15f;
+                single1 = single1 + PerlinSimplexNoise.noise(num2 * 0.08f, blockZ * 0.08f, i * 0.08f) * 0.05f;
                 if (i < 24)
                 {
                     single1 = single1 - (0.8f * (float)(24 - i) / (float)24);
@@ -82,9 +84,9 @@ internal sealed class TerrainGenerator : TerrainGeneratorBase
 
     private float CalcDirtLevel(uint x, uint z)
     {
-        float single = Noise.cqp((float)x / (float)300, (float)z / (float)300, (float)20);
-        float single1 = Noise.cqp((float)x / (float)80, (float)z / (float)80, (float)30);
-        float single2 = Noise.cqp((float)x / (float)800, (float)z / (float)800);
+        float single = PerlinSimplexNoise.noise((float)x / (float)300, (float)z / (float)300, (float)20);
+        float single1 = PerlinSimplexNoise.noise((float)x / (float)80, (float)z / (float)80, (float)30);
+        float single2 = PerlinSimplexNoise.noise((float)x / (float)800, (float)z / (float)800);
         float single3 = single2 * (float)64 + single * (float)32 + single1 * (float)16;
         return single3 + (float)24;
     }

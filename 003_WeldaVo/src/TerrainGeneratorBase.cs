@@ -1,5 +1,7 @@
 using System;
 using WeldaVo.Guncraft.model;
+using WeldaVo.Guncraft;
+using WeldaVo.Guncraft.Managers.Terrain;
 
 internal class TerrainGeneratorBase : IMessageHandler
 {
@@ -11,12 +13,12 @@ internal class TerrainGeneratorBase : IMessageHandler
 
     public virtual void HandleMessage(Chunk map)
     {
-        for (byte x = 0; x < Chunk.DefaultSize.mf; x++)
+        for (byte x = 0; x < Chunk.Size.X; x++)
         {
-            uint xPos = map.Origin.nb + x + (ushort)ChunkQueries.RandomSeed;
-            for (byte z = 0; z < Chunk.DefaultSize.mh; z++)
+            uint xPos = map.Position.X + x + (ushort)ChunkQueries.RandomSeed;
+            for (byte z = 0; z < Chunk.Size.Z; z++)
             {
-                uint zPos = map.Origin.nd + z + (ushort)(4294967295L - ChunkQueries.RandomSeed);
+                uint zPos = map.Position.Z + z + (ushort)(4294967295L - ChunkQueries.RandomSeed);
                 BuildColumn(map, x, z, xPos, zPos);
             }
         }
@@ -24,19 +26,19 @@ internal class TerrainGeneratorBase : IMessageHandler
 
     protected virtual void BuildColumn(Chunk map, byte x, byte z, uint xPos, uint zPos)
     {
-        float noise = Noise.cqp(xPos * 0.0001f, zPos * 0.0001f) * 0.5f;
-        noise += Noise.cqp(xPos * 0.0005f, zPos * 0.0005f) * 0.25f;
-        noise += Noise.cqp(xPos * 0.005f, zPos * 0.005f) * 0.12f;
-        float simplx = Noise.cqp(xPos * 0.01f, zPos * 0.01f) * 0.12f;
+        float noise = PerlinSimplexNoise.noise(xPos * 0.0001f, zPos * 0.0001f) * 0.5f;
+        noise += PerlinSimplexNoise.noise(xPos * 0.0005f, zPos * 0.0005f) * 0.25f;
+        noise += PerlinSimplexNoise.noise(xPos * 0.005f, zPos * 0.005f) * 0.12f;
+        float simplx = PerlinSimplexNoise.noise(xPos * 0.01f, zPos * 0.01f) * 0.12f;
         noise += simplx;
-        noise += Noise.cqp(xPos * 0.03f, zPos * 0.03f) * simplx;
+        noise += PerlinSimplexNoise.noise(xPos * 0.03f, zPos * 0.03f) * simplx;
 
         float height = noise;
         height = height * 12f + 6;
 
         bool grass = true;
         BlockType blockType = BlockType.XYZ_None;
-        for (int y = Chunk.MaxLocal.mg; y >= 0; y--)
+        for (int y = Chunk.Max.Y; y >= 0; y--)
         {
             if (y <= height)
             {
@@ -58,7 +60,7 @@ internal class TerrainGeneratorBase : IMessageHandler
     internal virtual void PlaceTrees(Chunk map, byte x, byte top, byte z)
     {
         byte height = (byte)(4 + (byte)RandomSource.Next(3));
-        if (top + height < Chunk.MaxLocal.mg)
+        if (top + height < Chunk.Max.Y)
         {
             for (byte y = top; y < (top + height); y++)
             {
@@ -73,7 +75,7 @@ internal class TerrainGeneratorBase : IMessageHandler
             int y2 = top + height + RandomSource.Next(r) - RandomSource.Next(r);
             int z2 = z + RandomSource.Next(r) - RandomSource.Next(r);
             
-            if(!map.IsOutOfBounds((byte)x2, (byte)y2, (byte)z2) && (byte)map.Blocks[x2 * Chunk.LayerStride + z2 * Chunk.DefaultSize.mg + y2].BlockType == 0)
+            if(!map.IsOutOfBounds((byte)x2, (byte)y2, (byte)z2) && (byte)map.Blocks[x2 * Chunk.FlattenOffset + z2 * Chunk.Size.Y + y2].BlockType == 0)
                 map.SetBlock((byte)x2, (byte)y2, (byte)z2, new BlockState(BlockType.XYZ_Leaves));
         }
 

@@ -113,7 +113,7 @@ internal sealed class VoxelMap : FileEntry
 			SetCenter(BlockPosition.Zero);
 			using (FileStream fileStream = File.Open(Path, FileMode.Open, FileAccess.Read, FileShare.Read))
 			{
-				using (GZipStream gzipStream = new GZipStream(fileStream, CompressionMode.Decompress, CompressionLevel.Default, false, true))
+				using (GZipStream gzipStream = new GZipStream(fileStream, CompressionMode.Decompress, CompressionLevel.Default, false))
 				{
 					BinaryReader binaryReader = new BinaryReader(gzipStream);
 					uint num = binaryReader.ReadUInt32();
@@ -167,7 +167,7 @@ internal sealed class VoxelMap : FileEntry
 	{
 		using (FileStream fileStream = File.Open(Path, FileMode.Open, FileAccess.Read, FileShare.Read))
 		{
-			using (GZipStream gzipStream = new GZipStream(fileStream, CompressionMode.Decompress, CompressionLevel.Default, false, false))
+			using (GZipStream gzipStream = new GZipStream(fileStream, CompressionMode.Decompress, CompressionLevel.Default, false))
 			{
 				BinaryReader binaryReader = new BinaryReader(gzipStream);
 				int num = binaryReader.ReadInt32();

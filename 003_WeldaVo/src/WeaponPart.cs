@@ -30,4 +30,11 @@ internal sealed partial class WeaponPart
 	{
 		Text = DenyMessages.GetResourceManager().GetString(textKey, DenyMessages.GetResourceCulture());
 	}
+
+	/// <summary>
+	/// Bits of Flags: each value a distinct power of two, so one weapon part can carry several.
+	/// </summary>
+	internal enum Feature
+	{
+	}
 }

@@ -7,12 +7,12 @@ namespace WeldaVo.Guncraft
     internal sealed class Chunk
     {
         private static readonly List<WeldaVo.Guncraft.Chunk> Pool;
-        internal static int LayerStride;
-        internal WeldaVo.Guncraft.BlockState[] Blocks;
-        internal WeldaVo.Guncraft.BlockPos Origin;
-        internal WeldaVo.Guncraft.BlockPos Coordinate;
-        internal WeldaVo.Guncraft.Rgb HighestSolid;
-        internal WeldaVo.Guncraft.Rgb LowestSolid;
+        internal static int FlattenOffset;
+        internal BlockState[] Blocks;
+        internal WeldaVo.Guncraft.Vector3uint Position;
+        internal WeldaVo.Guncraft.Vector3uint Index;
+        internal WeldaVo.Guncraft.Vector3byte HighestSolid;
+        internal WeldaVo.Guncraft.Vector3byte LowestSolid;
         internal bool IsDirty;
         internal WeldaVo.Guncraft.Chunk EastChunk;
         internal WeldaVo.Guncraft.Chunk NorthEastChunk;
@@ -23,16 +23,16 @@ namespace WeldaVo.Guncraft
         internal WeldaVo.Guncraft.Chunk SouthChunk;
         internal WeldaVo.Guncraft.Chunk SouthEastChunk;
         private static int PoolIndex;
-        internal static WeldaVo.Guncraft.Rgb DefaultSize;
-        internal static WeldaVo.Guncraft.Rgb MaxLocal;
+        internal static WeldaVo.Guncraft.Vector3byte Size;
+        internal static WeldaVo.Guncraft.Vector3byte Max;
         private static int PoolReserve;
 
         static Chunk()
         {
-            DefaultSize = new WeldaVo.Guncraft.Rgb(0x10, 0x80, 0x10);
-            MaxLocal = new WeldaVo.Guncraft.Rgb(15, 0x7f, 15);
+            Size = new WeldaVo.Guncraft.Vector3byte(0x10, 0x80, 0x10);
+            Max = new WeldaVo.Guncraft.Vector3byte(15, 0x7f, 15);
             Pool = new List<WeldaVo.Guncraft.Chunk>(0x226);
-            LayerStride = 0x800;
+            FlattenOffset = 0x800;
             PoolReserve = 100;
             for (int i = 0; i < 550; i++)
             {
@@ -43,11 +43,11 @@ namespace WeldaVo.Guncraft
 
         private Chunk()
         {
-            this.Blocks = new WeldaVo.Guncraft.BlockState[((DefaultSize.Red * DefaultSize.Blue) * DefaultSize.Green)];
+            this.Blocks = new BlockState[((Size.X * Size.Z) * Size.Y)];
             this.IsDirty = true;
         }
 
-        public static WeldaVo.Guncraft.Chunk Acquire(WeldaVo.Guncraft.BlockPos chunkIndex)
+        public static WeldaVo.Guncraft.Chunk Create(WeldaVo.Guncraft.Vector3uint chunkIndex)
         {
             if (PoolIndex >= Pool.Count)
             {
@@ -58,7 +58,7 @@ namespace WeldaVo.Guncraft
             return chunk;
         }
 
-        internal static void ReleasePool()
+        internal static void ClearChunkPool()
         {
             Pool.Clear();
             PoolIndex = 0;
@@ -80,16 +80,16 @@ namespace WeldaVo.Guncraft
             this.IsDirty = true;
         }
 
-        internal static void ResizeAll(byte newMaxHeight)
+        internal static void SetChunkHeight(byte newMaxHeight)
         {
-            DefaultSize = new WeldaVo.Guncraft.Rgb(DefaultSize.Red, newMaxHeight, DefaultSize.Blue);
-            MaxLocal = new WeldaVo.Guncraft.Rgb((byte) (DefaultSize.Red - 1), (byte) (DefaultSize.Green - 1), (byte) (DefaultSize.Blue - 1));
-            LayerStride = DefaultSize.Blue * DefaultSize.Green;
+            Size = new WeldaVo.Guncraft.Vector3byte(Size.X, newMaxHeight, Size.Z);
+            Max = new WeldaVo.Guncraft.Vector3byte((byte) (Size.X - 1), (byte) (Size.Y - 1), (byte) (Size.Z - 1));
+            FlattenOffset = Size.Z * Size.Y;
             for (int i = 0; i < Pool.Count; i++)
             {
                 if (i >= PoolIndex)
                 {
-                    Pool[i].Blocks = new WeldaVo.Guncraft.BlockState[((DefaultSize.Red * DefaultSize.Blue) * DefaultSize.Green)];
+                    Pool[i].Blocks = new BlockState[((Size.X * Size.Z) * Size.Y)];
                 }
                 else
                 {
@@ -101,20 +101,20 @@ namespace WeldaVo.Guncraft
 
         private void ResizeHeight(byte newMaxHeight)
         {
-            WeldaVo.Guncraft.BlockState[] resized = new WeldaVo.Guncraft.BlockState[((DefaultSize.Red * DefaultSize.Blue) * DefaultSize.Green)];
+            BlockState[] resized = new BlockState[((Size.X * Size.Z) * Size.Y)];
             int oldHeight = (newMaxHeight == 0x80) ? 0xff : 0x80;
-            int oldStride = DefaultSize.Blue * oldHeight;
-            for (int x = 0; x < DefaultSize.Red; x++)
+            int oldStride = Size.Z * oldHeight;
+            for (int x = 0; x < Size.X; x++)
             {
-                for (int z = 0; z < DefaultSize.Blue; z++)
+                for (int z = 0; z < Size.Z; z++)
                 {
-                    int newBase = (x * LayerStride) + (z * DefaultSize.Green);
+                    int newBase = (x * FlattenOffset) + (z * Size.Y);
                     int oldBase = (x * oldStride) + (z * oldHeight);
-                    for (int y = 0; y < DefaultSize.Green; y++)
+                    for (int y = 0; y < Size.Y; y++)
                     {
                         if (y >= 0x80)
                         {
-                            resized[newBase + y] = WeldaVo.Guncraft.BlockState.EmptyState;
+                            resized[newBase + y] = BlockState.EmptyState;
                         }
                         else
                         {
@@ -127,58 +127,58 @@ namespace WeldaVo.Guncraft
             this.RecalculateBounds();
         }
 
-        private void Initialize(WeldaVo.Guncraft.BlockPos chunkIndex)
+        private void Initialize(WeldaVo.Guncraft.Vector3uint chunkIndex)
         {
-            this.Coordinate = chunkIndex;
-            this.HighestSolid = new WeldaVo.Guncraft.Rgb(0, 0, 0);
-            this.LowestSolid = new WeldaVo.Guncraft.Rgb(0, DefaultSize.Green, 0);
+            this.Index = chunkIndex;
+            this.HighestSolid = new WeldaVo.Guncraft.Vector3byte(0, 0, 0);
+            this.LowestSolid = new WeldaVo.Guncraft.Vector3byte(0, Size.Y, 0);
             this.EastChunk = this.WestChunk = (this.NorthChunk = (this.SouthChunk = (this.NorthEastChunk = (this.SouthEastChunk = (this.NorthWestChunk = (this.SouthWestChunk = null))))));
-            ((WeldaVo.Guncraft.KeyedChunkMap<WeldaVo.Guncraft.Chunk>) WeldaVo.Guncraft.ChunkQueries.Chunks).RemoveChunkAt(chunkIndex.nb, chunkIndex.nd);
-            WeldaVo.Guncraft.ChunkQueries.Chunks.SetChunk(chunkIndex.nb, chunkIndex.nd, this);
-            this.Origin = new WeldaVo.Guncraft.BlockPos(chunkIndex.nb * DefaultSize.Red, chunkIndex.nc * DefaultSize.Green, chunkIndex.nd * DefaultSize.Blue);
+            ((WeldaVo.Guncraft.KeyedChunkMap<WeldaVo.Guncraft.Chunk>) ChunkQueries.Chunks).RemoveChunkAt(chunkIndex.X, chunkIndex.Z);
+            ChunkQueries.Chunks.SetChunk(chunkIndex.X, chunkIndex.Z, this);
+            this.Position = new WeldaVo.Guncraft.Vector3uint(chunkIndex.X * Size.X, chunkIndex.Y * Size.Y, chunkIndex.Z * Size.Z);
         }
 
-        internal void SetBlock(byte x, byte y, byte z, WeldaVo.Guncraft.BlockState block)
+        internal void SetBlock(byte x, byte y, byte z, BlockState block)
         {
             this.UpdateBounds(block, x, y, z);
-            int index = ((x * LayerStride) + (z * DefaultSize.Green)) + y;
+            int index = ((x * FlattenOffset) + (z * Size.Y)) + y;
             this.Blocks[index] = block;
         }
 
-        internal void SetLight(byte x, byte y, byte z, byte data)
+        internal void SetBlockAttributes(byte x, byte y, byte z, byte data)
         {
-            byte current = this.Blocks[((x * LayerStride) + (z * DefaultSize.Green)) + y].Bits;
+            byte current = this.Blocks[((x * FlattenOffset) + (z * Size.Y)) + y].Bits;
             if (((current ^ data) & 15) != 0)
             {
-                this.Blocks[((x * LayerStride) + (z * DefaultSize.Green)) + y].Bits = data;
+                this.Blocks[((x * FlattenOffset) + (z * Size.Y)) + y].Bits = data;
             }
         }
 
         internal bool IsOutOfBounds(byte x, byte y, byte z)
         {
-            return ((x >= DefaultSize.Red) || ((y >= DefaultSize.Green) || (z >= DefaultSize.Blue)));
+            return ((x >= Size.X) || ((y >= Size.Y) || (z >= Size.Z)));
         }
 
-        internal WeldaVo.Guncraft.BlockState GetBlockLocal(byte x, byte y, byte z, bool stall)
+        internal BlockState BlockAt(byte x, byte y, byte z, bool stall)
         {
-            return this.GetBlockByIndex((long)(((x * LayerStride) + (z * DefaultSize.Green)) + y), stall);
+            return this.GetBlockByIndex((long)(((x * FlattenOffset) + (z * Size.Y)) + y), stall);
         }
 
-        internal WeldaVo.Guncraft.BlockState GetBlockByIndex(long i, bool stall)
+        internal BlockState GetBlockByIndex(long i, bool stall)
         {
             return this.Blocks[i];
         }
 
-        internal WeldaVo.Guncraft.BlockState GetBlockWorld(int x, int y, int z, bool stall)
+        internal BlockState GetBlockWorld(int x, int y, int z, bool stall)
         {
-            if ((y < 0) || (y > MaxLocal.Green))
+            if ((y < 0) || (y > Max.Y))
             {
-                return WeldaVo.Guncraft.BlockState.NullState;
+                return BlockState.NullState;
             }
 
-            if ((x >= 0) && ((z >= 0) && ((x < DefaultSize.Red) && (z < DefaultSize.Blue))))
+            if ((x >= 0) && ((z >= 0) && ((x < Size.X) && (z < Size.Z))))
             {
-                return this.GetBlockLocal((byte) x, (byte) y, (byte) z, stall);
+                return this.BlockAt((byte) x, (byte) y, (byte) z, stall);
             }
             
             int localX = x;
@@ -186,7 +186,7 @@ namespace WeldaVo.Guncraft
             WeldaVo.Guncraft.Chunk neighbor = null;
             if (x < 0)
             {
-                localX = MaxLocal.Red;
+                localX = Max.X;
             }
             else if (x > 15)
             {
@@ -194,7 +194,7 @@ namespace WeldaVo.Guncraft
             }
             if (z < 0)
             {
-                localZ = MaxLocal.Blue;
+                localZ = Max.Z;
             }
             else if (z > 15)
             {
@@ -240,9 +240,9 @@ namespace WeldaVo.Guncraft
             }
             if (neighbor == null)
             {
-                return WeldaVo.Guncraft.BlockState.NullState;
+                return BlockState.NullState;
             }
-            return neighbor.GetBlockLocal((byte) localX, (byte) y, (byte) localZ, stall);
+            return neighbor.BlockAt((byte) localX, (byte) y, (byte) localZ, stall);
         }
 
         internal WeldaVo.Guncraft.Chunk GetNeighbor(Direction face)
@@ -278,25 +278,25 @@ namespace WeldaVo.Guncraft
 
         public override string ToString()
         {
-            return (WeldaVo.Guncraft.StringTable.ckg(-916700276) + this.Coordinate);
+            return (StringTable.ckg(-916700276) + this.Index);
         }
 
         internal void RecalculateBounds()
         {
-            this.HighestSolid = new WeldaVo.Guncraft.Rgb(0, 0, 0);
-            this.LowestSolid = new WeldaVo.Guncraft.Rgb(0, DefaultSize.Green, 0);
+            this.HighestSolid = new WeldaVo.Guncraft.Vector3byte(0, 0, 0);
+            this.LowestSolid = new WeldaVo.Guncraft.Vector3byte(0, Size.Y, 0);
             bool found = false;
-            for (byte y = 0; (y < DefaultSize.Green) && !found; y = (byte) (y + 1))
+            for (byte y = 0; (y < Size.Y) && !found; y = (byte) (y + 1))
             {
-                for (byte x = 0; (x < DefaultSize.Red) && !found; x = (byte) (x + 1))
+                for (byte x = 0; (x < Size.X) && !found; x = (byte) (x + 1))
                 {
-                    int rowBase = (x * LayerStride) + y;
-                    for (byte z = 0; z < DefaultSize.Blue; z = (byte) (z + 1))
+                    int rowBase = (x * FlattenOffset) + y;
+                    for (byte z = 0; z < Size.Z; z = (byte) (z + 1))
                     {
-                        WeldaVo.Guncraft.model.BlockType type = this.Blocks[rowBase + (z * DefaultSize.Green)].BlockType;
-                        if ((type == WeldaVo.Guncraft.model.BlockType.XYZ_Water) || WeldaVo.Guncraft.BlockTable.pc[(int) type].ph)
+                        WeldaVo.Guncraft.model.BlockType type = this.Blocks[rowBase + (z * Size.Y)].BlockType;
+                        if ((type == WeldaVo.Guncraft.model.BlockType.XYZ_Water) || BlockTable.pc[(int) type].ph)
                         {
-                            this.LowestSolid = new WeldaVo.Guncraft.Rgb(x, y, z);
+                            this.LowestSolid = new WeldaVo.Guncraft.Vector3byte(x, y, z);
                             found = true;
                             break;
                         }
@@ -304,17 +304,17 @@ namespace WeldaVo.Guncraft
                 }
             }
             found = false;
-            for (int top = DefaultSize.Green - 1; (top >= 0) && !found; top--)
+            for (int top = Size.Y - 1; (top >= 0) && !found; top--)
             {
-                for (byte x = 0; (x < DefaultSize.Red) && !found; x = (byte) (x + 1))
+                for (byte x = 0; (x < Size.X) && !found; x = (byte) (x + 1))
                 {
-                    int rowBase = (x * LayerStride) + top;
-                    for (byte z = 0; z < DefaultSize.Blue; z = (byte) (z + 1))
+                    int rowBase = (x * FlattenOffset) + top;
+                    for (byte z = 0; z < Size.Z; z = (byte) (z + 1))
                     {
-                        WeldaVo.Guncraft.model.BlockType type = this.Blocks[rowBase + (z * DefaultSize.Green)].BlockType;
-                        if (!WeldaVo.Guncraft.BlockTable.pc[(int) type].pz)
+                        WeldaVo.Guncraft.model.BlockType type = this.Blocks[rowBase + (z * Size.Y)].BlockType;
+                        if (!BlockTable.pc[(int) type].pz)
                         {
-                            this.HighestSolid = new WeldaVo.Guncraft.Rgb(x, (byte) top, z);
+                            this.HighestSolid = new WeldaVo.Guncraft.Vector3byte(x, (byte) top, z);
                             found = true;
                             break;
                         }
@@ -323,66 +323,66 @@ namespace WeldaVo.Guncraft
             }
         }
 
-        internal void UpdateBounds(WeldaVo.Guncraft.BlockState block, byte x, byte y, byte z)
+        internal void UpdateBounds(BlockState block, byte x, byte y, byte z)
         {
-            if ((block.BlockType == WeldaVo.Guncraft.model.BlockType.XYZ_Water) && (this.LowestSolid.Green > y))
+            if ((block.BlockType == WeldaVo.Guncraft.model.BlockType.XYZ_Water) && (this.LowestSolid.Y > y))
             {
-                this.LowestSolid = new WeldaVo.Guncraft.Rgb(x, y, z);
+                this.LowestSolid = new WeldaVo.Guncraft.Vector3byte(x, y, z);
             }
-            if (WeldaVo.Guncraft.BlockTable.pc[(int) block.BlockType].ph && (this.LowestSolid.Green > y))
+            if (BlockTable.pc[(int) block.BlockType].ph && (this.LowestSolid.Y > y))
             {
-                this.LowestSolid = new WeldaVo.Guncraft.Rgb(x, y, z);
+                this.LowestSolid = new WeldaVo.Guncraft.Vector3byte(x, y, z);
             }
-            if (!WeldaVo.Guncraft.BlockTable.pc[(int) block.BlockType].pz && (this.HighestSolid.Green < y))
+            if (!BlockTable.pc[(int) block.BlockType].pz && (this.HighestSolid.Y < y))
             {
-                this.HighestSolid = new WeldaVo.Guncraft.Rgb(x, y, z);
+                this.HighestSolid = new WeldaVo.Guncraft.Vector3byte(x, y, z);
             }
         }
 
-        internal WeldaVo.Guncraft.BlockPos WorldCoordinateOf(int i)
+        internal WeldaVo.Guncraft.Vector3uint GetWorldBlockPosition(int i)
         {
-            return new WeldaVo.Guncraft.BlockPos(this.Origin.nb + (uint) (i / LayerStride), this.Origin.nc + (uint) (i % DefaultSize.Green), (uint) (this.Origin.nd + ((i / DefaultSize.Green) % DefaultSize.Blue)));
+            return new WeldaVo.Guncraft.Vector3uint(this.Position.X + (uint) (i / FlattenOffset), this.Position.Y + (uint) (i % Size.Y), (uint) (this.Position.Z + ((i / Size.Y) % Size.Z)));
         }
 
         internal void ShiftBlocks(int type)
         {
             if (type == 1)
             {
-                for (int x = 0; x < DefaultSize.Red; x++)
+                for (int x = 0; x < Size.X; x++)
                 {
-                    for (int z = 0; z < DefaultSize.Blue; z++)
+                    for (int z = 0; z < Size.Z; z++)
                     {
-                        int column = (x * LayerStride) + (z * DefaultSize.Green);
-                        for (int y = DefaultSize.Green - 2; y >= 0; y--)
+                        int column = (x * FlattenOffset) + (z * Size.Y);
+                        for (int y = Size.Y - 2; y >= 0; y--)
                         {
                             this.Blocks[column + y + 1] = this.Blocks[column + y];
                         }
-                        this.Blocks[column] = new WeldaVo.Guncraft.BlockState(WeldaVo.Guncraft.model.BlockType.XYZ_Stone);
+                        this.Blocks[column] = new BlockState(WeldaVo.Guncraft.model.BlockType.XYZ_Stone);
                     }
                 }
             }
             else
             {
-                for (int x = 0; x < DefaultSize.Red; x++)
+                for (int x = 0; x < Size.X; x++)
                 {
-                    for (int z = 0; z < DefaultSize.Blue; z++)
+                    for (int z = 0; z < Size.Z; z++)
                     {
-                        int column = (x * LayerStride) + (z * DefaultSize.Green);
-                        for (int y = 1; y < DefaultSize.Green; y++)
+                        int column = (x * FlattenOffset) + (z * Size.Y);
+                        for (int y = 1; y < Size.Y; y++)
                         {
                             this.Blocks[(column + y) - 1] = this.Blocks[column + y];
                         }
-                        this.Blocks[(column + DefaultSize.Green) - 1] = WeldaVo.Guncraft.BlockState.EmptyState;
+                        this.Blocks[(column + Size.Y) - 1] = BlockState.EmptyState;
                     }
                 }
             }
         }
 
-        internal uint FindHighestSolid(byte x, byte z)
+        internal uint HighestSolidBlockInColumn(byte x, byte z)
         {
-            for (byte y = this.HighestSolid.Green; y > 0; y = (byte) (y - 1))
+            for (byte y = this.HighestSolid.Y; y > 0; y = (byte) (y - 1))
             {
-                if (WeldaVo.Guncraft.BlockTable.pc[(int) this.GetBlockLocal(x, y, z, false).BlockType].pe)
+                if (BlockTable.pc[(int) this.BlockAt(x, y, z, false).BlockType].pe)
                 {
                     return y;
                 }
@@ -392,14 +392,14 @@ namespace WeldaVo.Guncraft
 
         internal uint FindLowestSolid(byte x, byte z)
         {
-            for (byte y = 0; y < DefaultSize.Green; y = (byte) (y + 1))
+            for (byte y = 0; y < Size.Y; y = (byte) (y + 1))
             {
-                if (WeldaVo.Guncraft.BlockTable.pc[(int) this.GetBlockLocal(x, y, z, false).BlockType].pe)
+                if (BlockTable.pc[(int) this.BlockAt(x, y, z, false).BlockType].pe)
                 {
                     return y;
                 }
             }
-            return DefaultSize.Green;
+            return Size.Y;
         }
     }
 }

@@ -1,6 +1,7 @@
 namespace WeldaVo.Guncraft
 {
     using Microsoft.Xna.Framework;
+    using WeldaVo.Guncraft.model;
     using System;
 
     internal static class DirectionQuantizer

@@ -1,6 +1,7 @@
 namespace WeldaVo.Guncraft
 {
     using WeldaVo.Guncraft.model;
+    using WeldaVo.Guncraft.Managers;
     using System.Collections.Generic;
 
     internal sealed class GameSettings2
@@ -35,16 +36,21 @@ namespace WeldaVo.Guncraft
         internal bool ShowHud;
         internal bool ShowMinimap;
         internal bool AutoBalance;
-        internal Cosmetic PrimaryWeapon;
+        internal SkinId PrimaryWeapon;
         internal uint TimeLimitTicks;
         internal bool ShowScoreboard;
-        internal Cosmetic SecondaryWeapon;
+        internal SkinId SecondaryWeapon;
         internal uint ScoreLimit;
         internal bool IsLocked;
-        internal Cosmetic MeleeWeapon;
+        internal SkinId MeleeWeapon;
         internal uint RespawnDelay;
         internal GameMode Mode;
         internal List<PlayerLoadout> Spawns;
+        /// <summary>
+        /// Whether weapons may break blocks. No slot of the settings message is known to carry it,
+        /// so it keeps this value.
+        /// </summary>
+        internal bool destroyableBlocks = true;
 
         static GameSettings2()
         {
@@ -74,9 +80,9 @@ namespace WeldaVo.Guncraft
             this.ShowHud = true;
             this.ShowMinimap = true;
             this.Spawns = new List<PlayerLoadout>();
-            this.PrimaryWeapon = Cosmetic.None;
-            this.SecondaryWeapon = Cosmetic.None;
-            this.MeleeWeapon = Cosmetic.None;
+            this.PrimaryWeapon = SkinId.None;
+            this.SecondaryWeapon = SkinId.None;
+            this.MeleeWeapon = SkinId.None;
             this.Mode = GameMode.DeathMatch;
             this.MaxPlayers = 0x10;
             this.ApplyModeRules();
@@ -193,19 +199,52 @@ namespace WeldaVo.Guncraft
             this.ShowHud = true;
             this.ShowMinimap = true;
             this.AutoBalance = false;
-            this.PrimaryWeapon = Cosmetic.None;
+            this.PrimaryWeapon = SkinId.None;
             this.TimeLimitTicks = 0;
             this.ShowScoreboard = false;
-            this.SecondaryWeapon = Cosmetic.None;
+            this.SecondaryWeapon = SkinId.None;
             this.ScoreLimit = 0;
             this.IsLocked = false;
-            this.MeleeWeapon = Cosmetic.None;
+            this.MeleeWeapon = SkinId.None;
             this.RespawnDelay = 0;
         }
 
         internal bool IsModeEnabled()
         {
             return this.EnabledByMode[(int) this.Mode];
+        }
+
+        // Copy B reads these settings as CurrentGame.Gmmi under its own names; each name below
+        // stands for the field that takes the same place in the settings message.
+        internal GameTypes CurrentGameMode { get { return (GameTypes) this.Mode; } set { this.Mode = (GameMode) value; } }
+        internal int playerLimit { get { return this.MaxPlayers; } set { this.MaxPlayers = value; } }
+        internal bool timedMatch { get { return this.HasRoundTimer; } set { this.HasRoundTimer = value; } }
+        internal int[] matchLength { get { return this.RespawnLimits; } }
+        internal int[] scores2win { get { return this.KillLimits; } }
+        internal int[] timeToRespawn { get { return this.TimeLimits; } }
+        internal int PrepPhaseLength { get { return this.StartingKitIndex; } set { this.StartingKitIndex = value; } }
+        internal bool randomizedTeams { get { return this.RespawnEnabled; } set { this.RespawnEnabled = value; } }
+        internal bool infiniteResources { get { return this.IsTeamBased; } set { this.IsTeamBased = value; } }
+        internal bool RankedMatch { get { return this.AllowDrops; } set { this.AllowDrops = value; } }
+        internal int PlayerLives { get { return this.RoundCount; } set { this.RoundCount = value; } }
+        // The client scales gravity by the float in the DamageMultiplier slot, and the GravityScale
+        // slot is the one left for block strength.
+        internal float BlockStrengthModifier { get { return this.GravityScale; } set { this.GravityScale = value; } }
+        internal float InvincibilityTime { get { return this.SpawnProtection; } set { this.SpawnProtection = value; } }
+        internal float GravityModifier { get { return this.DamageMultiplier; } set { this.DamageMultiplier = value; } }
+        internal bool SoloSkinIsCustom { get { return this.AutoBalance; } set { this.AutoBalance = value; } }
+        internal SkinId SoloSkin { get { return this.PrimaryWeapon; } set { this.PrimaryWeapon = value; } }
+        internal uint CustomSolo { get { return this.TimeLimitTicks; } set { this.TimeLimitTicks = value; } }
+        internal bool RedSkinIsCustom { get { return this.ShowScoreboard; } set { this.ShowScoreboard = value; } }
+        internal SkinId RedSkin { get { return this.SecondaryWeapon; } set { this.SecondaryWeapon = value; } }
+        internal uint CustomRed { get { return this.ScoreLimit; } set { this.ScoreLimit = value; } }
+        internal bool BlueSkinIsCustom { get { return this.IsLocked; } set { this.IsLocked = value; } }
+        internal SkinId BlueSkin { get { return this.MeleeWeapon; } set { this.MeleeWeapon = value; } }
+        internal uint CustomBlue { get { return this.RespawnDelay; } set { this.RespawnDelay = value; } }
+
+        internal bool CurrentGameModeHasTeams()
+        {
+            return this.IsModeEnabled();
         }
     }
 }

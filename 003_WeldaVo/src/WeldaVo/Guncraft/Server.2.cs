@@ -4,23 +4,15 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using BitFactory.Logging;
-using WeldaVo.Guncraft.Events;
-using WeldaVo.Guncraft.Input;
-using WeldaVo.Guncraft.Localization;
 using WeldaVo.Guncraft.Managers;
 using WeldaVo.Guncraft.Networking;
-using WeldaVo.Guncraft.Objects;
-using WeldaVo.Guncraft.View;
-using GuncraftResources;
+using WeldaVo.Guncraft.GuncraftResources;
 using Ionic.Zip;
 using Lidgren.Network;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
-using WeldaVo.Guncraft.Utils;
 using WeldaVo.Guncraft.model;
 using System.Windows.Forms;
-using WeldaVo.Guncraft.Weapons;
-using WeldaVo.Guncraft.Modifiers;
 
 namespace WeldaVo.Guncraft
 {
@@ -30,9 +22,9 @@ namespace WeldaVo.Guncraft
         {
             _serverFetchRequests[0].Status = DataRequestStatus.XYZ_WaitingForTransfer;
             NetOutgoingMessage message = server.CreateMessage();
-            message.Write((byte)PacketTypes.FILEREQUEST);
+            message.Write((byte)PacketTypes.XYZ_DataSyncRequest);
             message.Write(_serverFetchRequests[0].Id);
-            SendMessage(PacketTypes.FILEREQUEST, message, Game.Players[Game.HostIndex].Connection,
+            SendMessage(PacketTypes.XYZ_DataSyncRequest, message, Game.Players[Game.HostIndex].Connection,
                         NetDeliveryMethod.ReliableOrdered, 10);
         }
 
@@ -165,7 +157,7 @@ namespace WeldaVo.Guncraft
             else
             {
                 #region Random Team Split
-                NetRandom nr = new NetRandom();
+                NetRandom nr = NetRandom.Instance;
 
                 int redTeamCount = 0;
                 int blueTeamCount = 0;
@@ -278,9 +270,9 @@ namespace WeldaVo.Guncraft
         internal void StillOnline(bool IsOnline)
         {
             NetOutgoingMessage message = server.CreateMessage();
-            message.Write((byte)PacketTypes.REPORTSTATUS);
-            message.Write(new IPEndPoint(Nsi.ipAddress, Nsi.Port));
-            message.Write(Nsi.UserName);
+            message.Write((byte)MasterServerMessageType.REPORTSTATUS);
+            message.Write(new IPEndPoint(Nsi.Address, Nsi.Port));
+            message.Write(Nsi.MapName);
             message.Write(Name);
             message.Write(IsOnline);
             message.Write(GunCraftShared.ShortVersion);
@@ -299,9 +291,9 @@ namespace WeldaVo.Guncraft
             if (IsLan == false)
             {
                 NetOutgoingMessage message = server.CreateMessage();
-                message.Write((byte)PacketTypes.SET_GAMEINFO);
-                message.Write(new IPEndPoint(Nsi.ipAddress, Nsi.Port));
-                message.Write(Nsi.UserName);
+                message.Write((byte)MasterServerMessageType.SET_GAMEINFO);
+                message.Write(new IPEndPoint(Nsi.Address, Nsi.Port));
+                message.Write(Nsi.MapName);
                 message.Write(Name);
 
                 if (!StringHelper.IsNullOrWhiteSpace(password))
@@ -366,7 +358,7 @@ namespace WeldaVo.Guncraft
         private void SendClientRetry(NetConnection connection)
         {
             NetOutgoingMessage message = server.CreateMessage();
-            message.Write((byte)PacketTypes.CLIENTRETRY);
+            message.Write((byte)PacketTypes.XYZ_Retry);
             message.Write(Name);
             server.SendUnconnectedMessage(message, connection.RemoteEndPoint);
         }
@@ -388,8 +380,8 @@ namespace WeldaVo.Guncraft
                     connection.Deny(GuncraftStrings.BannedFromServer);
                 else if (!inMainMenu && CurrentGame.Gmmi.CurrentGameMode == GameTypes.Onslaught)
                     connection.Deny("OnslaughtWarning");
-                else if (Nsi.IsLan || string.IsNullOrEmpty(Nsi.Password) || _clientWhiteList.Contains(connection.RemoteEndPoint) ||
-                    (userName == Nsi.UserName && connection.RemoteEndPoint.Address.Equals(Nsi.ipAddress)))
+                else if (Nsi.IsPasswordProtected || string.IsNullOrEmpty(Nsi.GameVersion) || _clientWhiteList.Contains(connection.RemoteEndPoint) ||
+                    (userName == Nsi.MapName && connection.RemoteEndPoint.Address.Equals(Nsi.Address)))
                     connection.Approve();
                 else
                     connection.Deny(GuncraftStrings.IncorrectPassword);

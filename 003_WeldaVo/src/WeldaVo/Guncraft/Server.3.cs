@@ -15,13 +15,11 @@ using Microsoft.Xna.Framework;
 using WeldaVo.Guncraft.Networking;
 using WeldaVo.Guncraft.Networking.PC;
 using WeldaVo.Guncraft.model;
-using WeldaVo.Guncraft.model.File;
 using WeldaVo.Guncraft.model.Items;
 using WeldaVo.Guncraft.model.weapons;
 using WeldaVo.Guncraft.model.Perks;
 using WeldaVo.Guncraft.GuncraftResources;
 using WeldaVo.Guncraft.Managers;
-using WeldaVo.Guncraft.System;
 using Lidgren.Network;
 using Microsoft.Xna.Framework.Graphics.PackedVector;
 
@@ -49,7 +47,7 @@ namespace WeldaVo.Guncraft
 
                             NetOutgoingMessage response = server.CreateMessage();
                             response.Write(Name);
-                            if (String.IsNullOrEmpty(Nsi.Password))
+                            if (String.IsNullOrEmpty(Nsi.GameVersion))
                             {
                                 response.Write("");
                             }
@@ -400,17 +398,17 @@ namespace WeldaVo.Guncraft
                                 Log("RemoteEndPoint: " + message.SenderEndPoint);
                                 Log("Message Length: " + message.LengthBits);
 
-                                if (Nsi.Password != "")
+                                if (Nsi.GameVersion != "")
                                 {
                                     String password = message.ReadString();
 
                                     NetOutgoingMessage response = server.CreateMessage();
 
-                                    if (password == Nsi.Password)
+                                    if (password == Nsi.GameVersion)
                                     {
                                         response.Write(true);
                                         // Whitelist the endpoint
-                                        if (!Nsi.IsLan)
+                                        if (!Nsi.IsPasswordProtected)
                                         {
                                             _clientWhiteList.Add(message.SenderEndPoint);
                                         }
@@ -582,7 +580,7 @@ namespace WeldaVo.Guncraft
 
                                         if (!_buildCommands.ContainsKey(chunkId))
                                         {
-                                            _buildCommands.Add(chunkId, new ChunkBuildCommands(chunkPositionX, chunkPositionZ));
+                                            _buildCommands.Add(chunkId, new ChunkBuffer(chunkPositionX, chunkPositionZ));
                                         }
 
                                         for (int i = 0; i < totalCount; i++)
@@ -594,7 +592,7 @@ namespace WeldaVo.Guncraft
 
                                             if (blockType < 255)
                                             {
-                                                _buildCommands[chunkId].BuildCommands.Add(new BuildCommand(position, sectionY, 0, blockType, attr));
+                                                _buildCommands[chunkId].Items.Add(new ByteQuintet(position, sectionY, 0, blockType, attr));
 
                                                 // If the block was respawnable, add it to respawnable
                                                 Vector3uint loc = new Vector3uint((uint)((position >> 4) + (chunkPositionX * Chunk.Size.X)), sectionY, (uint)((position & 0xF) + (chunkPositionZ * Chunk.Size.Z)));
@@ -990,7 +988,7 @@ namespace WeldaVo.Guncraft
 
                                     if (data.IsCustom)
                                     {
-                                        var customWeapon = GunCraftShared.CustomGuns.GetContent(data.CustomWeapon);
+                                        var customWeapon = GunCraftShared.CustomGuns.Get(data.CustomWeapon);
                                         if (customWeapon != null)
                                         {
                                             wpn = customWeapon.Info;
@@ -1036,7 +1034,7 @@ namespace WeldaVo.Guncraft
 
                                     if (CurrentGame.Gmmi.CurrentGameMode == GameTypes.Race)
                                     {
-                                        var gameMap = GunCraftShared.Maps.GetContent(MapId);
+                                        var gameMap = GunCraftShared.Maps.Get(MapId);
 
                                         if (gameMap != null && gameMap.VehiclesOnly && !gameMap.HoverDrones &&
                                             CurrentGame.Gmmi.infiniteResources && newRaceTeam != RaceTeam.XYZ_None &&
@@ -1129,7 +1127,7 @@ namespace WeldaVo.Guncraft
                                         }
                                         cheater.DataIsSyncd = true;
 
-                                        if (!Nsi.IsLan)
+                                        if (!Nsi.IsPasswordProtected)
                                         {
                                             GunCraftShared.LogThis("ServerClockSync", Game.Players[index].Name + ": ClockSync delta=" +
                                                                    (clientFireTime - Lidgren.Network.NetTime.Now));
@@ -1217,7 +1215,7 @@ namespace WeldaVo.Guncraft
 
                                         if (info.isCustom)
                                         {
-                                            var customWeapon = GunCraftShared.CustomGuns.GetContent(info.customWeapon);
+                                            var customWeapon = GunCraftShared.CustomGuns.Get(info.customWeapon);
                                             if (customWeapon != null)
                                             {
                                                 wpn = customWeapon.Info;
@@ -1795,7 +1793,7 @@ namespace WeldaVo.Guncraft
 
                                 case PacketTypes.XYZ_PlayerSpawned:
                                     //Check whether in Race, as other modes might override with vehicle based spawning (such as Vehicle Onslaught)
-                                    var gameMap2 = GunCraftShared.Maps.GetContent(MapId);
+                                    var gameMap2 = GunCraftShared.Maps.Get(MapId);
                                     if (CurrentGame.Gmmi.CurrentGameMode == GameTypes.Race && gameMap2.VehiclesOnly)
                                     {
                                         //Check to see if the player is on a team
@@ -1928,7 +1926,7 @@ namespace WeldaVo.Guncraft
                                         }
                                         NetOutgoingMessage response = server.CreateMessage();
                                         response.Write(message);
-                                        SendMessage(PacketTypes.XYZ_CustomGunListReply, response,
+                                        SendMessage(PacketTypes.XYZ_CustomGunList, response,
                                                       server.Connections, NetDeliveryMethod.ReliableOrdered, 7);
 
                                         BackgroundWorker bw = new BackgroundWorker();
@@ -1983,7 +1981,7 @@ namespace WeldaVo.Guncraft
 
                                             NetOutgoingMessage response = server.CreateMessage();
                                             response.Write(message);
-                                            SendMessage(PacketTypes.XYZ_CustomSkinListReply, response,
+                                            SendMessage(PacketTypes.XYZ_CustomSkinList, response,
                                                           server.Connections, NetDeliveryMethod.ReliableOrdered, 7);
                                         }
                                     }

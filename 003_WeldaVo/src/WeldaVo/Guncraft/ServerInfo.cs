@@ -17,7 +17,7 @@ namespace WeldaVo.Guncraft
         [Localizable(false)]
         public override string ToString()
         {
-            return (WeldaVo.Guncraft.StringTable.ckg(-916698859) + this.IsLocal + WeldaVo.Guncraft.StringTable.ckg(-916698843) + this.IsPasswordProtected + WeldaVo.Guncraft.StringTable.ckg(-916698827) + this.HostName + WeldaVo.Guncraft.StringTable.ckg(-916698802) + this.MapName + WeldaVo.Guncraft.StringTable.ckg(-916698787) + this.Address + WeldaVo.Guncraft.StringTable.ckg(-916698767) + this.Port);
+            return (StringTable.ckg(-916698859) + this.IsLocal + StringTable.ckg(-916698843) + this.IsPasswordProtected + StringTable.ckg(-916698827) + this.HostName + StringTable.ckg(-916698802) + this.MapName + StringTable.ckg(-916698787) + this.Address + StringTable.ckg(-916698767) + this.Port);
         }
     }
 }

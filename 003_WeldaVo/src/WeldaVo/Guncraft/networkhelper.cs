@@ -44,7 +44,7 @@ namespace WeldaVo.Guncraft {
             /// </summary>
             internal static void GetMasterServerAddress() {
 
-                Logger logger = GunCraftShared.Logger;
+                GameLogger logger = GunCraftShared.Logger;
                 logger.LogInfo("--GETMASTERSERVICEADDRESS");
 
                 //recuperar vários endereços de rede

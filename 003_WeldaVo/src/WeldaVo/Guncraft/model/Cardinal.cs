@@ -1,17 +1,17 @@
 /*
- * Eight compass directions, clockwise from XYZ_N = 0 to XYZ_NW = 7.
+ * Eight compass directions, clockwise from North = 0 to NorthWest = 7.
  */
 namespace WeldaVo.Guncraft.model
 {
-    enum Cardinal
+    enum Direction
     {
-        XYZ_N,
-        XYZ_NE,
-        XYZ_E,
-        XYZ_SE,
-        XYZ_S,
-        XYZ_SW,
-        XYZ_W,
-        XYZ_NW
+        North,
+        NorthEast,
+        East,
+        SouthEast,
+        South,
+        SouthWest,
+        West,
+        NorthWest
     }
 }

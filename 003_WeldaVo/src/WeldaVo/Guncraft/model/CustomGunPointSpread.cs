@@ -2,7 +2,6 @@
  * Carries the settings of one custom-built gun as plain fields with no behaviour; fields without a
  * default start at zero or false.
  */
-using WeldaVo.Guncraft.model.Events;
 using WeldaVo.Guncraft.view;
 
 namespace WeldaVo.Guncraft.model {

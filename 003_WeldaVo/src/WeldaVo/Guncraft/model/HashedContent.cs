@@ -5,12 +5,12 @@
  */
 using System;
 using System.IO;
-using WeldaVo.Framework.Cryptographic;
-using WeldaVo.Framework.Collections;
 using Ionic.Zlib;
 
 namespace WeldaVo.Guncraft.model
 {
+    using WeldaVo.Framework.Collections;
+
     internal abstract class HashedContent
     {
         private const int ChecksumSize = 10000;
@@ -18,7 +18,7 @@ namespace WeldaVo.Guncraft.model
         /// Static, so every instance shares one CRC state and one buffer; hashes must be computed
         /// one at a time.
         /// </summary>
-        private static readonly Crc32 Crc = new Crc32();
+        private static readonly Crc32Calculator Crc = new Crc32Calculator();
         private static readonly ByteBuffer Checksum = new ByteBuffer(ChecksumSize);
 
         protected internal uint Hash;
@@ -34,12 +34,11 @@ namespace WeldaVo.Guncraft.model
         internal void CalculateHash()
         {            
             Checksum.Clear();
-            Crc.Initialize();
+            Crc.Reset();
             using (var fs = File.Open(Filename, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
                 using (
-                    var decompression = new GZipStream(fs, CompressionMode.Decompress, CompressionLevel.Default, false, 
-                        true))
+                    var decompression = new GZipStream(fs, CompressionMode.Decompress, CompressionLevel.Default, false))
                 {
                     var container = new BinaryReader(decompression);
 
@@ -51,7 +50,7 @@ namespace WeldaVo.Guncraft.model
                     {
                         bytes = container.ReadBytes(ChecksumSize);
                         Checksum.Pack(bytes);
-                        Crc.HashCore(Checksum.Buffer, 0, Checksum.Length);
+                        Crc.ih(Checksum.Buffer, 0, Checksum.Length);
                         Checksum.Clear();
                     }
                     while (bytes.Length > 0);
@@ -62,8 +61,8 @@ namespace WeldaVo.Guncraft.model
                 fs.Close();                                    
             }
 
-            Crc.HashCore(Checksum.Buffer, 0, Checksum.Length);
-            Hash = Crc.HashFinalUint32();
+            Crc.ih(Checksum.Buffer, 0, Checksum.Length);
+            Hash = Crc.cwh();
         }
     }
 }

@@ -1,6 +1,6 @@
 /*
  * Reads map settings from a gzip-compressed binary map file whose first Int32 is a format version.
- * Load and ReadName both open the file and read that version; each later field exists only from a
+ * Load and ReadHeader both open the file and read that version; each later field exists only from a
  * given version on, so Load reads the fields strictly in their stored order and falls back to
  * defaults for the ones an older file lacks. PlayableOnGameMode then turns the loaded flags into a
  * yes or no for each game type.
@@ -13,7 +13,7 @@ using Microsoft.Xna.Framework;
 
 namespace WeldaVo.Guncraft.model
 {
-    class Map : HashedContent
+    class Map : FileEntry
     {
         /// <summary>
         /// File format versions at which each optional field first appears; Load compares the
@@ -51,7 +51,7 @@ namespace WeldaVo.Guncraft.model
 
         internal override void Load()
         {
-            using (FileStream fileStream = File.Open(Filename, FileMode.Open, FileAccess.Read, FileShare.Read))
+            using (FileStream fileStream = File.Open(Path, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
                 using (GZipStream gzip = new GZipStream(fileStream, CompressionMode.Decompress, CompressionLevel.Default, false))
                 {
@@ -61,8 +61,12 @@ namespace WeldaVo.Guncraft.model
                     // field markers: a version 10 file holds, in order, the name, the CTF, prep
                     // phase and siege flags, then the two player counts, and nothing after them.
                     int version = binaryReader.ReadInt32();
+                    // The catalogue (PersistentCache) calls only Load, so the name is read here
+                    // as ReadHeader reads it.
                     if (version >= 4)
-                        binaryReader.ReadString(); // Internal name, skip this
+                        Name = binaryReader.ReadString();
+                    else
+                        Name = System.IO.Path.GetFileNameWithoutExtension(Path);
 
                     if (version >= 5)
                         CanBeCTF = binaryReader.ReadBoolean();
@@ -129,9 +133,9 @@ namespace WeldaVo.Guncraft.model
             }
         }
 
-        internal override void ReadName()
+        internal override void ReadHeader()
         {
-            using (FileStream fileStream = File.Open(Filename, FileMode.Open, FileAccess.Read, FileShare.Read))
+            using (FileStream fileStream = File.Open(Path, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
                 using (GZipStream gzip = new GZipStream(fileStream, CompressionMode.Decompress, CompressionLevel.Default, false))
                 {
@@ -144,7 +148,7 @@ namespace WeldaVo.Guncraft.model
                     if (version >= 4)
                         Name = binaryReader.ReadString();
                     else
-                        Name = Path.GetFileNameWithoutExtension(Filename);
+                        Name = System.IO.Path.GetFileNameWithoutExtension(Path);
 
                     binaryReader.Close();
                     gzip.Close();

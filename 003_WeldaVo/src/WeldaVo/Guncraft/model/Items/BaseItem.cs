@@ -8,7 +8,6 @@ namespace WeldaVo.Guncraft.model.Items
     using System.Collections.Generic;
     using System.Linq;
     using Microsoft.Xna.Framework;
-    using WeldaVo.Guncraft.model.Character;
 
     abstract class BaseItem
     {

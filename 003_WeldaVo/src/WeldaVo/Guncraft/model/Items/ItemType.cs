@@ -38,6 +38,15 @@ namespace WeldaVo.Guncraft.model.Items
         /// Despite the blank line, XYZ_JavelinMissile is 27; with no Max entry, the list carries no
         /// built-in count.
         /// </summary>
-        XYZ_JavelinMissile
+        XYZ_JavelinMissile,
+
+        // Names that callers use for kinds above; the values follow the other copy's checks at
+        // the same places (ExplosionHelper.2.cs, ProjectileSystem.cs) and the race vehicle seats.
+        XYZ_Truck = XYZ_Helicopter,
+        XYZ_HeavyMech = XYZ_Helicopter,
+        XYZ_HideAndSeekSeeker = XYZ_AC1337,
+        XYZ_Scout = XYZ_HoverDrone,
+        XYZ_Mech = XYZ_PassengerBike,
+        XYZ_Hoverboard = XYZ_AttackBike
     }
 }

@@ -5,7 +5,7 @@
  * must be refreshed after a culture change.
  */
 using System;
-using GuncraftResources;
+using WeldaVo.Guncraft.GuncraftResources;
 
 namespace WeldaVo.Guncraft.model.Perks
 {

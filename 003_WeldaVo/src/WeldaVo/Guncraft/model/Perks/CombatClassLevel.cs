@@ -3,7 +3,7 @@
  * it grants, a bitmask of special effects, and a description text fetched by key from the
  * localized resources.
  */
-using GuncraftResources;
+using WeldaVo.Guncraft.GuncraftResources;
 
 namespace WeldaVo.Guncraft.model.Perks
 {

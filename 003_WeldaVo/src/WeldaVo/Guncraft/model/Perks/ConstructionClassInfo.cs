@@ -6,7 +6,7 @@
  * GuncraftStrings resources and are reread through the Refresh methods.
  */
 using System.Text;
-using GuncraftResources;
+using WeldaVo.Guncraft.GuncraftResources;
 
 namespace WeldaVo.Guncraft.model.Perks
 {

@@ -7,6 +7,7 @@
  * from that one upperGroundHeight.
  */
 using System;
+using WeldaVo.Guncraft.Managers.Terrain;
 
 namespace WeldaVo.Guncraft.model.terrain
 {

@@ -1,6 +1,6 @@
 using Microsoft.Xna.Framework;
 
-internal sealed class OptionFlags
+internal sealed partial class OptionFlags
 {
     internal uint SampleCount = 3u;
     internal bool ShowGrid = true;

@@ -1,0 +1,9 @@
+/// <summary>
+/// The account operations the menus run through AccountService.Call.
+/// </summary>
+internal enum ServiceMethod
+{
+    Login,
+    CreateAccount,
+    CreateGamer
+}

@@ -1,0 +1,52 @@
+/*
+ * Copy B's view of the block attribute table: Attributes[(int)type] is TileTable's entry for the
+ * block type, read through the names copy B uses. Strength is the block's hardness
+ * (SampleCount), IsSolidBlock blocks movement (ShowGrid), NeedsSolidBelow marks blocks that fall
+ * away when the block under them goes (Particles: long grass, flowers, snow), ProjectilesCollide
+ * stops moving projectiles (ShowBorders), IsShootable stops ray-cast shots (ShowLabels) and IsNone
+ * marks the empty block types (Subtitles: None, LitNone).
+ */
+
+partial class OptionFlags
+{
+    internal float Strength
+    {
+        get { return this.SampleCount; }
+    }
+
+    internal bool IsSolidBlock
+    {
+        get { return this.ShowGrid; }
+    }
+
+    internal bool NeedsSolidBelow
+    {
+        get { return this.Particles; }
+    }
+
+    internal bool ProjectilesCollide
+    {
+        get { return this.ShowBorders; }
+    }
+
+    internal bool IsShootable
+    {
+        get { return this.ShowLabels; }
+    }
+
+    internal bool IsNone
+    {
+        get { return this.Subtitles; }
+    }
+}
+
+namespace WeldaVo.Guncraft.model
+{
+    internal static class BlockAttributeList
+    {
+        internal static OptionFlags[] Attributes
+        {
+            get { return TileTable.Tiles; }
+        }
+    }
+}
