@@ -31,8 +31,8 @@ internal sealed class AccountUpgradeScreen : MenuScreen3
         this.passwordTextBox.AddSelected(new EventHandler<ClickEventArgs>(this.OnUpgradeRequested));
         this.passwordTextBox.IsMasked = true;
 
-        this.Menu.Add(this.usernameTextBox);
-        this.Menu.Add(this.passwordTextBox);
+        this.Menu.AddItem(this.usernameTextBox);
+        this.Menu.AddItem(this.passwordTextBox);
 
         this.upgradeKeyTextBox = this.AddButton(GameContext.WithSuffix(ResourceStrings2.Menu_UpgradeKeyLabel()), string.Empty, new EventHandler<ClickEventArgs>(this.OnUpgradeRequested));
 
@@ -98,7 +98,7 @@ internal sealed class AccountUpgradeScreen : MenuScreen3
 
         if (this.message != null)
         {
-            this.message = string.Join("\n", GameSession.WrapText(this.GetScreenManager().GetFont(), this.message, this.Menu.Position.X - 40f));
+            this.message = string.Join("\n", GameSession.WrapText(this.GetScreenManager().GetFont(), this.message, this.Menu.ListPosition.X - 40f));
         }
     }
 
@@ -135,6 +135,6 @@ internal sealed class AccountUpgradeScreen : MenuScreen3
     internal override void LoadContent()
     {
         base.LoadContent();
-        this.upgradeKeyTextBox.TextWidth = (int)(1280f - this.Menu.Position.X - this.Font.MeasureString(this.upgradeKeyTextBox.GetText()).X - 50f);
+        this.upgradeKeyTextBox.TextWidth = (int)(1280f - this.Menu.ListPosition.X - this.Font.MeasureString(this.upgradeKeyTextBox.GetText()).X - 50f);
     }
 }

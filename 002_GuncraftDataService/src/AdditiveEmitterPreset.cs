@@ -6,7 +6,7 @@ using Microsoft.Xna.Framework.Graphics;
 internal sealed class AdditiveEmitterPreset : EffectConfigBase
 {
 
-    protected override void __ncec097cad1f282643461bf1d(ParticleSettings settings)
+    protected override void InitializeSettings(ParticleSettings settings)
     {
         settings.TextureName = ResourceStrings.ResolveString(474043187);
         settings.MaxParticles = 30;

@@ -91,7 +91,7 @@ internal sealed class AerialEnemy : PathWalker
                     }
 
                     Vector3 FireDirection = Position + Vector3.Transform(Vector3.UnitZ, Matrix.CreateRotationY(Yaw));
-                    GameContext.Session.GetLocalPlayer().GetWeapons().Fire(Settings, FireDirection, Jitter(target.Position + new Vector3(0, 0.5f, 0), FireDirection), 0f, gt, GetPositions());
+                    GameContext.Session.GetLocalPlayer().GetWeapons().TryFire(Settings, FireDirection, Jitter(target.Position + new Vector3(0, 0.5f, 0), FireDirection), 0f, gt, GetPositions());
                     return;
                 }
             }

@@ -241,30 +241,30 @@ internal class AimingCharacter : Unit
         return true;
     }
 
-    internal override Texture2D __ndae040a8b9c4d2d7f7a6a01b()
+    internal override Texture2D GetTextureOverride()
     {
         if (Textures.ContainsKey((byte)Kind))
         {
             return Textures[(byte)Kind];
         }
-        return base.__ndae040a8b9c4d2d7f7a6a01b();
+        return base.GetTextureOverride();
     }
 
-    internal override Vector4 __nfabaac2ab587b62fee0b49be()
+    internal override Vector4 GetTint()
     {
         if (GameContext.Session.Players.TryGetValue(OwnerId, out var p))
         {
             if (GameState.Session.hnk == GameMode.Race)
             {
-                return p.epr().ToVector4();
+                return p.GetRaceColor().ToVector4();
             }
             if ((byte)p.Team == 0)
             {
-                return base.__nfabaac2ab587b62fee0b49be();
+                return base.GetTint();
             }
             return p.GetNameColor().ToVector4();
         }
-        return base.__nfabaac2ab587b62fee0b49be();
+        return base.GetTint();
     }
 
     protected internal override Matrix GetWorldMatrix()

@@ -11,33 +11,33 @@ internal static class AngleDirections
 
         if (angle == 0f)
         {
-            return BlastFlags.Right;
+            return BlastFlags.East;
         }
         if (angle.CompareTo(0.7853982f) == 0)
         {
-            return BlastFlags.XYZ_KillFeedBackBlock;
+            return BlastFlags.SouthEast;
         }
         if (angle.CompareTo(-0.7853982f) == 0)
         {
-            return BlastFlags.XYZ_KillFeedBottomBlock;
+            return BlastFlags.NorthEast;
         }
         if (angle.CompareTo(2.3561945f) == 0)
         {
-            return BlastFlags.XYZ_KillstreakArsenal;
+            return BlastFlags.SouthWest;
         }
         if (angle.CompareTo(-2.3561945f) == 0)
         {
-            return BlastFlags.XYZ_KillfeedRightBlock;
+            return BlastFlags.NorthWest;
         }
         if (angle.CompareTo(1.5707964f) == 0)
         {
-            return BlastFlags.XYZ_MeterPanel;
+            return BlastFlags.South;
         }
         if (angle.CompareTo(-1.5707964f) == 0)
         {
-            return BlastFlags.Left;
+            return BlastFlags.North;
         }
-        return BlastFlags.XYZ_KillFeedTopBlock;
+        return BlastFlags.West;
     }
 
     internal static BlastFlags ToFourWayDirection(float angle)
@@ -48,17 +48,17 @@ internal static class AngleDirections
 
         if (angle == 0f)
         {
-            return BlastFlags.Right;
+            return BlastFlags.East;
         }
         if (angle.CompareTo(1.5707964f) == 0)
         {
-            return BlastFlags.XYZ_MeterPanel;
+            return BlastFlags.South;
         }
         if (angle.CompareTo(-1.5707964f) == 0)
         {
-            return BlastFlags.Left;
+            return BlastFlags.North;
         }
-        return BlastFlags.XYZ_KillFeedTopBlock;
+        return BlastFlags.West;
     }
 
 }

@@ -103,6 +103,12 @@ internal struct BillboardVertex : Microsoft.Xna.Framework.Graphics.IVertexType
 		size = value;
 	}
 
+	// The chunk mesh builder passes the block colour as the fourth value (center).
+	internal Microsoft.Xna.Framework.Vector3 GetColor ()
+	{
+		return center;
+	}
+
 	internal static int GetVertexSize ()
 	{
 		return 32;

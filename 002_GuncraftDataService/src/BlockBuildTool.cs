@@ -39,20 +39,20 @@ internal sealed class BlockBuildTool : GameScreen
 
     internal override bool IsActive()
     {
-        if (!Player.SecondaryTarget.HasValue)
+        if (!player.SecondaryTarget.HasValue)
         {
             return false;
         }
-        GridPoint target = Player.SecondaryTarget.Value.Model;
+        GridPoint target = player.SecondaryTarget.Value.Model;
         if (!TileTable.Tiles[(byte)WorldManager.GetBlockAt(target.ToVector3()).Type].Subtitles)
         {
             return false;
         }
         if (GameContext.Session.BuildZones != null)
         {
-            Team enemy = Player.Team == Team.XYZ_Red ? Team.XYZ_Blue : Team.XYZ_Red;
+            Team enemy = player.Team == Team.XYZ_Red ? Team.XYZ_Blue : Team.XYZ_Red;
             if (GameContext.Session.BuildZones.IsProtected(target, enemy) ||
-                (GameContext.Session.ProtectOwnZone && GameContext.Session.BuildZones.IsProtected(target, Player.Team)))
+                (GameContext.Session.ProtectOwnZone && GameContext.Session.BuildZones.IsProtected(target, player.Team)))
             {
                 return false;
             }
@@ -90,27 +90,27 @@ internal sealed class BlockBuildTool : GameScreen
             return false;
         }
 
-        int num = Math.Max(0, (int)TileTable.Tiles[(byte)SelectedBlockType].SampleCount + Player.ReloadRate.BuildCostModifier());
-        if ((Player.SecondaryTarget.HasValue && Player.HasBlocks((uint)num)) || Player.InfiniteBlocks)
+        int num = Math.Max(0, (int)TileTable.Tiles[(byte)SelectedBlockType].SampleCount + player.ReloadRate.BuildCostModifier());
+        if ((player.SecondaryTarget.HasValue && player.HasBlocks((uint)num)) || player.InfiniteBlocks)
         {
-            if (Player.ReloadRate.HasControl(ItemDefinition2.Controls.CheapBuild) && TileTable.Tiles[(byte)SelectedBlockType].SampleCount == 1u)
+            if (player.ReloadRate.HasControl(ItemDefinition2.Controls.CheapBuild) && TileTable.Tiles[(byte)SelectedBlockType].SampleCount == 1u)
             {
-                Player.CheapBlocksPlaced++;
+                player.CheapBlocksPlaced++;
                 if (GameState.Session.Mode == GameMode.SiegeMode)
                 {
-                    Player.AddBlockScore(1);
+                    player.AddBlockScore(1);
                 }
             }
             else
             {
-                int changeinammo = Player.ReloadRate.BuildCostModifier();
-                Player.SpendBlocks((uint)Math.Max(0L, TileTable.Tiles[(byte)SelectedBlockType].SampleCount + changeinammo));
+                int changeinammo = player.ReloadRate.BuildCostModifier();
+                player.ConsumeStock((uint)Math.Max(0L, TileTable.Tiles[(byte)SelectedBlockType].SampleCount + changeinammo));
             }
             WeaponSoundPlayer Sound = GameContext.Session.GetLocalPlayer().Batcher;
-            Sound.PlayLandSound(Player.SecondaryTarget.Value.Model.ToVector3());
+            Sound.PlayLandSound(player.SecondaryTarget.Value.Model.ToVector3());
             PlaceBlock(target, SelectedBlockType, GetExtents(), GameScreen.shift, 0);
-            Player.SecondaryTarget = new TargetPair(target, WorldManager.GetBlock(target.X, target.Y, target.Z));
-            Player.Statistics.BlocksBuilt++;
+            player.SecondaryTarget = new TargetPair(target, WorldManager.GetBlock(target.X, target.Y, target.Z));
+            player.Statistics.BlocksBuilt++;
             if (WorldManager.ActiveBlockTypes[SelectedIndex()] == BlockType.XYZ_GunHandle)
             {
                 WorldManager.ActiveBlockTypes[SelectedIndex()] = BlockType.XYZ_SolidColorGC;
@@ -174,7 +174,7 @@ internal sealed class BlockBuildTool : GameScreen
         }
     }
 
-    internal override void ScrollWheelDidScroll(int delta)
+    internal override void BlockTypeChanged(int delta)
     {
         if (GameState.Session.Mode == GameMode.SiegeMode)
         {
@@ -190,7 +190,7 @@ internal sealed class BlockBuildTool : GameScreen
     {
         BlockType[] types = WorldManager.ActiveBlockTypes;
         int idx = 0;
-        types[idx] = Player.Team == Team.XYZ_Red ? BlockType.XYZ_RedTeamBlock : BlockType.XYZ_BlueTeamBlock;
+        types[idx] = player.Team == Team.XYZ_Red ? BlockType.XYZ_RedTeamBlock : BlockType.XYZ_BlueTeamBlock;
     }
 
     internal void ResetBlocks()
@@ -211,7 +211,7 @@ internal sealed class BlockBuildTool : GameScreen
         {
             if (InputBindings.IsBinding67Chord() || InputBindings.IsKey88Chord())
             {
-                if (Player.SecondaryTarget.HasValue)
+                if (player.SecondaryTarget.HasValue)
                 {
                     bool cut = InputBindings.IsKey88Chord();
                     clipboard.Clear();
@@ -219,17 +219,17 @@ internal sealed class BlockBuildTool : GameScreen
                     return;
                 }
             }
-            if (InputBindings.IsKey86Chord() && Player.SecondaryTarget.HasValue)
+            if (InputBindings.IsKey86Chord() && player.SecondaryTarget.HasValue)
             {
                 BlockFace shiftOffset = GameScreen.RotateOffset(GameContext.Session.Camera.GetFacing(), GameScreen.shift);
-                GridPoint origin = shiftOffset + Player.SecondaryTarget.Value.Model;
+                GridPoint origin = shiftOffset + player.SecondaryTarget.Value.Model;
                 foreach (TargetPair entry in clipboard)
                 {
                     BlockFace rotated = GameScreen.RotateOffset(GameContext.Session.Camera.GetFacing(), new BlockFace((int)entry.Model.X, (int)entry.Model.Y, (int)entry.Model.Z));
                     WorldManager.PlaceBlockAt(rotated + origin, entry.Target, BlockFace.None, BlastFlags.None, false);
                 }
             }
-            else if (InputBindings.IsKey83Chord() && Player.SecondaryTarget.HasValue)
+            else if (InputBindings.IsKey83Chord() && player.SecondaryTarget.HasValue)
             {
                 List<TargetPair> WantedBlocks = new List<TargetPair>();
                 CollectBlocks(WantedBlocks, false);
@@ -248,7 +248,7 @@ internal sealed class BlockBuildTool : GameScreen
                     {
                         using (FileStream file = File.Open(dialog.FileName, FileMode.Create, FileAccess.Write, FileShare.Read))
                         {
-                            using (GZipStream zip = new GZipStream(file, CompressionMode.Compress, CompressionLevel.Default, false, true))
+                            using (GZipStream zip = new GZipStream(file, CompressionMode.Compress, CompressionLevel.Default, true))
                             {
                                 BinaryWriter writer = new BinaryWriter(zip);
                                 writer.Write(3);
@@ -293,7 +293,7 @@ internal sealed class BlockBuildTool : GameScreen
                     if (GameScreen.IsInsideShape(GetExtents(), X, Y, Z))
                     {
                         BlockFace rotated = GameScreen.RotateOffset(GameContext.Session.Camera.GetFacing(), new BlockFace(X, Y, Z));
-                        GridPoint EndMat = rotated + shiftOffset + Player.SecondaryTarget.Value.Model;
+                        GridPoint EndMat = rotated + shiftOffset + player.SecondaryTarget.Value.Model;
                         if (WorldManager.IsPositionLoaded(EndMat.X, EndMat.Y, EndMat.Z))
                         {
                             blocks.Add(new TargetPair(new GridPoint((uint)rotated.X, (uint)rotated.Y, (uint)rotated.Z), WorldManager.GetBlockAtPosition(EndMat)));

@@ -4,6 +4,9 @@ using Microsoft.Xna.Framework.Graphics;
 using Substrate;
 
 internal sealed class BorderRenderer : GameScreen {
+    internal BorderRenderer(PlayerCharacter player) : base(player) {
+    }
+
     internal void BuildBordersClockwise() {
         if (!BuildState.Placement.HasValue) {
             return;

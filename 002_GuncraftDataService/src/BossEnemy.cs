@@ -55,7 +55,7 @@ internal sealed class BossEnemy : Unit
         Texture2D gunTexture = GameContext.GetGame().Content.Load<Texture2D>(ResourceStrings.ResolveString(474070468));
         if (gunTexture != null)
         {
-            foreach (ModelMesh mesh in this.Slots[(int)this.GetState()].Model.Meshes)
+            foreach (ModelMesh mesh in this.Slots[(int)this.GetState()].SourceModel.Meshes)
             {
                 foreach (Effect effect in mesh.Effects)
                 {
@@ -130,7 +130,7 @@ internal sealed class BossEnemy : Unit
             this.aliveTime += (float)gameTime.ElapsedGameTime.TotalSeconds;
 
             this.Position = (WorldManager.WorldBounds.Max + WorldManager.WorldBounds.Min) / 2 + new Vector3(this.radiusX * (float)Math.Cos(this.orbitAngle), 0.0f, this.radiusZ * (float)Math.Sin(this.orbitAngle));
-            this.Position.Y = Math.Max(WorldManager.WorldBounds.Max.Y + 10.0f, Chunk.ChunkSize.Height / 2);
+            this.Position.Y = Math.Max(WorldManager.WorldBounds.Max.Y + 10.0f, Chunk.ChunkSize.Y / 2);
             this.orbitAngle += 10 * (float)gameTime.ElapsedGameTime.TotalSeconds / this.radiusX;
 
             this.Yaw = -this.orbitAngle + (float)Math.PI;
@@ -151,11 +151,11 @@ internal sealed class BossEnemy : Unit
 
                 if (itemType < 0.2f)
                 {
-                    GameContext.Session.GetLocalPlayer().GetWeapons().Fire(this.splitxGun, this.Position + targetDirection * 2, targetDirection, 0.0f, gameTime, this.GetPositions());
+                    GameContext.Session.GetLocalPlayer().GetWeapons().TryFire(this.splitxGun, this.Position + targetDirection * 2, targetDirection, 0.0f, gameTime, this.GetPositions());
                 }
                 else if (itemType < 0.6f)
                 {
-                    GameContext.Session.GetLocalPlayer().GetWeapons().Fire(this.splitterGun, this.Position + targetDirection * 2, targetDirection, 0.0f, gameTime, this.GetPositions());
+                    GameContext.Session.GetLocalPlayer().GetWeapons().TryFire(this.splitterGun, this.Position + targetDirection * 2, targetDirection, 0.0f, gameTime, this.GetPositions());
                 }
                 else
                 {

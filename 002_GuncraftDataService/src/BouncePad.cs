@@ -3,6 +3,7 @@ using Microsoft.Xna.Framework;
 
 internal sealed class BouncePad : PlayerController {
     private float accu;
+    internal BouncePad(PlayerCharacter owner) : base(owner) { }
     internal float GetJumpCharge() { return accu; }
     internal void SetJumpCharge(float value) { accu = value; }
     protected internal override void HandleGroundContact(Vector3 interpPos) {
@@ -13,14 +14,14 @@ internal sealed class BouncePad : PlayerController {
                     ModifierSet modifiers = Owner.FireRate;
                     Owner.WasOnGround = false;
 
-                    PlayWorldSound(GetSound());
+                    Owner.Batcher.Burst();
                     if (!Owner.IsGliding && GameState.Session.Mode != GameMode.Spleef) {
                         Owner.Velocity.Y = 4.25f;
                     }
                     else {
                         Owner.Velocity.Y = 2.8333333f;
                     }
-                    if (modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.XYZ_Multijump)) {
+                    if (modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.HighJump)) {
                         Owner.Velocity.Y *= 1.25f;
                     }
                     float hingeHeight = (ushort) interpPos.Y + 1 - interpPos.Y;
@@ -30,7 +31,7 @@ internal sealed class BouncePad : PlayerController {
                 if (GetJumpCharge() > 0f || GameSession.IsPrerelease) {
                     Owner.WasOnGround = false;
                     Owner.IsSprinting = false;
-                    PlayWorldSound(GetSound());
+                    Owner.Batcher.Burst();
                     extraVelocity.Y += 20.0f;
                 }
                 return;

@@ -4,7 +4,7 @@ using Microsoft.Xna.Framework.Graphics;
 
 internal sealed class BulletTrailPreset : EffectConfigBase
    {
-    protected override void __ncec097cad1f282643461bf1d(ParticleSettings settings)
+    protected override void InitializeSettings(ParticleSettings settings)
       {
       settings.TextureName=ResourceStrings.ResolveString(474043384);
       settings.MaxParticles=3000;

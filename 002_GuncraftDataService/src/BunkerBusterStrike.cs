@@ -13,16 +13,16 @@ internal sealed class BunkerBusterStrike : GameScreen
 
     internal override void HandleButtons(GameTime gameTime)
     {
-        if (this.Owner == GameContext.Session.GetLocalPlayer())
+        if (this.player == GameContext.Session.GetLocalPlayer())
         {
-            this.dropPosition = this.FindDropPosition(this.Owner);
+            this.dropPosition = this.FindDropPosition(this.player);
         }
     }
 
     internal override bool IsActive()
     {
-        this.dropPosition.Y = Chunk.ChunkSize.Height - 1f;
-        VehicleSelector.SendSpawnMessage(CreatureKind.XYZ_BunkerBuster, this.Owner.Yaw, 0f, 0f, 0, this.dropPosition, this.Owner, 0, 0, this.Owner.Team, false);
+        this.dropPosition.Y = Chunk.ChunkSize.Y - 1f;
+        VehicleSelector.SendSpawnMessage(CreatureKind.XYZ_BunkerBuster, this.player.Yaw, 0f, 0f, 0, this.dropPosition, this.player, 0, 0, this.player.Team, false);
 
         return true;
     }

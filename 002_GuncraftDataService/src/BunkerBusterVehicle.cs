@@ -123,8 +123,8 @@ internal sealed class BunkerBusterVehicle : Vehicle {
                 }
 
                 if (slot.Item.ItemType == VehicleKind.XYZ_BunkerBuster) {
-                    slot.InUse = false;
-                    slot.CanPickup = false;
+                    slot.IsActive = false;
+                    slot.IsOwned = false;
                 }
             }
         }
@@ -136,7 +136,7 @@ internal sealed class BunkerBusterVehicle : Vehicle {
         return GetAttachments()[0];
     }
 
-    protected internal override Vector3 GetDriverOffset() {
+    protected internal override Vector3 GetSeatOffset() {
         if (GetDriver() == null) {
             return new Vector3(0, 0, 0);
         }
@@ -155,7 +155,7 @@ internal sealed class BunkerBusterVehicle : Vehicle {
 
             foreach (Occupant slot in GameContext.Session.GetLocalPlayer().WeaponSlots) {
                 if (slot.Item.ItemType == VehicleKind.XYZ_BunkerBuster) {
-                    slot.Item.Drop(GameContext.Session.GetLocalPlayer());
+                    slot.Item.SendDropRequest(GameContext.Session.GetLocalPlayer());
                 }
             }
         }

@@ -68,7 +68,7 @@ internal abstract class Camera
         this.UpdateProjection();
     }
 
-    private void UpdateViewProjection()
+    protected virtual void UpdateViewProjection()
     {
         this.Frustum.Matrix = this.GetView() * this.GetProjection();
     }

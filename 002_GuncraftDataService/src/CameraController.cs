@@ -4,6 +4,11 @@ using System.Collections.Generic;
 
 internal sealed class CameraController : PhysicsBody
 {
+    internal CameraController(PlayerCharacter player, Vehicle vehicle)
+        : base(vehicle, player)
+    {
+    }
+
     private float elapsedTime;
     private static float liftSpeed = 15f;
     private static float drainRate = 4f;
@@ -104,7 +109,7 @@ internal sealed class CameraController : PhysicsBody
                     racers.Add(player);
             }
 
-            HudRenderer.SortByRank(GameMode.Race, racers);
+            HudRenderer.SortPlayers(GameMode.Race, racers);
 
             for (int rank = 0; rank < racers.Count; rank++)
             {

@@ -69,7 +69,7 @@ internal sealed class CannonTurret : Vehicle
         return GetAttachments()[0];
     }
 
-    protected internal override Vector3 GetScaleFactor()
+    protected internal override Vector3 GetSeatOffset()
     {
         return new Vector3(1f, 1f, 1f);
     }
@@ -78,7 +78,7 @@ internal sealed class CannonTurret : Vehicle
     {
         GetAttachments().Clear();
         GetAttachments().Add(new WeaponInstance(WeaponKind.Cannon, player));
-        player.GetWeapons().Current = GetAttachments()[0];
+        player.GetWeapons().ActiveWeapon = GetAttachments()[0];
         if (player == GameContext.Session.GetLocalPlayer())
         {
             GameContext.Session.Camera.SetYaw(Yaw);
@@ -109,7 +109,7 @@ internal sealed class CannonTurret : Vehicle
         SetCooldownRemaining(5f);
     }
 
-    internal override void PlayFireEffect()
+    internal void PlayFireEffect()
     {
         SetCooldownRemaining(5f);
         ApplyAnimationState(1);
@@ -120,12 +120,12 @@ internal sealed class CannonTurret : Vehicle
         return Matrix.CreateRotationY(Yaw) * Matrix.CreateTranslation(Position);
     }
 
-    internal override bool IsStatic()
+    internal bool IsStatic()
     {
         return true;
     }
 
-    internal override Vector4 GetColorModulation()
+    internal override Vector4 GetTint()
     {
         return Vector4.One;
     }

@@ -111,7 +111,7 @@ internal sealed class Catapult : Vehicle
 					Vector3 origin = this.GetBonePosition(ResourceStrings.ResolveString(474073507));
 					Vector3 direction = GameContext.Session.Camera.GetForward();
 					float speed = this.GetLaunchPower() * this.GetAttachments()[0].Data.Ballistics.GetMuzzleSpeed();
-					Projectile projectile = GameContext.Session.GetLocalPlayer().GetWeapons().FireProjectile(origin, direction, this.GetAttachments()[0].Data, false, speed, 0f, (float)NetTime.Now, 0, this.GetPositions());
+					Projectile projectile = GameContext.Session.GetLocalPlayer().GetWeapons().FireShots(origin, direction, this.GetAttachments()[0].Data, false, speed, 0f, (float)NetTime.Now, 0, this.GetPositions());
 					if (projectile != null)
 					{
 						GameContext.Session.GetLocalPlayer().GetWeapons().SendProjectileFired(origin, direction, this.GetAttachments()[0].Data, false, projectile.Id, speed, 0f, this.GetPositions());
@@ -147,7 +147,7 @@ internal sealed class Catapult : Vehicle
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
-	protected internal override Vector3 GetMountOffset()
+	protected internal override Vector3 GetSeatOffset()
 	{
 		return new Vector3(1f, 1.5f, 1f);
 	}
@@ -170,7 +170,7 @@ internal sealed class Catapult : Vehicle
 	{
 		if (this.GetDriver() == player)
 		{
-			this.GetDriver().RestoreWeapon();
+			this.GetDriver().ResetWeapon();
 		}
 		this.SetCharge(0f);
 		base.Dismount(player);
@@ -189,7 +189,7 @@ internal sealed class Catapult : Vehicle
 		this.SetCooldown(6f);
 	}
 
-	internal override void Fire()
+	internal void Fire()
 	{
 		this.launchPending = true;
 		this.launchTimer = 0f;
@@ -321,7 +321,7 @@ internal sealed class Catapult : Vehicle
 		return Vector3.Up;
 	}
 
-	internal override bool IsSiegeWeapon()
+	internal bool IsSiegeWeapon()
 	{
 		return true;
 	}

@@ -188,8 +188,8 @@ internal sealed class Chunk
         this.LowestBlock = new BlockOffset(0, ChunkSize.Y, 0);
         this.NeighborSouthWest = null;
         this.NeighborNorth = this.NeighborSouth = this.NeighborEast = this.NeighborWest = this.NeighborNorthEast = this.NeighborNorthWest = this.NeighborSouthEast = null;
-        WorldManager.World.ReleaseChunk(position.X, position.Z);
-        WorldManager.World.RegisterChunk(position.X, position.Z, this);
+        WorldManager.World.RemoveCell(position.X, position.Z);
+        WorldManager.World.SetCell(position.X, position.Z, this);
         this.Origin = new GridPoint(position.X * ChunkSize.X, position.Y * ChunkSize.Y, position.Z * ChunkSize.Z);
         this.ChangeCount = 0;
         this.UpdateBounds();
@@ -206,7 +206,7 @@ internal sealed class Chunk
             }
             else
             {
-                gb.SetTint(GameContext.Session.TeamColors[GameContext.Session.GetLocalPlayer().GetTeam().GetColorIndex()]);
+                gb.SetTint(GameContext.Session.Palette[GameContext.Session.GetLocalPlayer().GetBuildTool().GetColorIndex()]);
             }
             gb.Light = 0;
         }

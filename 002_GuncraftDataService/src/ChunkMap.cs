@@ -59,13 +59,13 @@ internal sealed class ChunkMap : CellGrid<Chunk>
                 structure.FilePath = filePath;
                 var initialDummy = structure;
                 initialDummy.LoadFromFile();
-                var offsetPos = new GridPoint((uint)(1000 * Chunk.ChunkSize.Width + Chunk.ChunkSize.Width / 2), 0u, (uint)(1000 * Chunk.ChunkSize.Depth + Chunk.ChunkSize.Depth / 2));
+                var offsetPos = new GridPoint((uint)(1000 * Chunk.ChunkSize.X + Chunk.ChunkSize.X / 2), 0u, (uint)(1000 * Chunk.ChunkSize.Z + Chunk.ChunkSize.Z / 2));
 
                 foreach (KeyValuePair<BlockFace, Structure.BlockEntry> kvp in initialDummy.blocks)
                 {
-                    var fCoord = new GridPoint((uint)(offsetPos.X + kvp.Key.x), (uint)(offsetPos.Y + kvp.Key.y + 1L), (uint)(offsetPos.Z + kvp.Key.z));
+                    var fCoord = new GridPoint((uint)(offsetPos.X + kvp.Key.X), (uint)(offsetPos.Y + kvp.Key.Y + 1L), (uint)(offsetPos.Z + kvp.Key.Z));
 
-                    if (fCoord.Y < Chunk.ChunkSize.Height && fCoord.Y >= 0)
+                    if (fCoord.Y < Chunk.ChunkSize.Y && fCoord.Y >= 0)
                     {
                         while (!WorldManager.IsPositionLoaded(fCoord.X, fCoord.Y, fCoord.Z))
                         {
@@ -84,7 +84,7 @@ internal sealed class ChunkMap : CellGrid<Chunk>
                 GameContext.Session.HasPendingRespawn = true;
 
                 ResetChunkIndex();
-                var offsetPos = new GridPoint((uint)(1000 * Chunk.ChunkSize.Width + Chunk.ChunkSize.Width / 2), 0u, (uint)(1000 * Chunk.ChunkSize.Depth + Chunk.ChunkSize.Depth / 2));
+                var offsetPos = new GridPoint((uint)(1000 * Chunk.ChunkSize.X + Chunk.ChunkSize.X / 2), 0u, (uint)(1000 * Chunk.ChunkSize.Z + Chunk.ChunkSize.Z / 2));
                 LoadSchematic(filePath, offsetPos);
             }
             else
@@ -105,7 +105,7 @@ internal sealed class ChunkMap : CellGrid<Chunk>
         ClearWorldData();
 
         using (var file = System.IO.File.Open(filePath, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read))
-        using (var gzip = new Ionic.Zlib.GZipStream(file, Ionic.Zlib.CompressionMode.Decompress, Ionic.Zlib.CompressionLevel.Default, false, true))
+        using (var gzip = new Ionic.Zlib.GZipStream(file, Ionic.Zlib.CompressionMode.Decompress, Ionic.Zlib.CompressionLevel.Default, false))
         {
             var reader = new System.IO.BinaryReader(gzip);
             try
@@ -114,12 +114,12 @@ internal sealed class ChunkMap : CellGrid<Chunk>
                 if (version > 23u)
                 {
                     GameState2.ShowMessage(ResourceStrings2.VersionNotSupportedMessage(), ResourceStrings.ResolveString(474067265), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
-                    ((ChunkRenderer)GameContext.Session.Hud).RefreshChunks();
+                    ((ChunkRenderer)GameContext.Session.Hud).Reset();
                 }
                 else if (version < 1u)
                 {
                     GameState2.ShowMessage(ResourceStrings2.InvalidVersionMessage(), ResourceStrings.ResolveString(474067265), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
-                    ((ChunkRenderer)GameContext.Session.Hud).RefreshChunks();
+                    ((ChunkRenderer)GameContext.Session.Hud).Reset();
                 }
                 else
                 {
@@ -158,16 +158,16 @@ internal sealed class ChunkMap : CellGrid<Chunk>
                             {
                                 var position = new GridPoint(reader.ReadUInt32(), reader.ReadUInt32(), reader.ReadUInt32());
                                 var checkpoint = new CheckpointData();
-                                checkpoint.BuildableCode = reader.ReadByte();
-                                checkpoint.CubePosition = new GridPoint(reader.ReadUInt32(), reader.ReadUInt32(), reader.ReadUInt32());
+                                checkpoint.Orientation = reader.ReadByte();
+                                checkpoint.Scale = new GridPoint(reader.ReadUInt32(), reader.ReadUInt32(), reader.ReadUInt32());
                                 WorldManager.Checkpoints.Add(Tuple.Create(position, checkpoint));
                             }
                             else
                             {
                                 var position = new GridPoint(reader.ReadUInt32(), reader.ReadUInt32(), reader.ReadUInt32());
                                 var checkpoint = new CheckpointData();
-                                checkpoint.BuildableCode = reader.ReadByte();
-                                checkpoint.CubePosition = new GridPoint(0u, 4u, 3u);
+                                checkpoint.Orientation = reader.ReadByte();
+                                checkpoint.Scale = new GridPoint(0u, 4u, 3u);
                                 WorldManager.Checkpoints.Add(Tuple.Create(position, checkpoint));
                             }
                             ++index;
@@ -256,7 +256,7 @@ internal sealed class ChunkMap : CellGrid<Chunk>
                     }
                     var chunkHeight = version >= 7u ? reader.ReadByte() : (byte)128;
 
-                    if (Chunk.ChunkSize.Height != chunkHeight)
+                    if (Chunk.ChunkSize.Y != chunkHeight)
                     {
                         Chunk.ClearPool();
                         Chunk.Resize(chunkHeight);
@@ -310,11 +310,11 @@ internal sealed class ChunkMap : CellGrid<Chunk>
                     GameState2.ShowMessage(ResourceStrings2.CorruptMapMessage(), ResourceStrings.ResolveString(474073142), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.None);
                 else
                     GameState2.ShowMessage(ResourceStrings2.MapLoadFailedMessage(), ResourceStrings.ResolveString(474073142), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.None);
-                var screens = GameContext.GetGame().GetScreenManager().GetScreens();
+                var screens = GameContext.GetGame().GetScreenManager().GetScreensSnapshot();
                 foreach (var screen in screens)
                     GameContext.GetGame().GetScreenManager().RemoveScreen(screen);
                 GameContext.GetGame().GetScreenManager().AddScreen(new DebugOverlay(), PlayerIndex.One);
-                if (GameContext.Session.Config.ShowMainMenu)
+                if (GameContext.Session.Config.IsLocal)
                     GameContext.GetGame().GetScreenManager().AddScreen(new MainMenuScreen2(), PlayerIndex.One);
                 else
                     GameContext.GetGame().GetScreenManager().AddScreen(new LobbyScreen(), PlayerIndex.One);
@@ -337,10 +337,10 @@ internal sealed class ChunkMap : CellGrid<Chunk>
         var aCount = 0;
         int chunkHeight;
         if (version >= 3u)
-            chunkHeight = Chunk.ChunkSize.Height;
+            chunkHeight = Chunk.ChunkSize.Y;
         else
             chunkHeight = 255;
-        var tempBlocks = reader.ReadBytes(Chunk.ChunkSize.Width * chunkHeight * Chunk.ChunkSize.Depth);
+        var tempBlocks = reader.ReadBytes(Chunk.ChunkSize.X * chunkHeight * Chunk.ChunkSize.Z);
         for (var index = 0; index < tempBlocks.Length; index++)
         {
             chunk.Blocks[meshBlock++].Type = (BlockType)tempBlocks[index];
@@ -361,7 +361,7 @@ internal sealed class ChunkMap : CellGrid<Chunk>
             meshBlock = 0;
             aCount = 0;
 
-            var tempLights = reader.ReadBytes(Chunk.ChunkSize.Width * chunkHeight * Chunk.ChunkSize.Depth);
+            var tempLights = reader.ReadBytes(Chunk.ChunkSize.X * chunkHeight * Chunk.ChunkSize.Z);
             var i = 0;
             while (i < tempLights.Length)
             {
@@ -456,7 +456,7 @@ internal sealed class ChunkMap : CellGrid<Chunk>
         WorldManager.GunHandlePositions.Clear();
 
         using (var file = System.IO.File.Open(filePath, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read))
-        using (var gzip = new Ionic.Zlib.GZipStream(file, Ionic.Zlib.CompressionMode.Decompress, Ionic.Zlib.CompressionLevel.Default, false, true))
+        using (var gzip = new Ionic.Zlib.GZipStream(file, Ionic.Zlib.CompressionMode.Decompress, Ionic.Zlib.CompressionLevel.Default, false))
         {
             var reader = new System.IO.BinaryReader(gzip);
             try
@@ -465,7 +465,7 @@ internal sealed class ChunkMap : CellGrid<Chunk>
                 if (version > 6u)
                 {
                     GameState2.ShowMessage(ResourceStrings2.VersionNotSupportedMessage(), ResourceStrings.ResolveString(474067204), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
-                    ((ChunkRenderer)GameContext.Session.Hud).RefreshChunks();
+                    ((ChunkRenderer)GameContext.Session.Hud).Reset();
                 }
                 else
                 {
@@ -513,7 +513,7 @@ internal sealed class ChunkMap : CellGrid<Chunk>
                         GameContext.Session.Preferences.Mode = (ModelKind)reader.ReadInt32();
                     if (version >= 6u)
                         GameContext.Session.Preferences.Map = (FireMode)reader.ReadByte();
-                    var savedColor = GameContext.Session.Palette[GameContext.Session.GetLocalPlayer().GetTool().GetColorIndex()];
+                    var savedColor = GameContext.Session.Palette[GameContext.Session.GetLocalPlayer().GetBuildTool().GetColorIndex()];
                     try
                     {
                         while (true)
@@ -523,11 +523,11 @@ internal sealed class ChunkMap : CellGrid<Chunk>
                             byte flags = 0;
                             if (blockType == BlockType.XYZ_SolidColorGC)
                             {
-                                GameContext.Session.Palette[GameContext.Session.GetLocalPlayer().GetTool().GetColorIndex()] = new Color((int)reader.ReadByte(), (int)reader.ReadByte(), (int)reader.ReadByte());
+                                GameContext.Session.Palette[GameContext.Session.GetLocalPlayer().GetBuildTool().GetColorIndex()] = new Color((int)reader.ReadByte(), (int)reader.ReadByte(), (int)reader.ReadByte());
                                 if (version >= 5u)
                                     flags = reader.ReadByte();
                             }
-                            if (fCoord.Y < Chunk.ChunkSize.Height)
+                            if (fCoord.Y < Chunk.ChunkSize.Y)
                             {
                                 while (!WorldManager.IsPositionLoaded(fCoord.X, fCoord.Y, fCoord.Z))
                                 {
@@ -540,7 +540,7 @@ internal sealed class ChunkMap : CellGrid<Chunk>
                     catch (System.IO.EndOfStreamException)
                     {
                     }
-                    GameContext.Session.Palette[GameContext.Session.GetLocalPlayer().GetTool().GetColorIndex()] = savedColor;
+                    GameContext.Session.Palette[GameContext.Session.GetLocalPlayer().GetBuildTool().GetColorIndex()] = savedColor;
                     LinkChunkNeighbors();
                     WorldManager.RecalculateWorldBounds();
                     GameContext.Session.GetLocalPlayer().RefreshHeldItem();
@@ -552,11 +552,11 @@ internal sealed class ChunkMap : CellGrid<Chunk>
                 {
                     GameState2.Log.BufferError(ex);
                     GameState2.ShowMessage(ResourceStrings2.SchematicLoadFailedMessage(), ResourceStrings.ResolveString(474067244), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.None);
-                    var screens = GameContext.GetGame().GetScreenManager().GetScreens();
+                    var screens = GameContext.GetGame().GetScreenManager().GetScreensSnapshot();
                     foreach (var screen in screens)
                         GameContext.GetGame().GetScreenManager().RemoveScreen(screen);
                     GameContext.GetGame().GetScreenManager().AddScreen(new DebugOverlay(), PlayerIndex.One);
-                    if (GameContext.Session.Config.ShowMainMenu)
+                    if (GameContext.Session.Config.IsLocal)
                         GameContext.GetGame().GetScreenManager().AddScreen(new MainMenuScreen2(), PlayerIndex.One);
                     else
                         GameContext.GetGame().GetScreenManager().AddScreen(new LobbyScreen(), PlayerIndex.One);
@@ -585,13 +585,13 @@ internal sealed class ChunkMap : CellGrid<Chunk>
             if (chunkRef.X >= startX && chunkRef.X < startX + width && chunkRef.Z >= startZ && chunkRef.Z < startZ + depth)
             {
                 importedCount++;
-                Chunk chunk = Chunk.Rent(new GridPoint((uint)(chunkRef.X - center.x + 1000), 0u, (uint)(chunkRef.Z - center.z + 1000)));
+                Chunk chunk = Chunk.Rent(new GridPoint((uint)(chunkRef.X - center.X + 1000), 0u, (uint)(chunkRef.Z - center.Z + 1000)));
                 chunk.State = ChunkState.Loading;
-                for (byte y = 0; y < Chunk.ChunkSize.Height; y++)
+                for (byte y = 0; y < Chunk.ChunkSize.Y; y++)
                 {
-                    for (byte x = 0; x < Chunk.ChunkSize.Width; x++)
+                    for (byte x = 0; x < Chunk.ChunkSize.X; x++)
                     {
-                        for (byte z = 0; z < Chunk.ChunkSize.Depth; z++)
+                        for (byte z = 0; z < Chunk.ChunkSize.Z; z++)
                         {
                             int blockId = chunkRef.Blocks.GetBlock(x, y, z).ID;
                             BlockType blockType;
@@ -691,7 +691,7 @@ internal sealed class ChunkMap : CellGrid<Chunk>
         try
         {
             using (var file = System.IO.File.Open(filePath, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.Read))
-            using (var gzip = new Ionic.Zlib.GZipStream(file, Ionic.Zlib.CompressionMode.Compress, Ionic.Zlib.CompressionLevel.Default, false, true))
+            using (var gzip = new Ionic.Zlib.GZipStream(file, Ionic.Zlib.CompressionMode.Compress, Ionic.Zlib.CompressionLevel.Default, false))
             {
                 var writer = new System.IO.BinaryWriter(gzip);
                 if (System.IO.Path.GetExtension(filePath) == ResourceStrings.ResolveString(474067368))
@@ -713,7 +713,7 @@ internal sealed class ChunkMap : CellGrid<Chunk>
                     writer.Write(WorldManager.MapName);
                     bool hasBothFlags = WorldManager.FlagPositions.ContainsKey(BlockType.XYZ_RedFlag) && WorldManager.FlagPositions.ContainsKey(BlockType.XYZ_BlueFlag);
                     writer.Write(hasBothFlags);
-                    writer.Write(WorldManager.SpawnState == WorldManager.SpawnStatus.None);
+                    writer.Write(WorldManager.SpawnState == SpawnStatus.Ok);
                     writer.Write(WorldManager.TrebuchetPositions.ContainsKey(BlockType.XYZ_RedTrebuchet) && WorldManager.TrebuchetPositions.ContainsKey(BlockType.XYZ_BlueTrebuchet));
                     writer.Write(WorldManager.SpawnPoints[BlockType.XYZ_MonsterSpawn].Count > 0);
                     int firstLimit = Math.Min(6, 1 + Count / 100) * 2;
@@ -722,7 +722,7 @@ internal sealed class ChunkMap : CellGrid<Chunk>
                     writer.Write(secondLimit);
 
                     MenuScreen menuScreen = null;
-                    Screen[] screens = GameContext.GetGame().GetScreenManager().GetScreens();
+                    Screen[] screens = GameContext.GetGame().GetScreenManager().GetScreensSnapshot();
                     for (var i = 0; i < screens.Length; i++)
                     {
                         if (screens[i] is MenuScreen)
@@ -733,9 +733,9 @@ internal sealed class ChunkMap : CellGrid<Chunk>
                     }
                     if (menuScreen != null)
                     {
-                        writer.Write(menuScreen.primaryToggle != null && menuScreen.primaryToggle.IsChecked);
-                        writer.Write(menuScreen.secondaryToggle != null && menuScreen.secondaryToggle.IsChecked);
-                        writer.Write(menuScreen.tertiaryToggle != null && menuScreen.tertiaryToggle.IsChecked);
+                        writer.Write(menuScreen.primaryToggle != null && menuScreen.primaryToggle.ShowIcon);
+                        writer.Write(menuScreen.secondaryToggle != null && menuScreen.secondaryToggle.ShowIcon);
+                        writer.Write(menuScreen.tertiaryToggle != null && menuScreen.tertiaryToggle.ShowIcon);
                     }
                     else
                     {
@@ -749,10 +749,10 @@ internal sealed class ChunkMap : CellGrid<Chunk>
                         writer.Write(checkpoint.Item1.X);
                         writer.Write(checkpoint.Item1.Y);
                         writer.Write(checkpoint.Item1.Z);
-                        writer.Write(checkpoint.Item2.BuildableCode);
-                        writer.Write(checkpoint.Item2.CubePosition.X);
-                        writer.Write(checkpoint.Item2.CubePosition.Y);
-                        writer.Write(checkpoint.Item2.CubePosition.Z);
+                        writer.Write(checkpoint.Item2.Orientation);
+                        writer.Write(checkpoint.Item2.Scale.X);
+                        writer.Write(checkpoint.Item2.Scale.Y);
+                        writer.Write(checkpoint.Item2.Scale.Z);
                     }
                     writer.Write(WorldManager.BlockPairs.Count);
                     foreach (Tuple<List<GridPoint>, List<GridPoint>> pair in WorldManager.BlockPairs)
@@ -812,7 +812,7 @@ internal sealed class ChunkMap : CellGrid<Chunk>
                     writer.Write(backgroundColor.Z);
                     writer.Write(backgroundColor.W);
                     writer.Write(GameContext.Session.GetMapIndex());
-                    writer.Write(Chunk.ChunkSize.Height);
+                    writer.Write(Chunk.ChunkSize.Y);
                     writer.Write(Values.Count);
                     foreach (Chunk chunk in Values)
                         WriteChunk(chunk, writer, hasBothFlags);
@@ -874,7 +874,7 @@ internal sealed class ChunkMap : CellGrid<Chunk>
 
     private static void WriteChunkBlocks(Chunk chunk, System.IO.BinaryWriter writer)
     {
-        var offsetPos = new GridPoint((uint)(1000 * Chunk.ChunkSize.Width + Chunk.ChunkSize.Width / 2), 0u, (uint)(1000 * Chunk.ChunkSize.Depth + Chunk.ChunkSize.Depth / 2));
+        var offsetPos = new GridPoint((uint)(1000 * Chunk.ChunkSize.X + Chunk.ChunkSize.X / 2), 0u, (uint)(1000 * Chunk.ChunkSize.Z + Chunk.ChunkSize.Z / 2));
         for (var i = 0; i < chunk.Blocks.Length; i++)
         {
             BlockState block = chunk.Blocks[i];
@@ -948,7 +948,7 @@ internal sealed class ChunkMap : CellGrid<Chunk>
 
     private static void WriteSchematicChunk(Chunk chunk, System.IO.BinaryWriter writer)
     {
-        var offsetPos = new GridPoint((uint)(1000 * Chunk.ChunkSize.Width + Chunk.ChunkSize.Width / 2), 0u, (uint)(1000 * Chunk.ChunkSize.Depth + Chunk.ChunkSize.Depth / 2));
+        var offsetPos = new GridPoint((uint)(1000 * Chunk.ChunkSize.X + Chunk.ChunkSize.X / 2), 0u, (uint)(1000 * Chunk.ChunkSize.Z + Chunk.ChunkSize.Z / 2));
         for (var i = 0; i < chunk.Blocks.Length; i++)
         {
             BlockState block = chunk.Blocks[i];
@@ -1020,10 +1020,10 @@ internal sealed class ChunkMap : CellGrid<Chunk>
 
     internal void UnloadEdgeChunks(bool trimX, bool trimZ)
     {
-        uint minX = (uint)WorldManager.WorldBounds.Min.X / Chunk.ChunkSize.Width;
-        uint minZ = (uint)WorldManager.WorldBounds.Min.Z / Chunk.ChunkSize.Depth;
-        uint maxX = (uint)WorldManager.WorldBounds.Max.X / Chunk.ChunkSize.Width - 1u;
-        uint maxZ = (uint)WorldManager.WorldBounds.Max.Z / Chunk.ChunkSize.Depth - 1u;
+        uint minX = (uint)WorldManager.WorldBounds.Min.X / Chunk.ChunkSize.X;
+        uint minZ = (uint)WorldManager.WorldBounds.Min.Z / Chunk.ChunkSize.Z;
+        uint maxX = (uint)WorldManager.WorldBounds.Max.X / Chunk.ChunkSize.X - 1u;
+        uint maxZ = (uint)WorldManager.WorldBounds.Max.Z / Chunk.ChunkSize.Z - 1u;
         var keysToRemove = new List<ulong>();
         if (trimX)
         {
@@ -1116,12 +1116,12 @@ internal sealed class ChunkMap : CellGrid<Chunk>
         var removedCount = 0;
         foreach (Chunk chunk in Values)
         {
-            for (var x = 0; x < Chunk.ChunkSize.Width; x++)
+            for (var x = 0; x < Chunk.ChunkSize.X; x++)
             {
-                for (var z = 0; z < Chunk.ChunkSize.Depth; z++)
+                for (var z = 0; z < Chunk.ChunkSize.Z; z++)
                 {
-                    int column = x * Chunk.XStride + z * Chunk.ChunkSize.Height;
-                    for (var y = 0; y < Chunk.ChunkSize.Height; y++)
+                    int column = x * Chunk.XStride + z * Chunk.ChunkSize.Y;
+                    for (var y = 0; y < Chunk.ChunkSize.Y; y++)
                     {
                         if (chunk.Blocks[column + y].Type == BlockType.XYZ_RedSpawn || chunk.Blocks[column + y].Type == BlockType.XYZ_BlueSpawn)
                         {

@@ -1038,17 +1038,17 @@ internal sealed class ChunkMeshBuilder
 	{
 		GridPoint? gunHandle = null;
 		List<GridPoint> muzzleFlashes = new List<GridPoint>();
-		if (WorldManager.GunHandlePositions.ContainsKey(BlockType.Unknown_180))
+		if (WorldManager.GunHandlePositions.ContainsKey(BlockType.XYZ_GunHandle))
 		{
-			if (WorldManager.GunHandlePositions[BlockType.Unknown_180].Count > 0)
+			if (WorldManager.GunHandlePositions[BlockType.XYZ_GunHandle].Count > 0)
 			{
-				gunHandle = WorldManager.GunHandlePositions[BlockType.Unknown_180][0];
+				gunHandle = WorldManager.GunHandlePositions[BlockType.XYZ_GunHandle][0];
 				WorldManager.SetBlock(gunHandle.Value, BlockState.Empty);
 			}
 		}
-		if (WorldManager.GunHandlePositions.ContainsKey(BlockType.Unknown_181))
+		if (WorldManager.GunHandlePositions.ContainsKey(BlockType.XYZ_MuzzleFlash))
 		{
-			foreach (GridPoint point in WorldManager.GunHandlePositions[BlockType.Unknown_181])
+			foreach (GridPoint point in WorldManager.GunHandlePositions[BlockType.XYZ_MuzzleFlash])
 			{
 				muzzleFlashes.Add(point);
 			}

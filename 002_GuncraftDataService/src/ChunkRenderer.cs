@@ -25,6 +25,11 @@ sealed class ChunkRenderer : GameHost
     private static readonly RasterizerState wireframeState = new RasterizerState() { CullMode = CullMode.None, FillMode = FillMode.WireFrame };
     private static readonly RasterizerState solidState = new RasterizerState() { CullMode = CullMode.CullCounterClockwiseFace, FillMode = FillMode.Solid };
 
+    public void UnloadContent()
+    {
+        StopWorker();
+    }
+
     internal void StopWorker()
     {
         exitThreads.Set();
@@ -132,22 +137,22 @@ sealed class ChunkRenderer : GameHost
         }
     }
 
-    public void InitializeCuller()
+    public void Initialize()
     {
         meshBuilder = new ChunkMeshBuilder(GameContext.GetDevice());
     }
 
-    public void RefreshChunks()
+    public void Reset()
     {
         StopWorker();
         int alpha = GameContext.Session.DebugRender ? 255 : 128;
-        if (Chunk.ChunkSize.Alpha != alpha)
+        if (Chunk.ChunkSize.Y != alpha)
         {
             Chunk.ClearPool();
             Chunk.Resize((byte)(alpha));
         }
         WorldManager.ForEachBlockInRect(new Func<GridPoint, Chunk>(this.CreateChunk), GameContext.Session.WorldWidth, GameContext.Session.WorldDepth);
-        WorldManager.World.FinishLoading();
+        WorldManager.World.LinkChunkNeighbors();
 
         this.GenerateChunks();
         this.StartWorker();
@@ -158,25 +163,25 @@ sealed class ChunkRenderer : GameHost
         if (GameContext.Session.IsDedicatedServer)
             return;
         StopWorker();
-        int chunksToLoad = (100 - GameContext.GetGame().progressPercentage) / 3;
+        int chunksToLoad = (100 - GameContext.GetGame().LoadingProgress) / 3;
 
         GameState2.Log.BufferStatus("Generating terrain...");
-        WorldManager.World.SetProgressTarget(Math.Min(GameContext.GetGame().progressPercentage + chunksToLoad, 99));
+        WorldManager.World.RefreshChunksWithProgress(Math.Min(GameContext.GetGame().LoadingProgress + chunksToLoad, 99));
         WorldManager.ForEachBlockWithProgress(new Func<GridPoint, Chunk>((GridPoint pos) =>
         {
-            Chunk chunk = WorldManager.World.GetChunk(pos.X, pos.Z);
+            Chunk chunk = WorldManager.World.GetCell(pos.X, pos.Z);
             return this.LightChunk(chunk);
-        }), Math.Min(GameContext.GetGame().progressPercentage + chunksToLoad, 99));
+        }), Math.Min(GameContext.GetGame().LoadingProgress + chunksToLoad, 99));
 
         GameState2.Log.BufferStatus("Generating chunk geometry...");
-        WorldManager.ForEachBlockWithProgress(new Func<GridPoint, Chunk>(this.BuildChunkMesh), Math.Min(GameContext.GetGame().progressPercentage + chunksToLoad, 99));
+        WorldManager.ForEachBlockWithProgress(new Func<GridPoint, Chunk>(this.BuildChunkMesh), Math.Min(GameContext.GetGame().LoadingProgress + chunksToLoad, 99));
 
         GameState2.Log.BufferStatus("Done!");
-        GameContext.GetGame().progressPercentage = 99;
+        GameContext.GetGame().LoadingProgress = 99;
         this.StartWorker();
     }
 
-    public void LoadEffects()
+    public void LoadContent()
     {
         opaqueEffect = GameContext.GetContent().Load<Effect>("Content/Effects/Basic");
         transparentEffect = GameContext.GetContent().Load<Effect>(ResourceStrings.ResolveString(474081216));
@@ -222,7 +227,7 @@ sealed class ChunkRenderer : GameHost
                 }
 
                 BoundingBox bs = er.GetBounds();
-                if (bs.Intersects(GameContext.Session.Camera.boundingFrustum))
+                if (bs.Intersects(GameContext.Session.Camera.Frustum))
                 {
                     er.IsLoaded = true;
                     lock (er.VertexLock) //Buffers being rendered during a rebuild gives disposed vbuffer error
@@ -278,7 +283,7 @@ sealed class ChunkRenderer : GameHost
                 if (er == null)
                 { continue; }
                 BoundingBox bs = er.GetBounds();
-                if (!bs.Intersects(GameContext.Session.Camera.boundingFrustum))
+                if (!bs.Intersects(GameContext.Session.Camera.Frustum))
                 { continue; }
                 lock (er.TransparentLock)
                 {
@@ -332,8 +337,8 @@ sealed class ChunkRenderer : GameHost
 
     private Chunk BuildChunkMesh(GridPoint pos)
     {
-        this.BuildMesh(WorldManager.World.GetChunk(pos.X, pos.Z));
-        return WorldManager.World.GetChunk(pos.X, pos.Z);
+        this.BuildMesh(WorldManager.World.GetCell(pos.X, pos.Z));
+        return WorldManager.World.GetCell(pos.X, pos.Z);
     }
 
     private bool BuildMesh(Chunk chunk)
@@ -361,18 +366,18 @@ sealed class ChunkRenderer : GameHost
 
     private Chunk GenerateChunk(Chunk chunk)
     {
-        WorldManager.World.SetChunk(chunk.Position.X, chunk.Position.Z, chunk);
+        WorldManager.World.SetCell(chunk.Position.X, chunk.Position.Z, chunk);
         WorldManager.Generator.Generate(chunk);
         chunk.State = ChunkState.Generated;
         return chunk;
     }
 
-    public void PlaceholderUpdate()
+    public void Update(GameTime gameTime)
     {
 
     }
 
-    public void PlaceholderDraw(GameTime gameTime)
+    public void Draw(GameTime gameTime)
     {
 
 

@@ -28,7 +28,7 @@ internal sealed class ClanMemberRow : MenuItem
         base.Draw2(selected, gameTime, scrollOffset, highlighted);
         ScreenManager screenManager = GameContext.GetGame().GetScreenManager();
         SpriteBatch spriteBatch = screenManager.GetSpriteBatch();
-        Bounds = new Rectangle((int)Position.X - 3, (int)(Position.Y - scrollOffset) + 3, (int)Font.MeasureString(Member.online_status.ToString()).X + 6 + 1105, GetTextHeight());
+        Bounds = new Rectangle((int)Position.X - 3, (int)(Position.Y - scrollOffset) + 3, (int)Font.MeasureString(Member.online_status.ToString()).X + 6 + 1105, GetHeight());
 
         Vector2 textPosition = new Vector2(Position.X + 430f, Position.Y - scrollOffset);
         SpriteHelper.DrawRightAlignedString(spriteBatch, Font, Member.admin_level.ToString(), new Vector2(textPosition.X + 1f, textPosition.Y + 1f), GetTextColor(false), GetTextColor(true));
@@ -56,9 +56,9 @@ internal sealed class ClanMemberRow : MenuItem
         return (int)Font.MeasureString(Member.online_status.ToString()).X + 580;
     }
 
-    internal override void Layout(float offset)
+    internal override void UpdateBounds(float offset)
     {
-        base.Layout(offset);
+        base.UpdateBounds(offset);
         Bounds.Width = 1200;
     }
 }

@@ -16,7 +16,7 @@ internal sealed class ListPoolHandle : IDisposable
 
 	internal List<PackedBytes> Items;
 
-	private static readonly ObjectPool<List<PackedBytes>> pool = new ObjectPool<List<PackedBytes>>(10);
+	private static readonly ListPool<List<PackedBytes>> pool = new ListPool<List<PackedBytes>>(10);
 
 	internal ListPoolHandle(short cellX, short cellY)
 	{
@@ -36,39 +36,39 @@ internal sealed class ListPoolHandle : IDisposable
 
 internal sealed class CharacterModel
 {
-	internal Dictionary<int, Model> primaryVariants = new Dictionary<int, Model>();
+	internal Dictionary<int, Model> FirstPersonWeapons = new Dictionary<int, Model>();
 
-	internal Dictionary<int, Model> secondaryVariants = new Dictionary<int, Model>();
+	internal Dictionary<int, Model> ThirdPersonWeapons = new Dictionary<int, Model>();
 
-	internal bool isSimple;
+	internal bool HidesWeapon;
 
-	internal Model baseModel;
+	internal Model BodyModel;
 
-	internal List<Hitbox> hitSpheres = new List<Hitbox>();
+	internal List<Hitbox> Hitboxes = new List<Hitbox>();
 
-	internal WeldaVo.GunCraft.SkinnedAnimation.Loop animationLoop;
+	internal WeldaVo.GunCraft.SkinnedAnimation.Loop LoopMode;
 
 	internal CharacterModel([Localizable(false)] string name, bool simple, WeldaVo.GunCraft.SkinnedAnimation.Loop loop, [Localizable(false)] string suffix = null)
 	{
-		this.isSimple = simple;
-		this.animationLoop = loop;
-		this.baseModel = GameContext.GetContent().Load<Model>(string.Format(ResourceStrings.ResolveString(474023266), name));
+		this.HidesWeapon = simple;
+		this.LoopMode = loop;
+		this.BodyModel = GameContext.GetContent().Load<Model>(string.Format(ResourceStrings.ResolveString(474023266), name));
 		if (!simple)
 		{
 			for (int i = 0; i < ModelLibrary.Letters.Length; i++)
 			{
-				this.primaryVariants.Add(i, GameContext.GetContent().Load<Model>(string.Format(ResourceStrings.ResolveString(474023181), ModelLibrary.Letters[i], suffix)));
-				this.secondaryVariants.Add(i, GameContext.GetContent().Load<Model>(string.Format(ResourceStrings.ResolveString(474023220), ModelLibrary.Letters[i], suffix)));
+				this.FirstPersonWeapons.Add(i, GameContext.GetContent().Load<Model>(string.Format(ResourceStrings.ResolveString(474023181), ModelLibrary.Letters[i], suffix)));
+				this.ThirdPersonWeapons.Add(i, GameContext.GetContent().Load<Model>(string.Format(ResourceStrings.ResolveString(474023220), ModelLibrary.Letters[i], suffix)));
 			}
 		}
-		WeldaVo.Guncraft.SkinnedAnimation.SkinningData skinningData = (WeldaVo.Guncraft.SkinnedAnimation.SkinningData)this.baseModel.Tag;
-		WeldaVo.Guncraft.SkinnedAnimation.AnimationPlayer animationPlayer = new WeldaVo.Guncraft.SkinnedAnimation.AnimationPlayer(skinningData);
-		WeldaVo.Guncraft.SkinnedAnimation.AnimationClip animationClip = null;
-		using (Dictionary<string, WeldaVo.Guncraft.SkinnedAnimation.AnimationClip>.ValueCollection.Enumerator enumerator = skinningData.AnimationClips.Values.GetEnumerator())
+		WeldaVo.GunCraft.SkinnedAnimation.SkinningData skinningData = (WeldaVo.GunCraft.SkinnedAnimation.SkinningData)this.BodyModel.Tag;
+		WeldaVo.GunCraft.SkinnedAnimation.AnimationPlayer animationPlayer = new WeldaVo.GunCraft.SkinnedAnimation.AnimationPlayer(skinningData);
+		WeldaVo.GunCraft.SkinnedAnimation.AnimationClip animationClip = null;
+		using (Dictionary<string, WeldaVo.GunCraft.SkinnedAnimation.AnimationClip>.ValueCollection.Enumerator enumerator = skinningData.AnimationClips.Values.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
-				WeldaVo.Guncraft.SkinnedAnimation.AnimationClip current = enumerator.Current;
+				WeldaVo.GunCraft.SkinnedAnimation.AnimationClip current = enumerator.Current;
 				animationClip = current;
 			}
 		}
@@ -81,9 +81,9 @@ internal sealed class CharacterModel
 		Vector3 translation = worldTransforms[value2].Translation;
 		Vector3 translation2 = worldTransforms[value].Translation;
 		Vector3 translation3 = worldTransforms[value3].Translation;
-		this.hitSpheres.Add(new Hitbox(HitboxKind.Head, new BoundingSphere((translation - translation2) / 2f + translation2, (translation - translation2).Length() / 1.35f), 2f));
-		this.hitSpheres.Add(new Hitbox(HitboxKind.Body, new BoundingSphere((translation2 - translation3) / 2f + translation3, (translation2 - translation3).Length() / 1.35f), 1f));
-		this.hitSpheres.Add(new Hitbox(HitboxKind.Legs, new BoundingSphere((translation3 - Vector3.Zero) / 2f, (translation3 - Vector3.Zero).Length() / 1.8f), 0.5f));
+		this.Hitboxes.Add(new Hitbox(HitboxKind.Head, new BoundingSphere((translation - translation2) / 2f + translation2, (translation - translation2).Length() / 1.35f), 2f));
+		this.Hitboxes.Add(new Hitbox(HitboxKind.Body, new BoundingSphere((translation2 - translation3) / 2f + translation3, (translation2 - translation3).Length() / 1.35f), 1f));
+		this.Hitboxes.Add(new Hitbox(HitboxKind.Legs, new BoundingSphere((translation3 - Vector3.Zero) / 2f, (translation3 - Vector3.Zero).Length() / 1.8f), 0.5f));
 	}
 }
 

@@ -69,9 +69,9 @@ sealed class ColorSlider
     
     internal void HandleInput()
     {
-        if (InputBindings.State.IsButtonDown(MouseButton.Left))
+        if (InputBindings.State.IsMouseButtonDown(MouseButton.XYZ_Left))
         {
-            if ((InputBindings.State.IsButtonPressed(MouseButton.Left) && GetBounds().Contains(InputBindings.GetMousePosition())) || PinHeld)
+            if ((InputBindings.State.WasMouseButtonPressed(MouseButton.XYZ_Left) && GetBounds().Contains(InputBindings.GetMousePosition())) || PinHeld)
             {
                 Point Point = new Point(InputBindings.GetMousePosition().X - GetBounds().Left,
                                         InputBindings.GetMousePosition().Y - GetBounds().Top);
@@ -93,7 +93,7 @@ sealed class ColorSlider
 
                 return;
             }
-            else if( ( InputBindings.State.IsButtonPressed( MouseButton.Left ) && BarRect.Contains( InputBindings.GetMousePosition() ) ) || BarHeld )
+            else if( ( InputBindings.State.WasMouseButtonPressed( MouseButton.XYZ_Left ) && BarRect.Contains( InputBindings.GetMousePosition() ) ) || BarHeld )
             {
                 BarValue = MathHelper.Clamp( ( InputBindings.GetMousePosition().X - BarRect.X ) / (float)BarRect.Width, 0f, 1f );
 

@@ -7,11 +7,6 @@ using System.ServiceModel;
 [System.CodeDom.Compiler.GeneratedCode("System.ServiceModel", "4.0.0.0")]
 public class CommunityFeaturesClient : ClientBase<ICommunityFeatures>, ICommunityFeatures
 {
-    public CommunityFeaturesClient(string endpointConfigurationName, string remoteAddress)
-        : base(endpointConfigurationName, remoteAddress)
-    {
-    }
-
     #region ICommunityFeatures
 
     // --------=============== Clan Handling ===============---------

@@ -9,11 +9,6 @@ using System.ServiceModel;
 [System.Diagnostics.DebuggerStepThrough]
 public class ContentSubmissionClient : ClientBase<IContentSubmission>, IContentSubmission
 {
-    public ContentSubmissionClient(string endpointConfigurationName, string remoteAddress)
-        : base(endpointConfigurationName, remoteAddress)
-    {
-    }
-
     #region IContentSubmission
     public GuncraftDataService.GetApprovedGunsResult[] GetApprovedGuns(string auth_token)
     {

@@ -2,9 +2,14 @@ using Microsoft.Xna.Framework;
 
 sealed class DampedEntity : ZoomLimitedScreen
 {
-    protected override void UpdateAim(GameTime t0)
+    internal DampedEntity(SceneObject owner, float min, float max)
+        : base(owner, min, max)
     {
-        base.UpdateAim(t0);
+    }
+
+    protected override void ReadInput(GameTime t0)
+    {
+        base.ReadInput(t0);
 
         deltaX *= 0.15f;
         deltaY *= 0.15f;

@@ -39,12 +39,12 @@ sealed class DebrisBurst
         {
             for (int i = 0; i < 30; i++)
             {
-                primaryEffect.kga(position, velocity);
+                primaryEffect.AddParticle(position, velocity);
             }
 
             for (int k = 0; k < 50; k++)
             {
-                secondaryEffect.kga(position, velocity);
+                secondaryEffect.AddParticle(position, velocity);
             }
 
             return false;

@@ -11,12 +11,12 @@ internal sealed class DebugOverlay : Screen
         font = GameContext.GetContent().Load<SpriteFont>("Fonts/DebugFont");
     }
 
-    internal override void UpdateOverlay(GameTime gameTime, bool forceLowDetail, bool isWidescreen)
+    internal override void Update(GameTime gameTime, bool forceLowDetail, bool isWidescreen)
     {
-        base.UpdateOverlay(gameTime, forceLowDetail, false);
+        base.Update(gameTime, forceLowDetail, false);
     }
 
-    internal override void DrawOverlay(GameTime gameTime)
+    internal override void Draw3(GameTime gameTime)
     {
         if (infoString == null)
         {
@@ -33,7 +33,7 @@ internal sealed class DebugOverlay : Screen
         }
 
         Vector2 infoPos = new Vector2(10, 700);
-        SpriteBatch spriteBatch = GetGame().GetSpriteBatch();
+        SpriteBatch spriteBatch = GetScreenManager().GetSpriteBatch();
         spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, null, DepthStencilState.None, null);
         SpriteHelper.FillRect(spriteBatch, new Rectangle(0, 0, 1280, 720), Color.Black);
         SpriteHelper.DrawBackground(spriteBatch, (float)gameTime.TotalGameTime.TotalSeconds * 5.0f);

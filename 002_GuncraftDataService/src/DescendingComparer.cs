@@ -6,6 +6,6 @@ sealed class DescendingComparer : IComparer<PlayerCharacter>
 {
     public int Compare(PlayerCharacter z1, PlayerCharacter z2)
     {
-        return -z1.eor().CompareTo(z2.eor());
+        return -z1.GetScore().CompareTo(z2.GetScore());
     }
 }

@@ -49,7 +49,7 @@ sealed class DetailEntry : MenuItem
 
         spriteBatch.DrawString(Font, latency.ToString(ResourceStrings.ResolveString(474050683)) + ResourceStrings.ResolveString(474050574), new Vector2(670f, y), Color.White);
         spriteBatch.DrawString(Font, entry.Detail, new Vector2(785f, y), Color.White);
-        spriteBatch.DrawString(Font, CategoryLabels.Labels[entry.Category], new Vector2(985f, y), Color.White);
+        spriteBatch.DrawString(Font, CategoryLabels.Labels[(int)entry.Category], new Vector2(985f, y), Color.White);
     }
 
     internal override void UpdateBounds(float scrollOffset)

@@ -45,24 +45,24 @@ sealed class DualToggleWidget : MenuItem
     {
         base.Draw2(selected, gameTime, mX, pressed);
 
-        SpriteHelper.DrawNineSlice(GameContext.GetGame().GetHud().GetSpriteBatch(), SpriteHelper.atlasTexture, new Rectangle(leftToggle.Bounds.X - 4, leftToggle.Bounds.Y - 4, leftToggle.Bounds.Width + 8, leftToggle.Bounds.Height + 8), 4, 4, Color.Lime, HudSourceRects.SlotSquareLarge);
+        SpriteHelper.DrawNineSlice(GameContext.GetGame().GetScreenManager().GetSpriteBatch(), SpriteHelper.atlasTexture, new Rectangle(leftToggle.Bounds.X - 4, leftToggle.Bounds.Y - 4, leftToggle.Bounds.Width + 8, leftToggle.Bounds.Height + 8), 4, 4, Color.Lime, HudSourceRects.SlotSquareLarge);
         if (leftChecked)
         {
-            GameContext.GetGame().GetHud().GetSpriteBatch().Draw(SpriteHelper.atlasTexture, leftToggle.Bounds, HudSourceRects.ButtonCellFocus, Color.Lime);
+            GameContext.GetGame().GetScreenManager().GetSpriteBatch().Draw(SpriteHelper.atlasTexture, leftToggle.Bounds, HudSourceRects.ButtonCellFocus, Color.Lime);
         }
-        SpriteHelper.DrawNineSlice(GameContext.GetGame().GetHud().GetSpriteBatch(), SpriteHelper.atlasTexture, new Rectangle(rightToggle.Bounds.X - 4, rightToggle.Bounds.Y - 4, rightToggle.Bounds.Width + 8, rightToggle.Bounds.Height + 8), 4, 4, Color.Lime, HudSourceRects.SlotSquareLarge);
+        SpriteHelper.DrawNineSlice(GameContext.GetGame().GetScreenManager().GetSpriteBatch(), SpriteHelper.atlasTexture, new Rectangle(rightToggle.Bounds.X - 4, rightToggle.Bounds.Y - 4, rightToggle.Bounds.Width + 8, rightToggle.Bounds.Height + 8), 4, 4, Color.Lime, HudSourceRects.SlotSquareLarge);
         if (rightChecked)
         {
-            GameContext.GetGame().GetHud().GetSpriteBatch().Draw(SpriteHelper.atlasTexture, rightToggle.Bounds, HudSourceRects.ButtonCellFocus, Color.Lime);
+            GameContext.GetGame().GetScreenManager().GetSpriteBatch().Draw(SpriteHelper.atlasTexture, rightToggle.Bounds, HudSourceRects.ButtonCellFocus, Color.Lime);
         }
     }
 
     /// <summary>
     /// Updates the GUIElement's position!
     /// </summary>
-    internal override void UpdatePosition(float scrollY)
+    internal override void UpdateBounds(float scrollY)
     {
-        base.UpdatePosition(scrollY);
+        base.UpdateBounds(scrollY);
         leftToggle.SetPosition(new Vector2((float)Row, Position.Y + 6f));
         rightToggle.SetPosition(new Vector2((float)(Row + 64), Position.Y + 6f));
         Bounds.Width = (int)(rightToggle.Bounds.Right - Position.X);

@@ -5,7 +5,7 @@ using Microsoft.Xna.Framework.Input;
 
 internal sealed class EffectConfigurator : EffectConfigBase
 {
-    protected override void __ncec097cad1f282643461bf1d(ParticleSettings settings)
+    protected override void InitializeSettings(ParticleSettings settings)
     {
         settings.TextureName = ResourceStrings.ResolveString(474043322);
         settings.MaxParticles = 0x7d0;

@@ -63,17 +63,17 @@ internal sealed class EffectLayer : Layer
         }
         foreach (EffectConfigBase sprite in foregroundSprites)
         {
-            sprite.kfz(GameContext.Session.Camera.azr(), GameContext.Session.Camera.azt());
+            sprite.kfz(GameContext.Session.Camera.GetView(), GameContext.Session.Camera.GetProjection());
             sprite.kfu(gameTime);
         }
         foreach (EffectConfigBase sprite in backgroundSprites)
         {
-            sprite.kfz(GameContext.Session.Camera.azr(), GameContext.Session.Camera.azt());
+            sprite.kfz(GameContext.Session.Camera.GetView(), GameContext.Session.Camera.GetProjection());
             sprite.kfu(gameTime);
         }
     }
 
-    internal void UpdateForeground(GameTime gameTime)
+    internal void Draw(GameTime gameTime)
     {
         foreach (EffectConfigBase sprite in foregroundSprites)
         {
@@ -81,7 +81,7 @@ internal sealed class EffectLayer : Layer
         }
     }
 
-    internal void UpdateBackground(GameTime gameTime)
+    internal void DrawForeground(GameTime gameTime)
     {
         foreach (EffectConfigBase sprite in backgroundSprites)
         {

@@ -110,7 +110,7 @@ internal sealed class EnemySoldierAI : PathWalker
             return;
         }
 
-        if (WorldManager.GetChunkAt(this.Position) == null || WorldManager.DistanceOutsideBounds(this.Position) >= Chunk.ChunkSize.Extent)
+        if (WorldManager.GetChunkAt(this.Position) == null || WorldManager.DistanceOutsideBounds(this.Position) >= Chunk.ChunkSize.X)
         {
             this.RemainingLife = 0;
             return;
@@ -307,7 +307,7 @@ internal sealed class EnemySoldierAI : PathWalker
                     origin = probePoints[0];
                 }
 
-                GameContext.Session.GetLocalPlayer().GetWeapons().Fire(this.Settings, origin, this.Jitter(this.targetPlayer.Position + new Vector3(0f, 0.5f, 0f), origin), 0f, gameTime, probePoints);
+                GameContext.Session.GetLocalPlayer().GetWeapons().TryFire(this.Settings, origin, this.Jitter(this.targetPlayer.Position + new Vector3(0f, 0.5f, 0f), origin), 0f, gameTime, probePoints);
             }
         }
 
@@ -423,7 +423,7 @@ internal sealed class EnemySoldierAI : PathWalker
         {
             if (EnemySoldierAI.IsSolid(WorldManager.GetBlock((uint) this.Position.X, (uint) this.Position.Y - 1u, (uint) this.Position.Z)))
             {
-                if (this.PathNodes[this.PathNodes.Count - 1].Cell.Y > (uint) this.Position.Y + 1u)
+                if (this.PathNodes[this.PathNodes.Count - 1].Position.Y > (uint) this.Position.Y + 1u)
                 {
                     this.Velocity.Y = 8.5f;
                 }
@@ -434,7 +434,7 @@ internal sealed class EnemySoldierAI : PathWalker
             }
         }
 
-        this.moveTarget = new Vector3((float) this.PathNodes[this.PathNodes.Count - 1].Cell.X + 0.5f, (float) this.PathNodes[this.PathNodes.Count - 1].Cell.Y, (float) this.PathNodes[this.PathNodes.Count - 1].Cell.Z + 0.5f);
+        this.moveTarget = new Vector3((float) this.PathNodes[this.PathNodes.Count - 1].Position.X + 0.5f, (float) this.PathNodes[this.PathNodes.Count - 1].Position.Y, (float) this.PathNodes[this.PathNodes.Count - 1].Position.Z + 0.5f);
         this.Yaw = (float) Math.Atan2(Math.Floor((double) this.Position.X) - this.moveTarget.X, Math.Floor((double) this.Position.Z) - this.moveTarget.Z);
     }
 
@@ -486,7 +486,7 @@ internal sealed class EnemySoldierAI : PathWalker
             return;
         }
 
-        GridPoint next = this.PathNodes[this.PathNodes.Count - 1].Cell;
+        GridPoint next = this.PathNodes[this.PathNodes.Count - 1].Position;
         this.Yaw = (float) Math.Atan2(Math.Floor((double) this.Position.X) - next.X, Math.Floor((double) this.Position.Z) - next.Z);
         BlockState head2 = WorldManager.GetBlock(x, (uint) (this.Position.Y + 2f), z);
         BlockState head3 = WorldManager.GetBlock(x, (uint) (this.Position.Y + 3f), z);
@@ -697,15 +697,15 @@ internal sealed class EnemySoldierAI : PathWalker
     protected override void SpawnHitEffect(Hitbox hitbox)
     {
         Vector3 center = Vector3.Transform(hitbox.Bounds.Center, this.GetWorldMatrix());
-        GameContext.Session.Effects.Add(new ParticleEmitter(center, EnemySoldierAI.GetSharedTexture()));
+        GameContext.Session.Effects.Emit(new ParticleEmitter(center, EnemySoldierAI.GetSharedTexture()));
         for (int i = 1; i < 2; i++)
         {
-            GameContext.Session.Lobby.Spawn(center, Vector3.Zero);
+            GameContext.Session.Lobby.AddParticle(center, Vector3.Zero);
         }
 
         for (int i = 1; i < 5; i++)
         {
-            GameContext.Session.Options.Spawn(center, Vector3.Zero);
+            GameContext.Session.Options.AddParticle(center, Vector3.Zero);
         }
     }
 
@@ -732,6 +732,6 @@ internal sealed class EnemySoldierAI : PathWalker
         state.AngleZ = this.LastAngleZ;
         state.State = this.GetState();
         state.WeaponType = (byte) this.model.GetWeaponType();
-        GameContext.Session.Camera2.QueueState(state);
+        GameContext.Session.Camera2.Queue(state);
     }
 }

@@ -73,24 +73,24 @@ internal abstract class Entity
 			GameContext.Session.ilk(netOutgoingMessage, NetDeliveryMethod.ReliableOrdered, 0);
 			for (int i = 0; i < 3; i++)
 			{
-				bool flag2 = player.WeaponSlots[i].fzm.ItemType == this.ItemType;
+				bool flag2 = player.WeaponSlots[i].Item.ItemType == this.ItemType;
 				if (flag2)
 				{
-					if (player.WeaponSlots[i].fzo || GameSession.IsPrerelease)
+					if (player.WeaponSlots[i].IsOwned || GameSession.IsPrerelease)
 					{
-						player.WeaponSlots[i].fzn = player.WeaponSlots[i].fzm.respawnSeconds;
-						player.WeaponSlots[i].fzp = true;
+						player.WeaponSlots[i].fzn = player.WeaponSlots[i].Item.respawnSeconds;
+						player.WeaponSlots[i].IsActive = true;
 						break;
 					}
 				}
 			}
-			bool dwa = GameContext.Session.ija().dwa;
+			bool dwa = GameContext.Session.GetCurrentMatch().isEnabled;
 			if (dwa)
 			{
 				bool flag3 = refill;
 				if (flag3)
 				{
-					player.eqa(this.maxStock);
+					player.ConsumeStock(this.maxStock);
 				}
 			}
 		}
@@ -108,10 +108,10 @@ internal abstract class Entity
 			GameContext.Session.ilk(netOutgoingMessage, NetDeliveryMethod.ReliableOrdered, 0);
 			for (int i = 0; i < 3; i++)
 			{
-				bool flag2 = player.WeaponSlots[i].fzm.ItemType == this.ItemType;
+				bool flag2 = player.WeaponSlots[i].Item.ItemType == this.ItemType;
 				if (flag2)
 				{
-					player.WeaponSlots[i].fzp = false;
+					player.WeaponSlots[i].IsActive = false;
 					break;
 				}
 			}
@@ -129,21 +129,21 @@ internal abstract class Entity
 		{
 			for (int i = 0; i < player.WeaponSlots.Length; i++)
 			{
-				bool flag2 = player.WeaponSlots[i].fzm.ItemType == this.ItemType;
+				bool flag2 = player.WeaponSlots[i].Item.ItemType == this.ItemType;
 				if (flag2)
 				{
-					bool fzo = player.WeaponSlots[i].fzo;
+					bool fzo = player.WeaponSlots[i].IsOwned;
 					if (fzo)
 					{
-						player.WeaponSlots[i].fzo = false;
-						bool flag3 = player.ejg.gkv[i].ItemType == VehicleKind.XYZ_PandorasBox;
+						player.WeaponSlots[i].IsOwned = false;
+						bool flag3 = player.CurrentClass.gkv[i].ItemType == VehicleKind.XYZ_PandorasBox;
 						if (flag3)
 						{
 							player.WeaponSlots[i] = new Occupant
 							{
-								fzm = GameSession.Equipments[4],
-								fzp = false,
-								fzo = false
+								Item = GameSession.Equipments[4],
+								IsActive = false,
+								IsOwned = false
 							};
 						}
 						break;

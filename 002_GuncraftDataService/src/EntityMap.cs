@@ -44,11 +44,11 @@ internal sealed class EntityMap:  Dictionary<short, Unit>
 
         if (numberOfRealPlayers <= 4 && GameState.Session.hnk == GameMode.Onslaught && GameContext.Session.Onslaught != null)
         {
-            GameContext.Session.Onslaught.dlq += (float)theTime.ElapsedGameTime.TotalSeconds;
+            GameContext.Session.Onslaught.WaveTimer += (float)theTime.ElapsedGameTime.TotalSeconds;
 
-            if (GameContext.Session.Onslaught.dlq >= 90f)
+            if (GameContext.Session.Onslaught.WaveTimer >= 90f)
             {
-                GameContext.Session.Onslaught.dlp = true;
+                GameContext.Session.Onslaught.IsWaveActive = true;
             }
         }
 
@@ -84,15 +84,15 @@ internal sealed class EntityMap:  Dictionary<short, Unit>
                     outgoingMessage.Write(GameContext.Session.GetLocalTeamId());
                 }
 
-                outgoingMessage.Write(actor.etb);
-                outgoingMessage.Write(actor.etc);
-                outgoingMessage.Write(actor.etd);
-                outgoingMessage.Write(actor.ete);
-                outgoingMessage.Write(actor.etf);
-                outgoingMessage.Write(actor.etg);
-                outgoingMessage.Write(actor.eth);
-                outgoingMessage.Write(actor.eti);
-                outgoingMessage.Write(actor.etj);
+                outgoingMessage.Write(actor.ObjectId);
+                outgoingMessage.Write(actor.PackedX);
+                outgoingMessage.Write(actor.PackedY);
+                outgoingMessage.Write(actor.PackedZ);
+                outgoingMessage.Write(actor.AngleX);
+                outgoingMessage.Write(actor.AngleY);
+                outgoingMessage.Write(actor.AngleZ);
+                outgoingMessage.Write(actor.State);
+                outgoingMessage.Write(actor.WeaponType);
 
                 if (outgoingMessage.LengthBits > GameContext.Session.Connection.Peer.Configuration.MaximumTransmissionUnit - 16)
                 {

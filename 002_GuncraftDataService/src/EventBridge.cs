@@ -14,13 +14,13 @@ internal sealed class EventBridge : MessagePanel
     {
         this.acceptText = acceptText;
         this.cancelText = cancelText;
-        AddButton(this.acceptText, (sender, e) =>
+        AddItem(this.acceptText, (sender, e) =>
         {
             if (triggered != null)
                 triggered(this, new ClickEventArgs(PlayerIndex.One));
             ExitScreen();
-        }).AutoClose = false;
-        AddButton(this.cancelText, new EventHandler<ClickEventArgs>(OnCancelSelected)).AutoClose = false;
+        });
+        AddItem(this.cancelText, new EventHandler<ClickEventArgs>(OnCancelSelected));
     }
 
     internal void AddTriggered(EventHandler<ClickEventArgs> handler)

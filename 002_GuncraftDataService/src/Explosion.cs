@@ -15,7 +15,7 @@ internal sealed class SmokeEmitterConfig : EffectConfigBase
     /// <summary>
     /// Fills in the particle settings for the smoke
     /// </summary>
-    protected override void SetParameters(ParticleSettings settings)
+    protected override void InitializeSettings(ParticleSettings settings)
     {
         settings.TextureName = ResourceStrings.ResolveString(474043306);
         settings.MaxParticles = 1000;
@@ -41,15 +41,20 @@ internal sealed class SmokeEmitterConfig : EffectConfigBase
 
 internal sealed class WeaponMount : Door
 {
+    internal WeaponMount(byte id, short objectId, bool isRemote)
+        : base(id, objectId, isRemote, CreatureKind.PassengerBike)
+    {
+    }
+
     #region Door Members
 
     /// <summary>
     /// Moves the driver and the passenger along with the mount. Follows the standard XNA Update pattern.
     /// </summary>
     /// <param name="gameTime">Time passed since the last call to Update.</param>
-    protected internal override void Update(GameTime gameTime)
+    protected internal override void UpdateSpatialIndex(GameTime gameTime)
     {
-        base.Update(gameTime);
+        base.UpdateSpatialIndex(gameTime);
         if (GetDriver() != null)
         {
             Vector3 driverPosition = Vector3.Transform(new Vector3(0f, 0.75f, 0.2f), GetWorldMatrix()) + new Vector3(0, 1, 0);
@@ -84,7 +89,7 @@ internal sealed class WeaponMount : Door
     /// <summary>
     /// Gives the player the mounted weapon when selecting it.
     /// </summary>
-    internal override void OnSelect(PlayerCharacter player, bool flag)
+    internal override void Board(PlayerCharacter player, bool flag)
     {
         if (!flag)
         {
@@ -93,17 +98,17 @@ internal sealed class WeaponMount : Door
             GetAttachments().Add(new WeaponInstance(WeaponKind.MountedGun, player));
             player.GetWeapons().ActiveWeapon = GetAttachments()[0];
         }
-        base.OnSelect(player, flag);
+        base.Board(player, flag);
     }
 
-    internal override bool IsEnabled()
+    internal override bool AllowsSwitching()
     {
         return true;
     }
 
     #endregion
 
-    protected internal override List<Vector3> GetWaypoints()
+    protected internal override List<Vector3> GetPositions()
     {
         return null;
     }

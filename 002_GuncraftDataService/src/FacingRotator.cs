@@ -2,6 +2,11 @@ using Microsoft.Xna.Framework;
 
 internal sealed class FacingRotator : AimControllerBase
 {
+    internal FacingRotator(SceneObject owner)
+        : base(owner)
+    {
+    }
+
     internal override void UpdateRotation(GameTime gameTime, bool isActive)
     {
         GameContext.Session.Camera.SetPosition(this.ownerScreen.Position);

@@ -60,7 +60,7 @@ sealed class FallingEntity : ModeRule
         Vector3 offset = Vector3.Up * enemy.OverlayPrimitives[0].fdl.Radius;
         foreach (TargetPair block in WorldManager.EnumerateRayCells(enemy.Position + offset, player.Position + offset))
         {
-            if (TileTable.Tiles[(byte)block.Target.euh].ShowGrid)
+            if (TileTable.Tiles[(byte)block.Target.Type].ShowGrid)
             {
                 return false;
             }
@@ -82,7 +82,7 @@ sealed class FallingEntity : ModeRule
             {
                 enemy.Position = position - (Vector3)contact;
                 enemy.IsAttacking = false;
-                if (TileTable.Tiles[(byte)WorldManager.GetBlock((uint)enemy.Position.X, (uint)enemy.Position.Y - 1u, (uint)enemy.Position.Z).euh].ShowGrid)
+                if (TileTable.Tiles[(byte)WorldManager.GetBlock((uint)enemy.Position.X, (uint)enemy.Position.Y - 1u, (uint)enemy.Position.Z).Type].ShowGrid)
                 {
                     enemy.Velocity = Vector3.Zero;
                     enemy.IsBlocked2 = false;

@@ -91,7 +91,7 @@ internal sealed class FileIndexCache<T> where T : AssetBase, new()
                                 // Asset is up to date, load it
                                 AllFiles.Remove(path);
                                 T asset = new T();
-                                asset.Path = path;
+                                asset.FilePath = path;
                                 asset.Id = id;
                                 asset.name = assetName;
                                 asset.Modified = creationTime;
@@ -120,7 +120,7 @@ internal sealed class FileIndexCache<T> where T : AssetBase, new()
                             // Create asset
                             FileInfo fi = new FileInfo(file);
                             T asset = new T();
-                            asset.Path = Path.Combine(directory, file);
+                            asset.FilePath = Path.Combine(directory, file);
                             asset.Modified = fi.LastWriteTime;
 
                             // Load asset
@@ -202,7 +202,7 @@ internal sealed class FileIndexCache<T> where T : AssetBase, new()
                 {
                     bw.Write(item.Id);
                     bw.Write(item.name);
-                    bw.Write(Path.GetFileName(item.Path));
+                    bw.Write(Path.GetFileName(item.FilePath));
                     bw.Write(item.Modified.Ticks);
                 }
 
@@ -223,7 +223,7 @@ internal sealed class FileIndexCache<T> where T : AssetBase, new()
         lock (this)
         {
             T asset = new T();
-            asset.Path = assetPath;
+            asset.FilePath = assetPath;
             asset.Load();
 
             if (assets.ContainsKey(asset.Id))
@@ -314,6 +314,28 @@ internal sealed class FileIndexCache<T> where T : AssetBase, new()
             assets.Keys.CopyTo(Keys, 0);
         }
     }
+
+    // The names callers use for the members above (obfuscated al.. names and others).
+    internal uint[] alk { get { return Keys; } }
+    internal uint[] Ids { get { return Keys; } }
+    internal uint[] MapIds { get { return Keys; } }
+    internal int Count() { return GetCount(); }
+    internal T alp(uint id) { return Find(id); }
+    internal T Get(uint id) { return Find(id); }
+    internal T GetById(uint id) { return Find(id); }
+    internal T GetByNumber(uint id) { return Find(id); }
+    internal T GetMap(uint id) { return Find(id); }
+    internal T FindMap(uint id) { return Find(id); }
+    internal T GetPackage(uint id) { return Find(id); }
+    internal T GetStructure(uint id) { return Find(id); }
+    internal uint[] alr() { return GetKeys(); }
+    internal uint[] GetIds() { return GetKeys(); }
+    internal T[] als() { return GetValues(); }
+    internal T[] GetAll() { return GetValues(); }
+    internal T[] GetMaps() { return GetValues(); }
+    internal int alu() { return GetCount(); }
+    internal void Register(string assetPath) { AddFile(assetPath); }
+    internal void Add(uint id, T asset) { Put(id, asset); }
 
     // Count no. of assets loaded
     internal int GetCount()

@@ -143,10 +143,10 @@ sealed class FlagCarrier : Unit
         }
         else if (carrier == GameContext.Session.GetLocalPlayer())
         {
-            if (WorldManager.FlagPositions.ContainsKey(GetMode() == Team.Red ? BlockType.BlueFlag : BlockType.RedFlag))
+            if (WorldManager.FlagPositions.ContainsKey(GetMode() == Team.XYZ_Red ? BlockType.XYZ_BlueFlag : BlockType.XYZ_RedFlag))
             {
-                GameSession.DrawLabel(WorldManager.FlagPositions[GetMode() == Team.Red ? BlockType.BlueFlag : BlockType.RedFlag].ToVector3() + Vector3.Up * 6f,
-                    SceneObject.Font, ResourceStrings2.CaptureHereLabel(), GetMode() == Team.Red ? Color.Blue : Color.Red,
+                GameSession.DrawLabel(WorldManager.FlagPositions[GetMode() == Team.XYZ_Red ? BlockType.XYZ_BlueFlag : BlockType.XYZ_RedFlag].ToVector3() + Vector3.Up * 6f,
+                    SceneObject.Font, ResourceStrings2.CaptureHereLabel(), GetMode() == Team.XYZ_Red ? Color.Blue : Color.Red,
                     SceneObject.TextureEffect, SceneObject.SpriteBatch, true);
             }
         }
@@ -156,7 +156,7 @@ sealed class FlagCarrier : Unit
             Label = ResourceStrings2.TakeFlagLabel();
 
         GameSession.DrawPlayerMarker(Batch, Position, SpriteHelper.secondaryTexture, SpriteAtlas.FlagMarker,
-            GetMode() == Team.Red ? Color.Red : Color.Blue, Label, SceneObject.Font);
+            GetMode() == Team.XYZ_Red ? Color.Red : Color.Blue, Label, SceneObject.Font);
     }
 
     private bool IsAtCapturePoint()
@@ -164,7 +164,7 @@ sealed class FlagCarrier : Unit
         if (carrier == null)
             return false;
 
-        List<GridPoint> Points = WorldManager.FlagCapturePoints[GetMode() == Team.Red ? BlockType.BlueFlag : BlockType.RedFlag];
+        List<GridPoint> Points = WorldManager.FlagCapturePoints[GetMode() == Team.XYZ_Red ? BlockType.XYZ_BlueFlag : BlockType.XYZ_RedFlag];
 
         GridPoint Feet = new GridPoint((uint)carrier.GetPosition().X, (uint)carrier.GetPosition().Y, (uint)carrier.GetPosition().Z);
         GridPoint Head = new GridPoint((uint)carrier.GetHeadPosition().X, (uint)Math.Ceiling(carrier.GetHeadPosition().Y), (uint)carrier.GetHeadPosition().Z);
@@ -198,18 +198,18 @@ sealed class FlagCarrier : Unit
         {
             switch (GetMode())
             {
-                case Team.Red:
+                case Team.XYZ_Red:
                     ApplyAnimationState(3);
                     break;
 
-                case Team.Blue:
+                case Team.XYZ_Blue:
                     ApplyAnimationState(2);
                     break;
             }
         }
         else if (GameContext.Session.GetLocalPlayer() == Player)
         {
-            PlayerCharacter.NotifyObjectiveReleased(ObjectId, Player.PlayerId);
+            PlayerCharacter.NotifyVehicleExit(ObjectId, Player.PlayerId);
             Player.RefreshLoadout();
             return;
         }
@@ -247,11 +247,11 @@ sealed class FlagCarrier : Unit
         {
             switch( GetMode() )
             {
-                case Team.Red:
+                case Team.XYZ_Red:
                     ApplyAnimationState( 1 );
                     break;
 
-                case Team.Blue:
+                case Team.XYZ_Blue:
                     ApplyAnimationState( 0 );
                     break;
             }
@@ -262,7 +262,7 @@ sealed class FlagCarrier : Unit
     {
         if (OwnerId == GameContext.Session.GetLocalPlayerId())
         {
-            PlayerCharacter.NotifyObjectiveReleased(ObjectId, carrier.PlayerId);
+            PlayerCharacter.NotifyVehicleExit(ObjectId, carrier.PlayerId);
 
             if (!IsPaused())
             {
@@ -280,11 +280,11 @@ sealed class FlagCarrier : Unit
 
         switch (GetMode())
         {
-            case Team.Blue:
+            case Team.XYZ_Blue:
                 ApplyAnimationState(0);
                 break;
 
-            case Team.Red:
+            case Team.XYZ_Red:
                 ApplyAnimationState(1);
                 break;
         }
@@ -301,10 +301,10 @@ sealed class FlagCarrier : Unit
 
         switch (GetMode())
         {
-            case Team.Red:
-                if (WorldManager.FlagPositions.ContainsKey(BlockType.RedFlag))
+            case Team.XYZ_Red:
+                if (WorldManager.FlagPositions.ContainsKey(BlockType.XYZ_RedFlag))
                 {
-                    GridPoint Point = WorldManager.FlagPositions[BlockType.RedFlag];
+                    GridPoint Point = WorldManager.FlagPositions[BlockType.XYZ_RedFlag];
                     Vector3 Home = new Vector3(Point.X, Point.Y, Point.Z);
                     Position = Home;
                     StartPosition = Home;
@@ -313,10 +313,10 @@ sealed class FlagCarrier : Unit
                 }
                 break;
 
-            case Team.Blue:
-                if (WorldManager.FlagPositions.ContainsKey(BlockType.BlueFlag))
+            case Team.XYZ_Blue:
+                if (WorldManager.FlagPositions.ContainsKey(BlockType.XYZ_BlueFlag))
                 {
-                    GridPoint Point = WorldManager.FlagPositions[BlockType.BlueFlag];
+                    GridPoint Point = WorldManager.FlagPositions[BlockType.XYZ_BlueFlag];
                     Vector3 Home = new Vector3(Point.X, Point.Y, Point.Z);
                     Position = Home;
                     StartPosition = Home;
@@ -330,7 +330,7 @@ sealed class FlagCarrier : Unit
 
         if (carrier != null)
         {
-            PlayerCharacter.NotifyObjectiveReleased(ObjectId, carrier.PlayerId);
+            PlayerCharacter.NotifyVehicleExit(ObjectId, carrier.PlayerId);
             carrier.RefreshLoadout();
         }
 

@@ -31,7 +31,7 @@ internal sealed class ParticleSettings
 
 internal sealed class ParticleSettingsConfigurator : EffectConfigBase
 {
-	protected override void __ncec097cad1f282643461bf1d(ParticleSettings settings)
+	protected override void InitializeSettings(ParticleSettings settings)
 	{
 		settings.TextureName = ResourceStrings.ResolveString(474043254);
 		settings.MaxParticles = 2000;
@@ -64,9 +64,9 @@ internal sealed class EntityRenderer: Entity
 		if(player == GameContext.Session.iiy())
 		{
 			VehicleSelector.SendSpawnMessage(CreatureKind.Vehicle, player.Yaw, (float)(System.Math.PI / 2d), 0, 0, player.GetPosition(), player, 0, 0, player.Team, false);
-			if(GameContext.Session.ija().dwa && refill)
+			if(GameContext.Session.GetCurrentMatch().isEnabled && refill)
 			{
-				player.eqa(maxStock);
+				player.ConsumeStock(maxStock);
 			}
 		}
 		ClearSlot(player);
@@ -89,6 +89,11 @@ internal sealed class VoxelMap<TValue>: System.Collections.Generic.Dictionary<ul
 }
 internal sealed class WorldMenu: CaptionPanel
 {
+	// Its title and the labels of its generator items are hidden strings that are not in the tree.
+	internal WorldMenu() : base(string.Empty)
+	{
+	}
+
 	internal void SelectRoomsGenerator(object sender, ClickEventArgs e)
 	{
 		WorldManager.Seed = GameState2.RandomSource.Next();
@@ -140,22 +145,22 @@ internal sealed class WorldMenu: CaptionPanel
 
 	private void RegenerateWorld()
 	{
-		GameContext.GetGame().gpy(true);
-		((ChunkRenderer)GameContext.Session.iep).StopWorker();
+		GameContext.GetGame().SetLoading(true);
+		((ChunkRenderer)GameContext.Session.Hud).StopWorker();
 		WorldManager.ClearSpecialBlocks();
-		GameContext.GetGame().gos = 0;
+		GameContext.GetGame().LoadingProgress = 0;
 		int processed = 0;
 		foreach(Chunk chunk in WorldManager.World.Values)
 		{
 			chunk.State = ChunkState.None;
-			WorldManager.Generator.__n9ef918d9b5d60367e2ababd4(chunk);
-			GameContext.GetGame().gos = (int)((processed = processed + 1) / (float)WorldManager.World.Count * 100f);
+			WorldManager.Generator.Generate(chunk);
+			GameContext.GetGame().LoadingProgress = (int)((processed = processed + 1) / (float)WorldManager.World.Count * 100f);
 		}
-		GameContext.GetGame().gos = 100;
-		GameContext.Session.iep.GenerateChunks();
-		((ChunkRenderer)GameContext.Session.iep).StartWorker();
-		GameContext.GetGame().gpy(false);
-		HandleBack(hpr().HasValue ? (PlayerIndex)hpr().Value : PlayerIndex.One);
+		GameContext.GetGame().LoadingProgress = 100;
+		GameContext.Session.Hud.GenerateChunks();
+		((ChunkRenderer)GameContext.Session.Hud).StartWorker();
+		GameContext.GetGame().SetLoading(false);
+		HandleBack(GetControllingPlayer().HasValue ? (PlayerIndex)GetControllingPlayer().Value : PlayerIndex.One);
 	}
 
 	protected override void HandleBack(PlayerIndex playerIndex)
@@ -648,11 +653,11 @@ internal sealed class ScoreDisplay: MenuItem
 	private int level;
 	internal ScoreDisplay(string text, SpriteFont font, bool showAsInteger, PartStats stats): base(text, font)
 	{
-		BaseValue = stats.jiu;
-		Multiplier = stats.jiv;
+		BaseValue = stats.BaseValue;
+		Multiplier = stats.Multiplier;
 		this.showAsInteger = showAsInteger;
-		Step = stats.jiw;
-		MaxLevel = stats.jix;
+		Step = stats.Step;
+		MaxLevel = stats.MaxLevel;
 		SetLevel(0);
 	}
 
@@ -671,7 +676,7 @@ internal sealed class ScoreDisplay: MenuItem
 		level = value;
 	}
 
-	protected internal override void __n65f2d7d8ba8dadd5ad78b4a4(PlayerIndex playerIndex)
+	protected internal override void Select(PlayerIndex playerIndex)
 	{
 		if(GetLevel() + Step <= MaxLevel)
 		{
@@ -682,11 +687,11 @@ internal sealed class ScoreDisplay: MenuItem
 	internal override void Draw2(bool isSelected, GameTime gameTime, float scrollOffset, bool isActive)
 	{
 		base.Draw2(isSelected, gameTime, scrollOffset, isActive);
-		SpriteBatch levelBatch = GameContext.GetGame().gpu().jso();
+		SpriteBatch levelBatch = GameContext.GetGame().GetScreenManager().GetSpriteBatch();
 		SpriteFont levelFont = Font;
 		int currentLevel = GetLevel();
-		SpriteHelper.DrawCenteredString(levelBatch, levelFont, currentLevel.ToString(), new Vector2(564, Position.Y + __nf97b4be8b7b8e2ba11a2bdde() / 2 - scrollOffset + 2f), GetTextColor(false), GetTextColor(true));
-		SpriteBatch scoreBatch = GameContext.GetGame().gpu().jso();
+		SpriteHelper.DrawCenteredString(levelBatch, levelFont, currentLevel.ToString(), new Vector2(564, Position.Y + GetHeight() / 2 - scrollOffset + 2f), GetTextColor(false), GetTextColor(true));
+		SpriteBatch scoreBatch = GameContext.GetGame().GetScreenManager().GetSpriteBatch();
 		SpriteFont scoreFont = Font;
 		string scoreText;
 		if(showAsInteger)
@@ -699,7 +704,7 @@ internal sealed class ScoreDisplay: MenuItem
 			float score = ComputeScore();
 			scoreText = score.ToString(ResourceStrings.ResolveString(474051135));
 		}
-		SpriteHelper.DrawCenteredString(scoreBatch, scoreFont, scoreText, new Vector2(661, Position.Y + __nf97b4be8b7b8e2ba11a2bdde() / 2 - scrollOffset + 2f), GetTextColor(false), GetTextColor(true));
+		SpriteHelper.DrawCenteredString(scoreBatch, scoreFont, scoreText, new Vector2(661, Position.Y + GetHeight() / 2 - scrollOffset + 2f), GetTextColor(false), GetTextColor(true));
 	}
 
 	internal void Reset()
@@ -721,10 +726,10 @@ internal sealed class ScoreDisplay: MenuItem
 		return (int)(right - Position.X);
 	}
 
-	internal override void __n49c81deeed8286f44a84b1b0(float scrollOffset)
+	internal override void UpdateBounds(float scrollOffset)
 	{
 		int padding = 6;
 		Vector2 origin = new Vector2(Position.X, Position.Y - scrollOffset);
-		Bounds = new Rectangle((int)origin.X - padding / 2, (int)origin.Y + padding / 2, GetTextWidth(), __nf97b4be8b7b8e2ba11a2bdde());
+		Bounds = new Rectangle((int)origin.X - padding / 2, (int)origin.Y + padding / 2, GetTextWidth(), GetHeight());
 	}
 }

@@ -33,23 +33,23 @@ internal sealed class FriendLeaderboardRow : MenuItem
         Vector2 position = new Vector2(this.Position.X + 1105f, this.Position.Y - scrollOffset);
         string text = (this.Friend.online_status == null) ? string.Empty : this.Friend.online_status.ToString();
 
-        SpriteHelper.DrawRightAlignedString(GameContext.GetGame().GetGraphics().GetSpriteBatch(), this.Font, text, new Vector2(position.X + 1f, position.Y + 1f), this.GetTextColor(false), new Color?(this.GetTextColor(true)));
+        SpriteHelper.DrawRightAlignedString(GameContext.GetGame().GetScreenManager().GetSpriteBatch(), this.Font, text, new Vector2(position.X + 1f, position.Y + 1f), this.GetTextColor(false), new Color?(this.GetTextColor(true)));
 
         if (this.Rank != null)
         {
             position.X = 610f;
-            SpriteBatch spriteBatch = GameContext.GetGame().GetGraphics().GetSpriteBatch();
+            SpriteBatch spriteBatch = GameContext.GetGame().GetScreenManager().GetSpriteBatch();
             SpriteFont font = this.Font;
             int kills = this.Rank.player_stats.kills;
             SpriteHelper.DrawRightAlignedString(spriteBatch, font, kills.ToString(), position, this.GetTextColor(false), new Color?(this.GetTextColor(true)));
             position.X = 790f;
             string deaths = this.Rank.player_stats.deaths.ToString();
-            SpriteHelper.DrawRightAlignedString(GameContext.GetGame().GetGraphics().GetSpriteBatch(), this.Font, deaths, position, this.GetTextColor(false), new Color?(this.GetTextColor(true)));
+            SpriteHelper.DrawRightAlignedString(GameContext.GetGame().GetScreenManager().GetSpriteBatch(), this.Font, deaths, position, this.GetTextColor(false), new Color?(this.GetTextColor(true)));
             position.X = 910f;
             string ratio = this.KillDeathRatio.ToString(ResourceStrings.ResolveString(474050179));
-            SpriteHelper.DrawRightAlignedString(GameContext.GetGame().GetGraphics().GetSpriteBatch(), this.Font, ratio, position, this.GetTextColor(false), new Color?(this.GetTextColor(true)));
+            SpriteHelper.DrawRightAlignedString(GameContext.GetGame().GetScreenManager().GetSpriteBatch(), this.Font, ratio, position, this.GetTextColor(false), new Color?(this.GetTextColor(true)));
         }
-        this.Bounds = new Rectangle(this.Bounds.X, this.Bounds.Y, 1280, this.GetItemHeight());
+        this.Bounds = new Rectangle(this.Bounds.X, this.Bounds.Y, 1280, this.GetHeight());
     }
 
     internal override int GetTextWidth()
@@ -57,9 +57,9 @@ internal sealed class FriendLeaderboardRow : MenuItem
         return 1280;
     }
 
-    internal override void UpdateLayout(float offset)
+    internal override void UpdateBounds(float offset)
     {
-        base.UpdateLayout(offset);
+        base.UpdateBounds(offset);
         this.Bounds.Width = 1200;
     }
 }

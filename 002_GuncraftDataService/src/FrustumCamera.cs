@@ -8,7 +8,7 @@ using Substrate;
 
 internal sealed class FrustumCamera : CameraRig2
 {
-	protected override void UpdateFrustum() {
+	protected override void UpdateViewProjection() {
 		this.azp.Matrix = this.azr() * this.azt();
 	}
 

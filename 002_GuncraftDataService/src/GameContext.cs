@@ -7,7 +7,7 @@ using System.Diagnostics;
 internal sealed class GameContext
 {
     internal static GameSession2 Session;
-    public static MusicPlayer Network;
+    internal static MusicPlayer Network;
     internal static ChatConsole SoundPlayer;
     private static MainGame game;
     private static GraphicsDeviceManager graphics;

@@ -13,4 +13,5 @@ internal interface GameHost
     void LoadContent();
     void UnloadContent();
     void Reset();
+    void GenerateChunks();
 }

@@ -10,8 +10,8 @@ internal sealed partial class GameHost2
 		{
 			NetOutgoingMessage netOutgoingMessage = Server.CreateMessage();
 			netOutgoingMessage.Write((byte)4);
-			netOutgoingMessage.Write(new IPEndPoint(Access.ffc, Access.ffd));
-			netOutgoingMessage.Write(Access.ffb);
+			netOutgoingMessage.Write(new IPEndPoint(Access.Address, Access.Port));
+			netOutgoingMessage.Write(Access.ServerKey);
 			netOutgoingMessage.Write(displayName);
 			if (TextUtility.IsBlank(serverHost))
 			{
@@ -22,19 +22,19 @@ internal sealed partial class GameHost2
 				netOutgoingMessage.Write(true);
 			}
 			int num = 0;
-			foreach (RemotePlayer current in dns.players.Values)
+			foreach (RemotePlayer current in roundManager.players.Values)
 			{
 				if (!current.IsBot)
 				{
 					num++;
 				}
 			}
-			netOutgoingMessage.Write(dns.players.Count - num);
+			netOutgoingMessage.Write(roundManager.players.Count - num);
 			netOutgoingMessage.Write(GameState.Session.hmg);
 			netOutgoingMessage.Write(MapName);
 			netOutgoingMessage.Write((int)(byte)GameState.Session.hnk);
 			netOutgoingMessage.Write(AverageLatency());
-			netOutgoingMessage.Write(dns.GameId);
+			netOutgoingMessage.Write(roundManager.GameId);
 			netOutgoingMessage.Write(GameState.Session.hml);
 			Server.SendUnconnectedMessage(netOutgoingMessage, masterEndPoint);
 		}
@@ -43,11 +43,11 @@ internal sealed partial class GameHost2
 	private float AverageLatency()
 	{
 		float result = 0f;
-		if (dns.players.Count > 0)
+		if (roundManager.players.Count > 0)
 		{
 			result = 0f;
 			int num = 0;
-			foreach (RemotePlayer current in dns.players.Values)
+			foreach (RemotePlayer current in roundManager.players.Values)
 			{
 				if (current.IsBot && current.Connection.AverageRoundtripTime >= 0f)
 				{
@@ -92,7 +92,7 @@ internal sealed partial class GameHost2
 				netConnection.Deny(ResourceStrings.ResolveString(474049235));
 				return;
 			}
-			if (Access.fez || string.IsNullOrEmpty(Access.ffe) || knownEndPoints.Contains(netConnection.RemoteEndPoint) || (text == Access.ffb && netConnection.RemoteEndPoint.Address.Equals(Access.ffc)))
+			if (Access.IsLocal || string.IsNullOrEmpty(Access.Password) || knownEndPoints.Contains(netConnection.RemoteEndPoint) || (text == Access.ServerKey && netConnection.RemoteEndPoint.Address.Equals(Access.Address)))
 			{
 				netConnection.Approve();
 				return;

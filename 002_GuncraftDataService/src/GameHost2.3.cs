@@ -7,13 +7,13 @@ internal sealed partial class GameHost2
 {
     private void ResetPlayer(byte playerId)
     {
-        this.dns.players[playerId].IsBot = false;
-        this.dns.players[playerId].IsAiming = true;
+        this.roundManager.players[playerId].IsBot = false;
+        this.roundManager.players[playerId].IsAiming = true;
         this.ghostPending = true;
-        this.RemoveFromGroups(this.dns.players[playerId].Name);
+        this.RemoveFromGroups(this.roundManager.players[playerId].Name);
         if (playerId == GameState.CurrentStage)
         {
-            this.dns.ElectControllingPlayer();
+            this.roundManager.ElectControllingPlayer();
         }
     }
 
@@ -55,10 +55,10 @@ internal sealed partial class GameHost2
         message.Write(flag);
         if (connection == null)
         {
-            this.Broadcast(MessageType.XYZ_Chat, message, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 13);
+            this.Broadcast(MessageType.Chat, message, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 13);
             return;
         }
-        this.SendTo(MessageType.XYZ_Chat, message, connection, NetDeliveryMethod.ReliableOrdered, 13);
+        this.SendTo(MessageType.Chat, message, connection, NetDeliveryMethod.ReliableOrdered, 13);
     }
 
     private void ResetMatch(long gameId, byte mapIndex, uint numbertoset)
@@ -66,7 +66,7 @@ internal sealed partial class GameHost2
         this.TimerPending = false;
         this.frozenPlayers.Clear();
         this.entryListD.Clear();
-        foreach (RemotePlayer player in this.dns.players.Values)
+        foreach (RemotePlayer player in this.roundManager.players.Values)
         {
             player.SendExtendedInfo = false;
             player.SendClassData = false;
@@ -84,16 +84,16 @@ internal sealed partial class GameHost2
         this.entryListA.Clear();
         this.pendingFlush = false;
         this.payloadA.Clear();
-        this.dot.Clear();
+        this.byteListC.Clear();
         this.deactivatedPlayers.Clear();
         this.deactivatedPerkIds.Clear();
-        this.dns.Ticker.atg();
-        this.dns.Ticker.Clear();
+        this.roundManager.Ticker.ClearPending();
+        this.roundManager.Ticker.Clear();
         this.deferredCalls.Clear();
-        this.dns.GameId = gameId;
-        this.dns.MapIndex = mapIndex;
+        this.roundManager.GameId = gameId;
+        this.roundManager.MapIndex = mapIndex;
         uint blockstogo = numbertoset;
-        this.dns.State = MatchPhase.Ready;
+        this.roundManager.State = MatchPhase.Loading;
         this.SpawnSlots.Clear();
         this.PlayerLimit = 0;
         this.SendDataSync(blockstogo);
@@ -142,7 +142,7 @@ internal sealed partial class GameHost2
         if (!GameState.Session.hnn())
         {
             this.isRunning = true;
-            foreach (RemotePlayer player in this.dns.players.Values)
+            foreach (RemotePlayer player in this.roundManager.players.Values)
             {
                 if (player.CurrentTeam == Team.XYZ_Blue || player.CurrentTeam == Team.XYZ_Red)
                 {
@@ -164,7 +164,7 @@ internal sealed partial class GameHost2
         }
         if (GameState.Session.hnk == GameMode.Onslaught)
         {
-            foreach (RemotePlayer player in this.dns.players.Values)
+            foreach (RemotePlayer player in this.roundManager.players.Values)
             {
                 if (!player.IsVisible)
                 {
@@ -174,7 +174,7 @@ internal sealed partial class GameHost2
         }
         if (GameState.Session.hnk == GameMode.Race && !GameState.Session.hmi)
         {
-            foreach (RemotePlayer player in this.dns.players.Values)
+            foreach (RemotePlayer player in this.roundManager.players.Values)
             {
                 if (player.Loadout != LoadoutData.Racing)
                 {
@@ -185,22 +185,22 @@ internal sealed partial class GameHost2
             }
             this.TeamsAssigned = true;
         }
-        this.SendGameMode();
+        this.RegisterWithMasterServer();
     }
 
     private void LoadMap(uint mapId, string mapName)
     {
         this.AllowWeapons = false;
-        this.Options = ColorChoice.mp_RandomClassic;
-        this.doc = mapId;
+        this.Options = ColorChoice.None;
+        this.MapId = mapId;
         GameState2.NextId = mapId;
         this.MapName = mapName;
         this.MapChanged = true;
-        this.SendGameMode();
+        this.RegisterWithMasterServer();
         MapInfo info = GameState2.ModPackages.GetByNumber(mapId);
         if (GameState.Session.hnk == GameMode.Race && (info == null || !info.hyd || info.hye))
         {
-            foreach (RemotePlayer player in this.dns.players.Values)
+            foreach (RemotePlayer player in this.roundManager.players.Values)
             {
                 if (player.Loadout != LoadoutData.Racing)
                 {
@@ -239,7 +239,7 @@ internal sealed partial class GameHost2
             this.logStream.Write(array, 0, array.Length);
             if (this.joinQueue[0].Stamp == 0uL)
             {
-                this.joinQueue[0].Link = JoinState.Uploaded;
+                this.joinQueue[0].Link = JoinState.Completed;
                 if (!this.mapNames.ContainsKey(this.joinQueue[0].Id))
                 {
                     this.mapNames.Add(this.joinQueue[0].Id, Path.Combine(this.dataDirectory, this.joinQueue[0].Id.ToString()));
@@ -253,7 +253,7 @@ internal sealed partial class GameHost2
     private void SendDataSync(uint blockstogo)
     {
         GameHost2.Log.BufferInfo(ResourceStrings.ResolveString(474052123));
-        foreach (RemotePlayer player in this.dns.players.Values)
+        foreach (RemotePlayer player in this.roundManager.players.Values)
         {
             if (!player.IsBot)
             {
@@ -272,18 +272,18 @@ internal sealed partial class GameHost2
             message.Write(this.CurrentVersion);
             message.Write(this.HasPlayers);
         }
-        else if (this.Options != ColorChoice.mp_RandomClassic)
+        else if (this.Options != ColorChoice.None)
         {
             message.Write(this.MapWidth);
             message.Write(this.CurrentVersion);
             message.Write(this.HasPlayers);
-            message.Write(this.dom);
+            message.Write(this.optionIndex);
         }
         else
         {
             message.Write(blockstogo);
         }
-        this.Broadcast(MessageType.XYZ_DataSyncStart, message, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 15);
+        this.Broadcast(MessageType.DataSyncStart, message, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 15);
     }
 
     private void ClearStatCache()
@@ -294,21 +294,21 @@ internal sealed partial class GameHost2
     private void SendClassChoices(byte playerId)
     {
         NetOutgoingMessage message;
-        foreach (RemotePlayer player in this.dns.players.Values)
+        foreach (RemotePlayer player in this.roundManager.players.Values)
         {
             message = this.Server.CreateMessage();
             message.Write((byte)22);
             message.Write(playerId);
-            message.Write(this.dns.players[playerId].HasCustomSkin);
-            if (!this.dns.players[playerId].HasCustomSkin)
+            message.Write(this.roundManager.players[playerId].HasCustomSkin);
+            if (!this.roundManager.players[playerId].HasCustomSkin)
             {
-                message.Write(this.dns.players[playerId].SkinId);
+                message.Write(this.roundManager.players[playerId].SkinId);
             }
             else
             {
-                message.Write(this.dns.players[playerId].CustomSkinId);
+                message.Write(this.roundManager.players[playerId].CustomSkinId);
             }
-            this.SendTo(MessageType.XYZ_ChooseInitialClass, message, player.Connection, NetDeliveryMethod.ReliableOrdered, 3);
+            this.SendTo(MessageType.ChooseInitialClass, message, player.Connection, NetDeliveryMethod.ReliableOrdered, 3);
         }
     }
 
@@ -317,31 +317,31 @@ internal sealed partial class GameHost2
         NetOutgoingMessage message = this.Server.CreateMessage();
         message.Write((byte)8);
         message.Write(index);
-        this.SendTo(MessageType.XYZ_Index, message, request.SenderConnection, NetDeliveryMethod.ReliableOrdered, 7);
+        this.SendTo(MessageType.Index, message, request.SenderConnection, NetDeliveryMethod.ReliableOrdered, 7);
     }
 
     private void SendFlagMessage(byte flagId, short value)
     {
         NetOutgoingMessage message;
-        foreach (RemotePlayer player in this.dns.players.Values)
+        foreach (RemotePlayer player in this.roundManager.players.Values)
         {
             message = this.Server.CreateMessage();
             message.Write((byte)40);
             message.Write(flagId);
             message.Write(value);
-            this.SendTo(MessageType.XYZ_FlagMessage, message, player.Connection, NetDeliveryMethod.ReliableOrdered, 12);
+            this.SendTo(MessageType.FlagMessage, message, player.Connection, NetDeliveryMethod.ReliableOrdered, 12);
         }
     }
 
     private void RelayItemUse(NetIncomingMessage request)
     {
         short itemId = request.ReadInt16();
-        foreach (RemotePlayer player in this.dns.players.Values)
+        foreach (RemotePlayer player in this.roundManager.players.Values)
         {
             NetOutgoingMessage message = this.Server.CreateMessage();
             message.Write((byte)42);
             message.Write(itemId);
-            this.SendTo(MessageType.XYZ_GameItemUsed, message, player.Connection, NetDeliveryMethod.ReliableOrdered, 30);
+            this.SendTo(MessageType.GameItemUsed, message, player.Connection, NetDeliveryMethod.ReliableOrdered, 30);
         }
     }
 }

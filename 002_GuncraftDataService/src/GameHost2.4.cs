@@ -9,15 +9,15 @@ internal sealed partial class GameHost2
 		byte playerId = 0;
 		bool isReconnect = false;
 		NetConnection connection = null;
-		if (dns.players.Count > 0)
+		if (roundManager.players.Count > 0)
 		{
-			foreach (byte key in dns.players.Keys)
+			foreach (byte key in roundManager.players.Keys)
 			{
-				if (msg.SenderConnection.RemoteEndPoint.Address.ToString() != dns.players[key].Connection.RemoteEndPoint.Address.ToString())
+				if (msg.SenderConnection.RemoteEndPoint.Address.ToString() != roundManager.players[key].Connection.RemoteEndPoint.Address.ToString())
 				{
 					continue;
 				}
-				if (name == dns.players[key].Name)
+				if (name == roundManager.players[key].Name)
 				{
 					isReconnect = true;
 					playerId = key;
@@ -25,12 +25,12 @@ internal sealed partial class GameHost2
 				}
 			}
 		}
-		if (GameState.CurrentStage == 255 || dns.players.Count == 0)
+		if (GameState.CurrentStage == 255 || roundManager.players.Count == 0)
 		{
-			dns.ElectControllingPlayer();
+			roundManager.ElectControllingPlayer();
 		}
 		Team team = Team.XYZ_Solo;
-		if ((GameState.Session.currentGameMode == GameMode.LavaSurvival || GameState.Session.currentGameMode == GameMode.Race || GameState.Session.canRespawn || GameState.Session.currentGameMode == GameMode.HideAndACeek || GameState.Session.currentGameMode == GameMode.MeteorSurvival) && dns.State == MatchPhase.Playing)
+		if ((GameState.Session.currentGameMode == GameMode.LavaSurvival || GameState.Session.currentGameMode == GameMode.Race || GameState.Session.canRespawn || GameState.Session.currentGameMode == GameMode.HideAndACeek || GameState.Session.currentGameMode == GameMode.MeteorSurvival) && roundManager.State == MatchPhase.Playing)
 		{
 			team = Team.XYZ_Spectator;
 		}
@@ -39,7 +39,7 @@ internal sealed partial class GameHost2
 			int redCount = 0;
 			int blueCount = 0;
 			RemotePlayer firstPlayer = null;
-			foreach (RemotePlayer value in dns.players.Values)
+			foreach (RemotePlayer value in roundManager.players.Values)
 			{
 				if (value.IsBot)
 				{
@@ -72,24 +72,24 @@ internal sealed partial class GameHost2
 		}
 		if (isReconnect)
 		{
-			AppendLog(string.Concat(dns.players[playerId].Connection.RemoteEndPoint.Address, ResourceStrings.ResolveString(474052159)));
+			AppendLog(string.Concat(roundManager.players[playerId].Connection.RemoteEndPoint.Address, ResourceStrings.ResolveString(474052159)));
 			AppendLog(string.Concat(ResourceStrings.ResolveString(474051024), lastMessageKind));
-			foreach (RemotePlayer value2 in dns.players.Values)
+			foreach (RemotePlayer value2 in roundManager.players.Values)
 			{
 				AppendLog(string.Concat(new object[] { value2.PlayerId, ResourceStrings.ResolveString(474048696), value2.Level, ResourceStrings.ResolveString(474083325), value2.Tier, ResourceStrings.ResolveString(474083325), value2.Rank }));
 			}
-			dns.players[playerId].IsSpectator = false;
-			dns.players[playerId].IsBot = true;
-			dns.players[playerId].Level = (dns.players[playerId].Tier = (dns.players[playerId].Rank = 0));
-			dns.players[playerId].Connection = msg.SenderConnection;
-			dns.players[playerId].IsAiming = false;
-			dns.players[playerId].IsDown = false;
-			dns.players[playerId].IsVisible = isVisible;
-			dns.players[playerId].CurrentTeam = team;
-			dns.players[playerId].PendingTeam = team;
-			dns.players[playerId].Loadout = ((team != Team.XYZ_Spectator) ? LoadoutData.Default : LoadoutData.Spectator);
-			dns.players[playerId].IsRespawning = false;
-			dns.players[playerId].IsHidden = false;
+			roundManager.players[playerId].IsSpectator = false;
+			roundManager.players[playerId].IsBot = true;
+			roundManager.players[playerId].Level = (roundManager.players[playerId].Tier = (roundManager.players[playerId].Rank = 0));
+			roundManager.players[playerId].Connection = msg.SenderConnection;
+			roundManager.players[playerId].IsAiming = false;
+			roundManager.players[playerId].IsDown = false;
+			roundManager.players[playerId].IsVisible = isVisible;
+			roundManager.players[playerId].CurrentTeam = team;
+			roundManager.players[playerId].PendingTeam = team;
+			roundManager.players[playerId].Loadout = ((team != Team.XYZ_Spectator) ? LoadoutData.Default : LoadoutData.Spectator);
+			roundManager.players[playerId].IsRespawning = false;
+			roundManager.players[playerId].IsHidden = false;
 			connection = msg.SenderConnection;
 			SendIndexReply(playerId, msg);
 		}
@@ -114,13 +114,13 @@ internal sealed partial class GameHost2
 				newPlayer.SpawnPointIndex = GameState.Session.defaultSpawnPoint;
 				player = newPlayer;
 				playerId = lastMessageKind;
-				dns.players.Add(playerId, player);
+				roundManager.players.Add(playerId, player);
 			}
-			else if (dns.players.Count > 1)
+			else if (roundManager.players.Count > 1)
 			{
-				foreach (byte key2 in dns.players.Keys)
+				foreach (byte key2 in roundManager.players.Keys)
 				{
-					if (!dns.players[key2].IsBot)
+					if (!roundManager.players[key2].IsBot)
 					{
 						playerId = key2;
 						RemotePlayer replacement = new RemotePlayer(playerId, this);
@@ -138,14 +138,14 @@ internal sealed partial class GameHost2
 						replacement.IsVisible = isVisible;
 						replacement.IsHidden = false;
 						player = replacement;
-						dns.players[key2] = player;
+						roundManager.players[key2] = player;
 						break;
 					}
 				}
 			}
 			AppendLog(string.Concat(new object[] { player.Connection.RemoteUniqueIdentifier, ResourceStrings.ResolveString(474051060), player.Connection.RemoteEndPoint.Address, ResourceStrings.ResolveString(474052089) }));
 			AppendLog(string.Concat(ResourceStrings.ResolveString(474051024), lastMessageKind));
-			foreach (RemotePlayer value3 in dns.players.Values)
+			foreach (RemotePlayer value3 in roundManager.players.Values)
 			{
 				AppendLog(string.Concat(new object[] { value3.PlayerId, ResourceStrings.ResolveString(474048696), value3.Level, ResourceStrings.ResolveString(474083325), value3.Tier, ResourceStrings.ResolveString(474083325), value3.Rank }));
 			}
@@ -181,7 +181,7 @@ internal sealed partial class GameHost2
 					{
 						gunListMessage.Write(item);
 					}
-					Broadcast(MessageType.XYZ_CustomGunList, gunListMessage, Server.Connections, NetDeliveryMethod.ReliableOrdered, 7);
+					Broadcast(MessageType.CustomGunList, gunListMessage, Server.Connections, NetDeliveryMethod.ReliableOrdered, 7);
 					sentGunKeys[playerId].Add(key3);
 				}
 			}
@@ -197,67 +197,67 @@ internal sealed partial class GameHost2
 				{
 					skinListMessage.Write(item2);
 				}
-				Broadcast(MessageType.XYZ_CustomSkinList, skinListMessage, Server.Connections, NetDeliveryMethod.ReliableOrdered, 7);
+				Broadcast(MessageType.CustomSkinList, skinListMessage, Server.Connections, NetDeliveryMethod.ReliableOrdered, 7);
 				sentSkinKeys[playerId].Add(key4);
 			}
 		}
 		SendCustomSkins(connection);
-		foreach (byte key5 in dns.players.Keys)
+		foreach (byte key5 in roundManager.players.Keys)
 		{
 			if (key5 != playerId)
 			{
 				NetOutgoingMessage joinMessage = Server.CreateMessage();
 				joinMessage.Write((byte)13);
 				joinMessage.Write(key5);
-				joinMessage.Write(dns.players[key5].Name);
-				joinMessage.Write((byte)dns.players[key5].CurrentTeam);
-				joinMessage.Write((byte)dns.players[key5].Loadout);
-				joinMessage.Write(!dns.players[key5].IsBot);
-				joinMessage.Write(dns.players[key5].IsAiming);
-				joinMessage.Write(dns.players[key5].IsPerkActive);
-				joinMessage.Write(dns.players[key5].IsVisible);
-				SendTo(MessageType.XYZ_Join, joinMessage, connection, NetDeliveryMethod.ReliableOrdered, 7);
+				joinMessage.Write(roundManager.players[key5].Name);
+				joinMessage.Write((byte)roundManager.players[key5].CurrentTeam);
+				joinMessage.Write((byte)roundManager.players[key5].Loadout);
+				joinMessage.Write(!roundManager.players[key5].IsBot);
+				joinMessage.Write(roundManager.players[key5].IsAiming);
+				joinMessage.Write(roundManager.players[key5].IsPerkActive);
+				joinMessage.Write(roundManager.players[key5].IsVisible);
+				SendTo(MessageType.Join, joinMessage, connection, NetDeliveryMethod.ReliableOrdered, 7);
 			}
 			else
 			{
 				NetOutgoingMessage ownJoinMessage = Server.CreateMessage();
 				ownJoinMessage.Write((byte)13);
 				ownJoinMessage.Write(key5);
-				ownJoinMessage.Write(dns.players[key5].Name);
-				ownJoinMessage.Write((byte)dns.players[key5].CurrentTeam);
-				ownJoinMessage.Write((byte)dns.players[key5].Loadout);
-				ownJoinMessage.Write(!dns.players[key5].IsBot);
-				ownJoinMessage.Write(dns.players[key5].IsAiming);
-				ownJoinMessage.Write(dns.players[key5].IsPerkActive);
-				ownJoinMessage.Write(dns.players[key5].IsVisible);
-				Broadcast(MessageType.XYZ_Join, ownJoinMessage, Server.Connections, NetDeliveryMethod.ReliableOrdered, 7);
+				ownJoinMessage.Write(roundManager.players[key5].Name);
+				ownJoinMessage.Write((byte)roundManager.players[key5].CurrentTeam);
+				ownJoinMessage.Write((byte)roundManager.players[key5].Loadout);
+				ownJoinMessage.Write(!roundManager.players[key5].IsBot);
+				ownJoinMessage.Write(roundManager.players[key5].IsAiming);
+				ownJoinMessage.Write(roundManager.players[key5].IsPerkActive);
+				ownJoinMessage.Write(roundManager.players[key5].IsVisible);
+				Broadcast(MessageType.Join, ownJoinMessage, Server.Connections, NetDeliveryMethod.ReliableOrdered, 7);
 			}
 		}
-		foreach (byte key6 in dns.players.Keys)
+		foreach (byte key6 in roundManager.players.Keys)
 		{
 			NetOutgoingMessage lockedMessage = Server.CreateMessage();
 			lockedMessage.Write((byte)29);
 			lockedMessage.Write(key6);
-			lockedMessage.Write(dns.players[key6].IsSprinting);
-			SendTo(MessageType.XYZ_Locked, lockedMessage, connection, NetDeliveryMethod.ReliableOrdered, 7);
+			lockedMessage.Write(roundManager.players[key6].IsSprinting);
+			SendTo(MessageType.Locked, lockedMessage, connection, NetDeliveryMethod.ReliableOrdered, 7);
 		}
-		foreach (byte key7 in dns.players.Keys)
+		foreach (byte key7 in roundManager.players.Keys)
 		{
-			if (dns.players[key7].IsSpectator)
+			if (roundManager.players[key7].IsSpectator)
 			{
 				NetOutgoingMessage classMessage = Server.CreateMessage();
 				classMessage.Write((byte)22);
-				classMessage.Write(dns.players[key7].PlayerId);
-				classMessage.Write(dns.players[key7].HasCustomSkin);
-				if (dns.players[key7].HasCustomSkin)
+				classMessage.Write(roundManager.players[key7].PlayerId);
+				classMessage.Write(roundManager.players[key7].HasCustomSkin);
+				if (roundManager.players[key7].HasCustomSkin)
 				{
-					classMessage.Write(dns.players[key7].CustomSkinId);
+					classMessage.Write(roundManager.players[key7].CustomSkinId);
 				}
 				else
 				{
-					classMessage.Write(dns.players[key7].SkinId);
+					classMessage.Write(roundManager.players[key7].SkinId);
 				}
-				SendTo(MessageType.XYZ_ChooseInitialClass, classMessage, connection, NetDeliveryMethod.ReliableOrdered, 7);
+				SendTo(MessageType.ChooseInitialClass, classMessage, connection, NetDeliveryMethod.ReliableOrdered, 7);
 			}
 		}
 		if (GameState.Session != null)
@@ -319,7 +319,7 @@ internal sealed partial class GameHost2
 			{
 				settingsMessage.Write((byte)GameState.Session.predefinedMap);
 			}
-			SendTo(MessageType.XYZ_GameSettings, settingsMessage, connection, NetDeliveryMethod.ReliableOrdered, 1);
+			SendTo(MessageType.GameSettings, settingsMessage, connection, NetDeliveryMethod.ReliableOrdered, 1);
 			NetOutgoingMessage overrideMessage = Server.CreateMessage();
 			overrideMessage.Write((byte)70);
 			foreach (ClassLoadout classOverride in GameState.Session.classOverrides)
@@ -353,10 +353,10 @@ internal sealed partial class GameHost2
 				overrideMessage.Write((byte)classOverride.accessories[1].AssocItemIndex);
 				overrideMessage.Write((byte)classOverride.accessories[2].AssocItemIndex);
 			}
-			SendTo(MessageType.XYZ_ClassOverride, overrideMessage, connection, NetDeliveryMethod.ReliableOrdered, 3);
+			SendTo(MessageType.ClassOverride, overrideMessage, connection, NetDeliveryMethod.ReliableOrdered, 3);
 		}
-		dns.SendAllPings();
-		if (doc != 0 || AllowWeapons || Options != ColorChoice.None)
+		roundManager.SendAllPings();
+		if (MapId != 0 || AllowWeapons || Options != ColorChoice.None)
 		{
 			NetOutgoingMessage mapMessage = Server.CreateMessage();
 			if (AllowWeapons)
@@ -368,7 +368,7 @@ internal sealed partial class GameHost2
 				mapMessage.Write(HasPlayers);
 				mapMessage.Write(AllowBuilds);
 				mapMessage.Write(AllowVehicles);
-				SendTo(MessageType.XYZ_EmptyMap, mapMessage, connection, NetDeliveryMethod.ReliableOrdered, 7);
+				SendTo(MessageType.EmptyMap, mapMessage, connection, NetDeliveryMethod.ReliableOrdered, 7);
 			}
 			else if (Options != ColorChoice.None)
 			{
@@ -378,21 +378,21 @@ internal sealed partial class GameHost2
 				mapMessage.Write(MapWidth);
 				mapMessage.Write(CurrentVersion);
 				mapMessage.Write(HasPlayers);
-				mapMessage.Write(dom);
-				SendTo(MessageType.XYZ_EmptyMap, mapMessage, connection, NetDeliveryMethod.ReliableOrdered, 7);
+				mapMessage.Write(optionIndex);
+				SendTo(MessageType.EmptyMap, mapMessage, connection, NetDeliveryMethod.ReliableOrdered, 7);
 			}
 			else
 			{
 				mapMessage = Server.CreateMessage();
 				mapMessage.Write((byte)11);
-				mapMessage.Write(doc);
+				mapMessage.Write(MapId);
 				mapMessage.Write(MapName);
-				SendTo(MessageType.XYZ_Map, mapMessage, connection, NetDeliveryMethod.ReliableOrdered, 1);
+				SendTo(MessageType.Map, mapMessage, connection, NetDeliveryMethod.ReliableOrdered, 1);
 			}
 		}
-		if (dns.State != MatchPhase.Lobby)
+		if (roundManager.State != MatchPhase.Lobby)
 		{
-			dns.players[playerId].IsDown = false;
+			roundManager.players[playerId].IsDown = false;
 			NetOutgoingMessage syncMessage = Server.CreateMessage();
 			syncMessage.Write((byte)34);
 			syncMessage.Write(AllowWeapons);
@@ -408,13 +408,13 @@ internal sealed partial class GameHost2
 				syncMessage.Write(MapWidth);
 				syncMessage.Write(CurrentVersion);
 				syncMessage.Write(HasPlayers);
-				syncMessage.Write(dom);
+				syncMessage.Write(optionIndex);
 			}
 			else
 			{
-				syncMessage.Write(doc);
+				syncMessage.Write(MapId);
 			}
-			SendTo(MessageType.XYZ_DataSyncStart, syncMessage, connection, NetDeliveryMethod.ReliableOrdered, 1);
+			SendTo(MessageType.DataSyncStart, syncMessage, connection, NetDeliveryMethod.ReliableOrdered, 1);
 			SendChunkData(connection);
 		}
 		else
@@ -425,7 +425,7 @@ internal sealed partial class GameHost2
 		{
 			SendAdminList();
 		}
-		if (!Access.LaunchDisabled)
+		if (!Access.IsLocal)
 		{
 			UpdateRanks();
 		}
@@ -434,12 +434,12 @@ internal sealed partial class GameHost2
 
 	private void SyncJoiningPlayer(byte playerId)
 	{
-		dns.players[playerId].Respawn(0f);
-		NetConnection connection = dns.players[playerId].Connection;
+		roundManager.players[playerId].Respawn(0f);
+		NetConnection connection = roundManager.players[playerId].Connection;
 		Log.BufferInfo(string.Concat(ResourceStrings.ResolveString(474051070), connection));
-		dns.Ticker.HandleNewConnection(connection);
+		roundManager.Ticker.SendFullSync(connection);
 		NetOutgoingMessage stateMessage = null;
-		foreach (byte key in dns.players.Keys)
+		foreach (byte key in roundManager.players.Keys)
 		{
 			if (key == playerId)
 			{
@@ -450,49 +450,49 @@ internal sealed partial class GameHost2
 				stateMessage = Server.CreateMessage();
 				stateMessage.Write((byte)39);
 			}
-			dns.players[key].WriteExtendedState(stateMessage, true);
-			dns.players[key].SendPerks(NetDeliveryMethod.ReliableOrdered, connection);
-			dns.players[key].SendState(NetDeliveryMethod.ReliableSequenced, connection);
-			dns.players[key].SendSkinChange(NetDeliveryMethod.ReliableSequenced, connection);
+			roundManager.players[key].WriteExtendedState(stateMessage, true);
+			roundManager.players[key].SendPerks(NetDeliveryMethod.ReliableOrdered, connection);
+			roundManager.players[key].SendState(NetDeliveryMethod.ReliableSequenced, connection);
+			roundManager.players[key].SendSkinChange(NetDeliveryMethod.ReliableSequenced, connection);
 			if (stateMessage.LengthBits > connection.Peer.Configuration.MaximumTransmissionUnit - 16)
 			{
-				SendTo(MessageType.XYZ_PlayerState, stateMessage, connection, NetDeliveryMethod.ReliableOrdered, 20);
+				SendTo(MessageType.PlayerState, stateMessage, connection, NetDeliveryMethod.ReliableOrdered, 20);
 				stateMessage = null;
 			}
 		}
 		if (stateMessage != null)
 		{
-			SendTo(MessageType.XYZ_PlayerState, stateMessage, connection, NetDeliveryMethod.ReliableOrdered, 20);
+			SendTo(MessageType.PlayerState, stateMessage, connection, NetDeliveryMethod.ReliableOrdered, 20);
 		}
-		dns.SendScoreboard();
-		dns.SendControllingPlayerIndex(connection);
-		Dictionary<byte, RemotePlayer>.Enumerator enumerator = dns.players.GetEnumerator();
+		roundManager.SendScoreboard();
+		roundManager.SendControllingPlayerIndex(connection);
+		Dictionary<byte, RemotePlayer>.Enumerator enumerator = roundManager.players.GetEnumerator();
 		enumerator.MoveNext();
 		byte firstPlayerId = enumerator.Current.Key;
-		if (connection == dns.players[firstPlayerId].Connection || playerId == dns.players[firstPlayerId].PlayerId)
+		if (connection == roundManager.players[firstPlayerId].Connection || playerId == roundManager.players[firstPlayerId].PlayerId)
 		{
 			Log.BufferInfo(string.Concat(new object[] { ResourceStrings.ResolveString(474050976), playerId, ResourceStrings.ResolveString(474079204), connection }));
-			Log.BufferInfo(string.Concat(new object[] { ResourceStrings.ResolveString(474050891), dns.players[firstPlayerId].PlayerId, ResourceStrings.ResolveString(474079204), dns.players[firstPlayerId].Connection }));
+			Log.BufferInfo(string.Concat(new object[] { ResourceStrings.ResolveString(474050891), roundManager.players[firstPlayerId].PlayerId, ResourceStrings.ResolveString(474079204), roundManager.players[firstPlayerId].Connection }));
 			Log.BufferInfo(ResourceStrings.ResolveString(474050921));
 		}
 		NetOutgoingMessage joinMessage = Server.CreateMessage();
 		joinMessage.Write((byte)9);
-		joinMessage.Write(dns.GameId);
-		SendTo(MessageType.XYZ_JoinGameInProgress, joinMessage, connection, NetDeliveryMethod.ReliableOrdered, 7);
+		joinMessage.Write(roundManager.GameId);
+		SendTo(MessageType.JoinGameInProgress, joinMessage, connection, NetDeliveryMethod.ReliableOrdered, 7);
 		SendBuildData(connection);
 		if (GameState.Session.currentGameMode == GameMode.SiegeMode)
 		{
-			for (int i = 0; i < dns.RedSiege.FlagCount; i++)
+			for (int i = 0; i < roundManager.RedSiege.Points; i++)
 			{
 				SendTrebuchetStatus(Team.XYZ_Red, (byte)i, true, true, connection);
 			}
-			for (int j = 0; j < dns.BlueSiege.FlagCount; j++)
+			for (int j = 0; j < roundManager.BlueSiege.Points; j++)
 			{
 				SendTrebuchetStatus(Team.XYZ_Blue, (byte)j, true, true, connection);
 			}
 		}
 		Log.BufferInfo(ResourceStrings.ResolveString(474050798));
-		dns.Tick();
+		roundManager.Tick();
 	}
 
 	private void SendBuildData(NetConnection connection)
@@ -516,27 +516,27 @@ internal sealed partial class GameHost2
 				buildMessage.Write(blocksToWrite);
 				for (int i = 0; i < blocksToWrite; i++)
 				{
-					buildMessage.Write(build.Items[i + offset].X);
-					buildMessage.Write(build.Items[i + offset].Y);
-					buildMessage.Write(build.Items[i + offset].Z);
-					buildMessage.Write(build.Items[i + offset].Block);
+					buildMessage.Write(build.Items[i + offset].Component1);
+					buildMessage.Write(build.Items[i + offset].Component2);
+					buildMessage.Write(build.Items[i + offset].Component4);
+					buildMessage.Write(build.Items[i + offset].Component5);
 				}
 				offset += blocksToWrite;
 				if (buildMessage.LengthBytes > connection.Peer.Configuration.MaximumTransmissionUnit - 10)
 				{
-					Broadcast(MessageType.XYZ_Build, buildMessage, Server.Connections, NetDeliveryMethod.ReliableOrdered, 1);
+					Broadcast(MessageType.Build, buildMessage, Server.Connections, NetDeliveryMethod.ReliableOrdered, 1);
 					buildMessage = null;
 				}
 			}
 		}
 		if (buildMessage != null)
 		{
-			Broadcast(MessageType.XYZ_Build, buildMessage, Server.Connections, NetDeliveryMethod.ReliableOrdered, 1);
+			Broadcast(MessageType.Build, buildMessage, Server.Connections, NetDeliveryMethod.ReliableOrdered, 1);
 		}
 	}
 
 	private void UpdateLastSeen(byte playerId)
 	{
-		dns.players[playerId].LastUpdateTime = NetTime.Now;
+		roundManager.players[playerId].LastUpdateTime = NetTime.Now;
 	}
 }

@@ -19,8 +19,8 @@ internal sealed partial class GameHost2
         if (this.isClosing)
         {
             netOutgoingMessage0 = this.Server.CreateMessage();
-            netOutgoingMessage0.Write((byte)MessageType.XYZ_ServerDied);
-            this.Broadcast(MessageType.XYZ_ServerDied, netOutgoingMessage0, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 15);
+            netOutgoingMessage0.Write((byte)MessageType.ServerDied);
+            this.Broadcast(MessageType.ServerDied, netOutgoingMessage0, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 15);
             this.isClosing = false;
 
             if (!this.Persistent)
@@ -31,13 +31,13 @@ internal sealed partial class GameHost2
 
         if (this.isDisposed)
         {
-            foreach (byte key0 in this.dns.players.Keys)
+            foreach (byte key0 in this.roundManager.players.Keys)
             {
                 netOutgoingMessage0 = this.Server.CreateMessage();
-                netOutgoingMessage0.Write((byte)MessageType.XYZ_Locked);
+                netOutgoingMessage0.Write((byte)MessageType.Locked);
                 netOutgoingMessage0.Write(key0);
-                netOutgoingMessage0.Write(this.dns.players[key0].IsSprinting);
-                this.Broadcast(MessageType.XYZ_Locked, netOutgoingMessage0, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 8);
+                netOutgoingMessage0.Write(this.roundManager.players[key0].IsSprinting);
+                this.Broadcast(MessageType.Locked, netOutgoingMessage0, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 8);
             }
 
             this.isDisposed = false;
@@ -51,31 +51,31 @@ internal sealed partial class GameHost2
 
             if (this.AllowWeapons)
             {
-                netOutgoingMessage1.Write((byte)MessageType.XYZ_EmptyMap);
+                netOutgoingMessage1.Write((byte)MessageType.EmptyMap);
                 netOutgoingMessage1.Write(this.MapWidth);
                 netOutgoingMessage1.Write(this.CurrentVersion);
                 netOutgoingMessage1.Write(this.HasPlayers);
                 netOutgoingMessage1.Write(this.AllowBuilds);
                 netOutgoingMessage1.Write(this.AllowVehicles);
-                this.Broadcast(MessageType.XYZ_EmptyMap, netOutgoingMessage1, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 7);
+                this.Broadcast(MessageType.EmptyMap, netOutgoingMessage1, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 7);
             }
-            else if (this.Options != ColorChoice.Bakehouse)
+            else if (this.Options != ColorChoice.None)
             {
                 netOutgoingMessage1 = this.Server.CreateMessage();
-                netOutgoingMessage1.Write((byte)MessageType.XYZ_RandomTerrain);
+                netOutgoingMessage1.Write((byte)MessageType.RandomTerrain);
                 netOutgoingMessage1.Write((byte)this.Options);
                 netOutgoingMessage1.Write(this.MapWidth);
                 netOutgoingMessage1.Write(this.CurrentVersion);
                 netOutgoingMessage1.Write(this.HasPlayers);
-                netOutgoingMessage1.Write(this.dom);
-                this.Broadcast(MessageType.XYZ_RandomTerrain, netOutgoingMessage1, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 7);
+                netOutgoingMessage1.Write(this.optionIndex);
+                this.Broadcast(MessageType.RandomTerrain, netOutgoingMessage1, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 7);
             }
             else
             {
-                netOutgoingMessage1.Write((byte)MessageType.XYZ_Map);
-                netOutgoingMessage1.Write(this.doc);
+                netOutgoingMessage1.Write((byte)MessageType.Map);
+                netOutgoingMessage1.Write(this.MapId);
                 netOutgoingMessage1.Write(this.MapName);
-                this.Broadcast(MessageType.XYZ_Map, netOutgoingMessage1, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 7);
+                this.Broadcast(MessageType.Map, netOutgoingMessage1, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 7);
             }
 
             this.MapChanged = false;
@@ -83,25 +83,25 @@ internal sealed partial class GameHost2
 
         if (this.ghostPending)
         {
-            foreach (byte key1 in this.dns.players.Keys)
+            foreach (byte key1 in this.roundManager.players.Keys)
             {
-                if (!this.dns.players[key1].IsBot)
+                if (!this.roundManager.players[key1].IsBot)
                 {
                     netOutgoingMessage1 = this.Server.CreateMessage();
-                    netOutgoingMessage1.Write((byte)MessageType.XYZ_Ghost);
+                    netOutgoingMessage1.Write((byte)MessageType.Ghost);
                     netOutgoingMessage1.Write(key1);
-                    this.Broadcast(MessageType.XYZ_Ghost, netOutgoingMessage1, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 4);
+                    this.Broadcast(MessageType.Ghost, netOutgoingMessage1, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 4);
 
-                    if (this.dns.players[key1].IsAiming)
+                    if (this.roundManager.players[key1].IsAiming)
                     {
                         netOutgoingMessage1 = this.Server.CreateMessage();
-                        netOutgoingMessage1.Write((byte)MessageType.XYZ_Kicked);
+                        netOutgoingMessage1.Write((byte)MessageType.Kicked);
                         netOutgoingMessage1.Write(key1);
-                        netOutgoingMessage1.Write((GameState.Session.hnk != GameMode.Onslaught || this.dns.players[key1].IsVisible) ? ResourceStrings.ResolveString(474050689) : ResourceStrings.ResolveString(474050712));
-                        this.Broadcast(MessageType.XYZ_Kicked, netOutgoingMessage1, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 4);
+                        netOutgoingMessage1.Write((GameState.Session.hnk != GameMode.Onslaught || this.roundManager.players[key1].IsVisible) ? ResourceStrings.ResolveString(474050689) : ResourceStrings.ResolveString(474050712));
+                        this.Broadcast(MessageType.Kicked, netOutgoingMessage1, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 4);
                     }
 
-                    this.Server.Connections.Remove(this.dns.players[key1].Connection);
+                    this.Server.Connections.Remove(this.roundManager.players[key1].Connection);
                 }
             }
 
@@ -112,7 +112,7 @@ internal sealed partial class GameHost2
         for (index = 0; index < this.pendingSettings.Count; index++)
         {
             netOutgoingMessage1 = this.Server.CreateMessage();
-            netOutgoingMessage1.Write((byte)MessageType.XYZ_GameSettings);
+            netOutgoingMessage1.Write((byte)MessageType.GameSettings);
             netOutgoingMessage1.Write((byte)this.pendingSettings[index].hnk);
             netOutgoingMessage1.Write(this.pendingSettings[index].hmg);
             netOutgoingMessage1.Write(this.pendingSettings[index].hmh);
@@ -174,9 +174,9 @@ internal sealed partial class GameHost2
                 netOutgoingMessage1.Write((byte)this.pendingSettings[index].hni);
             }
 
-            this.Broadcast(MessageType.XYZ_GameSettings, netOutgoingMessage1, this.Server.Connections, NetDeliveryMethod.UnreliableSequenced, 29);
+            this.Broadcast(MessageType.GameSettings, netOutgoingMessage1, this.Server.Connections, NetDeliveryMethod.UnreliableSequenced, 29);
             netOutgoingMessage1 = this.Server.CreateMessage();
-            netOutgoingMessage1.Write((byte)MessageType.XYZ_ClassOverride);
+            netOutgoingMessage1.Write((byte)MessageType.ClassOverride);
 
             foreach (ClassLoadout current in this.pendingSettings[index].hna)
             {
@@ -210,7 +210,7 @@ internal sealed partial class GameHost2
                 netOutgoingMessage1.Write((byte)current.gkv[2].wv);
             }
 
-            this.Broadcast(MessageType.XYZ_ClassOverride, netOutgoingMessage1, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 3);
+            this.Broadcast(MessageType.ClassOverride, netOutgoingMessage1, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 3);
         }
 
         this.pendingSettings.Clear();
@@ -218,10 +218,10 @@ internal sealed partial class GameHost2
         foreach (byte key2 in this.byteListA)
         {
             netOutgoingMessage0 = this.Server.CreateMessage();
-            netOutgoingMessage0.Write((byte)MessageType.XYZ_Ready);
+            netOutgoingMessage0.Write((byte)MessageType.Ready);
             netOutgoingMessage0.Write(key2);
-            netOutgoingMessage0.Write(this.dns.players[key2].IsPerkActive);
-            this.Broadcast(MessageType.XYZ_Ready, netOutgoingMessage0, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 5);
+            netOutgoingMessage0.Write(this.roundManager.players[key2].IsPerkActive);
+            this.Broadcast(MessageType.Ready, netOutgoingMessage0, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 5);
         }
 
         this.byteListA.Clear();
@@ -236,20 +236,20 @@ internal sealed partial class GameHost2
 
         if (this.TeamsAssigned)
         {
-            foreach (byte current2 in this.dns.players.Keys)
+            foreach (byte current2 in this.roundManager.players.Keys)
             {
                 netOutgoingMessage1 = this.Server.CreateMessage();
-                netOutgoingMessage1.Write((byte)MessageType.XYZ_Team);
+                netOutgoingMessage1.Write((byte)MessageType.Team);
                 netOutgoingMessage1.Write(current2);
-                netOutgoingMessage1.Write((byte)this.dns.players[current2].CurrentTeam);
-                netOutgoingMessage1.Write((byte)this.dns.players[current2].Loadout);
-                this.Broadcast(MessageType.XYZ_Team, netOutgoingMessage1, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 7);
+                netOutgoingMessage1.Write((byte)this.roundManager.players[current2].CurrentTeam);
+                netOutgoingMessage1.Write((byte)this.roundManager.players[current2].Loadout);
+                this.Broadcast(MessageType.Team, netOutgoingMessage1, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 7);
             }
         }
 
         this.TeamsAssigned = false;
 
-        if (this.dns.State != 0 || this.ForceSync)
+        if (this.roundManager.State != 0 || this.ForceSync)
         {
             int num0 = 2147483647;
 
@@ -266,7 +266,7 @@ internal sealed partial class GameHost2
                 if (lap <= 0 || this.entryListD[lap].Red != this.entryListD[lap - 1].Red || this.entryListD[lap].Green != this.entryListD[lap - 1].Green)
                 {
                     netOutgoingMessage1 = this.Server.CreateMessage();
-                    netOutgoingMessage1.Write((byte)MessageType.XYZ_Kill);
+                    netOutgoingMessage1.Write((byte)MessageType.Kill);
                     netOutgoingMessage1.Write(this.entryListD[lap].Red);
                     netOutgoingMessage1.Write(this.entryListD[lap].Green);
                     netOutgoingMessage1.Write(this.entryListD[lap].Blue);
@@ -282,14 +282,14 @@ internal sealed partial class GameHost2
                         netOutgoingMessage1.Write(this.entryListD[lap].Alpha);
                     }
 
-                    this.Broadcast(MessageType.XYZ_Kill, netOutgoingMessage1, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 2);
+                    this.Broadcast(MessageType.Kill, netOutgoingMessage1, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 2);
                 }
             }
 
             this.entryListD.Clear();
             NetOutgoingMessage netOutgoingMessage2 = null;
 
-            foreach (RemotePlayer current4 in this.dns.players.Values)
+            foreach (RemotePlayer current4 in this.roundManager.players.Values)
             {
                 if (current4.IsBot)
                 {
@@ -298,7 +298,7 @@ internal sealed partial class GameHost2
                         if (netOutgoingMessage2 == null)
                         {
                             netOutgoingMessage2 = this.Server.CreateMessage();
-                            netOutgoingMessage2.Write((byte)MessageType.XYZ_PlayerState);
+                            netOutgoingMessage2.Write((byte)MessageType.PlayerState);
                         }
 
                         current4.WriteExtendedState(netOutgoingMessage2, false);
@@ -320,7 +320,7 @@ internal sealed partial class GameHost2
 
                         if (netOutgoingMessage2.LengthBits > num0 - 16)
                         {
-                            this.Broadcast(MessageType.XYZ_PlayerState, netOutgoingMessage2, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 20);
+                            this.Broadcast(MessageType.PlayerState, netOutgoingMessage2, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 20);
                             netOutgoingMessage2 = null;
                         }
                     }
@@ -340,15 +340,15 @@ internal sealed partial class GameHost2
 
             if (netOutgoingMessage2 != null)
             {
-                this.Broadcast(MessageType.XYZ_PlayerState, netOutgoingMessage2, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 20);
+                this.Broadcast(MessageType.PlayerState, netOutgoingMessage2, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 20);
             }
 
-            this.dns.Ticker.atb();
+            this.roundManager.Ticker.SendPendingUpdates();
             foreach (DeferredCall userCommand in this.deferredCalls)
             {
-                if (this.dns.Ticker.ContainsKey(userCommand.Offset) && this.dns.players.ContainsKey(this.dns.Ticker[userCommand.Offset].jye))
+                if (this.roundManager.Ticker.ContainsKey(userCommand.Offset) && this.roundManager.players.ContainsKey(this.roundManager.Ticker[userCommand.Offset].jye))
                 {
-                    this.dns.Ticker[userCommand.Offset].jyv(userCommand.Length, userCommand.IsEnabled);
+                    this.roundManager.Ticker[userCommand.Offset].jyv(userCommand.Length, userCommand.IsEnabled);
                 }
             }
 
@@ -356,7 +356,7 @@ internal sealed partial class GameHost2
             foreach (DeathEvent current5 in this.deaths)
             {
                 netOutgoingMessage1 = this.Server.CreateMessage();
-                netOutgoingMessage1.Write((byte)MessageType.XYZ_Death);
+                netOutgoingMessage1.Write((byte)MessageType.Death);
                 netOutgoingMessage1.Write(current5.Major);
                 netOutgoingMessage1.Write(current5.Minor);
 
@@ -375,7 +375,7 @@ internal sealed partial class GameHost2
                     }
                 }
 
-                this.Broadcast(MessageType.XYZ_Death, netOutgoingMessage1, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 2);
+                this.Broadcast(MessageType.Death, netOutgoingMessage1, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 2);
             }
 
             this.deaths.Clear();
@@ -389,7 +389,7 @@ internal sealed partial class GameHost2
                     if (netOutgoingMessage3 == null)
                     {
                         netOutgoingMessage3 = this.Server.CreateMessage();
-                        netOutgoingMessage3.Write((byte)MessageType.XYZ_Build);
+                        netOutgoingMessage3.Write((byte)MessageType.Build);
                         netOutgoingMessage3.Write((byte)0);
                     }
 
@@ -402,17 +402,17 @@ internal sealed partial class GameHost2
 
                     for (int i = 0; i < (int)b; i++)
                     {
-                        netOutgoingMessage3.Write(current7.Items[i + current7.UseCount].grs);
-                        netOutgoingMessage3.Write(current7.Items[i + current7.UseCount].grt);
-                        netOutgoingMessage3.Write(current7.Items[i + current7.UseCount].grv);
-                        netOutgoingMessage3.Write(current7.Items[i + current7.UseCount].grw);
+                        netOutgoingMessage3.Write(current7.Items[i + current7.UseCount].Component1);
+                        netOutgoingMessage3.Write(current7.Items[i + current7.UseCount].Component2);
+                        netOutgoingMessage3.Write(current7.Items[i + current7.UseCount].Component4);
+                        netOutgoingMessage3.Write(current7.Items[i + current7.UseCount].Component5);
                     }
 
                     current7.UseCount += (int)b;
 
                     if (netOutgoingMessage3.LengthBytes > num0 - 10)
                     {
-                        this.Broadcast(MessageType.XYZ_Build, netOutgoingMessage3, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 1);
+                        this.Broadcast(MessageType.Build, netOutgoingMessage3, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 1);
                         netOutgoingMessage3 = null;
                     }
                 }
@@ -420,7 +420,7 @@ internal sealed partial class GameHost2
 
             if (netOutgoingMessage3 != null)
             {
-                this.Broadcast(MessageType.XYZ_Build, netOutgoingMessage3, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 1);
+                this.Broadcast(MessageType.Build, netOutgoingMessage3, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 1);
             }
 
             NetOutgoingMessage netOutgoingMessage4 = null;
@@ -429,7 +429,7 @@ internal sealed partial class GameHost2
                 if (netOutgoingMessage4 == null)
                 {
                     netOutgoingMessage4 = this.Server.CreateMessage();
-                    netOutgoingMessage4.Write((byte)MessageType.XYZ_Fire);
+                    netOutgoingMessage4.Write((byte)MessageType.Fire);
                 }
 
                 if (this.entryListB[j].IsLocked)
@@ -443,21 +443,21 @@ internal sealed partial class GameHost2
 
                 if (netOutgoingMessage4.LengthBits > num0 - 64)
                 {
-                    this.Broadcast(MessageType.XYZ_Fire, netOutgoingMessage4, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 0);
+                    this.Broadcast(MessageType.Fire, netOutgoingMessage4, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 0);
                     netOutgoingMessage4 = null;
                 }
             }
 
             if (netOutgoingMessage4 != null)
             {
-                this.Broadcast(MessageType.XYZ_Fire, netOutgoingMessage4, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 0);
+                this.Broadcast(MessageType.Fire, netOutgoingMessage4, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 0);
             }
 
             this.entryListB.Clear();
             for (int k = 0; k < this.entryListA.Count; k++)
             {
                 netOutgoingMessage1 = this.Server.CreateMessage();
-                netOutgoingMessage1.Write((byte)MessageType.XYZ_Hit);
+                netOutgoingMessage1.Write((byte)MessageType.Hit);
                 netOutgoingMessage1.Write(this.entryListA[k].Angle);
                 netOutgoingMessage1.Write(this.entryListA[k].IsFlipped);
                 netOutgoingMessage1.Write(this.entryListA[k].Direction);
@@ -475,30 +475,30 @@ internal sealed partial class GameHost2
                 netOutgoingMessage1.Write(this.entryListA[k].Team);
                 netOutgoingMessage1.Write(this.entryListA[k].Score);
                 netOutgoingMessage1.Write(this.entryListA[k].IsDefault);
-                this.Broadcast(MessageType.XYZ_Hit, netOutgoingMessage1, this.Server.Connections, NetDeliveryMethod.Unreliable, 0);
+                this.Broadcast(MessageType.Hit, netOutgoingMessage1, this.Server.Connections, NetDeliveryMethod.Unreliable, 0);
             }
 
             this.entryListA.Clear();
             for (int l = 0; l < this.payloadA.Count; l++)
             {
                 netOutgoingMessage0 = this.Server.CreateMessage();
-                netOutgoingMessage0.Write((byte)MessageType.XYZ_ActivatePerk);
+                netOutgoingMessage0.Write((byte)MessageType.ActivatePerk);
                 netOutgoingMessage0.Write(this.payloadA[l]);
-                netOutgoingMessage0.Write(this.dot[l]);
-                this.Broadcast(MessageType.XYZ_ActivatePerk, netOutgoingMessage0, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 16);
+                netOutgoingMessage0.Write(this.byteListC[l]);
+                this.Broadcast(MessageType.ActivatePerk, netOutgoingMessage0, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 16);
             }
 
             this.payloadA.Clear();
-            this.dot.Clear();
+            this.byteListC.Clear();
             if (this.deactivatedPlayers.Count > 0)
             {
                 for (int m = 0; m < this.deactivatedPlayers.Count; m++)
                 {
                     netOutgoingMessage0 = this.Server.CreateMessage();
-                    netOutgoingMessage0.Write((byte)MessageType.XYZ_DeactivatePerk);
+                    netOutgoingMessage0.Write((byte)MessageType.DeactivatePerk);
                     netOutgoingMessage0.Write(this.deactivatedPlayers[m]);
                     netOutgoingMessage0.Write(this.deactivatedPerkIds[m]);
-                    this.Broadcast(MessageType.XYZ_DeactivatePerk, netOutgoingMessage0, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 16);
+                    this.Broadcast(MessageType.DeactivatePerk, netOutgoingMessage0, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 16);
                 }
 
                 this.deactivatedPlayers.Clear();
@@ -507,35 +507,35 @@ internal sealed partial class GameHost2
 
             if (this.pendingFlush)
             {
-                this.dns.SendSiegeState();
+                this.roundManager.SendSiegeState();
                 this.pendingFlush = false;
             }
 
             foreach (Tuple<byte, byte> current8 in this.frozenPlayers)
             {
                 netOutgoingMessage0 = this.Server.CreateMessage();
-                netOutgoingMessage0.Write((byte)MessageType.XYZ_Frozen);
+                netOutgoingMessage0.Write((byte)MessageType.Frozen);
                 netOutgoingMessage0.Write(current8.Item1);
                 netOutgoingMessage0.Write(current8.Item2);
-                this.Broadcast(MessageType.XYZ_Frozen, netOutgoingMessage0, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 12);
+                this.Broadcast(MessageType.Frozen, netOutgoingMessage0, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 12);
             }
 
             this.frozenPlayers.Clear();
 
             if (this.TimerPending && this.NextTimerTime <= this.frameClock.Elapsed.TotalSeconds)
             {
-                this.dns.SendScoreboard();
+                this.roundManager.SendScoreboard();
                 this.TimerPending = false;
-                this.NextTimerTime = (float)this.dns.FreeBuildTimer.Elapsed.TotalSeconds + 1f;
+                this.NextTimerTime = (float)this.roundManager.FreeBuildTimer.Elapsed.TotalSeconds + 1f;
             }
 
-            if (GameState.Session.hnk == GameMode.MeteorSurvival && !this.dns.IsPreparing)
+            if (GameState.Session.hnk == GameMode.MeteorSurvival && !this.roundManager.IsPreparing)
             {
-                TimeSpan elapsed = this.dns.GameClock.Elapsed;
+                TimeSpan elapsed = this.roundManager.GameClock.Elapsed;
                 if (elapsed.TotalSeconds >= (double)this.elapsedTime)
                 {
                     int b2 = 0;
-                    foreach (RemotePlayer current9 in this.dns.players.Values)
+                    foreach (RemotePlayer current9 in this.roundManager.players.Values)
                     {
                         if (current9.IsBot)
                         {
@@ -546,16 +546,16 @@ internal sealed partial class GameHost2
                     byte b3 = (byte)(16 % b2);
                     this.maxTeamSize = (byte)((int)this.maxTeamSize % b2);
                     netOutgoingMessage0 = this.Server.CreateMessage();
-                    netOutgoingMessage0.Write((byte)MessageType.XYZ_SpawnMeteors);
+                    netOutgoingMessage0.Write((byte)MessageType.SpawnMeteors);
                     netOutgoingMessage0.Write((byte)b2);
                     netOutgoingMessage0.Write(this.maxTeamSize);
-                    netOutgoingMessage0.Write((double)this.meteorLockTime <= this.dns.GameClock.Elapsed.TotalSeconds);
-                    this.Broadcast(MessageType.XYZ_SpawnMeteors, netOutgoingMessage0, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 12);
+                    netOutgoingMessage0.Write((double)this.meteorLockTime <= this.roundManager.GameClock.Elapsed.TotalSeconds);
+                    this.Broadcast(MessageType.SpawnMeteors, netOutgoingMessage0, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 12);
                     this.maxTeamSize += b3;
-                    this.elapsedTime = (float)this.dns.GameClock.Elapsed.TotalSeconds + this.GetMeteorInterval();
-                    if ((double)this.meteorLockTime <= this.dns.GameClock.Elapsed.TotalSeconds)
+                    this.elapsedTime = (float)this.roundManager.GameClock.Elapsed.TotalSeconds + this.GetMeteorInterval();
+                    if ((double)this.meteorLockTime <= this.roundManager.GameClock.Elapsed.TotalSeconds)
                     {
-                        this.meteorLockTime = (float)this.dns.GameClock.Elapsed.TotalSeconds + 30f;
+                        this.meteorLockTime = (float)this.roundManager.GameClock.Elapsed.TotalSeconds + 30f;
                     }
                 }
             }
@@ -564,7 +564,7 @@ internal sealed partial class GameHost2
 
     internal float GetMeteorInterval()
     {
-        TimeSpan elapsed = this.dns.GameClock.Elapsed;
+        TimeSpan elapsed = this.roundManager.GameClock.Elapsed;
         return (float)System.Math.Max(1.0, 5.0 * (1.0 - elapsed.TotalMinutes / (double)GameState.Session.hmd[11]));
     }
 
@@ -606,7 +606,7 @@ internal sealed partial class GameHost2
 
         int num0 = 0;
 
-        foreach (RemotePlayer current0 in this.dns.players.Values)
+        foreach (RemotePlayer current0 in this.roundManager.players.Values)
         {
             if (current0.IsBot)
             {
@@ -617,7 +617,7 @@ internal sealed partial class GameHost2
 
         spriteBatch.DrawString(this.debugFont, this.logLines[0], new Vector2((float)(this.bannerArea.X + 32), (float)(this.bannerArea.Y + 24)), Microsoft.Xna.Framework.Color.White);
         spriteBatch.DrawString(this.debugFont, this.logLines[1], new Vector2((float)(this.bannerArea.X + 32), (float)(this.bannerArea.Y + 48)), Microsoft.Xna.Framework.Color.White);
-        spriteBatch.DrawString(this.debugFont, ResourceStrings.ResolveString(474050744) + this.dns.players.Count + ResourceStrings.ResolveString(474050645) + num0, new Vector2((float)(this.bannerArea.X + 32), (float)(this.bannerArea.Y + 72)), Microsoft.Xna.Framework.Color.White);
+        spriteBatch.DrawString(this.debugFont, ResourceStrings.ResolveString(474050744) + this.roundManager.players.Count + ResourceStrings.ResolveString(474050645) + num0, new Vector2((float)(this.bannerArea.X + 32), (float)(this.bannerArea.Y + 72)), Microsoft.Xna.Framework.Color.White);
         spriteBatch.Draw(SpriteHelper.GetPixelTexture(), new Rectangle(this.bannerArea.X + 32, this.bannerArea.Y + 96, this.bannerArea.Width - 64, 2), Microsoft.Xna.Framework.Color.White);
         int num1 = 100;
         int num2 = 2;

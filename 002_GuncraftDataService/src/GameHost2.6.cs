@@ -8,39 +8,39 @@ internal sealed partial class GameHost2
         this.hudArea.X = this.panelBounds.Width / 2 + this.panelBounds.Left + 16;
         this.hudArea.Y = this.panelBounds.Y;
         this.hudArea.Width = this.panelBounds.Width / 2 - 16;
-        this.hudArea.Height = this.dns.players.Count * 48 + 24;
+        this.hudArea.Height = this.roundManager.players.Count * 48 + 24;
         spriteBatch.Draw(SpriteHelper.GetPixelTexture(), this.hudArea, Microsoft.Xna.Framework.Color.Black * 0.75f);
         int minutes = 0;
         int seconds;
         string text;
         Microsoft.Xna.Framework.Color labelColor;
-        if (this.dns.IsPreparing)
+        if (this.roundManager.IsPreparing)
         {
             text = ResourceStrings2.cqe();
             labelColor = Microsoft.Xna.Framework.Color.Yellow;
-            int interval = this.dns.PingIntervalSeconds;
-            System.TimeSpan elapsed = this.dns.RoundTimer.Elapsed;
+            int interval = this.roundManager.PingIntervalSeconds;
+            System.TimeSpan elapsed = this.roundManager.RoundTimer.Elapsed;
             seconds = interval - (int)elapsed.TotalSeconds;
         }
-        else if (this.dns.IsEnding)
+        else if (this.roundManager.IsEnding)
         {
             text = ResourceStrings2.cft();
             labelColor = Microsoft.Xna.Framework.Color.Yellow;
             double limit = GameState.Session.hmd[(int)GameState.Session.hnk];
-            System.TimeSpan elapsed = this.dns.FreeBuildTimer.Elapsed;
+            System.TimeSpan elapsed = this.roundManager.FreeBuildTimer.Elapsed;
             System.TimeSpan remaining = System.TimeSpan.FromMinutes(limit - elapsed.TotalMinutes);
             minutes = (int)remaining.TotalMinutes;
-            seconds = 59 - this.dns.FreeBuildTimer.Elapsed.Seconds;
+            seconds = 59 - this.roundManager.FreeBuildTimer.Elapsed.Seconds;
         }
         else
         {
             text = ResourceStrings2.cft();
             labelColor = Microsoft.Xna.Framework.Color.GreenYellow;
             double limit = GameState.Session.hmd[(int)GameState.Session.hnk];
-            System.TimeSpan elapsed = this.dns.FreeBuildTimer.Elapsed;
+            System.TimeSpan elapsed = this.roundManager.FreeBuildTimer.Elapsed;
             System.TimeSpan remaining = System.TimeSpan.FromMinutes(limit - elapsed.TotalMinutes);
             minutes = (int)remaining.TotalMinutes;
-            seconds = 59 - this.dns.FreeBuildTimer.Elapsed.Seconds;
+            seconds = 59 - this.roundManager.FreeBuildTimer.Elapsed.Seconds;
         }
         if (GameState.Session.hmh)
         {
@@ -48,7 +48,7 @@ internal sealed partial class GameHost2
             spriteBatch.DrawString(this.debugFont, string.Concat(minutes, ResourceStrings.ResolveString(474071618), seconds), new Microsoft.Xna.Framework.Vector2((float)(this.hudArea.X + this.hudArea.Width / 5), (float)this.panelBounds.Y), Microsoft.Xna.Framework.Color.White);
         }
         spriteBatch.DrawString(this.debugFont, ResourceStrings2.ccy() + ResourceStrings.ResolveString(474071535) + Lidgren.Network.NetTime.Now.ToString(ResourceStrings.ResolveString(474050668)), new Microsoft.Xna.Framework.Vector2((float)(this.hudArea.X + this.hudArea.Width / 2), (float)this.panelBounds.Y), Microsoft.Xna.Framework.Color.White);
-        foreach (RemotePlayer player in this.dns.players.Values)
+        foreach (RemotePlayer player in this.roundManager.players.Values)
         {
             Microsoft.Xna.Framework.Color nameColor = Microsoft.Xna.Framework.Color.White;
             if (player.CurrentTeam == Team.XYZ_Blue)
@@ -103,9 +103,9 @@ internal sealed partial class GameHost2
     internal void SendChunkData(Lidgren.Network.NetConnection connection)
     {
         Lidgren.Network.NetOutgoingMessage netOutgoingMessage = null;
-        foreach (byte key in this.dns.loadouts.Keys)
+        foreach (byte key in this.roundManager.loadouts.Keys)
         {
-            foreach (GameHost2.ChatEntry current in this.dns.loadouts[key].Values)
+            foreach (GameHost2.ChatEntry current in this.roundManager.loadouts[key].Values)
             {
                 if (netOutgoingMessage == null)
                 {
@@ -115,20 +115,20 @@ internal sealed partial class GameHost2
                 this.WriteEntity(current, netOutgoingMessage);
                 if (netOutgoingMessage.LengthBits > connection.Peer.Configuration.MaximumTransmissionUnit - 64)
                 {
-                    this.SendTo(MessageType.XYZ_Fire, netOutgoingMessage, connection, Lidgren.Network.NetDeliveryMethod.ReliableOrdered, 7);
+                    this.SendTo(MessageType.Fire, netOutgoingMessage, connection, Lidgren.Network.NetDeliveryMethod.ReliableOrdered, 7);
                     netOutgoingMessage = null;
                 }
             }
         }
         if (netOutgoingMessage != null)
         {
-            this.SendTo(MessageType.XYZ_Fire, netOutgoingMessage, connection, Lidgren.Network.NetDeliveryMethod.ReliableOrdered, 0);
+            this.SendTo(MessageType.Fire, netOutgoingMessage, connection, Lidgren.Network.NetDeliveryMethod.ReliableOrdered, 0);
         }
     }
 
     internal void WriteEntity(GameHost2.ChatEntry entry, Lidgren.Network.NetOutgoingMessage message)
     {
-        if (this.dns.State != MatchPhase.XYZ_Running)
+        if (this.roundManager.State != MatchPhase.Playing)
         {
             return;
         }
@@ -159,18 +159,18 @@ internal sealed partial class GameHost2
     private void StartRound()
     {
         this.ClearStatCache();
-        this.dns.State = MatchPhase.XYZ_Running;
-        this.dns.ResetRound();
+        this.roundManager.State = MatchPhase.Playing;
+        this.roundManager.ResetRound();
         this.frameClock.Reset();
         this.frameClock.Start();
         this.Onslaught = ((GameState.Session.hnk == GameMode.Onslaught) ? new WaveSpawner(this) : null);
-        foreach (RemotePlayer player in this.dns.players.Values)
+        foreach (RemotePlayer player in this.roundManager.players.Values)
         {
             player.SpawnPointIndex = GameState.Session.hmw;
         }
         this.elapsedTime = 0f;
         this.meteorLockTime = (float)GameState.Session.hmd[11] / 2f * 60f;
-        WorldManager.LoadWorld(this.AllowWeapons, this.AllowBuilds, this.AllowVehicles, this.Options, this.doc);
+        WorldManager.LoadWorld(this.AllowWeapons, this.AllowBuilds, this.AllowVehicles, this.Options, this.MapId);
         if (GameState.Session.hmy)
         {
             foreach (GridPoint point in WorldManager.Projectiles.Keys)
@@ -183,39 +183,39 @@ internal sealed partial class GameHost2
                 actor.Flags = spawn.Variant;
                 actor.Yaw = GameState2.ByteToAngle(actor.Flags);
                 spawn.Timer = actor.Slot;
-                this.dns.Ticker.ata(actor);
+                this.roundManager.Ticker.Register(actor);
             }
         }
         if (GameState.Session.hnk == GameMode.CaptureTheFlag)
         {
-            if (WorldManager.FlagPositions.ContainsKey(WeldaVo.Guncraft.model.BlockType.XYZ_TeamOneFlag))
+            if (WorldManager.FlagPositions.ContainsKey(WeldaVo.Guncraft.model.BlockType.XYZ_RedFlag))
             {
-                Microsoft.Xna.Framework.Graphics.PackedVector.HalfSingle halfSingle = new Microsoft.Xna.Framework.Graphics.PackedVector.HalfSingle((float)WorldManager.FlagPositions[WeldaVo.Guncraft.model.BlockType.XYZ_TeamOneFlag].X - WorldManager.WorldCenter.X);
-                Microsoft.Xna.Framework.Graphics.PackedVector.HalfSingle halfSingle4 = new Microsoft.Xna.Framework.Graphics.PackedVector.HalfSingle((float)WorldManager.FlagPositions[WeldaVo.Guncraft.model.BlockType.XYZ_TeamOneFlag].Y - WorldManager.WorldCenter.Y);
-                Microsoft.Xna.Framework.Graphics.PackedVector.HalfSingle halfSingle5 = new Microsoft.Xna.Framework.Graphics.PackedVector.HalfSingle((float)WorldManager.FlagPositions[WeldaVo.Guncraft.model.BlockType.XYZ_TeamOneFlag].Z - WorldManager.WorldCenter.Z);
+                Microsoft.Xna.Framework.Graphics.PackedVector.HalfSingle halfSingle = new Microsoft.Xna.Framework.Graphics.PackedVector.HalfSingle((float)WorldManager.FlagPositions[WeldaVo.Guncraft.model.BlockType.XYZ_RedFlag].X - WorldManager.WorldCenter.X);
+                Microsoft.Xna.Framework.Graphics.PackedVector.HalfSingle halfSingle4 = new Microsoft.Xna.Framework.Graphics.PackedVector.HalfSingle((float)WorldManager.FlagPositions[WeldaVo.Guncraft.model.BlockType.XYZ_RedFlag].Y - WorldManager.WorldCenter.Y);
+                Microsoft.Xna.Framework.Graphics.PackedVector.HalfSingle halfSingle5 = new Microsoft.Xna.Framework.Graphics.PackedVector.HalfSingle((float)WorldManager.FlagPositions[WeldaVo.Guncraft.model.BlockType.XYZ_RedFlag].Z - WorldManager.WorldCenter.Z);
                 MonsterActor actor2 = new MonsterActor(GameState.CurrentStage, halfSingle.PackedValue, halfSingle4.PackedValue, halfSingle5.PackedValue, CreatureKind.Flag, GameState.CurrentInput);
                 actor2.Angle = 1;
-                this.dns.Ticker.ata(actor2);
+                this.roundManager.Ticker.Register(actor2);
             }
-            if (WorldManager.FlagPositions.ContainsKey(WeldaVo.Guncraft.model.BlockType.XYZ_TeamTwoFlag))
+            if (WorldManager.FlagPositions.ContainsKey(WeldaVo.Guncraft.model.BlockType.XYZ_BlueFlag))
             {
-                Microsoft.Xna.Framework.Graphics.PackedVector.HalfSingle halfSingle = new Microsoft.Xna.Framework.Graphics.PackedVector.HalfSingle((float)WorldManager.FlagPositions[WeldaVo.Guncraft.model.BlockType.XYZ_TeamTwoFlag].X - WorldManager.WorldCenter.X);
-                Microsoft.Xna.Framework.Graphics.PackedVector.HalfSingle halfSingle6 = new Microsoft.Xna.Framework.Graphics.PackedVector.HalfSingle((float)WorldManager.FlagPositions[WeldaVo.Guncraft.model.BlockType.XYZ_TeamTwoFlag].Y - WorldManager.WorldCenter.Y);
-                Microsoft.Xna.Framework.Graphics.PackedVector.HalfSingle halfSingle7 = new Microsoft.Xna.Framework.Graphics.PackedVector.HalfSingle((float)WorldManager.FlagPositions[WeldaVo.Guncraft.model.BlockType.XYZ_TeamTwoFlag].Z - WorldManager.WorldCenter.Z);
+                Microsoft.Xna.Framework.Graphics.PackedVector.HalfSingle halfSingle = new Microsoft.Xna.Framework.Graphics.PackedVector.HalfSingle((float)WorldManager.FlagPositions[WeldaVo.Guncraft.model.BlockType.XYZ_BlueFlag].X - WorldManager.WorldCenter.X);
+                Microsoft.Xna.Framework.Graphics.PackedVector.HalfSingle halfSingle6 = new Microsoft.Xna.Framework.Graphics.PackedVector.HalfSingle((float)WorldManager.FlagPositions[WeldaVo.Guncraft.model.BlockType.XYZ_BlueFlag].Y - WorldManager.WorldCenter.Y);
+                Microsoft.Xna.Framework.Graphics.PackedVector.HalfSingle halfSingle7 = new Microsoft.Xna.Framework.Graphics.PackedVector.HalfSingle((float)WorldManager.FlagPositions[WeldaVo.Guncraft.model.BlockType.XYZ_BlueFlag].Z - WorldManager.WorldCenter.Z);
                 MonsterActor actor3 = new MonsterActor(GameState.CurrentStage, halfSingle.PackedValue, halfSingle6.PackedValue, halfSingle7.PackedValue, CreatureKind.Flag, GameState.CurrentInput);
                 actor3.Angle = 2;
-                this.dns.Ticker.ata(actor3);
+                this.roundManager.Ticker.Register(actor3);
             }
         }
-        foreach (RemotePlayer player in this.dns.players.Values)
+        foreach (RemotePlayer player in this.roundManager.players.Values)
         {
             player.Respawn(0f);
         }
         this.SyncClock.Start();
         Lidgren.Network.NetOutgoingMessage netOutgoingMessage = this.Server.CreateMessage();
         netOutgoingMessage.Write((byte)15);
-        netOutgoingMessage.Write(this.dns.GameId);
-        this.Broadcast(MessageType.XYZ_StartGame, netOutgoingMessage, this.Server.Connections, Lidgren.Network.NetDeliveryMethod.ReliableOrdered, 15);
+        netOutgoingMessage.Write(this.roundManager.GameId);
+        this.Broadcast(MessageType.StartGame, netOutgoingMessage, this.Server.Connections, Lidgren.Network.NetDeliveryMethod.ReliableOrdered, 15);
         GameHost2.Log.BufferInfo(ResourceStrings.ResolveString(474051566));
     }
 
@@ -229,10 +229,10 @@ internal sealed partial class GameHost2
         netOutgoingMessage.Write(isDestroyed);
         if (connection != null)
         {
-            this.SendTo(MessageType.XYZ_TrebuchetSection, netOutgoingMessage, connection, Lidgren.Network.NetDeliveryMethod.ReliableOrdered, 12);
+            this.SendTo(MessageType.TrebuchetSection, netOutgoingMessage, connection, Lidgren.Network.NetDeliveryMethod.ReliableOrdered, 12);
             return;
         }
-        this.Broadcast(MessageType.XYZ_TrebuchetSection, netOutgoingMessage, this.Server.Connections, Lidgren.Network.NetDeliveryMethod.ReliableOrdered, 12);
+        this.Broadcast(MessageType.TrebuchetSection, netOutgoingMessage, this.Server.Connections, Lidgren.Network.NetDeliveryMethod.ReliableOrdered, 12);
     }
 
     internal void SendTo(MessageType type, Lidgren.Network.NetOutgoingMessage message, Lidgren.Network.NetConnection connection, Lidgren.Network.NetDeliveryMethod method, int channel)
@@ -256,7 +256,7 @@ internal sealed partial class GameHost2
         {
             GameState2.BannedWords.Add(upperName);
         }
-        foreach (RemotePlayer player in this.dns.players.Values)
+        foreach (RemotePlayer player in this.roundManager.players.Values)
         {
             if (player.Name.ToUpperInvariant() == upperName)
             {
@@ -269,7 +269,7 @@ internal sealed partial class GameHost2
     {
         string upperName = name.ToUpperInvariant();
         GameState2.BannedWords.Remove(upperName);
-        foreach (RemotePlayer player in this.dns.players.Values)
+        foreach (RemotePlayer player in this.roundManager.players.Values)
         {
             if (player.Name.ToUpperInvariant() == upperName)
             {
@@ -281,7 +281,7 @@ internal sealed partial class GameHost2
     internal bool IsAdmin(string name)
     {
         string item = name.ToUpperInvariant();
-        return GameState2.BannedWords.Contains(item) || (!this.Access.fez && GameState2.ExecutableNames.Contains(item));
+        return GameState2.BannedWords.Contains(item) || (!this.Access.IsLocal && GameState2.ExecutableNames.Contains(item));
     }
 
     internal bool IsReserved(string name)
@@ -298,28 +298,28 @@ internal sealed partial class GameHost2
         netOutgoingMessage.Write(this.PlayerLimit < 2);
         if (connection == null)
         {
-            this.Broadcast(MessageType.XYZ_SkipMap, netOutgoingMessage, this.Server.Connections, Lidgren.Network.NetDeliveryMethod.ReliableOrdered, 31);
+            this.Broadcast(MessageType.SkipMap, netOutgoingMessage, this.Server.Connections, Lidgren.Network.NetDeliveryMethod.ReliableOrdered, 31);
             return;
         }
-        this.SendTo(MessageType.XYZ_SkipMap, netOutgoingMessage, connection, Lidgren.Network.NetDeliveryMethod.ReliableOrdered, 31);
+        this.SendTo(MessageType.SkipMap, netOutgoingMessage, connection, Lidgren.Network.NetDeliveryMethod.ReliableOrdered, 31);
     }
 
     internal void SendAdminList()
     {
         Lidgren.Network.NetOutgoingMessage netOutgoingMessage = this.Server.CreateMessage();
         netOutgoingMessage.Write((byte)56);
-        foreach (RemotePlayer player in this.dns.players.Values)
+        foreach (RemotePlayer player in this.roundManager.players.Values)
         {
             netOutgoingMessage.Write(player.PlayerId);
             netOutgoingMessage.Write(this.IsAdmin(player.Name));
         }
-        this.Broadcast(MessageType.XYZ_PlayerAdmin, netOutgoingMessage, this.Server.Connections, Lidgren.Network.NetDeliveryMethod.ReliableOrdered, 7);
+        this.Broadcast(MessageType.PlayerAdmin, netOutgoingMessage, this.Server.Connections, Lidgren.Network.NetDeliveryMethod.ReliableOrdered, 7);
     }
 
     internal void UpdateRanks()
     {
         System.Collections.Generic.List<string> list = new System.Collections.Generic.List<string>();
-        foreach (RemotePlayer player in this.dns.players.Values)
+        foreach (RemotePlayer player in this.roundManager.players.Values)
         {
             if (!player.IsBot)
             {
@@ -338,7 +338,7 @@ internal sealed partial class GameHost2
                 System.Collections.Generic.Dictionary<string, int> ranksForPlayers = gameStatsClient.GetRanksForPlayers(GameState2.ClientId, list.ToArray());
                 foreach (string rankedName in ranksForPlayers.Keys)
                 {
-                    foreach (RemotePlayer player in this.dns.players.Values)
+                    foreach (RemotePlayer player in this.roundManager.players.Values)
                     {
                         string item = player.Name.ToUpperInvariant();
                         if (rankedName.ToUpperInvariant() == item)
@@ -358,7 +358,7 @@ internal sealed partial class GameHost2
         catch (System.Exception ex)
         {
             GameState2.Log.BufferInfo(ex);
-            foreach (RemotePlayer player in this.dns.players.Values)
+            foreach (RemotePlayer player in this.roundManager.players.Values)
             {
                 player.TargetIndex = -1;
             }
@@ -366,7 +366,7 @@ internal sealed partial class GameHost2
         }
         Lidgren.Network.NetOutgoingMessage netOutgoingMessage = this.Server.CreateMessage();
         netOutgoingMessage.Write((byte)64);
-        foreach (RemotePlayer player in this.dns.players.Values)
+        foreach (RemotePlayer player in this.roundManager.players.Values)
         {
             if (player.IsBot)
             {
@@ -374,8 +374,8 @@ internal sealed partial class GameHost2
                 netOutgoingMessage.Write(player.TargetIndex);
             }
         }
-        this.Broadcast(MessageType.XYZ_Ranks, netOutgoingMessage, this.Server.Connections, Lidgren.Network.NetDeliveryMethod.ReliableSequenced, 26);
-        if (this.dns.State == MatchPhase.XYZ_Start && GameState.Session.hnn() && GameState.Session.hmf)
+        this.Broadcast(MessageType.Ranks, netOutgoingMessage, this.Server.Connections, Lidgren.Network.NetDeliveryMethod.ReliableSequenced, 26);
+        if (this.roundManager.State == MatchPhase.Lobby && GameState.Session.hnn() && GameState.Session.hmf)
         {
             this.AssignTeams();
         }
@@ -387,9 +387,9 @@ internal sealed partial class GameHost2
         int flagged = 0;
         int spectators = 0;
         int bots = 0;
-        foreach (RemotePlayer player in this.dns.players.Values)
+        foreach (RemotePlayer player in this.roundManager.players.Values)
         {
-            if (!this.dns.Eliminated.Contains(player.PlayerId) && player.IsBot && player.CurrentTeam != Team.XYZ_Spectator && player.IsSpectator)
+            if (!this.roundManager.Eliminated.Contains(player.PlayerId) && player.IsBot && player.CurrentTeam != Team.XYZ_Spectator && player.IsSpectator)
             {
                 remaining++;
             }
@@ -411,9 +411,9 @@ internal sealed partial class GameHost2
 
     internal void SendPlayerList(Lidgren.Network.NetConnection connection)
     {
-        if (this.dns.State == MatchPhase.XYZ_PreStart)
+        if (this.roundManager.State == MatchPhase.Loading)
         {
-            foreach (RemotePlayer player in this.dns.players.Values)
+            foreach (RemotePlayer player in this.roundManager.players.Values)
             {
                 object[] parts = new object[8];
                 parts[0] = player.Name;
@@ -433,12 +433,12 @@ internal sealed partial class GameHost2
             case GameMode.LavaSurvival:
             case GameMode.HideAndACeek:
             case GameMode.MeteorSurvival:
-                foreach (RemotePlayer player in this.dns.players.Values)
+                foreach (RemotePlayer player in this.roundManager.players.Values)
                 {
                     object[] parts = new object[10];
                     parts[0] = player.Name;
                     parts[1] = ResourceStrings.ResolveString(474071535);
-                    parts[2] = this.dns.Eliminated.Contains(player.PlayerId);
+                    parts[2] = this.roundManager.Eliminated.Contains(player.PlayerId);
                     parts[3] = ResourceStrings.ResolveString(474071252);
                     parts[4] = player.IsBot;
                     parts[5] = ResourceStrings.ResolveString(474071252);
@@ -450,12 +450,12 @@ internal sealed partial class GameHost2
                 }
                 break;
             case GameMode.Spleef:
-                foreach (RemotePlayer player in this.dns.players.Values)
+                foreach (RemotePlayer player in this.roundManager.players.Values)
                 {
                     object[] parts = new object[10];
                     parts[0] = player.Name;
                     parts[1] = ResourceStrings.ResolveString(474071535);
-                    parts[2] = this.dns.SpleefAlive.Contains(player.PlayerId);
+                    parts[2] = this.roundManager.SpleefAlive.Contains(player.PlayerId);
                     parts[3] = ResourceStrings.ResolveString(474071252);
                     parts[4] = player.IsBot;
                     parts[5] = ResourceStrings.ResolveString(474071252);
@@ -492,23 +492,23 @@ internal sealed partial class GameHost2
         }
         if (connection != null)
         {
-            this.SendTo(MessageType.XYZ_CustomSkinList, netOutgoingMessage, connection, Lidgren.Network.NetDeliveryMethod.ReliableOrdered, 7);
+            this.SendTo(MessageType.CustomSkinList, netOutgoingMessage, connection, Lidgren.Network.NetDeliveryMethod.ReliableOrdered, 7);
             return;
         }
-        this.Broadcast(MessageType.XYZ_CustomSkinList, netOutgoingMessage, this.Server.Connections, Lidgren.Network.NetDeliveryMethod.ReliableOrdered, 7);
+        this.Broadcast(MessageType.CustomSkinList, netOutgoingMessage, this.Server.Connections, Lidgren.Network.NetDeliveryMethod.ReliableOrdered, 7);
     }
 
     internal void RecordBlockChange(BlockState block, GridPoint point)
     {
-        short num = (short)(point.X / Chunk.ChunkSize.gdt);
-        short num2 = (short)(point.Z / Chunk.ChunkSize.gdv);
+        short num = (short)(point.X / Chunk.ChunkSize.X);
+        short num2 = (short)(point.Z / Chunk.ChunkSize.Z);
         uint num3 = (uint)((int)((uint)num << 16) + (int)num2);
         if (!this.buildQueues.ContainsKey(num3))
         {
             this.buildQueues.Add(num3, new ListPoolHandle(num, num2));
         }
-        byte b = (byte)(point.X % Chunk.ChunkSize.gdt);
-        byte b2 = (byte)(point.Z % Chunk.ChunkSize.gdv);
+        byte b = (byte)(point.X % Chunk.ChunkSize.X);
+        byte b2 = (byte)(point.Z % Chunk.ChunkSize.Z);
         byte packed = (byte)(((byte)(b << 4)) + b2);
         this.buildQueues[num3].Items.Add(new PackedBytes(packed, (byte)point.Y, 0, (byte)block.Type, block.flags));
         BlockState existing = WorldManager.GetBlockAtPosition(point);

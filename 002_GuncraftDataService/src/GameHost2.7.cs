@@ -30,23 +30,23 @@ internal sealed partial class GameHost2
 
         GameState2.Log.Write(ResourceStrings.ResolveString(474083782));
         GridPoint spawnPoint;
-        if (WorldManager.SpawnPoints.ContainsKey(BlockType.XYZ_Red_Spawn) || WorldManager.SpawnPoints.ContainsKey(BlockType.XYZ_Blue_Spawn))
+        if (WorldManager.SpawnPoints.ContainsKey(BlockType.XYZ_RedSpawn) || WorldManager.SpawnPoints.ContainsKey(BlockType.XYZ_BlueSpawn))
         {
             List<GridPoint> candidates = new List<GridPoint>();
-            if (WorldManager.SpawnPoints.ContainsKey(BlockType.XYZ_Red_Spawn))
+            if (WorldManager.SpawnPoints.ContainsKey(BlockType.XYZ_RedSpawn))
             {
                 if (!GameState.Session.TeamLocked[(int)GameState.Session.Mode] || player.CurrentTeam == Team.XYZ_Red)
                 {
                     GameState2.Log.Write(ResourceStrings.ResolveString(474083801));
-                    candidates.AddRange(WorldManager.SpawnPoints[BlockType.XYZ_Red_Spawn]);
+                    candidates.AddRange(WorldManager.SpawnPoints[BlockType.XYZ_RedSpawn]);
                 }
             }
-            if (WorldManager.SpawnPoints.ContainsKey(BlockType.XYZ_Blue_Spawn))
+            if (WorldManager.SpawnPoints.ContainsKey(BlockType.XYZ_BlueSpawn))
             {
                 if (!GameState.Session.TeamLocked[(int)GameState.Session.Mode] || player.CurrentTeam == Team.XYZ_Blue)
                 {
                     GameState2.Log.Write(ResourceStrings.ResolveString(474083838));
-                    candidates.AddRange(WorldManager.SpawnPoints[BlockType.XYZ_Blue_Spawn]);
+                    candidates.AddRange(WorldManager.SpawnPoints[BlockType.XYZ_BlueSpawn]);
                 }
             }
             GameState2.Log.Write(candidates.Count + ResourceStrings.ResolveString(474083740));
@@ -55,8 +55,8 @@ internal sealed partial class GameHost2
             {
                 if (AllowBuilds || AllowVehicles)
                 {
-                    spawnPoint = new GridPoint((uint)(1000 * Chunk.ChunkSize.Width + Chunk.ChunkSize.Width / 2), 1u,
-                        (uint)(1000 * Chunk.ChunkSize.Depth + Chunk.ChunkSize.Depth / 2));
+                    spawnPoint = new GridPoint((uint)(1000 * Chunk.ChunkSize.X + Chunk.ChunkSize.X / 2), 1u,
+                        (uint)(1000 * Chunk.ChunkSize.Z + Chunk.ChunkSize.Z / 2));
                 }
                 else if (Options != default(ColorChoice))
                 {
@@ -86,7 +86,7 @@ internal sealed partial class GameHost2
                 float minDistance = float.MaxValue;
                 float nearestDistance = float.MaxValue;
                 GridPoint nearestPoint = GridPoint.Zero;
-                foreach (RemotePlayer other in dns.players.Values)
+                foreach (RemotePlayer other in roundManager.players.Values)
                 {
                     if (player != other)
                     {
@@ -177,7 +177,7 @@ internal sealed partial class GameHost2
             return new GridPoint((uint)position.X, 15u, (uint)position.Z);
         }
         return new GridPoint((uint)position.X,
-            chunk.GetTopSolidY((byte)((uint)position.X % Chunk.ChunkSize.Width), (byte)((uint)position.Z % Chunk.ChunkSize.Depth)) + 1u,
+            chunk.GetTopSolidY((byte)((uint)position.X % Chunk.ChunkSize.X), (byte)((uint)position.Z % Chunk.ChunkSize.Z)) + 1u,
             (uint)position.Z);
     }
 
@@ -192,7 +192,7 @@ internal sealed partial class GameHost2
         Vector3 spawnPosition = spawnPoint.ToVector3();
         float nearestDistance = float.MaxValue;
         GridPoint nearestPoint = GridPoint.Zero;
-        foreach (RemotePlayer player in dns.players.Values)
+        foreach (RemotePlayer player in roundManager.players.Values)
         {
             Vector3 offset = player.Position - spawnPosition;
             if (offset.LengthSquared() < nearestDistance)

@@ -15,6 +15,7 @@ internal sealed partial class GameHost2
     internal GameRoundManager roundManager;
     internal bool TeamsAssigned;
     internal uint lastPackageId;
+    internal uint MapId;
     internal bool MapChanged;
     internal string MapName;
     internal bool AllowWeapons;
@@ -120,7 +121,7 @@ internal sealed partial class GameHost2
         networkConfig.EnableMessageType(NetIncomingMessageType.NatIntroductionSuccess);
         networkConfig.EnableMessageType(NetIncomingMessageType.ConnectionLatencyUpdated);
         networkConfig.EnableMessageType(NetIncomingMessageType.UnconnectedData);
-        serverHost = options.Host;
+        serverHost = options.Password;
         networkConfig.Port = options.Port;
         networkConfig.EnableUPnP = true;
         networkConfig.MaximumConnections = 16;
@@ -261,7 +262,7 @@ internal sealed partial class GameHost2
                             if (player.IsBot && player.CurrentTeam != Team.XYZ_Spectator && player.IsSpectator)
                             {
                                 MonsterActor monster = new MonsterActor(player.PlayerId, (ushort)1, (ushort)1, (ushort)1, CreatureKind.Hunter, this);
-                                roundManager.Ticker.Add(monster);
+                                roundManager.Ticker.Register(monster);
                             }
                         }
                     }
@@ -433,7 +434,7 @@ internal sealed partial class GameHost2
                                 message.Write((byte)30);
                                 message.Write(player.PlayerId);
                                 message.Write(ResourceStrings.ResolveString(474049360));
-                                Broadcast(MessageType.XYZ_Kicked, message, Server.Connections, NetDeliveryMethod.ReliableOrdered, 4);
+                                Broadcast(MessageType.Kicked, message, Server.Connections, NetDeliveryMethod.ReliableOrdered, 4);
                             }
                         }
                         ResetMatch(roundManager.GameId, unassignedTeam, defaultMapId);
@@ -492,12 +493,310 @@ internal sealed partial class GameHost2
 
     private void UpdateNetState()
     {
-        if (GameContext.GetGame().IsSuspended())
+        if (InputBindings.IsSuspended)
         {
             NetState = NetState.Inactive;
             return;
         }
         NetState = NetState.Active;
+    }
+
+    // Reads every message that has arrived and hands each to its handler (the server's
+    // Server.ReceiveMessages reads the same protocol). Kinds without a handler here are skipped.
+    private void ProcessIncomingMessages()
+    {
+        NetIncomingMessage message;
+        while ((message = Server.ReadMessage()) != null)
+        {
+            switch (message.MessageType)
+            {
+                case NetIncomingMessageType.DiscoveryRequest:
+                {
+                    NetOutgoingMessage response = Server.CreateMessage();
+                    response.Write(displayName);
+                    response.Write(string.IsNullOrEmpty(Access.Password) ? string.Empty : "Protected");
+                    response.Write(GameState2.GetShortVersion());
+                    response.Write((byte)(MapId != 0 && !mapNames.ContainsKey(MapId) && roundManager.State == MatchPhase.Playing ? 1 : 0));
+                    response.Write(GameState.Session.IsTeamMode());
+                    Server.SendDiscoveryResponse(response, message.SenderEndPoint);
+                    break;
+                }
+                case NetIncomingMessageType.ConnectionApproval:
+                    if (stopRequested)
+                    {
+                        message.SenderConnection.Deny();
+                        SendServerName(message.SenderConnection);
+                        break;
+                    }
+                    HandleConnectionApproval(message.SenderConnection);
+                    break;
+                case NetIncomingMessageType.UnconnectedData:
+                    if (message.ReadByte() == 1 && !string.IsNullOrEmpty(Access.Password))
+                    {
+                        bool correct = message.ReadString() == Access.Password;
+                        if (correct)
+                        {
+                            knownEndPoints.Add(message.SenderEndPoint);
+                        }
+                        NetOutgoingMessage reply = Server.CreateMessage();
+                        reply.Write(correct);
+                        Server.SendUnconnectedMessage(reply, message.SenderEndPoint);
+                    }
+                    break;
+                case NetIncomingMessageType.StatusChanged:
+                {
+                    NetConnectionStatus status = (NetConnectionStatus)message.ReadByte();
+                    if (status == NetConnectionStatus.Connected && message.SenderConnection.RemoteHailMessage != null)
+                    {
+                        NetIncomingMessage hail = message.SenderConnection.RemoteHailMessage;
+                        hail.Position = 0;
+                        string name = hail.ReadString();
+                        bool isPreorderOwner = hail.ReadBoolean();
+                        AddPlayer(name, isPreorderOwner, message);
+                        RegisterWithMasterServer();
+                    }
+                    else if (status == NetConnectionStatus.Disconnected)
+                    {
+                        foreach (RemotePlayer player in roundManager.players.Values)
+                        {
+                            if (player.Connection == message.SenderConnection && player.IsBot)
+                            {
+                                ResetPlayer(player.PlayerId);
+                                break;
+                            }
+                        }
+                        RegisterWithMasterServer();
+                    }
+                    break;
+                }
+                case NetIncomingMessageType.ConnectionLatencyUpdated:
+                    foreach (RemotePlayer player in roundManager.players.Values)
+                    {
+                        if (player.Connection == message.SenderConnection)
+                        {
+                            roundManager.SendPing(player);
+                        }
+                    }
+                    break;
+                case NetIncomingMessageType.Data:
+                    HandleDataMessage(message);
+                    break;
+                case NetIncomingMessageType.VerboseDebugMessage:
+                case NetIncomingMessageType.DebugMessage:
+                case NetIncomingMessageType.WarningMessage:
+                case NetIncomingMessageType.ErrorMessage:
+                    Log.BufferInfo(message.ReadString());
+                    break;
+            }
+            Server.Recycle(message);
+        }
+    }
+
+    // A client message: kind, the sender's player index, then the fields (protocol.md section 4.3).
+    private void HandleDataMessage(NetIncomingMessage message)
+    {
+        MessageType kind = (MessageType)message.ReadByte();
+        byte index = message.ReadByte();
+        if (!roundManager.players.ContainsKey(index) || roundManager.players[index].Connection != message.SenderConnection)
+        {
+            return;
+        }
+        RemotePlayer player = roundManager.players[index];
+        UpdateLastSeen(index);
+        switch (kind)
+        {
+            case MessageType.PlayerState:
+            {
+                ushort x = message.ReadUInt16();
+                ushort y = message.ReadUInt16();
+                ushort z = message.ReadUInt16();
+                byte orientation = message.ReadByte();
+                byte elevation = message.ReadByte();
+                if (player.Level != x || player.Tier != y || player.Rank != z || player.Flags != orientation || player.Facing != elevation)
+                {
+                    player.Level = x;
+                    player.Tier = y;
+                    player.Rank = z;
+                    player.Flags = orientation;
+                    player.Facing = elevation;
+                    player.Position = new Vector3(new Microsoft.Xna.Framework.Graphics.PackedVector.HalfSingle { PackedValue = x }.ToSingle() + WorldManager.WorldCenter.X,
+                        new Microsoft.Xna.Framework.Graphics.PackedVector.HalfSingle { PackedValue = y }.ToSingle() + WorldManager.WorldCenter.Y,
+                        new Microsoft.Xna.Framework.Graphics.PackedVector.HalfSingle { PackedValue = z }.ToSingle() + WorldManager.WorldCenter.Z);
+                    player.Yaw = GameState2.ByteToAngle(orientation);
+                    player.SendExtendedInfo = true;
+                }
+                byte animation = message.ReadByte();
+                byte direction = message.ReadByte();
+                if (player.GetClassIndex() != animation || player.Rank2 != direction)
+                {
+                    player.SetClass(animation);
+                    player.Rank2 = direction;
+                    player.SendClassData = true;
+                }
+                if (message.ReadBoolean())
+                {
+                    uint customWeapon = message.ReadUInt32();
+                    if (!player.HasAmmoOverride || player.AmmoOverride != customWeapon)
+                    {
+                        player.AmmoOverride = customWeapon;
+                        player.HasAmmoOverride = true;
+                        player.SendWeaponData = true;
+                    }
+                }
+                else
+                {
+                    byte weapon = message.ReadByte();
+                    if (player.HasAmmoOverride || player.TeamSlot != weapon)
+                    {
+                        player.TeamSlot = weapon;
+                        player.HasAmmoOverride = false;
+                        player.SendWeaponData = true;
+                    }
+                }
+                player.Render((float)NetTime.Now);
+                break;
+            }
+            case MessageType.Flags:
+                player.HasJetpack = message.ReadBoolean();
+                player.HasShield = message.ReadBoolean();
+                player.HasRadar = message.ReadBoolean();
+                player.HasNightVision = message.ReadBoolean();
+                player.HasArmor = message.ReadBoolean();
+                player.HasMedkit = message.ReadBoolean();
+                player.HasExtraAmmo = message.ReadBoolean();
+                player.IsFrozen = true;
+                break;
+            case MessageType.SkinChange:
+                player.HasCustomSkin = message.ReadBoolean();
+                if (player.HasCustomSkin)
+                {
+                    player.CustomSkinId = message.ReadUInt32();
+                }
+                else
+                {
+                    player.SkinId = message.ReadByte();
+                }
+                player.SkinChangePending = true;
+                break;
+            case MessageType.ServerDied:
+                isClosing = true;
+                break;
+            case MessageType.Names:
+                player.Name = message.ReadString();
+                break;
+            case MessageType.Chat:
+            {
+                string text = message.ReadString();
+                LogPlayerEvent(index, text, message.ReadBoolean());
+                break;
+            }
+            case MessageType.Ready:
+                player.IsPerkActive = message.ReadBoolean();
+                byteListA.Add(index);
+                break;
+            case MessageType.ChooseInitialClass:
+                player.IsSpectator = true;
+                player.HasCustomSkin = message.ReadBoolean();
+                if (player.HasCustomSkin)
+                {
+                    player.CustomSkinId = message.ReadUInt32();
+                }
+                else
+                {
+                    player.SkinId = message.ReadByte();
+                }
+                SendClassChoices(index);
+                break;
+            case MessageType.Map:
+            {
+                uint mapId = message.ReadUInt32();
+                LoadMap(mapId, message.ReadString());
+                break;
+            }
+            case MessageType.EmptyMap:
+                AllowWeapons = true;
+                Options = ColorChoice.None;
+                MapWidth = message.ReadUInt32();
+                CurrentVersion = message.ReadUInt32();
+                HasPlayers = message.ReadBoolean();
+                AllowBuilds = message.ReadBoolean();
+                AllowVehicles = message.ReadBoolean();
+                MapChanged = true;
+                break;
+            case MessageType.RandomTerrain:
+                AllowWeapons = false;
+                Options = (ColorChoice)message.ReadByte();
+                MapWidth = message.ReadUInt32();
+                CurrentVersion = message.ReadUInt32();
+                HasPlayers = message.ReadBoolean();
+                optionIndex = message.ReadInt32();
+                MapChanged = true;
+                break;
+            case MessageType.GameSettings:
+                ApplyGameMode((GameMode)message.ReadByte(), message.ReadInt32(), message.ReadBoolean(), message.ReadInt32(), message.ReadInt32(), message.ReadInt32(),
+                    message.ReadBoolean(), message.ReadBoolean(), message.ReadBoolean(), message.ReadBoolean(), message.ReadInt32(),
+                    message.ReadBoolean(), message.ReadBoolean(), message.ReadBoolean(), message.ReadBoolean(), message.ReadBoolean(),
+                    message.ReadBoolean(), message.ReadBoolean(), message.ReadBoolean(), message.ReadBoolean(), message.ReadBoolean(),
+                    message.ReadInt32(), message.ReadFloat(), message.ReadFloat(), message.ReadBoolean(), message.ReadInt32(), message.ReadFloat(), message.ReadBoolean());
+                break;
+            case MessageType.HostRequestsStart:
+            {
+                long gameId = message.ReadInt64();
+                ResetMatch(gameId, index, message.ReadUInt32());
+                break;
+            }
+            case MessageType.DataSyncRequest:
+                pendingJoins.Add(new IdentifiedRecord(index, message.ReadUInt32()));
+                break;
+            case MessageType.DataSyncSend:
+                ReceiveMapChunk(message);
+                break;
+            case MessageType.DataSyncEnd:
+                player.IsDown = true;
+                if (roundManager.State == MatchPhase.Playing)
+                {
+                    SyncJoiningPlayer(index);
+                }
+                break;
+            case MessageType.FlagMessage:
+            {
+                byte flagEvent = message.ReadByte();
+                SendFlagMessage(flagEvent, message.ReadInt16());
+                break;
+            }
+            case MessageType.GameItemUsed:
+                RelayItemUse(message);
+                break;
+            case MessageType.ActivatePerk:
+                payloadA.Add(index);
+                byteListC.Add(message.ReadByte());
+                break;
+            case MessageType.DeactivatePerk:
+                deactivatedPlayers.Add(index);
+                deactivatedPerkIds.Add(message.ReadByte());
+                break;
+            case MessageType.Build:
+                while (message.Position < message.LengthBits)
+                {
+                    short cellX = message.ReadInt16();
+                    short cellZ = message.ReadInt16();
+                    byte count = message.ReadByte();
+                    for (int i = 0; i < count; i++)
+                    {
+                        byte position = message.ReadByte();
+                        byte y = message.ReadByte();
+                        byte type = message.ReadByte();
+                        byte flags = message.ReadByte();
+                        if (type < 255)
+                        {
+                            BlockState block = new BlockState((WeldaVo.Guncraft.model.BlockType)type);
+                            block.flags = flags;
+                            RecordBlockChange(block, new GridPoint((uint)((position >> 4) + cellX * Chunk.ChunkSize.X), y, (uint)((position & 0xF) + cellZ * Chunk.ChunkSize.Z)));
+                        }
+                    }
+                }
+                break;
+        }
     }
 
     private void ProcessJoinQueue()
@@ -597,7 +896,7 @@ internal sealed partial class GameHost2
         NetOutgoingMessage message = Server.CreateMessage();
         message.Write((byte)35);
         message.Write(joinQueue[0].Id);
-        SendTo(MessageType.XYZ_DataSyncRequest, message, roundManager.players[roundManager.MapIndex].Connection, NetDeliveryMethod.ReliableOrdered, 10);
+        SendTo(MessageType.DataSyncRequest, message, roundManager.players[roundManager.MapIndex].Connection, NetDeliveryMethod.ReliableOrdered, 10);
     }
 
     private void AssignTeams()
@@ -715,7 +1014,7 @@ internal sealed partial class GameHost2
         }
         else
         {
-            NetRandom random = new NetRandom();
+            NetRandom random = new MWCRandom();
             int redSlots = 0;
             int blueSlots = 0;
             int activeCount = 0;

@@ -109,7 +109,7 @@ internal sealed class GameRoundManager
 		message.Write((Byte)GameState.Session.Mode);
 		message.Write((Int32)PlayerIndex);
 		message.Write((Int32)ResourceTotal);
-		host.Broadcast(MessageType.XYZ_Resources, message, netServer.Connections, NetDeliveryMethod.ReliableOrdered, 18);
+		host.Broadcast(MessageType.Resources, message, netServer.Connections, NetDeliveryMethod.ReliableOrdered, 18);
 	}
 	internal void ElectControllingPlayer()
 	{
@@ -141,10 +141,10 @@ internal sealed class GameRoundManager
 		message.Write(GameState.CurrentStage);
 		if (connection == null)
 		{
-			host.Broadcast(MessageType.XYZ_ControllingPlayerIndex, message, netServer.Connections, NetDeliveryMethod.ReliableOrdered, 15);
+			host.Broadcast(MessageType.ControllingPlayerIndex, message, netServer.Connections, NetDeliveryMethod.ReliableOrdered, 15);
 			return;
 		}
-		host.SendTo(MessageType.XYZ_ControllingPlayerIndex, message, connection, NetDeliveryMethod.ReliableOrdered, 15);
+		host.SendTo(MessageType.ControllingPlayerIndex, message, connection, NetDeliveryMethod.ReliableOrdered, 15);
 	}
 	internal void SendAllPings()
 	{
@@ -163,7 +163,7 @@ internal sealed class GameRoundManager
 		message.Write((Byte)43);
 		message.Write(player.PlayerId);
 		message.Write(player.Connection.AverageRoundtripTime * 1000);
-		host.Broadcast(MessageType.XYZ_Ping, message, netServer.Connections, NetDeliveryMethod.ReliableOrdered, 7);
+		host.Broadcast(MessageType.Ping, message, netServer.Connections, NetDeliveryMethod.ReliableOrdered, 7);
 	}
 	/// <summary>
 	/// Send the score of the game.
@@ -180,7 +180,7 @@ internal sealed class GameRoundManager
 		{
 			player.WriteScoreData(message);
 		}
-		host.Broadcast(MessageType.XYZ_Score, message, netServer.Connections, NetDeliveryMethod.ReliableOrdered, 6);
+		host.Broadcast(MessageType.Score, message, netServer.Connections, NetDeliveryMethod.ReliableOrdered, 6);
 		if (GameState.Session.Mode == GameMode.Onslaught)
 		{
 			foreach (var player in players.Values)
@@ -193,7 +193,7 @@ internal sealed class GameRoundManager
 				message.Write((Byte)44);
 				message.Write((Byte)GameState.Session.Mode);
 				message.Write(player.Cooldown);
-				host.SendTo(MessageType.XYZ_Resources, message, player.Connection, NetDeliveryMethod.ReliableOrdered, 12);
+				host.SendTo(MessageType.Resources, message, player.Connection, NetDeliveryMethod.ReliableOrdered, 12);
 				player.Cooldown = 0;
 			}
 		}
@@ -203,12 +203,12 @@ internal sealed class GameRoundManager
 	/// </summary>
 	internal void EndGame(Boolean submitStats)
 	{
-		if (State != MatchPhase.Running)
+		if (State != MatchPhase.Playing)
 		{
 			return;
 		}
 		host.SyncClock.Stop();
-		State = MatchPhase.GameOver;
+		State = MatchPhase.Lobby;
 		foreach (NetConnection connection in host.Connections)
 		{
 			connection.Disconnect(ResourceStrings.ResolveString(474083941));
@@ -258,7 +258,7 @@ internal sealed class GameRoundManager
 				player.IsDown = false;
 			}
 		}
-		var outcome = GameOutcome.XYZ_Tie;
+		var outcome = GameOutcome.Tie;
 		RemotePlayer winner = null;
 		switch (GameState.Session.Mode)
 		{
@@ -278,11 +278,11 @@ internal sealed class GameRoundManager
 					if (winner == null)
 					{
 						winner = player;
-						outcome = GameOutcome.XYZ_IndividualWin;
+						outcome = GameOutcome.IndividualWin;
 					}
 					else
 					{
-						outcome = GameOutcome.XYZ_Tie;
+						outcome = GameOutcome.Tie;
 						break;
 					}
 				}
@@ -293,17 +293,17 @@ internal sealed class GameRoundManager
 			{
 				if (RedScore > BlueScore)
 				{
-					outcome = GameOutcome.XYZ_RedWin;
+					outcome = GameOutcome.RedWin;
 				}
 				else
 				{
 					if (RedScore < BlueScore)
 					{
-						outcome = GameOutcome.XYZ_BlueWin;
+						outcome = GameOutcome.BlueWin;
 					}
 					else
 					{
-						outcome = GameOutcome.XYZ_Tie;
+						outcome = GameOutcome.Tie;
 					}
 				}
 				break;
@@ -312,17 +312,17 @@ internal sealed class GameRoundManager
 			{
 				if (RedSiege.Points > BlueSiege.Points)
 				{
-					outcome = GameOutcome.XYZ_RedWin;
+					outcome = GameOutcome.RedWin;
 				}
 				else
 				{
 					if (RedSiege.Points < BlueSiege.Points)
 					{
-						outcome = GameOutcome.XYZ_BlueWin;
+						outcome = GameOutcome.BlueWin;
 					}
 					else
 					{
-						outcome = GameOutcome.XYZ_Tie;
+						outcome = GameOutcome.Tie;
 					}
 				}
 				break;
@@ -332,21 +332,21 @@ internal sealed class GameRoundManager
 			case GameMode.MeteorSurvival:
 			{
 				Int32 bestObjectives = -1;
-				outcome = GameOutcome.XYZ_Tie;
+				outcome = GameOutcome.Tie;
 				foreach (var player in players.Values)
 				{
 					if (player.ObjectiveCount > bestObjectives)
 					{
 						bestObjectives = player.ObjectiveCount;
 						winner = player;
-						outcome = GameOutcome.XYZ_IndividualWin;
+						outcome = GameOutcome.IndividualWin;
 					}
 					else
 					{
 						if (player.ObjectiveCount == bestObjectives)
 						{
 							winner = null;
-							outcome = GameOutcome.XYZ_Tie;
+							outcome = GameOutcome.Tie;
 						}
 					}
 				}
@@ -354,7 +354,7 @@ internal sealed class GameRoundManager
 			}
 			case GameMode.Race:
 			{
-				outcome = GameOutcome.XYZ_Tie;
+				outcome = GameOutcome.Tie;
 				Int32 bestTicks = 0;
 				Int32 bestDelay = 0;
 				Single bestTime = 0;
@@ -366,7 +366,7 @@ internal sealed class GameRoundManager
 						bestDelay = player.SpawnDelayTicks;
 						bestTime = player.SpawnTimer;
 						winner = player;
-						outcome = GameOutcome.XYZ_IndividualWin;
+						outcome = GameOutcome.IndividualWin;
 					}
 					else if (player.SpawnTimerTicks == bestTicks)
 					{
@@ -375,7 +375,7 @@ internal sealed class GameRoundManager
 							bestDelay = player.SpawnDelayTicks;
 							bestTime = player.SpawnTimer;
 							winner = player;
-							outcome = GameOutcome.XYZ_IndividualWin;
+							outcome = GameOutcome.IndividualWin;
 
 						}
 						else if (player.SpawnDelayTicks == bestDelay && player.SpawnTimer < bestTime)
@@ -403,7 +403,7 @@ internal sealed class GameRoundManager
 					winner = null;
 					break;
 				}
-				outcome = winner != null ? GameOutcome.XYZ_IndividualWin : GameOutcome.XYZ_Tie;
+				outcome = winner != null ? GameOutcome.IndividualWin : GameOutcome.Tie;
 				break;
 			}
 		}
@@ -422,7 +422,7 @@ internal sealed class GameRoundManager
 			else
 				settings.map_name = string.Empty;
 			settings.submit_date = DateTime.UtcNow;
-			settings.winning_team = outcome == GameOutcome.XYZ_IndividualWin ? winner.Name : outcome.ToString();
+			settings.winning_team = outcome == GameOutcome.IndividualWin ? winner.Name : outcome.ToString();
 			var settingsWorker = new BackgroundWorker();
 			settingsWorker.DoWork += (object sender, DoWorkEventArgs e) =>
 			{
@@ -443,10 +443,10 @@ internal sealed class GameRoundManager
 			//
 			// Ranks
 			//
-			if (GameState.Session.IsRanked && !host.Access.IsPrivate
+			if (GameState.Session.IsRanked && !host.Access.IsLocal
 				&& GameState.Session.Mode != GameMode.Onslaught && GameState.Session.Mode != GameMode.Spleef)
 			{
-				if (outcome != GameOutcome.XYZ_Tie)
+				if (outcome != GameOutcome.Tie)
 				{
 					// Team Game Modes
 					if (GameState.Session.IsTeamMode())
@@ -474,7 +474,7 @@ internal sealed class GameRoundManager
 								}
 								if (player.CurrentTeam == Team.XYZ_Red)
 								{
-									if (outcome == GameOutcome.XYZ_RedWin)
+									if (outcome == GameOutcome.RedWin)
 									{
 										player.TargetIndex += payouts[player.PlayerId].Item1;
 									}
@@ -483,7 +483,7 @@ internal sealed class GameRoundManager
 										player.TargetIndex -= payouts[player.PlayerId].Item2;
 									}
 								}
-								else if (outcome == GameOutcome.XYZ_BlueWin)
+								else if (outcome == GameOutcome.BlueWin)
 								{
 									player.TargetIndex += payouts[player.PlayerId].Item1;
 								}
@@ -596,11 +596,11 @@ internal sealed class GameRoundManager
 		gameOver.Write((Byte)outcome);
 		gameOver.Write((Single)GameClock.Elapsed.TotalMinutes);
 		gameOver.Write(submitStats);
-		if (outcome == GameOutcome.XYZ_IndividualWin)
+		if (outcome == GameOutcome.IndividualWin)
 		{
 			gameOver.Write(winner.PlayerId);
 		}
-		host.Broadcast(MessageType.XYZ_GameOver, gameOver, netServer.Connections, NetDeliveryMethod.ReliableOrdered, 6);
+		host.Broadcast(MessageType.GameOver, gameOver, netServer.Connections, NetDeliveryMethod.ReliableOrdered, 6);
 		foreach (var player in players.Values)
 		{
 			if (!player.IsBot)
@@ -839,7 +839,7 @@ internal sealed class GameRoundManager
 		}
 		var message = host.Server.CreateMessage();
 		message.Write((byte)53);
-		host.Broadcast(MessageType.XYZ_StartSpleefRound, message, host.Server.Connections, NetDeliveryMethod.ReliableOrdered, 20);
+		host.Broadcast(MessageType.StartSpleefRound, message, host.Server.Connections, NetDeliveryMethod.ReliableOrdered, 20);
 		IsSpleefActive = true;
 		SpleefTimer.Reset();
 		SpleefTimer.Start();

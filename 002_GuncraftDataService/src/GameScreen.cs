@@ -37,6 +37,13 @@ internal abstract partial class GameScreen {
     /// </summary>
     internal static ShapeKind Shape;
 
+    /// <summary> Shape of the placement; the key cycles through the four values, 0 being the full box. </summary>
+    internal enum ShapeKind {
+        Sphere = 1,
+        Diamond = 2,
+        Cylinder = 3
+    }
+
     /// <summary>
     /// Counts quarter turns and is kept in 0..3 by the modulo in UpdateSelection; RotateOffset adds
     /// twice this value to an eight-way direction.
@@ -285,7 +292,7 @@ internal abstract partial class GameScreen {
 
         // Centers the box on the block in X and Z, lifts it by half its height, then moves it by
         // the offset's components.
-        Vector3 position = player.SecondaryTarget.Value.Position.ToVector3() + new Vector3(0.5f, s.Y / 2, 0.5f) + offset.ToVector3();
+        Vector3 position = player.SecondaryTarget.Value.Model.ToVector3() + new Vector3(0.5f, s.Y / 2, 0.5f) + offset.ToVector3();
         // X and Y are shrunk by 0.05 so the box sits slightly inside the block edges; Z keeps its
         // full size.
         Effect.World = Matrix.CreateScale(s.X - 0.05f, s.Y - 0.05f, s.Z) * Matrix.CreateTranslation(position);

@@ -71,24 +71,24 @@ internal static class GameSession
 	};
 	internal static Dictionary<byte, Entity> Equipments = new Dictionary<byte, Entity>
 	{
-		{ 0, new EmptyItem(VehicleKind.XYZ_None, ResourceStrings.ResolveString(474079006), int.MinValue, ResourceStrings.ResolveString(474079006), false) },
-		{ 1, new PredatorModeItem(VehicleKind.XYZ_PredatorMode, ResourceStrings.ResolveString(474079009), 2, ResourceStrings.ResolveString(474079036), true) },
-		{ 2, new RadarJammer(VehicleKind.XYZ_RadarJammer, ResourceStrings.ResolveString(474078930), 3, ResourceStrings.ResolveString(474078956), true) },
-		{ 9, new MannedStationaryTurretItem(VehicleKind.XYZ_MannedStationaryTurret, ResourceStrings.ResolveString(474078849), 3, ResourceStrings.ResolveString(474078876), false) },
-		{ 3, new EntityRenderer(VehicleKind.XYZ_ArmorPack, ResourceStrings.ResolveString(474078898), 4, ResourceStrings.ResolveString(474078786), true) },
-		{ 4, new PandorasBoxEffect(VehicleKind.XYZ_PandorasBox, ResourceStrings.ResolveString(474078821), 5, ResourceStrings.ResolveString(474078839), true) },
-		{ 10, new PlayerSeatBehavior(VehicleKind.XYZ_AiSamSite, ResourceStrings.ResolveString(474078740), 5, ResourceStrings.ResolveString(474078744), false) },
-		{ 5, new PistolSpawnMode(VehicleKind.XYZ_BunkerBuster, ResourceStrings.ResolveString(474078775), 3, ResourceStrings.ResolveString(474077634), false) },
-		{ 12, new LateActionState(VehicleKind.XYZ_AiStationaryTurret, ResourceStrings.ResolveString(474077664), 7, ResourceStrings.ResolveString(474077687), false) },
-		{ 13, new EarlyActionState(VehicleKind.XYZ_Helicopter, ResourceStrings.ResolveString(474077577), 5, ResourceStrings.ResolveString(474077594), false) },
-		{ 6, new HoverDrone(VehicleKind.XYZ_HoverDrone, ResourceStrings.ResolveString(474077630), 9, ResourceStrings.ResolveString(474077630), false) },
-		{ 7, new ShotgunSpawnMode(VehicleKind.XYZ_MegaBloxSuit, ResourceStrings.ResolveString(474077519), 10, ResourceStrings.ResolveString(474077534), true) },
-		{ 8, new TurretSlot(VehicleKind.XYZ_AC1337, ResourceStrings.ResolveString(474077552), 12, ResourceStrings.ResolveString(474077445), false) },
-		{ 16, new JetpackItem(VehicleKind.XYZ_Jetpack, ResourceStrings.ResolveString(474077469), 4, ResourceStrings.ResolveString(474077475), true) },
-		{ 17, new HomingMissileAbility(VehicleKind.XYZ_JavelinMissileLauncher, ResourceStrings.ResolveString(474077380), 4, ResourceStrings.ResolveString(474077393), false) },
-		{ 22, new WeaponStripper(VehicleKind.XYZ_AttackBike, ResourceStrings.ResolveString(474077425), 6, ResourceStrings.ResolveString(474077314), false) },
-		{ 21, new RootNodeSync(VehicleKind.XYZ_PassengerBike, ResourceStrings.ResolveString(474077350), 4, ResourceStrings.ResolveString(474077362), false) },
-		{ 14, new VehicleSeatHandler(VehicleKind.XYZ_Tank, ResourceStrings.ResolveString(474077265), 9, ResourceStrings.ResolveString(474077284), false) },
+		{ 0, new EmptyItem(VehicleKind.None, ResourceStrings.ResolveString(474079006), int.MinValue, ResourceStrings.ResolveString(474079006), false) },
+		{ 1, new PredatorModeItem(VehicleKind.PredatorMode, ResourceStrings.ResolveString(474079009), 2, ResourceStrings.ResolveString(474079036), true) },
+		{ 2, new RadarJammer(VehicleKind.RadarJammer, ResourceStrings.ResolveString(474078930), 3, ResourceStrings.ResolveString(474078956), true) },
+		{ 9, new MannedStationaryTurretItem(VehicleKind.MannedStationaryTurret, ResourceStrings.ResolveString(474078849), 3, ResourceStrings.ResolveString(474078876), false) },
+		{ 3, new EntityRenderer(VehicleKind.ArmorPack, ResourceStrings.ResolveString(474078898), 4, ResourceStrings.ResolveString(474078786), true) },
+		{ 4, new PandorasBoxEffect(VehicleKind.PandorasBox, ResourceStrings.ResolveString(474078821), 5, ResourceStrings.ResolveString(474078839), true) },
+		{ 10, new PlayerSeatBehavior(VehicleKind.AiSamSite, ResourceStrings.ResolveString(474078740), 5, ResourceStrings.ResolveString(474078744), false) },
+		{ 5, new PistolSpawnMode(VehicleKind.BunkerBuster, ResourceStrings.ResolveString(474078775), 3, ResourceStrings.ResolveString(474077634), false) },
+		{ 12, new LateActionState(VehicleKind.AiStationaryTurret, ResourceStrings.ResolveString(474077664), 7, ResourceStrings.ResolveString(474077687), false) },
+		{ 13, new EarlyActionState(VehicleKind.Helicopter, ResourceStrings.ResolveString(474077577), 5, ResourceStrings.ResolveString(474077594), false) },
+		{ 6, new HoverDrone(VehicleKind.HoverDrone, ResourceStrings.ResolveString(474077630), 9, ResourceStrings.ResolveString(474077630), false) },
+		{ 7, new ShotgunSpawnMode(VehicleKind.MegaBloxSuit, ResourceStrings.ResolveString(474077519), 10, ResourceStrings.ResolveString(474077534), true) },
+		{ 8, new TurretSlot(VehicleKind.AC1337, ResourceStrings.ResolveString(474077552), 12, ResourceStrings.ResolveString(474077445), false) },
+		{ 16, new JetpackItem(VehicleKind.Jetpack, ResourceStrings.ResolveString(474077469), 4, ResourceStrings.ResolveString(474077475), true) },
+		{ 17, new HomingMissileAbility(VehicleKind.JavelinMissileLauncher, ResourceStrings.ResolveString(474077380), 4, ResourceStrings.ResolveString(474077393), false) },
+		{ 22, new WeaponStripper(VehicleKind.AttackBike, ResourceStrings.ResolveString(474077425), 6, ResourceStrings.ResolveString(474077314), false) },
+		{ 21, new RootNodeSync(VehicleKind.PassengerBike, ResourceStrings.ResolveString(474077350), 4, ResourceStrings.ResolveString(474077362), false) },
+		{ 14, new VehicleSeatHandler(VehicleKind.Tank, ResourceStrings.ResolveString(474077265), 9, ResourceStrings.ResolveString(474077284), false) },
 	};
 	internal static Dictionary<string, WeaponModel2>
 		ItemDefinitions = new Dictionary<string, WeaponModel2>();
@@ -472,13 +472,13 @@ internal static class GameSession
     		e.Text, (ChatKind)1);
     	if (GameChat != null)
 			GameChat.AddLogMessage(msg, ChatLayout.ivz.Width,
-				ChatLayout.ixl(msg.gnt()), Color.Orange);
+				ChatLayout.ixl(msg.GetSender()), Color.Orange);
     	foreach (var conv in PrivateChats)
     	{
     		if (conv.Nickname == e.From.Nickname)
     		{
     			conv.AddMessage(msg, ChatLayout.ivz.Width,
-    				ChatLayout.ixl(msg.gnt()), Color.Orange);
+    				ChatLayout.ixl(msg.GetSender()), Color.Orange);
     			if (GameContext.SoundPlayer != null)
     			{
     				GameContext.SoundPlayer.fip(GameContext.WithSuffix(e.From.Nickname) + e.Text, 255, new GameTime());
@@ -489,7 +489,7 @@ internal static class GameSession
     	}
     	PrivateChats.Add(new PrivateChat(e.From.Nickname));
     	PrivateChats[PrivateChats.Count - 1].AddMessage(msg, ChatLayout.ivz.Width,
-    		ChatLayout.ixl(msg.gnt()), Color.Orange);
+    		ChatLayout.ixl(msg.GetSender()), Color.Orange);
     	if (GameContext.SoundPlayer != null)
     	{
     		GameContext.SoundPlayer.fip(GameContext.WithSuffix(e.From.Nickname) + e.Text, 255, new GameTime());
@@ -644,7 +644,7 @@ internal static class GameSession
 			if (ig.gkl && !ApprovedGunHashes.Contains(ig.gkm))
 			{
 				ig.gkl = false;
-				ig.gkk = WeaponKind.XYZ_AssaultRifle;
+				ig.gkk = WeaponKind.AssaultRifle;
 			}
 			if (ig.gkt && !ApprovedSkinHashes.Contains(ig.gku))
 			{
@@ -902,7 +902,7 @@ internal static class GameSession
 
 	private static void WriteProfile(Stream stream)
 	{
-		using (var gzip = new GZipStream(stream, CompressionMode.Compress, CompressionLevel.Default, false, true))
+		using (var gzip = new GZipStream(stream, CompressionMode.Compress, CompressionLevel.Default, true))
 		using (var writer = new StreamWriter(gzip))
 		{
 			writer.WriteLine(21.ToString(CultureInfo.InvariantCulture));

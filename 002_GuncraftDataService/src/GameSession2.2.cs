@@ -63,7 +63,7 @@ sealed partial class GameSession2
                     {
                         break;
                     }
-                    GameContext.GetGame().ShowMessage(ResourceStrings2.GetRetryMessage());
+                    GameContext.GetGame().AddLogMessage(ResourceStrings2.GetRetryMessage());
                     isSoundEnabled = false;
                     break;
                 }
@@ -224,12 +224,12 @@ sealed partial class GameSession2
                                 LeaveMatch();
                                 if (IsDead)
                                 {
-                                    GameContext.GetGame().ShowMessage(ResourceStrings2.GetGeneratingEmptyMapText());
+                                    GameContext.GetGame().AddLogMessage(ResourceStrings2.GetGeneratingEmptyMapText());
                                     GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474079516));
                                 }
                                 else
                                 {
-                                    GameContext.GetGame().ShowMessage(string.Format(ResourceStrings2.GetGeneratingTerrainFormat(), CategoryLabels.Names[(int)Loadout]));
+                                    GameContext.GetGame().AddLogMessage(string.Format(ResourceStrings2.GetGeneratingTerrainFormat(), CategoryLabels.Names[(int)Loadout]));
                                     GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474079540));
                                 }
                             }
@@ -240,13 +240,13 @@ sealed partial class GameSession2
                                 if (GameState2.ModPackages.Find(mapId) != null)
                                 {
                                     LeaveMatch();
-                                    GameContext.GetGame().ShowMessage(ResourceStrings2.GetMapLoadedText());
+                                    GameContext.GetGame().AddLogMessage(ResourceStrings2.GetMapLoadedText());
                                     GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474079444) + mapId);
                                 }
                                 else
                                 {
                                     Footprints.Add(new IdentifiedRecord(mapId));
-                                    GameContext.GetGame().ShowMessage(ResourceStrings2.GetDownloadingMapText());
+                                    GameContext.GetGame().AddLogMessage(ResourceStrings2.GetDownloadingMapText());
                                     GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474079457) + mapId);
                                 }
                             }
@@ -257,7 +257,7 @@ sealed partial class GameSession2
                         {
                             uint fileId = message.ReadUInt32();
                             IncomingFiles.Add(new IdentifiedRecord(fileId));
-                            GameContext.GetGame().ShowMessage(ResourceStrings2.GetUploadingMapText());
+                            GameContext.GetGame().AddLogMessage(ResourceStrings2.GetUploadingMapText());
                             break;
                         }
                         case MessageType.DataSyncSend:
@@ -278,7 +278,7 @@ sealed partial class GameSession2
                                     if (GetCurrentMatch().TimeRemaining < 120f && !IsLoaded)
                                     {
                                         IsLoaded = true;
-                                        GameContext.Network.PlayCountdown();
+                                        GameContext.Network.PlaySong();
                                     }
                                 }
                                 if (!FrameTimer.IsRunning)
@@ -394,61 +394,61 @@ sealed partial class GameSession2
                             GameSettings2 settings = new GameSettings2();
                             settings.Mode = (GameMode)message.ReadByte();
                             settings.MaxPlayers = message.ReadInt32();
-                            settings.IsTimed = message.ReadBoolean();
-                            settings.ScoreLimits[(byte)settings.Mode] = message.ReadInt32();
-                            settings.TimeLimits[(byte)settings.Mode] = message.ReadInt32();
-                            settings.RoundMinutes = message.ReadInt32();
-                            settings.FriendlyFireModes[(byte)settings.Mode] = message.ReadBoolean();
-                            settings.AllowBuilding = message.ReadBoolean();
-                            settings.RespawnModes[(byte)settings.Mode] = message.ReadBoolean();
-                            settings.AutoBalance[(byte)settings.Mode] = message.ReadBoolean();
-                            settings.RespawnDelays[(byte)settings.Mode] = message.ReadInt32();
-                            settings.AllowVehicles = message.ReadBoolean();
-                            settings.AllowJetpacks = message.ReadBoolean();
-                            settings.AllowCustomGuns = message.ReadBoolean();
-                            settings.AllowCustomSkins = message.ReadBoolean();
-                            settings.AllowGrenades = message.ReadBoolean();
-                            settings.AllowPerks = message.ReadBoolean();
-                            settings.AllowSniping = message.ReadBoolean();
-                            settings.HeadshotsOnly = message.ReadBoolean();
-                            settings.InstantKill = message.ReadBoolean();
-                            settings.Regeneration = message.ReadBoolean();
-                            settings.StartingHealth = message.ReadInt32();
-                            settings.GravityScale = message.ReadFloat();
-                            settings.SpeedScale = message.ReadFloat();
-                            settings.MeleeOnly = message.ReadBoolean();
-                            settings.StartingResources = message.ReadInt32();
-                            settings.DamageScale = message.ReadFloat();
-                            settings.AllowSpectators = message.ReadBoolean();
+                            settings.hmh = message.ReadBoolean();
+                            settings.hmd[(byte)settings.Mode] = message.ReadInt32();
+                            settings.hma[(byte)settings.Mode] = message.ReadInt32();
+                            settings.hmk = message.ReadInt32();
+                            settings.hlz[(byte)settings.Mode] = message.ReadBoolean();
+                            settings.hmf = message.ReadBoolean();
+                            settings.hly[(byte)settings.Mode] = message.ReadBoolean();
+                            settings.hmb[(byte)settings.Mode] = message.ReadBoolean();
+                            settings.hmc[(byte)settings.Mode] = message.ReadInt32();
+                            settings.hmi = message.ReadBoolean();
+                            settings.hmj = message.ReadBoolean();
+                            settings.hml = message.ReadBoolean();
+                            settings.hmr = message.ReadBoolean();
+                            settings.hmo = message.ReadBoolean();
+                            settings.hmq = message.ReadBoolean();
+                            settings.hms = message.ReadBoolean();
+                            settings.hmn = message.ReadBoolean();
+                            settings.hmy = message.ReadBoolean();
+                            settings.hmp = message.ReadBoolean();
+                            settings.hmx = message.ReadInt32();
+                            settings.hmm = message.ReadFloat();
+                            settings.hmu = message.ReadFloat();
+                            settings.hmt = message.ReadBoolean();
+                            settings.hmw = message.ReadInt32();
+                            settings.hmv = message.ReadFloat();
+                            settings.hmz = message.ReadBoolean();
                             bool hasCustom = message.ReadBoolean();
-                            settings.HasCustomRedSkin = hasCustom;
+                            settings.hnb = hasCustom;
                             if (hasCustom)
                             {
-                                settings.RedCustomSkinId = message.ReadUInt32();
+                                settings.hnd = message.ReadUInt32();
                             }
                             else
                             {
-                                settings.RedSkin = (AcquisitionMethod)message.ReadByte();
+                                settings.hnc = (AcquisitionMethod)message.ReadByte();
                             }
                             hasCustom = message.ReadBoolean();
-                            settings.HasCustomBlueSkin = hasCustom;
+                            settings.hne = hasCustom;
                             if (hasCustom)
                             {
-                                settings.BlueCustomSkinId = message.ReadUInt32();
+                                settings.hng = message.ReadUInt32();
                             }
                             else
                             {
-                                settings.BlueSkin = (AcquisitionMethod)message.ReadByte();
+                                settings.hnf = (AcquisitionMethod)message.ReadByte();
                             }
                             hasCustom = message.ReadBoolean();
-                            settings.HasCustomNeutralSkin = hasCustom;
+                            settings.hnh = hasCustom;
                             if (hasCustom)
                             {
-                                settings.NeutralCustomSkinId = message.ReadUInt32();
+                                settings.hnj = message.ReadUInt32();
                             }
                             else
                             {
-                                settings.NeutralSkin = (AcquisitionMethod)message.ReadByte();
+                                settings.hni = (AcquisitionMethod)message.ReadByte();
                             }
                             settings.ClassOverrides = new List<ClassLoadout>(GameState.Session.ClassOverrides);
                             if (!Config.IsHost)
@@ -489,7 +489,7 @@ sealed partial class GameSession2
                                     break;
                                 }
                             }
-                            if (teamOnly && Players[playerId].Team != GetLocalPlayer().Team && GetLocalPlayer().Team != Team.Spectator)
+                            if (teamOnly && Players[playerId].Team != GetLocalPlayer().Team && GetLocalPlayer().Team != Team.XYZ_Spectator)
                             {
                                 break;
                             }
@@ -587,8 +587,8 @@ sealed partial class GameSession2
                                     byte height = message.ReadByte();
                                     byte blockType = message.ReadByte();
                                     byte blockFlags = message.ReadByte();
-                                    uint x = (uint)((packed >> 4) + chunkX * Chunk.ChunkSize.Width);
-                                    uint z = (packed & 15u) + (uint)(chunkZ * Chunk.ChunkSize.Depth);
+                                    uint x = (uint)((packed >> 4) + chunkX * Chunk.ChunkSize.X);
+                                    uint z = (packed & 15u) + (uint)(chunkZ * Chunk.ChunkSize.Z);
                                     GridPoint point = new GridPoint(x, (uint)height, z);
                                     BlockState state = new BlockState((WeldaVo.Guncraft.model.BlockType)blockType) { flags = blockFlags };
                                     if (TileTable.Tiles[(byte)state.Type].IsEmpty)
@@ -1049,21 +1049,21 @@ sealed partial class GameSession2
                                     }
                                     break;
                                 case GameOutcome.RedWin:
-                                    GetRadar().GetFeed().AddMessage(ResourceStrings2.GetRedWinsText(), Team.Red, null);
+                                    GetRadar().GetFeed().AddMessage(ResourceStrings2.GetRedWinsText(), Team.XYZ_Red, null);
                                     break;
                                 case GameOutcome.BlueWin:
-                                    GetRadar().GetFeed().AddMessage(ResourceStrings2.GetBlueWinsText(), Team.Blue, null);
+                                    GetRadar().GetFeed().AddMessage(ResourceStrings2.GetBlueWinsText(), Team.XYZ_Blue, null);
                                     break;
                                 case GameOutcome.Tie:
-                                    GetRadar().GetFeed().AddMessage(ResourceStrings2.GetTieText(), Team.None, null);
+                                    GetRadar().GetFeed().AddMessage(ResourceStrings2.GetTieText(), Team.XYZ_Solo, null);
                                     break;
                             }
                             if (GameState.Session.Mode == GameMode.SiegeMode && Aim != null && outcome != GameOutcome.Tie)
                             {
-                                List<List<GridPoint>> sections = Aim.Sections[outcome == GameOutcome.RedWin ? Team.Blue : Team.Red];
+                                List<List<GridPoint>> sections = Aim.Sections[outcome == GameOutcome.RedWin ? Team.XYZ_Blue : Team.XYZ_Red];
                                 for (byte i = 0; i < GameState2.ConfigFileNames.Length; i++)
                                 {
-                                    Aim.SetSectionDestroyed(outcome == GameOutcome.BlueWin ? Team.Blue : Team.Red, i, true);
+                                    Aim.SetSectionDestroyed(outcome == GameOutcome.BlueWin ? Team.XYZ_Blue : Team.XYZ_Red, i, true);
                                 }
                                 foreach (List<GridPoint> section in sections)
                                 {
@@ -1082,7 +1082,7 @@ sealed partial class GameSession2
                             {
                                 GameContext.SoundPlayer.IsEnabled = false;
                             }
-                            Screen[] screens = GameContext.GetGame().GetScreenManager().GetScreens();
+                            Screen[] screens = GameContext.GetGame().GetScreenManager().GetScreensSnapshot();
                             foreach (Screen screen in screens)
                             {
                                 if (screen is RoundScreen)
@@ -1104,7 +1104,7 @@ sealed partial class GameSession2
                             IsDeathCam = false;
                             GetLocalPlayer().SetInMatch(false);
                             GraphicsSettings.Reset();
-                            GameContext.Network.PlayRoundEnd();
+                            GameContext.Network.PlayLoopingSong();
                             ChunkRequests.Clear();
                             break;
                         }
@@ -1394,8 +1394,8 @@ sealed partial class GameSession2
                         {
                             FlagEvent flagEvent = (FlagEvent)message.ReadByte();
                             short objectId = message.ReadInt16();
-                            GetRadar().ShowStatus(FlagCarrier.GetStatusMessage(flagEvent, objectId));
-                            if (flagEvent == FlagEvent.None || !Camera2.ContainsKey(objectId))
+                            GetRadar().SetPanelState(FlagCarrier.GetStatusMessage(flagEvent, objectId));
+                            if (flagEvent == FlagEvent.Taken || !Camera2.ContainsKey(objectId))
                             {
                                 break;
                             }
@@ -1436,7 +1436,7 @@ sealed partial class GameSession2
                             GameMode mode = (GameMode)message.ReadByte();
                             if (mode == GameMode.SiegeMode)
                             {
-                                if (GameContext.Session.GetLocalPlayer().Team == Team.Blue)
+                                if (GameContext.Session.GetLocalPlayer().Team == Team.XYZ_Blue)
                                 {
                                     GameContext.Session.GetLocalPlayer().Resources = (uint)message.ReadInt32();
                                     message.ReadInt32();
@@ -1475,7 +1475,7 @@ sealed partial class GameSession2
                         }
                         case MessageType.SpawnEnemy:
                         {
-                            if (Onslaught == null || GetLocalPlayer().Team == Team.Spectator)
+                            if (Onslaught == null || GetLocalPlayer().Team == Team.XYZ_Spectator)
                             {
                                 message.Position = message.LengthBits;
                                 break;
@@ -1518,51 +1518,51 @@ sealed partial class GameSession2
                                 int bossCount = rng.Next(bossMin, bossMax + 1);
                                 for (int i = 0; i < bossCount; i++)
                                 {
-                                    VehicleSelector.SendSpawnMessage(CreatureKind.BossAIEnemy, 0f, 0f, 0f, 0, PickEdgeSpawn(), GetLocalPlayer(), 0, 0, Team.Red, false);
+                                    VehicleSelector.SendSpawnMessage(CreatureKind.BossAIEnemy, 0f, 0f, 0f, 0, PickEdgeSpawn(), GetLocalPlayer(), 0, 0, Team.XYZ_Red, false);
                                 }
                             }
                             int graboidCount = rng.Next(graboidMin, graboidMax + 1);
                             for (int i = 0; i < graboidCount && enemyCount < 30; enemyCount++, i++)
                             {
-                                VehicleSelector.SendSpawnMessage(CreatureKind.GraboidBoss, 0f, 0f, 0f, 0, PickEdgeSpawn(), GetLocalPlayer(), 0, 0, Team.Red, false);
+                                VehicleSelector.SendSpawnMessage(CreatureKind.GraboidBoss, 0f, 0f, 0f, 0, PickEdgeSpawn(), GetLocalPlayer(), 0, 0, Team.XYZ_Red, false);
                             }
                             int miniGraboidCount = rng.Next(miniGraboidMin, miniGraboidMax + 1);
                             for (int i = 0; i < miniGraboidCount && enemyCount < 30; enemyCount++, i++)
                             {
-                                VehicleSelector.SendSpawnMessage(CreatureKind.MiniGraboid, 0f, 0f, 0f, 0, PickEdgeSpawn(), GetLocalPlayer(), 0, 0, Team.Red, false);
+                                VehicleSelector.SendSpawnMessage(CreatureKind.MiniGraboid, 0f, 0f, 0f, 0, PickEdgeSpawn(), GetLocalPlayer(), 0, 0, Team.XYZ_Red, false);
                             }
                             int aerialCount = rng.Next(aerialMin, aerialMax + 1);
                             for (int i = 0; i < aerialCount && enemyCount < 30; enemyCount++, i++)
                             {
-                                VehicleSelector.SendSpawnMessage(CreatureKind.AerialAIEnemy, 0f, 0f, 0f, 0, PickEdgeSpawn(), GetLocalPlayer(), 0, 0, Team.Red, false);
+                                VehicleSelector.SendSpawnMessage(CreatureKind.AerialAIEnemy, 0f, 0f, 0f, 0, PickEdgeSpawn(), GetLocalPlayer(), 0, 0, Team.XYZ_Red, false);
                             }
                             int soldierCount = rng.Next(soldierMin, soldierMax + 1);
                             for (int i = 0; i < soldierCount && enemyCount < 30; enemyCount++, i++)
                             {
-                                VehicleSelector.SendSpawnMessage(CreatureKind.SoldierAIEnemy, 0f, 0f, 0f, 0, PickEdgeSpawn(), GetLocalPlayer(), 0, 0, Team.Red, false);
+                                VehicleSelector.SendSpawnMessage(CreatureKind.SoldierAIEnemy, 0f, 0f, 0f, 0, PickEdgeSpawn(), GetLocalPlayer(), 0, 0, Team.XYZ_Red, false);
                             }
                             for (int i = 0; i < sniperCount && enemyCount < 30; enemyCount++, i++)
                             {
-                                VehicleSelector.SendSpawnMessage(CreatureKind.SniperSoldierAIEnemy, 0f, 0f, 0f, 0, PickEdgeSpawn(), GetLocalPlayer(), 0, 0, Team.Red, false);
+                                VehicleSelector.SendSpawnMessage(CreatureKind.SniperSoldierAIEnemy, 0f, 0f, 0f, 0, PickEdgeSpawn(), GetLocalPlayer(), 0, 0, Team.XYZ_Red, false);
                             }
                             for (int i = 0; i < bazookaCount && enemyCount < 30; enemyCount++, i++)
                             {
-                                VehicleSelector.SendSpawnMessage(CreatureKind.BazookaSoldierAIEnemy, 0f, 0f, 0f, 0, PickEdgeSpawn(), GetLocalPlayer(), 0, 0, Team.Red, false);
+                                VehicleSelector.SendSpawnMessage(CreatureKind.BazookaSoldierAIEnemy, 0f, 0f, 0f, 0, PickEdgeSpawn(), GetLocalPlayer(), 0, 0, Team.XYZ_Red, false);
                             }
                             for (int i = 0; i < rifleCount && enemyCount < 30; enemyCount++, i++)
                             {
-                                VehicleSelector.SendSpawnMessage(CreatureKind.RifleSoldierAIEnemy, 0f, 0f, 0f, 0, PickEdgeSpawn(), GetLocalPlayer(), 0, 0, Team.Red, false);
+                                VehicleSelector.SendSpawnMessage(CreatureKind.RifleSoldierAIEnemy, 0f, 0f, 0f, 0, PickEdgeSpawn(), GetLocalPlayer(), 0, 0, Team.XYZ_Red, false);
                             }
                             int groundCount = rng.Next(groundMin, groundMax + 1);
                             for (int i = 0; i < groundCount && enemyCount < 30; enemyCount++, i++)
                             {
-                                VehicleSelector.SendSpawnMessage(CreatureKind.GroundAIEnemy, 0f, 0f, 0f, 0, PickEdgeSpawn(), GetLocalPlayer(), 0, 0, Team.Red, false);
+                                VehicleSelector.SendSpawnMessage(CreatureKind.GroundAIEnemy, 0f, 0f, 0f, 0, PickEdgeSpawn(), GetLocalPlayer(), 0, 0, Team.XYZ_Red, false);
                             }
                             break;
                         }
                         case MessageType.NextWave:
                         {
-                            if (GameContext.GetGame().IsLoading() || GetLocalPlayer().Team == Team.Spectator)
+                            if (GameContext.GetGame().IsLoading() || GetLocalPlayer().Team == Team.XYZ_Spectator)
                             {
                                 message.Position = message.LengthBits;
                                 break;
@@ -1613,22 +1613,22 @@ sealed partial class GameSession2
                             {
                                 GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474084808));
                             }
-                            localPlayer.PrimaryWeapon.Rows = localPlayer.PrimaryWeapon.Data.Model.DefaultRows;
+                            localPlayer.PrimaryWeapon.Rows = localPlayer.PrimaryWeapon.Data.Model.RowCount;
                             if (localPlayer.SecondaryWeapon == null)
                             {
                                 GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474084844));
                             }
-                            localPlayer.SecondaryWeapon.Rows = localPlayer.SecondaryWeapon.Data.Model.DefaultRows;
+                            localPlayer.SecondaryWeapon.Rows = localPlayer.SecondaryWeapon.Data.Model.RowCount;
                             if (localPlayer.GetWeapons().Current == null)
                             {
                                 GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474084738));
                             }
-                            if (InputBindings.IsBinding14Pressed() && localPlayer.GetWeapons().Current.Data.Rules.HasIronSights && localPlayer.Vehicle == null && localPlayer.GetMode() == PlayerMode.Default)
+                            if (InputBindings.IsBinding14Pressed() && localPlayer.GetWeapons().Current.Data.Rules.SupportsAim && localPlayer.Vehicle == null && localPlayer.GetMode() == PlayerMode.Default)
                             {
                                 localPlayer.GetWeapons().EnterIronSights();
                             }
                             localPlayer.IsJumping = false;
-                            localPlayer.IsCrouched = false;
+                            localPlayer.IsCrouching = false;
                             localPlayer.IsFiring = false;
                             localPlayer.IsSprinting = false;
                             localPlayer.Animator.PlayAnimation(Animation.Idle);
@@ -1750,7 +1750,7 @@ sealed partial class GameSession2
                             break;
                         case MessageType.ReturnToLobby:
                         {
-                            Screen[] screens = GameContext.GetGame().GetScreenManager().GetScreens();
+                            Screen[] screens = GameContext.GetGame().GetScreenManager().GetScreensSnapshot();
                             foreach (Screen screen in screens)
                             {
                                 if (screen is TitleScreen3)
@@ -1759,7 +1759,7 @@ sealed partial class GameSession2
                                 }
                             }
                             ResetMatch();
-                            GameContext.GetGame().SetInGame(false);
+                            GameContext.GetGame().SetLoading(false);
                             break;
                         }
                         case MessageType.SkipMap:
@@ -1882,7 +1882,7 @@ sealed partial class GameSession2
                             if (localPlayer.LapTimes.Count >= GetCurrentMatch().LapLimit)
                             {
                                 localPlayer.NextCheckpoint = -1;
-                                localPlayer.Team = Team.Spectator;
+                                localPlayer.Team = Team.XYZ_Spectator;
                                 NetOutgoingMessage teamMessage = GameContext.Session.CreateOutgoingMessage();
                                 teamMessage.Write((byte)16);
                                 teamMessage.Write(GameContext.Session.GetLocalTeamId());

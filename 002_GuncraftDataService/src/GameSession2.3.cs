@@ -98,7 +98,7 @@ internal sealed partial class GameSession2
 		IsWireframe = GameState.Session.hnk != GameMode.Spleef && GameState.Session.hnk != GameMode.Race;
 		ResetRound(true, false);
 		AuthenticationService.QueueStatus(GuncraftDataService.UserInfo.GameStatus.InGame,
-			new IPEndPoint(Config.ffc, Config.ffd) + ResourceStrings.ResolveString(474071252) + Config.ffa);
+			new IPEndPoint(Config.Address, Config.Port) + ResourceStrings.ResolveString(474071252) + Config.ServerName);
 	}
 
 	void AddPlayerEntry(byte playerId, string name, byte teamId, byte teamIndex, bool eliminated, bool paused, bool invulnerable, bool flag)
@@ -118,7 +118,7 @@ internal sealed partial class GameSession2
 			{
 				GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474084370) + playerId + ResourceStrings.ResolveString(474075632) + name + ResourceStrings.ResolveString(474084407));
 				player = new PlayerCharacter(playerId, new ClassDescriptor(name), (Team)teamId) {TeamIndex = (LoadoutData)teamIndex};
-				GameContext.Session.GetRadar().ezu().hut(string.Format(ResourceStrings2.ceg(), name), (Team)teamId, null);
+				GameContext.Session.GetRadar().GetFeed().AddMessage(string.Format(ResourceStrings2.ceg(), name), (Team)teamId, null);
 			}
 			Players.Add(playerId, player);
 			player.Spawn();
@@ -136,8 +136,8 @@ internal sealed partial class GameSession2
 		Players[playerId].IsInvulnerable = invulnerable;
 		Players[playerId].emk = flag;
 		Players[playerId].emq = 0;
-		Players[playerId].enj = Chunk.ChunkSize.gdt * 4;
-		if (!GameSession.HasCachedClanTag(Players[playerId].Profile.fvh) && !Config.fez)
+		Players[playerId].enj = Chunk.ChunkSize.X * 4;
+		if (!GameSession.HasCachedClanTag(Players[playerId].Profile.fvh) && !Config.IsLocal)
 		{
 			var names = new string[1];
 			names[0] = Players[playerId].Profile.fvh;
@@ -149,7 +149,7 @@ internal sealed partial class GameSession2
 	string GetPlayerName(byte playerId)
 	{
 		var name = Players[playerId].Profile.fvh;
-		if (!Config.fez) name = GameSession.FormatPlayerName(Players[playerId].Profile.fvh, true);
+		if (!Config.IsLocal) name = GameSession.FormatPlayerName(Players[playerId].Profile.fvh, true);
 		return name;
 	}
 
@@ -186,7 +186,7 @@ internal sealed partial class GameSession2
 					Footprints[0].Id + ResourceStrings.ResolveString(474085268)),
 				FileMode.Create, FileAccess.Write
 			);
-			GameContext.GetGame().gqw(ResourceStrings2.csi());
+			GameContext.GetGame().AddLogMessage(ResourceStrings2.csi());
 		}
 		else
 		{
@@ -196,7 +196,7 @@ internal sealed partial class GameSession2
 			logFile.Write(data, 0, data.Length);
 			if (Footprints[0].Stamp == 0)
 			{
-				Footprints[0].Link = JoinState.Complete;
+				Footprints[0].Link = JoinState.Completed;
 				logFile.Close();
 				logFile.Dispose();
 				logFile = null;
@@ -211,9 +211,9 @@ internal sealed partial class GameSession2
 		message.Write((byte)33);
 		message.Write(GetLocalTeamId());
 		GameContext.Session.SendMessage(message, NetDeliveryMethod.ReliableOrdered, 15);
-		GameContext.GetGame().gqw(ResourceStrings2.cix());
+		GameContext.GetGame().AddLogMessage(ResourceStrings2.cix());
 
-		if (!Config.fey)
+		if (!Config.IsHost)
 		{
 			if (!IsDead && Loadout == default(ColorChoice))
 			{
@@ -225,7 +225,7 @@ internal sealed partial class GameSession2
 
 	internal void SubmitStatistics(float elapsed, byte winnerId)
 	{
-		if (!Config.fez && GameContext.Session.GameId != -1L)
+		if (!Config.IsLocal && GameContext.Session.GameId != -1L)
 		{
 			GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474085297));
 			var statistics = GetLocalPlayer().esi();
@@ -304,7 +304,7 @@ internal sealed partial class GameSession2
 	{
 		if (IsActive && GameContext.GetGame().IsActive && !GetLocalPlayer().eid && !GetLocalPlayer().eic)
 		{
-			HandleInput(screen.hpp());
+			HandleInput(screen.GetScreenManager());
 		}
 		if (!IsCollisionEnabled && IsActive)
 		{
@@ -318,16 +318,16 @@ internal sealed partial class GameSession2
 				GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474085231));
 				SetGameState(GetGameState() + 1);
 				discoveryTimer = 0d;
-				if (Config.fey)
+				if (Config.IsHost)
 				{
 					GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474085142));
-					ConnectToServer(new IPEndPoint(Config.ffc, Config.ffd));
+					ConnectToServer(new IPEndPoint(Config.Address, Config.Port));
 				}
 				else
 				{
 					GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474085164) + GetGameState());
 					GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474080538));
-					Client.DiscoverKnownPeer(new IPEndPoint(Config.ffc, Config.ffd));
+					Client.DiscoverKnownPeer(new IPEndPoint(Config.Address, Config.Port));
 				}
 			}
 		}
@@ -365,14 +365,14 @@ internal sealed partial class GameSession2
 				CameraSpeed -= (float)gameTime.ElapsedGameTime.TotalSeconds;
 				if (CameraSpeed <= 0f)
 				{
-					GameContext.GetGame().gpy(false);
+					GameContext.GetGame().SetLoading(false);
 				}
 			}
 			if (GameState.Session.hnk == GameMode.LavaSurvival && !IsCollisionEnabled)
 			{
-				if (!Config.fey)
+				if (!Config.IsHost)
 				{
-					GameState.Volume = GameState2.ComputeFalloff((GetCurrentMatch().dvo * 60 - GetCurrentMatch().dvy) / (GetCurrentMatch().dvo * 60));
+					GameState.Volume = GameState2.ComputeFalloff((GetCurrentMatch().DurationMinutes * 60 - GetCurrentMatch().TimeRemaining) / (GetCurrentMatch().DurationMinutes * 60));
 				}
 				GetLocalPlayer().Batcher.fuw(new Vector3(GetLocalPlayer().Position.X, GameState.Volume, GetLocalPlayer().GetPosition().Z));
 			}
@@ -399,7 +399,7 @@ internal sealed partial class GameSession2
 					}
 					Camera2.UpdateAndReportActive(gameTime);
 				}
-				if (!Config.fey)
+				if (!Config.IsHost)
 				{
 					ProjectileManager.UpdateProjectiles(gameTime);
 				}
@@ -407,10 +407,10 @@ internal sealed partial class GameSession2
 				{
 					ProjectileManager.ClearShotHistory();
 				}
-				GetBootstrapper().__n8edd82f29b19b7c8bcd42c53(gameTime);
+				GetBootstrapper().Update(gameTime);
 				Effects.Update(gameTime);
-				GetRadar().fbw(gameTime);
-				GetCurrentMatch().dwf(gameTime);
+				GetRadar().Update(gameTime);
+				GetCurrentMatch().UpdateTimers(gameTime);
 				WeaponSelector.UpdateCooldowns(gameTime);
 			}
 			UpdateTimers(gameTime);
@@ -419,15 +419,15 @@ internal sealed partial class GameSession2
 			Camera2.SendQueuedChanges();
 			UpdateDelayTimer(gameTime);
 			UpdateSecondTimer(gameTime);
-			Hud.__n4d7f61181749ad9b88403fb6(gameTime);
-			if (GameContext.Network.hge() && WorldManager.GetBlockAt(Camera.azv()).euh == WeldaVo.Guncraft.model.BlockType.XYZ_Water)
+			Hud.Update(gameTime);
+			if (GameContext.Network.IsTrackPlaying() && WorldManager.GetBlockAt(Camera.azv()).euh == WeldaVo.Guncraft.model.BlockType.XYZ_Water)
 			{
-				GameContext.Network.hgn();
+				GameContext.Network.PlayAmbient();
 				return;
 			}
-			if (GameContext.Network.hgg() && WorldManager.GetBlockAt(Camera.azv()).euh != WeldaVo.Guncraft.model.BlockType.XYZ_Water)
+			if (GameContext.Network.IsAmbientPlaying() && WorldManager.GetBlockAt(Camera.azv()).euh != WeldaVo.Guncraft.model.BlockType.XYZ_Water)
 			{
-				GameContext.Network.hgm(WorldManager.CurrentMap);
+				GameContext.Network.PlayTrack(WorldManager.CurrentMap);
 			}
 		}
 	}
@@ -441,7 +441,7 @@ internal sealed partial class GameSession2
 				case JoinState.Pending:
 					RequestMapDownload();
 					break;
-				case JoinState.Complete:
+				case JoinState.Completed:
 					Footprints.RemoveAt(0);
 					if (Footprints.Count == 0)
 					{
@@ -455,21 +455,21 @@ internal sealed partial class GameSession2
 		{
 			switch (IncomingFiles[0].Link)
 			{
-				case JoinState.Complete:
+				case JoinState.Completed:
 					IncomingFiles.RemoveAt(0);
 					return;
-				case JoinState.InProgress:
+				case JoinState.Transferring:
 					if (activeMapFile.SendNextChunk(GameContext.Session.GetLocalTeamId()))
 					{
-						IncomingFiles[0].Link = JoinState.Complete;
-						GameContext.GetGame().gqw(ResourceStrings2.cbp());
+						IncomingFiles[0].Link = JoinState.Completed;
+						GameContext.GetGame().AddLogMessage(ResourceStrings2.cbp());
 					}
 					return;
 				case JoinState.Pending:
 					AssetBase asset = GameState2.ModPackages.alp(IncomingFiles[0].Id);
 					activeMapFile = new FileTransferSender(Client.ServerConnection, asset.jbk);
-					GameContext.GetGame().gqw(string.Format(ResourceStrings2.ResourceText070(), Path.GetFileNameWithoutExtension(asset.jbk)));
-					IncomingFiles[0].Link = JoinState.InProgress;
+					GameContext.GetGame().AddLogMessage(string.Format(ResourceStrings2.ResourceText070(), Path.GetFileNameWithoutExtension(asset.jbk)));
+					IncomingFiles[0].Link = JoinState.Transferring;
 					break;
 			}
 		}
@@ -477,7 +477,7 @@ internal sealed partial class GameSession2
 
 	void RequestMapDownload()
 	{
-		Footprints[0].Link = JoinState.InProgress;
+		Footprints[0].Link = JoinState.Transferring;
 		var message = GameContext.Session.CreateOutgoingMessage();
 		message.Write((byte)35);
 		message.Write(GetLocalTeamId());

@@ -1,12 +1,12 @@
 internal sealed partial class GameSession2 {
     private void ResetRound(bool resetPlayers, bool isRespawn) {
-        GameContext.Network.Flush();
+        GameContext.Network.StopAll();
         IsLoaded = false;
         GameState2.Log.Write(string.Concat(ResourceStrings.ResolveString(474085097), GameState.Session.Mode));
-        GameState2.Log.Write(string.Concat(ResourceStrings.ResolveString(474085003), Config.ShowChatOverlay));
-        GameState2.Log.Write(string.Concat(ResourceStrings.ResolveString(474085017), Config.InvertMouse));
-        GameState2.Log.Write(string.Concat(ResourceStrings.ResolveString(474085038), Config.Fullscreen));
-        GameState2.Log.Write(string.Concat(ResourceStrings.ResolveString(474085040), Config.DrawDistance));
+        GameState2.Log.Write(string.Concat(ResourceStrings.ResolveString(474085003), Config.IsHost));
+        GameState2.Log.Write(string.Concat(ResourceStrings.ResolveString(474085017), Config.IsLocal));
+        GameState2.Log.Write(string.Concat(ResourceStrings.ResolveString(474085038), Config.ServerName));
+        GameState2.Log.Write(string.Concat(ResourceStrings.ResolveString(474085040), Config.Port));
         WeaponSelector.ClearCooldowns();
         GameContext.GetGame().PendingDialog = null;
         GetCurrentMatch().Settings = GameState.Session;
@@ -34,7 +34,7 @@ internal sealed partial class GameSession2 {
             if (GameState.Session.Mode == GameMode.Spleef) {
                 player.PrimaryWeapon = new WeaponInstance(WeaponKind.Rifle, player);
                 player.SecondaryWeapon = new WeaponInstance(default(WeaponKind), player);
-                player.MeleeWeapon = new WeaponInstance(WeaponKind.Pickaxe, player);
+                player.MeleeWeapon = new WeaponInstance(WeaponKind.PickAxe, player);
                 player.GrenadeSlots[0] = new WeaponInstance(GrenadeKind.Frag, player);
                 player.GrenadeSlots[1] = new WeaponInstance(GrenadeKind.Snowball, player);
                 player.FireRate = GameState2.ClassDefinitions[0];
@@ -57,67 +57,67 @@ internal sealed partial class GameSession2 {
                 player.FireRate = GameState2.ClassDefinitions[0];
                 player.ReloadRate = GameState2.TradeDefinitions[0];
                 Occupant occupant = new Occupant();
-                occupant.Equipment = GameSession.Equipments[(byte)0];
+                occupant.Item = GameSession.Equipments[(byte)0];
                 player.WeaponSlots[2] = occupant;
                 player.WeaponSlots[1] = occupant;
                 player.WeaponSlots[0] = occupant;
             }
             else {
                 if ((player == GetLocalPlayer()) 
-                            && (player.Loadout.Primary == WeaponKind.XYZ_AK1337) 
+                            && (player.CurrentClass.Primary == WeaponKind.AK1337) 
                             && ((GameSession.UserInfo == null) 
                             || (GameSession.UserInfo.ak1337_unlock == false))) {
                     player.PrimaryWeapon = new WeaponInstance(WeaponKind.Rifle, player);
                 }
                 else if ((player == GetLocalPlayer()) 
-                            && (player.Loadout.Primary == WeaponKind.XYZ_RCP9000) 
+                            && (player.CurrentClass.Primary == WeaponKind.RCP9000) 
                             && ((GameSession.UserInfo == null) 
                             || (GameSession.UserInfo.rcp9000_unlock == false))) {
                     player.PrimaryWeapon = new WeaponInstance(WeaponKind.Smg, player);
                 }
                 else {
-                    player.PrimaryWeapon = new WeaponInstance(player.Loadout.Primary, player);
+                    player.PrimaryWeapon = new WeaponInstance(player.CurrentClass.Primary, player);
                 }
                 if ((player == GetLocalPlayer()) 
-                            && (player.Loadout.Secondary == WeaponKind.XYZ_Revolver) 
+                            && (player.CurrentClass.Secondary == WeaponKind.Revolver) 
                             && ((GameSession.UserInfo == null) 
                             || (GameSession.UserInfo.revolver_unlock == false))) {
                     player.SecondaryWeapon = new WeaponInstance(WeaponKind.Pistol, player);
                 }
                 else {
-                    player.SecondaryWeapon = new WeaponInstance(player.Loadout.Secondary, player);
+                    player.SecondaryWeapon = new WeaponInstance(player.CurrentClass.Secondary, player);
                 }
                 if (GameState.Session.Mode == GameMode.Spleef) {
-                    player.MeleeWeapon = new WeaponInstance(WeaponKind.Pickaxe, player);
+                    player.MeleeWeapon = new WeaponInstance(WeaponKind.PickAxe, player);
                 }
                 else if ((player == GetLocalPlayer()) 
-                            && (player.Loadout.Melee == WeaponKind.XYZ_BeamSaber) 
+                            && (player.CurrentClass.Melee == WeaponKind.BeamSaber) 
                             && ((GameSession.UserInfo == null) 
                             || (GameSession.UserInfo.beamsaber_unlock == false))) {
                     player.MeleeWeapon = new WeaponInstance(WeaponKind.Sword, player);
                 }
                 else if ((player == GetLocalPlayer()) 
-                            && (player.Loadout.Melee == WeaponKind.XYZ_Hatchet)) {
-                    player.MeleeWeapon = new WeaponInstance(WeaponKind.Pickaxe, player);
+                            && (player.CurrentClass.Melee == WeaponKind.Hatchet)) {
+                    player.MeleeWeapon = new WeaponInstance(WeaponKind.PickAxe, player);
                 }
                 else {
-                    player.MeleeWeapon = new WeaponInstance(player.Loadout.Melee, player);
+                    player.MeleeWeapon = new WeaponInstance(player.CurrentClass.Melee, player);
                 }
                 player.GetWeapons().Current = player.PrimaryWeapon;
                 player.HasLoadout = true;
-                if (GameState2.GrenadeDefinitions[player.Loadout.Grenades[0]].Weapon != WeaponKind.None) {
-                    player.GrenadeSlots[0] = new WeaponInstance(player.Loadout.Grenades[0], player);
+                if (GameState2.GrenadeDefinitions[player.CurrentClass.Grenades[0]].Weapon != WeaponKind.None) {
+                    player.GrenadeSlots[0] = new WeaponInstance(player.CurrentClass.Grenades[0], player);
                 }
-                if (GameState2.GrenadeDefinitions[player.Loadout.Grenades[1]].Weapon != WeaponKind.None) {
-                    player.GrenadeSlots[1] = new WeaponInstance(player.Loadout.Grenades[1], player);
+                if (GameState2.GrenadeDefinitions[player.CurrentClass.Grenades[1]].Weapon != WeaponKind.None) {
+                    player.GrenadeSlots[1] = new WeaponInstance(player.CurrentClass.Grenades[1], player);
                 }
-                player.FireRate = GameState2.ClassDefinitions[(int)player.Loadout.ClassIndex];
-                player.ReloadRate = GameState2.TradeDefinitions[(int)player.Loadout.TradeIndex];
+                player.FireRate = GameState2.ClassDefinitions[(int)player.CurrentClass.Kind];
+                player.ReloadRate = GameState2.TradeDefinitions[(int)player.CurrentClass.Trade];
             }
             player.GetWeapons().Reset();
             if (isRespawn == false) {
                 if (GameState.Session.Mode == GameMode.Spleef) {
-                    player.Animator.SetWeapon(WeaponKind.XYZ_Drill);
+                    player.Animator.SetWeapon(WeaponKind.Drill);
                 }
                 else {
                     player.Animator.SetWeapon(player.GetWeapons().Current.Data.Kind);
@@ -158,8 +158,8 @@ internal sealed partial class GameSession2 {
             Onslaught = new ItemStyle();
         }
         if ((GameState.Session.Mode == GameMode.SiegeMode) 
-                    && WorldManager.TrebuchetPositions.ContainsKey(WeldaVo.Guncraft.model.BlockType.RedTrebuchet) 
-                    && WorldManager.TrebuchetPositions.ContainsKey(WeldaVo.Guncraft.model.BlockType.BlueTrebuchet)) {
+                    && WorldManager.TrebuchetPositions.ContainsKey(WeldaVo.Guncraft.model.BlockType.XYZ_RedTrebuchet) 
+                    && WorldManager.TrebuchetPositions.ContainsKey(WeldaVo.Guncraft.model.BlockType.XYZ_BlueTrebuchet)) {
             Aim = new TrebuchetSpawnZones();
             Aim.LoadAssets();
             foreach (System.Collections.Generic.KeyValuePair<Team, System.Collections.Generic.List<System.Collections.Generic.List<GridPoint>>> zone in Aim.teamSlots) {
@@ -228,8 +228,8 @@ internal sealed partial class GameSession2 {
         }
         else if (GameState.Session.Mode == GameMode.MeteorSurvival) {
             foreach (Chunk chunk in WorldManager.World.Values) {
-                for (byte x = 0; x < Chunk.ChunkSize.Width; x++) {
-                    for (byte z = 0; z < Chunk.ChunkSize.Depth; z++) {
+                for (byte x = 0; x < Chunk.ChunkSize.X; x++) {
+                    for (byte z = 0; z < Chunk.ChunkSize.Z; z++) {
                         BlockState block = chunk.GetLocalBlock(x, 0, z, true);
                         if (block.Type == WeldaVo.Guncraft.model.BlockType.XYZ_Lava) {
                             BlockState rock = new BlockState(WeldaVo.Guncraft.model.BlockType.XYZ_Rock);
@@ -247,7 +247,7 @@ internal sealed partial class GameSession2 {
             BonusWeaponOne = new WeaponInstance(WeaponKind.MeteorBonus, GetLocalPlayer());
             BeaconSpawner = new WeaponInstance(WeaponKind.Beacon, GetLocalPlayer());
         }
-        GetRadar().Reset();
+        GetRadar().BuildScoreBoard();
         System.GC.Collect();
         System.GC.WaitForPendingFinalizers();
         if (isRespawn == false) {
@@ -259,7 +259,7 @@ internal sealed partial class GameSession2 {
         }
         GameContext.GetGame().ResetElapsedTime();
         GameContext.HideMouse();
-        foreach (Screen screen in GameContext.GetGame().GetScreenManager().GetScreens()) {
+        foreach (Screen screen in GameContext.GetGame().GetScreenManager().GetScreensSnapshot()) {
             if (screen is MessagePanel) {
                 GameContext.GetGame().GetScreenManager().RemoveScreen(screen);
             }
@@ -288,7 +288,7 @@ internal sealed partial class GameSession2 {
             ((ChunkRenderer)Hud).DrawOpaque(gameTime);
         }
         else {
-            Hud.UpdateNotImplemented(gameTime);
+            Hud.Draw(gameTime);
         }
         if (GameState.Session.Mode == GameMode.LavaSurvival) {
             RenderLavaWaves(gameTime);
@@ -331,14 +331,14 @@ internal sealed partial class GameSession2 {
             ((Catapult)GetLocalPlayer().Vehicle).DrawAimIndicator();
         }
         RenderEntities(gameTime, spriteBatch);
-        GameContext.GetGame().EndScene();
+        GameContext.GetGame().SetSceneRenderTarget();
         RenderUnderwaterOverlay(spriteBatch);
         if (GetLocalPlayer().IsBerserk || ((Onslaught != null) 
-                    && Onslaught.isEnabled)) {
+                    && Onslaught.IsWaveActive)) {
             UpdateLabelScales();
         }
         ProjectileManager.UpdatePlayerHighlights();
-        if ((GetLocalPlayer().GetWeapons().Current.Data.Kind == WeaponKind.XYZ_HomingMissile) 
+        if ((GetLocalPlayer().GetWeapons().Current.Data.Kind == WeaponKind.HomingMissile) 
                     && (GetLocalPlayer().LockedTargetId != -1) 
                     && Camera2.ContainsKey(GetLocalPlayer().LockedTargetId)) {
             float distance = (Camera2[GetLocalPlayer().LockedTargetId].Position - GetLocalPlayer().Position).Length();
@@ -354,8 +354,8 @@ internal sealed partial class GameSession2 {
             SpriteHelper.DrawLabelWithBox(spriteBatch, HudFont, ResourceStrings2.GetPausedText(), new Microsoft.Xna.Framework.Vector2(640F, 360F), (Microsoft.Xna.Framework.Color.DarkGray * 0.7F), Microsoft.Xna.Framework.Color.White, new System.Nullable<Microsoft.Xna.Framework.Color>(Microsoft.Xna.Framework.Color.Black));
             spriteBatch.End();
         }
-        if (Config.ShowChatOverlay && GetLocalPlayer().IsChatOpen) {
-            GameState.CurrentInput.Draw(gameTime, spriteBatch);
+        if (Config.IsHost && GetLocalPlayer().IsChatOpen) {
+            GameState.CurrentInput.DrawOverlay(gameTime, spriteBatch);
         }
     }
 
@@ -560,12 +560,12 @@ internal sealed partial class GameSession2 {
         Lidgren.Network.NetOutgoingMessage message = Client.CreateMessage();
         message.Write((byte)22);
         message.Write(GetLocalTeamId());
-        message.Write(GetLocalPlayer().Loadout.HasCustomSkin);
-        if (GetLocalPlayer().Loadout.HasCustomSkin) {
-            message.Write(GetLocalPlayer().Loadout.CustomSkin);
+        message.Write(GetLocalPlayer().CurrentClass.HasCustomSkin);
+        if (GetLocalPlayer().CurrentClass.HasCustomSkin) {
+            message.Write(GetLocalPlayer().CurrentClass.CustomSkinId);
         }
-        else if (GameSession.IsPreorderOwner || (GetLocalPlayer().Loadout.Acquisition != AcquisitionMethod.CraftyTron)) {
-            message.Write((byte)GetLocalPlayer().Loadout.Acquisition);
+        else if (GameSession.IsPreorderOwner || (GetLocalPlayer().CurrentClass.Acquisition != AcquisitionMethod.CraftyTron)) {
+            message.Write((byte)GetLocalPlayer().CurrentClass.Acquisition);
         }
         else {
             message.Write((byte)0);

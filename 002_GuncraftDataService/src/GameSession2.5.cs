@@ -235,7 +235,7 @@ internal sealed partial class GameSession2
 	private void ResetReadyFlags(NetConnection connection)
 	{
 		if (connection == this.Connection || this.Connection == null) {
-			this.GetRadar().GetMessages().AddMessage(ResourceStrings2.HostLeftMessage(), Team.XYZ_Spectator, null);
+			this.GetRadar().GetFeed().AddMessage(ResourceStrings2.HostLeftMessage(), Team.XYZ_Spectator, null);
 			foreach (PlayerCharacter playerInfo in Players.Values) {
 				playerInfo.IsEliminated = (playerInfo != this.GetLocalPlayer());
 			}
@@ -248,12 +248,12 @@ internal sealed partial class GameSession2
 	{
 		string victimName = player.Profile.Name;
 		string killerName = killer.Profile.Name;
-		if (!this.Config.ShowRawNames) {
+		if (!this.Config.IsLocal) {
 			victimName = GameSession.FormatPlayerName(player.Profile.Name, true);
 			killerName = GameSession.FormatPlayerName(killer.Profile.Name, true);
 		}
 		if (player == killer && assister == null) {
-			this.GetRadar().GetMessages().AddMessage(string.Format(ResourceStrings2.SuicideMessage(), victimName), player.Team, null);
+			this.GetRadar().GetFeed().AddMessage(string.Format(ResourceStrings2.SuicideMessage(), victimName), player.Team, null);
 			return;
 		}
 		if (!GameState.Session.IsTeamMode() || player.Team != killer.Team) {
@@ -262,7 +262,7 @@ internal sealed partial class GameSession2
 				player.AddScore(50u, true);
 			}
 		}
-		this.GetRadar().GetMessages().AddMessage(string.Format((GameState.Session.Mode != GameMode.LavaSurvival && GameState.Session.Mode != GameMode.MeteorSurvival) ? ResourceStrings2.KillMessage() : ResourceStrings2.SurvivalDeathMessage(), victimName, killerName), player.Team, killer.Team);
+		this.GetRadar().GetFeed().AddMessage(string.Format((GameState.Session.Mode != GameMode.LavaSurvival && GameState.Session.Mode != GameMode.MeteorSurvival) ? ResourceStrings2.KillMessage() : ResourceStrings2.SurvivalDeathMessage(), victimName, killerName), player.Team, killer.Team);
 	}
 
 	internal int CountMatchingEntities()
@@ -392,7 +392,7 @@ internal sealed partial class GameSession2
 		netOutgoingMessage.Write(GameContext.Session.GetLocalTeamId());
 		netOutgoingMessage.Write(true);
 		GameContext.Session.SendMessage(netOutgoingMessage, NetDeliveryMethod.ReliableOrdered, 5);
-		Screen[] screens = GameContext.GetGame().GetScreenManager().GetScreens();
+		Screen[] screens = GameContext.GetGame().GetScreenManager().GetScreensSnapshot();
 		foreach (Screen screen in screens) {
 			if (screen is TitleScreen3) {
 				this.ResetMatch();
@@ -547,7 +547,7 @@ internal sealed partial class GameSession2
 
 	internal void ApplyPendingSettings()
 	{
-		if (GameState.CurrentInput != null && this.Config.DisableOverlay) {
+		if (GameState.CurrentInput != null && this.Config.IsLocal) {
 			GameState.CurrentInput.Overlay.SetEnabled(false);
 		}
 	}

@@ -176,7 +176,7 @@ internal sealed partial class GameSession2
 				{
 					continue;
 				}
-				bool flag7 = !current.IsOpen() && !WorldManager.FlagReturnTimers.ContainsKey(point) && (GameContext.Session.Aim == null || !GameContext.Session.Aim.Contains(point));
+				bool flag7 = !current.IsOpen() && !WorldManager.FlagReturnTimers.ContainsKey(point) && (GameContext.Session.Aim == null || !GameContext.Session.Aim.IsInsideZone(point));
 				if (flag7)
 				{
 					BlockState state = new BlockState(entry.Value.Kind);

@@ -32,6 +32,11 @@ sealed partial class GameSession2
     internal bool IsJoining;
     internal bool IsDiscovering;
     internal float RespawnTimer;
+    // Length of the warm-up before a round, in seconds (the host's and the server's pre-game length).
+    internal float RespawnDelay = 15f;
+    // Play time for the usage log; GameState2.FlushPlayTime sends it once and sets it to -1.
+    internal long PlayTime;
+    internal bool IsTutorial;
     internal bool IsCollisionEnabled = true;
     internal float ResetTimer;
     internal float MatchSecondsLeft = 10f;
@@ -175,20 +180,20 @@ sealed partial class GameSession2
         GetBootstrapper().Unload();
 
         Lobby = new SmokeEmitterConfig();
-        Lobby.kfr();
+        Lobby.CreateDefaultDisplay();
         Options = new EffectConfigurator();
-        Options.kfr();
+        Options.CreateDefaultDisplay();
 
         GetBootstrapper().GetForegroundSprites().Add(Lobby);
         GetBootstrapper().GetForegroundSprites().Add(Options);
 
         Scores = new ParticleSettingsConfigurator();
-        Scores.kfr();
+        Scores.CreateDefaultDisplay();
 
         GetBootstrapper().GetForegroundSprites().Add(Scores);
 
         Chat = new SparkEmitterConfig();
-        Chat.kfr();
+        Chat.CreateDefaultDisplay();
 
         GetBootstrapper().GetForegroundSprites().Add(Chat);
 
@@ -204,9 +209,9 @@ sealed partial class GameSession2
             EnableBlur = false;
         }
 
-        if (Config.fey)
+        if (Config.IsHost)
         {
-            Config.ffb = GameSession.Profile.fvh;
+            Config.ServerKey = GameSession.Profile.fvh;
 
             GameState.CurrentInput = new GameHost2(Config, false);
 
@@ -217,7 +222,7 @@ sealed partial class GameSession2
 
         // ----------------------------------
         // Start Lidgren.Network (UPnP).
-        peerConfig = new NetPeerConfiguration(Config.ffa);
+        peerConfig = new NetPeerConfiguration(Config.ServerName);
 
         peerConfig = new NetPeerConfiguration(ResourceStrings.ResolveString(474073142));
 
@@ -245,18 +250,18 @@ sealed partial class GameSession2
         Client = GameSession.GameNetwork;
 
         // Discover the known peer.
-        if (Config.fez)
+        if (Config.IsLocal)
         {
             GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474080629));
-            Client.DiscoverKnownPeer(new System.Net.IPEndPoint(Config.ffc, Config.ffd));
+            Client.DiscoverKnownPeer(new System.Net.IPEndPoint(Config.Address, Config.Port));
         }
         else
         {
             // Open port.
-            Client.UPnP.ForwardPort(Config.ffd, ResourceStrings.ResolveString(474080526));
+            Client.UPnP.ForwardPort(Config.Port, ResourceStrings.ResolveString(474080526));
             GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474080538));
 
-            Client.DiscoverKnownPeer(new System.Net.IPEndPoint(Config.ffc, Config.ffd));
+            Client.DiscoverKnownPeer(new System.Net.IPEndPoint(Config.Address, Config.Port));
         }
 
         Scoreboard = new ModelLibrary();
@@ -281,7 +286,7 @@ sealed partial class GameSession2
 
         PathfindingService.Restart();
 
-        if (!Config.fez)
+        if (!Config.IsLocal)
         {
             GameSession.LoadClanMembersInBackground();
             GameSession.LoadFriendsInBackground();
@@ -326,7 +331,7 @@ sealed partial class GameSession2
         // Create our own player.
         SetLocalPlayer(new PlayerCharacter(255, GameSession.Profile, Team.XYZ_Solo));
 
-        if (!Config.fey)
+        if (!Config.IsHost)
             SetLocalTeamId(255);
 
         if (GameState.IsPaused || GameState.Session.hnk == GameMode.Spleef)
@@ -337,12 +342,12 @@ sealed partial class GameSession2
         SetRadar(new HudRenderer());
 
         Hud = new ChunkRenderer();
-        Hud.InitializeCuller();
+        Hud.Initialize();
 
         if (refreshChunks)
-            ((ChunkRenderer)Hud).RefreshChunks();
+            ((ChunkRenderer)Hud).Reset();
 
-        Hud.InitializeCuller();
+        Hud.Initialize();
 
         ProjectileManager.InitializeEmitters();
     }
@@ -351,14 +356,14 @@ sealed partial class GameSession2
     /// </summary>
     internal void LoadContent()
     {
-        if (Config.fey)
+        if (Config.IsHost)
         {
             GameState.CurrentInput.LoadContent();
         }
 
         Scoreboard.LoadContent();
 
-        Hud.LoadEffects();
+        Hud.LoadContent();
 
         blockTextures.Clear();
         ArenaModel = GameContext.GetContent().Load<Model>(ResourceStrings.ResolveString(474080455));
@@ -477,7 +482,7 @@ sealed partial class GameSession2
                     if (GetLocalPlayer().TargetBlock != null)
                     {
                         WorldManager.BoundaryAxes |= WorldManager.AxisFlags.Z;
-                        WorldManager.TeamAnchor = new GridPoint(WorldManager.TeamAnchor.X, WorldManager.TeamAnchor.Y, GetLocalPlayer().TargetBlock.Value.awy.Z);
+                        WorldManager.TeamAnchor = new GridPoint(WorldManager.TeamAnchor.X, WorldManager.TeamAnchor.Y, GetLocalPlayer().TargetBlock.Value.Model.Z);
                     }
                 }
                 else
@@ -491,7 +496,7 @@ sealed partial class GameSession2
                     if (GetLocalPlayer().TargetBlock != null)
                     {
                         WorldManager.BoundaryAxes |= WorldManager.AxisFlags.X;
-                        WorldManager.TeamAnchor = new GridPoint(GetLocalPlayer().TargetBlock.Value.awy.X, WorldManager.TeamAnchor.Y, WorldManager.TeamAnchor.Z);
+                        WorldManager.TeamAnchor = new GridPoint(GetLocalPlayer().TargetBlock.Value.Model.X, WorldManager.TeamAnchor.Y, WorldManager.TeamAnchor.Z);
                     }
                 }
                 else
@@ -503,21 +508,21 @@ sealed partial class GameSession2
                 if ((previousKeyboardState.IsKeyUp(Keys.NumPad8) && currentState.IsKeyDown(Keys.NumPad8))
                      || (previousKeyboardState.IsKeyUp(Keys.D8) && currentState.IsKeyDown(Keys.D8)))
                 {
-                    WorldManager.World.ivj(1);
+                    WorldManager.World.ShiftChunksY(1);
                     Hud.GenerateChunks();
                 }
 
                 if ((previousKeyboardState.IsKeyUp(Keys.NumPad7) && currentState.IsKeyDown(Keys.NumPad7))
                      || (previousKeyboardState.IsKeyUp(Keys.D7) && currentState.IsKeyDown(Keys.D7)))
                 {
-                    WorldManager.World.ivj(-1);
+                    WorldManager.World.ShiftChunksY(-1);
                     Hud.GenerateChunks();
                 }
 
                 if ((previousKeyboardState.IsKeyUp(Keys.NumPad6) && currentState.IsKeyDown(Keys.NumPad6))
                      || (previousKeyboardState.IsKeyUp(Keys.D6) && currentState.IsKeyDown(Keys.D6)))
                 {
-                    WorldManager.World.ivm();
+                    WorldManager.World.CountSpawns();
                     Hud.GenerateChunks();
                 }
 
@@ -525,24 +530,24 @@ sealed partial class GameSession2
                 {
                     if (previousKeyboardState.IsKeyUp(Keys.D2) && currentState.IsKeyDown(Keys.D2))
                     {
-                        WorldManager.World.ivk();
+                        WorldManager.World.ResetChunkIndex();
                         Hud.GenerateChunks();
                     }
                 }
 
                 if (!GameContext.Session.GetLocalPlayer().eic && InputBindings.IsBinding54DownUnshifted())
-                    WorldManager.World.iuw(true, false);
+                    WorldManager.World.ExpandBorders(true, false);
                 if (!GameContext.Session.GetLocalPlayer().eic && InputBindings.IsBinding55DownUnshifted())
-                    WorldManager.World.iuw(false, true);
+                    WorldManager.World.ExpandBorders(false, true);
 
                 if (!GameContext.Session.GetLocalPlayer().eic && InputBindings.IsBinding56Down())
-                    WorldManager.World.ivi(true, false);
+                    WorldManager.World.UnloadEdgeChunks(true, false);
                 if (!GameContext.Session.GetLocalPlayer().eic && InputBindings.IsBinding57Down())
-                    WorldManager.World.ivi(false, true);
+                    WorldManager.World.UnloadEdgeChunks(false, true);
 
                 if ((!GameContext.Session.GetLocalPlayer().eic) && (previousKeyboardState.IsKeyUp(Keys.U) && currentState.IsKeyDown(Keys.U)) && (!HasPendingRespawn))
                 {
-                    if (Chunk.ChunkSize.gdu == 0x80)
+                    if (Chunk.ChunkSize.Y == 0x80)
                         Chunk.Resize(0xFF);
                     else
                         Chunk.Resize(0x80);
@@ -555,7 +560,7 @@ sealed partial class GameSession2
         {
             if (previousKeyboardState.IsKeyUp(Keys.Home) && currentState.IsKeyDown(Keys.Home))
                 if (GetLocalPlayer().TargetBlock != null)
-                    Palette[GetLocalPlayer().epq().fwo()] = GetLocalPlayer().TargetBlock.Value.awz.euv();
+                    Palette[GetLocalPlayer().GetBuildTool().SelectedIndex()] = GetLocalPlayer().TargetBlock.Value.Target.euv();
         }
         #endregion
 
@@ -566,10 +571,10 @@ sealed partial class GameSession2
             if (currentState.IsKeyDown(Keys.LeftControl) || currentState.IsKeyDown(Keys.RightControl))
             {
                 if (previousKeyboardState.IsKeyUp(Keys.D9) && currentState.IsKeyDown(Keys.D9))
-                    WorldManager.ReplaceBlockType(GetLocalPlayer().TargetBlock.Value.awz.euh, GetLocalPlayer().epq().fwn());
+                    WorldManager.ReplaceBlockType(GetLocalPlayer().TargetBlock.Value.Target.euh, GetLocalPlayer().GetBuildTool().fwn());
             }
 
-            if (GetLocalPlayer().TargetBlock.Value.awz.euh == BlockType.XYZ_Checkpoint)
+            if (GetLocalPlayer().TargetBlock.Value.Target.euh == BlockType.XYZ_Checkpoint)
             {
                 var direction = (bool?)null;
                 if (previousKeyboardState.IsKeyUp(Keys.Down) && currentState.IsKeyDown(Keys.Down))
@@ -587,7 +592,7 @@ sealed partial class GameSession2
                     var checkpoints = WorldManager.Checkpoints;
                     for (; index < checkpoints.Count - 1; index++)
                     {
-                        if (checkpoints[index].Item1 == GetLocalPlayer().TargetBlock.Value.awy)
+                        if (checkpoints[index].Item1 == GetLocalPlayer().TargetBlock.Value.Model)
                             break;
                     }
 
@@ -651,9 +656,9 @@ sealed partial class GameSession2
 
             var window = (System.Windows.Forms.Form)System.Windows.Forms.Control.FromHandle(GameContext.GetGame().Window.Handle);
             window.Cursor = System.Windows.Forms.Cursors.WaitCursor;
-            GameContext.GetGame().gpy(true);
-            GameContext.GetGame().got = true;
-            WorldManager.World.iuy(value.kwc, value.kwd, value.kwe, value.kwf, value.kwg);
+            GameContext.GetGame().SetLoading(true);
+            GameContext.GetGame().ShowLoadingProgress = true;
+            WorldManager.World.ImportMinecraftWorld(value.kwc, value.kwd, value.kwe, value.kwf, value.kwg);
             WorldManager.RecalculateWorldBounds();
             WorldManager.EnsureChunksLoaded();
             GetLocalPlayer().Position = WorldManager.WorldCenter;
@@ -664,7 +669,7 @@ sealed partial class GameSession2
 
             GetLocalPlayer().SetPosition(WorldManager.WorldCenter);
 
-            GameContext.GetGame().gpy(false);
+            GameContext.GetGame().SetLoading(false);
         }
 
         // Hide the system's mouse dialogue.
@@ -677,16 +682,61 @@ sealed partial class GameSession2
     /// <param name="endPoint">The server's end point to send the connection.</param>
     internal void ConnectToServer(System.Net.IPEndPoint endPoint)
     {
-        GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474081278) + Config.ffa + ResourceStrings.ResolveString(474071618) + Config.ffd);
+        GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474081278) + Config.ServerName + ResourceStrings.ResolveString(474071618) + Config.Port);
         GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474081182) + Config.ToString());
 
         // Create the message
         var message = Client.CreateMessage();
         message.Write(GameSession.Profile.fvh);
         message.Write(GameSession.IsPreorderOwner);
-        message.Write(Config.fey);
+        message.Write(Config.IsHost);
 
         // Start the handshake with the computer using the message approved.
         Client.Connect(endPoint, message);
     }
+
+    // The names other classes use for the members above (obfuscated i.. names and others).
+    internal PlayerCharacter iiy() { return GetLocalPlayer(); }
+    internal byte iiw() { return GetLocalTeamId(); }
+    internal byte GetLocalPlayerId() { return GetLocalTeamId(); }
+    internal byte GetPlayerId() { return GetLocalTeamId(); }
+    internal RoundTimer ija() { return GetCurrentMatch(); }
+    internal RoundTimer GetMatch() { return GetCurrentMatch(); }
+    internal Dictionary<byte, PlayerCharacter> iek { get { return Players; } }
+    internal Dictionary<byte, PlayerCharacter> players { get { return Players; } }
+    internal CameraRig2 iei { get { return Camera; } }
+    internal CameraRig2 _RenderOwnershipData { get { return Camera; } }
+    internal CameraRig2 CameraRotation { get { return Camera; } }
+    internal EntityMap iem { get { return Camera2; } }
+    internal EntityMap Objects { get { return Camera2; } }
+    internal EntityMap Units { get { return Camera2; } }
+    internal ItemStyle ihb { get { return Onslaught; } }
+    internal TrebuchetSpawnZones igo { get { return Aim; } }
+    internal int iji() { return GetCameraMode(); }
+    internal int GetRedScore() { return GetCameraMode(); }
+    internal int ijk() { return GetLastSyncTick(); }
+    internal int GetBlueScore() { return GetLastSyncTick(); }
+    internal NetOutgoingMessage ilj() { return CreateOutgoingMessage(); }
+    internal NetOutgoingMessage CreateMessage() { return CreateOutgoingMessage(); }
+    internal void ilk(NetOutgoingMessage message, NetDeliveryMethod method, int channel) { SendMessage(message, method, channel); }
+    internal GameOptions iej { get { return Config; } }
+    internal GameOptions Settings { get { return Config; } }
+    internal GameOptions Mode { get { return Config; } }
+    internal GameOptions GetServerInfo() { return Config; }
+    internal bool IsHost { get { return Config.IsHost; } }
+    internal bool IsClient { get { return !Config.IsHost; } }
+    internal GameHost Renderer { get { return Hud; } }
+    internal GameSettings2 GetMatchSettings() { return GameState.Session; }
+    internal bool IsConnected { get { return Connection != null && Connection.Status == NetConnectionStatus.Connected; } }
+    internal PlayerCharacter GetPlayer() { return GetLocalPlayer(); }
+    internal uint ier { get { return ServerIndex; } set { ServerIndex = value; } }
+    internal string ies { get { return LocalPlayerName; } set { LocalPlayerName = value; } }
+    internal long iet { get { return GameId; } set { GameId = value; } }
+    internal bool ifa { get { return IsCollisionEnabled; } set { IsCollisionEnabled = value; } }
+    internal bool ifc { get { return EnableBlur; } set { EnableBlur = value; } }
+    internal List<SceneObject> SceneObjects { get { return Projectiles; } }
+    internal EntityMap Vehicles { get { return Camera2; } }
+    internal List<GridPoint> ChangedBlocks { get { return BlockPositions; } }
+    internal uint WorldWidth { get { return MaxPlayers; } }
+    internal uint WorldDepth { get { return MaxTeamSize; } }
 }

@@ -190,4 +190,159 @@ internal sealed class GameSettings2
 		// throws IndexOutOfRangeException.
 		return WaveEnabled[(int)Mode];
 	}
+
+	// The settings message (GameSettings) carries these fields in this order; callers name each
+	// slot differently (obfuscated h.. names, and other names), so each name below reads the
+	// field that takes the same place in the message, as in the server's GameSettings2.
+	internal GameMode hnk { get { return Mode; } set { Mode = value; } }
+	internal GameMode currentGameMode { get { return Mode; } set { Mode = value; } }
+	internal GameMode CurrentGameMode { get { return Mode; } set { Mode = value; } }
+	internal GameMode CurrentMode { get { return Mode; } set { Mode = value; } }
+	internal int hmg { get { return MaxPlayers; } set { MaxPlayers = value; } }
+	internal int maxTileSetY { get { return MaxPlayers; } set { MaxPlayers = value; } }
+	internal bool hmh { get { return RespawnEnabled; } set { RespawnEnabled = value; } }
+	internal bool defaultTileSetY { get { return RespawnEnabled; } set { RespawnEnabled = value; } }
+	internal bool TimeLimitEnabled { get { return RespawnEnabled; } set { RespawnEnabled = value; } }
+	internal bool IsTimed { get { return RespawnEnabled; } set { RespawnEnabled = value; } }
+	internal bool AllowSpectating { get { return RespawnEnabled; } set { RespawnEnabled = value; } }
+	internal int[] hmd { get { return Weight; } }
+	internal int[] WaterCounts { get { return Weight; } }
+	internal int[] TimeLimits { get { return Weight; } }
+	internal int[] Limits { get { return Weight; } }
+	internal int[] hma { get { return MaxCount; } }
+	internal int[] TotalBlueBlockBuffS { get { return MaxCount; } }
+	internal int[] ScoreLimits { get { return MaxCount; } }
+	internal int[] Quotas { get { return MaxCount; } }
+	internal int hmk { get { return ObjectiveMode; } set { ObjectiveMode = value; } }
+	internal int fog { get { return ObjectiveMode; } set { ObjectiveMode = value; } }
+	internal int PrepTimeMinutes { get { return ObjectiveMode; } set { ObjectiveMode = value; } }
+	internal int RoundMinutes { get { return ObjectiveMode; } set { ObjectiveMode = value; } }
+	internal int BuildMinutes { get { return ObjectiveMode; } set { ObjectiveMode = value; } }
+	internal int Duration { get { return ObjectiveMode; } set { ObjectiveMode = value; } }
+	internal bool[] hlz { get { return IsHidden; } }
+	internal bool[] TotalRedBlockBuffS { get { return IsHidden; } }
+	internal bool[] RankedModes { get { return IsHidden; } }
+	internal bool[] EnabledModes { get { return IsLocked; } }
+	internal bool hmf { get { return IsDirty; } set { IsDirty = value; } }
+	internal bool daytimeLength { get { return IsDirty; } set { IsDirty = value; } }
+	internal bool[] hly { get { return WaveEnabled; } }
+	internal bool[] TotalGreenBlockBuffS { get { return WaveEnabled; } }
+	internal bool[] TeamModes { get { return WaveEnabled; } }
+	internal bool[] hmb { get { return IsLimited; } }
+	internal bool[] BlueSecondaryCounts { get { return IsLimited; } }
+	internal bool[] TeamSpawnModes { get { return IsLimited; } }
+	internal bool[] TeamLocked { get { return IsLimited; } }
+	internal int[] hmc { get { return TimeLimitMs; } }
+	internal int[] RedSecondaryCounts { get { return TimeLimitMs; } }
+	internal int[] Options { get { return TimeLimitMs; } }
+	internal int[] RoundCounts { get { return TimeLimitMs; } }
+	internal bool hmi { get { return IsHideMode; } set { IsHideMode = value; } }
+	internal bool numGreenInitialBlocks { get { return IsHideMode; } set { IsHideMode = value; } }
+	internal bool hmj { get { return ShowHud; } set { ShowHud = value; } }
+	internal bool numBlueInitialBlocks { get { return ShowHud; } set { ShowHud = value; } }
+	internal bool hml { get { return ShowScores; } set { ShowScores = value; } }
+	internal bool canRespawn { get { return ShowScores; } set { ShowScores = value; } }
+	internal bool IsRanked { get { return ShowScores; } set { ShowScores = value; } }
+	internal bool hmr { get { return AllowReload; } set { AllowReload = value; } }
+	internal bool eNoStomp { get { return AllowReload; } set { AllowReload = value; } }
+	internal bool hmo { get { return AllowCrouch; } set { AllowCrouch = value; } }
+	internal bool rMACases { get { return AllowCrouch; } set { AllowCrouch = value; } }
+	internal bool hmq { get { return AllowShoot; } set { AllowShoot = value; } }
+	internal bool startDaylight { get { return AllowShoot; } set { AllowShoot = value; } }
+	internal bool hms { get { return AllowMelee; } set { AllowMelee = value; } }
+	internal bool aTF { get { return AllowMelee; } set { AllowMelee = value; } }
+	internal bool hmn { get { return AllowJump; } set { AllowJump = value; } }
+	internal bool damageFactor { get { return AllowJump; } set { AllowJump = value; } }
+	internal bool hmy { get { return ShowNames; } set { ShowNames = value; } }
+	internal bool startDaylightTime { get { return ShowNames; } set { ShowNames = value; } }
+	internal bool hmp { get { return AllowSprint; } set { AllowSprint = value; } }
+	internal bool moonSizeMultiplier { get { return AllowSprint; } set { AllowSprint = value; } }
+	internal int hmx { get { return Laps; } set { Laps = value; } }
+	internal int spectatorModeAllowed { get { return Laps; } set { Laps = value; } }
+	internal float hmm { get { return Volume; } set { Volume = value; } }
+	internal float buildingAllowed { get { return Volume; } set { Volume = value; } }
+	internal float GravityScale { get { return Volume; } set { Volume = value; } }
+	internal float ElapsedSeconds { get { return Volume; } set { Volume = value; } }
+	internal float hmu { get { return MaxSpeed; } set { MaxSpeed = value; } }
+	internal float canZoom { get { return MaxSpeed; } set { MaxSpeed = value; } }
+	internal bool hmt { get { return FriendlyFire; } set { FriendlyFire = value; } }
+	internal bool hasStamina { get { return FriendlyFire; } set { FriendlyFire = value; } }
+	internal bool MeleeOnly { get { return FriendlyFire; } set { FriendlyFire = value; } }
+	internal int hmw { get { return ScoreLimit; } set { ScoreLimit = value; } }
+	internal int defaultSpawnPoint { get { return ScoreLimit; } set { ScoreLimit = value; } }
+	internal int StartingLives { get { return ScoreLimit; } set { ScoreLimit = value; } }
+	internal int LivesLimit { get { return ScoreLimit; } set { ScoreLimit = value; } }
+	internal float hmv { get { return SpeedScale; } set { SpeedScale = value; } }
+	internal float spawnTimer { get { return SpeedScale; } set { SpeedScale = value; } }
+	internal bool hmz { get { return ShowHealth; } set { ShowHealth = value; } }
+	internal bool hasDefaultKit { get { return ShowHealth; } set { ShowHealth = value; } }
+	internal bool ShowRadar { get { return ShowHealth; } set { ShowHealth = value; } }
+	internal bool hnb { get { return IsPaused; } set { IsPaused = value; } }
+	internal bool userDefinedName { get { return IsPaused; } set { IsPaused = value; } }
+	internal bool NeutralMirroredSkins { get { return IsPaused; } set { IsPaused = value; } }
+	internal AcquisitionMethod hnc { get { return Rank; } set { Rank = value; } }
+	internal AcquisitionMethod userDefinedRedUnit { get { return Rank; } set { Rank = value; } }
+	internal AcquisitionMethod LocalPlayerSkinNeutral { get { return Rank; } set { Rank = value; } }
+	internal uint hnd { get { return Seed; } set { Seed = value; } }
+	internal uint userDefinedRedName { get { return Seed; } set { Seed = value; } }
+	internal uint NeutralMirroredSkinId { get { return Seed; } set { Seed = value; } }
+	internal bool hne { get { return HasSeed; } set { HasSeed = value; } }
+	internal bool userDefinedBlue { get { return HasSeed; } set { HasSeed = value; } }
+	internal bool RedTeamMirroredSkins { get { return HasSeed; } set { HasSeed = value; } }
+	internal AcquisitionMethod hnf { get { return SecondaryRank; } set { SecondaryRank = value; } }
+	internal AcquisitionMethod userDefinedBlueUnit { get { return SecondaryRank; } set { SecondaryRank = value; } }
+	internal AcquisitionMethod LocalPlayerSkinRedTeam { get { return SecondaryRank; } set { SecondaryRank = value; } }
+	internal uint hng { get { return ElapsedTicks; } set { ElapsedTicks = value; } }
+	internal uint userDefinedBlueName { get { return ElapsedTicks; } set { ElapsedTicks = value; } }
+	internal uint RedTeamMirroredSkinId { get { return ElapsedTicks; } set { ElapsedTicks = value; } }
+	internal bool hnh { get { return IsFinished; } set { IsFinished = value; } }
+	internal bool userDefinedMap { get { return IsFinished; } set { IsFinished = value; } }
+	internal bool BlueTeamMirroredSkins { get { return IsFinished; } set { IsFinished = value; } }
+	internal AcquisitionMethod hni { get { return Tier; } set { Tier = value; } }
+	internal AcquisitionMethod predefinedMap { get { return Tier; } set { Tier = value; } }
+	internal AcquisitionMethod LocalPlayerSkinBlueTeam { get { return Tier; } set { Tier = value; } }
+	internal uint hnj { get { return Score; } set { Score = value; } }
+	internal uint mapId { get { return Score; } set { Score = value; } }
+	internal uint BlueTeamMirroredSkinId { get { return Score; } set { Score = value; } }
+	internal List<ClassLoadout> hna { get { return Items; } set { Items = value; } }
+	internal List<ClassLoadout> classOverrides { get { return Items; } set { Items = value; } }
+	internal List<ClassLoadout> ClassOverrides { get { return Items; } set { Items = value; } }
+
+	// Not in the settings message: set on the client alone.
+	internal bool IsStarted;
+	internal bool IsRunning { get { return IsStarted; } set { IsStarted = value; } }
+	internal bool IsRaceStarted { get { return IsStarted; } set { IsStarted = value; } }
+	internal bool IsRoundActive;
+
+	internal bool PowerUpsEnabled = true;
+	internal bool DestructionEnabled = true;
+	internal bool ShowBlockSlots = true;
+	internal bool ShowSlotOutlines = true;
+	internal int BotCount;
+	internal float AnimationSpeed = 1f;
+
+	internal void hnl ()
+	{
+		ApplyModeRules();
+	}
+
+	internal bool hnn ()
+	{
+		return IsEnabledForMode();
+	}
+
+	internal bool IsTeamMode ()
+	{
+		return IsEnabledForMode();
+	}
+
+	internal bool IsTeamGame ()
+	{
+		return IsEnabledForMode();
+	}
+
+	internal bool IsTeamBased ()
+	{
+		return IsEnabledForMode();
+	}
 }

@@ -257,8 +257,8 @@ internal static partial class GameSettingsLoader
         if (version >= 9)
         {
             bool vSync = bool.Parse(reader.ReadLine());
-            if (vSync != GameContext.GetGame().IsVSyncEnabled())
-                GameContext.GetGame().ToggleVSync();
+            if (vSync != GameContext.GetGame().IsFullscreen())
+                GameContext.GetGame().ToggleFullscreen();
         }
         if (version >= 10)
             GameSession.ShowMinimap = bool.Parse(reader.ReadLine());
@@ -311,15 +311,15 @@ internal static partial class GameSettingsLoader
 
     private static LoadResult ValidateLoadout(ClassLoadout loadout)
     {
-        if ((byte)loadout.PrimaryWeapon >= 55 || GameState2.WeaponDefinitions[loadout.PrimaryWeapon].Slot != Faction.Primary)
+        if ((byte)loadout.PrimaryWeapon >= 55 || GameState2.WeaponDefinitions[loadout.PrimaryWeapon].Icon != Faction.Primary)
             return LoadResult.Invalid;
-        if ((byte)loadout.SecondaryWeapon >= 55 || GameState2.WeaponDefinitions[loadout.SecondaryWeapon].Slot != Faction.Secondary)
+        if ((byte)loadout.SecondaryWeapon >= 55 || GameState2.WeaponDefinitions[loadout.SecondaryWeapon].Icon != Faction.Secondary)
             return LoadResult.Invalid;
-        if ((byte)loadout.MeleeWeapon >= 55 || GameState2.WeaponDefinitions[loadout.MeleeWeapon].Slot != Faction.Melee)
+        if ((byte)loadout.MeleeWeapon >= 55 || GameState2.WeaponDefinitions[loadout.MeleeWeapon].Icon != Faction.Melee)
             return LoadResult.Invalid;
-        if ((byte)loadout.Grenades[0] > 7 || GameState2.GrenadeDefinitions[loadout.Grenades[0]].Category != GrenadeCategory.Lethal)
+        if ((byte)loadout.Grenades[0] > 7 || GameState2.GrenadeDefinitions[loadout.Grenades[0]].category != GrenadeSlot.Lethal)
             return LoadResult.Invalid;
-        if ((byte)loadout.Grenades[1] > 7 || GameState2.GrenadeDefinitions[loadout.Grenades[1]].Category != GrenadeCategory.Tactical)
+        if ((byte)loadout.Grenades[1] > 7 || GameState2.GrenadeDefinitions[loadout.Grenades[1]].category != GrenadeSlot.Tactical)
             return LoadResult.Invalid;
         if ((int)loadout.Kind < 0 || (int)loadout.Kind >= 5)
             return LoadResult.Invalid;
@@ -343,7 +343,7 @@ internal static partial class GameSettingsLoader
 
     private static void OnDataLoaded(Stream stream)
     {
-        using (GZipStream gzip = new GZipStream(stream, CompressionMode.Decompress, CompressionLevel.Default, false, true))
+        using (GZipStream gzip = new GZipStream(stream, CompressionMode.Decompress, CompressionLevel.Default, false))
         {
             bool failed;
             using (StreamReader reader = new StreamReader(gzip))

@@ -800,22 +800,22 @@ internal static partial class GameState2
 		{
 			{
 				0,
-				new WeaponPartSet(ItemDataSource.XYZ_None, ResourceStrings.ResolveString(474079006), new ItemDefinition2(ResourceStrings.ResolveString(474079006), 0, 1f, 1f, 0, 1f, 0), new ItemDefinition2(ResourceStrings.ResolveString(474079006), 0, 1f, 1f, 0, 1f, 0), new ItemDefinition2(ResourceStrings.ResolveString(474079006), 0, 1f, 1f, 0, 1f, 0))
+				new WeaponPartSet(ItemDataSource.None, ResourceStrings.ResolveString(474079006), new ItemDefinition2(ResourceStrings.ResolveString(474079006), 0, 1f, 1f, 0, 1f, 0), new ItemDefinition2(ResourceStrings.ResolveString(474079006), 0, 1f, 1f, 0, 1f, 0), new ItemDefinition2(ResourceStrings.ResolveString(474079006), 0, 1f, 1f, 0, 1f, 0))
 			},
 
 			{
 				1,
-				new WeaponPartSet(ItemDataSource.XYZ_Carpenter, ResourceStrings.ResolveString(474059210), new ItemDefinition2(ResourceStrings.ResolveString(474059226), -3, 1f, 1f, 0, 1f, 0), new ItemDefinition2(ResourceStrings.ResolveString(474059255), 0, 0.25f, 1f, 0, 1f, 0), new ItemDefinition2(ResourceStrings.ResolveString(474059151), 0, 1f, 1f, 0, 1f, 1))
+				new WeaponPartSet(ItemDataSource.Carpenter, ResourceStrings.ResolveString(474059210), new ItemDefinition2(ResourceStrings.ResolveString(474059226), -3, 1f, 1f, 0, 1f, 0), new ItemDefinition2(ResourceStrings.ResolveString(474059255), 0, 0.25f, 1f, 0, 1f, 0), new ItemDefinition2(ResourceStrings.ResolveString(474059151), 0, 1f, 1f, 0, 1f, 1))
 			},
 
 			{
 				2,
-				new WeaponPartSet(ItemDataSource.XYZ_Architect, ResourceStrings.ResolveString(474059168), new ItemDefinition2(ResourceStrings.ResolveString(474059184), 0, 1f, 1f, 1000, 1f, 0), new ItemDefinition2(ResourceStrings.ResolveString(474059081), 0, 1f, 1f, 0, 0.75f, 0), new ItemDefinition2(ResourceStrings.ResolveString(474059106), 0, 1f, 1f, 0, 1f, 2))
+				new WeaponPartSet(ItemDataSource.Architect, ResourceStrings.ResolveString(474059168), new ItemDefinition2(ResourceStrings.ResolveString(474059184), 0, 1f, 1f, 1000, 1f, 0), new ItemDefinition2(ResourceStrings.ResolveString(474059081), 0, 1f, 1f, 0, 0.75f, 0), new ItemDefinition2(ResourceStrings.ResolveString(474059106), 0, 1f, 1f, 0, 1f, 2))
 			},
 
 			{
 				3,
-				new WeaponPartSet(ItemDataSource.XYZ_Miner, ResourceStrings.ResolveString(474059134), new ItemDefinition2(ResourceStrings.ResolveString(474059010), 0, 1f, 0.5f, 0, 1f, 0), new ItemDefinition2(ResourceStrings.ResolveString(474059044), 0, 1f, 1f, 0, 1f, 0), new ItemDefinition2(ResourceStrings.ResolveString(474059057), 0, 1f, 1f, 0, 1f, 4))
+				new WeaponPartSet(ItemDataSource.Miner, ResourceStrings.ResolveString(474059134), new ItemDefinition2(ResourceStrings.ResolveString(474059010), 0, 1f, 0.5f, 0, 1f, 0), new ItemDefinition2(ResourceStrings.ResolveString(474059044), 0, 1f, 1f, 0, 1f, 0), new ItemDefinition2(ResourceStrings.ResolveString(474059057), 0, 1f, 1f, 0, 1f, 4))
 			}
 		};
 
@@ -1163,7 +1163,7 @@ internal static partial class GameState2
             if (ex is InvalidDataException || ex is IOException)
             {
                 ShowMessage(ResourceStrings2.ContentErrorText(), ResourceStrings.ResolveString(474073142), MessageBoxButtons.OK, MessageBoxIcon.None);
-                GameContext.GetGame().RequestExit(true);
+                GameContext.GetGame().CloseWindow(true);
             }
         }
         foreach (Structure structure in ContentPackages.GetValues())
@@ -1177,7 +1177,7 @@ internal static partial class GameState2
                 if (ex is InvalidDataException || ex is IOException)
                 {
                     ShowMessage(ResourceStrings2.ContentErrorText(), ResourceStrings.ResolveString(474073142), MessageBoxButtons.OK, MessageBoxIcon.None);
-                    GameContext.GetGame().RequestExit(true);
+                    GameContext.GetGame().CloseWindow(true);
                     return;
                 }
             }
@@ -1246,10 +1246,10 @@ internal static partial class GameState2
         bool flag = false;
         foreach (ClassLoadout loadout in GameSession.Profile.Loadouts)
         {
-            if (loadout.HasCustomSkin && SkinPackages.Find(loadout.SkinId) == null)
+            if (loadout.HasCustomWeapon && SkinPackages.Find(loadout.CustomWeaponId) == null)
             {
-                loadout.HasCustomSkin = false;
-                loadout.Weapon = WeaponKind.XYZ_AssaultRifle;
+                loadout.HasCustomWeapon = false;
+                loadout.PrimaryWeapon = WeaponKind.AssaultRifle;
                 flag = true;
             }
         }
@@ -1292,10 +1292,10 @@ internal static partial class GameState2
         bool flag = false;
         foreach (ClassLoadout loadout in GameSession.Profile.Loadouts)
         {
-            if (loadout.HasCosmetic && CosmeticPackages.Find(loadout.CosmeticId) == null)
+            if (loadout.HasCustomSkin && CosmeticPackages.Find(loadout.CustomSkinId) == null)
             {
-                loadout.HasCosmetic = false;
-                loadout.CosmeticSource = AcquisitionMethod.Crafty;
+                loadout.HasCustomSkin = false;
+                loadout.Skin = AcquisitionMethod.Crafty;
                 flag = true;
             }
         }
@@ -1311,15 +1311,15 @@ internal static partial class GameState2
         {
             default:
                 return 0;
-            case CreatureKind.XYZ_PassengerBike:
-            case CreatureKind.XYZ_Tank:
+            case CreatureKind.PassengerBike:
+            case CreatureKind.Tank:
                 return 1;
         }
     }
 
     internal static void FlushPlayTime(string str)
     {
-        if (GameContext.Session != null && !GameContext.Session.Connection.IsOffline && !GameContext.Session.IsTutorial && GameContext.Session.PlayTime >= 0L)
+        if (GameContext.Session != null && !GameContext.Session.Config.IsLocal && !GameContext.Session.IsTutorial && GameContext.Session.PlayTime >= 0L)
         {
             LogInBackground(str, GameContext.Session.PlayTime.ToString(CultureInfo.InvariantCulture));
             GameContext.Session.PlayTime = -1L;
@@ -1357,6 +1357,36 @@ internal static partial class GameState2
             Application.SetUnhandledExceptionMode(UnhandledExceptionMode.ThrowException);
             AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(OnUnhandledException);
         }
+    }
+
+    // Signs the account out of the user service, as the server's LogoutUser does at the same
+    // places (crash, shutdown).
+    internal static void LogSystemInfo()
+    {
+        AuthenticationService.Stop();
+        if (!string.IsNullOrEmpty(ClientId))
+        {
+            using (GuncraftDataService.UserAuthenticationClient client = new GuncraftDataService.UserAuthenticationClient(ResourceStrings.ResolveString(474078204), GetClientDataPath()))
+            {
+                try
+                {
+                    client.Logout(ClientId);
+                }
+                catch (Exception ex)
+                {
+                    Log.BufferError(ex);
+                }
+                finally
+                {
+                    ClientId = string.Empty;
+                }
+            }
+        }
+    }
+
+    internal static void jqh()
+    {
+        LogSystemInfo();
     }
 
     internal static void OnUnhandledException(object sender, UnhandledExceptionEventArgs ee)
@@ -1445,6 +1475,17 @@ internal static partial class GameState2
             }
             return stringBuilder.ToString();
         }
+    }
+
+    // How FilterBannedWords treats a banned word: not at all, starred out, or the whole text refused.
+    internal enum FilterMode
+    {
+        XYZ_None = 0,
+        Censor = 1,
+        XYZ_Kick = 2,
+        Replace = Censor,
+        Strict = XYZ_Kick,
+        ClanTag = XYZ_Kick
     }
 
     internal static bool FilterBannedWords(string text, FilterMode bannedWord, out string filtered)
@@ -1705,38 +1746,38 @@ internal static partial class GameState2
     internal static float ComputeFalloff(float value)
     {
         float num = Math.Min(value * 600f, 600f);
-        if (Chunk.ChunkSize.Height == 128)
+        if (Chunk.ChunkSize.Y == 128)
         {
             return (float)(3.1481458333237E-07 * num * num * num + 1.38889467595E-10 * num * num + 0.1 * num);
         }
-        if (Chunk.ChunkSize.Height == 255)
+        if (Chunk.ChunkSize.Y == 255)
         {
             return (float)(-6.9444444444E-07 * num * num * num + 0.00095833333333 * num * num + 0.1 * num);
         }
-        return value * (float)Chunk.ChunkSize.Height;
+        return value * (float)Chunk.ChunkSize.Y;
     }
 
     internal static bool IsHostileThreat(WeaponKind weapon)
     {
-        if (weapon != WeaponKind.XYZ_AerialEnemy)
+        if (weapon != WeaponKind.AerialEnemy)
         {
-            if (weapon != WeaponKind.XYZ_EnemyRifle)
+            if (weapon != WeaponKind.EnemyRifle)
             {
-                if (weapon != WeaponKind.XYZ_EnemyBazooka)
+                if (weapon != WeaponKind.EnemyBazooka)
                 {
-                    if (weapon != WeaponKind.XYZ_EnemySniper)
+                    if (weapon != WeaponKind.EnemySniper)
                     {
-                        if (weapon != WeaponKind.XYZ_GroundAIExplode)
+                        if (weapon != WeaponKind.GroundAIExplode)
                         {
-                            if (weapon != WeaponKind.XYZ_BossAIExplode)
+                            if (weapon != WeaponKind.BossAIExplode)
                             {
-                                if (weapon != WeaponKind.XYZ_BossGroundSpawner)
+                                if (weapon != WeaponKind.BossGroundSpawner)
                                 {
-                                    if (weapon != WeaponKind.XYZ_ArrowTrap)
+                                    if (weapon != WeaponKind.ArrowTrap)
                                     {
-                                        if (weapon != WeaponKind.XYZ_Meteor)
+                                        if (weapon != WeaponKind.Meteor)
                                         {
-                                            return weapon == WeaponKind.XYZ_SuperMeteor;
+                                            return weapon == WeaponKind.SuperMeteor;
                                         }
                                     }
                                 }
@@ -1751,27 +1792,27 @@ internal static partial class GameState2
 
     internal static bool IsNeutralHazard(WeaponKind weapon)
     {
-        if (weapon != WeaponKind.XYZ_AerialEnemy)
+        if (weapon != WeaponKind.AerialEnemy)
         {
-            if (weapon != WeaponKind.XYZ_ArrowTrap)
+            if (weapon != WeaponKind.ArrowTrap)
             {
-                if (weapon != WeaponKind.XYZ_BossAIExplode)
+                if (weapon != WeaponKind.BossAIExplode)
                 {
-                    if (weapon != WeaponKind.XYZ_BossGroundSpawner)
+                    if (weapon != WeaponKind.BossGroundSpawner)
                     {
-                        if (weapon != WeaponKind.XYZ_EnemyBazooka)
+                        if (weapon != WeaponKind.EnemyBazooka)
                         {
-                            if (weapon != WeaponKind.XYZ_EnemyRifle)
+                            if (weapon != WeaponKind.EnemyRifle)
                             {
-                                if (weapon != WeaponKind.XYZ_EnemySniper)
+                                if (weapon != WeaponKind.EnemySniper)
                                 {
-                                    if (weapon != WeaponKind.XYZ_GroundAIExplode)
+                                    if (weapon != WeaponKind.GroundAIExplode)
                                     {
-                                        if (weapon != WeaponKind.XYZ_ItemExplode)
+                                        if (weapon != WeaponKind.ItemExplode)
                                         {
-                                            if (weapon != WeaponKind.XYZ_Meteor)
+                                            if (weapon != WeaponKind.Meteor)
                                             {
-                                                return weapon != WeaponKind.XYZ_SuperMeteor;
+                                                return weapon != WeaponKind.SuperMeteor;
                                             }
                                         }
                                     }
@@ -1787,17 +1828,17 @@ internal static partial class GameState2
 
     internal static bool IsMeleeTool(WeaponKind weapon)
     {
-        if (weapon != WeaponKind.XYZ_PickAxe)
+        if (weapon != WeaponKind.PickAxe)
         {
-            if (weapon != WeaponKind.XYZ_Drill)
+            if (weapon != WeaponKind.Drill)
             {
-                if (weapon != WeaponKind.XYZ_Sword)
+                if (weapon != WeaponKind.Sword)
                 {
-                    if (weapon != WeaponKind.XYZ_Hammer)
+                    if (weapon != WeaponKind.Hammer)
                     {
-                        if (weapon != WeaponKind.XYZ_BeamSaber)
+                        if (weapon != WeaponKind.BeamSaber)
                         {
-                            return weapon == WeaponKind.XYZ_Hatchet;
+                            return weapon == WeaponKind.Hatchet;
                         }
                     }
                 }
@@ -1811,326 +1852,326 @@ internal static partial class GameState2
         GrenadeDefinitions = new Dictionary<GrenadeKind, LocalizedLabel>
 		{
 			{
-				GrenadeKind.XYZ_MedKit,
-				new LocalizedLabel(GrenadeKind.XYZ_MedKit, ResourceStrings.ResolveString(474062175), EquipMode.XYZ_Holstered, WeaponKind.XYZ_Medkit, false)
+				GrenadeKind.MedKit,
+				new LocalizedLabel(GrenadeKind.MedKit, ResourceStrings.ResolveString(474062175), GrenadeSlot.Lethal, WeaponKind.Medkit, false)
 			},
 
 			{
-				GrenadeKind.XYZ_FragGrenade,
-				new LocalizedLabel(GrenadeKind.XYZ_FragGrenade, ResourceStrings.ResolveString(474062188), EquipMode.XYZ_Holstered, WeaponKind.XYZ_FragGrenade, true)
+				GrenadeKind.FragGrenade,
+				new LocalizedLabel(GrenadeKind.FragGrenade, ResourceStrings.ResolveString(474062188), GrenadeSlot.Lethal, WeaponKind.FragGrenade, true)
 			},
 
 			{
-				GrenadeKind.XYZ_C4,
-				new LocalizedLabel(GrenadeKind.XYZ_C4, ResourceStrings.ResolveString(474062206), EquipMode.XYZ_Holstered, WeaponKind.XYZ_C4, false)
+				GrenadeKind.C4,
+				new LocalizedLabel(GrenadeKind.C4, ResourceStrings.ResolveString(474062206), GrenadeSlot.Lethal, WeaponKind.C4, false)
 			},
 
 			{
-				GrenadeKind.XYZ_BouncingBetty,
-				new LocalizedLabel(GrenadeKind.XYZ_BouncingBetty, ResourceStrings.ResolveString(474062087), EquipMode.XYZ_Holstered, WeaponKind.XYZ_BouncingBetty, false)
+				GrenadeKind.BouncingBetty,
+				new LocalizedLabel(GrenadeKind.BouncingBetty, ResourceStrings.ResolveString(474062087), GrenadeSlot.Lethal, WeaponKind.BouncingBetty, false)
 			},
 
 			{
-				GrenadeKind.XYZ_StickyGrenade,
-				new LocalizedLabel(GrenadeKind.XYZ_StickyGrenade, ResourceStrings.ResolveString(474062099), EquipMode.XYZ_Holstered, WeaponKind.XYZ_StickyGrenade, true)
+				GrenadeKind.StickyGrenade,
+				new LocalizedLabel(GrenadeKind.StickyGrenade, ResourceStrings.ResolveString(474062099), GrenadeSlot.Lethal, WeaponKind.StickyGrenade, true)
 			},
 
 			{
-				GrenadeKind.XYZ_GunkGrenade,
-				new LocalizedLabel(GrenadeKind.XYZ_GunkGrenade, ResourceStrings.ResolveString(474062127), EquipMode.XYZ_Equipped, WeaponKind.XYZ_GunkGrenade, false)
+				GrenadeKind.GunkGrenade,
+				new LocalizedLabel(GrenadeKind.GunkGrenade, ResourceStrings.ResolveString(474062127), GrenadeSlot.Tactical, WeaponKind.GunkGrenade, false)
 			},
 
 			{
-				GrenadeKind.XYZ_SmokeBomb,
-				new LocalizedLabel(GrenadeKind.XYZ_SmokeBomb, ResourceStrings.ResolveString(474062137), EquipMode.XYZ_Equipped, WeaponKind.XYZ_SmokeBomb, true)
+				GrenadeKind.SmokeBomb,
+				new LocalizedLabel(GrenadeKind.SmokeBomb, ResourceStrings.ResolveString(474062137), GrenadeSlot.Tactical, WeaponKind.SmokeBomb, true)
 			},
 
 			{
-				GrenadeKind.XYZ_GlueGrenade,
-				new LocalizedLabel(GrenadeKind.XYZ_GlueGrenade, ResourceStrings.ResolveString(474062025), EquipMode.XYZ_Equipped, WeaponKind.XYZ_GlueGrenade, false)
+				GrenadeKind.GlueGrenade,
+				new LocalizedLabel(GrenadeKind.GlueGrenade, ResourceStrings.ResolveString(474062025), GrenadeSlot.Tactical, WeaponKind.GlueGrenade, false)
 			}
 		};
 
         WeaponDefinitions = new Dictionary<WeaponKind, ItemDefinition>
 		{
 			{
-				WeaponKind.XYZ_AssaultRifle,
-				new ItemDefinition(WeaponKind.XYZ_AssaultRifle, ResourceStrings.ResolveString(474062043), Faction.XYZ_Primary, FireMode.XYZ_Rifle, new DisplayOptions(true, 5, 5, 80, 25, 20, 12, 10f, 2f), new ProjectileSettings(900, 0.01f, 80f, 25, 1f, 15, true, false, 0f, 0, false, 1), new ItemEffects(Color.Orange, false, false, null), new SlotInfo(32, 7, true, true), new ArenaLayout(false, 100, 1, 0, false, false), false)
+				WeaponKind.AssaultRifle,
+				new ItemDefinition(WeaponKind.AssaultRifle, ResourceStrings.ResolveString(474062043), Faction.XYZ_Primary, FireMode.Rifle, new DisplayOptions(true, 5, 5, 80, 25, 20, 12, 10f, 2f), new ProjectileSettings(900, 0.01f, 80f, 25, 1f, 15, true, false, 0f, 0, false, 1), new ItemEffects(Color.Orange, false, false, null), new SlotInfo(32, 7, true, true), new ArenaLayout(false, 100, 1, 0, false, false), false)
 			},
 
 			{
-				WeaponKind.XYZ_Pistol,
-				new ItemDefinition(WeaponKind.XYZ_Pistol, ResourceStrings.ResolveString(474062070), Faction.XYZ_Primary, FireMode.XYZ_Pistol, new DisplayOptions(true, 5, 5, 120, 30, 60, 15, 50f, 1.25f), new ProjectileSettings(900, 0.03f, 80f, 20, 1f, 10, true, false, 0f, 0, false, 1), new ItemEffects(Color.Orange, false, false, null), new SlotInfo(54, 7, true, true), new ArenaLayout(false, 66, 1, 0, false, false), false)
+				WeaponKind.Pistol,
+				new ItemDefinition(WeaponKind.Pistol, ResourceStrings.ResolveString(474062070), Faction.XYZ_Primary, FireMode.Pistol, new DisplayOptions(true, 5, 5, 120, 30, 60, 15, 50f, 1.25f), new ProjectileSettings(900, 0.03f, 80f, 20, 1f, 10, true, false, 0f, 0, false, 1), new ItemEffects(Color.Orange, false, false, null), new SlotInfo(54, 7, true, true), new ArenaLayout(false, 66, 1, 0, false, false), false)
 			},
 
 			{
 				WeaponKind.XYZ_MachineGun,
-				new ItemDefinition(WeaponKind.XYZ_MachineGun, ResourceStrings.ResolveString(474061954), Faction.XYZ_Primary, FireMode.XYZ_Rifle, new DisplayOptions(true, 5, 5, 200, 80, 160, 40, 500f, 1f), new ProjectileSettings(100, 0.5f, 50f, 250, 1f, 100, true, false, 0f, 0, false, 1), new ItemEffects(Color.Orange, false, false, null), new SlotInfo(6, 7, false, true), new ArenaLayout(false, 1000, 8, 0, false, true), false)
+				new ItemDefinition(WeaponKind.XYZ_MachineGun, ResourceStrings.ResolveString(474061954), Faction.XYZ_Primary, FireMode.Rifle, new DisplayOptions(true, 5, 5, 200, 80, 160, 40, 500f, 1f), new ProjectileSettings(100, 0.5f, 50f, 250, 1f, 100, true, false, 0f, 0, false, 1), new ItemEffects(Color.Orange, false, false, null), new SlotInfo(6, 7, false, true), new ArenaLayout(false, 1000, 8, 0, false, true), false)
 			},
 
 			{
 				WeaponKind.XYZ_Rifle,
-				new ItemDefinition(WeaponKind.XYZ_Rifle, ResourceStrings.ResolveString(474061968), Faction.XYZ_Primary, FireMode.XYZ_Rifle, new DisplayOptions(true, 7, 5, 160, 40, 40, 25, 20f, 1.5f), new ProjectileSettings(900, 0.05f, 60f, 27, 1.5f, 23, true, false, 0f, 0, false, 1), new ItemEffects(Color.OrangeRed, false, false, null), new SlotInfo(42, 6, true, true), new ArenaLayout(false, 71, 1, 0, false, false), false)
+				new ItemDefinition(WeaponKind.XYZ_Rifle, ResourceStrings.ResolveString(474061968), Faction.XYZ_Primary, FireMode.Rifle, new DisplayOptions(true, 7, 5, 160, 40, 40, 25, 20f, 1.5f), new ProjectileSettings(900, 0.05f, 60f, 27, 1.5f, 23, true, false, 0f, 0, false, 1), new ItemEffects(Color.OrangeRed, false, false, null), new SlotInfo(42, 6, true, true), new ArenaLayout(false, 71, 1, 0, false, false), false)
 			},
 
 			{
 				WeaponKind.XYZ_Awp,
-				new ItemDefinition(WeaponKind.XYZ_Awp, ResourceStrings.ResolveString(474061998), Faction.XYZ_Primary, FireMode.XYZ_Rifle, new DisplayOptions(true, 8, 6, 450, 200, 60, 1, 100f, 10f), new ProjectileSettings(900, 0.01f, 200f, 75, 5f, 75, true, false, 0f, 0, false, 1), new ItemEffects(Color.WhiteSmoke, false, false, null), new SlotInfo(1, 12, false, true), new ArenaLayout(false, 1000, 1, 0, false, false), false)
+				new ItemDefinition(WeaponKind.XYZ_Awp, ResourceStrings.ResolveString(474061998), Faction.XYZ_Primary, FireMode.Rifle, new DisplayOptions(true, 8, 6, 450, 200, 60, 1, 100f, 10f), new ProjectileSettings(900, 0.01f, 200f, 75, 5f, 75, true, false, 0f, 0, false, 1), new ItemEffects(Color.WhiteSmoke, false, false, null), new SlotInfo(1, 12, false, true), new ArenaLayout(false, 1000, 1, 0, false, false), false)
 			},
 
 			{
 				WeaponKind.XYZ_Grenadier,
-				new ItemDefinition(WeaponKind.XYZ_Grenadier, ResourceStrings.ResolveString(474062008), Faction.XYZ_Secondary, FireMode.XYZ_Bazooka, new DisplayOptions(false, 0, 0, 160, 40, 160, 40, 0f, 1f), new ProjectileSettings(1000, 0.2f, 60f, 150, 15f, 300, true, true, 0f, 2, false, 1), new ItemEffects(Color.Gray, false, true, null), new SlotInfo(4, 7, false, false), new ArenaLayout(false, 1000, 1, 0, false, false), false)
+				new ItemDefinition(WeaponKind.XYZ_Grenadier, ResourceStrings.ResolveString(474062008), Faction.XYZ_Secondary, FireMode.Bazooka, new DisplayOptions(false, 0, 0, 160, 40, 160, 40, 0f, 1f), new ProjectileSettings(1000, 0.2f, 60f, 150, 15f, 300, true, true, 0f, 2, false, 1), new ItemEffects(Color.Gray, false, true, null), new SlotInfo(4, 7, false, false), new ArenaLayout(false, 1000, 1, 0, false, false), false)
 			},
 
 			{
 				WeaponKind.XYZ_Silenced,
-				new ItemDefinition(WeaponKind.XYZ_Silenced, ResourceStrings.ResolveString(474061898), Faction.XYZ_Secondary, FireMode.XYZ_Pistol, new DisplayOptions(true, 8, 8, 250, 30, 60, 15, 100f, 1.1f), new ProjectileSettings(1000, 0.03f, 60f, 20, 1f, 20, true, false, 0f, 0, false, 1), new ItemEffects(Color.OrangeRed, false, false, null), new SlotInfo(9, 5, false, true), new ArenaLayout(false, 0, 1, 0, false, false), false)
+				new ItemDefinition(WeaponKind.XYZ_Silenced, ResourceStrings.ResolveString(474061898), Faction.XYZ_Secondary, FireMode.Pistol, new DisplayOptions(true, 8, 8, 250, 30, 60, 15, 100f, 1.1f), new ProjectileSettings(1000, 0.03f, 60f, 20, 1f, 20, true, false, 0f, 0, false, 1), new ItemEffects(Color.OrangeRed, false, false, null), new SlotInfo(9, 5, false, true), new ArenaLayout(false, 0, 1, 0, false, false), false)
 			},
 
 			{
 				WeaponKind.XYZ_VortexGun,
-				new ItemDefinition(WeaponKind.XYZ_VortexGun, ResourceStrings.ResolveString(474061919), Faction.XYZ_Secondary, FireMode.XYZ_Pistol, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(80, 0.5f, 40f, 0, 0f, 0, false, false, 0f, 0, false, 1), new ItemEffects(Color.White, false, false, null), new SlotInfo(0, 0, false, false), new ArenaLayout(true, 1000, 1, 0, false, false), false)
+				new ItemDefinition(WeaponKind.XYZ_VortexGun, ResourceStrings.ResolveString(474061919), Faction.XYZ_Secondary, FireMode.Pistol, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(80, 0.5f, 40f, 0, 0f, 0, false, false, 0f, 0, false, 1), new ItemEffects(Color.White, false, false, null), new SlotInfo(0, 0, false, false), new ArenaLayout(true, 1000, 1, 0, false, false), false)
 			},
 
 			{
-				WeaponKind.XYZ_Drill,
-				new ItemDefinition(WeaponKind.XYZ_Drill, ResourceStrings.ResolveString(474061934), Faction.XYZ_Melee, FireMode.XYZ_PickAxe, new DisplayOptions(false, 0, 0, 40, 40, 40, 40, 0f, 1f), new ProjectileSettings(3, 2f, 40f, 50, 10f, 50, true, false, 0f, 0, false, 1), new ItemEffects(Color.White, false, false, null), new SlotInfo(0, 0, false, true), new ArenaLayout(true, 500, 1, 0, false, false), false)
+				WeaponKind.Drill,
+				new ItemDefinition(WeaponKind.Drill, ResourceStrings.ResolveString(474061934), Faction.XYZ_Melee, FireMode.PickAxe, new DisplayOptions(false, 0, 0, 40, 40, 40, 40, 0f, 1f), new ProjectileSettings(3, 2f, 40f, 50, 10f, 50, true, false, 0f, 0, false, 1), new ItemEffects(Color.White, false, false, null), new SlotInfo(0, 0, false, true), new ArenaLayout(true, 500, 1, 0, false, false), false)
 			},
 
 			{
-				WeaponKind.XYZ_BeamSaber,
-				new ItemDefinition(WeaponKind.XYZ_BeamSaber, ResourceStrings.ResolveString(474061948), Faction.XYZ_Melee, FireMode.XYZ_PickAxe, new DisplayOptions(false, 0, 0, 40, 40, 40, 40, 0f, 1f), new ProjectileSettings(3, 2f, 40f, 25, 10f, 25, true, false, 0f, 0, false, 1), new ItemEffects(Color.White, false, false, null), new SlotInfo(0, 0, false, true), new ArenaLayout(true, 200, 1, 0, false, false), false)
+				WeaponKind.BeamSaber,
+				new ItemDefinition(WeaponKind.BeamSaber, ResourceStrings.ResolveString(474061948), Faction.XYZ_Melee, FireMode.PickAxe, new DisplayOptions(false, 0, 0, 40, 40, 40, 40, 0f, 1f), new ProjectileSettings(3, 2f, 40f, 25, 10f, 25, true, false, 0f, 0, false, 1), new ItemEffects(Color.White, false, false, null), new SlotInfo(0, 0, false, true), new ArenaLayout(true, 200, 1, 0, false, false), false)
 			},
 
 			{
-				WeaponKind.XYZ_Sword,
-				new ItemDefinition(WeaponKind.XYZ_Sword, ResourceStrings.ResolveString(474061824), Faction.XYZ_Melee, FireMode.XYZ_PickAxe, new DisplayOptions(false, 0, 0, 40, 40, 40, 40, 0f, 1f), new ProjectileSettings(3, 2f, 40f, 200, 10f, 25, true, false, 0f, 0, false, 1), new ItemEffects(Color.White, false, false, null), new SlotInfo(0, 0, false, true), new ArenaLayout(true, 500, 1, 0, false, false), false)
+				WeaponKind.Sword,
+				new ItemDefinition(WeaponKind.Sword, ResourceStrings.ResolveString(474061824), Faction.XYZ_Melee, FireMode.PickAxe, new DisplayOptions(false, 0, 0, 40, 40, 40, 40, 0f, 1f), new ProjectileSettings(3, 2f, 40f, 200, 10f, 25, true, false, 0f, 0, false, 1), new ItemEffects(Color.White, false, false, null), new SlotInfo(0, 0, false, true), new ArenaLayout(true, 500, 1, 0, false, false), false)
 			},
 
 			{
-				WeaponKind.XYZ_Hammer,
-				new ItemDefinition(WeaponKind.XYZ_Hammer, ResourceStrings.ResolveString(474061844), Faction.XYZ_Melee, FireMode.XYZ_PickAxe, new DisplayOptions(false, 0, 0, 40, 40, 40, 40, 0f, 1f), new ProjectileSettings(3, 2f, 40f, 50, 10f, 25, true, false, 0f, 0, false, 1), new ItemEffects(Color.White, false, false, null), new SlotInfo(0, 0, false, true), new ArenaLayout(true, 500, 1, 0, false, false), false)
+				WeaponKind.Hammer,
+				new ItemDefinition(WeaponKind.Hammer, ResourceStrings.ResolveString(474061844), Faction.XYZ_Melee, FireMode.PickAxe, new DisplayOptions(false, 0, 0, 40, 40, 40, 40, 0f, 1f), new ProjectileSettings(3, 2f, 40f, 50, 10f, 25, true, false, 0f, 0, false, 1), new ItemEffects(Color.White, false, false, null), new SlotInfo(0, 0, false, true), new ArenaLayout(true, 500, 1, 0, false, false), false)
 			},
 
 			{
-				WeaponKind.XYZ_Medkit,
-				new ItemDefinition(WeaponKind.XYZ_Medkit, ResourceStrings.ResolveString(474062175), Faction.XYZ_Throwable, FireMode.XYZ_Grenade, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 0f), new ProjectileSettings(1000, 0f, 0f, 0, 0f, 0, false, false, 0f, 0, false, 1), new ItemEffects(Color.Fuchsia, false, false, null), new SlotInfo(1, 0, false, false), new ArenaLayout(false, 1000, 0, 0, false, false), false)
+				WeaponKind.Medkit,
+				new ItemDefinition(WeaponKind.Medkit, ResourceStrings.ResolveString(474062175), Faction.XYZ_Throwable, FireMode.Grenade, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 0f), new ProjectileSettings(1000, 0f, 0f, 0, 0f, 0, false, false, 0f, 0, false, 1), new ItemEffects(Color.Fuchsia, false, false, null), new SlotInfo(1, 0, false, false), new ArenaLayout(false, 1000, 0, 0, false, false), false)
 			},
 
 			{
-				WeaponKind.XYZ_FragGrenade,
-				new ItemDefinition(WeaponKind.XYZ_FragGrenade, ResourceStrings.ResolveString(474061849), Faction.XYZ_Throwable, FireMode.XYZ_Grenade, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(1000, 0.4f, 20f, 800, 10f, 150, false, true, 2.5f, 3, true, 1), new ItemEffects(Color.Gray, false, false, null), new SlotInfo(5, 0, false, false), new ArenaLayout(false, 300, 1, 0, false, false), false)
+				WeaponKind.FragGrenade,
+				new ItemDefinition(WeaponKind.FragGrenade, ResourceStrings.ResolveString(474061849), Faction.XYZ_Throwable, FireMode.Grenade, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(1000, 0.4f, 20f, 800, 10f, 150, false, true, 2.5f, 3, true, 1), new ItemEffects(Color.Gray, false, false, null), new SlotInfo(5, 0, false, false), new ArenaLayout(false, 300, 1, 0, false, false), false)
 			},
 
 			{
-				WeaponKind.XYZ_StickyGrenade,
-				new ItemDefinition(WeaponKind.XYZ_StickyGrenade, ResourceStrings.ResolveString(474062099), Faction.XYZ_Throwable, FireMode.XYZ_Grenade, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(1000, 0.4f, 20f, 400, 10f, 150, false, true, 2.5f, 2, true, 1), new ItemEffects(Color.Gray, false, false, null), new SlotInfo(5, 0, false, false), new ArenaLayout(false, 300, 1, 0, false, false), false)
+				WeaponKind.StickyGrenade,
+				new ItemDefinition(WeaponKind.StickyGrenade, ResourceStrings.ResolveString(474062099), Faction.XYZ_Throwable, FireMode.Grenade, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(1000, 0.4f, 20f, 400, 10f, 150, false, true, 2.5f, 2, true, 1), new ItemEffects(Color.Gray, false, false, null), new SlotInfo(5, 0, false, false), new ArenaLayout(false, 300, 1, 0, false, false), false)
 			},
 
 			{
-				WeaponKind.XYZ_BouncingBetty,
-				new ItemDefinition(WeaponKind.XYZ_BouncingBetty, ResourceStrings.ResolveString(474062087), Faction.XYZ_Throwable, FireMode.XYZ_Grenade, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(1000, 0.4f, 20f, 400, 10f, 150, true, true, float.MaxValue, 2, true, 1), new ItemEffects(Color.SaddleBrown, false, false, null), new SlotInfo(5, 0, false, false), new ArenaLayout(false, 300, 1, 0, false, false), false)
+				WeaponKind.BouncingBetty,
+				new ItemDefinition(WeaponKind.BouncingBetty, ResourceStrings.ResolveString(474062087), Faction.XYZ_Throwable, FireMode.Grenade, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(1000, 0.4f, 20f, 400, 10f, 150, true, true, float.MaxValue, 2, true, 1), new ItemEffects(Color.SaddleBrown, false, false, null), new SlotInfo(5, 0, false, false), new ArenaLayout(false, 300, 1, 0, false, false), false)
 			},
 
 			{
-				WeaponKind.XYZ_C4,
-				new ItemDefinition(WeaponKind.XYZ_C4, ResourceStrings.ResolveString(474062206), Faction.XYZ_Throwable, FireMode.XYZ_Grenade, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(1000, 1f, 10f, 700, 30f, 400, false, true, float.MaxValue, 4, true, 1), new ItemEffects(Color.HotPink, false, false, null), new SlotInfo(5, 0, false, false), new ArenaLayout(false, 1000, 1, 0, false, false), false)
+				WeaponKind.C4,
+				new ItemDefinition(WeaponKind.C4, ResourceStrings.ResolveString(474062206), Faction.XYZ_Throwable, FireMode.Grenade, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(1000, 1f, 10f, 700, 30f, 400, false, true, float.MaxValue, 4, true, 1), new ItemEffects(Color.HotPink, false, false, null), new SlotInfo(5, 0, false, false), new ArenaLayout(false, 1000, 1, 0, false, false), false)
 			},
 
 			{
-				WeaponKind.XYZ_GunkGrenade,
-				new ItemDefinition(WeaponKind.XYZ_GunkGrenade, ResourceStrings.ResolveString(474062127), Faction.XYZ_Throwable, FireMode.XYZ_Grenade, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(1000, 0.4f, 20f, 0, 0f, 0, true, true, float.MaxValue, 5, true, 1), new ItemEffects(Color.FloralWhite, false, false, null), new SlotInfo(5, 0, false, false), new ArenaLayout(false, 1000, 1, 0, false, false), false)
+				WeaponKind.GunkGrenade,
+				new ItemDefinition(WeaponKind.GunkGrenade, ResourceStrings.ResolveString(474062127), Faction.XYZ_Throwable, FireMode.Grenade, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(1000, 0.4f, 20f, 0, 0f, 0, true, true, float.MaxValue, 5, true, 1), new ItemEffects(Color.FloralWhite, false, false, null), new SlotInfo(5, 0, false, false), new ArenaLayout(false, 1000, 1, 0, false, false), false)
 			},
 
 			{
-				WeaponKind.XYZ_SmokeBomb,
-				new ItemDefinition(WeaponKind.XYZ_SmokeBomb, ResourceStrings.ResolveString(474062137), Faction.XYZ_Throwable, FireMode.XYZ_Grenade, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(1000, 0.4f, 20f, 0, 0f, 0, false, true, 2.5f, 5, true, 1), new ItemEffects(Color.Honeydew, false, false, null), new SlotInfo(5, 0, false, false), new ArenaLayout(false, 1000, 1, 0, false, false), false)
+				WeaponKind.SmokeBomb,
+				new ItemDefinition(WeaponKind.SmokeBomb, ResourceStrings.ResolveString(474062137), Faction.XYZ_Throwable, FireMode.Grenade, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(1000, 0.4f, 20f, 0, 0f, 0, false, true, 2.5f, 5, true, 1), new ItemEffects(Color.Honeydew, false, false, null), new SlotInfo(5, 0, false, false), new ArenaLayout(false, 1000, 1, 0, false, false), false)
 			},
 
 			{
-				WeaponKind.XYZ_GlueGrenade,
-				new ItemDefinition(WeaponKind.XYZ_GlueGrenade, ResourceStrings.ResolveString(474062025), Faction.XYZ_Throwable, FireMode.XYZ_Grenade, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(1000, 0.4f, 20f, 0, 0f, 0, true, true, float.MaxValue, 5, true, 1), new ItemEffects(Color.Peru, false, false, null), new SlotInfo(5, 0, false, false), new ArenaLayout(false, 1000, 1, 0, false, false), false)
+				WeaponKind.GlueGrenade,
+				new ItemDefinition(WeaponKind.GlueGrenade, ResourceStrings.ResolveString(474062025), Faction.XYZ_Throwable, FireMode.Grenade, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(1000, 0.4f, 20f, 0, 0f, 0, true, true, float.MaxValue, 5, true, 1), new ItemEffects(Color.Peru, false, false, null), new SlotInfo(5, 0, false, false), new ArenaLayout(false, 1000, 1, 0, false, false), false)
 			},
 
 			{
-				WeaponKind.XYZ_EnemySniper,
-				new ItemDefinition(WeaponKind.XYZ_EnemySniper, string.Empty, Faction.XYZ_Enemy, FireMode.XYZ_Pistol, new DisplayOptions(false, 2, 3, 50, 30, 60, 15, 50f, 1.25f), new ProjectileSettings(900, 0.03f, 80f, 40, 2f, 30, true, false, 0f, 0, false, 1), new ItemEffects(Color.Orange, false, false, null), new SlotInfo(40, 5, true, true), new ArenaLayout(true, 80, 1, 0, false, false), false)
+				WeaponKind.EnemySniper,
+				new ItemDefinition(WeaponKind.EnemySniper, string.Empty, Faction.XYZ_Enemy, FireMode.Pistol, new DisplayOptions(false, 2, 3, 50, 30, 60, 15, 50f, 1.25f), new ProjectileSettings(900, 0.03f, 80f, 40, 2f, 30, true, false, 0f, 0, false, 1), new ItemEffects(Color.Orange, false, false, null), new SlotInfo(40, 5, true, true), new ArenaLayout(true, 80, 1, 0, false, false), false)
 			},
 
 			{
 				WeaponKind.XYZ_EnemySniperHeadshotImmune,
-				new ItemDefinition(WeaponKind.XYZ_EnemySniperHeadshotImmune, string.Empty, Faction.XYZ_Enemy, FireMode.XYZ_Pistol, new DisplayOptions(false, 2, 3, 50, 30, 60, 15, 50f, 1.25f), new ProjectileSettings(900, 0.03f, 80f, 50, 3f, 50, true, false, 0f, 0, false, 1), new ItemEffects(Color.Orange, false, false, null), new SlotInfo(40, 5, true, true), new ArenaLayout(true, 80, 1, 0, false, false), true)
+				new ItemDefinition(WeaponKind.XYZ_EnemySniperHeadshotImmune, string.Empty, Faction.XYZ_Enemy, FireMode.Pistol, new DisplayOptions(false, 2, 3, 50, 30, 60, 15, 50f, 1.25f), new ProjectileSettings(900, 0.03f, 80f, 50, 3f, 50, true, false, 0f, 0, false, 1), new ItemEffects(Color.Orange, false, false, null), new SlotInfo(40, 5, true, true), new ArenaLayout(true, 80, 1, 0, false, false), true)
 			},
 
 			{
-				WeaponKind.XYZ_EnemyBazooka,
-				new ItemDefinition(WeaponKind.XYZ_EnemyBazooka, string.Empty, Faction.XYZ_Enemy, FireMode.XYZ_Bazooka, new DisplayOptions(false, 0, 0, 160, 40, 80, 20, 0f, 1f), new ProjectileSettings(1000, 0.2f, 60f, 150, 15f, 300, true, true, 0f, 2, false, 1), new ItemEffects(Color.Gray, true, true, null), new SlotInfo(4, 7, false, false), new ArenaLayout(false, 1000, 1, 0, false, false), false)
+				WeaponKind.EnemyBazooka,
+				new ItemDefinition(WeaponKind.EnemyBazooka, string.Empty, Faction.XYZ_Enemy, FireMode.Bazooka, new DisplayOptions(false, 0, 0, 160, 40, 80, 20, 0f, 1f), new ProjectileSettings(1000, 0.2f, 60f, 150, 15f, 300, true, true, 0f, 2, false, 1), new ItemEffects(Color.Gray, true, true, null), new SlotInfo(4, 7, false, false), new ArenaLayout(false, 1000, 1, 0, false, false), false)
 			},
 
 			{
-				WeaponKind.XYZ_PickAxe,
-				new ItemDefinition(WeaponKind.XYZ_PickAxe, string.Empty, Faction.XYZ_Melee, FireMode.XYZ_PickAxe, new DisplayOptions(false, 0, 0, 40, 40, 40, 40, 0f, 1f), new ProjectileSettings(3, 2f, 40f, 100, 10f, 50, true, false, 0f, 0, false, 1), new ItemEffects(Color.White, false, false, null), new SlotInfo(0, 0, false, true), new ArenaLayout(true, 500, 1, 0, false, false), false)
+				WeaponKind.PickAxe,
+				new ItemDefinition(WeaponKind.PickAxe, string.Empty, Faction.XYZ_Melee, FireMode.PickAxe, new DisplayOptions(false, 0, 0, 40, 40, 40, 40, 0f, 1f), new ProjectileSettings(3, 2f, 40f, 100, 10f, 50, true, false, 0f, 0, false, 1), new ItemEffects(Color.White, false, false, null), new SlotInfo(0, 0, false, true), new ArenaLayout(true, 500, 1, 0, false, false), false)
 			},
 
 			{
 				WeaponKind.XYZ_EnemyShotgun,
-				new ItemDefinition(WeaponKind.XYZ_EnemyShotgun, string.Empty, Faction.XYZ_Enemy, FireMode.XYZ_Pistol, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 1000f, 1f), new ProjectileSettings(900, 1.5f, 70f, 250, 100000f, 1000, true, true, float.MaxValue, 4, true, 1), new ItemEffects(Color.DimGray, true, false, null), new SlotInfo(40, 5, false, false), new ArenaLayout(true, int.MaxValue, 1, 0, false, false), false)
+				new ItemDefinition(WeaponKind.XYZ_EnemyShotgun, string.Empty, Faction.XYZ_Enemy, FireMode.Pistol, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 1000f, 1f), new ProjectileSettings(900, 1.5f, 70f, 250, 100000f, 1000, true, true, float.MaxValue, 4, true, 1), new ItemEffects(Color.DimGray, true, false, null), new SlotInfo(40, 5, false, false), new ArenaLayout(true, int.MaxValue, 1, 0, false, false), false)
 			},
 
 			{
 				WeaponKind.XYZ_EnemyFlameThrower,
-				new ItemDefinition(WeaponKind.XYZ_EnemyFlameThrower, string.Empty, Faction.XYZ_Enemy, FireMode.XYZ_Pistol, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(900, 0.75f, 70f, 1000, 1000f, 1000, true, false, float.MaxValue, 1, false, 50), new ItemEffects(Color.Black, true, false, null), new SlotInfo(40, 0, false, false), new ArenaLayout(true, int.MaxValue, 1, 0, false, false), false)
+				new ItemDefinition(WeaponKind.XYZ_EnemyFlameThrower, string.Empty, Faction.XYZ_Enemy, FireMode.Pistol, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(900, 0.75f, 70f, 1000, 1000f, 1000, true, false, float.MaxValue, 1, false, 50), new ItemEffects(Color.Black, true, false, null), new SlotInfo(40, 0, false, false), new ArenaLayout(true, int.MaxValue, 1, 0, false, false), false)
 			},
 
 			{
 				WeaponKind.XYZ_EnemyHomingRocket,
-				new ItemDefinition(WeaponKind.XYZ_EnemyHomingRocket, string.Empty, Faction.XYZ_Enemy, FireMode.XYZ_Bazooka, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(900, 0.4f, 50f, 250, 1000f, 100000, true, true, 10f, 2, false, 1), new ItemEffects(Color.HotPink, false, false, null), new SlotInfo(1, 1, false, false), new ArenaLayout(false, 2500, 1, 0, false, false), false)
+				new ItemDefinition(WeaponKind.XYZ_EnemyHomingRocket, string.Empty, Faction.XYZ_Enemy, FireMode.Bazooka, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(900, 0.4f, 50f, 250, 1000f, 100000, true, true, 10f, 2, false, 1), new ItemEffects(Color.HotPink, false, false, null), new SlotInfo(1, 1, false, false), new ArenaLayout(false, 2500, 1, 0, false, false), false)
 			},
 
 			{
-				WeaponKind.XYZ_BossAIExplode,
-				new ItemDefinition(WeaponKind.XYZ_BossAIExplode, string.Empty, Faction.XYZ_Enemy, FireMode.XYZ_Pistol, new DisplayOptions(false, 2, 3, 50, 30, 60, 15, 50f, 1.25f), new ProjectileSettings(900, 0.03f, 80f, 50, 10f, 50, true, false, 0f, 0, false, 1), new ItemEffects(Color.Orange, false, false, null), new SlotInfo(40, 5, true, true), new ArenaLayout(true, 80, 1, 0, false, false), false)
+				WeaponKind.BossAIExplode,
+				new ItemDefinition(WeaponKind.BossAIExplode, string.Empty, Faction.XYZ_Enemy, FireMode.Pistol, new DisplayOptions(false, 2, 3, 50, 30, 60, 15, 50f, 1.25f), new ProjectileSettings(900, 0.03f, 80f, 50, 10f, 50, true, false, 0f, 0, false, 1), new ItemEffects(Color.Orange, false, false, null), new SlotInfo(40, 5, true, true), new ArenaLayout(true, 80, 1, 0, false, false), false)
 			},
 
 			{
-				WeaponKind.XYZ_BossGroundSpawner,
-				new ItemDefinition(WeaponKind.XYZ_BossGroundSpawner, string.Empty, Faction.XYZ_Enemy, FireMode.XYZ_Bazooka, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(900, 0.2f, 70f, 150, 15f, 300, true, true, float.MaxValue, 2, false, 1), new ItemEffects(Color.PapayaWhip, false, true, null), new SlotInfo(1000, 0, true, false), new ArenaLayout(true, 150, 1, 0, false, false), false)
+				WeaponKind.BossGroundSpawner,
+				new ItemDefinition(WeaponKind.BossGroundSpawner, string.Empty, Faction.XYZ_Enemy, FireMode.Bazooka, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(900, 0.2f, 70f, 150, 15f, 300, true, true, float.MaxValue, 2, false, 1), new ItemEffects(Color.PapayaWhip, false, true, null), new SlotInfo(1000, 0, true, false), new ArenaLayout(true, 150, 1, 0, false, false), false)
 			},
 
 			{
 				WeaponKind.XYZ_EnemyBossBazooka,
-				new ItemDefinition(WeaponKind.XYZ_EnemyBossBazooka, string.Empty, Faction.XYZ_Enemy, FireMode.XYZ_Bazooka, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(900, 2.5f, 100f, 100000, 100000f, 100000, true, true, float.MaxValue, 5, false, 1), new ItemEffects(Color.NavajoWhite, false, false, null), new SlotInfo(1000, 0, false, false), new ArenaLayout(true, 3000, 1, 0, false, false), false)
+				new ItemDefinition(WeaponKind.XYZ_EnemyBossBazooka, string.Empty, Faction.XYZ_Enemy, FireMode.Bazooka, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(900, 2.5f, 100f, 100000, 100000f, 100000, true, true, float.MaxValue, 5, false, 1), new ItemEffects(Color.NavajoWhite, false, false, null), new SlotInfo(1000, 0, false, false), new ArenaLayout(true, 3000, 1, 0, false, false), false)
 			},
 
 			{
-				WeaponKind.XYZ_AerialEnemy,
-				new ItemDefinition(WeaponKind.XYZ_AerialEnemy, string.Empty, Faction.XYZ_Enemy, FireMode.XYZ_Pistol, new DisplayOptions(false, 7, 2, 200, 200, 200, 200, 80f, 1f), new ProjectileSettings(1000, 0.2f, 50f, 10, 1f, 30, true, false, float.MaxValue, 1, false, 1), new ItemEffects(Color.NavajoWhite, false, false, null), new SlotInfo(1000, 0, true, true), new ArenaLayout(true, 400, 1, 0, false, false), false)
+				WeaponKind.AerialEnemy,
+				new ItemDefinition(WeaponKind.AerialEnemy, string.Empty, Faction.XYZ_Enemy, FireMode.Pistol, new DisplayOptions(false, 7, 2, 200, 200, 200, 200, 80f, 1f), new ProjectileSettings(1000, 0.2f, 50f, 10, 1f, 30, true, false, float.MaxValue, 1, false, 1), new ItemEffects(Color.NavajoWhite, false, false, null), new SlotInfo(1000, 0, true, true), new ArenaLayout(true, 400, 1, 0, false, false), false)
 			},
 
 			{
-				WeaponKind.XYZ_EnemyRifle,
-				new ItemDefinition(WeaponKind.XYZ_EnemyRifle, string.Empty, Faction.XYZ_Enemy, FireMode.XYZ_Rifle, new DisplayOptions(true, 5, 2, 120, 120, 50, 12, 50f, 2f), new ProjectileSettings(900, 0.01f, 80f, 10, 1f, 25, true, false, 0f, 0, false, 1), new ItemEffects(Color.Orange, false, false, null), new SlotInfo(32, 6, true, true), new ArenaLayout(true, 400, 1, 0, false, false), false)
+				WeaponKind.EnemyRifle,
+				new ItemDefinition(WeaponKind.EnemyRifle, string.Empty, Faction.XYZ_Enemy, FireMode.Rifle, new DisplayOptions(true, 5, 2, 120, 120, 50, 12, 50f, 2f), new ProjectileSettings(900, 0.01f, 80f, 10, 1f, 25, true, false, 0f, 0, false, 1), new ItemEffects(Color.Orange, false, false, null), new SlotInfo(32, 6, true, true), new ArenaLayout(true, 400, 1, 0, false, false), false)
 			},
 
 			{
-				WeaponKind.XYZ_GroundAIExplode,
-				new ItemDefinition(WeaponKind.XYZ_GroundAIExplode, string.Empty, Faction.XYZ_Enemy, FireMode.XYZ_Bazooka, new DisplayOptions(false, 0, 0, 160, 160, 160, 40, 0f, 1f), new ProjectileSettings(1000, 0.2f, 40f, 150, 15f, 200, true, true, 0f, 2, false, 1), new ItemEffects(Color.Gray, false, true, null), new SlotInfo(4, 6, false, false), new ArenaLayout(true, 1000, 1, 0, false, false), false)
+				WeaponKind.GroundAIExplode,
+				new ItemDefinition(WeaponKind.GroundAIExplode, string.Empty, Faction.XYZ_Enemy, FireMode.Bazooka, new DisplayOptions(false, 0, 0, 160, 160, 160, 40, 0f, 1f), new ProjectileSettings(1000, 0.2f, 40f, 150, 15f, 200, true, true, 0f, 2, false, 1), new ItemEffects(Color.Gray, false, true, null), new SlotInfo(4, 6, false, false), new ArenaLayout(true, 1000, 1, 0, false, false), false)
 			},
 
 			{
 				WeaponKind.XYZ_EnemyMarksman,
-				new ItemDefinition(WeaponKind.XYZ_EnemyMarksman, string.Empty, Faction.XYZ_Enemy, FireMode.XYZ_Rifle, new DisplayOptions(true, 8, 4, 50, 50, 50, 50, 100f, 10f), new ProjectileSettings(1000, 0.01f, 200f, 40, 5f, 75, true, false, 0f, 0, false, 1), new ItemEffects(Color.WhiteSmoke, false, false, null), new SlotInfo(1, 11, false, true), new ArenaLayout(true, 2000, 1, 0, false, false), false)
+				new ItemDefinition(WeaponKind.XYZ_EnemyMarksman, string.Empty, Faction.XYZ_Enemy, FireMode.Rifle, new DisplayOptions(true, 8, 4, 50, 50, 50, 50, 100f, 10f), new ProjectileSettings(1000, 0.01f, 200f, 40, 5f, 75, true, false, 0f, 0, false, 1), new ItemEffects(Color.WhiteSmoke, false, false, null), new SlotInfo(1, 11, false, true), new ArenaLayout(true, 2000, 1, 0, false, false), false)
 			},
 
 			{
 				WeaponKind.XYZ_EnemyGrenadier,
-				new ItemDefinition(WeaponKind.XYZ_EnemyGrenadier, string.Empty, Faction.XYZ_Enemy, FireMode.XYZ_Bazooka, new DisplayOptions(false, 0, 0, 160, 160, 160, 40, 0f, 1f), new ProjectileSettings(1000, 0.2f, 40f, 150, 15f, 150, true, true, 0f, 2, false, 1), new ItemEffects(Color.Gray, false, false, null), new SlotInfo(4, 5, false, false), new ArenaLayout(true, 1000, 1, 0, false, false), false)
+				new ItemDefinition(WeaponKind.XYZ_EnemyGrenadier, string.Empty, Faction.XYZ_Enemy, FireMode.Bazooka, new DisplayOptions(false, 0, 0, 160, 160, 160, 40, 0f, 1f), new ProjectileSettings(1000, 0.2f, 40f, 150, 15f, 150, true, true, 0f, 2, false, 1), new ItemEffects(Color.Gray, false, false, null), new SlotInfo(4, 5, false, false), new ArenaLayout(true, 1000, 1, 0, false, false), false)
 			},
 
 			{
-				WeaponKind.XYZ_SuperMeteor,
-				new ItemDefinition(WeaponKind.XYZ_SuperMeteor, string.Empty, Faction.XYZ_Enemy, FireMode.XYZ_Bazooka, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(900, 2.5f, 100f, 100000, 100000f, 1000000, true, true, float.MaxValue, 5, false, 1), new ItemEffects(Color.NavajoWhite, true, true, null), new SlotInfo(1000, 0, false, false), new ArenaLayout(true, 3000, 1, 0, false, false), false)
+				WeaponKind.SuperMeteor,
+				new ItemDefinition(WeaponKind.SuperMeteor, string.Empty, Faction.XYZ_Enemy, FireMode.Bazooka, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(900, 2.5f, 100f, 100000, 100000f, 1000000, true, true, float.MaxValue, 5, false, 1), new ItemEffects(Color.NavajoWhite, true, true, null), new SlotInfo(1000, 0, false, false), new ArenaLayout(true, 3000, 1, 0, false, false), false)
 			},
 
 			{
-				WeaponKind.XYZ_Meteor,
-				new ItemDefinition(WeaponKind.XYZ_Meteor, string.Empty, Faction.XYZ_Enemy, FireMode.XYZ_Bazooka, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(900, 0.2f, 70f, 150, 15f, 0, true, true, float.MaxValue, 2, false, 1), new ItemEffects(Color.PapayaWhip, true, true, null), new SlotInfo(1000, 0, false, false), new ArenaLayout(true, 150, 1, 0, false, false), false)
+				WeaponKind.Meteor,
+				new ItemDefinition(WeaponKind.Meteor, string.Empty, Faction.XYZ_Enemy, FireMode.Bazooka, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(900, 0.2f, 70f, 150, 15f, 0, true, true, float.MaxValue, 2, false, 1), new ItemEffects(Color.PapayaWhip, true, true, null), new SlotInfo(1000, 0, false, false), new ArenaLayout(true, 150, 1, 0, false, false), false)
 			},
 
 			{
 				WeaponKind.XYZ_EnemyMortar,
-				new ItemDefinition(WeaponKind.XYZ_EnemyMortar, string.Empty, Faction.XYZ_Enemy, FireMode.XYZ_Bazooka, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(900, 0.2f, 70f, 150, 15f, 0, true, true, 0f, 2, false, 1), new ItemEffects(Color.PapayaWhip, true, true, null), new SlotInfo(1000, 0, false, false), new ArenaLayout(true, 150, 1, 0, false, false), false)
+				new ItemDefinition(WeaponKind.XYZ_EnemyMortar, string.Empty, Faction.XYZ_Enemy, FireMode.Bazooka, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(900, 0.2f, 70f, 150, 15f, 0, true, true, 0f, 2, false, 1), new ItemEffects(Color.PapayaWhip, true, true, null), new SlotInfo(1000, 0, false, false), new ArenaLayout(true, 150, 1, 0, false, false), false)
 			},
 
 			{
 				WeaponKind.XYZ_EnemyEliteSniper,
-				new ItemDefinition(WeaponKind.XYZ_EnemyEliteSniper, string.Empty, Faction.XYZ_Enemy, FireMode.XYZ_Pistol, new DisplayOptions(false, 2, 3, 50, 30, 60, 15, 50f, 1.25f), new ProjectileSettings(900, 0.03f, 80f, 35, 3f, 50, true, false, 0f, 0, false, 1), new ItemEffects(Color.Orange, false, false, null), new SlotInfo(40, 5, true, true), new ArenaLayout(true, 100, 1, 0, false, false), true)
+				new ItemDefinition(WeaponKind.XYZ_EnemyEliteSniper, string.Empty, Faction.XYZ_Enemy, FireMode.Pistol, new DisplayOptions(false, 2, 3, 50, 30, 60, 15, 50f, 1.25f), new ProjectileSettings(900, 0.03f, 80f, 35, 3f, 50, true, false, 0f, 0, false, 1), new ItemEffects(Color.Orange, false, false, null), new SlotInfo(40, 5, true, true), new ArenaLayout(true, 100, 1, 0, false, false), true)
 			},
 
 			{
 				WeaponKind.XYZ_EnemyEliteRifle,
-				new ItemDefinition(WeaponKind.XYZ_EnemyEliteRifle, string.Empty, Faction.XYZ_Enemy, FireMode.XYZ_Pistol, new DisplayOptions(false, 2, 3, 50, 30, 60, 15, 50f, 1.25f), new ProjectileSettings(900, 0.03f, 80f, 20, 3f, 50, true, false, 0f, 0, false, 1), new ItemEffects(Color.Orange, false, false, null), new SlotInfo(40, 5, true, true), new ArenaLayout(true, 150, 1, 0, false, false), true)
+				new ItemDefinition(WeaponKind.XYZ_EnemyEliteRifle, string.Empty, Faction.XYZ_Enemy, FireMode.Pistol, new DisplayOptions(false, 2, 3, 50, 30, 60, 15, 50f, 1.25f), new ProjectileSettings(900, 0.03f, 80f, 20, 3f, 50, true, false, 0f, 0, false, 1), new ItemEffects(Color.Orange, false, false, null), new SlotInfo(40, 5, true, true), new ArenaLayout(true, 150, 1, 0, false, false), true)
 			},
 
 			{
 				WeaponKind.XYZ_EnemyCannon,
-				new ItemDefinition(WeaponKind.XYZ_EnemyCannon, string.Empty, Faction.XYZ_Enemy, FireMode.XYZ_Bazooka, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1.25f), new ProjectileSettings(900, 0.3f, 240f, 300, 40f, 750, true, true, 0f, 3, false, 1), new ItemEffects(Color.Lavender, true, true, null), new SlotInfo(1, 5, false, false), new ArenaLayout(true, 2000, 1, 0, false, false), false)
+				new ItemDefinition(WeaponKind.XYZ_EnemyCannon, string.Empty, Faction.XYZ_Enemy, FireMode.Bazooka, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1.25f), new ProjectileSettings(900, 0.3f, 240f, 300, 40f, 750, true, true, 0f, 3, false, 1), new ItemEffects(Color.Lavender, true, true, null), new SlotInfo(1, 5, false, false), new ArenaLayout(true, 2000, 1, 0, false, false), false)
 			},
 
 			{
-				WeaponKind.XYZ_ArrowTrap,
-				new ItemDefinition(WeaponKind.XYZ_ArrowTrap, string.Empty, Faction.XYZ_Enemy, FireMode.XYZ_Pistol, new DisplayOptions(false, 2, 3, 50, 30, 60, 15, 50f, 1.25f), new ProjectileSettings(900, 0.03f, 80f, 20, 1f, 20, true, false, 0f, 0, false, 1), new ItemEffects(Color.Orange, false, false, null), new SlotInfo(40, 5, true, true), new ArenaLayout(true, 80, 1, 0, false, false), false)
+				WeaponKind.ArrowTrap,
+				new ItemDefinition(WeaponKind.ArrowTrap, string.Empty, Faction.XYZ_Enemy, FireMode.Pistol, new DisplayOptions(false, 2, 3, 50, 30, 60, 15, 50f, 1.25f), new ProjectileSettings(900, 0.03f, 80f, 20, 1f, 20, true, false, 0f, 0, false, 1), new ItemEffects(Color.Orange, false, false, null), new SlotInfo(40, 5, true, true), new ArenaLayout(true, 80, 1, 0, false, false), false)
 			},
 
 			{
-				WeaponKind.XYZ_Revolver,
-				new ItemDefinition(WeaponKind.XYZ_Revolver, ResourceStrings.ResolveString(474061871), Faction.XYZ_Secondary, FireMode.XYZ_Pistol, new DisplayOptions(true, 4, 4, 250, 30, 60, 15, 100f, 1f), new ProjectileSettings(1000, 0.03f, 60f, 40, 1f, 20, true, false, 0f, 0, false, 1), new ItemEffects(Color.NavajoWhite, false, false, null), new SlotInfo(6, 6, false, true), new ArenaLayout(false, 0, 1, 0, false, false), false)
+				WeaponKind.Revolver,
+				new ItemDefinition(WeaponKind.Revolver, ResourceStrings.ResolveString(474061871), Faction.XYZ_Secondary, FireMode.Pistol, new DisplayOptions(true, 4, 4, 250, 30, 60, 15, 100f, 1f), new ProjectileSettings(1000, 0.03f, 60f, 40, 1f, 20, true, false, 0f, 0, false, 1), new ItemEffects(Color.NavajoWhite, false, false, null), new SlotInfo(6, 6, false, true), new ArenaLayout(false, 0, 1, 0, false, false), false)
 			},
 
 			{
 				WeaponKind.XYZ_Carbine,
-				new ItemDefinition(WeaponKind.XYZ_Carbine, ResourceStrings.ResolveString(474061886), Faction.XYZ_Primary, FireMode.XYZ_Rifle, new DisplayOptions(true, 7, 4, 80, 45, 50, 30, 10f, 2f), new ProjectileSettings(900, 0.01f, 80f, 37, 1f, 25, true, false, 0f, 0, false, 1), new ItemEffects(Color.Orange, false, false, null), new SlotInfo(25, 7, true, true), new ArenaLayout(false, 150, 1, 0, false, false), false)
+				new ItemDefinition(WeaponKind.XYZ_Carbine, ResourceStrings.ResolveString(474061886), Faction.XYZ_Primary, FireMode.Rifle, new DisplayOptions(true, 7, 4, 80, 45, 50, 30, 10f, 2f), new ProjectileSettings(900, 0.01f, 80f, 37, 1f, 25, true, false, 0f, 0, false, 1), new ItemEffects(Color.Orange, false, false, null), new SlotInfo(25, 7, true, true), new ArenaLayout(false, 150, 1, 0, false, false), false)
 			},
 
 			{
 				WeaponKind.XYZ_Smg,
-				new ItemDefinition(WeaponKind.XYZ_Smg, ResourceStrings.ResolveString(474062787), Faction.XYZ_Primary, FireMode.XYZ_Rifle, new DisplayOptions(true, 2, 5, 120, 30, 60, 15, 50f, 1.25f), new ProjectileSettings(900, 0.03f, 80f, 9, 1f, 5, true, false, 0f, 0, false, 1), new ItemEffects(Color.Orange, false, false, null), new SlotInfo(90, 5, true, true), new ArenaLayout(false, 20, 1, 0, false, false), false)
+				new ItemDefinition(WeaponKind.XYZ_Smg, ResourceStrings.ResolveString(474062787), Faction.XYZ_Primary, FireMode.Rifle, new DisplayOptions(true, 2, 5, 120, 30, 60, 15, 50f, 1.25f), new ProjectileSettings(900, 0.03f, 80f, 9, 1f, 5, true, false, 0f, 0, false, 1), new ItemEffects(Color.Orange, false, false, null), new SlotInfo(90, 5, true, true), new ArenaLayout(false, 20, 1, 0, false, false), false)
 			},
 
 			{
-				WeaponKind.XYZ_Hatchet,
-				new ItemDefinition(WeaponKind.XYZ_Hatchet, ResourceStrings.ResolveString(474062801), Faction.XYZ_Melee, FireMode.XYZ_PickAxe, new DisplayOptions(false, 0, 0, 40, 40, 40, 40, 0f, 1f), new ProjectileSettings(3, 2f, 40f, 200, 10f, 200, true, false, 0f, 0, false, 1), new ItemEffects(Color.White, false, false, null), new SlotInfo(0, 0, false, true), new ArenaLayout(true, 500, 1, 0, false, false), false)
+				WeaponKind.Hatchet,
+				new ItemDefinition(WeaponKind.Hatchet, ResourceStrings.ResolveString(474062801), Faction.XYZ_Melee, FireMode.PickAxe, new DisplayOptions(false, 0, 0, 40, 40, 40, 40, 0f, 1f), new ProjectileSettings(3, 2f, 40f, 200, 10f, 200, true, false, 0f, 0, false, 1), new ItemEffects(Color.White, false, false, null), new SlotInfo(0, 0, false, true), new ArenaLayout(true, 500, 1, 0, false, false), false)
 			},
 
 			{
 				WeaponKind.XYZ_Environment,
-				new ItemDefinition(WeaponKind.XYZ_Environment, string.Empty, Faction.XYZ_Enemy, FireMode.XYZ_Pistol, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(0, 0f, 0f, 0, 0f, 0, false, false, 0f, 0, false, 1), new ItemEffects(Color.White, false, false, null), new SlotInfo(0, 0, false, false), new ArenaLayout(false, 0, 0, 0, false, false), false)
+				new ItemDefinition(WeaponKind.XYZ_Environment, string.Empty, Faction.XYZ_Enemy, FireMode.Pistol, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(0, 0f, 0f, 0, 0f, 0, false, false, 0f, 0, false, 1), new ItemEffects(Color.White, false, false, null), new SlotInfo(0, 0, false, false), new ArenaLayout(false, 0, 0, 0, false, false), false)
 			},
 
 			{
 				WeaponKind.XYZ_Fall,
-				new ItemDefinition(WeaponKind.XYZ_Fall, string.Empty, Faction.XYZ_Enemy, FireMode.XYZ_Pistol, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(0, 0f, 0f, 0, 0f, 0, false, false, 0f, 0, false, 1), new ItemEffects(Color.White, false, false, null), new SlotInfo(0, 0, false, false), new ArenaLayout(false, 0, 0, 0, false, false), false)
+				new ItemDefinition(WeaponKind.XYZ_Fall, string.Empty, Faction.XYZ_Enemy, FireMode.Pistol, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(0, 0f, 0f, 0, 0f, 0, false, false, 0f, 0, false, 1), new ItemEffects(Color.White, false, false, null), new SlotInfo(0, 0, false, false), new ArenaLayout(false, 0, 0, 0, false, false), false)
 			},
 
 			{
 				WeaponKind.XYZ_EnemyScout,
-				new ItemDefinition(WeaponKind.XYZ_EnemyScout, string.Empty, Faction.XYZ_Enemy, FireMode.XYZ_Pistol, new DisplayOptions(false, 2, 3, 50, 30, 60, 15, 50f, 1.25f), new ProjectileSettings(900, 0.03f, 80f, 40, 2f, 30, true, false, 0f, 0, false, 1), new ItemEffects(Color.Orange, false, false, null), new SlotInfo(40, 5, true, true), new ArenaLayout(true, 80, 1, 0, false, false), false)
+				new ItemDefinition(WeaponKind.XYZ_EnemyScout, string.Empty, Faction.XYZ_Enemy, FireMode.Pistol, new DisplayOptions(false, 2, 3, 50, 30, 60, 15, 50f, 1.25f), new ProjectileSettings(900, 0.03f, 80f, 40, 2f, 30, true, false, 0f, 0, false, 1), new ItemEffects(Color.Orange, false, false, null), new SlotInfo(40, 5, true, true), new ArenaLayout(true, 80, 1, 0, false, false), false)
 			},
 
 			{
 				WeaponKind.XYZ_Shovel,
-				new ItemDefinition(WeaponKind.XYZ_Shovel, ResourceStrings.ResolveString(474062817), Faction.XYZ_Melee, FireMode.XYZ_PickAxe, new DisplayOptions(false, 0, 0, 40, 40, 40, 40, 0f, 1f), new ProjectileSettings(3, 2f, 40f, 50, 10f, 50, true, false, 0f, 0, false, 1), new ItemEffects(Color.White, false, false, ResourceStrings.ResolveString(474062839)), new SlotInfo(0, 0, false, true), new ArenaLayout(true, 500, 1, 0, false, false), false)
+				new ItemDefinition(WeaponKind.XYZ_Shovel, ResourceStrings.ResolveString(474062817), Faction.XYZ_Melee, FireMode.PickAxe, new DisplayOptions(false, 0, 0, 40, 40, 40, 40, 0f, 1f), new ProjectileSettings(3, 2f, 40f, 50, 10f, 50, true, false, 0f, 0, false, 1), new ItemEffects(Color.White, false, false, ResourceStrings.ResolveString(474062839)), new SlotInfo(0, 0, false, true), new ArenaLayout(true, 500, 1, 0, false, false), false)
 			},
 
 			{
 				WeaponKind.XYZ_EnemyMelee,
-				new ItemDefinition(WeaponKind.XYZ_EnemyMelee, string.Empty, Faction.XYZ_Enemy, FireMode.XYZ_Rifle, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(900, 0.5f, 40f, 50, 0f, 50, true, false, 0f, 0, false, 1), new ItemEffects(Color.White, false, false, null), new SlotInfo(0, 0, false, false), new ArenaLayout(true, 500, 1, 0, false, false), false)
+				new ItemDefinition(WeaponKind.XYZ_EnemyMelee, string.Empty, Faction.XYZ_Enemy, FireMode.Rifle, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(900, 0.5f, 40f, 50, 0f, 50, true, false, 0f, 0, false, 1), new ItemEffects(Color.White, false, false, null), new SlotInfo(0, 0, false, false), new ArenaLayout(true, 500, 1, 0, false, false), false)
 			},
 
 			{
-				WeaponKind.XYZ_ItemExplode,
-				new ItemDefinition(WeaponKind.XYZ_ItemExplode, string.Empty, Faction.XYZ_Enemy, FireMode.XYZ_Bazooka, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(900, 2.5f, 100f, 100000, 100000f, 100000, true, true, float.MaxValue, 5, false, 1), new ItemEffects(Color.NavajoWhite, false, false, null), new SlotInfo(1000, 0, true, false), new ArenaLayout(true, 200, 1, 0, false, false), false)
+				WeaponKind.ItemExplode,
+				new ItemDefinition(WeaponKind.ItemExplode, string.Empty, Faction.XYZ_Enemy, FireMode.Bazooka, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(900, 2.5f, 100f, 100000, 100000f, 100000, true, true, float.MaxValue, 5, false, 1), new ItemEffects(Color.NavajoWhite, false, false, null), new SlotInfo(1000, 0, true, false), new ArenaLayout(true, 200, 1, 0, false, false), false)
 			},
 
 			{
 				WeaponKind.XYZ_BossMine,
-				new ItemDefinition(WeaponKind.XYZ_BossMine, string.Empty, Faction.XYZ_Enemy, FireMode.XYZ_Grenade, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(900, 0.5f, 40f, 0, 0f, 0, false, true, 20f, 0, false, 1), new ItemEffects(Color.NavajoWhite, true, false, null), new SlotInfo(1000, 0, false, false), new ArenaLayout(true, 20000, 1, 0, false, false), false)
+				new ItemDefinition(WeaponKind.XYZ_BossMine, string.Empty, Faction.XYZ_Enemy, FireMode.Grenade, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(900, 0.5f, 40f, 0, 0f, 0, false, true, 20f, 0, false, 1), new ItemEffects(Color.NavajoWhite, true, false, null), new SlotInfo(1000, 0, false, false), new ArenaLayout(true, 20000, 1, 0, false, false), false)
 			},
 
 			{
 				WeaponKind.XYZ_EnemyBossStickyMines,
-				new ItemDefinition(WeaponKind.XYZ_EnemyBossStickyMines, string.Empty, Faction.XYZ_Enemy, FireMode.XYZ_Rifle, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(900, 2f, 40f, 10000, 10000f, 10000, true, true, 0f, 3, true, 1), new ItemEffects(Color.SaddleBrown, true, true, null), new SlotInfo(1000, 0, false, false), new ArenaLayout(true, 0, 1, 0, false, false), false)
+				new ItemDefinition(WeaponKind.XYZ_EnemyBossStickyMines, string.Empty, Faction.XYZ_Enemy, FireMode.Rifle, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(900, 2f, 40f, 10000, 10000f, 10000, true, true, 0f, 3, true, 1), new ItemEffects(Color.SaddleBrown, true, true, null), new SlotInfo(1000, 0, false, false), new ArenaLayout(true, 0, 1, 0, false, false), false)
 			},
 
 			{
 				WeaponKind.XYZ_EnemyBossBoobyMines,
-				new ItemDefinition(WeaponKind.XYZ_EnemyBossBoobyMines, string.Empty, Faction.XYZ_Enemy, FireMode.XYZ_Rifle, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(900, 4f, 40f, 10000, 10000f, 10000, true, true, 0f, 7, true, 1), new ItemEffects(Color.SaddleBrown, true, true, null), new SlotInfo(1000, 0, false, false), new ArenaLayout(true, 0, 1, 0, false, false), false)
+				new ItemDefinition(WeaponKind.XYZ_EnemyBossBoobyMines, string.Empty, Faction.XYZ_Enemy, FireMode.Rifle, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(900, 4f, 40f, 10000, 10000f, 10000, true, true, 0f, 7, true, 1), new ItemEffects(Color.SaddleBrown, true, true, null), new SlotInfo(1000, 0, false, false), new ArenaLayout(true, 0, 1, 0, false, false), false)
 			},
 
 			{
 				WeaponKind.XYZ_EnemyBossRifle,
-				new ItemDefinition(WeaponKind.XYZ_EnemyBossRifle, string.Empty, Faction.XYZ_Enemy, FireMode.XYZ_Rifle, new DisplayOptions(true, 8, 6, 75, 75, 60, 1, 100f, 10f), new ProjectileSettings(900, 0.01f, 200f, 30, 0f, 75, true, false, 0f, 0, false, 1), new ItemEffects(Color.WhiteSmoke, false, false, null), new SlotInfo(1, 12, false, true), new ArenaLayout(true, 8000, 1, 0, false, false), false)
+				new ItemDefinition(WeaponKind.XYZ_EnemyBossRifle, string.Empty, Faction.XYZ_Enemy, FireMode.Rifle, new DisplayOptions(true, 8, 6, 75, 75, 60, 1, 100f, 10f), new ProjectileSettings(900, 0.01f, 200f, 30, 0f, 75, true, false, 0f, 0, false, 1), new ItemEffects(Color.WhiteSmoke, false, false, null), new SlotInfo(1, 12, false, true), new ArenaLayout(true, 8000, 1, 0, false, false), false)
 			}
 		};
     }

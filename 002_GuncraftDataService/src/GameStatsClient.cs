@@ -8,11 +8,6 @@ using GuncraftDataService;
 [GeneratedCode("System.ServiceModel", "4.0.0.0")]
 public class GameStatsClient : ClientBase<IGameStats>, IGameStats
 {
-    public GameStatsClient(string endpointConfigurationName, string remoteAddress)
-        : base(endpointConfigurationName, remoteAddress)
-    {
-    }
-
     public void SubmitGameStats(string auth_token, GameStatistics game_stats)
     {
         base.Channel.SubmitGameStats(auth_token, game_stats);

@@ -14,7 +14,7 @@ sealed class GraboidBoss : SegmentedWorm
     {
         Chunk chunk = WorldManager.GetChunkAt(Position);
 
-        if (chunk == null || (float)chunk.GetBottomSolidY((byte)((uint)Position.X % Chunk.ChunkSize.gdt), (byte)((uint)Position.Z % Chunk.ChunkSize.gdv)) > Position.Y)
+        if (chunk == null || (float)chunk.GetBottomSolidY((byte)((uint)Position.X % Chunk.ChunkSize.X), (byte)((uint)Position.Z % Chunk.ChunkSize.Z)) > Position.Y)
         {
             return;
         }

@@ -65,7 +65,7 @@ sealed class GroundEnemyAI : PathWalker
 		if (OwnerId == GameContext.Session.GetLocalPlayerId())
 		{
 			Chunk chunk = WorldManager.GetChunkAt(Position);
-			if (chunk == null || WorldManager.DistanceOutsideBounds(Position) >= Chunk.ChunkSize.Width)
+			if (chunk == null || WorldManager.DistanceOutsideBounds(Position) >= Chunk.ChunkSize.X)
 			{
 				RemainingLife = 0;
 				return;
@@ -307,8 +307,8 @@ sealed class GroundEnemyAI : PathWalker
 		PathReady = false;
 		lock (pathLock)
 		{
-			GridPoint next = PathNodes[PathNodes.Count - 1].Cell;
-			PathMoveKind move = PathNodes[PathNodes.Count - 1].MoveKind;
+			GridPoint next = PathNodes[PathNodes.Count - 1].Position;
+			PathMoveKind move = PathNodes[PathNodes.Count - 1].Move;
 
 			Vector3 direction = next.ToVector3() - Position;
 			switch (move) {
@@ -378,7 +378,7 @@ sealed class GroundEnemyAI : PathWalker
 		Vector3 direction;
 		lock (pathLock)
 		{
-			GridPoint next = PathNodes[PathNodes.Count - 1].Cell;
+			GridPoint next = PathNodes[PathNodes.Count - 1].Position;
 			direction = next.ToVector3() + new Vector3(0.5f, 0.0f, 0.5f) - Position;
 		}
 		
@@ -391,7 +391,7 @@ sealed class GroundEnemyAI : PathWalker
 		
 		lock (pathLock)
 		{
-			GridPoint next = PathNodes[PathNodes.Count - 1].Cell;
+			GridPoint next = PathNodes[PathNodes.Count - 1].Position;
 			Single targetY = Target.GetPosition().Y;
 			
 			if (PathNodes.Count == 1 && WorldManager.GetChunkIndex(Position) == WorldManager.GetChunkIndex(Target.Position) && (UInt32) Position.Y != (UInt32) (targetY + 0.1f))
@@ -558,7 +558,7 @@ sealed class GroundEnemyAI : PathWalker
 
 		lock (pathLock)
 		{
-			GridPoint first = PathNodes[0].Cell;
+			GridPoint first = PathNodes[0].Position;
 			GridPoint offset = new GridPoint((UInt32) Position.X - first.X, 0, (UInt32) Position.Z - first.Z);
 			if (PathNodes.Count == 1 && offset.X <= 1 && offset.Z <= 1 && Target != null && first.X == (UInt32) Target.Position.X && first.Z == (UInt32) Target.Position.Z && (UInt32) Position.Y != (UInt32) (Target.GetPosition().Y + 0.1f))
 			{
@@ -567,10 +567,10 @@ sealed class GroundEnemyAI : PathWalker
 				return;
 			}
 			
-			GridPoint v0 = PathNodes[PathNodes.Count-1].Cell;
+			GridPoint v0 = PathNodes[PathNodes.Count-1].Position;
 
 			Vector3 direction = v0.ToVector3() - Position;
-			switch (PathNodes[PathNodes.Count-1].MoveKind) {
+			switch (PathNodes[PathNodes.Count-1].Move) {
 				case PathMoveKind.XYZ_Ladder_XNeg:
 					direction += new Vector3(0.0f, 0.5f, 0.5f);
 					break;
@@ -608,7 +608,7 @@ sealed class GroundEnemyAI : PathWalker
 		
 		lock (pathLock)
 		{
-			GridPoint v0 = PathNodes[PathNodes.Count-1].Cell;
+			GridPoint v0 = PathNodes[PathNodes.Count-1].Position;
 			
 			// moves toward the center of the block, no matter what, at height.
 			Vector3 direction = v0.ToVector3() + new Vector3(0.5f, 0.000f, 0.5f) - Position;
@@ -800,12 +800,12 @@ sealed class GroundEnemyAI : PathWalker
 		state.PackedX = LastPackedX;
 		state.PackedY = LastPackedY;
 		state.PackedZ = LastPackedZ;
-		state.RotationY = GameState2.AngleToByte(Rotation.Y);
-		state.RotationX = GameState2.AngleToByte(Rotation.X);
-		state.RotationZ = GameState2.AngleToByte(Rotation.Z);
-		state.AnimationState = GetState();
-		state.RotationW = GameState2.AngleToByte(Rotation.W);
-		GameContext.Session.Outbox.Send(state);
+		state.AngleY = GameState2.AngleToByte(Rotation.Y);
+		state.AngleX = GameState2.AngleToByte(Rotation.X);
+		state.AngleZ = GameState2.AngleToByte(Rotation.Z);
+		state.State = GetState();
+		state.WeaponType = GameState2.AngleToByte(Rotation.W);
+		GameContext.Session.Camera2.Queue(state);
 	}
 
 	internal override void ApplyNetworkUpdate(NetIncomingMessage message, Boolean isNew, Byte ownerId)
@@ -813,10 +813,10 @@ sealed class GroundEnemyAI : PathWalker
 		OwnerId = ownerId;
 		if(!GameContext.Session.Players.ContainsKey(OwnerId))
 		{
-			GameState2.Log.BufferInfo("Tried to control non exsistent player network = " + GameContext.GetGame().IsServer());
+			GameState2.Log.BufferInfo("Tried to control non exsistent player network = " + GameContext.Session.Config.IsHost);
 		}
 		
-		if (!GameContext.GetGame().IsServer() && GameContext.Session.Players[OwnerId].IsEliminated)
+		if (!GameContext.Session.Config.IsHost && GameContext.Session.Players[OwnerId].IsEliminated)
 			OwnerId = GameState.CurrentStage;
 		
 		HalfSingle packed = new HalfSingle();
@@ -896,9 +896,9 @@ sealed class GroundEnemyAI : PathWalker
 	internal void MarkStuckIfEnclosed()
 	{
 		Chunk chunk = WorldManager.GetChunkAt(Position);
-		Int32 x = ((Int32) Position.X) % Chunk.ChunkSize.Width;
-		Int32 y1 = ((Int32) Position.Y) % Chunk.ChunkSize.Height;
-		Int32 z = ((Int32) Position.Z) % Chunk.ChunkSize.Depth;
+		Int32 x = ((Int32) Position.X) % Chunk.ChunkSize.X;
+		Int32 y1 = ((Int32) Position.Y) % Chunk.ChunkSize.Y;
+		Int32 z = ((Int32) Position.Z) % Chunk.ChunkSize.Z;
 		// stuck when no neighbouring block is solid
 		if (!TileTable.Tiles[(Int32) chunk.GetBlockWithNeighbors(x - 1, y1, z, false).Type].IsSolid)
 		{

@@ -11,41 +11,41 @@ internal sealed class HomingMissileAbility : Entity
     {
         player.GetWeapons().isy = new WeaponInstance(WeaponKind.XYZ_HomingMissile, player);
         player.Animator.acf(WeaponKind.XYZ_HomingMissile);
-        if (GameContext.Session.ija().dwa)
+        if (GameContext.Session.GetCurrentMatch().UsesStock)
         {
             if (charge)
             {
-                player.eqa(maxStock);
+                player.ConsumeStock(maxStock);
             }
         }
         for (int slot = 0; slot < 3; slot++)
         {
-            if (player.WeaponSlots[slot].fzm.ItemType == ItemType)
+            if (player.WeaponSlots[slot].Item.ItemType == ItemType)
             {
-                if (player.WeaponSlots[slot].fzo || GameSession.IsPrerelease)
+                if (player.WeaponSlots[slot].IsOwned || GameSession.IsPrerelease)
                 {
-                    player.WeaponSlots[slot].fzp = true;
+                    player.WeaponSlots[slot].IsActive = true;
                     return;
                 }
             }
         }
     }
 
-    internal override void __n3b24adaa1757236d1478ee9a(PlayerCharacter player)
+    internal override void SendDropRequest(PlayerCharacter player)
     {
         player.erb();
         for (int slot = 0; slot < 3; slot++)
         {
-            if (player.WeaponSlots[slot].fzm.ItemType == ItemType)
+            if (player.WeaponSlots[slot].Item.ItemType == ItemType)
             {
-                player.WeaponSlots[slot].fzp = false;
+                player.WeaponSlots[slot].IsActive = false;
                 break;
             }
         }
 
-        if (GameContext.Session.ija().dwa)
+        if (GameContext.Session.GetCurrentMatch().UsesStock)
         {
-            player.eqb(maxStock, false);
+            player.RestoreStock(maxStock, false);
         }
     }
 }

@@ -3,6 +3,11 @@ using Microsoft.Xna.Framework;
 
 internal sealed class HookShotAimer : AimControllerBase
 {
+    internal HookShotAimer(SceneObject owner)
+        : base(owner)
+    {
+    }
+
     internal override void UpdateRotation(GameTime gameTime, Boolean obscure)
     {
         base.UpdateRotation(gameTime, obscure);

@@ -55,7 +55,7 @@ internal sealed class HoverDroneVehicle : Vehicle {
         return GetAttachments()[0];
     }
 
-    protected internal override Vector3 GetDriverOffset() {
+    protected internal override Vector3 GetSeatOffset() {
         if (GetDriver() == null) {
             return new Vector3(0, 0, 0);
         }
@@ -106,9 +106,9 @@ internal sealed class HoverDroneVehicle : Vehicle {
 
             foreach (Occupant slot in GameContext.Session.GetLocalPlayer().WeaponSlots) {
                 if (slot.Item.ItemType == VehicleKind.XYZ_HoverDrone) {
-                    slot.Item.Drop(GameContext.Session.GetLocalPlayer());
-                    slot.InUse = false;
-                    slot.CanPickup = false;
+                    slot.Item.SendDropRequest(GameContext.Session.GetLocalPlayer());
+                    slot.IsActive = false;
+                    slot.IsOwned = false;
                 }
             }
         }
@@ -140,7 +140,7 @@ internal sealed class HoverDroneVehicle : Vehicle {
         DrawOutlineBillboard(theMod, 2, 2, GameContext.Session.Players[SpawnOwnerId].GetNameColor(), Vector3.Zero);
     }
 
-    internal override bool IsRaceOnly() {
+    internal bool IsRaceOnly() {
         return GameState.Session.Mode == GameMode.Race;
     }
 

@@ -20,7 +20,7 @@ internal sealed partial class HudRenderer
             return;
         }
         else {
-            textToDraw = GameContext.Session.ija().dvy;
+            textToDraw = GameContext.Session.GetCurrentMatch().TimeRemaining;
         }
 
         if ((GameContext.Session.ifa && !GameState.IsPaused) || (GameState.Session.hmh || GameContext.Session.ifc)) {
@@ -165,9 +165,9 @@ internal sealed partial class HudRenderer
             Rectangle gridPosition = new Rectangle(this.ToolbarBounds.Left + 2 + huddieReferece.SelectedIndex() * SpriteAtlas.jmg.Width,
                 this.ToolbarBounds.Top + 1, propertiesSize.X, propertiesSize.Y);
 
-            if (WorldManager.ActiveBlockTypes[GameContext.Session.iiy().epq().SelectedIndex()] == BlockType.XYZ_GunHandle ||
-                WorldManager.ActiveBlockTypes[GameContext.Session.iiy().epq().SelectedIndex()] == BlockType.XYZ_MuzzleFlash || GameState.Session.hnk == GameMode.SiegeMode) {
-                BlockType blockType = WorldManager.ActiveBlockTypes[GameContext.Session.iiy().epq().SelectedIndex()];
+            if (WorldManager.ActiveBlockTypes[GameContext.Session.iiy().GetBuildTool().SelectedIndex()] == BlockType.XYZ_GunHandle ||
+                WorldManager.ActiveBlockTypes[GameContext.Session.iiy().GetBuildTool().SelectedIndex()] == BlockType.XYZ_MuzzleFlash || GameState.Session.hnk == GameMode.SiegeMode) {
+                BlockType blockType = WorldManager.ActiveBlockTypes[GameContext.Session.iiy().GetBuildTool().SelectedIndex()];
                 Rectangle drawPosition = new Rectangle(640 - propertiesSize.X, ToolbarBounds.Top, propertiesSize.X, propertiesSize.Y);
                 this.DrawBlockIcon(blockType, spritebatch, drawPosition, Color.White);
                 spritebatch.Draw(SpriteHelper.secondaryTexture, new Vector2(drawPosition.Left - 11, drawPosition.Top - 12), SpriteAtlas.jme, GetLocalPlayer().GetNameColor());
@@ -197,7 +197,7 @@ internal sealed partial class HudRenderer
 
             string puschart = huddieReferece.SelectedBlockType() != BlockType.XYZ_SolidColorGC
                ? CategoryLabels.fyj[(byte)WorldManager.ActiveBlockTypes[huddieReferece.SelectedIndex()]]
-               : $"{GameContext.Session.ihs[GameContext.Session.iiy().epq().SelectedIndex()]}";
+               : $"{GameContext.Session.ihs[GameContext.Session.iiy().GetBuildTool().SelectedIndex()]}";
 
             if (!GameState.IsPaused) {
                 puschart += ResourceStrings.ResolveString(474061144) + maxXp + ResourceStrings.ResolveString(474071202);
@@ -427,7 +427,7 @@ internal sealed partial class HudRenderer
         }
 
         if (!GameContext.Session.iev) {
-            this.GetRadarPanel().hur(comarcaPalanciana);
+            this.GetFeed().Update(comarcaPalanciana);
         }
     }
 

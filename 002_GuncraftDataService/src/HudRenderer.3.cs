@@ -11,20 +11,20 @@ internal sealed partial class HudRenderer
         float healthFraction;
         float barWidth;
         float rotation;
-        if (GameContext.Session.GetLocalPlayer().team!= Team.XYZ_Spectator && !GameContext.Session.GetLocalPlayer().isRespawning && !GameContext.Session.GetLocalPlayer().IsDestroyed() && GameContext.Session.GetLocalPlayer().vehicle is TankUnit)
+        if (GameContext.Session.GetLocalPlayer().Team!= Team.XYZ_Spectator && !GameContext.Session.GetLocalPlayer().IsRespawning && !GameContext.Session.GetLocalPlayer().IsDestroyed() && GameContext.Session.GetLocalPlayer().Vehicle is TankUnit)
         {
-            healthFraction=((float)GameContext.Session.GetLocalPlayer().vehicle.RemainingLife)/((float)GameContext.Session.GetLocalPlayer().vehicle.InitialLife);
+            healthFraction=((float)GameContext.Session.GetLocalPlayer().Vehicle.RemainingLife)/((float)GameContext.Session.GetLocalPlayer().Vehicle.InitialLife);
             damageColor=Color.Red*(1f-healthFraction);
             Vector3 blended = (Color.LawnGreen*healthFraction).ToVector3()+damageColor.ToVector3();
             gaugeColor= new Color(blended.X,blended.Y,blended.Z);
             barWidth=healthFraction*SpriteAtlas.TankHullSource.Width;
-            rotation=((TankUnit)GameContext.Session.GetLocalPlayer().vehicle).yaw;
+            rotation=((TankUnit)GameContext.Session.GetLocalPlayer().Vehicle).yaw;
         }
-        else if (GameContext.Session.players.ContainsKey(GameContext.Session.GetLocalPlayer().GetSpectatedId()) && !GameContext.Session.players[GameContext.Session.GetLocalPlayer().GetSpectatedId()].IsDestroyed() && GameContext.Session.players[GameContext.Session.GetLocalPlayer().GetSpectatedId()].vehicle is TankUnit)
+        else if (GameContext.Session.players.ContainsKey(GameContext.Session.GetLocalPlayer().GetSpectatedId()) && !GameContext.Session.players[GameContext.Session.GetLocalPlayer().GetSpectatedId()].IsDestroyed() && GameContext.Session.players[GameContext.Session.GetLocalPlayer().GetSpectatedId()].Vehicle is TankUnit)
         {
             gaugeColor=Color.LawnGreen;
             barWidth=(float)SpriteAtlas.TankHullSource.Width;
-            rotation=((TankUnit)GameContext.Session.players[GameContext.Session.GetLocalPlayer().GetSpectatedId()].vehicle).yaw;
+            rotation=((TankUnit)GameContext.Session.players[GameContext.Session.GetLocalPlayer().GetSpectatedId()].Vehicle).yaw;
         }
         else
         {

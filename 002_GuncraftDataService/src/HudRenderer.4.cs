@@ -5,7 +5,7 @@ internal sealed partial class HudRenderer
 {
 	private void DrawStatusPanel(SpriteBatch spriteBatch)
 	{
-		float ratio = (float)GameContext.Session.GetLocalPlayer().Health.Current / (float)GameContext.Session.GetLocalPlayer().Health.Maximum;
+		float ratio = (float)GameContext.Session.GetLocalPlayer().RemainingLife / (float)GameContext.Session.GetLocalPlayer().InitialLife;
 		Color color = Color.Red * (1f - ratio);
 		Color color2 = Color.LawnGreen * ratio;
 		Vector3 vector = color2.ToVector3() + color.ToVector3();
@@ -100,7 +100,7 @@ internal sealed partial class HudRenderer
 
 	private void DrawGaugeFrame2(SpriteBatch spriteBatch)
 	{
-		float ratio = (float)GameContext.Session.GetLocalPlayer().Health.Current / (float)GameContext.Session.GetLocalPlayer().Health.Maximum;
+		float ratio = (float)GameContext.Session.GetLocalPlayer().RemainingLife / (float)GameContext.Session.GetLocalPlayer().InitialLife;
 		Color color = Color.Red * (1f - ratio);
 		Color color2 = Color.LawnGreen * ratio;
 		Vector3 vector = color2.ToVector3() + color.ToVector3();
@@ -212,7 +212,7 @@ internal sealed partial class HudRenderer
 
 	private void DrawSideIcons(SpriteBatch spriteBatch)
 	{
-		spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2((float)(this.Bounds.X - 1), (float)(this.Bounds.Top - 10 - SpriteAtlas.RightIcons[0].Height)), new Rectangle?(SpriteAtlas.RightIcons[(int)GameContext.Session.GetLocalPlayer().SecondaryItem.Kind]), Color.White);
-		spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2((float)(this.Bounds.X + 1 + SpriteAtlas.LeftIcons[0].Width), (float)(this.Bounds.Top - 10 - SpriteAtlas.RightIcons[0].Height)), new Rectangle?(SpriteAtlas.LeftIcons[(int)GameContext.Session.GetLocalPlayer().PrimaryItem.Kind]), Color.White);
+		spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2((float)(this.Bounds.X - 1), (float)(this.Bounds.Top - 10 - SpriteAtlas.RightIcons[0].Height)), new Rectangle?(SpriteAtlas.RightIcons[(int)GameContext.Session.GetLocalPlayer().SecondaryWeapon.Data.Kind]), Color.White);
+		spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2((float)(this.Bounds.X + 1 + SpriteAtlas.LeftIcons[0].Width), (float)(this.Bounds.Top - 10 - SpriteAtlas.RightIcons[0].Height)), new Rectangle?(SpriteAtlas.LeftIcons[(int)GameContext.Session.GetLocalPlayer().PrimaryWeapon.Data.Kind]), Color.White);
 	}
 }

@@ -175,7 +175,7 @@ internal sealed partial class HudRenderer
 					new Vector2(
 						entryRectangle.Left,
 						entryRectangle.Bottom + textHeight / 2),
-					players[entryIndex].GetTeamColor());
+					players[entryIndex].GetNameColor());
 			}
 
 			entryRectangle.Y += (cellBounds.Height + textHeight) * 2;
@@ -647,7 +647,7 @@ internal sealed partial class HudRenderer
 
 	private void DrawWeaponIcon(SpriteBatch spriteBatch)
 	{
-		Rectangle iconRectangle = SpriteAtlas.WeaponIcons[(byte)GetLocalPlayer().ActiveWeapon.Definition.Kind].Value;
+		Rectangle iconRectangle = SpriteAtlas.WeaponIcons[(byte)GetLocalPlayer().CurrentWeapon.Definition.Kind].Value;
 
 		this.radarArea.X = RightEdge - 20 - iconRectangle.Width;
 		this.radarArea.Y = anchorY + 32 - 20;

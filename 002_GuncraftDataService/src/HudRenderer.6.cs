@@ -7,11 +7,11 @@ internal sealed partial class HudRenderer {
     //
     private void DrawPanel(SpriteBatch spriteBatch) {
         // Draw the background
-        spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(this.AnchorBounds.Left, this.AnchorBounds.Top - 6), SpriteAtlas.ScoreboardBgTga, GetLocalPlayer().GetTeamColor());
+        spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(this.AnchorBounds.Left, this.AnchorBounds.Top - 6), SpriteAtlas.ScoreboardBgTga, GetLocalPlayer().GetNameColor());
 
         // Draw our frags
         this.textBuffer.Length = 0;
-        TextFormatter.ScoreToString(this.textBuffer, GetLocalPlayer().Frags);
+        TextFormatter.ScoreToString(this.textBuffer, GetLocalPlayer().GetKills());
         spriteBatch.DrawString(this.Font, this.textBuffer, new Vector2(this.AnchorBounds.Left + 50, this.AnchorBounds.Top + 6), Color.LightGreen);
 
         // Draw the skull
@@ -19,26 +19,26 @@ internal sealed partial class HudRenderer {
 
         // Draw the frags of the first player
         if (GetLocalPlayer().Participants[GetLocalPlayer().IndexOnStage] != null) {
-            int frags = GetLocalPlayer().Participants[GetLocalPlayer().IndexOnStage].Frags;
+            int frags = GetLocalPlayer().Participants[GetLocalPlayer().IndexOnStage].GetKills();
 
             this.textBuffer.Length = 0;
             TextFormatter.NumberToString(this.textBuffer, frags);
             spriteBatch.DrawString(this.Font, this.textBuffer, new Vector2(this.AnchorBounds.Left + 50, this.AnchorBounds.Top + 32), Color.LightGreen);
 
             // Draw the icon of the first player
-            spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(this.AnchorBounds.Left + 15, this.AnchorBounds.Top + 28), SpriteAtlas.MedalsTgaSourceRectangle[(int)GetLocalPlayer().TeamAssignment.Teams[GetLocalPlayer().IndexOnStage]], Color.White);
+            spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(this.AnchorBounds.Left + 15, this.AnchorBounds.Top + 28), SpriteAtlas.MedalsTgaSourceRectangle[(int)GetLocalPlayer().Participants[GetLocalPlayer().IndexOnStage].Team], Color.White);
         }
 
         // Draw the frags of the second player
         if (GetLocalPlayer().Participants[(GetLocalPlayer().IndexOnStage + 1) % 2] != null) {
-            int frags = GetLocalPlayer().Participants[(GetLocalPlayer().IndexOnStage + 1) % 2].Frags;
+            int frags = GetLocalPlayer().Participants[(GetLocalPlayer().IndexOnStage + 1) % 2].GetKills();
 
             this.textBuffer.Length = 0;
             TextFormatter.NumberToString(this.textBuffer, frags);
             spriteBatch.DrawString(this.Font, this.textBuffer, new Vector2(this.AnchorBounds.Right - 40, this.AnchorBounds.Top + 32), Color.LightGreen);
 
             // Draw the icon of the second player
-            spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(this.AnchorBounds.Right - 75, this.AnchorBounds.Top + 28), SpriteAtlas.MedalsTgaSourceRectangle[(int)GetLocalPlayer().TeamAssignment.Teams[(GetLocalPlayer().IndexOnStage + 1) % 2]], Color.White);
+            spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(this.AnchorBounds.Right - 75, this.AnchorBounds.Top + 28), SpriteAtlas.MedalsTgaSourceRectangle[(int)GetLocalPlayer().Participants[(GetLocalPlayer().IndexOnStage + 1) % 2].Team], Color.White);
         }
     }
 }

@@ -11,7 +11,7 @@ internal sealed partial class HudRenderer
             GameState2.Log.iec(ResourceStrings.ResolveString(474062575));
         }
 
-        switch (GameContext.Session.ija().dvm)
+        switch (GameContext.Session.GetCurrentMatch().Mode)
         {
             default:
                 return;
@@ -24,25 +24,25 @@ internal sealed partial class HudRenderer
 
                 if (GameContext.Session.iek.Count > 0)
                 {
-                    fbg(GameMode.DeathMatch, leftPlayers);
-                    fadeTimer = (barBounds.Width - 5) * GetLocalPlayer().eon() / (float)GameContext.Session.ija().dvu;
+                    SortPlayers(GameMode.DeathMatch, leftPlayers);
+                    fadeTimer = (barBounds.Width - 5) * GetLocalPlayer().GetKills() / (float)GameContext.Session.GetCurrentMatch().LapLimit;
                     if (GetLocalPlayer() == leftPlayers[0])
                     {
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, barBounds.Width - 5, 24),
                                   Color.White * 0.1f);
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, (int)fadeTimer, 24), Color.Green);
-                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GetLocalPlayer().eon().ToString(),
-                               new Vector2(barBounds.Right - 15 - Font.MeasureString(GetLocalPlayer().eon().ToString()).X, barBounds.Top - 64),
+                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GetLocalPlayer().GetKills().ToString(),
+                               new Vector2(barBounds.Right - 15 - Font.MeasureString(GetLocalPlayer().GetKills().ToString()).X, barBounds.Top - 64),
                                Color.Yellow, Color.Black);
                         spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 70), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
                         if (GameContext.Session.iek.Count > 1)
                         {
-                            pulseTimer = (barBounds.Width - 5) * leftPlayers[1].eon() / (float)GameContext.Session.ija().dvu;
+                            pulseTimer = (barBounds.Width - 5) * leftPlayers[1].GetKills() / (float)GameContext.Session.GetCurrentMatch().LapLimit;
                             SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 32, barBounds.Width - 5, 24),
                                       Color.White * 0.1f);
                             SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 32, (int)pulseTimer, 24), Color.Red);
-                            SpriteHelper.DrawOutlinedString(spriteBatch, Font, leftPlayers[1].eon().ToString(),
-                                   new Vector2(barBounds.Right - 15 - Font.MeasureString(leftPlayers[1].eon().ToString()).X, barBounds.Top - 32),
+                            SpriteHelper.DrawOutlinedString(spriteBatch, Font, leftPlayers[1].GetKills().ToString(),
+                                   new Vector2(barBounds.Right - 15 - Font.MeasureString(leftPlayers[1].GetKills().ToString()).X, barBounds.Top - 32),
                                    Color.Yellow, Color.Black);
                             spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 38), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
                         }
@@ -50,19 +50,19 @@ internal sealed partial class HudRenderer
                         break;
                     }
 
-                    pulseTimer = (barBounds.Width - 5) * leftPlayers[0].eon() / (float)GameContext.Session.ija().dvu;
+                    pulseTimer = (barBounds.Width - 5) * leftPlayers[0].GetKills() / (float)GameContext.Session.GetCurrentMatch().LapLimit;
                     SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, barBounds.Width - 5, 24),
                               Color.White * 0.1f);
                     SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, (int)pulseTimer, 24), Color.Red);
-                    SpriteHelper.DrawOutlinedString(spriteBatch, Font, leftPlayers[0].eon().ToString(),
-                           new Vector2(barBounds.Right - 15 - Font.MeasureString(leftPlayers[0].eon().ToString()).X, barBounds.Top - 64),
+                    SpriteHelper.DrawOutlinedString(spriteBatch, Font, leftPlayers[0].GetKills().ToString(),
+                           new Vector2(barBounds.Right - 15 - Font.MeasureString(leftPlayers[0].GetKills().ToString()).X, barBounds.Top - 64),
                            Color.Yellow, Color.Black);
                     spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 70), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
                     SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 20, barBounds.Width - 5, 24),
                               Color.White * 0.1f);
                     SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 20, (int)fadeTimer, 24), Color.Green);
-                    SpriteHelper.DrawOutlinedString(spriteBatch, Font, GetLocalPlayer().eon().ToString(),
-                           new Vector2(barBounds.Right - 15 - Font.MeasureString(GetLocalPlayer().eon().ToString()).X, barBounds.Top - 20),
+                    SpriteHelper.DrawOutlinedString(spriteBatch, Font, GetLocalPlayer().GetKills().ToString(),
+                           new Vector2(barBounds.Right - 15 - Font.MeasureString(GetLocalPlayer().GetKills().ToString()).X, barBounds.Top - 20),
                            Color.Yellow, Color.Black);
                     spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 26), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
                 }
@@ -72,8 +72,8 @@ internal sealed partial class HudRenderer
             case GameMode.CaptureTheFlag:
                 if (GameContext.Session.iek.Count > 0)
                 {
-                    var redWidth = (barBounds.Width - 5) * (float)GameContext.Session.iji() / GameContext.Session.ija().dvu;
-                    var blueWidth = (barBounds.Width - 5) * (float)GameContext.Session.ijk() / GameContext.Session.ija().dvu;
+                    var redWidth = (barBounds.Width - 5) * (float)GameContext.Session.iji() / GameContext.Session.GetCurrentMatch().LapLimit;
+                    var blueWidth = (barBounds.Width - 5) * (float)GameContext.Session.ijk() / GameContext.Session.GetCurrentMatch().LapLimit;
                     if (GameContext.Session.iji() < GameContext.Session.ijk())
                     {
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 20, barBounds.Width - 5, 24),
@@ -171,26 +171,26 @@ internal sealed partial class HudRenderer
 
                 if (GameContext.Session.iek.Count > 0)
                 {
-                    fbg(GameMode.Spleef, leftPlayers);
-                    fadeTimer = (barBounds.Width - 5) * (float)GetLocalPlayer().eor() / leftPlayers[0].eor();
+                    SortPlayers(GameMode.Spleef, leftPlayers);
+                    fadeTimer = (barBounds.Width - 5) * (float)GetLocalPlayer().GetScore() / leftPlayers[0].GetScore();
                     if (GetLocalPlayer() == leftPlayers[0])
                     {
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, barBounds.Width - 5, 24),
                                   Color.White * 0.1f);
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, (int)fadeTimer, 24), Color.Green);
-                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GetLocalPlayer().eor().ToString(),
-                               new Vector2(barBounds.Right - 15 - Font.MeasureString(GetLocalPlayer().eor().ToString()).X,
+                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GetLocalPlayer().GetScore().ToString(),
+                               new Vector2(barBounds.Right - 15 - Font.MeasureString(GetLocalPlayer().GetScore().ToString()).X,
                                            barBounds.Top - 64), Color.Yellow, Color.Black);
                         spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 70), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
                         if (GameContext.Session.iek.Count > 1)
                         {
-                            pulseTimer = (barBounds.Width - 5) * (float)leftPlayers[1].eor() / GetLocalPlayer().eor();
+                            pulseTimer = (barBounds.Width - 5) * (float)leftPlayers[1].GetScore() / GetLocalPlayer().GetScore();
                             SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 32, barBounds.Width - 5, 24),
                                       Color.White * 0.1f);
                             SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 32, (int)pulseTimer, 24), Color.Red);
-                            SpriteHelper.DrawOutlinedString(spriteBatch, Font, leftPlayers[1].eor().ToString(),
+                            SpriteHelper.DrawOutlinedString(spriteBatch, Font, leftPlayers[1].GetScore().ToString(),
                                    new Vector2(
-                                       barBounds.Right - 15 - Font.MeasureString(leftPlayers[1].eor().ToString()).X,
+                                       barBounds.Right - 15 - Font.MeasureString(leftPlayers[1].GetScore().ToString()).X,
                                        barBounds.Top - 32), Color.Yellow, Color.Black);
                             spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 38), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
                         }
@@ -201,15 +201,15 @@ internal sealed partial class HudRenderer
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, barBounds.Width - 5, 24),
                                   Color.White * 0.1f);
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, (int)pulseTimer, 24), Color.Red);
-                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, leftPlayers[0].eor().ToString(),
-                               new Vector2(barBounds.Right - 15 - Font.MeasureString(leftPlayers[0].eor().ToString()).X,
+                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, leftPlayers[0].GetScore().ToString(),
+                               new Vector2(barBounds.Right - 15 - Font.MeasureString(leftPlayers[0].GetScore().ToString()).X,
                                            barBounds.Top - 64), Color.Yellow, Color.Black);
                         spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 70), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 32, barBounds.Width - 5, 24),
                                   Color.White * 0.1f);
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 32, (int)fadeTimer, 24), Color.Green);
-                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GetLocalPlayer().eor().ToString(),
-                               new Vector2(barBounds.Right - 15 - Font.MeasureString(GetLocalPlayer().eor().ToString()).X,
+                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GetLocalPlayer().GetScore().ToString(),
+                               new Vector2(barBounds.Right - 15 - Font.MeasureString(GetLocalPlayer().GetScore().ToString()).X,
                                            barBounds.Top - 32), Color.Yellow, Color.Black);
                         spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 38), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
                     }
@@ -225,45 +225,45 @@ internal sealed partial class HudRenderer
 
                 if (GameContext.Session.iek.Count > 0)
                 {
-                    fbg(GameMode.Spleef, leftPlayers);
-                    fadeTimer = (barBounds.Width - 5) * GetLocalPlayer().eor() / (float)GameContext.Session.ija().dvu;
+                    SortPlayers(GameMode.Spleef, leftPlayers);
+                    fadeTimer = (barBounds.Width - 5) * GetLocalPlayer().GetScore() / (float)GameContext.Session.GetCurrentMatch().LapLimit;
                     if (GetLocalPlayer() == leftPlayers[0])
                     {
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, barBounds.Width - 5, 24),
                                   Color.White * 0.1f);
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, (int)fadeTimer, 24), Color.Green);
-                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GetLocalPlayer().eor().ToString(),
-                               new Vector2(barBounds.Right - 15 - Font.MeasureString(GetLocalPlayer().eon().ToString()).X,
+                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GetLocalPlayer().GetScore().ToString(),
+                               new Vector2(barBounds.Right - 15 - Font.MeasureString(GetLocalPlayer().GetKills().ToString()).X,
                                            barBounds.Top - 64), Color.Yellow, Color.Black);
                         spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 70), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
                         if (GameContext.Session.iek.Count > 1)
                         {
-                            pulseTimer = (barBounds.Width - 5) * leftPlayers[1].eor() / (float)GameContext.Session.ija().dvu;
+                            pulseTimer = (barBounds.Width - 5) * leftPlayers[1].GetScore() / (float)GameContext.Session.GetCurrentMatch().LapLimit;
                             SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 32, barBounds.Width - 5, 24),
                                       Color.White * 0.1f);
                             SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 32, (int)pulseTimer, 24), Color.Red);
-                            SpriteHelper.DrawOutlinedString(spriteBatch, Font, leftPlayers[1].eor().ToString(),
+                            SpriteHelper.DrawOutlinedString(spriteBatch, Font, leftPlayers[1].GetScore().ToString(),
                                    new Vector2(
-                                       barBounds.Right - 15 - Font.MeasureString(leftPlayers[1].eon().ToString()).X,
+                                       barBounds.Right - 15 - Font.MeasureString(leftPlayers[1].GetKills().ToString()).X,
                                        barBounds.Top - 32), Color.Yellow, Color.Black);
                             spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 38), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
                         }
                     }
                     else
                     {
-                        pulseTimer = (barBounds.Width - 5) * leftPlayers[0].eor() / (float)GameContext.Session.ija().dvu;
+                        pulseTimer = (barBounds.Width - 5) * leftPlayers[0].GetScore() / (float)GameContext.Session.GetCurrentMatch().LapLimit;
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, barBounds.Width - 5, 24),
                                   Color.White * 0.1f);
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, (int)pulseTimer, 24), Color.Red);
-                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, leftPlayers[0].eor().ToString(),
-                               new Vector2(barBounds.Right - 15 - Font.MeasureString(leftPlayers[0].eon().ToString()).X,
+                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, leftPlayers[0].GetScore().ToString(),
+                               new Vector2(barBounds.Right - 15 - Font.MeasureString(leftPlayers[0].GetKills().ToString()).X,
                                            barBounds.Top - 64), Color.Yellow, Color.Black);
                         spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 70), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 20, barBounds.Width - 5, 24),
                                   Color.White * 0.1f);
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 20, (int)fadeTimer, 24), Color.Green);
-                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GetLocalPlayer().eor().ToString(),
-                               new Vector2(barBounds.Right - 15 - Font.MeasureString(GetLocalPlayer().eon().ToString()).X,
+                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GetLocalPlayer().GetScore().ToString(),
+                               new Vector2(barBounds.Right - 15 - Font.MeasureString(GetLocalPlayer().GetKills().ToString()).X,
                                            barBounds.Top - 20), Color.Yellow, Color.Black);
                         spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 26), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
                     }
@@ -282,20 +282,20 @@ internal sealed partial class HudRenderer
 
                 if (leftPlayers.Count > 0)
                 {
-                    fbg(GameMode.Race, leftPlayers);
-                    fadeTimer = (barBounds.Width - 5) * (GetLocalPlayer().ems.Count - 1) / (float)GameContext.Session.ija().dvu;
+                    SortPlayers(GameMode.Race, leftPlayers);
+                    fadeTimer = (barBounds.Width - 5) * (GetLocalPlayer().LapTimes.Count - 1) / (float)GameContext.Session.GetCurrentMatch().LapLimit;
                     if (GetLocalPlayer() == leftPlayers[0])
                     {
                         string label;
-                        if (GetLocalPlayer().ems.Count > GameContext.Session.ija().dvu)
+                        if (GetLocalPlayer().LapTimes.Count > GameContext.Session.GetCurrentMatch().LapLimit)
                         {
                             label = ResourceStrings2.cbo();
                             fadeTimer = barBounds.Width - 5;
                         }
                         else
                         {
-                            label = string.Format(ResourceStrings2.cij(), GetLocalPlayer().ems.Count.ToString(), GameContext.Session.ija().dvu);
-                            fadeTimer = (barBounds.Width - 5) * (GetLocalPlayer().ems.Count - 1) / (float)GameContext.Session.ija().dvu;
+                            label = string.Format(ResourceStrings2.cij(), GetLocalPlayer().LapTimes.Count.ToString(), GameContext.Session.GetCurrentMatch().LapLimit);
+                            fadeTimer = (barBounds.Width - 5) * (GetLocalPlayer().LapTimes.Count - 1) / (float)GameContext.Session.GetCurrentMatch().LapLimit;
                         }
 
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, barBounds.Width - 5, 24),
@@ -305,15 +305,15 @@ internal sealed partial class HudRenderer
                         spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 70), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
                         if (leftPlayers.Count > 1)
                         {
-                            if (leftPlayers[0].ems.Count > GameContext.Session.ija().dvu)
+                            if (leftPlayers[0].LapTimes.Count > GameContext.Session.GetCurrentMatch().LapLimit)
                             {
                                 label = ResourceStrings2.cbo();
                                 pulseTimer = barBounds.Width - 5;
                             }
                             else
                             {
-                                label = string.Format(ResourceStrings2.cii(), leftPlayers[1].ems.Count.ToString());
-                                pulseTimer = (barBounds.Width - 5) * (leftPlayers[1].ems.Count - 1) / (float)GameContext.Session.ija().dvu;
+                                label = string.Format(ResourceStrings2.cii(), leftPlayers[1].LapTimes.Count.ToString());
+                                pulseTimer = (barBounds.Width - 5) * (leftPlayers[1].LapTimes.Count - 1) / (float)GameContext.Session.GetCurrentMatch().LapLimit;
                             }
 
                             SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 32, barBounds.Width - 5, 24),
@@ -327,15 +327,15 @@ internal sealed partial class HudRenderer
                     else
                     {
                         string label;
-                        if (leftPlayers[0].ems.Count > GameContext.Session.ija().dvu)
+                        if (leftPlayers[0].LapTimes.Count > GameContext.Session.GetCurrentMatch().LapLimit)
                         {
                             label = ResourceStrings2.cbo();
                             pulseTimer = barBounds.Width - 5;
                         }
                         else
                         {
-                            label = string.Format(ResourceStrings2.cii(), leftPlayers[0].ems.Count.ToString());
-                            pulseTimer = (barBounds.Width - 5) * (leftPlayers[0].ems.Count - 1) / (float)GameContext.Session.ija().dvu;
+                            label = string.Format(ResourceStrings2.cii(), leftPlayers[0].LapTimes.Count.ToString());
+                            pulseTimer = (barBounds.Width - 5) * (leftPlayers[0].LapTimes.Count - 1) / (float)GameContext.Session.GetCurrentMatch().LapLimit;
                         }
 
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, barBounds.Width - 5, 24),
@@ -345,15 +345,15 @@ internal sealed partial class HudRenderer
                         spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 70), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
                         if (GetLocalPlayer().Team != Team.XYZ_Spectator)
                         {
-                            if (GetLocalPlayer().ems.Count > GameContext.Session.ija().dvu)
+                            if (GetLocalPlayer().LapTimes.Count > GameContext.Session.GetCurrentMatch().LapLimit)
                             {
                                 label = ResourceStrings2.cbo();
                                 fadeTimer = barBounds.Width - 5;
                             }
                             else
                             {
-                                label = string.Format(ResourceStrings2.cii(), GetLocalPlayer().ems.Count.ToString());
-                                fadeTimer = (barBounds.Width - 5) * (GetLocalPlayer().ems.Count - 1) / (float)GameContext.Session.ija().dvu;
+                                label = string.Format(ResourceStrings2.cii(), GetLocalPlayer().LapTimes.Count.ToString());
+                                fadeTimer = (barBounds.Width - 5) * (GetLocalPlayer().LapTimes.Count - 1) / (float)GameContext.Session.GetCurrentMatch().LapLimit;
                             }
 
                             SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 20, barBounds.Width - 5, 24),

@@ -37,9 +37,9 @@ internal sealed partial class HudRenderer
         SpriteHelper.DrawTiledRect(sb, killFeedArea);
 
         var roundTimerShown = false;
-        foreach (var screen in GameContext.GetGame().GetScreenManager().GetScreens())
+        foreach (var screen in GameContext.GetGame().GetScreenManager().GetScreensSnapshot())
         {
-            if (screen is RoundTimerHud)
+            if (screen is HostScreen)
             {
                 roundTimerShown = true;
                 break;

@@ -57,6 +57,15 @@ internal sealed partial class HudRenderer
     private int SelectedIndex;
     private int CursorIndex;
     private Nullable<HudPanel> panelState;
+
+    /// <summary>A centred banner for one team (flag taken, returned, dropped).</summary>
+    internal struct HudPanel
+    {
+        internal string Text;
+        internal Team Team;
+        internal string fcl => Text;
+        internal Team fcm => Team;
+    }
     private float MessageTimer;
     internal ColorSlider Inventory = new ColorSlider(new Rectangle(640, 100, 200, 200));
 
@@ -89,19 +98,18 @@ internal sealed partial class HudRenderer
         Lobby.AddItem(new MenuItem(ResourceStrings2.ConfirmItemText(), null)).AddSelected(new EventHandler<ClickEventArgs>(OnFirstItemSelected));
         Lobby.AddItem(new MenuItem(ResourceStrings2.ResetBlockItemText(), null)).AddSelected(new EventHandler<ClickEventArgs>((sender, args) =>
         {
-            WorldManager.ActiveBlockTypes[GameContext.Session.GetLocalPlayer().GetInventory().GetSelectedIndex()] = BlockType.XYZ_MuzzleFlash;
+            WorldManager.ActiveBlockTypes[GameContext.Session.GetLocalPlayer().GetBuildTool().SelectedIndex()] = BlockType.XYZ_MuzzleFlash;
             GameContext.Session.GetLocalPlayer().IsMenuOpen = false;
             GameContext.HideMouse();
         }));
         Lobby.AddItem(new MenuItem(ResourceStrings2.ResourceText013(), null)).AddSelected(new EventHandler<ClickEventArgs>((sender, args) =>
         {
             List<Color> colors = GameContext.Session.PlayerColors;
-            colors[GameContext.Session.GetLocalPlayer().GetInventory().GetSelectedIndex()] = this.Inventory.GetColor();
+            colors[GameContext.Session.GetLocalPlayer().GetBuildTool().SelectedIndex()] = this.Inventory.GetColor();
         }));
-        InitializeLabels();
     }
 
-    internal MessageFeed GetRadarPanel()
+    internal MessageFeed GetFeed()
     {
         return radarPanel;
     }
@@ -188,7 +196,7 @@ internal sealed partial class HudRenderer
         this.SlotButtons.Add(new ClickableRegion(210, 0x1a));
         this.SlotButtons.Add(new ClickableRegion(210, 0x1a));
         this.BuildScoreBoard();
-        this.GetRadarPanel().LoadContent();
+        this.GetFeed().LoadContent();
         this.PanelBounds.Width = 800;
         this.PanelBounds.Height = 470;
         this.PanelBounds.X = (0x500 - this.PanelBounds.Width) / 2;
@@ -247,19 +255,19 @@ internal sealed partial class HudRenderer
                 }
                 else
                 {
-                    if (GameContext.Session.Players.ContainsKey(fc.GetLinkedPlayerId()) && (GameContext.Session.Players[fc.GetLinkedPlayerId()].Vehicle is AttackBike))
+                    if (GameContext.Session.Players.ContainsKey(fc.GetSpectatedId()) && (GameContext.Session.Players[fc.GetSpectatedId()].Vehicle is AttackBike))
                     {
                         DrawDualPanel(ks);
                     }
                     else
                     {
-                        if (((fc.Vehicle is WeaponMount) && (!fc.IsPassenger())) || GameContext.Session.Players.ContainsKey(fc.GetLinkedPlayerId()) && (GameContext.Session.Players[fc.GetLinkedPlayerId()].Vehicle is WeaponMount) && (!GameContext.Session.Players[fc.GetLinkedPlayerId()].IsPassenger()))
+                        if (((fc.Vehicle is WeaponMount) && (!fc.IsPassenger())) || GameContext.Session.Players.ContainsKey(fc.GetSpectatedId()) && (GameContext.Session.Players[fc.GetSpectatedId()].Vehicle is WeaponMount) && (!GameContext.Session.Players[fc.GetSpectatedId()].IsPassenger()))
                         {
                             DrawSidePanels(ks);
                         }
                         else
                         {
-                            if ((fc.Vehicle is TankUnit) || GameContext.Session.Players.ContainsKey(fc.GetLinkedPlayerId()) && (GameContext.Session.Players[fc.GetLinkedPlayerId()].Vehicle is TankUnit))
+                            if ((fc.Vehicle is TankUnit) || GameContext.Session.Players.ContainsKey(fc.GetSpectatedId()) && (GameContext.Session.Players[fc.GetSpectatedId()].Vehicle is TankUnit))
                             {
                                 DrawGaugeFrame(ks);
                             }
@@ -305,7 +313,7 @@ internal sealed partial class HudRenderer
             }
 
             ks.Begin();
-            DrawHudOverlay(ks);
+            DrawWeaponInfo(ks);
             if ((GameState.Session.Mode == GameMode.LavaSurvival) || (GameState.Session.Mode == GameMode.MeteorSurvival))
             {
                 if (GameContext.Session.GetLocalPlayer().IsDeadState || GameContext.Session.GetLocalPlayer().Team == Team.XYZ_Spectator)
@@ -319,7 +327,8 @@ internal sealed partial class HudRenderer
             }
             if ((GameState.Session.Mode != GameMode.Spleef) && (fc.Team != Team.XYZ_Spectator) && !fc.IsDeadState)
             {
-                DrawPlayerStatus(fc, ks);
+                DrawAmmoPanel(ks);
+                DrawSelectedWeapon(ks);
             }
             if (GameContext.Session.ShowScoreboard || (fc.IsScoreboardRequested && (GameContext.Session.Players.Count > 0)))
             {
@@ -344,14 +353,14 @@ internal sealed partial class HudRenderer
                 }
             }
             DrawNotifications(ks);
-            DrawMessages(ks);
+            GetFeed().Draw(ks);
             if (Font == null)
             {
                 GameState2.Log.Error(ResourceStrings.ResolveString(474062575));
             }
             if ((fc.IsDeadState && !fc.IsEliminated) || (fc.Team == Team.XYZ_Spectator)) {
                 DrawDeathScreen(fc, ks);
-            } else if (fc.IsRespawning()) {
+            } else if (fc.IsRespawning) {
                 string str = string.Format(ResourceStrings2.RespawnFormat(), (uint)fc.RespawnTime);
                 Vector2 vector = Font.MeasureString(str);
                 SpriteHelper.DrawOutlinedString(ks, Font, str, new Vector2((float)(int)(640d - ((double)vector.X / 2d)), 300f), Color.WhiteSmoke, Color.Black);
@@ -467,5 +476,59 @@ internal sealed partial class HudRenderer
         }
         diw.DrawString(Font, ResourceStrings.ResolveString(474062495), new Vector2(250f, (float)(60 + num2 * 16)), Color.Orange);
         diw.DrawString(Font, num.ToString() + ResourceStrings.ResolveString(474075178) + GraphicsSettings.MaxSoundCount.ToString() + ResourceStrings.ResolveString(474062516) + this.maxSoundCount, new Vector2(460f, (float)(60 + num2 * 16)), Color.Orange);
+    }
+
+    private void OnFirstItemSelected(object sender, ClickEventArgs e)
+    {
+        GameContext.Session.GetLocalPlayer().IsMenuOpen = false;
+        GameContext.HideMouse();
+    }
+
+    /// <summary>A status banner (e.g. a flag event) outside Capture the Flag, where DrawTeamBanner shows it in the team's colour.</summary>
+    private void DrawNotifications(SpriteBatch spriteBatch)
+    {
+        if (GameState.Session.Mode != GameMode.CaptureTheFlag && GetPanelState().HasValue)
+        {
+            SpriteHelper.DrawCenteredString(spriteBatch, Font, GetPanelState().Value.Text, new Vector2(TextX, screenCenterY - 30), Color.White, Color.Black);
+        }
+    }
+
+    /// <summary>Survival modes while out: the name of the player the camera follows.</summary>
+    private void DrawSpectatorInfo(SpriteBatch spriteBatch, GameTime gameTime)
+    {
+        PlayerCharacter watched;
+        if (GameContext.Session.Players.TryGetValue(GetLocalPlayer().GetSpectatedId(), out watched) && watched != GetLocalPlayer())
+        {
+            SpriteHelper.DrawCenteredString(spriteBatch, Font, watched.Profile.Name, new Vector2(TextX, BottomEdge - 60), watched.GetNameColor(), Color.Black);
+        }
+    }
+
+    /// <summary>Dead and waiting to respawn: the screen is tinted red.</summary>
+    private void DrawDeathScreen(PlayerCharacter player, SpriteBatch spriteBatch)
+    {
+        if (player.IsDeadState)
+        {
+            spriteBatch.Draw(SpriteHelper.GetPixelTexture(), new Rectangle(0, 0, RightEdge, BottomEdge), Color.DarkRed * 0.3f);
+        }
+    }
+
+    /// <summary>Race: the split times of the current lap, one line per checkpoint passed.</summary>
+    private void DrawRaceInfo(PlayerCharacter player, SpriteBatch spriteBatch)
+    {
+        if (player.LapTimes.Count == 0)
+        {
+            return;
+        }
+        List<float> splits = player.LapTimes[player.LapTimes.Count - 1];
+        for (int i = 0; i < splits.Count; i++)
+        {
+            SpriteHelper.DrawTime(spriteBatch, Font, (int)splits[i], new Vector2(StatusBounds.Left, StatusBounds.Bottom + 20 + i * 24), Color.White, Color.Black);
+        }
+    }
+
+    /// <summary>The vehicle stands where the world is not loaded yet.</summary>
+    private void DrawVehicleLoadingNotice(PlayerCharacter player, SpriteBatch spriteBatch)
+    {
+        SpriteHelper.DrawCenteredString(spriteBatch, Font, ResourceStrings2.GetLoadingText(), new Vector2(TextX, screenCenterY + 60), Color.WhiteSmoke, Color.Black);
     }
 }

@@ -9,7 +9,7 @@ internal sealed class TitleScreen3 : MenuScreen3
            : base(ResourceStrings2.TitleScreenTitle())
     {
         LayoutFixed = true;
-        Menu.Origin = new Vector2(400f, 400f);
+        Menu.ListPosition = new Vector2(400f, 400f);
         GameContext.ShowMouse();
 
         AddItem(ResourceStrings2.ContinueLabel(), new EventHandler<ClickEventArgs>((object sender, ClickEventArgs e) =>
@@ -47,7 +47,7 @@ internal sealed class TitleScreen3 : MenuScreen3
     {
         base.ResetFocus();
 
-        Screen[] screens = GetScreenManager().GetScreens();
+        Screen[] screens = GetScreenManager().GetScreensSnapshot();
 
         foreach (Screen v in screens)
         {

@@ -25,9 +25,9 @@ internal static class InputBindings
 
     internal static bool IsSuspended;
 
-    internal static int OffsetX = 0;
+    internal static float OffsetX = 0;
 
-    internal static int OffsetY = 0;
+    internal static float OffsetY = 0;
 
     internal static float ScaleX = 1.0F;
 
@@ -633,8 +633,8 @@ internal static class InputBindings
         if( ( GameContext.GetGame().IsActive &&
             IsSuspended ) ||
             ( GameContext.Session != null &&
-            GameContext.Session.iiy() != null &&
-            GameContext.Session.iiy().eic ) )
+            GameContext.Session.GetLocalPlayer() != null &&
+            GameContext.Session.GetLocalPlayer().eic ) )
         {   foreach( Keys key in State.CurrentKeyboard.GetPressedKeys() )
             {   if( !PressedKeys.Contains( key ) )
                 {   PressedKeys.Add( key ); }

@@ -1,5 +1,13 @@
 internal sealed class ItemDefinition2
 {
+    /// <summary>Builder-class effects, tested as bits of Cost (server: ConstructionClassInfo.AddedEffects).</summary>
+    internal enum Controls
+    {
+        CheapBuild = 1,
+        aak = 2,
+        WomStyle = 4
+    }
+
     internal int Tier;
     internal float Damage;
     internal float Cooldown;

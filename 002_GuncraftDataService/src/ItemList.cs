@@ -162,7 +162,7 @@ internal sealed class ItemList {
         for (int i = firstVisibleIndex; i < lastVisibleIndex && i < Items.Count; i++) {
             MenuItem bb = Items[i];
 
-            bb.ApplyScrollOffset(scrollOffset);
+            bb.UpdateBounds(scrollOffset);
 
             bool isSelected = isActive && i == selectedIndex;
             if (this.ShowItemFrames == true)
@@ -206,7 +206,7 @@ internal sealed class ItemList {
 
                     if (selectedIndex < 0) {
                         if (parentScreen != null) {
-                            parentScreen.HandleListOverflow(inputState, playerIndex);
+                            parentScreen.HandleMenuItemListWrapping(inputState, playerIndex);
                         } else {
                             selectedIndex = 0;
                         }
@@ -240,7 +240,7 @@ internal sealed class ItemList {
 
                     if (selectedIndex >= Items.Count) {
                         if (parentScreen != null) {                                
-                            parentScreen.HandleListOverflow(inputState, playerIndex);
+                            parentScreen.HandleMenuItemListWrapping(inputState, playerIndex);
                         } else {
                             selectedIndex = Items.Count - 1;
                         }
@@ -286,7 +286,7 @@ internal sealed class ItemList {
         }
 
         if (this.MouseWheelNavigation) {
-            int wheelDelta = InputBindings.State.GetWheelDelta();
+            int wheelDelta = InputBindings.State.GetScrollSteps();
             if (wheelDelta != 0) {
             
                 int offsetBefore = selectedIndex - firstVisibleIndex;
@@ -453,7 +453,7 @@ internal sealed class ItemList {
 
     // FUNCTION : __ACTIVATE
     private void ActivateItem(int index, PlayerIndex player) {
-        Items[index].Activate(player);
+        Items[index].Select(player);
     }
 
     // FUNCTION :  GET FULL HEIGHT

@@ -95,7 +95,7 @@ internal sealed class ItemUpdateRegistry : Dictionary<short, MonsterActor>
             {
             continue;
             }
-         if (base[key].Kind==CreatureKind.XYZ_Jetpack)
+         if (base[key].Kind==CreatureKind.Jetpack)
             {
             keysToRemove.Add(key);
             }
@@ -140,11 +140,11 @@ internal sealed class ItemUpdateRegistry : Dictionary<short, MonsterActor>
                {
                if (recipient==null)
                   {
-                  this.host.Broadcast(MessageType.XYZ_ItemUpdate, message, this.host.Server.Connections, NetDeliveryMethod.ReliableOrdered, 30);
+                  this.host.Broadcast(MessageType.ItemUpdate, message, this.host.Server.Connections, NetDeliveryMethod.ReliableOrdered, 30);
                   }
                else
                   {
-                  this.host.SendTo(MessageType.XYZ_ItemUpdate, message, recipient, NetDeliveryMethod.ReliableOrdered, 30);
+                  this.host.SendTo(MessageType.ItemUpdate, message, recipient, NetDeliveryMethod.ReliableOrdered, 30);
                   }
                message=null;
                }
@@ -153,11 +153,11 @@ internal sealed class ItemUpdateRegistry : Dictionary<short, MonsterActor>
             {
             if (recipient==null)
                {
-               this.host.Broadcast(MessageType.XYZ_ItemUpdate, message, this.host.Server.Connections, NetDeliveryMethod.ReliableOrdered, 30);
+               this.host.Broadcast(MessageType.ItemUpdate, message, this.host.Server.Connections, NetDeliveryMethod.ReliableOrdered, 30);
                }
             else
                {
-               this.host.SendTo(MessageType.XYZ_ItemUpdate, message, recipient, NetDeliveryMethod.ReliableOrdered, 30);
+               this.host.SendTo(MessageType.ItemUpdate, message, recipient, NetDeliveryMethod.ReliableOrdered, 30);
                }
             }
          }

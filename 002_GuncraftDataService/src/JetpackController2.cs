@@ -24,7 +24,7 @@ sealed class JetpackController2 : Unit
 
         dag = new RayProbe();
         dag.CreateDefaultDisplay();
-        GameContext.Session.GetScene().GetEffects().Add(dag);
+        GameContext.Session.GetBootstrapper().GetForegroundSprites().Add(dag);
 
         _DagSet(100);
         dagTime = 1;
@@ -166,7 +166,7 @@ sealed class JetpackController2 : Unit
         return null;
     }
 
-    internal override void Draw()
+    internal void Draw()
     {
         if (particleFillerDag)
         {

@@ -42,7 +42,7 @@ internal sealed class JetpackItem : Entity
                 {
                     if (slot.IsOwned || GameSession.IsPrerelease)
                     {
-                        slot.IsEquipped = true;
+                        slot.IsActive = true;
                         break;
                     }
                 }
@@ -51,7 +51,7 @@ internal sealed class JetpackItem : Entity
         }
     }
 
-    internal override void OnDropped(PlayerCharacter player)
+    internal override void SendDropRequest(PlayerCharacter player)
     {
         if (player == GameContext.Session.GetLocalPlayer())
         {
@@ -61,10 +61,10 @@ internal sealed class JetpackItem : Entity
             {
                 if (slot.Item.ItemType == ItemType)
                 {
-                    slot.IsEquipped = false;
+                    slot.IsActive = false;
                     if (JetpackActive)
                     {
-                        if (player.RemainingLife == 0 || player.IsDead())
+                        if (player.RemainingLife == 0 || player.IsDeadState)
                         {
                             if (GetLinkedEffect() != null)
                             {
@@ -77,7 +77,7 @@ internal sealed class JetpackItem : Entity
                     }
                 }
             }
-            base.OnDropped(player);
+            base.SendDropRequest(player);
         }
     }
 

@@ -3,6 +3,11 @@ using Microsoft.Xna.Framework;
 
 sealed class JitterController : AimControllerBase
 {
+    internal JitterController(SceneObject owner)
+        : base(owner)
+    {
+    }
+
     static readonly Random rand = new Random();
 
     internal override void UpdateRotation(GameTime gameTime, bool renderEffects)

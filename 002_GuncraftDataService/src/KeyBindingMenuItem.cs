@@ -25,22 +25,22 @@ internal sealed class KeyBindingMenuItem : MenuItem
 		this.inputCaptured = false;
 		if (isWaitingForInput)
 		{
-			Keys[] pressedKeys = InputBindings.State.CurrentKeyboardState.GetPressedKeys();
+			Keys[] pressedKeys = InputBindings.State.CurrentKeyboard.GetPressedKeys();
 			if (pressedKeys.Length > 0)
 			{
-				if (InputBindings.State.IsNewKeyPress(pressedKeys[0]))
+				if (InputBindings.State.WasKeyPressed(pressedKeys[0]))
 				{
 					this.isWaitingForInput = false;
 					this.inputCaptured = true;
 					if (pressedKeys[0] != Keys.Escape)
 					{
 						InputBindings.Bindings[(int)this.keyboardControlIndex].Key = (this.controlBeingSet = pressedKeys[0]);
-						InputBindings.Bindings[(int)this.keyboardControlIndex].MouseButton = (this.controlType = MouseButton.None);
+						InputBindings.Bindings[(int)this.keyboardControlIndex].MouseButton = (this.controlType = MouseButton.XYZ_None);
 						InputBindings.Bindings[(int)this.keyboardControlIndex].Direction = (this.controlValue = 0);
 					}
 				}
 			}
-			else if (InputBindings.State.IsNewMouseButtonPress(MouseButton.XYZ_Left))
+			else if (InputBindings.State.WasMouseButtonPressed(MouseButton.XYZ_Left))
 			{
 				InputBindings.Bindings[(int)this.keyboardControlIndex].MouseButton = (this.controlType = MouseButton.XYZ_Left);
 				InputBindings.Bindings[(int)this.keyboardControlIndex].Key = (this.controlBeingSet = Keys.None);
@@ -48,7 +48,7 @@ internal sealed class KeyBindingMenuItem : MenuItem
 				this.isWaitingForInput = false;
 				this.inputCaptured = true;
 			}
-			else if (InputBindings.State.IsNewMouseButtonPress(MouseButton.XYZ_Right))
+			else if (InputBindings.State.WasMouseButtonPressed(MouseButton.XYZ_Right))
 			{
 				InputBindings.Bindings[(int)this.keyboardControlIndex].MouseButton = (this.controlType = MouseButton.XYZ_Right);
 				InputBindings.Bindings[(int)this.keyboardControlIndex].Key = (this.controlBeingSet = Keys.None);
@@ -56,7 +56,7 @@ internal sealed class KeyBindingMenuItem : MenuItem
 				this.isWaitingForInput = false;
 				this.inputCaptured = true;
 			}
-			else if (InputBindings.State.IsNewMouseButtonPress(MouseButton.XYZ_Middle))
+			else if (InputBindings.State.WasMouseButtonPressed(MouseButton.XYZ_Middle))
 			{
 				InputBindings.Bindings[(int)this.keyboardControlIndex].MouseButton = (this.controlType = MouseButton.XYZ_Middle);
 				InputBindings.Bindings[(int)this.keyboardControlIndex].Key = (this.controlBeingSet = Keys.None);
@@ -66,7 +66,7 @@ internal sealed class KeyBindingMenuItem : MenuItem
 			}
 			else if (InputBindings.IsContextActive(keyboardControlIndex) && InputBindings.State.GetScrollDelta() != 0)
 			{
-				InputBindings.Bindings[(int)this.keyboardControlIndex].MouseButton = (this.controlType = MouseButton.None);
+				InputBindings.Bindings[(int)this.keyboardControlIndex].MouseButton = (this.controlType = MouseButton.XYZ_None);
 				InputBindings.Bindings[(int)this.keyboardControlIndex].Key = (this.controlBeingSet = Keys.None);
 				InputBindings.Bindings[(int)this.keyboardControlIndex].Direction = (this.controlValue = InputBindings.State.GetScrollDelta());
 				this.isWaitingForInput = false;
@@ -84,7 +84,7 @@ internal sealed class KeyBindingMenuItem : MenuItem
 		string buttonText;
 		if (isWaitingForInput)
 			buttonText = ResourceStrings.ResolveString(474076829);
-		else if (controlType != MouseButton.None)
+		else if (controlType != MouseButton.XYZ_None)
 			buttonText = CategoryLabels.MouseButtonNames[(int)controlType] + ResourceStrings.ResolveString(474071252) + ResourceStrings2.MouseText();
 		else if (this.controlValue != 0)
 			buttonText = controlValue < 0 ? ResourceStrings2.ScrollDownText() : ResourceStrings2.ScrollUpText();
@@ -105,9 +105,9 @@ internal sealed class KeyBindingMenuItem : MenuItem
 		Bounds = new Rectangle((int)position.X - padding / 2, (int)position.Y + padding / 2 - 3, (int)(1270f - position.X), GetHeight());
 	}
 
-	protected internal override void Activate(PlayerIndex playerIndex)
+	protected internal override void Select(PlayerIndex playerIndex)
 	{
 		isWaitingForInput = true;
-		base.Activate(playerIndex);
+		base.Select(playerIndex);
 	}
 }

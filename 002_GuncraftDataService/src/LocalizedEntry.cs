@@ -31,6 +31,22 @@ sealed class LocalizedEntry
         Priority = priority;
 
     }
+    // Perk effects a class grants, as bits of Priority (the server's CombatClassLevel.AddedEffects).
+    [Flags]
+    internal enum ModifierFlag
+    {
+        InfinitePrimary = 1,
+        InfiniteSecondary = 2,
+        InfiniteThrowables = 4,
+        InfiniteSpecial = 8,
+        InfiniteExplosives = 16,
+        NoFallDamage = 32,
+        ExplosiveAmmo = 64,
+        Jetpack = 128,
+        Zoom = 256,
+        HighJump = 512
+    }
+
     internal void Localize()
     {
         localizedText = ResourceStrings2.GetResourceManager().GetString(setting, ResourceStrings2.GetResourceCulture());

@@ -3,17 +3,17 @@ internal sealed class LocalizedLabel
     internal readonly GrenadeKind owner;
     internal string text;
     private readonly string resourceKey;
-    internal readonly qi category;
-    internal readonly WeaponKind layout;
+    internal readonly GrenadeSlot category;
+    internal readonly WeaponKind Weapon;
     internal readonly bool isVisible;
 
-    internal LocalizedLabel(GrenadeKind owner, string resourceKey, qi category, WeaponKind layout, bool isVisible)
+    internal LocalizedLabel(GrenadeKind owner, string resourceKey, GrenadeSlot category, WeaponKind layout, bool isVisible)
     {
         this.owner = owner;
         this.resourceKey = resourceKey;
         ResolveText();
         this.category = category;
-        this.layout = layout;
+        this.Weapon = layout;
         this.isVisible = isVisible;
     }
 

@@ -111,7 +111,7 @@ internal sealed class LoginScreen : MenuScreen3
         if (this.errorMessage == null)
             return;
 
-        this.errorMessage = string.Join(ResourceStrings.ResolveString(474074340), GameSession.WrapText(this.GetScreenManager().GetFont(), this.errorMessage, this.Menu.Size.X - 40f));
+        this.errorMessage = string.Join(ResourceStrings.ResolveString(474074340), GameSession.WrapText(this.GetScreenManager().GetFont(), this.errorMessage, this.Menu.ListPosition.X - 40f));
     }
 
     internal override void Draw3(GameTime assets)

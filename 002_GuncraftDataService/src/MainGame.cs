@@ -25,8 +25,8 @@ internal sealed class MainGame : Game
 	private bool frameRequested;
 	private float spinnerStartTime;
 	private readonly float[] stepTimes;
-	internal int progress;
-	internal bool showSpinner;
+	internal int LoadingProgress;
+	internal bool ShowLoadingProgress;
 	private Queue<string> logQueue;
 	private SpriteBatch spriteBatch;
 	private SpriteFont smallFont;
@@ -49,6 +49,7 @@ internal sealed class MainGame : Game
 	private static string[] tips;
 	private static string[] categoryLabels;
 	internal string statusText;
+	internal Screen PendingDialog;
 	internal Texture2D timerSheet;
 	internal Texture2D scoreSheet;
 	private bool waitingForInput;
@@ -61,6 +62,30 @@ internal sealed class MainGame : Game
 		MainGame.modeDecorations = new List<Tuple<Rectangle, Rectangle>>[12];
 		MainGame.InitializeTips();
 		MainGame.InitializeCategoryLabels();
+	}
+	internal MainGame()
+	{
+		this.Graphics = new GraphicsDeviceManager(this);
+		this.Graphics.PreferredBackBufferWidth = 1280;
+		this.Graphics.PreferredBackBufferHeight = 720;
+		base.Content.RootDirectory = "Content";
+		GameContext.Install(this, this.Graphics);
+		this.screenManager = new ScreenManager(this);
+		base.Components.Add(this.screenManager);
+		base.Components.Add(new InputManager(this));
+		GameContext.Network = new MusicPlayer(this);
+		base.Components.Add(GameContext.Network);
+		base.Components.Add(new VibrationManager(this));
+		this.stepTimes = new float[10];
+		this.logLines = new List<string>();
+		this.logQueue = new Queue<string>();
+		this.loadingStopwatch = new Stopwatch();
+		this.renderLock = new object();
+		SystemEvents.SessionSwitch += new SessionSwitchEventHandler(this.OnSessionSwitch);
+		SystemEvents.PowerModeChanged += new PowerModeChangedEventHandler(this.OnPowerModeChanged);
+		GameSettingsLoader.Initialize(null, this.screenManager);
+		this.screenManager.AddScreen(new DebugOverlay(), new PlayerIndex?(PlayerIndex.One));
+		this.screenManager.AddScreen(new MainMenuScreen(), new PlayerIndex?(PlayerIndex.One));
 	}
 	internal ScreenManager GetScreenManager()
 	{
@@ -87,8 +112,8 @@ internal sealed class MainGame : Game
 			{
 				return;
 			}
-			this.progress = 0;
-			this.showSpinner = false;
+			this.LoadingProgress = 0;
+			this.ShowLoadingProgress = false;
 			for (int i = 0; i < this.stepTimes.Length; i++)
 			{
 				this.stepTimes[i] = 0f;
@@ -105,7 +130,7 @@ internal sealed class MainGame : Game
 		}
 		else
 		{
-			this.progress = 100;
+			this.LoadingProgress = 100;
 			if (this.loadingThread != null && this.loadingThread.IsAlive)
 			{
 				this.loadingDoneEvent.Set();
@@ -122,8 +147,8 @@ internal sealed class MainGame : Game
 			{
 				return;
 			}
-			this.progress = 0;
-			this.showSpinner = true;
+			this.LoadingProgress = 0;
+			this.ShowLoadingProgress = true;
 			for (int i = 0; i < this.stepTimes.Length; i++)
 			{
 				this.stepTimes[i] = 0f;
@@ -141,7 +166,7 @@ internal sealed class MainGame : Game
 		}
 		else
 		{
-			this.progress = 100;
+			this.LoadingProgress = 100;
 			if (this.loadingThread != null && this.loadingThread.IsAlive)
 			{
 				this.loadingDoneEvent.Set();
@@ -255,14 +280,14 @@ internal sealed class MainGame : Game
 			{
 				model.IsLoaded = false;
 			}
-			foreach (TextureAsset asset in GameState2.CosmeticPackages.als())
+			foreach (TextureAsset asset in GameState2.CosmeticPackages.GetValues())
 			{
 				asset.IsLoaded = false;
 			}
 		}
 		else
 		{
-			foreach (WeaponModel2 skin in GameState2.SkinPackages.als())
+			foreach (WeaponModel2 skin in GameState2.SkinPackages.GetValues())
 			{
 				skin.BuildPreview();
 			}
@@ -270,7 +295,7 @@ internal sealed class MainGame : Game
 			{
 				model.LoadModel();
 			}
-			foreach (TextureAsset asset in GameState2.CosmeticPackages.als())
+			foreach (TextureAsset asset in GameState2.CosmeticPackages.GetValues())
 			{
 				asset.LoadFromFile();
 			}
@@ -397,7 +422,7 @@ internal sealed class MainGame : Game
 		}
 		base.IsMouseVisible = true;
 		base.Initialize();
-		GameContext.Network.hgj();
+		GameContext.Network.PlayLoopingSong();
 	}
 	protected override void Update(GameTime gameTime_)
 	{
@@ -426,7 +451,7 @@ internal sealed class MainGame : Game
 			{
 				this.stepTimes[9] = (float)this.loadingStopwatch.Elapsed.TotalSeconds;
 			}
-			if (this.IsMouseButtonPressed() || this.IsGamepadButtonPressed() || InputBindings.State.amx.GetPressedKeys().Length > 0)
+			if (this.IsMouseButtonPressed() || this.IsGamepadButtonPressed() || InputBindings.State.CurrentKeyboard.GetPressedKeys().Length > 0)
 			{
 				this.SetWaitingForInput(false);
 				this.loadingStopwatch.Stop();
@@ -490,7 +515,7 @@ internal sealed class MainGame : Game
 			{
 				Monitor.Enter(this.renderLock, ref lockTaken);
 				List<uint> failedIds = new List<uint>();
-				TextureAsset[] assets = GameState2.CosmeticPackages.als();
+				TextureAsset[] assets = GameState2.CosmeticPackages.GetValues();
 				for (int i = 0; i < assets.Length; i++)
 				{
 					TextureAsset asset = assets[i];
@@ -511,7 +536,7 @@ internal sealed class MainGame : Game
 				}
 				foreach (uint current in failedIds)
 				{
-					GameState2.CosmeticPackages.alt(current);
+					GameState2.CosmeticPackages.Remove(current);
 				}
 			}
 			finally
@@ -530,7 +555,7 @@ internal sealed class MainGame : Game
 			{
 				Monitor.Enter(this.renderLock, ref lockTaken2);
 				List<uint> failedIds2 = new List<uint>();
-				foreach (WeaponModel2 model in GameState2.SkinPackages.als())
+				foreach (WeaponModel2 model in GameState2.SkinPackages.GetValues())
 				{
 					if (!model.IsLoaded)
 					{
@@ -553,7 +578,7 @@ internal sealed class MainGame : Game
 				}
 				foreach (uint current3 in failedIds2)
 				{
-					GameState2.SkinPackages.alt(current3);
+					GameState2.SkinPackages.Remove(current3);
 				}
 			}
 			finally
@@ -669,7 +694,7 @@ internal sealed class MainGame : Game
 			{
 				spriteBatch = new SpriteBatch(GameContext.GetDevice());
 			}
-			for (int i = 0; i < this.progress / 10; i++)
+			for (int i = 0; i < this.LoadingProgress / 10; i++)
 			{
 				if (this.stepTimes[i] == 0f)
 				{
@@ -747,11 +772,11 @@ internal sealed class MainGame : Game
 				spriteBatch_.End();
 				int tipIndex = (int)(stopWatch_.Elapsed.TotalSeconds * 5.0) % MainGame.tips.Length;
 				spriteBatch_.Begin(SpriteSortMode.Deferred, null, SamplerState.PointClamp, null, null);
-				if (this.showSpinner)
+				if (this.ShowLoadingProgress)
 				{
 					if (GameContext.Session != null)
 					{
-						GameMode gameMode = GameState.IsPaused ? GameMode.FreeBuild : GameState.Session.hnk;
+						GameMode gameMode = GameState.IsPaused ? GameMode.FreeBuild : GameState.Session.Mode;
 						spriteBatch_.Draw(MainGame.modeBannerTexture, new Rectangle(116, 175, 1050, 265), new Rectangle?(MainGame.modeBannerRects[(int)gameMode]), Color.White);
 						using (List<Tuple<Rectangle, Rectangle>>.Enumerator enumerator = MainGame.modeDecorations[(int)gameMode].GetEnumerator())
 						{
@@ -926,11 +951,11 @@ internal sealed class MainGame : Game
 	}
 	internal bool IsMouseButtonPressed()
 	{
-		return base.IsActive && (InputBindings.State.anj(MouseButton.XYZ_Left) || InputBindings.State.anj(MouseButton.XYZ_Middle) || InputBindings.State.anj(MouseButton.XYZ_Right));
+		return base.IsActive && (InputBindings.State.WasMouseButtonPressed(MouseButton.XYZ_Left) || InputBindings.State.WasMouseButtonPressed(MouseButton.XYZ_Middle) || InputBindings.State.WasMouseButtonPressed(MouseButton.XYZ_Right));
 	}
 	internal bool IsGamepadButtonPressed()
 	{
-		return base.IsActive && (InputBindings.State.anl(Buttons.A) || InputBindings.State.anl(Buttons.B) || InputBindings.State.anl(Buttons.X) || InputBindings.State.anl(Buttons.Y) || InputBindings.State.anl(Buttons.LeftShoulder) || InputBindings.State.anl(Buttons.RightShoulder) || InputBindings.State.anl(Buttons.LeftTrigger) || InputBindings.State.anl(Buttons.RightTrigger) || InputBindings.State.anl(Buttons.LeftStick) || InputBindings.State.anl(Buttons.RightStick) || InputBindings.State.anl(Buttons.Back) || InputBindings.State.anl(Buttons.Start) || InputBindings.State.anl(Buttons.DPadUp) || InputBindings.State.anl(Buttons.DPadDown) || InputBindings.State.anl(Buttons.DPadLeft) || InputBindings.State.anl(Buttons.DPadRight));
+		return base.IsActive && (InputBindings.State.WasGamePadButtonPressed(Buttons.A) || InputBindings.State.WasGamePadButtonPressed(Buttons.B) || InputBindings.State.WasGamePadButtonPressed(Buttons.X) || InputBindings.State.WasGamePadButtonPressed(Buttons.Y) || InputBindings.State.WasGamePadButtonPressed(Buttons.LeftShoulder) || InputBindings.State.WasGamePadButtonPressed(Buttons.RightShoulder) || InputBindings.State.WasGamePadButtonPressed(Buttons.LeftTrigger) || InputBindings.State.WasGamePadButtonPressed(Buttons.RightTrigger) || InputBindings.State.WasGamePadButtonPressed(Buttons.LeftStick) || InputBindings.State.WasGamePadButtonPressed(Buttons.RightStick) || InputBindings.State.WasGamePadButtonPressed(Buttons.Back) || InputBindings.State.WasGamePadButtonPressed(Buttons.Start) || InputBindings.State.WasGamePadButtonPressed(Buttons.DPadUp) || InputBindings.State.WasGamePadButtonPressed(Buttons.DPadDown) || InputBindings.State.WasGamePadButtonPressed(Buttons.DPadLeft) || InputBindings.State.WasGamePadButtonPressed(Buttons.DPadRight));
 	}
 	internal void SetSceneRenderTarget()
 	{
@@ -967,13 +992,13 @@ internal sealed class MainGame : Game
 	{
 		GameState2.Log.BufferWarning("Game OnActivated");
 		base.OnActivated(object_, eventArgs_);
-		GameContext.Network.hgp();
+		GameContext.Network.ResumeMusic();
 	}
 	protected override void OnDeactivated(object object_, EventArgs eventArgs_)
 	{
 		GameState2.Log.BufferWarning("Game OnDeactivated");
 		base.OnDeactivated(object_, eventArgs_);
-		GameContext.Network.hgo();
+		GameContext.Network.PauseMusic();
 	}
 	protected override void BeginRun()
 	{
@@ -1011,6 +1036,10 @@ internal sealed class MainGame : Game
 				Monitor.Exit(this.logQueue);
 			}
 		}
+	}
+	internal void SetStatusText(string text_)
+	{
+		this.statusText = text_;
 	}
 	internal bool IsFullscreen()
 	{

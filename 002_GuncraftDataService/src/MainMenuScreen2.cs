@@ -322,7 +322,7 @@ internal sealed class MainMenuScreen2 : MenuScreen3
                                          contentImages = contentData;
                                          if (contentImages.Count > 0)
                                          {
-                                             contentBounds = new Rectangle((int)(Menu.Size.X - contentImages[0].Texture.Width) / 2,
+                                             contentBounds = new Rectangle((int)(Menu.ListPosition.X - contentImages[0].Texture.Width) / 2,
                                                                            (720 - contentImages[0].Texture.Height) / 2,
                                                                            contentImages[0].Texture.Width, contentImages[0].Texture.Height);
                                          }

@@ -13,7 +13,12 @@ internal sealed class MainMenuScreen3 : CaptionPanel
 
 	#region Initialization
 
-	internal override void OnShow()
+	internal MainMenuScreen3() : base(string.Empty)
+	{
+		BuildMenu();
+	}
+
+	internal override void BuildMenu()
 	{
 		Menu.Items.Clear();
 		if (GameContext.Session.GetLocalPlayer().IsSpawned)
@@ -26,7 +31,7 @@ internal sealed class MainMenuScreen3 : CaptionPanel
 			{
 				if (GameState.Session.Mode != GameMode.LavaSurvival && GameState.Session.Mode != GameMode.Race || GameContext.Session.GetLocalPlayer().Team == 0)
 				{
-					if (!GameState.IsPaused && !GameContext.Session.GetLocalPlayer().IsDead)
+					if (!GameState.IsPaused && !GameContext.Session.GetLocalPlayer().IsDeadState)
 					{
 						if (!GameState.Session.IsRoundActive || GameContext.Session.GetLocalPlayer().Team == Team.XYZ_Spectator)
 						{
@@ -40,7 +45,7 @@ internal sealed class MainMenuScreen3 : CaptionPanel
 				GetScreenManager().AddScreen(new DebugOverlay(), PlayerIndex.One);
 				GetScreenManager().AddScreen(new SettingsScreen(), PlayerIndex.One);
 			});
-			if (GameContext.Session.Config.IsServer && !GameContext.Session.IsEditor)
+			if (GameContext.Session.Config.IsHost && !GameContext.Session.IsEditor)
 			{
 				AddItem(ResourceStrings2.OptionsText(), new EventHandler<ClickEventArgs>(OnOptionsRequested));
 			}
@@ -48,8 +53,8 @@ internal sealed class MainMenuScreen3 : CaptionPanel
 		}
 		else
 		{
-			Menu.Position.Y = 235f;
-			Menu.Position.X = 565f;
+			Menu.ListPosition.Y = 235f;
+			Menu.ListPosition.X = 565f;
 		}
 		if (GameState.IsPaused && GameContext.Session.IsConnected)
 		{
@@ -126,7 +131,7 @@ internal sealed class MainMenuScreen3 : CaptionPanel
 		string message = string.Empty;
 		if (GameState.Session.IsRanked)
 		{
-			if (!GameContext.Session.Config.IsServer && GameContext.Session.IsConnected && GameContext.Session.GetLocalPlayer().Team != Team.XYZ_Spectator)
+			if (!GameContext.Session.Config.IsHost && GameContext.Session.IsConnected && GameContext.Session.GetLocalPlayer().Team != Team.XYZ_Spectator)
 			{
 				message = ResourceStrings2.RankedLeaveWarningText();
 			}
@@ -172,18 +177,17 @@ internal sealed class MainMenuScreen3 : CaptionPanel
 
 	internal void StartGame(PlayerIndex playerIndex)
 	{
-		if (GameContext.Session.PendingSessionName != null && GameState2.SkinPackages.GetItem(0u) != null)
+		if (GameContext.Session.PendingSessionName != null && GameState2.SkinPackages.Find(0u) != null)
 		{
-			GameState2.SkinPackages.ReleaseItem(0u);
+			GameState2.SkinPackages.Remove(0u);
 			GameContext.Session.PendingSessionName = null;
 		}
 		GameState2.Log.Info(ResourceStrings.ResolveString(474043090));
-		GameContext.Session.SetDisconnectReason(ResourceStrings.ResolveString(474083941));
-		GameContext.Session.Disconnect();
+		GameContext.Session.Disconnect(ResourceStrings.ResolveString(474083941));
 		bool roundTimerShown = false;
 		foreach (Screen screen in GetScreenManager().GetScreensSnapshot())
 		{
-			if (screen is RoundTimerHud)
+			if (screen is HostScreen)
 			{
 				roundTimerShown = true;
 			}
@@ -196,7 +200,7 @@ internal sealed class MainMenuScreen3 : CaptionPanel
 			WorldManager.DefaultBlockTypes.CopyTo(WorldManager.ActiveBlockTypes, 0);
 			return;
 		}
-		if (!GameContext.Session.Config.IsSinglePlayer)
+		if (!GameContext.Session.Config.IsLocal)
 		{
 			GetScreenManager().AddScreen(new LobbyScreen(), playerIndex);
 			return;
@@ -210,8 +214,8 @@ internal sealed class MainMenuScreen3 : CaptionPanel
 		if (!GameContext.Session.GetLocalPlayer().IsSpawned)
 		{
 			spriteBatch.Begin();
-			SpriteHelper.FillRect(spriteBatch, new Rectangle((int)Menu.Position.X - 10, (int)Menu.Position.Y - 10, (int)Menu.GetWidth() + 20, Menu.GetHeight() + 20), Color.Black);
-			SpriteHelper.DrawNineSlice(spriteBatch, SpriteHelper.atlasTexture, new Rectangle((int)Menu.Position.X - 14, (int)Menu.Position.Y - 14, (int)Menu.GetWidth() + 28, Menu.GetHeight() + 28), 4, 4, Color.Lime, HudSourceRects.SlotSquareLarge);
+			SpriteHelper.FillRect(spriteBatch, new Rectangle((int)Menu.ListPosition.X - 10, (int)Menu.ListPosition.Y - 10, (int)Menu.GetMaxItemExtent() + 20, Menu.GetTotalExtent() + 20), Color.Black);
+			SpriteHelper.DrawNineSlice(spriteBatch, SpriteHelper.atlasTexture, new Rectangle((int)Menu.ListPosition.X - 14, (int)Menu.ListPosition.Y - 14, (int)Menu.GetMaxItemExtent() + 28, Menu.GetTotalExtent() + 28), 4, 4, Color.Lime, HudSourceRects.SlotSquareLarge);
 			IsPanelVisible = false;
 			spriteBatch.End();
 		}
@@ -223,14 +227,14 @@ internal sealed class MainMenuScreen3 : CaptionPanel
 		if (GameContext.Session.IsMapEditing)
 		{
 			spriteBatch.Begin();
-			SpriteHelper.DrawOutlinedString(spriteBatch, HighlightFont, GameContext.WithSuffix(ResourceStrings2.BlockCountText()) + WorldManager.SolidBlockCount, new Vector2(Menu.Position.X, (float)(540 - HighlightFont.LineSpacing)), Color.White, Color.Black);
-			SpriteHelper.DrawOutlinedString(spriteBatch, HighlightFont, GameContext.WithSuffix(ResourceStrings2.BlockWeightText()) + (int)Math.Max(WorldManager.SolidBlockWeight * 0.25f, 1f), new Vector2(Menu.Position.X, (float)(540 - 2 * HighlightFont.LineSpacing)), Color.White, Color.Black);
+			SpriteHelper.DrawOutlinedString(spriteBatch, HighlightFont, GameContext.WithSuffix(ResourceStrings2.BlockCountText()) + WorldManager.SolidBlockCount, new Vector2(Menu.ListPosition.X, (float)(540 - HighlightFont.LineSpacing)), Color.White, Color.Black);
+			SpriteHelper.DrawOutlinedString(spriteBatch, HighlightFont, GameContext.WithSuffix(ResourceStrings2.BlockWeightText()) + (int)Math.Max(WorldManager.SolidBlockWeight * 0.25f, 1f), new Vector2(Menu.ListPosition.X, (float)(540 - 2 * HighlightFont.LineSpacing)), Color.White, Color.Black);
 			spriteBatch.End();
 		}
 		if (errorMessage != null)
 		{
 			spriteBatch.Begin();
-			SpriteHelper.DrawRightAlignedString(spriteBatch, HighlightFont, errorMessage, new Vector2(1087f, Menu.Position.Y + 30f), Color.Yellow, Color.Red);
+			SpriteHelper.DrawRightAlignedString(spriteBatch, HighlightFont, errorMessage, new Vector2(1087f, Menu.ListPosition.Y + 30f), Color.Yellow, Color.Red);
 			spriteBatch.End();
 		}
 	}
@@ -300,13 +304,13 @@ internal sealed class MainMenuScreen3 : CaptionPanel
 		ResetGameState();
 		string sessionName = GameContext.Session.PendingSessionName;
 		GameContext.Session.PendingSessionName = null;
-		WorldManager.World.Load(sessionName, new GridPoint((uint)(1000 * Chunk.ChunkSize.Width + Chunk.ChunkSize.Width / 2), 0u, (uint)(1000 * Chunk.ChunkSize.Depth + Chunk.ChunkSize.Depth / 2)));
+		WorldManager.World.Load(sessionName, new GridPoint((uint)(1000 * Chunk.ChunkSize.X + Chunk.ChunkSize.X / 2), 0u, (uint)(1000 * Chunk.ChunkSize.Z + Chunk.ChunkSize.Z / 2)));
 		if (GameContext.Session.GetLocalPlayer().GetMode() == 0)
 		{
 			GameContext.Session.GetLocalPlayer().SwitchToKnife(true);
 		}
 		OnStartMatch(sender, e);
-		GameState2.SkinPackages.ReleaseItem(0u);
+		GameState2.SkinPackages.Remove(0u);
 	}
 
 	internal void ResetGameState()

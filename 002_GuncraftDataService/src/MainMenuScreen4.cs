@@ -23,18 +23,18 @@ internal sealed class MainMenuScreen4 : MenuScreen3
             GameContext.GetGame().GetScreenManager().AddScreen(new DebugOverlay(), controllingPlayer ?? PlayerIndex.One);
         }
 
-        this.Menu.Add(new MenuItem(ResourceStrings2.ResourceText047(), null)).AddSelected(this.ResetStateAndExit);
-        this.Menu.Add(new MenuItem(ResourceStrings2.ModeOption2(), null)).AddSelected(this.ResetStateAndExit);
-        this.Menu.Add(new MenuItem(ResourceStrings2.ModeOption3(), null)).AddSelected(this.ResetStateAndExit);
-        this.Menu.Add(new MenuItem(ResourceStrings2.ModeOption4(), null)).AddSelected(this.ResetStateAndExit);
-        this.Menu.Add(new MenuItem(ResourceStrings2.ModeOption5(), null)).AddSelected(this.ResetStateAndExit);
+        this.Menu.AddItem(new MenuItem(ResourceStrings2.ResourceText047(), null)).AddSelected(this.ResetStateAndExit);
+        this.Menu.AddItem(new MenuItem(ResourceStrings2.ModeOption2(), null)).AddSelected(this.ResetStateAndExit);
+        this.Menu.AddItem(new MenuItem(ResourceStrings2.ModeOption3(), null)).AddSelected(this.ResetStateAndExit);
+        this.Menu.AddItem(new MenuItem(ResourceStrings2.ModeOption4(), null)).AddSelected(this.ResetStateAndExit);
+        this.Menu.AddItem(new MenuItem(ResourceStrings2.ModeOption5(), null)).AddSelected(this.ResetStateAndExit);
 
         if (GameContext.Session.Preferences.Mode == ModelKind.None)
         {
-            this.Menu.Add(new MenuItem(ResourceStrings2.ResourceText057(), null)).AddSelected(this.OnBackRequested);
+            this.Menu.AddItem(new MenuItem(ResourceStrings2.ResourceText057(), null)).AddSelected(this.OnBackRequested);
             return;
         }
-        this.Menu.Add(new MenuItem(ResourceStrings2.ResourceText057(), null)).AddSelected(this.ExitToMenu);
+        this.Menu.AddItem(new MenuItem(ResourceStrings2.ResourceText057(), null)).AddSelected(this.ExitToMenu);
     }
 
     internal override void LoadContent()
@@ -47,7 +47,7 @@ internal sealed class MainMenuScreen4 : MenuScreen3
     internal void ResetStateAndExit(object sender, ClickEventArgs e)
     {
         GameOptions2 preferences = new GameOptions2();
-        preferences.Mode = (ModelKind)this.Menu.SelectedIndex;
+        preferences.Mode = (ModelKind)this.Menu.selectedIndex;
         GameContext.Session.Preferences = preferences;
         this.ExitToMenu(sender, e);
     }

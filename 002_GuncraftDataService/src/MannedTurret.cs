@@ -76,7 +76,7 @@ internal sealed class MannedTurret : Vehicle
         GetAttachments().Clear();
         GetAttachments().Add(new WeaponInstance(WeaponKind.XYZ_GrenadeLauncher, other));
 
-        other.GetWeapons().ActiveSlotToWeapon = GetAttachments()[0];
+        other.GetWeapons().ActiveWeapon = GetAttachments()[0];
 
         if (other == GameContext.Session.GetLocalPlayer())
         {
@@ -95,7 +95,7 @@ internal sealed class MannedTurret : Vehicle
         base.Dismount(other);
     }
 
-    protected internal override Vector3 GetCameraOffset()
+    protected internal override Vector3 GetSeatOffset()
     {
         return new Vector3(0.0f, 2.0f, 2.0f);
     }
@@ -105,12 +105,12 @@ internal sealed class MannedTurret : Vehicle
         return GetAttachments()[0];
     }
 
-    internal override bool HasCamera()
+    internal bool HasCamera()
     {
         return true;
     }
 
-    internal override Vector4 GetTintColor()
+    internal override Vector4 GetTint()
     {
         return Vector4.One;
     }

@@ -71,7 +71,7 @@ internal class MenuItem {
     }
     internal virtual void Draw2(bool isSelected, GameTime gameTime,
         float scrollOffset, bool isEnabled) {
-        ScreenManager screenManager = GameContext.GetGame().gpu();
+        ScreenManager screenManager = GameContext.GetGame().GetScreenManager();
         SpriteBatch spriteBatch = screenManager.GetSpriteBatch();
         var vector = new Vector2(Position.X + Offset + 1, Position.Y - scrollOffset + 1);
         spriteBatch.DrawString(Font, text, new Vector2(vector.X, vector.Y),
@@ -81,7 +81,7 @@ internal class MenuItem {
 
     internal virtual void DrawBackground(bool isSelected, float scrollOffset)
     {
-        var spriteBatch = GameContext.GetGame().gpu().GetSpriteBatch();
+        var spriteBatch = GameContext.GetGame().GetScreenManager().GetSpriteBatch();
         SpriteHelper.DrawSelectionFrame(spriteBatch, Bounds, isSelected, IsFocused);
     }
 

@@ -131,7 +131,7 @@ sealed class MenuScreen : CaptionPanel
         if (this.backgroundColorSlider != null)
         {
             GetScreenManager().GetSpriteBatch().Begin();
-            SpriteHelper.DrawOutlinedString(GetScreenManager().GetSpriteBatch(), GetScreenManager().GetFont(), ResourceStrings2.BackgroundColorLabel(), new Vector2(740f, Menu.Position.Y), Color.White, Color.Black);
+            SpriteHelper.DrawOutlinedString(GetScreenManager().GetSpriteBatch(), GetScreenManager().GetFont(), ResourceStrings2.BackgroundColorLabel(), new Vector2(740f, Menu.ListPosition.Y), Color.White, Color.Black);
             this.backgroundColorSlider.Draw(GetScreenManager().GetSpriteBatch());
             GetScreenManager().GetSpriteBatch().End();
         }
@@ -140,7 +140,7 @@ sealed class MenuScreen : CaptionPanel
             && WorldManager.Checkpoints.Count > 0 && !GameContext.Session.IsClient)
         {
             if (WorldManager.TrebuchetState != SpawnStatus.Valid
-                || !WorldManager.FlagPositions.ContainsKey(BlockType.RedFlag) || !WorldManager.FlagPositions.ContainsKey(BlockType.BlueFlag))
+                || !WorldManager.FlagPositions.ContainsKey(BlockType.XYZ_RedFlag) || !WorldManager.FlagPositions.ContainsKey(BlockType.XYZ_BlueFlag))
             {
                 GetScreenManager().GetSpriteBatch().Begin();
                 string text = string.Empty;
@@ -152,11 +152,11 @@ sealed class MenuScreen : CaptionPanel
                     switch (WorldManager.TrebuchetState)
                     {
                         case SpawnStatus.Incomplete:
-                            if (!WorldManager.TrebuchetPositions.ContainsKey(BlockType.RedTrebuchet))
+                            if (!WorldManager.TrebuchetPositions.ContainsKey(BlockType.XYZ_RedTrebuchet))
                             {
                                 text += ResourceStrings2.MissingFirstTrebuchetText();
                             }
-                            if (!WorldManager.TrebuchetPositions.ContainsKey(BlockType.BlueTrebuchet))
+                            if (!WorldManager.TrebuchetPositions.ContainsKey(BlockType.XYZ_BlueTrebuchet))
                             {
                                 text += ResourceStrings2.MissingSecondTrebuchetText();
                             }
@@ -164,15 +164,15 @@ sealed class MenuScreen : CaptionPanel
                     }
                 }
 
-                if (!WorldManager.FlagPositions.ContainsKey(BlockType.RedFlag) || !WorldManager.FlagPositions.ContainsKey(BlockType.BlueFlag))
+                if (!WorldManager.FlagPositions.ContainsKey(BlockType.XYZ_RedFlag) || !WorldManager.FlagPositions.ContainsKey(BlockType.XYZ_BlueFlag))
                 {
                     if (text != string.Empty) text += ResourceStrings.ResolveString(474074340);
                     text += ResourceStrings2.MissingFlagsText();
-                    if (!WorldManager.FlagPositions.ContainsKey(BlockType.RedFlag))
+                    if (!WorldManager.FlagPositions.ContainsKey(BlockType.XYZ_RedFlag))
                     {
                         text += ResourceStrings2.MissingFirstFlagText();
                     }
-                    if (!WorldManager.FlagPositions.ContainsKey(BlockType.BlueFlag))
+                    if (!WorldManager.FlagPositions.ContainsKey(BlockType.XYZ_BlueFlag))
                     {
                         text += ResourceStrings2.MissingSecondFlagText();
                     }
@@ -217,7 +217,7 @@ sealed class MenuScreen : CaptionPanel
 
         if (this.startGameOnClose)
         {
-            Screen[] screens = GetScreenManager().GetScreens();
+            Screen[] screens = GetScreenManager().GetScreensSnapshot();
             foreach (Screen screen in screens)
             {
                 if (screen is MainMenuScreen3)

@@ -22,7 +22,7 @@ internal class MenuScreen2 : MenuScreen3 {
         : base(title) {
         Campaign = campaign;
         if (Campaign.Loadout.gkt && GameSession.ApprovedSkinHashes.Contains(Campaign.Loadout.gku))
-            Mission = GameState2.CosmeticPackages.alp(Campaign.Loadout.gku);
+            Mission = GameState2.CosmeticPackages.Find(Campaign.Loadout.gku);
         else
             Config = Campaign.Loadout.gks;
         PrimaryList = Menu;
@@ -42,16 +42,16 @@ internal class MenuScreen2 : MenuScreen3 {
             X, Font.LineSpacing);
     }
     internal override void Draw3(GameTime gameTime) {
-        SpriteBatch spriteBatch = hpp().GetSpriteBatch();
+        SpriteBatch spriteBatch = GetScreenManager().GetSpriteBatch();
         Campaign.DrawPreviewModel(gameTime, Config, Mission);
         Campaign.DrawInfoPanel(spriteBatch);
         base.Draw3(gameTime);
         spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied,
             SamplerState.PointClamp, null, null);
         if (Menu == PrimaryList)
-            SecondaryList.Draw(gameTime, spriteBatch, false, hpi() != 0f);
+            SecondaryList.Draw(gameTime, spriteBatch, false, GetTransitionPosition() != 0f);
         else
-            PrimaryList.Draw(gameTime, spriteBatch, false, hpi() != 0f);
+            PrimaryList.Draw(gameTime, spriteBatch, false, GetTransitionPosition() != 0f);
         SpriteHelper.DrawSelectionFrame(spriteBatch, new Rectangle(Bounds.X, Bounds.Y + (int)ScrollOffset, Bounds.Width,
             Bounds.Height), false, true);
         spriteBatch.DrawString(Font, Title, new Vector2(Menu.ListPosition.X, 100f + ScrollOffset),
@@ -68,7 +68,7 @@ internal class MenuScreen2 : MenuScreen3 {
         bool isCovered) {
         base.Update(gameTime, hasFocus, isCovered);
         ItemList inactiveList = Menu == PrimaryList ? SecondaryList : PrimaryList;
-        inactiveList.Update(gameTime, hpo());
+        inactiveList.Update(gameTime, IsActive());
         LayoutItems(inactiveList);
         if (InputBindings.GetMousePosition() != ScreenSize) {
             for (int i = inactiveList.GetFirstVisibleIndex(); i < inactiveList.GetLastVisibleIndex() && i < inactiveList.Items.Count;
@@ -97,7 +97,7 @@ internal class MenuScreen2 : MenuScreen3 {
         }
         return true;
     }
-    internal override bool __n1962897dded8aa6fc650e0ae(InputSnapshot input,
+    internal override bool HandleMenuItemListWrapping(InputSnapshot input,
         PlayerIndex? playerIndex) {
         if (Menu == PrimaryList) {
             if (input.WasUpPressed(playerIndex))
@@ -113,12 +113,12 @@ internal class MenuScreen2 : MenuScreen3 {
                 Menu.selectedIndex = Menu.Items.Count - 1;
                 Menu.SetLastVisibleIndex(Menu.Items.Count);
                 Menu.SetFirstVisibleIndex(Math.Max(0, Menu.Items.Count - Menu.VisibleCount));
-                Menu.Scrollbar.afo(1f);
+                Menu.Scrollbar.SetScrollValue(1f);
             } else {
                 Menu.selectedIndex = 0;
                 Menu.SetFirstVisibleIndex(0);
                 Menu.SetLastVisibleIndex(Math.Min(Menu.VisibleCount, Menu.Items.Count));
-                Menu.Scrollbar.afo(0f);
+                Menu.Scrollbar.SetScrollValue(0f);
             }
         }
         return true;

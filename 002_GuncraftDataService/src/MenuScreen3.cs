@@ -52,12 +52,15 @@ abstract class MenuScreen3 : Screen {
 		ScreenSize = InputBindings.GetMousePosition();
 	}
 
+	internal virtual void BuildMenu() {
+	}
+
 	protected virtual void ResetSelection() {
 		Menu.UpdateHover();
 	}
 
-	internal virtual void OnItemDeselect(int position, PlayerIndex playerIndex) {
-		Menu.Items[position].OnItemDeselect(playerIndex);
+	internal virtual void OnItemSelected(int position, PlayerIndex playerIndex) {
+		Menu.Items[position].Select(playerIndex);
 	}
 
 	protected virtual void HandleBack(PlayerIndex playerIndex) {
@@ -101,14 +104,14 @@ abstract class MenuScreen3 : Screen {
 			menuItem.Position = position;
 			position.Y += menuItem.GetHeight() + ItemSpacing;
 		}
-		Menu.Scrollbar.Offset = ScrollOffset;
+		Menu.Scrollbar.DrawOffset = ScrollOffset;
 	}
 
 	internal override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen) {
 		base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
 		ScrollOffset = GetTransitionPosition() * 720f;
 
-		if (GetScreenState() == RoundOption.TransitionOn) {
+		if (GetTransitionState() == RoundOption.TransitionOn) {
 			ScrollOffset *= ScrollUpFactor;
 		}
 		else {
@@ -170,12 +173,12 @@ abstract class MenuScreen3 : Screen {
 	protected internal virtual void DrawTitle(SpriteBatch spriteBatch) {
 		if (!LayoutFixed) {
 			Position = new Vector2((Menu.ListPosition.X - 40) / 2, 100);
-			int offsetMenu = GetScreenState() == RoundOption.TransitionOn ? ScrollUpFactor : ScrollDownFactor;
+			int offsetMenu = GetTransitionState() == RoundOption.TransitionOn ? ScrollUpFactor : ScrollDownFactor;
 
 			if (offsetMenu < 0) {
 				Position.Y += ScrollOffset;
 			}
-			else if (GetScreenState() == RoundOption.TransitionOff) {
+			else if (GetTransitionState() == RoundOption.TransitionOff) {
 				Position.Y -= ScrollOffset;
 			}
 		}

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using WeldaVo.Guncraft.model;
 
 internal sealed class MessageFeed {
     private struct FeedEntry {
@@ -90,7 +91,7 @@ internal sealed class MessageFeed {
         }
     }
 
-    internal void AddEntry(string message, Team? team1, Team? team2) {
+    internal void AddMessage(string message, Team? team1, Team? team2) {
         if (messages.Count >= 3) {
             messages.RemoveAt(0);
         }

@@ -10,11 +10,11 @@ internal class MessagePanel : MenuScreen3
     internal MessagePanel(string string0) : base(string.Empty)
     {
         message = string0;
-        hpd(true);
+        SetPopup(true);
         TimeSpan timeSpan = TimeSpan.Zero;
-        hph(timeSpan);
-        hpf(timeSpan);
-        Menu.bex = new Vector2(600f, 380f);
+        SetTransitionOffTime(timeSpan);
+        SetTransitionOnTime(timeSpan);
+        Menu.ListPosition = new Vector2(600f, 380f);
     }
 
     internal override void LoadContent()
@@ -22,17 +22,17 @@ internal class MessagePanel : MenuScreen3
         UseAltFont = true;
         base.LoadContent();
         Vector2 vector = Font.MeasureString(message);
-        Menu.bex.Y = 341f + vector.Y;
+        Menu.ListPosition.Y = 341f + vector.Y;
     }
 
     internal override void Draw3(GameTime gameTime)
     {
-        SpriteBatch spriteBatch = hpp().jso();
-        SpriteFont font = hpp().jsp();
-        hpp().jsw(0f);
+        SpriteBatch spriteBatch = GetScreenManager().GetSpriteBatch();
+        SpriteFont font = GetScreenManager().GetFont();
+        GetScreenManager().DrawFade(0f);
         Vector2 vector = font.MeasureString(message);
         Vector2 vector2 = (new Vector2(1280f, 720f) - vector) / 2f;
-        Rectangle rectangle = new Rectangle((int)vector2.X - 32, (int)vector2.Y - 20, (int)vector.X + 64, (int)vector.Y + Menu.bfv() + 60);
+        Rectangle rectangle = new Rectangle((int)vector2.X - 32, (int)vector2.Y - 20, (int)vector.X + 64, (int)vector.Y + Menu.GetTotalExtent() + 60);
         Color color = Color.White;
         spriteBatch.Begin();
         SpriteHelper.FillRect(spriteBatch, rectangle, Color.Black);

@@ -18,9 +18,9 @@ internal sealed class Minimap {
         Color[] pixels = new Color[Texture.Width * Texture.Height];
         Color[] mipColors = ChunkRenderer.ReadMipColors();
         foreach (Chunk chunk in WorldManager.World.Values) {
-            for (byte x = 0; x < Chunk.ChunkSize.gdt; x++) {
-                for (byte z = 0; z < Chunk.ChunkSize.gdv; z++) {
-                    byte height = Chunk.ChunkSize.gdu;
+            for (byte x = 0; x < Chunk.ChunkSize.X; x++) {
+                for (byte z = 0; z < Chunk.ChunkSize.Z; z++) {
+                    byte height = Chunk.ChunkSize.Y;
                     BlockState block;
                     do {
                         height--;
@@ -83,7 +83,7 @@ internal sealed class Minimap {
                     SpriteAtlas.jlv, Color.Black, 0f, new Vector2(SpriteAtlas.jlv.Width / 2,
                     SpriteAtlas.jlv.Height / 2), 1.25f, SpriteEffects.None, 0f);
                 spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(player.Position.X, player.Position.Z),
-                    SpriteAtlas.jlv, player.epr(), 0f, new Vector2(SpriteAtlas.jlv.Width / 2,
+                    SpriteAtlas.jlv, player.GetRaceColor(), 0f, new Vector2(SpriteAtlas.jlv.Width / 2,
                     SpriteAtlas.jlv.Height / 2), 1f, SpriteEffects.None, 0f);
             }
         }
@@ -91,7 +91,7 @@ internal sealed class Minimap {
             Color.Black, 0f, new Vector2(SpriteAtlas.jlv.Width / 2, SpriteAtlas.jlv.Height /
             2), 1.5f, SpriteEffects.None, 0f);
         spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(GameContext.Session.iiy().Position.X, GameContext.Session.iiy().Position.Z), SpriteAtlas.jlv,
-            GameContext.Session.iiy().epr(), 0f, new Vector2(SpriteAtlas.jlv.Width / 2,
+            GameContext.Session.iiy().GetRaceColor(), 0f, new Vector2(SpriteAtlas.jlv.Width / 2,
             SpriteAtlas.jlv.Height / 2), 1.25f, SpriteEffects.None, 0f);
         spriteBatch.End();
         spriteBatch.GraphicsDevice.ScissorRectangle = oldScissor;

@@ -19,7 +19,7 @@ internal abstract class ModeRule
     internal virtual bool TryClampPosition(Vector3 position, Vector3 direction, out Vector3 clamped)
     {
         clamped = position;
-        if ((GameState.Session.CurrentGameMode != GameMode.SiegeMode && GameState.Session.CurrentGameMode != GameMode.CaptureTheFlag) || !GameContext.Session.IsBuildPhase)
+        if ((GameState.Session.CurrentGameMode != GameMode.SiegeMode && GameState.Session.CurrentGameMode != GameMode.CaptureTheFlag) || !GameContext.Session.EnableBlur)
         {
             return false;
         }

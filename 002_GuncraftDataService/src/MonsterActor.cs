@@ -353,7 +353,7 @@ internal sealed class MonsterActor : UnitBase {
         NetOutgoingMessage msg = this.Host.Server.CreateMessage();
         msg.Write((byte)27);
         msg.Write(this.Slot);
-        MonsterActor.Send(MessageType.XYZ_ItemRemove, msg, NetDeliveryMethod.ReliableOrdered, 30, this.Host, null);
+        MonsterActor.Send(MessageType.ItemRemove, msg, NetDeliveryMethod.ReliableOrdered, 30, this.Host, null);
     }
 
     internal void Claim(byte kirId, bool spectator)
@@ -362,7 +362,7 @@ internal sealed class MonsterActor : UnitBase {
         {
             this.Seat = kirId;
             this.Zone = kirId;
-            GameState.CurrentInput.dns.gcl[(int)kirId].jwn = this.Slot;
+            GameState.CurrentInput.roundManager.players[kirId].PendingAckId = this.Slot;
             this.NotifySeatChange(kirId, spectator, null);
         }
         else
@@ -370,7 +370,7 @@ internal sealed class MonsterActor : UnitBase {
             if (!spectator || this.WaitingSeats.Count >= GameState2.GetVehicleSeatIndex(this.Kind))
                 return;
             this.WaitingSeats.Add(kirId);
-            GameState.CurrentInput.dns.gcl[(int)kirId].jwn = this.Slot;
+            GameState.CurrentInput.roundManager.players[kirId].PendingAckId = this.Slot;
             this.NotifySeatChange(kirId, spectator, null);
         }
     }
@@ -379,7 +379,7 @@ internal sealed class MonsterActor : UnitBase {
     {
         if ((this.Seat == byte.MaxValue || spectator) && (this.WaitingSeats.Count <= 0 || !spectator))
             return;
-        MonsterActor.Send(MessageType.XYZ_Enter, this.BuildSeatMessage(kirId, spectator), NetDeliveryMethod.ReliableOrdered, 14, this.Host, recipient);
+        MonsterActor.Send(MessageType.Enter, this.BuildSeatMessage(kirId, spectator), NetDeliveryMethod.ReliableOrdered, 14, this.Host, recipient);
     }
 
     internal NetOutgoingMessage BuildSeatMessage(byte kirId, bool spectator)
@@ -399,16 +399,16 @@ internal sealed class MonsterActor : UnitBase {
         {
             this.Seat = kirId;
             this.Zone = kirId;
-            GameState.CurrentInput.dns.gcl[(int)kirId].jwn = this.Slot;
-            MonsterActor.Send(MessageType.XYZ_Enter, this.BuildSeatMessage(kirId, spectator), NetDeliveryMethod.ReliableOrdered, 30, this.Host, null);
+            GameState.CurrentInput.roundManager.players[kirId].PendingAckId = this.Slot;
+            MonsterActor.Send(MessageType.Enter, this.BuildSeatMessage(kirId, spectator), NetDeliveryMethod.ReliableOrdered, 30, this.Host, null);
         }
         else
         {
             if (!spectator || this.WaitingSeats.Count >= GameState2.GetVehicleSeatIndex(this.Kind))
                 return;
             this.WaitingSeats.Add(kirId);
-            GameState.CurrentInput.dns.gcl[(int)kirId].jwn = this.Slot;
-            MonsterActor.Send(MessageType.XYZ_Enter, this.BuildSeatMessage(kirId, spectator), NetDeliveryMethod.ReliableOrdered, 30, this.Host, null);
+            GameState.CurrentInput.roundManager.players[kirId].PendingAckId = this.Slot;
+            MonsterActor.Send(MessageType.Enter, this.BuildSeatMessage(kirId, spectator), NetDeliveryMethod.ReliableOrdered, 30, this.Host, null);
         }
     }
 
@@ -417,14 +417,14 @@ internal sealed class MonsterActor : UnitBase {
         if ((int)this.Seat == (int)kirId)
         {
             this.Seat = byte.MaxValue;
-            GameState.CurrentInput.dns.gcl[(int)kirId].jwn = -1;
+            GameState.CurrentInput.roundManager.players[kirId].PendingAckId = -1;
             MonsterActor.SendExit(this.Slot, kirId, this.Host);
         }
         int index = this.WaitingSeats.IndexOf(kirId);
         if (index == -1)
             return;
         this.WaitingSeats.RemoveAt(index);
-        GameState.CurrentInput.dns.gcl[(int)kirId].jwn = (int)this.Slot;
+        GameState.CurrentInput.roundManager.players[kirId].PendingAckId = -1;
         MonsterActor.SendExit(this.Slot, kirId, this.Host);
     }
 
@@ -434,7 +434,7 @@ internal sealed class MonsterActor : UnitBase {
         msg.Write((byte)32);
         msg.Write(kirId);
         msg.Write(gotId);
-        MonsterActor.Send(MessageType.XYZ_Exit, msg, NetDeliveryMethod.ReliableOrdered, 14, core, null);
+        MonsterActor.Send(MessageType.Exit, msg, NetDeliveryMethod.ReliableOrdered, 14, core, null);
     }
 
     protected internal override Matrix GetWorldMatrix()

@@ -70,6 +70,10 @@ internal sealed class MusicPlayer : GameComponent
         this.isPlayingAmbientWar = value;
     }
 
+    internal MusicPlayer(Game game) : base(game)
+    {
+    }
+
     internal static void ApplyVolume()
     {
         MediaPlayer.Volume = GameSession.GetIsFullscreen() ? 0.0f : GameSession.GetUiScale() * 0.6f;

@@ -1,7 +1,7 @@
 /*
  * Declares two plain value structs. PartStats holds a float position and an integer size.
- * NetworkState packs angle, speed, lifetime, damage, RGBA color bytes and a flags byte into small
- * integer fields.
+ * NetworkState is one unit in an ItemUpdate message: id, packed position, three angle bytes, state
+ * and weapon type.
  */
 using System;
 using Microsoft.Xna.Framework;
@@ -19,13 +19,13 @@ internal struct PartStats
 }
 internal struct NetworkState
 {
-    internal short Angle;
-    internal ushort Speed;
-    internal ushort Lifetime;
-    internal ushort Damage;
-    internal byte Red;
-    internal byte Green;
-    internal byte Blue;
-    internal byte Alpha;
-    internal byte Flags;
+    internal short ObjectId;
+    internal ushort PackedX;
+    internal ushort PackedY;
+    internal ushort PackedZ;
+    internal byte AngleX;
+    internal byte AngleY;
+    internal byte AngleZ;
+    internal byte State;
+    internal byte WeaponType;
 }

@@ -21,9 +21,9 @@ internal sealed class OptionsMenu : MenuScreen3
 		backMenuItem.AddSelected(new EventHandler<ClickEventArgs>(OnBackRequested));
 
 		// Add entries to the menu.
-		Menu.Add(lanMenuItem);
-		Menu.Add(onlineMenuItem);
-		Menu.Add(backMenuItem);
+		Menu.AddItem(lanMenuItem);
+		Menu.AddItem(onlineMenuItem);
+		Menu.AddItem(backMenuItem);
 	}
 	#endregion
 

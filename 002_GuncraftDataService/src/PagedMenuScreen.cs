@@ -61,7 +61,7 @@ internal sealed class PagedMenuScreen : MenuScreen3
                 item.keyPrefix = ResourceStrings.ResolveString(474050404);
             else if (i == 59)
                 item.keyPrefix = ResourceStrings.ResolveString(474050408);
-            switch (InputBindings.Bindings[i].Category)
+            switch (InputBindings.Bindings[i].Action)
             {
                 case EventIds.XYZ_Shoot: this.shootPage.AddItem(item); break;
                 case EventIds.XYZ_Build: this.buildPage.AddItem(item); break;
@@ -179,12 +179,12 @@ internal sealed class PagedMenuScreen : MenuScreen3
         base.HandleInput(input);
     }
 
-    internal override void HandlePlayerInput(int controllingPlayer, PlayerIndex playerIndex)
+    internal override void OnItemSelected(int controllingPlayer, PlayerIndex playerIndex)
     {
         // only allow any player input when the transition value is 0
         if (this.transitionAmount == 0f)
         {
-            base.HandlePlayerInput(controllingPlayer, playerIndex);
+            base.OnItemSelected(controllingPlayer, playerIndex);
         }
     }
     #endregion
@@ -223,13 +223,13 @@ internal sealed class PagedMenuScreen : MenuScreen3
 
         // while sliding, also draw the page that comes in
         if (this.nextState == EventIds.XYZ_Shoot)
-            this.shootPage.Draw(gameTime, GetScreenManager().GetSpriteBatch(), GetIsExiting(), !(GetTransitionPosition() == 0f));
+            this.shootPage.Draw(gameTime, GetScreenManager().GetSpriteBatch(), IsExiting(), !(GetTransitionPosition() == 0f));
 
         else if (this.nextState == EventIds.XYZ_Build)
-            this.buildPage.Draw(gameTime, GetScreenManager().GetSpriteBatch(), GetIsExiting(), !(GetTransitionPosition() == 0f));
+            this.buildPage.Draw(gameTime, GetScreenManager().GetSpriteBatch(), IsExiting(), !(GetTransitionPosition() == 0f));
 
         else if (this.nextState == EventIds.XYZ_Menu)
-            this.menuPage.Draw(gameTime, GetScreenManager().GetSpriteBatch(), GetIsExiting(), !(GetTransitionPosition() == 0f));
+            this.menuPage.Draw(gameTime, GetScreenManager().GetSpriteBatch(), IsExiting(), !(GetTransitionPosition() == 0f));
 
         GetScreenManager().GetSpriteBatch().End();
     }

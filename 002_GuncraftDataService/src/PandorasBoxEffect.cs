@@ -49,7 +49,7 @@ internal sealed class PandorasBoxEffect : Entity
             do
             {
                 SetCorrectGun();
-            } while (player.WeaponSlots[0].fzm.ItemType == NeedThisFK || player.WeaponSlots[1].fzm.ItemType == NeedThisFK || player.WeaponSlots[2].fzm.ItemType == NeedThisFK || (GameState.Session.hmt && !Entity.IsDeployable(NeedThisFK)));
+            } while (player.WeaponSlots[0].Item.ItemType == NeedThisFK || player.WeaponSlots[1].Item.ItemType == NeedThisFK || player.WeaponSlots[2].Item.ItemType == NeedThisFK || (GameState.Session.hmt && !Entity.IsDeployable(NeedThisFK)));
 
             oilAnd = true;
         }
@@ -129,7 +129,7 @@ internal sealed class PandorasBoxEffect : Entity
 
         for (int slot = 0; slot < GameContext.Session.GetLocalPlayer().WeaponSlots.Length; slot++)
         {
-            if (GameContext.Session.GetLocalPlayer().WeaponSlots[slot].fzm.ItemType == VehicleKind.XYZ_PandorasBox)
+            if (GameContext.Session.GetLocalPlayer().WeaponSlots[slot].Item.ItemType == VehicleKind.XYZ_PandorasBox)
             {
                 boxSlot = slot;
                 break;
@@ -138,7 +138,7 @@ internal sealed class PandorasBoxEffect : Entity
 
         if (boxSlot != -1)
         {
-            GameContext.Session.GetLocalPlayer().WeaponSlots[boxSlot].fzo = true;
+            GameContext.Session.GetLocalPlayer().WeaponSlots[boxSlot].IsOwned = true;
 
             timeLeft -= (float)gameTime.ElapsedGameTime.TotalSeconds;
 
@@ -146,9 +146,9 @@ internal sealed class PandorasBoxEffect : Entity
 
             if (timeLeft < 0f)
             {
-                GameContext.Session.GetLocalPlayer().WeaponSlots[boxSlot].fzm = Entity.CreateItem(NeedThisFK);
-                GameContext.Session.GetLocalPlayer().WeaponSlots[boxSlot].fzp = false;
-                GameContext.Session.GetLocalPlayer().WeaponSlots[boxSlot].fzo = true;
+                GameContext.Session.GetLocalPlayer().WeaponSlots[boxSlot].Item = Entity.CreateItem(NeedThisFK);
+                GameContext.Session.GetLocalPlayer().WeaponSlots[boxSlot].IsActive = false;
+                GameContext.Session.GetLocalPlayer().WeaponSlots[boxSlot].IsOwned = true;
                 GameContext.Session.GetLocalPlayer().WeaponSlots[boxSlot].fzn = 0.0;
 
                 oilAnd = false;

@@ -265,8 +265,8 @@ internal sealed class ParticleBatch
             {
                 particleEffect.Texture = lastTexture;
 
-                particleEffect.View = GameContext.Session.Camera.ViewMatrix();
-                particleEffect.Projection = GameContext.Session.Camera.ProjectionMatrix();
+                particleEffect.View = GameContext.Session.Camera.GetView();
+                particleEffect.Projection = GameContext.Session.Camera.GetProjection();
 
                 pass.Apply();
                 GameContext.GetDevice().DrawPrimitives(PrimitiveType.TriangleList, 0, verticesDrawnCount / 3);

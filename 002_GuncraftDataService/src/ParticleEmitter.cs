@@ -15,7 +15,7 @@ internal sealed class ParticleEmitter : IDisposable, IParticleSource
         this.position = assets;
     }
 
-    public void FillParticles(ParticleBatch batch)
+    public void Send(ParticleBatch batch)
     {
         for (int i = 0; i < 20; i++)
         {

@@ -15,7 +15,7 @@ sealed class ParticleEmitter2 : IDisposable, IParticleSource
         this.Origin = Origin;
     }
 
-    public void Emit(ParticleBatch Batch)
+    public void Send(ParticleBatch Batch)
     {
         for( int i = 0; i < 50; i++ )
             Batch.particles[i] = new Particle(0.1 + RandomExtensions.NextFloat01(SimulationDefaults.SharedRandom) * 0.4f, Origin + RandomExtensions.NextVector3(SimulationDefaults.SharedRandom, -0.5f, 0.5f),

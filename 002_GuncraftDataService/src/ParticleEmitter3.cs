@@ -10,7 +10,7 @@ internal sealed class ParticleEmitter3 : IDisposable, IParticleSource
         this.position = position;
     }
 
-    public void Emit(ParticleBatch batch)
+    public void Send(ParticleBatch batch)
     {
         for (int i = 0; i < 50; i++)
         {

@@ -8,7 +8,7 @@ internal sealed class ParticleSpawner: IDisposable, IParticleSource
 
     private GridPoint position;
     private BlockState block;
-    private static readonly gx<ParticleSpawner> pool = new gx<ParticleSpawner>(16);
+    private static readonly ObjectPool<ParticleSpawner> pool = new ObjectPool<ParticleSpawner>(16);
 
     #endregion
 
@@ -21,7 +21,7 @@ internal sealed class ParticleSpawner: IDisposable, IParticleSource
             GameState2.Log.iee(ResourceStrings.ResolveString(474072827));
         }
        
-        ParticleSpawner spawner = pool.fdj();
+        ParticleSpawner spawner = pool.Rent();
 
         if (spawner == null)
         {
@@ -37,9 +37,9 @@ internal sealed class ParticleSpawner: IDisposable, IParticleSource
 
     #region Public methods
 
-    public void SpawnParticles(ParticleBatch batch)
+    public void Send(ParticleBatch batch)
     {
-        float distanceSquared = Vector3.DistanceSquared(position.ToVector3(), GameContext.Session.Camera.azv());
+        float distanceSquared = Vector3.DistanceSquared(position.ToVector3(), GameContext.Session.Camera.GetPosition());
         float density = 300f / distanceSquared;
         int count = 0;
         float accumulator = 0f;
@@ -73,7 +73,7 @@ internal sealed class ParticleSpawner: IDisposable, IParticleSource
 
     public void Dispose()
     {
-        pool.fdk(this);
+        pool.Return(this);
         GC.SuppressFinalize(this);
     }
 

@@ -20,7 +20,7 @@ internal sealed class ParticleSystem {
             pool.RemoveAt(pool.Count - 1);
         } else
             batch = new ParticleBatch();
-        source.__n63913fc6bee3e8fcb7409890(batch);
+        source.Send(batch);
         source.Dispose();
         if (batch.ParticleCount > 0) {
             active.Add(batch);

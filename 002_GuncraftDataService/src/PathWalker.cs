@@ -149,7 +149,7 @@ internal abstract class PathWalker : Unit
                     {
                         this.BuildPath();
                     }
-                    GridPoint chunkCorner = new GridPoint(this.PathCells[this.PathCells.Count - 1].X * Chunk.ChunkSize.gdt, 0u, this.PathCells[this.PathCells.Count - 1].Z * Chunk.ChunkSize.gdv);
+                    GridPoint chunkCorner = new GridPoint(this.PathCells[this.PathCells.Count - 1].X * Chunk.ChunkSize.X, 0u, this.PathCells[this.PathCells.Count - 1].Z * Chunk.ChunkSize.Z);
                     WorldManager.GetChunkAt(chunkCorner.ToVector3());
                     bool flag4 = this.PathCells[this.PathCells.Count - 1].X != currentChunk.X;
                     if (flag4)
@@ -304,7 +304,7 @@ internal abstract class PathWalker : Unit
                 bool flag4 = num > 0;
                 if (flag4)
                 {
-                    ((PlayerCharacter)source).esk(num, this.DamageType);
+                    ((PlayerCharacter)source).AddScore(num, this.DamageType);
                 }
             }
             else
@@ -316,7 +316,7 @@ internal abstract class PathWalker : Unit
                     bool flag6 = vehicle.GetDriver() != null;
                     if (flag6)
                     {
-                        vehicle.GetDriver().esk(num, this.DamageType);
+                        vehicle.GetDriver().AddScore(num, this.DamageType);
                     }
                 }
             }
@@ -331,7 +331,7 @@ internal abstract class PathWalker : Unit
 
     internal virtual bool CanSee(PathfindingService.PathNode node)
     {
-        return node.Position.Y < Chunk.ChunkSize.gdu && !node.IsWalkable();
+        return node.Position.Y < Chunk.ChunkSize.Y && !node.IsWalkable();
     }
 
     internal GridPoint NextWaypoint()
@@ -359,13 +359,13 @@ internal abstract class PathWalker : Unit
             }
             else
             {
-                bool flag4 = WorldManager.World.__n27221f022d8d46ed81f25ecd(targetChunk.X, targetChunk.Z) == null;
+                bool flag4 = WorldManager.World.GetCell(targetChunk.X, targetChunk.Z) == null;
                 if (this.PathCells[this.PathCells.Count - 1].X != currentChunk.X)
                 {
                     bool flag5 = this.PathCells[this.PathCells.Count - 1].X < currentChunk.X;
                     if (flag5)
                     {
-                        uint val = Math.Min(origin.Z + Chunk.ChunkSize.gdv, Math.Max(origin.Z - 1u, (uint)this.Target.Position.Z));
+                        uint val = Math.Min(origin.Z + Chunk.ChunkSize.Z, Math.Max(origin.Z - 1u, (uint)this.Target.Position.Z));
                         bool flag6 = flag4;
                         if (flag6)
                         {
@@ -378,15 +378,15 @@ internal abstract class PathWalker : Unit
                     }
                     else
                     {
-                        uint val2 = Math.Min(origin.Z + Chunk.ChunkSize.gdv, Math.Max(origin.Z - 1u, (uint)this.Target.Position.Z));
+                        uint val2 = Math.Min(origin.Z + Chunk.ChunkSize.Z, Math.Max(origin.Z - 1u, (uint)this.Target.Position.Z));
                         bool flag7 = flag4;
                         if (flag7)
                         {
-                            result = new GridPoint(origin.X + Chunk.ChunkSize.gdt - 1u, 0u, val2);
+                            result = new GridPoint(origin.X + Chunk.ChunkSize.X - 1u, 0u, val2);
                         }
                         else
                         {
-                            result = new GridPoint(origin.X + Chunk.ChunkSize.gdt, 0u, val2);
+                            result = new GridPoint(origin.X + Chunk.ChunkSize.X, 0u, val2);
                         }
                     }
                 }
@@ -395,7 +395,7 @@ internal abstract class PathWalker : Unit
                     bool flag8 = this.PathCells[this.PathCells.Count - 1].Z < currentChunk.Z;
                     if (flag8)
                     {
-                        uint val3 = Math.Min(origin.X + Chunk.ChunkSize.gdt, Math.Max(origin.X - 1u, (uint)this.Target.Position.X));
+                        uint val3 = Math.Min(origin.X + Chunk.ChunkSize.X, Math.Max(origin.X - 1u, (uint)this.Target.Position.X));
                         bool flag9 = flag4;
                         if (flag9)
                         {
@@ -408,15 +408,15 @@ internal abstract class PathWalker : Unit
                     }
                     else
                     {
-                        uint val4 = Math.Min(origin.X + Chunk.ChunkSize.gdt, Math.Max(origin.X - 1u, (uint)this.Target.Position.X));
+                        uint val4 = Math.Min(origin.X + Chunk.ChunkSize.X, Math.Max(origin.X - 1u, (uint)this.Target.Position.X));
                         bool flag10 = flag4;
                         if (flag10)
                         {
-                            result = new GridPoint(val4, 0u, origin.Z + Chunk.ChunkSize.gdv - 1u);
+                            result = new GridPoint(val4, 0u, origin.Z + Chunk.ChunkSize.Z - 1u);
                         }
                         else
                         {
-                            result = new GridPoint(val4, 0u, origin.Z + Chunk.ChunkSize.gdv);
+                            result = new GridPoint(val4, 0u, origin.Z + Chunk.ChunkSize.Z);
                         }
                     }
                 }

@@ -342,6 +342,33 @@ internal static partial class PathfindingService
 
 	internal sealed partial class PathNode
 	{
+		/// <summary>How an agent gets from the parent node to this one.</summary>
+		internal enum PathMoveKind
+		{
+			Walk,
+			XYZ_Up,
+			XYZ_Down,
+			XYZ_Fall,
+			XYZ_Ladder_XNeg,
+			XYZ_Ladder_XPos,
+			XYZ_Ladder_ZNeg,
+			XYZ_Ladder_ZPos,
+			XYZ_Walk = Walk,
+			XYZ_Flat = Walk
+		}
+
+		/// <summary>Sides of the node that offer a hold (a solid block beside it) and whether the node steps back down.</summary>
+		[Flags]
+		internal enum PathTraversalInfo
+		{
+			None = 0,
+			XYZ_StepBack = 1,
+			XYZ_XNeg = 2,
+			XYZ_XPos = 4,
+			XYZ_ZNeg = 8,
+			XYZ_ZPos = 16
+		}
+
 		internal readonly GridPoint Position;
 
 		internal readonly float Cost;

@@ -14,6 +14,12 @@ internal class PlayerController : ModeRule
 
     protected static readonly Random RandomSource = new Random();
 
+    internal PlayerController(PlayerCharacter owner)
+        : base(owner)
+    {
+        baseSpeed = GetDefaultBaseSpeed();
+    }
+
     internal float GetFlightSpeed()
     {
         if ((this.Owner).FireRate.ContainsModifierFlag(LocalizedEntry.ModifierFlag.Jetpack))
@@ -29,7 +35,7 @@ internal class PlayerController : ModeRule
     internal float GetMoveSpeed()
     {
         float speed = (GameState.Session).MoveSpeedScale;
-        if (((Owner).GetMode()) == MovementMode.Ground)
+        if (((Owner).GetMode()) == PlayerMode.Default)
         {
             speed *= (Owner).FireRate.GetCombinedSpeed();
             if ((((Owner).CurrentWeapon).Definition.Kind == WeaponKind.Sword) || (((Owner).CurrentWeapon).Definition.Kind == WeaponKind.BeamSaber))
@@ -94,13 +100,13 @@ internal class PlayerController : ModeRule
                 this.UpdateMovement(gameTime, acceptInput);
             }
         }
-        if (((Owner).Vehicle == null) && (!(Owner).IsDeadState) && ((Owner).Team != Team.Spectator))
+        if (((Owner).Vehicle == null) && (!(Owner).IsDeadState) && ((Owner).Team != Team.XYZ_Spectator))
         {
             this.UpdateCamera();
             (Owner).Yaw = MathHelper.WrapAngle((GameContext.Session.Camera).GetYaw());
             (Owner).Scale = (GameContext.Session.Camera).GetPitch();
         }
-        if ((((((Owner).Animator).IsLoaded && (!((Owner).IsDeadState))) && (((Owner).Team) != Team.Spectator)) && (ModeRule.IsBelowLavaLevel(Owner))) && (!(lavaHandled)))
+        if ((((((Owner).Animator).IsLoaded && (!((Owner).IsDeadState))) && (((Owner).Team) != Team.XYZ_Spectator)) && (ModeRule.IsBelowLavaLevel(Owner))) && (!(lavaHandled)))
         {
             (Owner).RemainingLife = 0;
             (Owner).IsBurning = true;
@@ -351,7 +357,7 @@ internal class PlayerController : ModeRule
             if ((sceneObject != (Owner)) && (!(sceneObject is FlagCarrier)))
             {
                 PlayerCharacter player = sceneObject as PlayerCharacter;
-                if ((player == null) || ((player.Team != Team.Spectator) && (!player.IsPaused) && (!player.IsEliminated) && (!WeaponModel.IsDeathState(player.Animator.GetMotionState()))))
+                if ((player == null) || ((player.Team != Team.XYZ_Spectator) && (!player.IsPaused) && (!player.IsEliminated) && (!WeaponModel.IsDeathState(player.Animator.GetMotionState()))))
                 {
                     Matrix world = sceneObject.GetWorldMatrix();
                     foreach (Hitbox hitbox in sceneObject.OverlayPrimitives)
@@ -469,7 +475,7 @@ internal class PlayerController : ModeRule
                 }
             }
         }
-        if ((blockType == WeldaVo.Guncraft.model.BlockType.Lava) && ((GameState.Session).Mode != GameMode.FreeBuild) && ((Owner).StunTime <= 0f) && (!((Owner).IsEliminated)) && ((Owner).Team != Team.Spectator))
+        if ((blockType == WeldaVo.Guncraft.model.BlockType.Lava) && ((GameState.Session).Mode != GameMode.FreeBuild) && ((Owner).StunTime <= 0f) && (!((Owner).IsEliminated)) && ((Owner).Team != Team.XYZ_Spectator))
         {
             (Owner).IsBurning = true;
             if (((GameState.Session).Mode) == GameMode.Spleef)
@@ -505,7 +511,7 @@ internal class PlayerController : ModeRule
     protected internal virtual void HandleGroundContact(Vector3 position)
     {
         BlockState block = WorldManager.GetBlockAt(position);
-        if (((InputBindings.IsBinding12Pressed()) && ((!(InputBindings.IsBinding14Pressed())) || (((Owner).GetMode()) != MovementMode.Default))) || (((Owner).IsAutoPilot) && ((RandomSource.NextDouble()) < 0.008)))
+        if (((InputBindings.IsBinding12Pressed()) && ((!(InputBindings.IsBinding14Pressed())) || (((Owner).GetMode()) != PlayerMode.Default))) || (((Owner).IsAutoPilot) && ((RandomSource.NextDouble()) < 0.008)))
         {
             if ((!((Owner).IsCrouching)) || (!((Owner).IsProne)))
             {

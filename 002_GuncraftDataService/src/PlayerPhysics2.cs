@@ -37,7 +37,7 @@ internal sealed class PlayerPhysics2 : ModeRule
             }
             return;
         }
-        PlayerCharacter.ReportFlagCarrier(flag.ObjectId, flag.carrier.PlayerId);
+        PlayerCharacter.NotifyVehicleExit(flag.ObjectId, flag.carrier.PlayerId);
     }
 
     internal void ApplyGravity(float elapsed)

@@ -17,25 +17,25 @@ sealed class PlayerSeatBehavior : Entity
             {
                 SeekerDrone drone = new SeekerDrone(player.PlayerId, 0, true);
                 drone.SetMode(player.Team);
-                player.esb(drone, 0);
+                player.EquipItem(drone, 0);
 
-                if (GameContext.Session.ija().dwa)
+                if (GameContext.Session.GetCurrentMatch().UsesStock)
                 {
                     if (award)
                     {
-                        player.eqa(maxStock);
+                        player.ConsumeStock(maxStock);
                     }
                 }
             }
             else
             {
-                player.esb(null, 0);
+                player.EquipItem(null, 0);
 
-                if (GameContext.Session.ija().dwa)
+                if (GameContext.Session.GetCurrentMatch().UsesStock)
                 {
                     if (award)
                     {
-                        player.eqb(maxStock, false);
+                        player.RestoreStock(maxStock, false);
                     }
                 }
             }

@@ -79,8 +79,8 @@ class Projectile
 
 		if (isServer)
 		{
-			var players = GameState.CurrentInput.dns.gcl;
-			var monsters = GameState.CurrentInput.dns.gcm;
+			var players = GameState.CurrentInput.roundManager.gcl;
+			var monsters = GameState.CurrentInput.roundManager.gcm;
 			RemotePlayer owner = players[(byte)ownerSlot];
 
 			for (int blockX = x - range + 1; blockX < x + range; blockX++)
@@ -93,7 +93,7 @@ class Projectile
 
 						if (!IsInSpawnSafeZone(center, block) && CanReachTarget(block, force * owner.Body.kwr(), center, item.Kind))
 						{
-							GameState.CurrentInput.dsz(BlockState.Empty, new GridPoint((uint)blockX, (uint)blockY, (uint)blockZ));
+							GameState.CurrentInput.RecordBlockChange(BlockState.Empty, new GridPoint((uint)blockX, (uint)blockY, (uint)blockZ));
 
 							if (GameState2.IsNeutralHazard(item.Kind))
 								owner.RoundScore++;
@@ -166,7 +166,7 @@ class Projectile
 					distance = Math.Max(Math.Min(Vector3.Distance(hitbox.fdl.Center, position) - hitbox.fdl.Radius, distance), 0f);
 
 				if (distance < range && item.Stats.knd != 0 && player.RespawnTime < gameTime.TotalGameTime.TotalSeconds && !player.HasRadar)
-					GameState.CurrentInput.dtd(player, 0, (byte)ownerSlot, item, (int)(damage * (1f - distance / range)));
+					GameState.CurrentInput.AddSimpleRecord(player, (byte)ownerSlot, 0, item, (int)(damage * (1f - distance / range)));
 			}
 
 			if (item.Kind != WeaponKind.XYZ_ItemExplode)
@@ -205,14 +205,14 @@ class Projectile
 						distance = Math.Max(Math.Min(Vector3.Distance(hitbox.fdl.Center, position) - hitbox.fdl.Radius, distance), 0f);
 
 					if (distance <= range)
-						GameState.CurrentInput.dtd(monster, 0, (byte)ownerSlot, item, (int)(splashDamage * (1f - distance / range)));
+						GameState.CurrentInput.AddSimpleRecord(monster, (byte)ownerSlot, 0, item, (int)(splashDamage * (1f - distance / range)));
 				}
 			}
 
 			if (item.Kind == WeaponKind.XYZ_C4 || item.Kind == WeaponKind.XYZ_BouncingBetty)
 			{
-				if (GameState.CurrentInput.dns.gcn.ContainsKey((byte)ownerSlot) && GameState.CurrentInput.dns.gcn[(byte)ownerSlot].ContainsKey(id))
-					GameState.CurrentInput.dns.gcn[(byte)ownerSlot].Remove(id);
+				if (GameState.CurrentInput.roundManager.gcn.ContainsKey((byte)ownerSlot) && GameState.CurrentInput.roundManager.gcn[(byte)ownerSlot].ContainsKey(id))
+					GameState.CurrentInput.roundManager.gcn[(byte)ownerSlot].Remove(id);
 			}
 
 			BroadcastExplosion(ownerSlot, position, (byte)range, item, (ushort)damage, (ushort)force, (ushort)splashDamage, time, id, index);
@@ -231,9 +231,9 @@ class Projectile
 		double roll = GameState2.RandomSource.NextDouble();
 
 		if (roll < lavaProbability)
-			GameState.CurrentInput.dsz(new BlockState(BlockType.XYZ_Lava), new GridPoint((uint)x, (uint)y, (uint)z));
+			GameState.CurrentInput.RecordBlockChange(new BlockState(BlockType.XYZ_Lava), new GridPoint((uint)x, (uint)y, (uint)z));
 		else if (roll < obsidianThreshold)
-			GameState.CurrentInput.dsz(new BlockState(BlockType.XYZ_Obsidian), new GridPoint((uint)x, (uint)y, (uint)z));
+			GameState.CurrentInput.RecordBlockChange(new BlockState(BlockType.XYZ_Obsidian), new GridPoint((uint)x, (uint)y, (uint)z));
 	}
 
 	static bool IsAiEnemy(CreatureKind kind)
@@ -251,7 +251,7 @@ class Projectile
 
 	static float GetLavaProbability()
 	{
-		float t = (float)GameState.CurrentInput.dns.gbq.Elapsed.TotalSeconds / (GameState.Session.hmd[11] * 60); 
+		float t = (float)GameState.CurrentInput.roundManager.gbq.Elapsed.TotalSeconds / (GameState.Session.hmd[11] * 60); 
 
 		float obsidianProbability = 0.8f; 
 
@@ -268,7 +268,7 @@ class Projectile
 	{
 		float obsidianProbability = 0.4f; 
 
-		return obsidianProbability * (float)GameState.CurrentInput.dns.gbq.Elapsed.TotalSeconds / (GameState.Session.hmd[11] * 60); 
+		return obsidianProbability * (float)GameState.CurrentInput.roundManager.gbq.Elapsed.TotalSeconds / (GameState.Session.hmd[11] * 60); 
 	}
 
 	internal static bool IsInSpawnSafeZone(Vector3 position, Vector3 direction)
@@ -296,9 +296,9 @@ class Projectile
 
 	internal static void BroadcastExplosion(int explodedByNetID, Vector3 explodePosition, byte radius, ItemDefinition item, ushort baseDamage, ushort pushback, ushort criticalDamage, float criticalChance, ushort seed, ushort id)
 	{
-		NetOutgoingMessage message = GameState.CurrentInput.dow.CreateMessage() as NetOutgoingMessage; 
+		NetOutgoingMessage message = GameState.CurrentInput.Server.CreateMessage() as NetOutgoingMessage; 
 
-		message.Write((byte)MessageType.XYZ_Explode); 
+		message.Write((byte)MessageType.Explode); 
 		message.Write(( byte ) explodedByNetID); 
 		message.Write((short)(explodePosition.X - WorldManager.WorldCenter.X)); 
 		message.Write((short)(explodePosition.Y - WorldManager.WorldCenter.Y)); 
@@ -322,14 +322,14 @@ class Projectile
 		message.Write(criticalChance); 
 		message.Write(id); 
 
-		GameState.CurrentInput.dso(MessageType.XYZ_Explode, message, GameState.CurrentInput.dow.Connections, NetDeliveryMethod.ReliableOrdered, 19); 
+		GameState.CurrentInput.Broadcast(MessageType.Explode, message, GameState.CurrentInput.Server.Connections, NetDeliveryMethod.ReliableOrdered, 19); 
 	}
 
 	internal static void SendExplosionToServer(int explodedByNetID, Vector3 explodePosition, byte radius, ItemDefinition item, ushort baseDamage, ushort pushback, ushort criticalDamage, ushort id)
 	{
 		NetOutgoingMessage message = GameContext.Session.ilj(); 
 
-		message.Write((byte)MessageType.XYZ_Explode); 
+		message.Write((byte)MessageType.Explode); 
 		message.Write(( byte ) explodedByNetID); 
 		message.Write((short)(explodePosition.X - WorldManager.WorldCenter.X)); 
 		message.Write((short)(explodePosition.Y - WorldManager.WorldCenter.Y)); 

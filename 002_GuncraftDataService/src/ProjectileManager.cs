@@ -92,26 +92,26 @@ internal static class ProjectileManager {
 
     internal static void InitializeEmitters() {
         bulletTrailEmitter = new BulletTrailPreset();
-        bulletTrailEmitter.kfr();
+        bulletTrailEmitter.CreateDefaultDisplay();
 
         smokeEffect = new SpawnItemDefinition();
-        smokeEffect.kfr();
+        smokeEffect.CreateDefaultDisplay();
 
         impactEmitter = new AdditiveEmitterPreset();
-        impactEmitter.kfr();
+        impactEmitter.CreateDefaultDisplay();
 
         playerHitEmitter = new ExplosionEmitter();
-        playerHitEmitter.kfr();
+        playerHitEmitter.CreateDefaultDisplay();
 
         shockwaveEmitter = new ShockwaveEmitter();
-        shockwaveEmitter.kfr();
+        shockwaveEmitter.CreateDefaultDisplay();
 
-        if (!GameContext.Session.GetBootstrapper().jhk().Contains(bulletTrailEmitter)) {
-            GameContext.Session.GetBootstrapper().jhk().Add(bulletTrailEmitter);
-            GameContext.Session.GetBootstrapper().jhk().Add(smokeEffect);
-            GameContext.Session.GetBootstrapper().jhk().Add(impactEmitter);
-            GameContext.Session.GetBootstrapper().jhk().Add(playerHitEmitter);
-            GameContext.Session.GetBootstrapper().jhk().Add(shockwaveEmitter);
+        if (!GameContext.Session.GetBootstrapper().GetForegroundSprites().Contains(bulletTrailEmitter)) {
+            GameContext.Session.GetBootstrapper().GetForegroundSprites().Add(bulletTrailEmitter);
+            GameContext.Session.GetBootstrapper().GetForegroundSprites().Add(smokeEffect);
+            GameContext.Session.GetBootstrapper().GetForegroundSprites().Add(impactEmitter);
+            GameContext.Session.GetBootstrapper().GetForegroundSprites().Add(playerHitEmitter);
+            GameContext.Session.GetBootstrapper().GetForegroundSprites().Add(shockwaveEmitter);
         }
     }
 
@@ -226,7 +226,7 @@ internal static class ProjectileManager {
         if (item.Kind == WeaponKind.XYZ_HookShot) {
             if (player != null) {
                 player.CarriedObjectState = PlayerModel.XYZ_Shooting;
-                player.ele = projectile;
+                player.Grapple = projectile;
             }
 
             if (remote != null) {
@@ -238,7 +238,7 @@ internal static class ProjectileManager {
             GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474042150));
         }
 
-        if (item.Model.fwc) {
+        if (item.Model.isVisible) {
             projectile.Direction = direction;
         } else {
             projectile.Direction = direction * speed;
@@ -461,7 +461,7 @@ internal static class ProjectileManager {
         float time) {
         var center = new Vector3(x, y, z);
         if (kind == WeaponKind.XYZ_SmokeBomb) {
-            GameContext.Session.GetBootstrapper().jhp(new VoxelCluster(smokeEffect, center, radius, 0f));
+            GameContext.Session.GetBootstrapper().AddEffect(new VoxelCluster(smokeEffect, center, radius, 0f));
         } else if (kind == WeaponKind.XYZ_C4) {
             DetonateChargesOfOwner(ownerSlot);
         } else if (kind == WeaponKind.XYZ_GlueGrenade) {
@@ -511,7 +511,7 @@ internal static class ProjectileManager {
                 GameContext.Session.GetLocalPlayer().eow(true);
             }
         } else if (kind == WeaponKind.XYZ_Meteor || kind == WeaponKind.XYZ_SuperMeteor) {
-            GameContext.Session.GetLocalPlayer().eqb(1u, false);
+            GameContext.Session.GetLocalPlayer().RestoreStock(1u, false);
         }
 
         ApplyExplosionDamage(center, ownerSlot, radius, GameState2.WeaponDefinitions[kind], sourceId, shotIndex, time);
@@ -547,14 +547,14 @@ internal static class ProjectileManager {
         ushort shotIndex,
         float time) {
         for (int i = 1; i < 3; i++) {
-            GameContext.Session.Lobby.kga(center, Vector3.Zero);
+            GameContext.Session.Lobby.AddParticle(center, Vector3.Zero);
         }
 
         for (int x = (int)center.X - radius + 1; x < center.X + radius; x++) {
             for (int y = (int)center.Y - radius + 1; y < center.Y + radius; y++) {
                 for (int z = (int)center.Z - radius + 1; z < center.Z + radius; z++) {
                     for (int m = 1; m < 2; m++) {
-                        GameContext.Session.Options.kga(
+                        GameContext.Session.Options.AddParticle(
                             new Vector3(
                                 x,
                                 y,
@@ -581,7 +581,7 @@ internal static class ProjectileManager {
 
                 GameState.CurrentInput.RecordBlockChange(emptyBlock, damage.Target);
                 if (awardScore) {
-                    GameState.CurrentInput.dns.gcl[ownerSlot].RoundScore++;
+                    GameState.CurrentInput.roundManager.gcl[ownerSlot].RoundScore++;
                 }
             }
         }
@@ -605,7 +605,7 @@ internal static class ProjectileManager {
         foreach (var current in WorldManager.EnumerateRayCells(start, end)) {
             var cell = current.Model;
             var block = current.Target;
-            if ((isServer && GameState.CurrentInput.dns.gbz)
+            if ((isServer && GameState.CurrentInput.roundManager.gbz)
                 || (!isServer && GameContext.Session.EnableBlur)) {
                 if (GameState.Session.hnk != GameMode.Onslaught) {
                     if (WorldManager.BoundaryAxes == WorldManager.AxisFlags.Z && cell.Z == WorldManager.TeamAnchor.Z) {
@@ -645,9 +645,9 @@ internal static class ProjectileManager {
                         -0.2f,
                         0.2f);
                     if (block.IsOpen()) {
-                        shockwaveEmitter.kga(impact + jitter, jitter * 4f);
+                        shockwaveEmitter.AddParticle(impact + jitter, jitter * 4f);
                     } else {
-                        impactEmitter.kga(impact + jitter, jitter * 4f);
+                        impactEmitter.AddParticle(impact + jitter, jitter * 4f);
                     }
                 }
 
@@ -657,7 +657,7 @@ internal static class ProjectileManager {
                             GameState2.RandomSource,
                             -0.2f,
                             0.2f);
-                        shockwaveEmitter.kga(impact + jitter, jitter * 4f);
+                        shockwaveEmitter.AddParticle(impact + jitter, jitter * 4f);
                     }
 
                     distance = Vector3.Distance(
@@ -671,7 +671,7 @@ internal static class ProjectileManager {
                         GameSession2.rng,
                         -0.2f,
                         0.2f);
-                    impactEmitter.kga(impact + jitter, jitter * 4f);
+                    impactEmitter.AddParticle(impact + jitter, jitter * 4f);
                 }
 
                 byte ownerSlot;
@@ -746,14 +746,14 @@ internal static class ProjectileManager {
         var ray = new Ray(
             origin,
             Vector3.Normalize(direction));
-        RemotePlayer shooter = GameState.CurrentInput.dns.gcl[projectile.OwnerSlot];
-        foreach (var candidate in GameState.CurrentInput.dns.gcl.Values) {
+        RemotePlayer shooter = GameState.CurrentInput.roundManager.gcl[projectile.OwnerSlot];
+        foreach (var candidate in GameState.CurrentInput.roundManager.gcl.Values) {
             if (TestHitTarget(projectile, candidate, shooter, ref closest, ref hitIndex)) {
                 hit = candidate;
             }
         }
 
-        foreach (var monster in GameState.CurrentInput.dns.gcm.Values) {
+        foreach (var monster in GameState.CurrentInput.roundManager.gcm.Values) {
             if (TestHitTarget(projectile, monster, shooter, ref closest, ref hitIndex)) {
                 hit = monster;
             }
@@ -885,7 +885,7 @@ internal static class ProjectileManager {
                         GameSession2.rng,
                         -0.2f,
                         0.2f);
-                    playerHitEmitter.kga(impact + jitter, jitter * 4f);
+                    playerHitEmitter.AddParticle(impact + jitter, jitter * 4f);
                 }
             }
         }
@@ -932,9 +932,9 @@ internal static class ProjectileManager {
             if (targetRemote.RespawnPending
                 || targetRemote.CurrentTeam == Team.XYZ_Spectator
                 || !targetRemote.IsBot
-                || (GameState.CurrentInput.dns.gcm.ContainsKey(targetRemote.SequenceNumber)
-                    && (GameState.CurrentInput.dns.gcm[targetRemote.SequenceNumber].Kind == 0
-                        || GameState.CurrentInput.dns.gcm[targetRemote.SequenceNumber].Kind == CreatureKind.XYZ_Tank))
+                || (GameState.CurrentInput.roundManager.gcm.ContainsKey(targetRemote.SequenceNumber)
+                    && (GameState.CurrentInput.roundManager.gcm[targetRemote.SequenceNumber].Kind == 0
+                        || GameState.CurrentInput.roundManager.gcm[targetRemote.SequenceNumber].Kind == CreatureKind.XYZ_Tank))
                 || (shooterRemote.RespawnPending
                     && (item.Kind == WeaponKind.XYZ_Meteor
                         || item.Kind == WeaponKind.XYZ_SuperMeteor))
@@ -957,8 +957,8 @@ internal static class ProjectileManager {
 
                 if (GameState.Session.hnk == GameMode.Race && targetRemote.Loadout != 0
                     && (shooterRemote.Loadout == targetRemote.Loadout
-                        || (GameState.CurrentInput.dns.gcm.ContainsKey(targetRemote.SequenceNumber)
-                            && GameState.CurrentInput.dns.gcm[targetRemote.SequenceNumber].Kind == CreatureKind.XYZ_HoverDrone))) {
+                        || (GameState.CurrentInput.roundManager.gcm.ContainsKey(targetRemote.SequenceNumber)
+                            && GameState.CurrentInput.roundManager.gcm[targetRemote.SequenceNumber].Kind == CreatureKind.XYZ_HoverDrone))) {
                     return false;
                 }
             }
@@ -968,14 +968,14 @@ internal static class ProjectileManager {
         if (monster != null) {
             if (!GameState2.IsHostileThreat(item.Kind) || GameState.Session.hnk != GameMode.Onslaught) {
                 if (shooterRemote.PlayerId == monster.Seat || monster.WaitingSeats.Contains(shooterRemote.PlayerId)
-                    || (GameState.CurrentInput.dns.gcl.ContainsKey(monster.Seat) && GameState.Session.hnn()
+                    || (GameState.CurrentInput.roundManager.gcl.ContainsKey(monster.Seat) && GameState.Session.hnn()
                         && shooterRemote.CurrentTeam
-                        == GameState.CurrentInput.dns.gcl[monster.Seat].CurrentTeam)
-                    || (GameState.CurrentInput.dns.gcl.ContainsKey(monster.Seat)
+                        == GameState.CurrentInput.roundManager.gcl[monster.Seat].CurrentTeam)
+                    || (GameState.CurrentInput.roundManager.gcl.ContainsKey(monster.Seat)
                         && GameState.Session.hnk
-                        == GameMode.Race && GameState.CurrentInput.dns.gcl[monster.Seat].Loadout == shooterRemote.Loadout
+                        == GameMode.Race && GameState.CurrentInput.roundManager.gcl[monster.Seat].Loadout == shooterRemote.Loadout
                         && shooterRemote.Loadout != 0)
-                    || (GameState.CurrentInput.dns.gcl.ContainsKey(monster.Seat)
+                    || (GameState.CurrentInput.roundManager.gcl.ContainsKey(monster.Seat)
                         && GameState.Session.hnk
                         == GameMode.Onslaught)
                     || (GameState.Session.hnk == GameMode.HideAndACeek
@@ -1195,7 +1195,7 @@ internal static class ProjectileManager {
     }
 
     private static void UpdateServerProjectile(Projectile projectile, GameTime gameTime) {
-        RemotePlayer shooter = GameState.CurrentInput.dns.gcl[projectile.OwnerSlot];
+        RemotePlayer shooter = GameState.CurrentInput.roundManager.gcl[projectile.OwnerSlot];
         var offset = projectile.Position - shooter.Position;
         if (CheckOutOfRange(projectile, shooter, offset)) {
             return;
@@ -1205,7 +1205,7 @@ internal static class ProjectileManager {
             && offset.Length() < 2f) {
             shooter.Model = PlayerModel.XYZ_None;
             GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474040627));
-            GameContext.Session.Players[projectile.OwnerSlot].esj(false);
+            GameContext.Session.Players[projectile.OwnerSlot].SetGrappling(false);
             return;
         }
 
@@ -1232,7 +1232,7 @@ internal static class ProjectileManager {
                 projectile.Velocity,
                 projectile.Position - projectile.Velocity);
 
-            foreach (var candidate in GameState.CurrentInput.dns.gcl.Values) {
+            foreach (var candidate in GameState.CurrentInput.roundManager.gcl.Values) {
                 if (candidate.RespawnPending) {
                     continue;
                 }
@@ -1251,15 +1251,15 @@ internal static class ProjectileManager {
                 }
             }
 
-            foreach (var monster in GameState.CurrentInput.dns.gcm.Values) {
+            foreach (var monster in GameState.CurrentInput.roundManager.gcm.Values) {
                 if (!GameState2.IsHostileThreat(projectile.Definition.Kind)) {
                     if (shooter.PlayerId == monster.Seat || monster.WaitingSeats.Contains(shooter.PlayerId)
                         || (monster.Seat != 255 && GameState.Session.hnn()
                             && shooter.CurrentTeam
-                            == GameState.CurrentInput.dns.gcl[monster.Seat].CurrentTeam)
+                            == GameState.CurrentInput.roundManager.gcl[monster.Seat].CurrentTeam)
                         || (monster.Seat != 255 && GameState.Session.hnk
                             == GameMode.Race
-                            && GameState.CurrentInput.dns.gcl[monster.Seat].Loadout == shooter.Loadout
+                            && GameState.CurrentInput.roundManager.gcl[monster.Seat].Loadout == shooter.Loadout
                             && shooter.Loadout != 0)
                         || (monster.Seat != 255 && GameState.Session.hnk == GameMode.Onslaught)
                         || (GameState.Session.hnk == GameMode.HideAndACeek
@@ -1303,7 +1303,7 @@ internal static class ProjectileManager {
 
     private static void SpawnBossGroundEnemies(Projectile projectile) {
         if (random.Next(2) == 0) {
-            GameState.CurrentInput.dns.gcm.ata(
+            GameState.CurrentInput.roundManager.gcm.ata(
                 new MonsterActor(
                     GameState.CurrentStage,
                     new HalfSingle(projectile.Position.X - WorldManager.WorldCenter.X).
@@ -1315,7 +1315,7 @@ internal static class ProjectileManager {
                     CreatureKind.XYZ_MiniGraboid,
                     GameState.CurrentInput));
         } else {
-            GameState.CurrentInput.dns.gcm.ata(
+            GameState.CurrentInput.roundManager.gcm.ata(
                 new MonsterActor(
                     GameState.CurrentStage,
                     new HalfSingle(
@@ -1326,7 +1326,7 @@ internal static class ProjectileManager {
                         PackedValue,
                     CreatureKind.XYZ_GroundAIEnemy,
                     GameState.CurrentInput));
-            GameState.CurrentInput.dns.gcm.ata(
+            GameState.CurrentInput.roundManager.gcm.ata(
                 new MonsterActor(
                     GameState.CurrentStage,
                     new HalfSingle(
@@ -1337,7 +1337,7 @@ internal static class ProjectileManager {
                         PackedValue,
                     CreatureKind.XYZ_GroundAIEnemy,
                     GameState.CurrentInput));
-            GameState.CurrentInput.dns.gcm.ata(
+            GameState.CurrentInput.roundManager.gcm.ata(
                 new MonsterActor(
                     GameState.CurrentStage,
                     new HalfSingle(projectile.Position.X - WorldManager.WorldCenter.X).
@@ -1360,7 +1360,7 @@ internal static class ProjectileManager {
 
         if (projectile.Definition.Kind == WeaponKind.XYZ_HookShot && shooter.CarriedObjectState == PlayerModel.XYZ_Returning && offset.Length() < 2f) {
             GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474040627));
-            shooter.esj(false);
+            shooter.SetGrappling(false);
             return;
         }
 
@@ -1555,7 +1555,7 @@ internal static class ProjectileManager {
                 }
 
                 if (projectile.Definition.Effects.izd) {
-                    bulletTrailEmitter.kga(projectile.Position, Vector3.Zero);
+                    bulletTrailEmitter.AddParticle(projectile.Position, Vector3.Zero);
                 }
 
                 if (projectile.Definition.Kind == WeaponKind.XYZ_HookShot) {
@@ -1589,7 +1589,7 @@ internal static class ProjectileManager {
                     }
                 }
 
-                if (!projectile.Definition.Model.fwc && !projectile.Definition.Effects.izc) {
+                if (!projectile.Definition.Model.isVisible && !projectile.Definition.Effects.izc) {
                     TargetAttachment sticky = projectile as TargetAttachment;
                     if (sticky != null && sticky.attachment.HasValue && sticky.attachment.Value.isEntity
                             && sticky.attachment.Value.targetId == GameContext.Session.GetLocalTeamId()) {
@@ -1746,10 +1746,10 @@ internal static class ProjectileManager {
         float elapsed,
         bool isServer,
         GameTime gameTime) {
-        RemotePlayer remote = (!isServer) ? null : GameState.CurrentInput.dns.gcl[projectile.OwnerSlot];
+        RemotePlayer remote = (!isServer) ? null : GameState.CurrentInput.roundManager.gcl[projectile.OwnerSlot];
         PlayerCharacter player = GameContext.Session.Players[projectile.OwnerSlot];
 
-        if (isServer && GameState.CurrentInput.dns.gbz || !isServer && GameContext.Session.EnableBlur) {
+        if (isServer && GameState.CurrentInput.roundManager.gbz || !isServer && GameContext.Session.EnableBlur) {
             if (WorldManager.BoundaryAxes == WorldManager.AxisFlags.Z && (uint)cell.Z == WorldManager.TeamAnchor.Z
                 || WorldManager.BoundaryAxes == WorldManager.AxisFlags.X && (uint)cell.X == WorldManager.TeamAnchor.X) {
                 projectile.Detonate(isServer, gameTime);
@@ -1759,7 +1759,7 @@ internal static class ProjectileManager {
                         remote.Model = PlayerModel.XYZ_None;
                     }
 
-                    player.esj(false);
+                    player.SetGrappling(false);
                 } else {
                     MarkForRemoval(projectile);
                 }
@@ -1898,12 +1898,12 @@ internal static class ProjectileManager {
                         continue;
                     }
 
-                    if (projectile.Definition.Model.fwc) {
+                    if (projectile.Definition.Model.isVisible) {
                         HandleGlueHit(projectile);
                         MarkForRemoval(projectile);
                     } else {
                         if (projectile.Definition.Effects.izd) {
-                            bulletTrailEmitter.kga(projectile.Position, Vector3.Zero);
+                            bulletTrailEmitter.AddParticle(projectile.Position, Vector3.Zero);
                         }
 
                         if (!projectile.IsTriggered) {
@@ -1959,14 +1959,14 @@ internal static class ProjectileManager {
         lock (activeProjectiles) {
             foreach (var projectile in activeProjectiles) {
                 if (projectile.UpdateLifetime(gameTime, true)) {
-                    if (projectile.Definition.Model.fwc) {
+                    if (projectile.Definition.Model.isVisible) {
                         ResolveServerHitscan(projectile, gameTime);
                         MarkForRemoval(projectile);
                     } else if (!projectile.IsTriggered) {
                         projectile.Velocity = projectile.Position;
                         if (projectile.Definition.Kind == WeaponKind.XYZ_HookShot) {
-                            if (GameState.CurrentInput.dns.gcl.ContainsKey(projectile.OwnerSlot) && GameState.CurrentInput.dns.gcl[projectile.OwnerSlot].Model == PlayerModel.XYZ_Returning) {
-                                var owner = GameState.CurrentInput.dns.gcl[projectile.OwnerSlot];
+                            if (GameState.CurrentInput.roundManager.gcl.ContainsKey(projectile.OwnerSlot) && GameState.CurrentInput.roundManager.gcl[projectile.OwnerSlot].Model == PlayerModel.XYZ_Returning) {
+                                var owner = GameState.CurrentInput.roundManager.gcl[projectile.OwnerSlot];
                                 Vector3 offset = projectile.Position - owner.Position;
                                 if (offset.LengthSquared() > 1f) {
                                     projectile.Position -= (float)gameTime.ElapsedGameTime.TotalSeconds * projectile.Definition.Stats.knm() * Vector3.Normalize(offset);
@@ -2032,7 +2032,7 @@ internal static class ProjectileManager {
             foreach (var projectile in activeProjectiles) {
                 if (projectile.Index == index && projectile.OwnerSlot == player.PlayerId) {
                     player.CarriedObjectState = PlayerModel.XYZ_Shooting;
-                    player.ele = projectile;
+                    player.Grapple = projectile;
                     break;
                 }
             }

@@ -42,7 +42,7 @@ internal sealed class ProximityTracker : Unit
         this.targets.RemoveAt(index);
       else if ((this.Position - this.targets[index].Position).LengthSquared() <= 9.0)
       {
-        this.targets[index].Health = System.Math.Max(35, this.targets[index].Health);
+        this.targets[index].RemainingLife = System.Math.Max(35, this.targets[index].RemainingLife);
         this.targets[index].HealthChanged = true;
         this.targets[index].Batcher.AddEffect(this.Position);
         this.targets.RemoveAt(index);
@@ -73,16 +73,16 @@ internal sealed class ProximityTracker : Unit
       this.targets.Add(GameContext.Session.Players[this.SpawnOwnerId]);
   }
 
-  internal override Vector4 GetDrawColor()
+  internal override Vector4 GetTint()
   {
     PlayerCharacter characterController;
     if (!GameContext.Session.Players.TryGetValue(this.OwnerId, out characterController))
-      return base.GetDrawColor();
+      return base.GetTint();
     if (GameState.Session.Mode == GameMode.Race)
     {
       Color color = characterController.GetRaceColor();
       return color.ToVector4();
     }
-    return characterController.Team == default (Team) ? base.GetDrawColor() : characterController.GetNameColor().ToVector4();
+    return characterController.Team == default (Team) ? base.GetTint() : characterController.GetNameColor().ToVector4();
   }
 }

@@ -260,6 +260,7 @@ sealed class RemotePlayer : UnitBase {
     internal bool IsSprinting = false;
     internal bool IsAiming = false;
     internal bool IsPerkActive = false;
+    internal short PendingAckId = -1;
     internal bool IsDown = false;
     internal bool IsHidden = false;
     internal short Cooldown;
@@ -300,7 +301,7 @@ sealed class RemotePlayer : UnitBase {
         outgoing.Write(HasArmor);
         outgoing.Write(HasMedkit);
         outgoing.Write(HasExtraAmmo);
-        SendMessage(MessageType.XYZ_Flags, outgoing, deliveryMethod, 28, recipient);
+        SendMessage(MessageType.Flags, outgoing, deliveryMethod, 28, recipient);
     }
     internal void SendPerks(NetDeliveryMethod deliveryMethod, NetConnection recipient) {
         foreach (byte perk in this.PerkQueue) {
@@ -308,7 +309,7 @@ sealed class RemotePlayer : UnitBase {
             perkMessage.Write((byte)20);
             perkMessage.Write(PlayerId);
             perkMessage.Write(perk);
-            SendMessage(MessageType.XYZ_ActivatePerk, perkMessage, deliveryMethod, 16, recipient);
+            SendMessage(MessageType.ActivatePerk, perkMessage, deliveryMethod, 16, recipient);
         }
     }
     internal void WriteExtendedState(NetOutgoingMessage outgoing, bool force) {
@@ -347,7 +348,7 @@ sealed class RemotePlayer : UnitBase {
             } else {
                 skinMessage.Write(SkinId);
             }
-            SendMessage(MessageType.XYZ_SkinChange, skinMessage, deliveryMethod, PlayerId, recipient);
+            SendMessage(MessageType.SkinChange, skinMessage, deliveryMethod, PlayerId, recipient);
             SkinChangePending = false;
         }
     }
@@ -395,7 +396,7 @@ sealed class RemotePlayer : UnitBase {
         outgoing.Write(Position.X);
         outgoing.Write(Position.Y);
         outgoing.Write(Position.Z);
-        host.SendTo(MessageType.XYZ_Respawn, outgoing, Connection, NetDeliveryMethod.ReliableOrdered, 20);
+        host.SendTo(MessageType.Respawn, outgoing, Connection, NetDeliveryMethod.ReliableOrdered, 20);
         RespawnTime = now + GameState.Session.hmu;
     }
     internal int TargetIndex = -1;
@@ -414,6 +415,6 @@ sealed class RemotePlayer : UnitBase {
         NetOutgoingMessage outgoing = host.Server.CreateMessage();
         outgoing.Write((byte)72);
         outgoing.Write(RoundScore);
-        SendMessage(MessageType.XYZ_GameSummary, outgoing, NetDeliveryMethod.ReliableOrdered, 6, Connection);
+        SendMessage(MessageType.GameSummary, outgoing, NetDeliveryMethod.ReliableOrdered, 6, Connection);
     }
 }

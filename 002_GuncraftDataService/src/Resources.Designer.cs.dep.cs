@@ -4398,6 +4398,7 @@ internal sealed class ResourceStrings2 {
     internal static string SecondaryLabel() { return GetResourceManager().GetString("SecondaryLabel", _resourceCulture); }
     internal static string SecondaryModeLabel() { return GetResourceManager().GetString("SecondaryModeLabel", _resourceCulture); }
     internal static string SecondaryOptionLabel() { return GetResourceManager().GetString("SecondaryOptionLabel", _resourceCulture); }
+    internal static string SeedLabel() { return GetResourceManager().GetString("SeedLabel", _resourceCulture); }
     internal static string SelectText() { return GetResourceManager().GetString("SelectText", _resourceCulture); }
     internal static string SelfBlockErrorText() { return GetResourceManager().GetString("SelfBlockErrorText", _resourceCulture); }
     internal static string SelfFriendErrorText() { return GetResourceManager().GetString("SelfFriendErrorText", _resourceCulture); }
@@ -4494,6 +4495,7 @@ internal sealed class ResourceStrings2 {
     internal static string bvh() { return GetResourceManager().GetString("bvh", _resourceCulture); }
     internal static string bvi() { return GetResourceManager().GetString("bvi", _resourceCulture); }
     internal static string bvj() { return GetResourceManager().GetString("bvj", _resourceCulture); }
+    internal static string bvk() { return GetResourceManager().GetString("bvk", _resourceCulture); }
     internal static string bvm() { return GetResourceManager().GetString("bvm", _resourceCulture); }
     internal static string bvu() { return GetResourceManager().GetString("bvu", _resourceCulture); }
     internal static string bvx() { return GetResourceManager().GetString("bvx", _resourceCulture); }

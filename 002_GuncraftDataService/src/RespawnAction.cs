@@ -6,22 +6,22 @@ sealed class RespawnAction : Entity
 
 	internal override void SendPickupRequest(PlayerCharacter toCheck, bool setWaitingMessage)
 	{
-		if (GameContext.Session.iiy() != toCheck)
+		if (GameContext.Session.GetLocalPlayer() != toCheck)
 			return;
 
 		if (toCheck.RangedAbility.fga() is CannonTurret)
 		{
-			toCheck.esb(null, 0);
+			toCheck.EquipItem(null, 0);
 
-			if (GameContext.Session.ija().dwa && setWaitingMessage)
-				toCheck.eqb(maxStock, false);
+			if (GameContext.Session.GetCurrentMatch().UsesStock && setWaitingMessage)
+				toCheck.RestoreStock(maxStock, false);
 		}
-		else if (!(GameContext.Session.ija().dwa) || toCheck.ejf >= maxStock || GameSession.IsPrerelease)
+		else if (!(GameContext.Session.GetCurrentMatch().UsesStock) || toCheck.Resources >= maxStock || GameSession.IsPrerelease)
 		{ 
-			toCheck.esb(new CannonTurret(toCheck.PlayerId, 0, true), 0); 
+			toCheck.EquipItem(new CannonTurret(toCheck.PlayerId, 0, true), 0); 
 
-			if (GameContext.Session.ija().dwa && setWaitingMessage)
-				toCheck.eqa(maxStock);
+			if (GameContext.Session.GetCurrentMatch().UsesStock && setWaitingMessage)
+				toCheck.ConsumeStock(maxStock);
 		} 
 	}
 }

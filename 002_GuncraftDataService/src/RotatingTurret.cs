@@ -128,7 +128,7 @@ internal sealed class RotatingTurret : Vehicle
                     activeWeapon = (activeWeapon == 0) ? 2 : 0;
 
                     if (GetDriver() != null)
-                        GetDriver().GetWeapons().ActiveSlotToWeapon = GetAttachments()[activeWeapon];
+                        GetDriver().GetWeapons().ActiveWeapon = GetAttachments()[activeWeapon];
                 }
             }
 
@@ -137,7 +137,7 @@ internal sealed class RotatingTurret : Vehicle
                 massiveExplosion.Update(gameTime);
 
                 if (InputBindings.IsBinding17Down() && GetDriver() != null)
-                    GetDriver().GetWeapons().FireWeapon(massiveExplosion, Position, GameContext.Session.Camera.GetAimPitch(), 0.0f, gameTime, GetDriver().GetPositions());
+                    GetDriver().GetWeapons().TryFire(massiveExplosion, Position, GameContext.Session.Camera.GetAimPitch(), 0.0f, gameTime, GetDriver().GetPositions());
             }
 
             if (GameState.Session.Mode == GameMode.HideAndACeek && GetAttachments().Count > 2)
@@ -153,7 +153,7 @@ internal sealed class RotatingTurret : Vehicle
 				0.0f,
 				ARM_LENGTH * (float)Math.Sin(angle));
 
-			Position.Y = Math.Max(WorldManager.WorldBounds.Max.Y + 10.0f, Chunk.ChunkSize.Height / 2.0f);
+			Position.Y = Math.Max(WorldManager.WorldBounds.Max.Y + 10.0f, Chunk.ChunkSize.Y / 2.0f);
 
             angle += 10.0f * (float)gameTime.ElapsedGameTime.TotalSeconds / ARM_WIDTH;
 			if (GameState.Session.Mode != GameMode.HideAndACeek)
@@ -186,7 +186,7 @@ internal sealed class RotatingTurret : Vehicle
 			base.OnUpdate(gameTime);
 	}
 
-	protected internal override Vector3 GetCameraOffset()
+	protected internal override Vector3 GetSeatOffset()
 	{
 		if (GetDriver() == null)
 			return new Vector3(0.0f, 0.0f, 0.0f);
@@ -211,7 +211,7 @@ internal sealed class RotatingTurret : Vehicle
 			massiveExplosion = new WeaponInstance(WeaponKind.XYZ_AC1337MotherLoad, other);
         }
 
-		other.GetWeapons().ActiveSlotToWeapon = GetAttachments()[activeWeapon];
+		other.GetWeapons().ActiveWeapon = GetAttachments()[activeWeapon];
 
 		if (other == GameContext.Session.GetLocalPlayer())
 		{
@@ -220,7 +220,7 @@ internal sealed class RotatingTurret : Vehicle
 				ARM_WIDTH * (float)Math.Cos(angle),
 				0.0f,
 				ARM_LENGTH * (float)Math.Sin(angle));
-			Position.Y = Math.Max(WorldManager.WorldBounds.Max.Y + 10.0f, Chunk.ChunkSize.Height / 2.0f);
+			Position.Y = Math.Max(WorldManager.WorldBounds.Max.Y + 10.0f, Chunk.ChunkSize.Y / 2.0f);
 
 			Yaw = (float)Math.Atan2(Position.Z - center.Z, Position.X - center.X);
 			Scale = -0.7853982f;
@@ -269,16 +269,16 @@ internal sealed class RotatingTurret : Vehicle
 		{
 			if (GetDriver() != null)
 			{
-				PlayerCharacter.ReleaseVehicle(ObjectId, GetDriver().PlayerId);
+				PlayerCharacter.NotifyVehicleExit(ObjectId, GetDriver().PlayerId);
 				Dismount(GetDriver());
 			}
 
 			foreach (Occupant player in GameContext.Session.GetLocalPlayer().WeaponSlots)
 				if (player.Item.ItemType == VehicleKind.XYZ_AC1337)
 				{
-					player.Item.Restore(GameContext.Session.GetLocalPlayer());
-					player.isVisible = false;
-					player.canTint = false;
+					player.Item.SendDropRequest(GameContext.Session.GetLocalPlayer());
+					player.IsActive = false;
+					player.IsOwned = false;
 				}
 		}
 		else if (GetDriver() != null)

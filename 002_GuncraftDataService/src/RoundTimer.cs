@@ -7,19 +7,20 @@ internal sealed class RoundTimer
 {
     internal GameMode Mode;
     internal bool isSpectating;
-    internal int limit;
+    internal int DurationMinutes;
+    internal int Bounty;
     internal int duration;
     internal int capacity;
-    internal GameSettings2 config;
+    internal GameSettings2 Settings;
     internal bool isLocked;
     internal bool isTeamMode;
-    internal int quota;
+    internal int LapLimit;
     internal bool isRanked;
     internal int rounds;
     internal bool isTimed;
-    internal float timeRemaining;
+    internal float TimeRemaining;
     internal bool IsPaused;
-    internal bool isEnabled;
+    internal bool UsesStock;
     private readonly GameSession2 session;
     internal WeaponKind[] loadoutA = new WeaponKind[12];
     internal WeaponKind[] loadoutB = new WeaponKind[12];
@@ -32,29 +33,29 @@ internal sealed class RoundTimer
     internal RoundTimer(GameSession2 session, GameSettings2 settings)
     {
         this.session = session;
-        config = settings;
+        Settings = settings;
         Mode = settings.Mode;
-        ReadConfig();
+        Restart();
     }
 
     /// <summary>
     /// Reads the settings of the current game mode.
     /// </summary>
-    internal void ReadConfig()
+    internal void Restart()
     {
-        Mode = config.Mode;
-        quota = config.Quotas[(int)Mode];
-        isLocked = config.TeamLocked[(int)Mode];
-        isTeamMode = config.TeamModes[(int)Mode];
-        isRanked = config.RankedModes[(int)Mode];
-        isSpectating = config.AllowSpectating && !GameState.IsPaused;
-        isTimed = config.IsTimed;
-        limit = config.Limits[(int)Mode];
-        duration = config.Duration;
+        Mode = Settings.Mode;
+        LapLimit = Settings.Quotas[(int)Mode];
+        isLocked = Settings.TeamLocked[(int)Mode];
+        isTeamMode = Settings.TeamModes[(int)Mode];
+        isRanked = Settings.RankedModes[(int)Mode];
+        isSpectating = Settings.AllowSpectating && !GameState.IsPaused;
+        isTimed = Settings.IsTimed;
+        DurationMinutes = Settings.Limits[(int)Mode];
+        duration = Settings.Duration;
         capacity = 16;
-        rounds = config.RoundCounts[(int)Mode];
-        IsPaused = config.IsPaused;
-        isEnabled = config.EnabledModes[(int)Mode];
+        rounds = Settings.RoundCounts[(int)Mode];
+        IsPaused = Settings.IsPaused;
+        UsesStock = Settings.EnabledModes[(int)Mode];
         GameSession.IsPrerelease = IsPaused;
     }
 
@@ -69,10 +70,10 @@ internal sealed class RoundTimer
         {
             if (!GameContext.Session.IsCollisionEnabled && !GameContext.Session.EnableBlur)
             {
-                timeRemaining -= seconds;
-                if (timeRemaining < 0f)
+                TimeRemaining -= seconds;
+                if (TimeRemaining < 0f)
                 {
-                    timeRemaining = 0f;
+                    TimeRemaining = 0f;
                 }
             }
             else if (!GameContext.Session.IsCollisionEnabled)

@@ -188,7 +188,7 @@ internal abstract class SceneObject
             return;
         }
 
-        this.SpatialIndex.hyo(
+        this.SpatialIndex.Add(
             (float)Lidgren.Network.NetTime.Now,
             this.GetWorldMatrix(),
             this.Primitives);
@@ -359,17 +359,17 @@ internal abstract class SceneObject
     protected void DrawOutlineBillboard(float scale, float width, float height, Color color, Vector3 offset)
     {
         if (!GameSession.IsUpdateAvailable &&
-            GameContext.Session.iei.azp.Intersects(this.Bounds.Transform(this.GetWorldMatrix())))
+            GameContext.Session.iei.Frustum.Intersects(this.Bounds.Transform(this.GetWorldMatrix())))
         {
             Vector3 center = this.Position + offset;
             billboardEffect.World = Matrix.CreateConstrainedBillboard(
                 center,
-                center - GameContext.Session.iei.hoc(),
+                center - GameContext.Session.iei.GetForward(),
                 Vector3.Down,
                 null,
                 null);
-            billboardEffect.View = GameContext.Session.iei.azr();
-            billboardEffect.Projection = GameContext.Session.iei.azt();
+            billboardEffect.View = GameContext.Session.iei.GetView();
+            billboardEffect.Projection = GameContext.Session.iei.GetProjection();
 
             DepthStencilState dss = GameContext.Session.iiy().eir
                 ? DepthStencilState.None
@@ -414,7 +414,7 @@ internal abstract class SceneObject
 
     internal virtual Hitbox[] QueryNearby(float radius)
     {
-        return this.SpatialIndex.hyp(radius);
+        return this.SpatialIndex.Lookup(radius);
     }
 
     protected void DrawModelMeshes(AnimatedModelSet model, Matrix[] bones, Matrix world, Texture2D texture, Vector3 emissive, Vector4 cellShade)
@@ -429,9 +429,9 @@ internal abstract class SceneObject
             ModelEffect.Parameters[ResourceStrings.ResolveString(474067612)].SetValue(
                 Matrix.Transpose(Matrix.Invert(world)));
             ModelEffect.Parameters[ResourceStrings.ResolveString(474067632)].SetValue(
-                world * GameContext.Session.iei.azr() * GameContext.Session.iei.azt());
+                world * GameContext.Session.iei.GetView() * GameContext.Session.iei.GetProjection());
             ModelEffect.Parameters[ResourceStrings.ResolveString(474067532)].SetValue(
-                GameContext.Session.iei.azv());
+                GameContext.Session.iei.GetPosition());
 
             if (texture != null)
             {

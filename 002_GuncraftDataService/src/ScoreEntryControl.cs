@@ -52,7 +52,7 @@ internal sealed class ScoreEntryControl : MenuItem
 
         if (width >= 0 && height >= 0 && ratio >= 0)
         {
-            SpriteBatch spriteBatch = GameContext.GetGame().gpu().GetSpriteBatch();
+            SpriteBatch spriteBatch = GameContext.GetGame().GetScreenManager().GetSpriteBatch();
 
             Vector2 position = new Vector2(Position.X + 610, Position.Y - alpha);
 
@@ -67,9 +67,9 @@ internal sealed class ScoreEntryControl : MenuItem
         }
     }
 
-    internal override void __n49c81deeed8286f44a84b1b0(float x)
+    internal override void UpdateBounds(float x)
     {
-        base.__n49c81deeed8286f44a84b1b0(x);
+        base.UpdateBounds(x);
         this.Bounds.Width = 1200;
     }
 }

@@ -13,6 +13,7 @@ internal abstract class Screen
 	private bool isActive;
 	private RoundOption transitionState;
 	private bool isExiting;
+	private bool isPopup;
 	private bool otherScreenHasFocus;
 	private ScreenManager screenManager = null;
 	private System.Nullable<Microsoft.Xna.Framework.PlayerIndex> controllingPlayer = null;
@@ -74,6 +75,16 @@ internal abstract class Screen
 	protected void SetTransitionState ( RoundOption value )
 	{
 		transitionState = value;
+	}
+
+	protected internal bool IsPopup ()
+	{
+		return isPopup;
+	}
+
+	protected void SetPopup ( bool value )
+	{
+		isPopup = value;
 	}
 
 	protected internal bool IsExiting ()
@@ -194,7 +205,7 @@ internal abstract class Screen
 	{
 	}
 
-	internal virtual void Draw ( Microsoft.Xna.Framework.GameTime gameTime )
+	internal virtual void Draw3 ( Microsoft.Xna.Framework.GameTime gameTime )
 	{
 	}
 
@@ -217,6 +228,18 @@ internal abstract class Screen
 	}
 
 	internal virtual void Activate ()
+	{
+	}
+
+	internal virtual void ResetFocus ()
+	{
+	}
+
+	internal virtual void OnLeave ()
+	{
+	}
+
+	internal virtual void OnDispose ()
 	{
 	}
 

@@ -102,22 +102,21 @@ sealed class ScreenManager : DrawableGameComponent
 
     if (this.screensToUpdate.Count > 0)
     {
-      bool otherFocus = !this.Game.IsActive || GameContext.GetGame().IsOverlayOpen();
+      bool otherFocus = !this.Game.IsActive || GameContext.GetGame().IsLoading();
       bool hasActiveFocus = false;
 
       if (GameContext.Session != null)
       {
         if (GameContext.Session.GetLocalPlayer() != null)
         {
-          GameContext.Session.GetLocalPlayer().IsInMenu = !(this.screensToUpdate[this.screensToUpdate.Count - 1] is HostScreen)
-            && !(this.screensToUpdate[this.screensToUpdate.Count - 1] is RoundTimerHud);
+          GameContext.Session.GetLocalPlayer().IsInMenu = !(this.screensToUpdate[this.screensToUpdate.Count - 1] is HostScreen);
         }
       }
 
       for (int i = this.screensToUpdate.Count - 1; i >= 0; i--)
       {
         this.screensToUpdate[i].Update(gameTime, otherFocus, hasActiveFocus);
-        if (this.screensToUpdate[i].GetState() == RoundOption.TransitionOn || this.screensToUpdate[i].GetState() == RoundOption.Active)
+        if (this.screensToUpdate[i].GetTransitionState() == RoundOption.TransitionOn || this.screensToUpdate[i].GetTransitionState() == RoundOption.ShownCompletely)
         {
           if (!otherFocus)
           {
@@ -162,7 +161,7 @@ sealed class ScreenManager : DrawableGameComponent
   {
     foreach (Screen mms in this.screens)
     {
-      if (mms.GetState() == RoundOption.Hidden)
+      if (mms.GetTransitionState() == RoundOption.Hidden)
       {
         continue;
       }
@@ -200,6 +199,27 @@ sealed class ScreenManager : DrawableGameComponent
     this.screens.Remove(mms);
   }
 
+  // Rebuilds the items of every menu (after the language changed).
+  internal void jsx()
+  {
+    foreach (Screen screen in this.screens)
+    {
+      MenuScreen3 menu = screen as MenuScreen3;
+      if (menu != null)
+      {
+        menu.BuildMenu();
+      }
+    }
+  }
+
+  // Restores the device states SpriteBatch changes, for 3D drawing after it.
+  internal void ResetRenderStates()
+  {
+    this.GraphicsDevice.BlendState = BlendState.Opaque;
+    this.GraphicsDevice.DepthStencilState = DepthStencilState.Default;
+    this.GraphicsDevice.RasterizerState = RasterizerState.CullCounterClockwise;
+  }
+
   internal Screen[] GetScreensSnapshot()
   {
     return this.screens.ToArray();
@@ -208,7 +228,7 @@ sealed class ScreenManager : DrawableGameComponent
   internal void DrawFade(float alpha)
   {
     this.spriteBatch.Begin();
-    this.spriteBatch.Draw(SpriteHelper.GetPixelTexture(), new Rectangle(0, 0, (int)Layout.ScreenSize.Width, (int)Layout.ScreenSize.Height), Color.Black * alpha);
+    this.spriteBatch.Draw(SpriteHelper.GetPixelTexture(), new Rectangle(0, 0, 1280, 720), Color.Black * alpha);
     this.spriteBatch.End();
   }
 

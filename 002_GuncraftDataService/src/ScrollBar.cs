@@ -104,7 +104,7 @@ internal sealed class ScrollBar
                 scroll.HandleClick();
             if (scroll.Toggled)
             { //moves Scroll Bar
-                if (InputBindings.State.anq(MouseButton.XYZ_Left))
+                if (InputBindings.State.IsMouseButtonDown(MouseButton.XYZ_Left))
                 {
                     if (!wasPressed)
                     {

@@ -89,7 +89,7 @@ internal sealed class SeekerDrone : AimingCharacter
             else if (TrackTarget(ScoreTarget, gameTime, forwardDirection))
             {
                 Vector3 muzzle = GetBonePosition(ResourceStrings.ResolveString(474067850));
-                if (Attachment.Cooldown < Attachment.Data.SpawnInfo.Interval)
+                if (Attachment.Cooldown < Attachment.Data.SpawnInfo.InitialCooldown)
                 {
                     Attachment.Cooldown += (float)gameTime.ElapsedGameTime.TotalSeconds;
                 }

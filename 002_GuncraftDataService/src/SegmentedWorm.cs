@@ -115,7 +115,7 @@ internal abstract class SegmentedWorm : PathWalker
     internal override void OnUpdate(GameTime gameTime)
     {
         Matrix matrix = GetWorldMatrix();
-        if (!GameContext.Session.iei.azp.Intersects(Bounds.Transform(matrix)))
+        if (!GameContext.Session.iei.Frustum.Intersects(Bounds.Transform(matrix)))
         {
             return;
         }

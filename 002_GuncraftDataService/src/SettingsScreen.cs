@@ -92,7 +92,7 @@ internal sealed class SettingsScreen : MenuScreen3
 
         ItemSpacing = 12;
 
-        buildControls();
+        BuildMenu();
     }
 
     static SettingsScreen()
@@ -109,7 +109,7 @@ internal sealed class SettingsScreen : MenuScreen3
     /// <summary>
     /// Creates the menu entries and sorts them into pages.
     /// </summary>
-    internal sealed override void buildControls()
+    internal sealed override void BuildMenu()
     {
         Text = ResourceStrings2.cvy();
         pages.Clear();
@@ -117,7 +117,7 @@ internal sealed class SettingsScreen : MenuScreen3
         controlsItem = new MenuItem(ResourceStrings2.bvm(), Font);
         hintsToggle = new IconLabel(ResourceStrings2.cgi(), GameSession.ShowHints, Font);
         effectsVolumeItem = new MenuItem(GameContext.WithSuffix(ResourceStrings2.clh()), Font);
-        gameOptionToggle = new IconLabel(ResourceStrings2.ccw(), GameContext.GetGame().gqx(), Font);
+        gameOptionToggle = new IconLabel(ResourceStrings2.ccw(), GameContext.GetGame().IsFullscreen(), Font);
         namesToggle = new IconLabel(ResourceStrings2.cgh(), GameSession.ShowNames, Font);
         masterVolumeItem = new MenuItem(GameContext.WithSuffix(ResourceStrings2.cdf()), Font);
         uiScaleItem = new MenuItem(GameContext.WithSuffix(ResourceStrings2.dcn()), Font);
@@ -241,7 +241,7 @@ internal sealed class SettingsScreen : MenuScreen3
         });
         gameOptionToggle.AddSelected((sender, e) =>
         {
-            GameContext.GetGame().gqk();
+            GameContext.GetGame().ToggleFullscreen();
             gameOptionToggle.ShowIcon = !gameOptionToggle.ShowIcon;
         });
         minimapToggle.AddSelected(OnMinimapSelected);
@@ -310,7 +310,7 @@ internal sealed class SettingsScreen : MenuScreen3
         }
         else
         {
-            pageTransition = pageTransition - (float)(gameTime.ElapsedGameTime.TotalSeconds / hpg().TotalSeconds);
+            pageTransition = pageTransition - (float)(gameTime.ElapsedGameTime.TotalSeconds / GetTransitionOffTime().TotalSeconds);
             if (pageTransition <= 0f)
             {
                 currentPage = targetPage;
@@ -327,7 +327,7 @@ internal sealed class SettingsScreen : MenuScreen3
 
     private void OnControlsSelected(object sender, ClickEventArgs e)
     {
-        hpp().AddScreen(new PagedMenuScreen(EventIds.XYZ_Shoot), hpr());
+        GetScreenManager().AddScreen(new PagedMenuScreen(EventIds.XYZ_Shoot), GetControllingPlayer());
     }
 
     private void SetEffectsVolume(float value)
@@ -384,7 +384,7 @@ internal sealed class SettingsScreen : MenuScreen3
         GameSession.FieldOfView = GameSession.FovSliderToRadians(fieldOfView);
         GameSession.SubscribeToServer();
         settingsApplied = true;
-        HandleBack(e.hxx());
+        HandleBack(e.GetPlayerIndex());
     }
 
     private void OnCrosshairSelected(object sender, ClickEventArgs e)
@@ -458,12 +458,12 @@ internal sealed class SettingsScreen : MenuScreen3
             }
         }
 
-        Screen[] screens = hpp().GetScreensSnapshot();
+        Screen[] screens = GetScreenManager().GetScreensSnapshot();
         for (int i = screens.Length - 1; i >= 0; i--)
         {
             if (screens[i] is MainMenuScreen3)
             {
-                hpp().RemoveScreen(screens[i + 1]);
+                GetScreenManager().RemoveScreen(screens[i + 1]);
                 break;
             }
         }
@@ -476,7 +476,7 @@ internal sealed class SettingsScreen : MenuScreen3
     /// </summary>
     internal override void Draw3(GameTime gameTime)
     {
-        SpriteBatch spriteBatch = hpp().GetSpriteBatch();
+        SpriteBatch spriteBatch = GetScreenManager().GetSpriteBatch();
 
         spriteBatch.Begin();
 
@@ -492,7 +492,7 @@ internal sealed class SettingsScreen : MenuScreen3
                 }
                 else
                 {
-                    SpriteHelper.DrawOutlinedStringTransformed(spriteBatch, hpp().GetFont(), ResourceStrings2.bzh(), new Vector2((float)(hintRect.Left + 450), (float)(hintRect.Top + 380)), Color.Yellow, Color.Red, 0f, Vector2.Zero, 0.75f, SpriteEffects.None, 0f);
+                    SpriteHelper.DrawOutlinedStringTransformed(spriteBatch, GetScreenManager().GetFont(), ResourceStrings2.bzh(), new Vector2((float)(hintRect.Left + 450), (float)(hintRect.Top + 380)), Color.Yellow, Color.Red, 0f, Vector2.Zero, 0.75f, SpriteEffects.None, 0f);
                 }
             }
             else if (currentPage == 1)
@@ -507,7 +507,7 @@ internal sealed class SettingsScreen : MenuScreen3
         if (currentPage != targetPage)
         {
             spriteBatch.Begin();
-            pages[targetPage].Draw(gameTime, spriteBatch, hpo(), hpi() != 0f);
+            pages[targetPage].Draw(gameTime, spriteBatch, IsActive(), GetTransitionPosition() != 0f);
             spriteBatch.End();
         }
     }
@@ -566,11 +566,11 @@ internal sealed class SettingsScreen : MenuScreen3
     /// <summary>
     /// Entries can only be chosen while no page change is running.
     /// </summary>
-    internal override void __nefeb5bec4343c0b9c3ad6697(int index, PlayerIndex playerIndex)
+    internal override void OnItemSelected(int index, PlayerIndex playerIndex)
     {
         if (pageTransition == 0f)
         {
-            base.__nefeb5bec4343c0b9c3ad6697(index, playerIndex);
+            base.OnItemSelected(index, playerIndex);
         }
     }
 }

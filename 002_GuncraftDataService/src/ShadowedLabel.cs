@@ -27,9 +27,9 @@ internal sealed class ShadowedLabel : MenuItem
         spriteBatch.DrawString(this.Font, this.Text, position, this.GetTextColor(false));
     }
 
-    internal override void UpdateSize(float scale)
+    internal override void UpdateBounds(float scale)
     {
-        base.UpdateSize(scale);
+        base.UpdateBounds(scale);
 
         this.Bounds.Width = (int)(this.Offset2 + this.Font.MeasureString(this.Text).X);
     }

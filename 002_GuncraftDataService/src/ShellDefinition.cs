@@ -5,7 +5,7 @@ using Microsoft.Xna.Framework;
 sealed class ShellDefinition : EffectConfigBase
 {
 
-    protected override void CreateDefaultTexCoord(ParticleSettings particleDefinition)
+    protected override void InitializeSettings(ParticleSettings particleDefinition)
     {
         particleDefinition.TextureName = ResourceStrings.ResolveString(474043301);
 

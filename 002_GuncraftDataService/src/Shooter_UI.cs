@@ -103,12 +103,12 @@ internal sealed class SliderControl
     internal bool UpdateDrag()
     {
         //detect slider clicking
-        if (InputBindings.State.ank(MouseButton.XYZ_Left))
+        if (InputBindings.State.WasMouseButtonReleased(MouseButton.XYZ_Left))
         {
             holding = false;
             return false;
         }
-        else if ((InputBindings.State.anq(MouseButton.XYZ_Left) && Bounds.Contains(InputBindings.GetMousePosition().X, InputBindings.GetMousePosition().Y)
+        else if ((InputBindings.State.IsMouseButtonDown(MouseButton.XYZ_Left) && Bounds.Contains(InputBindings.GetMousePosition().X, InputBindings.GetMousePosition().Y)
             ) || holding)
         {
             Value = MathHelper.Clamp((float)(InputBindings.GetMousePosition().X - Bounds.Left) / (float)Bounds.Width, 0, 1);

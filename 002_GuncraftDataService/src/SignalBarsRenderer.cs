@@ -6,7 +6,7 @@ internal sealed class SignalBarsRenderer
     internal static void DrawSignalBars(SpriteBatch spriteBatch, byte playerIndex, Vector2 position)
     {
         Rectangle bounds = new Rectangle((int)position.X, (int)position.Y, 11, 11);
-        float ping = GameContext.Session.iek[playerIndex].ekt;
+        float ping = GameContext.Session.Players[playerIndex].Ping;
         int bars = 0;
         Color[] colors = new Color[4];
         colors[0] = Color.DarkGray;

@@ -1,18 +1,18 @@
 internal sealed class SlotInfo
 {
-	internal readonly int row;
+	internal readonly int RowCount;
 
-	internal readonly int column;
+	internal readonly int ColumnCount;
 
-	internal readonly bool isLocked;
+	internal readonly bool AutoFire;
 
 	internal readonly bool isVisible;
 
 	internal SlotInfo(int row, int column, bool isLocked, bool isVisible)
 	{
-		this.row = row;
-		this.column = column;
-		this.isLocked = isLocked;
+		this.RowCount = row;
+		this.ColumnCount = column;
+		this.AutoFire = isLocked;
 		this.isVisible = isVisible;
 	}
 }

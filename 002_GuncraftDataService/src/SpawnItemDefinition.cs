@@ -6,7 +6,7 @@ using Microsoft.Xna.Framework;
 sealed class SpawnItemDefinition : EffectConfigBase
 {
 
-    protected override void CreateDefaultTexCoord(ParticleSettings particleDefinition)
+    protected override void InitializeSettings(ParticleSettings particleDefinition)
     {
         particleDefinition.TextureName = "dagMap";
 

@@ -15,21 +15,21 @@ internal sealed class SpectateRule : Entity
 
         if (assets.RangedAbility.GetItem() is Catapult)
         {
-            assets.SetItem(null, 0);
+            assets.EquipItem(null, 0);
             if (GameContext.Session.GetServerInfo().IsHost && notify)
             {
-                assets.AddPoints(this.maxStock, false);
+                assets.RestoreStock(this.maxStock, false);
             }
             return;
         }
 
-        if (GameContext.Session.GetServerInfo().IsHost && assets.Points < this.maxStock && !GameSession.IsPrerelease)
+        if (GameContext.Session.GetServerInfo().IsHost && assets.Resources < this.maxStock && !GameSession.IsPrerelease)
             return;
 
-        assets.SetItem(new Catapult(assets.PlayerId, 0, true), 0);
+        assets.EquipItem(new Catapult(assets.PlayerId, 0, true), 0);
         if (GameContext.Session.GetServerInfo().IsHost && notify)
         {
-            assets.SpendPoints(this.maxStock);
+            assets.ConsumeStock(this.maxStock);
         }
     }
 }

@@ -119,7 +119,7 @@ internal sealed class Structure : AssetBase
             this.SetCenter(BlockFace.jjd);
             using (FileStream fileStream = File.Open(this.jbk, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
-                using (GZipStream gzipStream = new GZipStream(fileStream, CompressionMode.Decompress, CompressionLevel.Level6, false, true))
+                using (GZipStream gzipStream = new GZipStream(fileStream, CompressionMode.Decompress, CompressionLevel.Level6, false))
                 {
                     using (BinaryReader binaryReader = new BinaryReader(gzipStream))
                     {
@@ -183,7 +183,7 @@ internal sealed class Structure : AssetBase
     {
         using (FileStream fileStream = File.Open(this.jbk, FileMode.Open, FileAccess.Read, FileShare.Read))
         {
-            using (GZipStream gzipStream = new GZipStream(fileStream, CompressionMode.Decompress, CompressionLevel.Level6, false, false))
+            using (GZipStream gzipStream = new GZipStream(fileStream, CompressionMode.Decompress, CompressionLevel.Level6, false))
             {
                 using (BinaryReader binaryReader = new BinaryReader(gzipStream))
                 {

@@ -76,12 +76,12 @@ internal sealed class TankUnit : Vehicle
         this.defaultBBox = new BoundingBox(new Vector3(-2.3f, 0, -3.3f), new Vector3(2.3f, 2, 3.3f));
 
         // ugly, but apply the single texture
-        ((SkinnedEffect)this.Slots[(int)this.GetState()].Model.Meshes[0].Effects[0]).Texture = GameContext.GetGame().Content.Load<Texture2D>("XYZ_Tank_Body");
+        ((SkinnedEffect)this.Slots[(int)this.GetState()].SourceModel.Meshes[0].Effects[0]).Texture = GameContext.GetGame().Content.Load<Texture2D>("XYZ_Tank_Body");
     }
 
-    protected internal override Vector3 BoundaryScale
+    protected internal override Vector3 GetSeatOffset()
     {
-        get { return new Vector3(3, 2, 3); }
+        return new Vector3(3, 2, 3);
     }
 
 
@@ -117,7 +117,7 @@ internal sealed class TankUnit : Vehicle
 
     internal override void Dismount(PlayerCharacter player)
     {
-        player.LeaveVehicle();
+        player.ResetWeapon();
         if (player == GameContext.Session.GetLocalPlayer())
         {
             player.Batcher.Resume();
@@ -155,12 +155,12 @@ internal sealed class TankUnit : Vehicle
         {
             return;
         }
-        if (this.GetDriver() != null && this.GetDriver().PlayerId == GameContext.Session.GetLocalPlayer().GetPlayerId())
+        if (this.GetDriver() != null && this.GetDriver().PlayerId == GameContext.Session.GetLocalPlayer().PlayerId)
         {
             return;
         }
-        if (!GameContext.Session.Players.ContainsKey(GameContext.Session.GetLocalPlayer().GetPlayerId())
-            || !this.IsPassenger(GameContext.Session.Players[GameContext.Session.GetLocalPlayer().GetPlayerId()]))
+        if (!GameContext.Session.Players.ContainsKey(GameContext.Session.GetLocalPlayer().PlayerId)
+            || !this.IsPassenger(GameContext.Session.Players[GameContext.Session.GetLocalPlayer().PlayerId]))
         {
             base.OnUpdate(gameTime);
         }
@@ -282,7 +282,7 @@ internal sealed class TankUnit : Vehicle
 	}
     #endregion
 
-    internal override bool HasTurret()
+    internal bool HasTurret()
     {
         return true;
     }
@@ -415,7 +415,7 @@ internal sealed class TankUnit : Vehicle
         return true;
     }
 
-    internal override Vector3 GetCameraOffset()
+    internal Vector3 GetCameraOffset()
     {
         return Vector3.Up * 4f;
     }

@@ -26,7 +26,7 @@ sealed class TargetAttachment : SpinningModel
                     {
                         Position = Vector3.Transform(attachment.Value.offset, player.GetWorldMatrix());
                     }
-                    else if (GameContext.Session.Mode.IsLocal && GameState.CurrentInput.Simulation.Bots.TryGetValue((byte)attachment.Value.targetId, out bot) && bot.IsBot && !bot.RespawnPending)
+                    else if (GameContext.Session.Mode.IsLocal && GameState.CurrentInput.roundManager.players.TryGetValue((byte)attachment.Value.targetId, out bot) && bot.IsBot && !bot.RespawnPending)
                     {
                         Position = Vector3.Transform(attachment.Value.offset, bot.GetWorldMatrix());
                     }
@@ -46,7 +46,7 @@ sealed class TargetAttachment : SpinningModel
                     {
                         Position = Vector3.Transform(attachment.Value.offset, unit.GetWorldMatrix());
                     }
-                    else if (GameContext.Session.Mode.IsLocal && GameState.CurrentInput.Simulation.Monsters.TryGetValue(attachment.Value.targetId, out monster))
+                    else if (GameContext.Session.Mode.IsLocal && GameState.CurrentInput.roundManager.Ticker.TryGetValue(attachment.Value.targetId, out monster))
                     {
                         Position = Vector3.Transform(attachment.Value.offset, monster.GetWorldMatrix());
                     }

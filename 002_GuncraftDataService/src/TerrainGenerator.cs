@@ -6,7 +6,7 @@ internal sealed class TerrainGenerator : GeneratorBase
     /// <summary>
     /// Fills a chunk with a rippled landscape of walls.
     /// </summary>
-    public void GenerateChunk(Chunk chunk)
+    public void Generate(Chunk chunk)
     {
         byte x, z, y;
         int worldX, worldZ;

@@ -1,8 +1,9 @@
 using WeldaVo.Guncraft.model;
+using WeldaVo.Guncraft.Managers.Terrain;
 
 internal sealed class TerrainGenerator2 : TerrainGenerator4
 {
-    protected sealed override void GenerateColumn(Chunk chunk, byte x, byte z, uint worldX, uint worldZ)
+    protected sealed override void GenerateBlockColumn(Chunk chunk, byte x, byte z, uint worldX, uint worldZ)
     {
         int height = (int)GetHeight(worldX, worldZ);
         if (height < 1)
@@ -30,9 +31,9 @@ internal sealed class TerrainGenerator2 : TerrainGenerator4
             else if (y < height)
             {
                 uint sampleX = worldX + (ushort)WorldManager.Seed;
-                float density = NoiseSampler.Noise3(sampleX * 0.009f, worldZ * 0.009f, y * 0.009f) * 0.25f;
-                density += NoiseSampler.Noise3(sampleX * 0.04f, worldZ * 0.04f, y * 0.04f) * 0.15f;
-                density += NoiseSampler.Noise3(sampleX * 0.08f, worldZ * 0.08f, y * 0.08f) * 0.05f;
+                float density = PerlinSimplexNoise.noise(sampleX * 0.009f, worldZ * 0.009f, y * 0.009f) * 0.25f;
+                density += PerlinSimplexNoise.noise(sampleX * 0.04f, worldZ * 0.04f, y * 0.04f) * 0.15f;
+                density += PerlinSimplexNoise.noise(sampleX * 0.08f, worldZ * 0.08f, y * 0.08f) * 0.05f;
                 if (y < 24)
                 {
                     density -= 0.8f * (24 - y) / 24f;
@@ -74,9 +75,9 @@ internal sealed class TerrainGenerator2 : TerrainGenerator4
 
     private float GetHeight(uint worldX, uint worldZ)
     {
-        float hills = NoiseSampler.Noise3(worldX / 300f, worldZ / 300f, 20f);
-        float detail = NoiseSampler.Noise3(worldX / 80f, worldZ / 80f, 30f);
-        float continents = NoiseSampler.Noise2(worldX / 800f, worldZ / 800f);
+        float hills = PerlinSimplexNoise.noise(worldX / 300f, worldZ / 300f, 20f);
+        float detail = PerlinSimplexNoise.noise(worldX / 80f, worldZ / 80f, 30f);
+        float continents = PerlinSimplexNoise.noise(worldX / 800f, worldZ / 800f);
         float height = continents * 64f + hills * 32f + detail * 16f;
         return height + 24f;
     }

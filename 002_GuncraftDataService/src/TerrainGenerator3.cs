@@ -1,4 +1,5 @@
 using WeldaVo.Guncraft.model;
+using WeldaVo.Guncraft.Managers.Terrain;
 
 internal sealed class TerrainGenerator3 : TerrainGenerator4
 {
@@ -7,7 +8,7 @@ internal sealed class TerrainGenerator3 : TerrainGenerator4
         base.Generate(inChunk);
     }
 
-    protected sealed override void GenerateColumn(Chunk inChunk, byte x, byte z, uint posX, uint posZ)
+    protected sealed override void GenerateBlockColumn(Chunk inChunk, byte x, byte z, uint posX, uint posZ)
     {
         float flatPar = ComputeBaseHeight(inChunk, posX, posZ);
         int roofPar = ComputeRoofHeight(inChunk, posX, posZ, flatPar);
@@ -69,12 +70,12 @@ internal sealed class TerrainGenerator3 : TerrainGenerator4
 
     private static int ComputeRoofHeight(Chunk inChunk, uint posX, uint posZ, float flatPar)
     {
-        float y = NoiseSampler.Sample((float)(posX + 50u) * 0.0002f, (float)posZ * 0.0002f) * 0.05f;
-        y += NoiseSampler.Sample((float)(posX + 50u) * 0.0005f, (float)posZ * 0.0005f) * 0.135f;
-        y += NoiseSampler.Sample((float)(posX + 50u) * 0.0025f, (float)posZ * 0.0025f) * 0.15f;
-        y += NoiseSampler.Sample((float)(posX + 50u) * 0.0125f, (float)posZ * 0.0125f) * 0.05f;
-        y += NoiseSampler.Sample((float)(posX + 50u) * 0.025f, (float)posZ * 0.025f) * 0.015f;
-        y += NoiseSampler.Sample((float)(posX + 50u) * 0.0125f, (float)posZ * 0.0125f) * 0.04f;
+        float y = PerlinSimplexNoise.noise((float)(posX + 50u) * 0.0002f, (float)posZ * 0.0002f) * 0.05f;
+        y += PerlinSimplexNoise.noise((float)(posX + 50u) * 0.0005f, (float)posZ * 0.0005f) * 0.135f;
+        y += PerlinSimplexNoise.noise((float)(posX + 50u) * 0.0025f, (float)posZ * 0.0025f) * 0.15f;
+        y += PerlinSimplexNoise.noise((float)(posX + 50u) * 0.0125f, (float)posZ * 0.0125f) * 0.05f;
+        y += PerlinSimplexNoise.noise((float)(posX + 50u) * 0.025f, (float)posZ * 0.025f) * 0.015f;
+        y += PerlinSimplexNoise.noise((float)(posX + 50u) * 0.0125f, (float)posZ * 0.0125f) * 0.04f;
         float caveRoof = y;
 
         return (int)(caveRoof * (Chunk.ChunkSize.Y / 2f)) + (int)flatPar;
@@ -82,8 +83,8 @@ internal sealed class TerrainGenerator3 : TerrainGenerator4
 
     private static float ComputeBaseHeight(Chunk inChunk, uint posX, uint posZ)
     {
-        float y = NoiseSampler.Sample((float)posX * 0.0001f, (float)posZ * 0.0001f) * 0.5f;
-        y += NoiseSampler.Sample((float)posX * 0.0005f, (float)posZ * 0.0005f) * 0.35f;
+        float y = PerlinSimplexNoise.noise((float)posX * 0.0001f, (float)posZ * 0.0001f) * 0.5f;
+        y += PerlinSimplexNoise.noise((float)posX * 0.0005f, (float)posZ * 0.0005f) * 0.35f;
         y = y * 18 + 6;
         return y;
     }

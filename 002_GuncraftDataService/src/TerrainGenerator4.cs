@@ -1,6 +1,7 @@
 using System;
 
 using WeldaVo.Guncraft.model;
+using WeldaVo.Guncraft.Managers.Terrain;
 
 internal class TerrainGenerator4 : GeneratorBase
 {
@@ -26,11 +27,11 @@ internal class TerrainGenerator4 : GeneratorBase
 
 	protected virtual void GenerateBlockColumn(Chunk chunk, byte x, byte z, uint deltaX, uint deltaZ)
 	{
-		float num = NoiseSampler.Noise((float)deltaX * 0.0001f, (float)deltaZ * 0.0001f) * 0.5f;
-		float num2 = NoiseSampler.Noise((float)deltaX * 0.0005f, (float)deltaZ * 0.0005f) * 0.25f;
-		float num3 = NoiseSampler.Noise((float)deltaX * 0.005f, (float)deltaZ * 0.005f) * 0.12f;
-		float num4 = NoiseSampler.Noise((float)deltaX * 0.01f, (float)deltaZ * 0.01f) * 0.12f;
-		float num5 = NoiseSampler.Noise((float)deltaX * 0.03f, (float)deltaZ * 0.03f) * num4;
+		float num = PerlinSimplexNoise.noise((float)deltaX * 0.0001f, (float)deltaZ * 0.0001f) * 0.5f;
+		float num2 = PerlinSimplexNoise.noise((float)deltaX * 0.0005f, (float)deltaZ * 0.0005f) * 0.25f;
+		float num3 = PerlinSimplexNoise.noise((float)deltaX * 0.005f, (float)deltaZ * 0.005f) * 0.12f;
+		float num4 = PerlinSimplexNoise.noise((float)deltaX * 0.01f, (float)deltaZ * 0.01f) * 0.12f;
+		float num5 = PerlinSimplexNoise.noise((float)deltaX * 0.03f, (float)deltaZ * 0.03f) * num4;
 		float num6 = num + num2 + num3 + num4 + num5;
 		num6 = num6 * 12f + 6f;
 		bool flag = true;

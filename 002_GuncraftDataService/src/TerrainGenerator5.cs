@@ -1,5 +1,6 @@
 using System;
 using WeldaVo.Guncraft.model;
+using WeldaVo.Guncraft.Managers.Terrain;
 using Microsoft.Xna.Framework;
 
 /// <summary>
@@ -7,7 +8,7 @@ using Microsoft.Xna.Framework;
 /// </summary>
 internal sealed class TerrainGenerator5 : TerrainGenerator4
 {
-    protected sealed override void PopulateBlock(
+    protected sealed override void GenerateBlockColumn(
         Chunk chunk, byte x, byte z, uint worldX, uint worldZ)
     {
         float height = GetWorldHeight(chunk, worldX, worldZ);
@@ -69,12 +70,12 @@ internal sealed class TerrainGenerator5 : TerrainGenerator4
         Chunk chunk, uint worldX, uint worldZ, float height)
     {
         float factor =
-            (NoiseSampler.Sample((worldX + 50) * 0.0002f, worldZ * 0.0002f) * 0.05f) +
-            (NoiseSampler.Sample((worldX + 50) * 0.0005f, worldZ * 0.0005f) * 0.135f) +
-            (NoiseSampler.Sample((worldX + 50) * 0.0025f, worldZ * 0.0025f) * 0.150f) +
-            (NoiseSampler.Sample((worldX + 50) * 0.0125f, worldZ * 0.0125f) * 0.05f) +
-            (NoiseSampler.Sample((worldX + 50) * 0.025f, worldZ * 0.025f) * 0.015f) +
-            (NoiseSampler.Sample((worldX + 50) * 0.0125f, worldZ * 0.0125f) * 0.04f);
+            (PerlinSimplexNoise.noise((worldX + 50) * 0.0002f, worldZ * 0.0002f) * 0.05f) +
+            (PerlinSimplexNoise.noise((worldX + 50) * 0.0005f, worldZ * 0.0005f) * 0.135f) +
+            (PerlinSimplexNoise.noise((worldX + 50) * 0.0025f, worldZ * 0.0025f) * 0.150f) +
+            (PerlinSimplexNoise.noise((worldX + 50) * 0.0125f, worldZ * 0.0125f) * 0.05f) +
+            (PerlinSimplexNoise.noise((worldX + 50) * 0.025f, worldZ * 0.025f) * 0.015f) +
+            (PerlinSimplexNoise.noise((worldX + 50) * 0.0125f, worldZ * 0.0125f) * 0.04f);
 
         int level = (int)(factor * (Chunk.ChunkSize.Y / 2f)) + (int)height;
         return level;
@@ -86,8 +87,8 @@ internal sealed class TerrainGenerator5 : TerrainGenerator4
     private static float GetWorldHeight(Chunk chunk, uint worldX, uint worldZ)
     {
         float factor =
-            (NoiseSampler.Sample(worldX * 0.0001f, worldZ * 0.0001f) * 0.50f) +
-            (NoiseSampler.Sample(worldX * 0.0005f, worldZ * 0.0005f) * 0.35f);
+            (PerlinSimplexNoise.noise(worldX * 0.0001f, worldZ * 0.0001f) * 0.50f) +
+            (PerlinSimplexNoise.noise(worldX * 0.0005f, worldZ * 0.0005f) * 0.35f);
 
         float height = factor;
         height = (height * (18)) + (6);

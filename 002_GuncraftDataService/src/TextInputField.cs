@@ -151,7 +151,7 @@ internal sealed class TextInputField : MenuItem
 	/// Updates the position of the UI element for rendering
 	/// </summary>
 	/// <param name="y">The y coordinate</param>
-	internal override void UpdatePos(float y)
+	internal override void UpdateBounds(float y)
 	{
 		m_textOrigin = Position
 			// Spacing between title and text box, set arbitrarily
@@ -396,9 +396,9 @@ internal sealed class TextInputField : MenuItem
 		// Pasted from clipboard
 		else if (key == (char)22) // ctrl + V
 		{
-			if (Clipboard.ContainsText(TextDataFormat.UnicodeText))
+			if (System.Windows.Forms.Clipboard.ContainsText(System.Windows.Forms.TextDataFormat.UnicodeText))
 			{
-				var clip = Clipboard.GetText(TextDataFormat.UnicodeText);
+				var clip = System.Windows.Forms.Clipboard.GetText(System.Windows.Forms.TextDataFormat.UnicodeText);
 				for (int i = 0; i < clip.Length; i++)
 				{
 					var c = clip[i];
@@ -480,7 +480,7 @@ internal sealed class TextInputField : MenuItem
 		return base.GetTextWidth() + TextWidth + 24;
 	}
 
-	protected internal override void ClickLeft(PlayerIndex index)
+	protected internal override void Select(PlayerIndex index)
 	{
 		if (NumericOnly)
 		{
@@ -497,7 +497,7 @@ internal sealed class TextInputField : MenuItem
 				Text = DefaultValue + "";
 			}
 		}
-		base.ClickLeft(index);
+		base.Select(index);
 	}
 	#endregion
 }

@@ -16,30 +16,30 @@ internal sealed class TitleScreen : MenuScreen3
         this.gameForm = Control.FromHandle(GameContext.GetGame().Window.Handle) as Form;
         if (bypassTwitchLogin)
         {
-            MenuItem loadGameMenuEntry = new MenuItem(dp.bvk(), Font);
+            MenuItem loadGameMenuEntry = new MenuItem(ResourceStrings2.bvk(), Font);
             loadGameMenuEntry.AddSelected(delegate(object sender, ClickEventArgs e)
             {
                 GameState.IsPaused = false;
                 LobbyScreen screen = new LobbyScreen();
-                this.hpp().AddScreen(screen, new PlayerIndex?(e.hxx()));
-                this.hpp().RemoveScreen(this);
+                this.GetScreenManager().AddScreen(screen, new PlayerIndex?(e.GetPlayerIndex()));
+                this.GetScreenManager().RemoveScreen(this);
             });
-            Menu.bfl(loadGameMenuEntry);
+            Menu.AddItem(loadGameMenuEntry);
         }
         else
         {
-            Menu.bfl(new MenuItem(ResourceStrings2.ResourceText057(), this.Font)).AddSelected(new EventHandler<ClickEventArgs>(this.OnBackRequested));
+            Menu.AddItem(new MenuItem(ResourceStrings2.ResourceText057(), this.Font)).AddSelected(new EventHandler<ClickEventArgs>(this.OnBackRequested));
         }
 
-        Menu.bex = new Vector2(300f, 665f);
+        Menu.ListPosition = new Vector2(300f, 665f);
     }
 
     private void Accept(object sender, ClickEventArgs e)
     {
         GameState.IsPaused = false;
         LobbyScreen screen = new LobbyScreen();
-        this.hpp().AddScreen(screen, new PlayerIndex?(e.hxx()));
-        this.hpp().RemoveScreen(this);
+        this.GetScreenManager().AddScreen(screen, new PlayerIndex?(e.GetPlayerIndex()));
+        this.GetScreenManager().RemoveScreen(this);
     }
 
     internal override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
@@ -62,7 +62,7 @@ internal sealed class TitleScreen : MenuScreen3
     }
     internal override void Draw3(GameTime gameTime)
     {
-        SpriteBatch spriteBatch = this.hpp().GetSpriteBatch();
+        SpriteBatch spriteBatch = this.GetScreenManager().GetSpriteBatch();
         base.Draw3(gameTime);
         spriteBatch.Begin();
         spriteBatch.Draw(this.bgTexture, this.bgRectangle, Color.White);

@@ -8,10 +8,10 @@ internal sealed class TitleScreen2 : MenuScreen3
 
    internal TitleScreen2() : base(ResourceStrings2.BackText().ToUpper(GameSession.GetCulture()))
    {
-      SetTimeBeforeRepeatStart(TimeSpan.FromSeconds(0.5));
-      SetTimeBetweenRepeats(TimeSpan.FromSeconds(0.5));
+      SetTransitionOnTime(TimeSpan.FromSeconds(0.5));
+      SetTransitionOffTime(TimeSpan.FromSeconds(0.5));
       AddItem(ResourceStrings2.ResourceText057().ToUpper(GameSession.GetCulture()), new EventHandler<ClickEventArgs>(OnBackRequested));
-      Menu.Position.Y = 600f;
+      Menu.ListPosition.Y = 600f;
    }
 
    internal override void LoadContent()
@@ -22,7 +22,7 @@ internal sealed class TitleScreen2 : MenuScreen3
 
    internal override void Draw3(GameTime gameTime)
    {
-      SpriteBatch spriteBatch = GetOwningFlowLayout().GetSpriteBatch();
+      SpriteBatch spriteBatch = GetScreenManager().GetSpriteBatch();
       spriteBatch.Begin();
       spriteBatch.Draw(_texture, new Vector2(224f, 150f + ScrollOffset), Color.White);
       spriteBatch.End();

@@ -127,8 +127,8 @@ internal sealed class TrebuchetSpawnZones
 
       Vector3 center = position.ToVector3() + new Vector3(0.5f, one.Y / 2f, 0.5f);
       effect.World = Matrix.CreateTranslation(center);
-      effect.View = GameContext.Session.Camera.GetViewMatrix();
-      effect.Projection = GameContext.Session.Camera.GetProjectionMatrix();
+      effect.View = GameContext.Session.Camera.GetView();
+      effect.Projection = GameContext.Session.Camera.GetProjection();
       effect.Texture = texture;
       effect.TextureEnabled = true;
 
@@ -260,9 +260,9 @@ internal sealed class TrebuchetSpawnZones
             type = BlockType.XYZ_RedTrebuchet;
           }
           GridPoint position = WorldManager.TrebuchetPositions[type] + GameScreen.RotateOffset(side, current);
-          BlockState state = new BlockState(structures[(int)trebID].blocks[current].Type)
+          BlockState state = new BlockState(structures[(int)trebID].blocks[current].Kind)
           {
-            flags = (byte)(structures[(int)trebID].blocks[current].Flags | 4)
+            flags = (byte)(structures[(int)trebID].blocks[current].Variant | 4)
           };
 
           if (progress)

@@ -101,7 +101,7 @@ internal sealed class Turret : AimingCharacter
 				this.GetBonePosition(ResourceStrings.ResolveString(474067850));
 				if (this.fireTime < maxBurstTime && this.canFire)
 				{
-					GameContext.Session.GetLocalPlayer().GetWeapons().Fire(this.Attachment, this.GetPositions()[0], forward, 0.0f, gameTime, this.GetPositions());
+					GameContext.Session.GetLocalPlayer().GetWeapons().TryFire(this.Attachment, this.GetPositions()[0], forward, 0.0f, gameTime, this.GetPositions());
 					this.fireTime += (float)gameTime.ElapsedGameTime.TotalSeconds;
 				}
 				else

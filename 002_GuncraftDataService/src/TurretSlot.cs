@@ -41,14 +41,14 @@ internal sealed class TurretSlot : Entity
     /// <summary>
     /// Removes the local player's turret when the pickup is dropped.
     /// </summary>
-    internal override void OnDropped(PlayerCharacter player)
+    internal override void SendDropRequest(PlayerCharacter player)
     {
         if (player == GameContext.Session.GetLocalPlayer() && turret != null)
         {
             turret.RemainingLife = 0;
             turret = null;
         }
-        base.OnDropped(player);
+        base.SendDropRequest(player);
     }
 
     internal override void OnDeployed()

@@ -104,9 +104,9 @@ internal abstract class Unit : SceneObject
                 GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474070795));
             }
             if (!GameContext.Session.iiy().eic && !GameContext.Session.iiy().eid && !GameContext.Session.ifa && GameContext.GetGame().IsActive) {
-                GetBehaviour().__n3289ed839fbfa1f84e9f8f8b(gameTime, true);
+                GetBehaviour().Update(gameTime, true);
             } else {
-                GetBehaviour().__n3289ed839fbfa1f84e9f8f8b(gameTime, false);
+                GetBehaviour().Update(gameTime, false);
             }
         } else {
             RemainingLife = InitialLife;
@@ -147,16 +147,16 @@ internal abstract class Unit : SceneObject
 
     protected virtual void SendStateUpdate() {
         NetworkState update = new NetworkState {
-            etb = ObjectId, etc = LastPackedX, etd = LastPackedY, ete = LastPackedZ, etf = LastAngleX, etg = LastAngleY, eth = LastAngleZ, eti = GetState(), etj = (byte)GetMode()
+            ObjectId = ObjectId, PackedX = LastPackedX, PackedY = LastPackedY, PackedZ = LastPackedZ, AngleX = LastAngleX, AngleY = LastAngleY, AngleZ = LastAngleZ, State = GetState(), WeaponType = (byte)GetMode()
         };
-        GameContext.Session.iem.ash(update);
+        GameContext.Session.Camera2.Queue(update);
     }
 
     #region POSITION / ORIENTATION
 
     internal override void OnUpdate(GameTime gameTime) {
         Matrix world = GetWorldMatrix();
-        if (!GameContext.Session.iei.azp.Intersects(Bounds.Transform(world))) {
+        if (!GameContext.Session.iei.Frustum.Intersects(Bounds.Transform(world))) {
             return;
         }
         GameContext.GetDevice().SamplerStates[0] = SamplerState.PointClamp;
@@ -189,9 +189,9 @@ internal abstract class Unit : SceneObject
     internal virtual void ApplyNetworkUpdate(NetIncomingMessage message, bool isInitial, byte ownerId) {
         OwnerId = ownerId;
         if (!GameContext.Session.iek.ContainsKey(OwnerId)) {
-            GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474070833) + GameContext.GetGame().gpx());
+            GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474070833) + GameContext.GetGame().IsLoading());
         }
-        if (!GameContext.GetGame().gpx() && GameContext.Session.iek.ContainsKey(OwnerId) && GameContext.Session.iek[OwnerId].ehx && !GameContext.Session.ifa) {
+        if (!GameContext.GetGame().IsLoading() && GameContext.Session.iek.ContainsKey(OwnerId) && GameContext.Session.iek[OwnerId].ehx && !GameContext.Session.ifa) {
             OwnerId = GameState.CurrentStage;
         }
         HalfSingle half = new HalfSingle() { PackedValue = message.ReadUInt16() };
@@ -261,12 +261,12 @@ internal abstract class Unit : SceneObject
             case CreatureKind.XYZ_HoverDrone: {
                 HoverDroneVehicle hoverDrone = new HoverDroneVehicle(creatorId, objectId, false);
                 if (creatorId == GameContext.Session.iiw()) {
-                    foreach (var vehicle in GameContext.Session.iiy().eji) {
+                    foreach (var vehicle in GameContext.Session.iiy().WeaponSlots) {
                         if (vehicle == null) { continue; }
-                        if (vehicle.fzm == null) { continue; }
-                        if (vehicle.fzm.wv != VehicleKind.XYZ_HoverDrone) { continue; }
+                        if (vehicle.Item == null) { continue; }
+                        if (vehicle.Item.ItemType != VehicleKind.XYZ_HoverDrone) { continue; }
 
-                        ((HoverDrone)vehicle.fzm).ksq(hoverDrone);
+                        ((HoverDrone)vehicle.Item).AttachVehicle(hoverDrone);
                         break;
                     }
                 }
@@ -278,14 +278,14 @@ internal abstract class Unit : SceneObject
             case CreatureKind.XYZ_BunkerBuster: return new BunkerBusterVehicle(creatorId, objectId, false);
             case CreatureKind.XYZ_ArmorPack: return new ProximityTracker(creatorId, objectId, false);
             case CreatureKind.XYZ_AC1337: return new RotatingTurret(creatorId, objectId, false);
-            case CreatureKind.XYZ_AerialAIEnemy: return new AerialEnemy(creatorId, objectId, GameContext.Session.ihb == null ? 1f : GameContext.Session.ihb.dlr, false);
-            case CreatureKind.XYZ_GroundAIEnemy: return new GroundEnemyAI(creatorId, objectId, GameContext.Session.ihb == null ? 1f : GameContext.Session.ihb.dlr, false);
-            case CreatureKind.XYZ_BossAIEnemy: return new BossEnemy(creatorId, objectId, GameContext.Session.ihb == null ? 1f : GameContext.Session.ihb.dlr, false);
+            case CreatureKind.XYZ_AerialAIEnemy: return new AerialEnemy(creatorId, objectId, GameContext.Session.ihb == null ? 1f : GameContext.Session.ihb.DamageMultiplier, false);
+            case CreatureKind.XYZ_GroundAIEnemy: return new GroundEnemyAI(creatorId, objectId, GameContext.Session.ihb == null ? 1f : GameContext.Session.ihb.DamageMultiplier, false);
+            case CreatureKind.XYZ_BossAIEnemy: return new BossEnemy(creatorId, objectId, GameContext.Session.ihb == null ? 1f : GameContext.Session.ihb.DamageMultiplier, false);
             case CreatureKind.XYZ_SoldierAIEnemy:
             case CreatureKind.XYZ_RifleSoldierAIEnemy:
             case CreatureKind.XYZ_BazookaSoldierAIEnemy:
             case CreatureKind.XYZ_SniperSoldierAIEnemy:
-                return new EnemySoldierAI(kind, creatorId, objectId, GameContext.Session.ihb == null ? 1f : GameContext.Session.ihb.dlr, false);
+                return new EnemySoldierAI(kind, creatorId, objectId, GameContext.Session.ihb == null ? 1f : GameContext.Session.ihb.DamageMultiplier, false);
 
             case CreatureKind.XYZ_PassengerBike: return new WeaponMount(creatorId, objectId, false);
             case CreatureKind.XYZ_AttackBike: return new AttackBike(creatorId, objectId, false);
@@ -340,12 +340,12 @@ internal abstract class Unit : SceneObject
             return;
         }
         Vector3 position = Vector3.Transform(hitbox.fdl.Center, GetWorldMatrix());
-        GameContext.Session.ieo.gap(new ParticleEmitter(position, (Slots[GetState()].SourceModel.Meshes[0].Effects[0] as SkinnedEffect).Texture));
+        GameContext.Session.Effects.Emit(new ParticleEmitter(position, (Slots[GetState()].SourceModel.Meshes[0].Effects[0] as SkinnedEffect).Texture));
         for (int i = 1; i < 2; i++) {
-            GameContext.Session.ifh.kga(position, Vector3.Zero);
+            GameContext.Session.Lobby.AddParticle(position, Vector3.Zero);
         }
         for (int j = 1; j < 5; j++) {
-            GameContext.Session.ifi.kga(position, Vector3.Zero);
+            GameContext.Session.Options.AddParticle(position, Vector3.Zero);
         }
     }
 

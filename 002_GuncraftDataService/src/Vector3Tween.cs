@@ -64,7 +64,7 @@ internal class Vector3Tween
                 float amount = offset / elapsed;
                 Vector3 point = Vector3.Lerp(oldCPU, value, amount);
 
-                Target.ApplyStep(point, velocity);
+                Target.AddParticle(point, velocity);
             }
 
             updateBucket = timeLeft;

@@ -5,6 +5,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using Lidgren.Network;
+using WeldaVo.Guncraft.model;
 
 /// <summary>
 /// Base class for units that carry a driver and passengers.
@@ -244,11 +245,11 @@ internal abstract class Vehicle : Unit
       base.UpdateSpatialIndex(gameTime);
    }
 
-   internal override Texture2D GetTexture()
+   internal override Texture2D GetTextureOverride()
    {
       if (Unit.Textures.ContainsKey((byte)Kind))
          return Unit.Textures[(byte)Kind];
-      return base.GetTexture();
+      return base.GetTextureOverride();
    }
 
    internal virtual bool IsWrecked()
@@ -281,12 +282,12 @@ internal abstract class Vehicle : Unit
       return Vector3.Up;
    }
 
-   internal override Vector4 GetTintColor()
+   internal override Vector4 GetTint()
    {
-      if (GetDriver() != null && GetDriver().Team != TeamKind.None)
+      if (GetDriver() != null && GetDriver().Team != Team.XYZ_Solo)
          return GetDriver().GetNameColor().ToVector4();
       if (GetDriver() != null && GameState.Session.Mode == GameMode.Race)
          return GetDriver().GetRaceColor().ToVector4();
-      return base.GetTintColor();
+      return base.GetTint();
    }
 }

@@ -12,8 +12,8 @@ sealed class VehicleSeatHandler : Entity
             return;
 
         if (Player.RangedAbility.GetEquipped() is TankUnit)
-            Player.SetMountedUnit(null, 0);
+            Player.EquipItem(null, 0);
         else
-            Player.SetMountedUnit(new TankUnit(Player.PlayerId, 0, true), 0);
+            Player.EquipItem(new TankUnit(Player.PlayerId, 0, true), 0);
     }
 }

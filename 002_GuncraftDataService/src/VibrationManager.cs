@@ -57,7 +57,7 @@ public sealed class VibrationManager : GameComponent
     float durationSeconds)
   {
     if (
-      (InputBindings.ActivePlayer == InputMode.Keyboard && !GameSession.PlaySoundEffects) ||
+      (InputBindings.ActivePlayer == InputMode.KeyboardMouse && !GameSession.PlaySoundEffects) ||
       !GameContext.GetGame().IsActive)
     {
       return;

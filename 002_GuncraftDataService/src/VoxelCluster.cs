@@ -9,7 +9,7 @@ sealed class VoxelCluster : Vector3Tween
         : base(effect, 1f, position, duration)
     {
         effect.CreateDefaultDisplay();
-        GameContext.Session.GetScene().GetEffects().Add(effect);
+        GameContext.Session.GetBootstrapper().GetForegroundSprites().Add(effect);
         this.size = size;
         for (int x = -this.size / 2; x < (this.size + 1) / 2; x++)
         {

@@ -47,17 +47,17 @@ internal sealed class WaveSpawner
 		_spawnDelay += elapsedSeconds;
 
 		bool enemiesAlive = false;
-		foreach (MonsterActor character in _world.EnemyManager.Enemies.Values)
+		foreach (MonsterActor character in _world.roundManager.Ticker.Values)
 		{
-			if (character.Kind == CreatureKind.XYZ_AerialAIEnemy ||
-				character.Kind == CreatureKind.XYZ_GroundAIEnemy ||
-				character.Kind == CreatureKind.XYZ_BossAIEnemy ||
-				character.Kind == CreatureKind.XYZ_SoldierAIEnemy ||
-				character.Kind == CreatureKind.XYZ_SniperSoldierAIEnemy ||
-				character.Kind == CreatureKind.XYZ_RifleSoldierAIEnemy ||
-				character.Kind == CreatureKind.XYZ_BazookaSoldierAIEnemy ||
-				character.Kind == CreatureKind.XYZ_GraboidBoss ||
-				character.Kind == CreatureKind.XYZ_MiniGraboid)
+			if (character.Kind == CreatureKind.AerialAIEnemy ||
+				character.Kind == CreatureKind.GroundAIEnemy ||
+				character.Kind == CreatureKind.BossAIEnemy ||
+				character.Kind == CreatureKind.SoldierAIEnemy ||
+				character.Kind == CreatureKind.SniperSoldierAIEnemy ||
+				character.Kind == CreatureKind.RifleSoldierAIEnemy ||
+				character.Kind == CreatureKind.BazookaSoldierAIEnemy ||
+				character.Kind == CreatureKind.GraboidBoss ||
+				character.Kind == CreatureKind.MiniGraboid)
 			{
 				enemiesAlive = true;
 				break;
@@ -70,7 +70,7 @@ internal sealed class WaveSpawner
 			{
 				if (!_waitingForWaveBeat)
 				{
-					_world.EnemyManager.NewWaveStarted(waves[waveIndex].Version);
+					_world.roundManager.BroadcastValue(waves[waveIndex].Version);
 					_waitingForWaveBeat = true;
 				}
 
@@ -135,7 +135,7 @@ internal sealed class WaveSpawner
 		message.Write((byte)entry.hitCount);
 		message.Write((byte)entry.missCount);
 		message.Write((byte)entry.bonusCount);
-		_world.Broadcast(MessageType.XYZ_SpawnEnemy, message, _world.Server.Connections, NetDeliveryMethod.ReliableOrdered, 12);
+		_world.Broadcast(MessageType.SpawnEnemy, message, _world.Server.Connections, NetDeliveryMethod.ReliableOrdered, 12);
 	}
 
 	internal void Reset()

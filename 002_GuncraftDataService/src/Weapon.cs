@@ -10,7 +10,7 @@ using Microsoft.Xna.Framework.Graphics;
 /// <summary>
 /// Values run without gaps from 0. Empty (51), Meteor, SuperMeteor and SpectatorGun (54) come
 /// before Max at 55, and None at 56 comes after it, so a loop below Max includes Empty but never
-/// None.
+/// None (nor the weapons numbered after it).
 /// </summary>
 public enum WeaponKind : byte
 {
@@ -71,6 +71,32 @@ public enum WeaponKind : byte
     SpectatorGun = 54,
     Max = 55,
     None = 56,
+    // From 57 on: weapons the other weapon tables and loadout lists name, numbered in name order after None.
+    XYZ_AC1337 = 57,
+    XYZ_AC1337Artillery, XYZ_AC1337Bot, XYZ_AC1337MotherLoad, XYZ_Arrow, XYZ_Awp, Beacon,
+    XYZ_BossMine, XYZ_Carbine, Crossbow, CustomGun, Default, XYZ_EnemyBossBazooka,
+    XYZ_EnemyBossBoobyMines, XYZ_EnemyBossRifle, XYZ_EnemyBossStickyMines, XYZ_EnemyCannon, XYZ_EnemyEliteRifle, XYZ_EnemyEliteSniper,
+    XYZ_EnemyFlameThrower, XYZ_EnemyGrenadier, XYZ_EnemyHomingRocket, XYZ_EnemyMarksman, XYZ_EnemyMelee, XYZ_EnemyMortar,
+    XYZ_EnemyScout, XYZ_EnemyShotgun, XYZ_EnemySniperHeadshotImmune, XYZ_Environment, XYZ_Explosion, XYZ_Fall,
+    FireDamage, Fists, XYZ_FlashGrenade, GraboidBite, XYZ_GrenadeLauncher, XYZ_Grenadier,
+    HandCannon, XYZ_IceGrenade, Knife, XYZ_MachineGun, MachinePistol, Magnum,
+    MeteorBonus, XYZ_MiniGatling, Minigun, MountedGun, XYZ_PlasmaBullet, RaceItem,
+    Rifle, RocketLauncher, XYZ_SeekerLauncher, XYZ_ShockGrenade, Shovel, XYZ_Silenced,
+    XYZ_SmallItem_SplitterGun, XYZ_SmallItem_SplitxGun, Smg, SupplyDrop, Unarmed, VehicleDefault,
+    XYZ_VortexGun, XYZ_WormBurst,
+    // The same weapons under the callers' other names.
+    XYZ_AC1337MachineGun = AC1337MachineGun, XYZ_AC1337MassiveExplosion = AC1337MassiveExplosion, XYZ_AC1337PlayerDetector = AC1337PlayerDetector, XYZ_AC1337RapidFireBazooka = AC1337RapidFireBazooka, XYZ_AK1337 = AK1337,
+    XYZ_ArrowTrap = ArrowTrap, XYZ_AssaultRifle = AssaultRifle, XYZ_AttackBikeGun = AttackBikeGun, XYZ_BeamSaber = BeamSaber, XYZ_BlockBuster = BlockBuster,
+    XYZ_BossGroundSpawner = BossGroundSpawner, XYZ_BouncingBetty = BouncingBetty, XYZ_C4 = C4, XYZ_Cannon = Cannon, XYZ_Catapult = Catapult,
+    XYZ_Drill = Drill, XYZ_Empty = Empty, XYZ_EnemyBazooka = EnemyBazooka, XYZ_EnemyRifle = EnemyRifle, XYZ_EnemySniper = EnemySniper,
+    XYZ_FlagCarry = FlagCarry, XYZ_FragGrenade = FragGrenade, XYZ_GlueGrenade = GlueGrenade, XYZ_GunkGrenade = GunkGrenade, XYZ_HelicopterGun = HelicopterGun,
+    XYZ_HelicopterMissile = HelicopterMissile, XYZ_HomingMissile = HomingMissile, XYZ_HookShot = HookShot, XYZ_ItemExplode = ItemExplode, XYZ_LightMachineGun = LightMachineGun,
+    XYZ_Meteor = Meteor, XYZ_PickAxe = PickAxe, XYZ_Pistol = Pistol, XYZ_RCP9000 = RCP9000, XYZ_Revolver = Revolver,
+    XYZ_Shotgun = Shotgun, XYZ_SmokeBomb = SmokeBomb, XYZ_SniperRifle = SniperRifle, XYZ_SpectatorGun = SpectatorGun, XYZ_StickyGrenade = StickyGrenade,
+    XYZ_SubmachineGun = SubmachineGun, XYZ_SuperMeteor = SuperMeteor, XYZ_TankGun = TankGun, XYZ_TankMachineGun = TankMachineGun, XYZ_Turret = Turret,
+    XYZ_Rifle = Rifle, XYZ_Shovel = Shovel, XYZ_Smg = Smg, Pickaxe = PickAxe, DroneGun = HoverDroneGun,
+    GrapplingHook = HookShot, Flag = FlagCarry, EnemyProjectile = AerialEnemy, ClassicRocket = TankGun, AntirocketLaser = TankMachineGun,
+    Mg42 = AITurret
 }
 /// <summary>
 /// Here None is 0, unlike in WeaponKind, so a default-initialized VehicleKind field or array slot
@@ -102,6 +128,12 @@ internal enum VehicleKind : byte
     PassengerBike = 21,
     AttackBike = 22,
     Max = 23,
+    // The callers' other names.
+    XYZ_None = None, XYZ_PredatorMode = PredatorMode, XYZ_RadarJammer = RadarJammer, XYZ_ArmorPack = ArmorPack, XYZ_PandorasBox = PandorasBox,
+    XYZ_BunkerBuster = BunkerBuster, XYZ_HoverDrone = HoverDrone, XYZ_MegaBloxSuit = MegaBloxSuit, XYZ_AC1337 = AC1337, XYZ_MannedStationaryTurret = MannedStationaryTurret,
+    XYZ_AiSamSite = AiSamSite, XYZ_Humvee = Humvee, XYZ_AiStationaryTurret = AiStationaryTurret, XYZ_Helicopter = Helicopter, XYZ_Tank = Tank,
+    XYZ_Harrier = Harrier, XYZ_Jetpack = Jetpack, XYZ_JavelinMissileLauncher = JavelinMissileLauncher, XYZ_FullAmmo = FullAmmo, XYZ_Cannon = Cannon,
+    XYZ_Catapult = Catapult, XYZ_PassengerBike = PassengerBike, XYZ_AttackBike = AttackBike,
 }
 /// <summary>
 /// Int-backed, unlike its byte-backed neighbours; IndividualWin is 0 and is therefore the default
@@ -113,6 +145,7 @@ internal enum GameOutcome
     BlueWin = 1,
     RedWin = 2,
     Tie = 3,
+    XYZ_IndividualWin = IndividualWin, XYZ_BlueWin = BlueWin, XYZ_RedWin = RedWin, XYZ_Tie = Tie,
 }
 /// <summary>
 /// Normal at 0 is the default; both other values are fatal, split into head and body shots.
@@ -144,6 +177,7 @@ internal enum FireMode
     PickAxe = 3,
     Grenade = 4,
     Max = 5,
+    XYZ_Rifle = Rifle, XYZ_Pistol = Pistol, XYZ_Bazooka = Bazooka, XYZ_PickAxe = PickAxe, XYZ_Grenade = Grenade,
 }
 /// <summary>
 /// Unlike the other handler delegates, this one takes ErrorDetails instead of ErrorResult.
@@ -164,6 +198,10 @@ internal enum GrenadeKind : byte
     SmokeBomb = 6,
     GlueGrenade = 7,
     Max = 8,
+    Snowball = 9,
+    XYZ_MedKit = MedKit, XYZ_FragGrenade = FragGrenade, XYZ_C4 = C4, XYZ_BouncingBetty = BouncingBetty, XYZ_StickyGrenade = StickyGrenade,
+    XYZ_GunkGrenade = GunkGrenade, XYZ_SmokeBomb = SmokeBomb, XYZ_GlueGrenade = GlueGrenade,
+    Frag = FragGrenade,
 }
 /// <summary>
 /// NumMessages follows the last real value, so its 2 equals the count of results.
@@ -173,6 +211,7 @@ internal enum RoundResult : byte
     NoError = 0,
     MissingMap = 1,
     NumMessages = 2,
+    Accepted = NoError,
 }
 /// <summary>
 /// The type of the Appearance fields in ClassLoadout and PlayerSnapshot; Max at 7 counts the seven
@@ -191,10 +230,10 @@ internal enum AcquisitionMethod : byte
 }
 internal enum MouseButton
 {
-    None = 0,
-    Left = 1,
-    Right = 2,
-    Middle = 3,
+    XYZ_None = 0,
+    XYZ_Left = 1,
+    XYZ_Right = 2,
+    XYZ_Middle = 3,
 }
 /// <summary>
 /// There is no None or Max member, and Helicopter is 0, so a default CreatureKind reads as
@@ -229,6 +268,14 @@ internal enum CreatureKind : byte
     GraboidBoss = 24,
     MiniGraboid = 25,
     ArrowShooter = 26,
+    // The callers' other names; the server's ItemType also names the hide-and-seek seeker as the AC1337 and a generic vehicle as the helicopter.
+    XYZ_Helicopter = Helicopter, XYZ_MannedTurret = MannedTurret, XYZ_Flag = Flag, XYZ_Jetpack = Jetpack, XYZ_Catapult = Catapult,
+    XYZ_Cannon = Cannon, XYZ_HoverDrone = HoverDrone, XYZ_AITurret = AITurret, XYZ_AISAMSite = AISAMSite, XYZ_HomingMissile = HomingMissile,
+    XYZ_BunkerBuster = BunkerBuster, XYZ_ArmorPack = ArmorPack, XYZ_AC1337 = AC1337, XYZ_AerialAIEnemy = AerialAIEnemy, XYZ_GroundAIEnemy = GroundAIEnemy,
+    XYZ_BossAIEnemy = BossAIEnemy, XYZ_SoldierAIEnemy = SoldierAIEnemy, XYZ_RifleSoldierAIEnemy = RifleSoldierAIEnemy, XYZ_BazookaSoldierAIEnemy = BazookaSoldierAIEnemy, XYZ_SniperSoldierAIEnemy = SniperSoldierAIEnemy,
+    XYZ_MegabloxSuit = MegabloxSuit, XYZ_PassengerBike = PassengerBike, XYZ_AttackBike = AttackBike, XYZ_Tank = Tank, XYZ_GraboidBoss = GraboidBoss,
+    XYZ_MiniGraboid = MiniGraboid, XYZ_ArrowShooter = ArrowShooter,
+    Hunter = AC1337, Vehicle = Helicopter,
 }
 public delegate void SaveHandler(object sender, ErrorResult e);
 /// <summary>

@@ -19,19 +19,19 @@ internal sealed class WeaponController {
     private readonly System.Collections.Generic.List<QueuedShot> queuedShots = new System.Collections.Generic.List<QueuedShot>();
     internal WeaponController(PlayerCharacter owner) {
         this.owner = owner;
-        this.PlayerState = owner.eja;
+        this.PlayerState = owner.PrimaryWeapon;
         this.owner.ejk = true;
         this.InitializeSlots();
         effectLayer = GameContext.Session.GetBootstrapper();
         if (thirdPersonFlash == null) {
             thirdPersonFlash = new EffectDefinition();
-            thirdPersonFlash.kfr();
+            thirdPersonFlash.CreateDefaultDisplay();
             thirdPersonSparks = new RayProbe();
-            thirdPersonSparks.kfr();
+            thirdPersonSparks.CreateDefaultDisplay();
             firstPersonFlash = new EffectDefinition();
-            firstPersonFlash.kfr();
+            firstPersonFlash.CreateDefaultDisplay();
             firstPersonSparks = new RayProbe();
-            firstPersonSparks.kfr();
+            firstPersonSparks.CreateDefaultDisplay();
         }
         if (!effectLayer.GetForegroundSprites().Contains(thirdPersonFlash)) {
             effectLayer.GetForegroundSprites().Add(thirdPersonFlash);
@@ -110,19 +110,19 @@ internal sealed class WeaponController {
     internal void Reload() {
         WeaponInstance weapon = this.owner.Vehicle == null || this.owner.Vehicle.GetDriver() != this.owner ? this.PlayerState : this.owner.Vehicle.GetSeat();
         ModifierSet modifiers = this.owner.FireRate;
-        if (weapon.Rows != weapon.Data.Model.fvz && (weapon.Capacity > 0 || (modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfinitePrimary) && weapon.Data.Icon == Faction.Primary || (modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfiniteSecondary) && weapon.Data.Icon == Faction.Secondary || (modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfiniteSpecial) && !weapon.Data.Stats.knh || modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfiniteExplosives) && weapon.Data.Kind == WeaponKind.None))))) {
+        if (weapon.Rows != weapon.Data.Model.RowCount && (weapon.Capacity > 0 || (modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfinitePrimary) && weapon.Data.Icon == Faction.Primary || (modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfiniteSecondary) && weapon.Data.Icon == Faction.Secondary || (modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfiniteSpecial) && !weapon.Data.Stats.knh || modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfiniteExplosives) && weapon.Data.Kind == WeaponKind.None))))) {
             this.owner.eib = true;
             if (this.IsZoomed) {
                 this.ExitZoom();
             }
-            int missing = weapon.Data.Model.fvz - weapon.Rows;
+            int missing = weapon.Data.Model.RowCount - weapon.Rows;
             int transferred = System.Math.Min(missing, weapon.Capacity);
             if (weapon.Capacity < missing) {
-                float cost = (float)(missing - weapon.Capacity) / (float)weapon.Data.Model.fvz * this.RepairRate;
-                if (cost <= (float)this.owner.ejf) {
+                float cost = (float)(missing - weapon.Capacity) / (float)weapon.Data.Model.RowCount * this.RepairRate;
+                if (cost <= (float)this.owner.Resources) {
                     weapon.Rows += missing;
                     weapon.Capacity = 0;
-                    this.owner.ejf -= (uint)cost;
+                    this.owner.Resources -= (uint)cost;
                     if (GameState.Session.hnk == GameMode.SiegeMode) {
                         this.owner.esg(-(int)cost);
                     }
@@ -133,7 +133,7 @@ internal sealed class WeaponController {
             } else {
                 weapon.Rows += transferred;
                 if (modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfinitePrimary) && weapon.Data.Icon == Faction.Primary || (modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfiniteSecondary) && weapon.Data.Icon == Faction.Secondary || (modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfiniteSpecial) && !weapon.Data.Stats.knh || modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfiniteExplosives) && weapon.Data.Kind == WeaponKind.None))) {
-                    weapon.Capacity = weapon.Data.Model.fvz * (weapon.Data.Model.fwa - 1);
+                    weapon.Capacity = weapon.Data.Model.RowCount * (weapon.Data.Model.ColumnCount - 1);
                 } else {
                     weapon.Capacity -= transferred;
                 }
@@ -145,7 +145,7 @@ internal sealed class WeaponController {
                 this.owner.Batcher.fup(weapon.Data.Kind);
             }
         }
-        else if ((weapon.Capacity == 0 && this.owner.ejf == 0)) {
+        else if ((weapon.Capacity == 0 && this.owner.Resources == 0)) {
             if (weapon.Data.IsNetworked) {
                 this.owner.Batcher.fuq(GameState2.SkinPackages.Find(weapon.Data.NetworkId).WeaponType);
                 return;
@@ -155,12 +155,12 @@ internal sealed class WeaponController {
                 return;
             }
         }
-        else if (((weapon.Rows != weapon.Data.Model.fvz && weapon.Capacity == 0))) {
-            int needed = weapon.Data.Model.fvz - weapon.Rows;
-            float refillCost = (float)System.Math.Ceiling((double)needed / (double)weapon.Data.Model.fvz * this.RepairRate);
-            if ((float)this.owner.ejf >= refillCost || !string.IsNullOrEmpty(GameContext.Session.MapName)) {
-                weapon.Rows = weapon.Data.Model.fvz;
-                this.owner.ejf -= (uint)refillCost;
+        else if (((weapon.Rows != weapon.Data.Model.RowCount && weapon.Capacity == 0))) {
+            int needed = weapon.Data.Model.RowCount - weapon.Rows;
+            float refillCost = (float)System.Math.Ceiling((double)needed / (double)weapon.Data.Model.RowCount * this.RepairRate);
+            if ((float)this.owner.Resources >= refillCost || !string.IsNullOrEmpty(GameContext.Session.MapName)) {
+                weapon.Rows = weapon.Data.Model.RowCount;
+                this.owner.Resources -= (uint)refillCost;
                 if (GameState.Session.hnk == GameMode.SiegeMode) {
                     this.owner.esg(-(int)refillCost);
                 }
@@ -171,12 +171,12 @@ internal sealed class WeaponController {
                     this.owner.Batcher.fup(weapon.Data.Kind);
                 }
             }
-            else if (this.owner.ejf > 0) {
-                weapon.Rows += (int)((float)weapon.Data.Model.fvz * (float)this.owner.ejf / this.RepairRate);
+            else if (this.owner.Resources > 0) {
+                weapon.Rows += (int)((float)weapon.Data.Model.RowCount * (float)this.owner.Resources / this.RepairRate);
                 if (GameState.Session.hnk == GameMode.SiegeMode) {
-                    this.owner.esg(-(int)this.owner.ejf);
+                    this.owner.esg(-(int)this.owner.Resources);
                 }
-                this.owner.ejf = 0;
+                this.owner.Resources = 0;
                 if (weapon.Data.IsNetworked) {
                     this.owner.Batcher.fup(GameState2.SkinPackages.Find(weapon.Data.NetworkId).WeaponType);
                 }
@@ -199,7 +199,7 @@ internal sealed class WeaponController {
             ModifierSet modifiers = this.owner.FireRate;
             bool unlimitedAmmo = (weapon.Data.SpawnInfo.axt || (GameSession.IsPrerelease || (modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfiniteThrowables) && weapon.Data.Icon == Faction.Throwable || modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfiniteExplosives) && weapon.Data.Kind == WeaponKind.C4))) && !(weapon.Data.Kind == WeaponKind.Empty);
             if (weapon.Rows > 0 || unlimitedAmmo && weapon.Data.Kind != WeaponKind.Medkit) {
-                if (InputBindings.ActivePlayer != InputMode.Keyboard) {
+                if (InputBindings.ActivePlayer != InputMode.KeyboardMouse) {
                     if (weapon.Data.Stats.knd < 100) {
                         VibrationManager.Vibrate((Microsoft.Xna.Framework.PlayerIndex)InputBindings.ActivePlayer, weapon.Data.Stats.knd / 100f, weapon.Data.Stats.knd / 100f, 0.25f);
                     }
@@ -273,7 +273,7 @@ internal sealed class WeaponController {
                 if (weapon.Data.Kind != WeaponKind.Catapult) {
                     if (weapon.Data.Kind == WeaponKind.HookShot && (int)this.owner.CarriedObjectState != 0) {
                         GameState2.Log.iec(ResourceStrings.ResolveString(474041073));
-                        this.owner.esj(false);
+                        this.owner.SetGrappling(false);
                     }
                     for (int shot = 0; shot < weapon.Data.SpawnInfo.axv && (shot < weapon.Rows || unlimitedAmmo); shot++) {
                         if (!GameState2.IsHostileThreat(weapon.Data.Kind)) {
@@ -388,7 +388,7 @@ internal sealed class WeaponController {
                 this.SpawnMuzzleFlash(origin);
             }
         }
-        if ((projectile != null && definition.Model.fwc && !GameState2.IsMeleeTool(definition.Kind)) && (GameSession2.rng.Next(10) == 0 || this.shotsSinceTracer >= 10 || !definition.Model.fwb) && definition.Kind != WeaponKind.Shotgun) {
+        if ((projectile != null && definition.Model.isVisible && !GameState2.IsMeleeTool(definition.Kind)) && (GameSession2.rng.Next(10) == 0 || this.shotsSinceTracer >= 10 || !definition.Model.AutoFire) && definition.Kind != WeaponKind.Shotgun) {
             this.shotsSinceTracer = 0;
         }
         else {
@@ -399,15 +399,15 @@ internal sealed class WeaponController {
     }
     private void SpawnMuzzleFlash(Microsoft.Xna.Framework.Vector3 position) {
         if (this.owner.Animator.acc() == CameraMode.ThirdPerson) {
-            thirdPersonFlash.kga(position, Microsoft.Xna.Framework.Vector3.Zero);
+            thirdPersonFlash.AddParticle(position, Microsoft.Xna.Framework.Vector3.Zero);
             for (int i = 0; i < 3; i++) {
-                thirdPersonSparks.kga(position, Microsoft.Xna.Framework.Vector3.Zero);
+                thirdPersonSparks.AddParticle(position, Microsoft.Xna.Framework.Vector3.Zero);
             }
         }
         else {
-            firstPersonFlash.kga(position, Microsoft.Xna.Framework.Vector3.Zero);
+            firstPersonFlash.AddParticle(position, Microsoft.Xna.Framework.Vector3.Zero);
             for (int i = 0; i < 3; i++) {
-                firstPersonSparks.kga(position, Microsoft.Xna.Framework.Vector3.Zero);
+                firstPersonSparks.AddParticle(position, Microsoft.Xna.Framework.Vector3.Zero);
             }
         }
     }
@@ -441,10 +441,10 @@ internal sealed class WeaponController {
     private void DrawSpreadLines(Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch) {
         if ((!GameSession.IsUpdateAvailable && !GameSession.IsRegistering)) {
             int spread;
-            if ((object)this.owner == (object)GameContext.Session.GetLocalPlayer() && !this.owner.IsSprinting && !this.owner.eib && (int)this.owner.GetMode() == 0 && InputBindings.IsBinding17Pressed() && GameState2.GrenadeDefinitions[GameContext.Session.GetLocalPlayer().ejg.gkp[this.owner.eje]].arf && (this.owner.ejd[this.owner.eje].Rows > 0 || GameSession.IsPrerelease)) {
+            if ((object)this.owner == (object)GameContext.Session.GetLocalPlayer() && !this.owner.IsSprinting && !this.owner.eib && (int)this.owner.GetMode() == 0 && InputBindings.IsBinding17Pressed() && GameState2.GrenadeDefinitions[GameContext.Session.GetLocalPlayer().ejg.gkp[this.owner.eje]].arf && (this.owner.GrenadeSlots[this.owner.eje].Rows > 0 || GameSession.IsPrerelease)) {
                 spread = (int)(25f + 95f * (this.owner.elg - (int)this.owner.elg));
             }
-            else if ((object)this.owner == (object)GameContext.Session.GetLocalPlayer() && !this.owner.IsSprinting && !this.owner.eib && (int)this.owner.GetMode() == 0 && InputBindings.IsBinding18Pressed() && GameState2.GrenadeDefinitions[GameContext.Session.GetLocalPlayer().ejg.gkp[(this.owner.eje + 1) % 2]].arf && (this.owner.ejd[(this.owner.eje + 1) % 2].Rows > 0 || GameSession.IsPrerelease)) {
+            else if ((object)this.owner == (object)GameContext.Session.GetLocalPlayer() && !this.owner.IsSprinting && !this.owner.eib && (int)this.owner.GetMode() == 0 && InputBindings.IsBinding18Pressed() && GameState2.GrenadeDefinitions[GameContext.Session.GetLocalPlayer().ejg.gkp[(this.owner.eje + 1) % 2]].arf && (this.owner.GrenadeSlots[(this.owner.eje + 1) % 2].Rows > 0 || GameSession.IsPrerelease)) {
                 spread = (int)(25f + 95f * (this.owner.elh - (int)this.owner.elh));
             }
             else {
@@ -468,7 +468,7 @@ internal sealed class WeaponController {
     }
     internal void DrawWeaponIcon(Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch) {
         if (this.owner.Animator.acg() != null) {
-            if (this.IsZoomed && !this.owner.eib && !this.owner.ehu && this.owner.Animator.acc() != CameraMode.ThirdPerson && !this.owner.IsDeadState && this.owner.Team != Team.Spectator) {
+            if (this.IsZoomed && !this.owner.eib && !this.owner.ehu && this.owner.Animator.acc() != CameraMode.ThirdPerson && !this.owner.IsDeadState && this.owner.Team != Team.XYZ_Spectator) {
                 WeaponModel2 skin = GameState2.SkinPackages.Find(this.owner.Animator.acg().Value);
                 if (skin.GetOverrideTexture() != null) {
                     int scale;
@@ -494,7 +494,7 @@ internal sealed class WeaponController {
         }
         WeaponKind kind = (object)this.owner == (object)GameContext.Session.GetLocalPlayer() ? this.PlayerState.Data.Kind : this.owner.Animator.ace();
         if (this.IsZoomed) {
-            if (!this.owner.eib && !this.owner.ehu && this.owner.Animator.acc() != CameraMode.ThirdPerson && !this.owner.IsDeadState && this.owner.Team != Team.Spectator && weaponIcons[(int)(byte)kind] != null) {
+            if (!this.owner.eib && !this.owner.ehu && this.owner.Animator.acc() != CameraMode.ThirdPerson && !this.owner.IsDeadState && this.owner.Team != Team.XYZ_Spectator && weaponIcons[(int)(byte)kind] != null) {
                 spriteBatch.Begin(Microsoft.Xna.Framework.Graphics.SpriteSortMode.Deferred, null, Microsoft.Xna.Framework.Graphics.SamplerState.PointClamp, null, null);
                 Microsoft.Xna.Framework.Rectangle bounds = new Microsoft.Xna.Framework.Rectangle(640 - weaponIcons[(int)(byte)kind].Width * 8 - this.PlayerState.Ammo / 2, 720 - weaponIcons[(int)(byte)kind].Height * 16 - this.PlayerState.Ammo / 4, weaponIcons[(int)(byte)kind].Width * 16 + this.PlayerState.Ammo, weaponIcons[(int)(byte)kind].Height * 16 + this.PlayerState.Ammo);
                 spriteBatch.Draw(weaponIcons[(int)(byte)kind], bounds, Microsoft.Xna.Framework.Color.White);
@@ -508,14 +508,14 @@ internal sealed class WeaponController {
     }
     internal void InitializeSlots() {
         if (GameState.Session.hnk != GameMode.Race) {
-            this.owner.eja.Initialize();
-            this.owner.ejb.Initialize();
-            this.owner.ejc.Initialize();
-            if (this.owner.ejd[0] != null) {
-                this.owner.ejd[0].Initialize();
+            this.owner.PrimaryWeapon.Initialize();
+            this.owner.SecondaryWeapon.Initialize();
+            this.owner.MeleeWeapon.Initialize();
+            if (this.owner.GrenadeSlots[0] != null) {
+                this.owner.GrenadeSlots[0].Initialize();
             }
-            if (this.owner.ejd[1] != null) {
-                this.owner.ejd[1].Initialize();
+            if (this.owner.GrenadeSlots[1] != null) {
+                this.owner.GrenadeSlots[1].Initialize();
             }
         }
         this.ExitZoom();
@@ -523,11 +523,11 @@ internal sealed class WeaponController {
 
     public void EquipSlot(WeaponInstance weapon) {
         if (GameState.Session.hnk == GameMode.Race && this.PlayerState.Data.Kind != WeaponKind.HookShot) {
-            if (this.owner.eja == this.PlayerState) {
-                this.owner.eja = this.PlayerState = new WeaponInstance(WeaponKind.RaceItem, this.owner);
+            if (this.owner.PrimaryWeapon == this.PlayerState) {
+                this.owner.PrimaryWeapon = this.PlayerState = new WeaponInstance(WeaponKind.RaceItem, this.owner);
             }
-            else if (this.owner.ejb == this.PlayerState) {
-                this.owner.ejb = this.PlayerState = new WeaponInstance(WeaponKind.RaceItem, this.owner);
+            else if (this.owner.SecondaryWeapon == this.PlayerState) {
+                this.owner.SecondaryWeapon = this.PlayerState = new WeaponInstance(WeaponKind.RaceItem, this.owner);
             }
             this.owner.Animator.acf(WeaponKind.Empty);
         }

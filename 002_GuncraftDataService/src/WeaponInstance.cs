@@ -21,6 +21,11 @@ sealed class WeaponInstance
         Initialize();
     }
 
+    internal WeaponInstance(GrenadeKind grenade, PlayerCharacter owner)
+        : this(GameState2.GrenadeDefinitions[grenade].Weapon, owner)
+    {
+    }
+
     internal WeaponInstance(uint skinId, PlayerCharacter owner)
     {
         Data = GameState2.SkinPackages.GetById(skinId).Profile;

@@ -490,7 +490,7 @@ using System.Collections.Generic;
                     break;
                 }
 
-                blockPlayer.StartClip(blockClip, direction, Loop.Loop);
+                blockPlayer.StartClip(blockClip, direction, Loop.Repeat);
                 blockPlayer.Update(TimeSpan.Zero, false, Matrix.Identity, null);
             }
 

@@ -169,7 +169,7 @@ internal sealed class WeaponViewModel
             break;
         }
 
-        this.primaryPlayer.StartClip(this.currentClip, Direction.Forward, Loop.On);
+        this.primaryPlayer.StartClip(this.currentClip, Direction.Forward, Loop.Repeat);
 
         foreach (KeyValuePair<string, AnimationClip> current2 in this.secondarySkinning.AnimationClips)
         {
@@ -178,7 +178,7 @@ internal sealed class WeaponViewModel
             break;
         }
 
-        this.secondaryPlayer.StartClip(this.currentClip, Direction.Forward, Loop.On);
+        this.secondaryPlayer.StartClip(this.currentClip, Direction.Forward, Loop.Repeat);
 
         this.partEffect = new BasicEffect(GameContext.GetDevice());
 
@@ -683,6 +683,6 @@ internal sealed class WeaponViewModel
             break;
         }
 
-        this.secondaryPlayer.StartClip(this.currentClip, ((this.primaryPlayer == null) ? TimeSpan.Zero : this.primaryPlayer.CurrentTime), Direction.Forward, Loop.On);
+        this.secondaryPlayer.StartClip(this.currentClip, ((this.primaryPlayer == null) ? TimeSpan.Zero : this.primaryPlayer.CurrentTime), Direction.Forward, Loop.Repeat);
     }
 }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using WeldaVo.Guncraft.SkinnedAnimation;
+using WeldaVo.GunCraft.SkinnedAnimation;
 
 internal sealed class WeaponViewModel2 : WeaponModel
 {
@@ -167,7 +167,7 @@ internal sealed class WeaponViewModel2 : WeaponModel
 				DiffuseTexture = PlayerCharacter.BlockTextures[0];
 			}
 		}
-		else if (mCharacter.Team == Team.None
+		else if (mCharacter.Team == Team.XYZ_Solo
 			&& (GameState.Session.NeutralMirroredSkins ? GameState.Session.NeutralMirroredSkinId != 0 : GameState.Session.LocalPlayerSkinNeutral != AcquisitionMethod.Max))
 		{
 			if (GameState.Session.NeutralMirroredSkins && (lPackage = GameState2.CosmeticPackages.Find(GameState.Session.NeutralMirroredSkinId)) != null)
@@ -183,9 +183,9 @@ internal sealed class WeaponViewModel2 : WeaponModel
 				DiffuseTexture = PlayerCharacter.BlockTextures[0];
 			}
 		}
-		else if (mCharacter.SkinSelection.UsesPackage)
+		else if (mCharacter.CurrentClass.UsesPackage)
 		{
-			lPackage = GameState2.CosmeticPackages.Find(mCharacter.SkinSelection.PackageId);
+			lPackage = GameState2.CosmeticPackages.Find(mCharacter.CurrentClass.PackageId);
 			if (lPackage != null)
 			{
 				DiffuseTexture = lPackage.Texture;
@@ -195,9 +195,9 @@ internal sealed class WeaponViewModel2 : WeaponModel
 				DiffuseTexture = PlayerCharacter.BlockTextures[0];
 			}
 		}
-		else if (mCharacter != GameContext.Session.GetLocalPlayer() || GameSession.IsPreorderOwner || mCharacter.SkinSelection.Skin != AcquisitionMethod.CraftyTron)
+		else if (mCharacter != GameContext.Session.GetLocalPlayer() || GameSession.IsPreorderOwner || mCharacter.CurrentClass.Skin != AcquisitionMethod.CraftyTron)
 		{
-			DiffuseTexture = PlayerCharacter.BlockTextures[(byte)mCharacter.SkinSelection.Skin];
+			DiffuseTexture = PlayerCharacter.BlockTextures[(byte)mCharacter.CurrentClass.Skin];
 		}
 		else
 		{
@@ -206,7 +206,7 @@ internal sealed class WeaponViewModel2 : WeaponModel
 
 		if (GetWeaponType() == WeaponKind.XYZ_AssaultRifle)
 		{
-			if (mCharacter.SkinSelection.Skin == AcquisitionMethod.CraftyTron && (mCharacter != GameContext.Session.GetLocalPlayer() || GameSession.IsPreorderOwner))
+			if (mCharacter.CurrentClass.Skin == AcquisitionMethod.CraftyTron && (mCharacter != GameContext.Session.GetLocalPlayer() || GameSession.IsPreorderOwner))
 			{
 				OverrideTexture = PlayerCharacter.HudTexture;
 			}
@@ -445,7 +445,7 @@ internal sealed class WeaponViewModel2 : WeaponModel
 
 					SharedEffect.Parameters[ResourceStrings.ResolveString(474067550)].SetValue(((SkinnedEffect)lModelMesh_.Effects[0]).Texture);
 
-					if (mCharacter.Team == Team.None)
+					if (mCharacter.Team == Team.XYZ_Solo)
 					{
 						SharedEffect.Parameters[ResourceStrings.ResolveString(474067564)].SetValue(Vector4.One);
 					}

@@ -82,6 +82,22 @@ internal static partial class WorldManager
 
 	internal static AxisFlags BoundaryAxes;
 
+	/// <summary>Axes of the line that splits the map between the teams.</summary>
+	[Flags]
+	internal enum AxisFlags
+	{
+		None = 0,
+		X = 1,
+		Z = 2,
+		SplitX = X,
+		SplitZ = Z,
+		MirrorX = X,
+		MirrorZ = Z,
+		XYZ_X = X,
+		XYZ_Z = Z,
+		YZ_Iron = Z
+	}
+
 	internal static GridPoint TeamAnchor;
 
 	private static FieldInfo listItemsField;
@@ -311,7 +327,7 @@ internal static partial class WorldManager
 						message.Write((byte)0);
 						message.Write(GameContext.Session.GetPlayerId());
 					}
-					byte count = (byte)Math.Min(Math.Min(255, handle.Items.Count - sent), (GameContext.Session.Client.Peer.Configuration.MaximumTransmissionUnit - 7 - message.LengthBytes) / 4);
+					byte count = (byte)Math.Min(Math.Min(255, handle.Items.Count - sent), (GameContext.Session.Client.Configuration.MaximumTransmissionUnit - 7 - message.LengthBytes) / 4);
 					message.Write(handle.CellX);
 					message.Write(handle.CellY);
 					message.Write(count);
@@ -325,7 +341,7 @@ internal static partial class WorldManager
 						message.Write(packed.Component5);
 					}
 					sent += count;
-					if (message.LengthBytes > GameContext.Session.Client.Peer.Configuration.MaximumTransmissionUnit - 9)
+					if (message.LengthBytes > GameContext.Session.Client.Configuration.MaximumTransmissionUnit - 9)
 					{
 						GameContext.Session.SendMessage(message, NetDeliveryMethod.ReliableOrdered, 1);
 						message = null;
@@ -389,7 +405,7 @@ internal static partial class WorldManager
 				if (TileTable.Tiles[(int)block.Type].IsAir && !TileTable.Tiles[(int)previous.Type].IsAir)
 				{
 					GameContext.Session.GetLocalPlayer().OnBlockDestroyed(position);
-					GameContext.Session.GetLocalPlayer().Stats.BlocksDestroyed++;
+					GameContext.Session.GetLocalPlayer().Statistics.BlocksDestroyed++;
 				}
 				if (block.Type == BlockType.XYZ_RedTeamBlock || block.Type == BlockType.XYZ_BlueTeamBlock)
 				{
@@ -958,7 +974,7 @@ internal static partial class WorldManager
 			TimedBlock timer = FlagReturnTimers[position];
 			if (timer.Timer > 0f && timer.Timer <= stopwatch.Elapsed.TotalSeconds)
 			{
-				GameState.CurrentInput.RespawnBlock(timer.Block, position);
+				GameState.CurrentInput.RecordBlockChange(timer.Block, position);
 				expiredFlagTimers.Add(position);
 			}
 		}
@@ -983,7 +999,7 @@ internal static partial class WorldManager
 			if (RacePowerUpTimers[position] <= stopwatch.Elapsed.TotalSeconds)
 			{
 				BlockState powerUp = new BlockState(BlockType.XYZ_RacePowerUp);
-				GameState.CurrentInput.RespawnBlock(powerUp, position);
+				GameState.CurrentInput.RecordBlockChange(powerUp, position);
 				RacePowerUpTimers[position] = 0f;
 			}
 		}
@@ -1004,9 +1020,9 @@ internal static partial class WorldManager
 				monster.Flags = spawn.Variant;
 				monster.Yaw = GameState2.ByteToAngle(monster.Flags);
 				spawn.Timer = monster.Slot;
-				if (GameState.CurrentInput.Match.Phase == MatchPhase.Playing || GameState.CurrentInput.IsServer)
+				if (GameState.CurrentInput.roundManager.State == MatchPhase.Playing || GameState.CurrentInput.ForceSync)
 				{
-					GameState.CurrentInput.Match.Monsters.Add(monster);
+					GameState.CurrentInput.roundManager.Ticker.Register(monster);
 				}
 				PendingProjectiles.RemoveAt(index);
 			}
@@ -1255,7 +1271,7 @@ internal static partial class WorldManager
 				{
 					chunk = Chunk.Rent(new GridPoint(chunkX, 0u, chunkZ));
 					World.SetCell(chunk.Position.X, chunk.Position.Z, chunk);
-					Generator.GenerateChunk(chunk);
+					Generator.Generate(chunk);
 					chunk.State = ChunkState.Generated;
 				}
 			}
@@ -1438,12 +1454,12 @@ internal static partial class WorldManager
 			World.ClearWorldData();
 			Generator = new FlatGenerator(2, 3, 4, 5);
 			SpriteHelper.currentTextureIndex = 1;
-			GameContext.Session.Renderer.RefreshChunks();
+			GameContext.Session.Hud.Reset();
 			if (clearBlocks || regenerate)
 			{
 				ClearSpecialBlocks();
 				World.ResetChunkIndex();
-				GameContext.Session.Renderer.GenerateChunks();
+				GameContext.Session.Hud.GenerateChunks();
 			}
 			GameContext.Network.PlayTrack(MusicPlayer.MusicTrack.ForestOne);
 		}
@@ -1476,7 +1492,7 @@ internal static partial class WorldManager
 				break;
 			}
 			ClearSpecialBlocks();
-			GameContext.Session.Renderer.RefreshChunks();
+			GameContext.Session.Hud.Reset();
 			RecalculateWorldBounds();
 			if (GameState.Session.Mode == GameMode.CaptureTheFlag)
 			{

@@ -29,18 +29,18 @@ internal sealed class PistolSpawnMode : Entity
         if (player == GameContext.Session.GetLocalPlayer())
         {
             player.GrenadeAbility = new BunkerBusterStrike(player);
-            player.SetMode(AbilityMode.BunkerBuster);
+            player.SetMode(PlayerMode.BunkerBuster);
         }
         base.SendPickupRequest(player, notify);
     }
-    internal override void OnDropped(PlayerCharacter player)
+    internal override void SendDropRequest(PlayerCharacter player)
     {
         if (player == GameContext.Session.GetLocalPlayer())
         {
             player.GrenadeAbility = new PlacementRule(player);
-            player.SetMode(AbilityMode.Default);
+            player.SetMode(PlayerMode.Default);
         }
-        base.OnDropped(player);
+        base.SendDropRequest(player);
     }
     internal override void OnDeployed()
     {
@@ -140,8 +140,8 @@ internal sealed class RotatingBody : SpinningModel
 }
 internal sealed class ArenaLayout
 {
-    internal readonly bool Enabled;
-    internal readonly int Total;
+    internal readonly bool HasNoAmmo;
+    internal readonly int InitialCooldown;
     internal readonly int Stride;
     internal readonly int Offset;
     internal readonly bool Repeat;
@@ -149,18 +149,18 @@ internal sealed class ArenaLayout
     internal readonly bool Visible;
     internal ArenaLayout(bool enabled, int total, int stride, int offset, bool repeat, bool visible)
     {
-        Enabled = enabled;
-        Total = total;
+        HasNoAmmo = enabled;
+        InitialCooldown = total;
         Stride = stride;
         Offset = offset;
         Repeat = repeat;
         if (Stride == 0)
         {
-            Count = Total;
+            Count = InitialCooldown;
         }
         else
         {
-            Count = Total / (Stride * 3);
+            Count = InitialCooldown / (Stride * 3);
         }
         Visible = visible;
     }
@@ -168,7 +168,7 @@ internal sealed class ArenaLayout
 
 internal sealed class SparkEmitterConfig : EffectConfigBase
 {
-    protected override void ConfigureSettings(ParticleSettings settings)
+    protected override void InitializeSettings(ParticleSettings settings)
     {
         settings.TextureName = ResourceStrings.ResolveString(474043151);
         settings.MaxParticles = 200;
@@ -214,14 +214,14 @@ internal sealed class ShotgunSpawnMode : Entity
         player.Animator.SetWeapon(WeaponKind.XYZ_Pistol);
         base.SendPickupRequest(player, notify);
     }
-    internal override void OnDropped(PlayerCharacter player)
+    internal override void SendDropRequest(PlayerCharacter player)
     {
         player.BonusPoints = 0;
         player.BonusRatio = 0f;
         player.HasBonus = false;
         player.ResetLoadout();
         this.ClearSlot(player);
-        base.OnDropped(player);
+        base.SendDropRequest(player);
     }
 }
 internal sealed class MainMenuScreen : MenuScreen3
@@ -235,7 +235,7 @@ internal sealed class MainMenuScreen : MenuScreen3
     private string latestVersion = string.Empty;
     internal MainMenuScreen() : base(ResourceStrings.ResolveString(474061708))
     {
-        this.Menu.Anchor.Y = 100f;
+        this.Menu.ListPosition.Y = 100f;
         this.ScrollUpFactor = 1;
         GameState2.ResetClientState();
         if (GameSession.ChatSession != null)
@@ -333,7 +333,7 @@ internal sealed class MainMenuScreen : MenuScreen3
         base.LoadContent();
         if (this.statusMessage != null)
         {
-            this.statusMessage = String.Join(ResourceStrings.ResolveString(474074340), GameSession.WrapText(this.GetScreenManager().GetFont(), this.statusMessage, this.Menu.Anchor.X - 40f));
+            this.statusMessage = String.Join(ResourceStrings.ResolveString(474074340), GameSession.WrapText(this.GetScreenManager().GetFont(), this.statusMessage, this.Menu.ListPosition.X - 40f));
         }
     }
     private void OnLoginSelected(object sender, ClickEventArgs e)
@@ -421,7 +421,7 @@ internal sealed class MainMenuScreen : MenuScreen3
         }
         if (this.statusMessage != null)
         {
-            this.statusMessage = string.Join(ResourceStrings.ResolveString(474074340), GameSession.WrapText(this.GetScreenManager().GetFont(), this.statusMessage, this.Menu.Anchor.X - 40f));
+            this.statusMessage = string.Join(ResourceStrings.ResolveString(474074340), GameSession.WrapText(this.GetScreenManager().GetFont(), this.statusMessage, this.Menu.ListPosition.X - 40f));
         }
     }
     private void OnContinueSelected(object sender, ClickEventArgs e)
@@ -458,7 +458,7 @@ internal sealed class MainMenuScreen : MenuScreen3
         EventBridge confirmQuit = new EventBridge(ResourceStrings2.ResourceText383(), ResourceStrings2.ResourceText1274(), ResourceStrings2.ResourceText839());
         confirmQuit.AddTriggered((sender, e) =>
         {
-            GameContext.GetGame().Shutdown(false);
+            GameContext.GetGame().CloseWindow(false);
         });
         this.GetScreenManager().AddScreen(confirmQuit, playerIndex);
     }
@@ -550,7 +550,7 @@ internal sealed class PlayerMover : PhysicsBody
                         racers.Add(racer);
                     }
                 }
-                HudRenderer.SortByRank(GameMode.Race, racers);
+                HudRenderer.SortPlayers(GameMode.Race, racers);
                 for (int rank = 0; rank < racers.Count; rank++)
                 {
                     if (racers[rank] == GameContext.Session.GetLocalPlayer())

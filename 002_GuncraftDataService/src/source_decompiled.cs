@@ -175,7 +175,7 @@ sealed class ProjectileSettings
 	internal float GetScaledSize()
 	{
 		float result;
-		if (this.Kind == WeaponKind.XYZ_Catapult && GameContext.Session.GetLocalPlayer().Vehicle is Catapult)
+		if (this.Kind == WeaponKind.Catapult && GameContext.Session.GetLocalPlayer().Vehicle is Catapult)
 		{
 			result = ((Catapult)(GameContext.Session.GetLocalPlayer().Vehicle)).GetLaunchPower() * this.baseSize;
 		}
@@ -194,11 +194,15 @@ sealed class ProjectileSettings
 
 internal sealed class EmptyItem : Entity
 {
+	internal EmptyItem(VehicleKind itemType, string nameKey, int slotId, string descriptionKey, bool isStackable) : base(itemType, nameKey, slotId, descriptionKey, isStackable)
+	{
+	}
+
 	internal override void SendPickupRequest(PlayerCharacter player, bool flag)
 	{
 	}
 
-	internal override void HandleInteraction(PlayerCharacter player)
+	internal override void SendDropRequest(PlayerCharacter player)
 	{
 	}
 }

@@ -157,6 +157,7 @@ internal sealed partial class GameServer
     }
     GlobalState.Current = this;
     ProjectileSystem.ResetEntities();
+    System.Threading.ThreadPool.QueueUserWorkItem(Run);
   }
 
   private void zo(string text) // Log

@@ -50,6 +50,25 @@ internal sealed class Leaderboard : Dictionary<short, Entity>
         pending.Clear();
     }
 
+    /// <summary>
+    /// Removes the jetpacks the leaving player controls and tells the clients (copy B
+    /// ServerGameItems.DestroyOwnedItems).
+    /// </summary>
+    internal void DestroyOwnedItems(byte playerIndex)
+    {
+        List<short> toDelete = new List<short>();
+        foreach (short id in Keys)
+        {
+            if (this[id].Controller == playerIndex && this[id].Kind == (EffectSource) WeldaVo.Guncraft.model.Items.ItemType.XYZ_Jetpack)
+                toDelete.Add(id);
+        }
+        foreach (short id in toDelete)
+        {
+            this[id].SendPayload();
+            Remove(id);
+        }
+    }
+
     internal void ClearUpdates()
     {
         pending.Clear();
@@ -59,7 +78,7 @@ internal sealed class Leaderboard : Dictionary<short, Entity>
     /// A message is sent once it passes maxSize - 24 bits after an update, so each holds at least
     /// one update; the rest goes in a last message.
     /// </summary>
-    private void Send(int maxSize, List<UnitSnapshot> updates)
+    private void Send(int maxSize, List<UnitSnapshot> updates, NetConnection connection = null)
     {
         NetOutgoingMessage message = null;
         foreach (UnitSnapshot update in updates)
@@ -84,12 +103,42 @@ internal sealed class Leaderboard : Dictionary<short, Entity>
             message.Write(update.test);
             if (message.LengthBits > maxSize - 24)
             {
-                server.SendToConnections(MessageType.ItemUpdate, message, server.Server.Connections, NetDeliveryMethod.ReliableOrdered, 30);
+                SendTo(message, connection);
                 message = null;
             }
         }
         if (message != null)
+            SendTo(message, connection);
+    }
+
+    /// <summary>
+    /// A null connection means every connection.
+    /// </summary>
+    private void SendTo(NetOutgoingMessage message, NetConnection connection)
+    {
+        if (connection == null)
             server.SendToConnections(MessageType.ItemUpdate, message, server.Server.Connections, NetDeliveryMethod.ReliableOrdered, 30);
+        else
+            server.SendToConnection(MessageType.ItemUpdate, message, connection, NetDeliveryMethod.ReliableOrdered, 30);
+    }
+
+    /// <summary>
+    /// A player joining a running match gets every object, changed or not, and who sits in it
+    /// (copy B ServerGameItems.SendJoinInProgress).
+    /// </summary>
+    internal void SendJoinInProgress(NetConnection connection)
+    {
+        List<UnitSnapshot> updates = new List<UnitSnapshot>();
+        foreach (Entity entity in Values)
+            updates.Add(entity.ToSnapshot());
+        Send(connection.Peer.Configuration.MaximumTransmissionUnit, updates, connection);
+        foreach (Entity entity in Values)
+        {
+            if (entity.Owner != 255)
+                entity.Broadcast(entity.Owner, false, connection);
+            foreach (byte passenger in entity.Queue)
+                entity.Broadcast(passenger, true, connection);
+        }
     }
 
     /// <summary>

@@ -165,6 +165,11 @@ namespace Floe.Net
             this.Send("PRIVMSG " + target.Name + " :" + text);
         }
 
+        public void Join(string channel)
+        {
+            this.Send("JOIN " + channel);
+        }
+
         public void Part(string channel)
         {
             this.Send("PART " + channel);

@@ -68,6 +68,8 @@ namespace Microsoft.Xna.Framework
 
         public void Intersects(ref Ray ray, out float? result) { result = Intersects(ray); }
 
+        public bool Intersects(BoundingFrustum frustum) { return frustum.Intersects(this); }
+
         static bool Slab(float origin, float dir, float min, float max, ref float tMin, ref float tMax)
         {
             if (Math.Abs(dir) < 1e-6f) return origin >= min && origin <= max;
@@ -98,6 +100,15 @@ namespace Microsoft.Xna.Framework
         public ContainmentType Contains(Vector3 p)
         {
             return Vector3.DistanceSquared(p, Center) < Radius * Radius ? ContainmentType.Contains : ContainmentType.Disjoint;
+        }
+
+        // Disjoint when apart, Contains when the other lies wholly inside, else Intersects.
+        public ContainmentType Contains(BoundingSphere sphere)
+        {
+            float d = Vector3.Distance(Center, sphere.Center);
+            if (Radius + sphere.Radius < d) return ContainmentType.Disjoint;
+            if (Radius - sphere.Radius < d) return ContainmentType.Intersects;
+            return ContainmentType.Contains;
         }
 
         public bool Intersects(BoundingSphere sphere)
@@ -139,6 +150,11 @@ namespace Microsoft.Xna.Framework
             if (d + original.Radius <= additional.Radius) return additional;
             float radius = (d + original.Radius + additional.Radius) * 0.5f;
             return new BoundingSphere(original.Center + offset * ((radius - original.Radius) / d), radius);
+        }
+
+        public static void CreateMerged(ref BoundingSphere original, ref BoundingSphere additional, out BoundingSphere result)
+        {
+            result = CreateMerged(original, additional);
         }
 
         public static bool operator ==(BoundingSphere a, BoundingSphere b) { return a.Center == b.Center && a.Radius == b.Radius; }

@@ -37,6 +37,15 @@ namespace Microsoft.Xna.Framework
         public Vector3 ToVector3() { return new Vector3(R / 255f, G / 255f, B / 255f); }
         public Vector4 ToVector4() { return new Vector4(R / 255f, G / 255f, B / 255f, A / 255f); }
 
+        // Channel by channel, amount clamped to [0, 1].
+        public static Color Lerp(Color value1, Color value2, float amount)
+        {
+            amount = MathHelper.Clamp(amount, 0f, 1f);
+            return new Color(Pack(Mix(value1.R, value2.R, amount), Mix(value1.G, value2.G, amount),
+                                  Mix(value1.B, value2.B, amount), Mix(value1.A, value2.A, amount)));
+        }
+        static uint Mix(byte a, byte b, float t) { return (uint)(a + (int)((b - a) * t)); }
+
         // Scales every channel, alpha included, truncating and clamping to 255.
         public static Color operator *(Color c, float scale)
         {
@@ -69,6 +78,7 @@ namespace Microsoft.Xna.Framework
         public static Color FloralWhite { get { return Rgb(0xFFFAF0); } }
         public static Color ForestGreen { get { return Rgb(0x228B22); } }
         public static Color Fuchsia { get { return Rgb(0xFF00FF); } }
+        public static Color Gold { get { return Rgb(0xFFD700); } }
         public static Color Gray { get { return Rgb(0x808080); } }
         public static Color Green { get { return Rgb(0x008000); } }
         public static Color GreenYellow { get { return Rgb(0xADFF2F); } }

@@ -59,6 +59,19 @@ namespace Microsoft.Xna.Framework
             Matrix m = Identity; m.M11 = c; m.M12 = s; m.M21 = -s; m.M22 = c; return m;
         }
 
+        // Rotation by angle (radians) about a unit axis.
+        public static Matrix CreateFromAxisAngle(Vector3 axis, float angle)
+        {
+            float x = axis.X, y = axis.Y, z = axis.Z;
+            float s = (float)Math.Sin(angle), c = (float)Math.Cos(angle);
+            float xx = x * x, yy = y * y, zz = z * z, xy = x * y, xz = x * z, yz = y * z;
+            Matrix m = Identity;
+            m.M11 = xx + c * (1f - xx); m.M12 = xy - c * xy + s * z; m.M13 = xz - c * xz - s * y;
+            m.M21 = xy - c * xy - s * z; m.M22 = yy + c * (1f - yy); m.M23 = yz - c * yz + s * x;
+            m.M31 = xz - c * xz + s * y; m.M32 = yz - c * yz - s * x; m.M33 = zz + c * (1f - zz);
+            return m;
+        }
+
         public static Matrix CreateFromQuaternion(Quaternion q)
         {
             float xx = q.X * q.X, yy = q.Y * q.Y, zz = q.Z * q.Z;

@@ -51,6 +51,14 @@ namespace Microsoft.Xna.Framework
                                p.X * m.M13 + p.Y * m.M23 + p.Z * m.M33 + m.M43);
         }
 
+        // Direction times matrix, translation ignored.
+        public static Vector3 TransformNormal(Vector3 n, Matrix m)
+        {
+            return new Vector3(n.X * m.M11 + n.Y * m.M21 + n.Z * m.M31,
+                               n.X * m.M12 + n.Y * m.M22 + n.Z * m.M32,
+                               n.X * m.M13 + n.Y * m.M23 + n.Z * m.M33);
+        }
+
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.X + b.X, a.Y + b.Y, a.Z + b.Z); }
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.X - b.X, a.Y - b.Y, a.Z - b.Z); }
         public static Vector3 operator -(Vector3 a) { return new Vector3(-a.X, -a.Y, -a.Z); }

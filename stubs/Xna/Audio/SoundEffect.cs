@@ -32,7 +32,7 @@ namespace Microsoft.Xna.Framework.Audio
         public void Dispose() { IsDisposed = true; }
     }
 
-    // A silent sound ends at once, so it never reads Playing.
+    // A silent sound ends at once; only a looped one plays on until stopped.
     public sealed class SoundEffectInstance : IDisposable
     {
         internal SoundEffectInstance()
@@ -43,10 +43,11 @@ namespace Microsoft.Xna.Framework.Audio
 
         public float Volume { get; set; }
         public float Pitch { get; set; }
+        public bool IsLooped { get; set; }
         public bool IsDisposed { get; private set; }
         public SoundState State { get; private set; }
 
-        public void Play() { State = SoundState.Stopped; }
+        public void Play() { State = IsLooped ? SoundState.Playing : SoundState.Stopped; }
         public void Stop() { State = SoundState.Stopped; }
         public void Dispose() { IsDisposed = true; State = SoundState.Stopped; }
     }

@@ -129,6 +129,28 @@ namespace Microsoft.Xna.Framework.Graphics
     }
 
     [Serializable]
+    public struct VertexPositionColorTexture : IVertexType
+    {
+        public Vector3 Position;
+        public Color Color;
+        public Vector2 TextureCoordinate;
+
+        public static readonly VertexDeclaration VertexDeclaration = new VertexDeclaration(
+            new VertexElement(0, VertexElementFormat.Vector3, VertexElementUsage.Position, 0),
+            new VertexElement(12, VertexElementFormat.Color, VertexElementUsage.Color, 0),
+            new VertexElement(16, VertexElementFormat.Vector2, VertexElementUsage.TextureCoordinate, 0));
+
+        public VertexPositionColorTexture(Vector3 position, Color color, Vector2 textureCoordinate)
+        {
+            Position = position;
+            Color = color;
+            TextureCoordinate = textureCoordinate;
+        }
+
+        VertexDeclaration IVertexType.VertexDeclaration { get { return VertexDeclaration; } }
+    }
+
+    [Serializable]
     public struct VertexPositionTexture : IVertexType
     {
         public Vector3 Position;

@@ -198,6 +198,7 @@ namespace Microsoft.Xna.Framework.Graphics
         public void Clear(ClearOptions options, Color color, float depth, int stencil) { }
         public void DrawPrimitives(PrimitiveType primitiveType, int startVertex, int primitiveCount) { }
         public void DrawIndexedPrimitives(PrimitiveType primitiveType, int baseVertex, int minVertexIndex, int numVertices, int startIndex, int primitiveCount) { }
+        public void DrawUserPrimitives<T>(PrimitiveType primitiveType, T[] vertexData, int vertexOffset, int primitiveCount) where T : struct, IVertexType { }
         public void Present() { }
 
         public void Dispose() { IsDisposed = true; }

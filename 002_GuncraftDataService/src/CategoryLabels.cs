@@ -1,0 +1,50 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using GuncraftDataService;
+
+// The client's label tables: hidden texts like ResourceStrings2's; each entry reads the resource named "<table>.<index>".
+internal static class CategoryLabels
+{
+    internal static string[] Labels, Names, ActionNames, MouseButtonNames, ScopeNames, TeamNames, fye, fyi, fyj, fyk, fyl, fym;
+
+    internal static Dictionary<PlayerLeaderboardRank.GameType, string> GameTypeNames;
+
+    static CategoryLabels()
+    {
+        fyv();
+    }
+
+    // Rereads every table for the current resource culture.
+    internal static void fyv()
+    {
+        Labels = Load("Labels", 13);            // Team, GameMode, EventIds
+        Names = Load("Names", 7);               // FireMode, ColorChoice
+        ActionNames = Load("ActionNames", 18);  // InputContext
+        MouseButtonNames = Load("MouseButtonNames", 4);
+        ScopeNames = Load("ScopeNames", 3);     // PlayerLeaderboardRank.Scope
+        TeamNames = Load("TeamNames", 5);       // Team
+        fye = Load("fye", 4);                   // MouseButton
+        fyi = Load("fyi", 7);                   // ColorChoice
+        fyj = Load("fyj", 256);                 // BlockType
+        fyk = Load("fyk", 13);                  // GameMode
+        fyl = Load("fyl", 5);                   // Team
+        fym = Load("fym", 3);                   // LoadoutData
+        GameTypeNames = new Dictionary<PlayerLeaderboardRank.GameType, string>();
+        foreach (PlayerLeaderboardRank.GameType type in Enum.GetValues(typeof(PlayerLeaderboardRank.GameType)))
+            GameTypeNames[type] = Text("GameTypeNames." + ((int)type).ToString(CultureInfo.InvariantCulture));
+    }
+
+    static string[] Load(string table, int count)
+    {
+        string[] texts = new string[count];
+        for (int i = 0; i < count; i++)
+            texts[i] = Text(table + "." + i.ToString(CultureInfo.InvariantCulture));
+        return texts;
+    }
+
+    static string Text(string name)
+    {
+        return ResourceStrings2.GetResourceManager().GetString(name, ResourceStrings2.GetResourceCulture());
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using Microsoft.Xna.Framework;
+
+internal class ClickEventArgs : EventArgs {
+    private readonly PlayerIndex playerIndex;
+
+    internal ClickEventArgs(PlayerIndex playerIndex) {
+        this.playerIndex = playerIndex;
+    }
+
+    internal PlayerIndex GetPlayerIndex() {
+        return playerIndex;
+    }
+
+    internal PlayerIndex hxx() {
+        return GetPlayerIndex();
+    }
+}

@@ -1,0 +1,63 @@
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Ionic.Zlib;
+using Xunit;
+
+// The server window as Program.Main opens it: the archives are loaded, then LobbyForm shows the modes, the maps and the saved settings.
+public sealed class WindowTests
+{
+    private static T Field<T>(LobbyForm form, string name)
+    {
+        return (T) typeof(LobbyForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+    }
+
+    // A map (file version 4: name only) in the maps folder. The folder's file pattern is a hidden string,
+    // so the file is named after its placeholder.
+    internal static string WriteMap()
+    {
+        string maps = Path.Combine(AppState.GetTempFolder(), StringTable.ckg(-916685169));
+        Directory.CreateDirectory(maps);
+        string map = Path.Combine(maps, StringTable.ckg(-916685304));
+        using (FileStream file = File.Create(map))
+        using (GZipStream gzip = new GZipStream(file, CompressionMode.Compress, CompressionLevel.Default, false))
+        using (BinaryWriter writer = new BinaryWriter(gzip))
+        {
+            writer.Write(4);
+            writer.Write("World");
+        }
+        return map;
+    }
+
+    [Fact]
+    public void WindowOpensWithTheModesTheMapsAndTheSavedSettings()
+    {
+        string map = WriteMap();
+        string settings = Path.Combine(AppState.GetDataFolder(), StringTable.Get(-916652293));
+        Directory.CreateDirectory(AppState.GetDataFolder());
+        string saved = File.Exists(settings) ? File.ReadAllText(settings) : null;
+        File.WriteAllLines(settings, new[] { "3", "Saved game" });
+        try
+        {
+            AppState.StartWatchers();
+            using (LobbyForm form = new LobbyForm())
+            {
+                form.Show();
+                Application.DoEvents();
+                Assert.Equal(new object[] { GameMode.DeathMatch, GameMode.TeamDeathMatch, GameMode.CaptureTheFlag, GameMode.SiegeMode, GameMode.LavaSurvival, GameMode.Spleef, GameMode.Onslaught, GameMode.MeteorSurvival }, Field<ListBox>(form, "avaliable_game_types").Items.Cast<object>());
+                Assert.Contains("World", Field<ListBox>(form, "worlds_choice").Items.Cast<object>().Select(item => item.ToString()));
+                Assert.Equal("Saved game", Field<TextBox>(form, "game_name").Text);
+                form.Close();
+            }
+        }
+        finally
+        {
+            File.Delete(map);
+            if (saved == null)
+                File.Delete(settings);
+            else
+                File.WriteAllText(settings, saved);
+        }
+    }
+}
