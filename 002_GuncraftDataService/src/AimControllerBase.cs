@@ -48,7 +48,7 @@ internal abstract class AimControllerBase
 				MouseState state = Mouse.GetState();
 				this.deltaX = (float)(state.X - this.lastMouse.X) / (500f * (1f / hqn));
 				this.deltaY = (float)(state.Y - this.lastMouse.Y) / (500f * (1f / hqn));
-				bool flag4 = GameContext.Session.iiy().FireRate.kww(LocalizedEntry.ModifierFlag.Zoom) && GameContext.Session.iiy().eot();
+				bool flag4 = GameContext.Session.iiy().FireRate.ContainsModifierFlag(LocalizedEntry.ModifierFlag.Zoom) && GameContext.Session.iiy().eot();
 				if (flag4)
 				{
 					this.deltaX /= 4f;
@@ -72,9 +72,9 @@ internal abstract class AimControllerBase
 		if (flag)
 		{
 			this.ReadInput(gameTime);
-			this.GetRotation().hnv(this.GetRotation().hnu() - this.deltaX);
-			this.GetRotation().hnx(this.GetRotation().hnw() - this.deltaY);
-			this.GetRotation().hnx(MathHelper.Clamp(this.GetRotation().hnw(), (float)(-(float)Math.PI / 2), (float)Math.PI / 2));
+			this.GetRotation().SetYaw(this.GetRotation().GetYaw() - this.deltaX);
+			this.GetRotation().SetPitch(this.GetRotation().GetPitch() - this.deltaY);
+			this.GetRotation().SetPitch(MathHelper.Clamp(this.GetRotation().GetPitch(), (float)(-(float)Math.PI / 2), (float)Math.PI / 2));
 		}
 	}
 

@@ -153,7 +153,7 @@ internal class AimingCharacter : Unit
         {
             Vector3 sample = new Vector3((uint)(origin.X + direction.X * t), (uint)(origin.Y + direction.Y * t), (uint)(origin.Z + direction.Z * t));
             BlockState block = WorldManager.GetBlockAt(sample);
-            if (!TileTable.Tiles[(byte)block.Type].kbv)
+            if (!TileTable.Tiles[(byte)block.Type].IsTransparent)
             {
                 return true;
             }

@@ -16,7 +16,7 @@ internal sealed class AttackBike : Door
 		{
 			GetAttachments().Clear();
 			GetAttachments().Add(new WeaponInstance(WeaponKind.AttackBikeGun, player));
-			player.GetWeapons().ActiveWeapon = GetAttachments()[0];
+			player.GetWeapons().Current = GetAttachments()[0];
 		}
 		base.Board(player, asPassenger);
 	}

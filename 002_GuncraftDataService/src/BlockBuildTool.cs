@@ -68,17 +68,17 @@ internal sealed class BlockBuildTool : GameScreen
                 return false;
             }
         }
-        if (SelectedBlockType == BlockType.XYZ_RedTrebuchet && WorldManager.TrebuchetPositions.ContainsKey(BlockType.XYZ_RedTrebuchetMarker))
+        if (SelectedBlockType == BlockType.XYZ_RedTrebuchet && WorldManager.TrebuchetPositions.ContainsKey(BlockType.XYZ_RedTrebuchet))
         {
-            GridPoint marker = WorldManager.TrebuchetPositions[BlockType.XYZ_RedTrebuchetMarker];
+            GridPoint marker = WorldManager.TrebuchetPositions[BlockType.XYZ_RedTrebuchet];
             if (Math.Abs((int)(target.X - marker.X)) <= 12 && Math.Abs((int)(target.Z - marker.Z)) <= 12)
             {
                 return false;
             }
         }
-        else if (SelectedBlockType == BlockType.XYZ_BlueTrebuchet && WorldManager.TrebuchetPositions.ContainsKey(BlockType.XYZ_BlueTrebuchetMarker))
+        else if (SelectedBlockType == BlockType.XYZ_BlueTrebuchet && WorldManager.TrebuchetPositions.ContainsKey(BlockType.XYZ_BlueTrebuchet))
         {
-            GridPoint marker = WorldManager.TrebuchetPositions[BlockType.XYZ_BlueTrebuchetMarker];
+            GridPoint marker = WorldManager.TrebuchetPositions[BlockType.XYZ_BlueTrebuchet];
             if (Math.Abs((int)(target.X - marker.X)) <= 12 && Math.Abs((int)(target.Z - marker.Z)) <= 12)
             {
                 return false;
@@ -90,10 +90,10 @@ internal sealed class BlockBuildTool : GameScreen
             return false;
         }
 
-        int num = Math.Max(0, (int)TileTable.Tiles[(byte)SelectedBlockType].SampleCount + player.ReloadRate.BuildCostModifier());
+        int num = Math.Max(0, (int)TileTable.Tiles[(byte)SelectedBlockType].SampleCount + player.ReloadRate.GetTotalBonus());
         if ((player.SecondaryTarget.HasValue && player.HasBlocks((uint)num)) || player.InfiniteBlocks)
         {
-            if (player.ReloadRate.HasControl(ItemDefinition2.Controls.CheapBuild) && TileTable.Tiles[(byte)SelectedBlockType].SampleCount == 1u)
+            if (player.ReloadRate.HasFlag(ItemDefinition2.Controls.CheapBuild) && TileTable.Tiles[(byte)SelectedBlockType].SampleCount == 1u)
             {
                 player.CheapBlocksPlaced++;
                 if (GameState.Session.Mode == GameMode.SiegeMode)
@@ -103,7 +103,7 @@ internal sealed class BlockBuildTool : GameScreen
             }
             else
             {
-                int changeinammo = player.ReloadRate.BuildCostModifier();
+                int changeinammo = player.ReloadRate.GetTotalBonus();
                 player.ConsumeStock((uint)Math.Max(0L, TileTable.Tiles[(byte)SelectedBlockType].SampleCount + changeinammo));
             }
             WeaponSoundPlayer Sound = GameContext.Session.GetLocalPlayer().Batcher;
@@ -122,7 +122,7 @@ internal sealed class BlockBuildTool : GameScreen
 
     internal override void RenderPreview(GameTime gameTime)
     {
-        BlockFace Position = GameScreen.RotateOffset(GameContext.Session.Camera.GetFacing(), GameScreen.shift);
+        BlockFace Position = GameScreen.RotateOffset(GameContext.Session.Camera.GetHeading(), GameScreen.shift);
         for (int x = 1 - GetExtents().X; x < GetExtents().X; x++)
         {
             int y = GetExtents().Y < 0 ? GetExtents().Y : 0;
@@ -132,7 +132,7 @@ internal sealed class BlockBuildTool : GameScreen
                 {
                     if (GameScreen.IsInsideShape(GetExtents(), x, y, z))
                     {
-                        DrawGhost(GameScreen.RotateOffset(GameContext.Session.Camera.GetFacing(), new BlockFace(x, y, z)) + new BlockFace(Position.X, Position.Y, Position.Z), BlockFace.Up, GridPoint.One);
+                        DrawGhost(GameScreen.RotateOffset(GameContext.Session.Camera.GetHeading(), new BlockFace(x, y, z)) + new BlockFace(Position.X, Position.Y, Position.Z), BlockFace.Up, GridPoint.One);
                     }
                 }
                 y++;
@@ -221,11 +221,11 @@ internal sealed class BlockBuildTool : GameScreen
             }
             if (InputBindings.IsKey86Chord() && player.SecondaryTarget.HasValue)
             {
-                BlockFace shiftOffset = GameScreen.RotateOffset(GameContext.Session.Camera.GetFacing(), GameScreen.shift);
+                BlockFace shiftOffset = GameScreen.RotateOffset(GameContext.Session.Camera.GetHeading(), GameScreen.shift);
                 GridPoint origin = shiftOffset + player.SecondaryTarget.Value.Model;
                 foreach (TargetPair entry in clipboard)
                 {
-                    BlockFace rotated = GameScreen.RotateOffset(GameContext.Session.Camera.GetFacing(), new BlockFace((int)entry.Model.X, (int)entry.Model.Y, (int)entry.Model.Z));
+                    BlockFace rotated = GameScreen.RotateOffset(GameContext.Session.Camera.GetHeading(), new BlockFace((int)entry.Model.X, (int)entry.Model.Y, (int)entry.Model.Z));
                     WorldManager.PlaceBlockAt(rotated + origin, entry.Target, BlockFace.None, BlastFlags.None, false);
                 }
             }
@@ -282,7 +282,7 @@ internal sealed class BlockBuildTool : GameScreen
 
     internal void CollectBlocks(List<TargetPair> blocks, bool cut)
     {
-        BlockFace shiftOffset = GameScreen.RotateOffset(GameContext.Session.Camera.GetFacing(), GameScreen.shift);
+        BlockFace shiftOffset = GameScreen.RotateOffset(GameContext.Session.Camera.GetHeading(), GameScreen.shift);
         for (int X = 1 - GetExtents().X; X < GetExtents().X; X++)
         {
             int Y = GetExtents().Y < 0 ? GetExtents().Y : 0;
@@ -292,7 +292,7 @@ internal sealed class BlockBuildTool : GameScreen
                 {
                     if (GameScreen.IsInsideShape(GetExtents(), X, Y, Z))
                     {
-                        BlockFace rotated = GameScreen.RotateOffset(GameContext.Session.Camera.GetFacing(), new BlockFace(X, Y, Z));
+                        BlockFace rotated = GameScreen.RotateOffset(GameContext.Session.Camera.GetHeading(), new BlockFace(X, Y, Z));
                         GridPoint EndMat = rotated + shiftOffset + player.SecondaryTarget.Value.Model;
                         if (WorldManager.IsPositionLoaded(EndMat.X, EndMat.Y, EndMat.Z))
                         {

@@ -8,18 +8,18 @@ internal sealed class BorderRenderer : GameScreen {
     }
 
     internal void BuildBordersClockwise() {
-        if (!BuildState.Placement.HasValue) {
+        if (!player.SecondaryTarget.HasValue) {
             return;
         }
-        BlockState original = BuildState.Placement.Value.Block;
+        BlockState original = player.SecondaryTarget.Value.Target;
         BlockState block = new BlockState(original.Type);
         block.flags = original.flags;
         block.SetOrientation((byte)((original.GetOrientation() + 3) % 4));
-        WorldManager.PlaceBlockAt(BuildState.Placement.Value.Position, block, BlockFace.Normal, BlastFlags.None, false);
+        WorldManager.PlaceBlockAt(player.SecondaryTarget.Value.Model, block, BlockFace.Normal, BlastFlags.None, false);
         if (!GameState.IsPaused || WorldManager.BoundaryAxes == 0) {
             return;
         }
-        GridPoint position = BuildState.Placement.Value.Position;
+        GridPoint position = player.SecondaryTarget.Value.Model;
         int? offsetX = null;
         int? offsetZ = null;
         if ((WorldManager.BoundaryAxes & WorldManager.AxisFlags.MirrorZ) != 0) {
@@ -47,18 +47,18 @@ internal sealed class BorderRenderer : GameScreen {
     }
 
     internal void BuildBordersCounterClockwise() {
-        if (!BuildState.Placement.HasValue) {
+        if (!player.SecondaryTarget.HasValue) {
             return;
         }
-        BlockState original = BuildState.Placement.Value.Block;
+        BlockState original = player.SecondaryTarget.Value.Target;
         BlockState block = new BlockState(original.Type);
         block.flags = original.flags;
         block.SetOrientation((byte)((original.GetOrientation() + 1) % 4));
-        WorldManager.PlaceBlockAt(BuildState.Placement.Value.Position, block, BlockFace.Normal, BlastFlags.None, false);
+        WorldManager.PlaceBlockAt(player.SecondaryTarget.Value.Model, block, BlockFace.Normal, BlastFlags.None, false);
         if (!GameState.IsPaused || WorldManager.BoundaryAxes == 0) {
             return;
         }
-        GridPoint position = BuildState.Placement.Value.Position;
+        GridPoint position = player.SecondaryTarget.Value.Model;
         int? offsetX = null;
         int? offsetZ = null;
         if ((WorldManager.BoundaryAxes & WorldManager.AxisFlags.MirrorZ) != 0) {

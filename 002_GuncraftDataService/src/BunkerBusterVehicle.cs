@@ -100,20 +100,20 @@ internal sealed class BunkerBusterVehicle : Vehicle {
     internal override void Board(PlayerCharacter theChar, bool isPrim) {
         GetAttachments().Clear();
         GetAttachments().Add(new WeaponInstance(WeaponKind.VehicleDefault, theChar));
-        theChar.GetWeapons().ActiveWeapon = GetAttachments()[0];
+        theChar.GetWeapons().Current = GetAttachments()[0];
 
         if (theChar == GameContext.Session.GetLocalPlayer()) {
-            theChar.Animator.SetCameraMode(CameraMode.XYZ_ThirdPerson);
+            theChar.Animator.SetViewMode(CameraMode.XYZ_ThirdPerson);
         }
 
         base.Board(theChar, false);
-        GameContext.Session.GetLocalPlayer().Batcher.Register(this);
+        GameContext.Session.GetLocalPlayer().Batcher.PlayThrowSound(this);
     }
 
     internal override void Dismount(PlayerCharacter theChar) {
         if (GetDriver() == GameContext.Session.GetLocalPlayer() && GetDriver() == theChar) {
             GameContext.Session.Camera.SetYaw(sentTraceAngle);
-            GetDriver().Animator.SetCameraMode(CameraMode.XYZ_FirstPerson);
+            GetDriver().Animator.SetViewMode(CameraMode.XYZ_FirstPerson);
             GetDriver().RestoreWeapons();
 
             foreach (Occupant slot in GetDriver().WeaponSlots) {
@@ -165,7 +165,7 @@ internal sealed class BunkerBusterVehicle : Vehicle {
             }
         }
 
-        GameContext.Session.GetLocalPlayer().Batcher.Unregister(this);
+        GameContext.Session.GetLocalPlayer().Batcher.StopThrowSound(this);
 
         base.SpawnDamageEffects(gameTime);
     }

@@ -78,7 +78,7 @@ internal sealed class CannonTurret : Vehicle
     {
         GetAttachments().Clear();
         GetAttachments().Add(new WeaponInstance(WeaponKind.Cannon, player));
-        player.GetWeapons().ActiveWeapon = GetAttachments()[0];
+        player.GetWeapons().Current = GetAttachments()[0];
         if (player == GameContext.Session.GetLocalPlayer())
         {
             GameContext.Session.Camera.SetYaw(Yaw);

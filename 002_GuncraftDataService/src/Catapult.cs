@@ -110,11 +110,11 @@ internal sealed class Catapult : Vehicle
 				{
 					Vector3 origin = this.GetBonePosition(ResourceStrings.ResolveString(474073507));
 					Vector3 direction = GameContext.Session.Camera.GetForward();
-					float speed = this.GetLaunchPower() * this.GetAttachments()[0].Data.Ballistics.GetMuzzleSpeed();
+					float speed = this.GetLaunchPower() * this.GetAttachments()[0].Data.Stats.GetBaseSize();
 					Projectile projectile = GameContext.Session.GetLocalPlayer().GetWeapons().FireShots(origin, direction, this.GetAttachments()[0].Data, false, speed, 0f, (float)NetTime.Now, 0, this.GetPositions());
 					if (projectile != null)
 					{
-						GameContext.Session.GetLocalPlayer().GetWeapons().SendProjectileFired(origin, direction, this.GetAttachments()[0].Data, false, projectile.Id, speed, 0f, this.GetPositions());
+						GameContext.Session.GetLocalPlayer().GetWeapons().QueueShot(origin, direction, this.GetAttachments()[0].Data, false, projectile.Id, speed, 0f, this.GetPositions());
 						projectile.Index = projectile.Id;
 					}
 				}
@@ -156,7 +156,7 @@ internal sealed class Catapult : Vehicle
 	{
 		this.GetAttachments().Clear();
 		this.GetAttachments().Add(new WeaponInstance(WeaponKind.Catapult, player));
-		player.GetWeapons().ActiveWeapon = this.GetAttachments()[0];
+		player.GetWeapons().Current = this.GetAttachments()[0];
 		this.SetCharge(0f);
 		if (player == GameContext.Session.GetLocalPlayer())
 		{
@@ -259,7 +259,7 @@ internal sealed class Catapult : Vehicle
 		this.trajectory.Clear();
 		Vector3 origin = Vector3.Transform(new Vector3(0f, 3.24712f, 0.805027f), this.GetWorldMatrix());
 		Vector3 direction = Vector3.Transform(Vector3.Forward, Matrix.CreateRotationX(-this.Scale) * Matrix.CreateRotationY(this.Yaw));
-		float deltaT = this.GetLaunchPower() * this.GetAttachments()[0].Data.Ballistics.GetMuzzleSpeed();
+		float deltaT = this.GetLaunchPower() * this.GetAttachments()[0].Data.Stats.GetBaseSize();
 		Vector3 velocity = deltaT * Vector3.Normalize(direction);
 		float time = 0f;
 		Vector3 point;

@@ -19,13 +19,13 @@ internal static class CategoryLabels
     internal static void fyv()
     {
         Labels = Load("Labels", 13);            // Team, GameMode, EventIds
-        Names = Load("Names", 7);               // FireMode, ColorChoice
-        ActionNames = Load("ActionNames", 18);  // InputContext
+        Names = Load("Names", 8);               // FireMode, ColorChoice 0..7
+        ActionNames = Load("ActionNames", 60);  // binding id (InputContext)
         MouseButtonNames = Load("MouseButtonNames", 4);
         ScopeNames = Load("ScopeNames", 3);     // PlayerLeaderboardRank.Scope
         TeamNames = Load("TeamNames", 5);       // Team
         fye = Load("fye", 4);                   // MouseButton
-        fyi = Load("fyi", 7);                   // ColorChoice
+        fyi = Load("fyi", 8);                   // ColorChoice 0..7
         fyj = Load("fyj", 256);                 // BlockType
         fyk = Load("fyk", 13);                  // GameMode
         fyl = Load("fyl", 5);                   // Team

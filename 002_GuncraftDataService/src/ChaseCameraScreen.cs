@@ -22,13 +22,13 @@ internal sealed class ChaseCameraScreen : AimControllerBase
             // the driver steers the whole tank
             GetRotation().SetPitch(MathHelper.Clamp(GetRotation().GetPitch(), -0.3926991f, 0.3926991f));
             GetRotation().SetYaw(MathHelper.WrapAngle(GetRotation().GetYaw()));
-            GetRotation().SetEyePosition(ownerScreen.Position + Vector3.Up * 3f);
+            GetRotation().SetPosition(ownerScreen.Position + Vector3.Up * 3f);
             tank.worldTransform = Matrix.CreateRotationX(GetRotation().GetPitch()) * Matrix.CreateRotationY(GetRotation().GetYaw()) * tank.GetWorldMatrix();
             tank.position = Vector3.Up * 3f + Vector3.Transform(Vector3.Forward * 4f, tank.worldTransform);
             tank.yaw = GetRotation().GetYaw();
             tank.pitch = GetRotation().GetPitch();
             GetRotation().SetView(tank.position, Vector3.Transform(Vector3.Up, tank.worldTransform) - tank.Position);
-            ((FrustumCamera)GetRotation()).SetPosition(Vector3.Normalize(tank.position - GetRotation().GetEyePosition()));
+            ((FrustumCamera)GetRotation()).SetPosition(Vector3.Normalize(tank.position - GetRotation().GetPosition()));
         }
         else if (tank.passengers.Count > 0 && tank.passengers[0] == GameContext.Session.GetLocalPlayer())
         {
@@ -39,13 +39,13 @@ internal sealed class ChaseCameraScreen : AimControllerBase
             float yaw = MathHelper.WrapAngle(GetRotation().GetYaw());
             GetRotation().SetYaw(yaw);
             tank.turretYaw = yaw;
-            GetRotation().SetEyePosition(ownerScreen.Position + Vector3.Up * 3f);
+            GetRotation().SetPosition(ownerScreen.Position + Vector3.Up * 3f);
             tank.turretTransform = Matrix.CreateRotationX(GetRotation().GetPitch()) * Matrix.CreateRotationY(GetRotation().GetYaw()) * tank.GetWorldMatrix();
             tank.velocity = Vector3.Up * 3f + Vector3.Transform(Vector3.Forward, tank.turretTransform);
             GetRotation().SetView(tank.velocity, Vector3.Transform(Vector3.Up, tank.turretTransform) - tank.Position);
-            ((FrustumCamera)GetRotation()).SetPosition(Vector3.Normalize(tank.velocity - GetRotation().GetEyePosition()));
+            ((FrustumCamera)GetRotation()).SetPosition(Vector3.Normalize(tank.velocity - GetRotation().GetPosition()));
         }
 
-        GetRotation().UpdateView();
+        GetRotation().RefreshAll();
     }
 }

@@ -150,7 +150,7 @@ internal sealed class ChatConsole
                         }
                         IsFading = true;
 
-                        GameContext.Session.GetChatCommand().BlockInput = false;
+                        GameContext.Session.GetLocalPlayer().eic = false;
                     }
                 }
             }
@@ -287,7 +287,7 @@ internal sealed class ChatConsole
                         }
                         else
                         {
-                            lineColor = GameContext.Session.Players[line.SenderId].GetColor();
+                            lineColor = GameContext.Session.Players[line.SenderId].GetNameColor();
                             SpriteHelper.DrawOutlinedString(r_spritebatch, m_spriteFont, text,
                                                             new Vector2(0, start_y),
                                                             lineColor * transparency, Color.Black * transparency);
@@ -312,7 +312,7 @@ internal sealed class ChatConsole
         //Draw send string
         if (IsOpen())
         {
-            if (GameContext.Session.ShowChatArrow)
+            if (GameContext.Session.IsChatVisible)
             {
                 //Draw the line on the bottom
                 SpriteHelper.DrawShadowedRect(r_spritebatch,
@@ -863,7 +863,7 @@ internal sealed class ChatConsole
                         GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474071162));
                     }
                     if (info != null && info.friend_name == commandString &&
-                        info.friend_status == GuncraftDataService.FriendStatus.Friend)
+                        info.friend_status == GuncraftDataService.FriendInfo.FriendStatus.Accepted)
                     {
                         if (info.online_status != ResourceStrings.ResolveString(474071290) &&
                             info.online_status != ResourceStrings.ResolveString(474071183))
@@ -1125,7 +1125,7 @@ internal sealed class ChatConsole
         {
             GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474074445));
         }
-        Screen[] GameScreens = GameContext.GetGame().GetScreenManager().GetScreens();
+        Screen[] GameScreens = GameContext.GetGame().GetScreenManager().GetScreensSnapshot();
         if (GameScreens == null)
         {
             GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474074385));
@@ -1159,7 +1159,7 @@ internal sealed class ChatConsole
         {
             Monitor.Enter(m_lock, ref lockTaken);
             if (GameContext.Session != null &&
-                !GameContext.Session.Settings.HideClanTags &&
+                !GameContext.Session.Settings.IsLocal &&
                 GameContext.Session.Players.ContainsKey(senderId) &&
                 GameSession.HasCachedClanTag(GameContext.Session.Players[senderId].Profile.Name))
             {
@@ -1198,9 +1198,9 @@ internal sealed class ChatConsole
         }
 
         //Check if we are a clipboard paste.
-        if (key == 22 && System.Windows.Clipboard.ContainsText(System.Windows.TextDataFormat.UnicodeText))
+        if (key == 22 && System.Windows.Forms.Clipboard.ContainsText(System.Windows.Forms.TextDataFormat.UnicodeText))
         {
-            string paste = System.Windows.Clipboard.GetText(System.Windows.TextDataFormat.UnicodeText);
+            string paste = System.Windows.Forms.Clipboard.GetText(System.Windows.Forms.TextDataFormat.UnicodeText);
             for (int i = 0; i < paste.Length; i++)
             {
                 char c = paste[i];

@@ -20,9 +20,9 @@ internal class ChatScreen : MenuScreen3
 	internal ChatScreen()
 		: base(string.Empty)
 	{
-		this.hph(TimeSpan.Zero);
-		this.hpf(TimeSpan.Zero);
-		this.hpj(0f);
+		this.SetTransitionOffTime(TimeSpan.Zero);
+		this.SetTransitionOnTime(TimeSpan.Zero);
+		this.SetTransitionPosition(0f);
 		this.WrapText = false;
 		this.userListBounds = new Rectangle(1100, 421, 178, 255);
 		this.privateChatListBounds = new Rectangle(0, 421, 159, 255);
@@ -79,7 +79,7 @@ internal class ChatScreen : MenuScreen3
 		ChatLayout chatLayout = new ChatLayout();
 		chatLayout.iwa = new Rectangle(1113, (int)this.SecondaryMenu.ListPosition.Y, 159, this.slideshowRegion.Bounds.Height + 8);
 		this.Chat = chatLayout;
-		this.Users = this.Chat.iwh;
+		this.Users = this.Chat.Channel;
 		GameSession.GameChat = this.Users;
 		this.Input.Font = this.HighlightFont;
 		int num = 0;
@@ -97,7 +97,7 @@ internal class ChatScreen : MenuScreen3
 	internal virtual void HandleScroll()
 	{
 		this.HandleChatScrollKeys();
-		int ts = InputBindings.State.anv();
+		int ts = InputBindings.State.GetScrollSteps();
 		if (ts != 0)
 		{
 			if (this.ChatBounds.Contains(InputBindings.GetMousePosition()) && this.Menu.Items.Count > 1)
@@ -133,7 +133,7 @@ internal class ChatScreen : MenuScreen3
 				this.privateChatScroll += ts;
 				this.privateChatScroll = Math.Min(Math.Max(this.privateChatScroll, 0), Math.Max(0, GameSession.PrivateChats.Count + 1 - 14));
 			}
-			else if (this.chatLogBounds.Contains(InputBindings.GetMousePosition()) && this.Chat.iwh.entries.Count > 14)
+			else if (this.chatLogBounds.Contains(InputBindings.GetMousePosition()) && this.Chat.Channel.entries.Count > 14)
 			{
 				this.Users.scrollOffset -= ts;
 				this.Users.scrollOffset = Math.Min(Math.Max(this.Users.scrollOffset, 0), this.Users.entries.Count - 14);
@@ -161,7 +161,7 @@ internal class ChatScreen : MenuScreen3
 	{
 		if (this.Menu.selectedIndex < this.Menu.Items.Count && this.Menu.selectedIndex >= 0)
 		{
-			this.Menu.Items[this.Menu.selectedIndex].__n65f2d7d8ba8dadd5ad78b4a4(PlayerIndex.One);
+			this.Menu.Items[this.Menu.selectedIndex].Select(PlayerIndex.One);
 		}
 	}
 
@@ -220,27 +220,27 @@ internal class ChatScreen : MenuScreen3
 		}
 		this.inputMenu.selectedIndex = 0;
 		this.Input.Text = string.Empty;
-		this.Input.__n65f2d7d8ba8dadd5ad78b4a4(PlayerIndex.One);
+		this.Input.Select(PlayerIndex.One);
 		this.Input.BeginEdit();
 	}
 
 	protected override void HandleBack(PlayerIndex player)
 	{
-		if (GameContext.GetGame().gpx())
+		if (GameContext.GetGame().IsLoading())
 		{
 			return;
 		}
 		base.HandleBack(player);
 		this.ResetChatView();
-		Screen[] array = this.hpp().jsv();
+		Screen[] array = this.GetScreenManager().GetScreensSnapshot();
 		foreach (Screen screen in array)
 		{
 			if (screen is ChatScreen)
 			{
-				this.hpp().jsu(screen);
+				this.GetScreenManager().RemoveScreen(screen);
 			}
 		}
-		this.hpp().jst(new MainMenuScreen2(), new PlayerIndex?(player));
+		this.GetScreenManager().AddScreen(new MainMenuScreen2(), new PlayerIndex?(player));
 	}
 
 	internal override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
@@ -257,7 +257,7 @@ internal class ChatScreen : MenuScreen3
 			{
 				if (!otherScreenHasFocus)
 				{
-					if (this.slideshowRegion.IsHovered() && this.hpi() == 0f)
+					if (this.slideshowRegion.IsHovered() && this.GetTransitionPosition() == 0f)
 					{
 						this.gameForm.Cursor = System.Windows.Forms.Cursors.Hand;
 					}
@@ -287,7 +287,7 @@ internal class ChatScreen : MenuScreen3
 		{
 			Monitor.Exit(syncRoot);
 		}
-		this.inputMenu.Update(gameTime, this.hpo());
+		this.inputMenu.Update(gameTime, this.IsActive());
 		ItemList otherMenu;
 		if (this.Menu == this.PrimaryMenu)
 		{
@@ -395,14 +395,14 @@ internal class ChatScreen : MenuScreen3
 		base.DrawItems(gameTime, spriteBatch);
 		if (GameSession.PlayMusic)
 		{
-			this.inputMenu.Draw(gameTime, spriteBatch, true, this.hpi() != 0f);
+			this.inputMenu.Draw(gameTime, spriteBatch, true, this.GetTransitionPosition() != 0f);
 		}
 		if (this.Menu == this.PrimaryMenu)
 		{
-			this.SecondaryMenu.Draw(gameTime, spriteBatch, false, this.hpi() != 0f);
+			this.SecondaryMenu.Draw(gameTime, spriteBatch, false, this.GetTransitionPosition() != 0f);
 			return;
 		}
-		this.PrimaryMenu.Draw(gameTime, spriteBatch, true, this.hpi() != 0f);
+		this.PrimaryMenu.Draw(gameTime, spriteBatch, true, this.GetTransitionPosition() != 0f);
 	}
 
 	internal override void Draw3(GameTime gameTime)
@@ -412,7 +412,7 @@ internal class ChatScreen : MenuScreen3
 		this.LayoutItems(this.SecondaryMenu);
 		this.LayoutItems(this.PrimaryMenu);
 		base.Draw3(gameTime);
-		SpriteBatch spriteBatch = this.hpp().jso();
+		SpriteBatch spriteBatch = this.GetScreenManager().GetSpriteBatch();
 		spriteBatch.Begin(SpriteSortMode.Deferred, null, SamplerState.PointClamp, null, null);
 		spriteBatch.Draw(SpriteHelper.atlasTexture, new Rectangle(36, this.DividerBounds.Y - 2, 4, 4), new Rectangle?(HudSourceRects.IconSmallSquare), Color.Lime, 0f, Vector2.Zero, SpriteEffects.FlipVertically, 0f);
 		spriteBatch.Draw(SpriteHelper.atlasTexture, new Rectangle(40, this.DividerBounds.Y - 2, 1211, 4), new Rectangle?(HudSourceRects.IconTinyStrip), Color.Lime, 0f, Vector2.Zero, SpriteEffects.FlipVertically, 0f);
@@ -423,7 +423,7 @@ internal class ChatScreen : MenuScreen3
 		SpriteHelper.DrawSelectionFrame(spriteBatch, this.TitleBounds, true, true);
 		foreach (ChatScreen.Label2 label in this.Labels)
 		{
-			spriteBatch.DrawString(this.HighlightFont, label.Text, new Vector2((float)label.X, (float)this.TitleBounds.Y), Color.White);
+			spriteBatch.DrawString(this.HighlightFont, label.Title, new Vector2((float)label.Position, (float)this.TitleBounds.Y), Color.White);
 		}
 		this.DrawChatArea(spriteBatch);
 		if (this.ShowLeftLabel)
@@ -451,7 +451,7 @@ internal class ChatScreen : MenuScreen3
 			}
 			if (text != null)
 			{
-				this.hpp().jso().DrawString(this.HighlightFont, string.Format(ResourceStrings2.cqo(), text), new Vector2(32f, (float)(this.ContentBounds.Bottom - this.HighlightFont.LineSpacing)), Color.Red);
+				this.GetScreenManager().GetSpriteBatch().DrawString(this.HighlightFont, string.Format(ResourceStrings2.cqo(), text), new Vector2(32f, (float)(this.ContentBounds.Bottom - this.HighlightFont.LineSpacing)), Color.Red);
 			}
 		}
 		string text2 = null;
@@ -508,16 +508,16 @@ internal class ChatScreen : MenuScreen3
 		this.Input.EndEdit();
 	}
 
-	internal override void __nefeb5bec4343c0b9c3ad6697(int index, PlayerIndex player)
+	internal override void OnItemSelected(int index, PlayerIndex player)
 	{
 		if (string.IsNullOrEmpty(this.Input.Text))
 		{
-			base.__nefeb5bec4343c0b9c3ad6697(index, player);
+			base.OnItemSelected(index, player);
 			return;
 		}
 		if (GameSession.PlayMusic)
 		{
-			if (this.Users == this.Chat.iwh)
+			if (this.Users == this.Chat.Channel)
 			{
 				this.Chat.ixc(this.Input.Text);
 				this.Input.Text = string.Empty;
@@ -587,16 +587,16 @@ internal class ChatScreen : MenuScreen3
 		foreach (MenuItem item in menu.Items)
 		{
 			item.Position = vector2;
-			vector2.Y += (float)(item.__nf97b4be8b7b8e2ba11a2bdde() + spacing);
+			vector2.Y += (float)(item.GetHeight() + spacing);
 		}
 	}
 
 	internal override void HandleInput(InputSnapshot input)
 	{
 		PlayerIndex player;
-		if (!string.IsNullOrEmpty(this.Input.Text) && GameSession.PlayMusic && input.WasConfirmPressed(this.hpr(), out player))
+		if (!string.IsNullOrEmpty(this.Input.Text) && GameSession.PlayMusic && input.WasConfirmPressed(this.GetControllingPlayer(), out player))
 		{
-			if (this.Users == this.Chat.iwh)
+			if (this.Users == this.Chat.Channel)
 			{
 				this.Chat.ixc(this.Input.Text);
 				this.Input.Text = string.Empty;
@@ -670,8 +670,8 @@ internal class ChatScreen : MenuScreen3
 
 	protected struct Label2
 	{
-		internal int X;
+		internal int Position;
 
-		internal string Text;
+		internal string Title;
 	}
 }

@@ -206,7 +206,7 @@ internal sealed class Chunk
             }
             else
             {
-                gb.SetTint(GameContext.Session.Palette[GameContext.Session.GetLocalPlayer().GetBuildTool().GetColorIndex()]);
+                gb.SetTint(GameContext.Session.Palette[GameContext.Session.GetLocalPlayer().GetBuildTool().SelectedIndex()]);
             }
             gb.Light = 0;
         }

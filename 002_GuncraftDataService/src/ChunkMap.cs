@@ -513,7 +513,7 @@ internal sealed class ChunkMap : CellGrid<Chunk>
                         GameContext.Session.Preferences.Mode = (ModelKind)reader.ReadInt32();
                     if (version >= 6u)
                         GameContext.Session.Preferences.Map = (FireMode)reader.ReadByte();
-                    var savedColor = GameContext.Session.Palette[GameContext.Session.GetLocalPlayer().GetBuildTool().GetColorIndex()];
+                    var savedColor = GameContext.Session.Palette[GameContext.Session.GetLocalPlayer().GetBuildTool().SelectedIndex()];
                     try
                     {
                         while (true)
@@ -523,7 +523,7 @@ internal sealed class ChunkMap : CellGrid<Chunk>
                             byte flags = 0;
                             if (blockType == BlockType.XYZ_SolidColorGC)
                             {
-                                GameContext.Session.Palette[GameContext.Session.GetLocalPlayer().GetBuildTool().GetColorIndex()] = new Color((int)reader.ReadByte(), (int)reader.ReadByte(), (int)reader.ReadByte());
+                                GameContext.Session.Palette[GameContext.Session.GetLocalPlayer().GetBuildTool().SelectedIndex()] = new Color((int)reader.ReadByte(), (int)reader.ReadByte(), (int)reader.ReadByte());
                                 if (version >= 5u)
                                     flags = reader.ReadByte();
                             }
@@ -540,7 +540,7 @@ internal sealed class ChunkMap : CellGrid<Chunk>
                     catch (System.IO.EndOfStreamException)
                     {
                     }
-                    GameContext.Session.Palette[GameContext.Session.GetLocalPlayer().GetBuildTool().GetColorIndex()] = savedColor;
+                    GameContext.Session.Palette[GameContext.Session.GetLocalPlayer().GetBuildTool().SelectedIndex()] = savedColor;
                     LinkChunkNeighbors();
                     WorldManager.RecalculateWorldBounds();
                     GameContext.Session.GetLocalPlayer().RefreshHeldItem();

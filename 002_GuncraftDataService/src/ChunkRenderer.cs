@@ -94,7 +94,7 @@ sealed class ChunkRenderer : GameHost
                         long genTime;
                         lock (c.BlockLock)
                         {
-                            if (!GameContext.Session.IsDedicatedServer)
+                            if (!GameContext.Session.Config.IsDedicated)
                             {
                                 if (c.State == ChunkState.Modified)
                                 {
@@ -145,7 +145,7 @@ sealed class ChunkRenderer : GameHost
     public void Reset()
     {
         StopWorker();
-        int alpha = GameContext.Session.DebugRender ? 255 : 128;
+        int alpha = GameContext.Session.IsRespawning ? 255 : 128;
         if (Chunk.ChunkSize.Y != alpha)
         {
             Chunk.ClearPool();
@@ -160,7 +160,7 @@ sealed class ChunkRenderer : GameHost
 
     public void GenerateChunks()
     {
-        if (GameContext.Session.IsDedicatedServer)
+        if (GameContext.Session.Config.IsDedicated)
             return;
         StopWorker();
         int chunksToLoad = (100 - GameContext.GetGame().LoadingProgress) / 3;

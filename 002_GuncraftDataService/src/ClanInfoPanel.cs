@@ -11,11 +11,11 @@ internal sealed class ClanInfoPanel : MenuItem
 	{
 		long memberCount;
 		base.Draw2(selected, gameTime, offset, enabled);
-		ScreenManager screenManager = GameContext.GetGame().gpu();
+		ScreenManager screenManager = GameContext.GetGame().GetScreenManager();
 		Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch = screenManager.GetSpriteBatch();
 		int shadowOffset = 2;
 		int padding = 6;
-		this.Bounds = new Microsoft.Xna.Framework.Rectangle((int)this.Position.X - padding / 2, (int)(this.Position.Y - offset) + padding / 2, 1280, this.__nf97b4be8b7b8e2ba11a2bdde());
+		this.Bounds = new Microsoft.Xna.Framework.Rectangle((int)this.Position.X - padding / 2, (int)(this.Position.Y - offset) + padding / 2, 1280, this.GetHeight());
 		Microsoft.Xna.Framework.Vector2 textPosition = new Microsoft.Xna.Framework.Vector2(700f, this.Position.Y - offset);
 		Microsoft.Xna.Framework.Graphics.SpriteBatch batch = spriteBatch;
 		Microsoft.Xna.Framework.Graphics.SpriteFont font = this.Font;
@@ -33,9 +33,9 @@ internal sealed class ClanInfoPanel : MenuItem
 		spriteBatch.DrawString(this.Font, this.clanInfo.clan_privacy.ToString(), textPosition, this.GetTextColor(false));
 	}
 
-	internal override void __n49c81deeed8286f44a84b1b0(float offset)
+	internal override void UpdateBounds(float offset)
 	{
-		base.__n49c81deeed8286f44a84b1b0(offset);
+		base.UpdateBounds(offset);
 		this.Bounds.Width = 1200;
 	}
 }

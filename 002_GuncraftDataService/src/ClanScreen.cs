@@ -157,12 +157,12 @@ internal sealed class ClanScreen : ChatScreen
 
         this.PrimaryMenu = this.Menu = this.memberList;
 
-        this.Labels.Add(new Label2 { Text = ResourceStrings2.NameColumnText().ToUpper(), X = 46 });
-        this.Labels.Add(new Label2 { Text = ResourceStrings2.RankColumnText().ToUpper(), X = 395 });
-        this.Labels.Add(new Label2 { Text = ResourceStrings2.KillsColumnText().ToUpper(), X = 553 });
-        this.Labels.Add(new Label2 { Text = ResourceStrings2.DeathsColumnText().ToUpper(), X = 739 });
-        this.Labels.Add(new Label2 { Text = ResourceStrings2.KillDeathColumnText().ToUpper(), X = 866 });
-        this.Labels.Add(new Label2 { Text = ResourceStrings2.StatusColumnText().ToUpper(), X = 1094 });
+        this.Labels.Add(new Label2 { Title = ResourceStrings2.NameColumnText().ToUpper(), Position = 46 });
+        this.Labels.Add(new Label2 { Title = ResourceStrings2.RankColumnText().ToUpper(), Position = 395 });
+        this.Labels.Add(new Label2 { Title = ResourceStrings2.KillsColumnText().ToUpper(), Position = 553 });
+        this.Labels.Add(new Label2 { Title = ResourceStrings2.DeathsColumnText().ToUpper(), Position = 739 });
+        this.Labels.Add(new Label2 { Title = ResourceStrings2.KillDeathColumnText().ToUpper(), Position = 866 });
+        this.Labels.Add(new Label2 { Title = ResourceStrings2.StatusColumnText().ToUpper(), Position = 1094 });
 
         this.filterNameButton = new ClickableRegion(36, this.TitleBounds.Y, 199, this.TitleBounds.Height);
         this.filterWinsButton = new ClickableRegion(513, this.TitleBounds.Y, 138, this.TitleBounds.Height);
@@ -387,7 +387,7 @@ internal sealed class ClanScreen : ChatScreen
             popup.Menu.AddItem(new MenuItem(ResourceStrings2.PromoteMemberText(), this.HighlightFont))
                 .AddSelected(new EventHandler<ClickEventArgs>(this.PromoteMember));
 
-        if (this.myAdminLevel >= GuncraftDataService.ClanMember.ClanAdminLevel.Officer
+        if (this.myAdminLevel >= GuncraftDataService.ClanMember.ClanAdminLevel.Lieutenant
             && selectedEntry.Member.admin_level < this.myAdminLevel)
             popup.Menu.AddItem(new MenuItem(ResourceStrings2.DemoteMemberText(), this.HighlightFont))
                 .AddSelected(new EventHandler<ClickEventArgs>(this.DemoteMember));
@@ -444,7 +444,7 @@ internal sealed class ClanScreen : ChatScreen
                 this.GetScreenManager().AddScreen(clanList, this.GetControllingPlayer());
                 this.GetScreenManager().RemoveScreen(this);
                 this.SetExiting(true);
-                GameSession.GameChat = this.Chat.GameChat;
+                GameSession.GameChat = this.Chat.Channel;
             }
             catch (System.ServiceModel.FaultException<GuncraftDataService.DataServiceCustomException> ex)
             {
@@ -482,7 +482,7 @@ internal sealed class ClanScreen : ChatScreen
                 this.GetScreenManager().AddScreen(clanList, this.GetControllingPlayer());
                 this.GetScreenManager().RemoveScreen(this);
                 this.SetExiting(true);
-                GameSession.GameChat = this.Chat.GameChat;
+                GameSession.GameChat = this.Chat.Channel;
             }
             catch (System.ServiceModel.FaultException<GuncraftDataService.DataServiceCustomException> ex)
             {
@@ -1033,7 +1033,7 @@ internal sealed class ClanScreen : ChatScreen
         friendsMenu.Users = this.Users;
         friendsMenu.Target = this.Target;
         this.GetScreenManager().RemoveScreen(this);
-        GameSession.GameChat = this.Chat.GameChat;
+        GameSession.GameChat = this.Chat.Channel;
     }
 
     private void OnStartFiltering()

@@ -12,7 +12,7 @@ sealed class ConnectScreen : MenuScreen3
   internal ConnectScreen()
     : base(string.Empty)
   {
-    Menu.Position = new Vector2(400, Menu.Position.Y);
+    Menu.ListPosition = new Vector2(400, Menu.ListPosition.Y);
 
     this.nameField =
       this.AddButton(
@@ -41,12 +41,12 @@ sealed class ConnectScreen : MenuScreen3
     {
       var dnsEntry = System.Net.Dns.GetHostEntry(string.Empty);
       var config = default(GameOptions);
-      config.IsHosting = true;
+      config.IsHost = true;
       foreach (System.Net.IPAddress ip in dnsEntry.AddressList)
       {
         if (ip.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
         {
-          config.LocalAddress = ip;
+          config.Address = ip;
         }
       }
 

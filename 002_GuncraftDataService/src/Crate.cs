@@ -46,7 +46,7 @@ internal sealed class Crate : Vehicle
 		{
 			GetAttachments().Clear();
 			GetAttachments().Add(new WeaponInstance(WeaponKind.HelicopterGun, player));
-			player.GetWeapons().ActiveWeapon = GetAttachments()[0];
+			player.GetWeapons().Current = GetAttachments()[0];
 		}
 		base.Board(player, asPassenger);
 	}

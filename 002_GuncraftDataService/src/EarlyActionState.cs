@@ -28,7 +28,7 @@ internal sealed class EarlyActionState : Entity
    {
       if (GameContext.Session.GetLocalPlayer() != player)
          return;
-      if (player.RangedAbility.GetItem() is Crate)
+      if (player.RangedAbility.GetCurrentVehicle() is Crate)
          player.EquipItem(null, 0);
       else
          player.EquipItem(new Crate(player.PlayerId, 0, true), 0);

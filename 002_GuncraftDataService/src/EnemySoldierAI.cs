@@ -287,11 +287,11 @@ internal sealed class EnemySoldierAI : PathWalker
             return false;
         }
 
-        if (this.Settings.Cooldown > this.Settings.Data.FireRate.Interval)
+        if (this.Settings.Cooldown > this.Settings.Data.SpawnInfo.InitialCooldown)
         {
             if (this.Settings.Rows == 0)
             {
-                this.Settings.Rows = this.Settings.Data.Magazine.Capacity;
+                this.Settings.Rows = this.Settings.Data.Model.RowCount;
                 this.actionDelay = 0.5f;
             }
             else

@@ -84,7 +84,7 @@ internal abstract class Entity
 					}
 				}
 			}
-			bool dwa = GameContext.Session.GetCurrentMatch().isEnabled;
+			bool dwa = GameContext.Session.GetCurrentMatch().UsesStock;
 			if (dwa)
 			{
 				bool flag3 = refill;

@@ -62,10 +62,10 @@ internal sealed class WeaponMount : Door
             GetDriver().Yaw = Yaw;
             GetDriver().Scale = -Scale;
             GetDriver().Alpha = Alpha;
-            GetDriver().Animator.UpdateMatrices();
+            GetDriver().Animator.UpdateWorldMatrix();
             if (GameContext.Session.GetLocalPlayer() == GetDriver())
             {
-                GameContext.Session.Camera.CenterAt(driverPosition);
+                GameContext.Session.Camera.SetPosition(driverPosition);
                 GameContext.Session.Camera.SetYaw(-Alpha);
             }
         }
@@ -76,11 +76,11 @@ internal sealed class WeaponMount : Door
             passengers[0].Position = passengerPosition;
             passengers[0].Scale = -Scale;
             passengers[0].Alpha = Alpha;
-            passengers[0].Animator.UpdateMatrices();
+            passengers[0].Animator.UpdateWorldMatrix();
             if (GameContext.Session.GetLocalPlayer() == passengers[0])
             {
                 passengers[0].Yaw = GameContext.Session.Camera.GetYaw();
-                GameContext.Session.Camera.CenterAt(passengerPosition);
+                GameContext.Session.Camera.SetPosition(passengerPosition);
                 GameContext.Session.Camera.SetYaw(Alpha);
             }
         }
@@ -96,7 +96,7 @@ internal sealed class WeaponMount : Door
             // Clear and recreate the stored list
             GetAttachments().Clear();
             GetAttachments().Add(new WeaponInstance(WeaponKind.MountedGun, player));
-            player.GetWeapons().ActiveWeapon = GetAttachments()[0];
+            player.GetWeapons().Current = GetAttachments()[0];
         }
         base.Board(player, flag);
     }

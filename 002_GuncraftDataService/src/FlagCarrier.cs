@@ -102,9 +102,9 @@ sealed class FlagCarrier : Unit
         {
             renderer.Update(Time);
 
-            Matrix[] Transforms = carrier.Animator.AnimationPlayer.GetWorldTransforms();
+            Matrix[] Transforms = carrier.Animator.ThirdPersonPlayer.GetWorldTransforms();
             int BoneIndex;
-            if (carrier.Animator.SkinningData.BoneIndices.TryGetValue(ResourceStrings.ResolveString(474070919), out BoneIndex))
+            if (carrier.Animator.ThirdPersonSkinning.BoneIndices.TryGetValue(ResourceStrings.ResolveString(474070919), out BoneIndex))
             {
                 Matrix Bone = Transforms[BoneIndex];
                 Position = Vector3.Transform(Vector3.Zero, Bone * carrier.GetWorldMatrix());
@@ -216,7 +216,7 @@ sealed class FlagCarrier : Unit
 
         if (GameContext.Session.GetLocalPlayer() == Player)
         {
-            ((PlayerController)Player.GetBehaviour()).SetMaxSpeed(6f);
+            ((PlayerController)Player.GetBehaviour()).SetBaseSpeed(6f);
 
             NetOutgoingMessage Msg = GameContext.Session.CreateMessage();
             Msg.Write((byte)40);

@@ -64,7 +64,7 @@ internal sealed class EntityRenderer: Entity
 		if(player == GameContext.Session.iiy())
 		{
 			VehicleSelector.SendSpawnMessage(CreatureKind.Vehicle, player.Yaw, (float)(System.Math.PI / 2d), 0, 0, player.GetPosition(), player, 0, 0, player.Team, false);
-			if(GameContext.Session.GetCurrentMatch().isEnabled && refill)
+			if(GameContext.Session.GetCurrentMatch().UsesStock && refill)
 			{
 				player.ConsumeStock(maxStock);
 			}

@@ -91,11 +91,11 @@ internal sealed class FriendsMenu : ChatScreen
         SecondaryMenu.AddItem(new MenuItem(ResourceStrings2.ResourceText057(), null)).AddSelected(new EventHandler<ClickEventArgs>(OnBackRequested));
         friendsTab.SetText(ResourceStrings2.SelectText());
 
-        Labels.Add(new Label2 { Text = ResourceStrings2.NameHeaderText().ToUpper(), X = 46 });
-        Labels.Add(new Label2 { Text = ResourceStrings2.KillsHeaderText().ToUpper(), X = 553 });
-        Labels.Add(new Label2 { Text = ResourceStrings2.DeathsHeaderText().ToUpper(), X = 739 });
-        Labels.Add(new Label2 { Text = ResourceStrings2.RatioHeaderText().ToUpper(), X = 866 });
-        Labels.Add(new Label2 { Text = ResourceStrings2.StatusHeaderText().ToUpper(), X = 1094 });
+        Labels.Add(new Label2 { Title = ResourceStrings2.NameHeaderText().ToUpper(), Position = 46 });
+        Labels.Add(new Label2 { Title = ResourceStrings2.KillsHeaderText().ToUpper(), Position = 553 });
+        Labels.Add(new Label2 { Title = ResourceStrings2.DeathsHeaderText().ToUpper(), Position = 739 });
+        Labels.Add(new Label2 { Title = ResourceStrings2.RatioHeaderText().ToUpper(), Position = 866 });
+        Labels.Add(new Label2 { Title = ResourceStrings2.StatusHeaderText().ToUpper(), Position = 1094 });
 
         nameHeader = new ClickableRegion(36, TitleBounds.Y, 199, TitleBounds.Height);
         killsHeader = new ClickableRegion(513, TitleBounds.Y, 138, TitleBounds.Height);
@@ -555,17 +555,17 @@ internal sealed class FriendsMenu : ChatScreen
         Menu = PrimaryMenu;
     }
 
-    internal override void HandleCancel(int entryIndex, PlayerIndex playerIndex)
+    internal override void OnItemSelected(int entryIndex, PlayerIndex playerIndex)
     {
         StatusText = string.Empty;
-        base.HandleCancel(entryIndex, playerIndex);
+        base.OnItemSelected(entryIndex, playerIndex);
     }
 
     internal override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
     {
         base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
 
-        if (IsDrawing && !IsHidden())
+        if (IsDrawing && !IsExiting())
         {
             if (PrimaryMenu == FriendsList)
             {
@@ -703,7 +703,7 @@ internal sealed class FriendsMenu : ChatScreen
     {
         if (PrimaryMenu == FriendsList && PrimaryMenu.Items.Count > 0)
         {
-            PrimaryMenu.Items[PrimaryMenu.selectedIndex].Activate(PlayerIndex.One);
+            PrimaryMenu.Items[PrimaryMenu.selectedIndex].Select(PlayerIndex.One);
             return;
         }
 
@@ -720,7 +720,7 @@ internal sealed class FriendsMenu : ChatScreen
     {
         if (PrimaryMenu == FriendRequestsList && PrimaryMenu.Items.Count > 0)
         {
-            PrimaryMenu.Items[PrimaryMenu.selectedIndex].Activate(PlayerIndex.One);
+            PrimaryMenu.Items[PrimaryMenu.selectedIndex].Select(PlayerIndex.One);
             return;
         }
 
@@ -737,7 +737,7 @@ internal sealed class FriendsMenu : ChatScreen
     {
         if (PrimaryMenu == BlockedList && PrimaryMenu.Items.Count > 0)
         {
-            PrimaryMenu.Items[PrimaryMenu.selectedIndex].Activate(PlayerIndex.One);
+            PrimaryMenu.Items[PrimaryMenu.selectedIndex].Select(PlayerIndex.One);
             return;
         }
 

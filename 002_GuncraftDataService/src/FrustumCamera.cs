@@ -9,11 +9,11 @@ using Substrate;
 internal sealed class FrustumCamera : CameraRig2
 {
 	protected override void UpdateViewProjection() {
-		this.azp.Matrix = this.azr() * this.azt();
+		this.Frustum.Matrix = this.GetView() * this.GetProjection();
 	}
 
 	internal void SetPosition(Vector3 position
 	) {
-		this.hns = position;
+		this.forward = position;
 	}
 }

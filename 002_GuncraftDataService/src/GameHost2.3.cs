@@ -198,7 +198,7 @@ internal sealed partial class GameHost2
         this.MapChanged = true;
         this.RegisterWithMasterServer();
         MapInfo info = GameState2.ModPackages.GetByNumber(mapId);
-        if (GameState.Session.hnk == GameMode.Race && (info == null || !info.hyd || info.hye))
+        if (GameState.Session.hnk == GameMode.Race && (info == null || !info.VehiclesOnly || info.HoverDrones))
         {
             foreach (RemotePlayer player in this.roundManager.players.Values)
             {

@@ -349,9 +349,9 @@ internal sealed partial class GameHost2
 				{
 					overrideMessage.Write((byte)classOverride.hatType);
 				}
-				overrideMessage.Write((byte)classOverride.accessories[0].AssocItemIndex);
-				overrideMessage.Write((byte)classOverride.accessories[1].AssocItemIndex);
-				overrideMessage.Write((byte)classOverride.accessories[2].AssocItemIndex);
+				overrideMessage.Write((byte)classOverride.accessories[0].ItemType);
+				overrideMessage.Write((byte)classOverride.accessories[1].ItemType);
+				overrideMessage.Write((byte)classOverride.accessories[2].ItemType);
 			}
 			SendTo(MessageType.ClassOverride, overrideMessage, connection, NetDeliveryMethod.ReliableOrdered, 3);
 		}

@@ -205,9 +205,9 @@ internal sealed partial class GameHost2
                 {
                     netOutgoingMessage1.Write((byte)current.gks);
                 }
-                netOutgoingMessage1.Write((byte)current.gkv[0].wv);
-                netOutgoingMessage1.Write((byte)current.gkv[1].wv);
-                netOutgoingMessage1.Write((byte)current.gkv[2].wv);
+                netOutgoingMessage1.Write((byte)current.gkv[0].ItemType);
+                netOutgoingMessage1.Write((byte)current.gkv[1].ItemType);
+                netOutgoingMessage1.Write((byte)current.gkv[2].ItemType);
             }
 
             this.Broadcast(MessageType.ClassOverride, netOutgoingMessage1, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 3);
@@ -346,9 +346,9 @@ internal sealed partial class GameHost2
             this.roundManager.Ticker.SendPendingUpdates();
             foreach (DeferredCall userCommand in this.deferredCalls)
             {
-                if (this.roundManager.Ticker.ContainsKey(userCommand.Offset) && this.roundManager.players.ContainsKey(this.roundManager.Ticker[userCommand.Offset].jye))
+                if (this.roundManager.Ticker.ContainsKey(userCommand.Offset) && this.roundManager.players.ContainsKey(this.roundManager.Ticker[userCommand.Offset].Group))
                 {
-                    this.roundManager.Ticker[userCommand.Offset].jyv(userCommand.Length, userCommand.IsEnabled);
+                    this.roundManager.Ticker[userCommand.Offset].Claim(userCommand.Length, userCommand.IsEnabled);
                 }
             }
 

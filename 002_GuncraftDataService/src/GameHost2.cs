@@ -656,6 +656,288 @@ internal sealed partial class GameHost2
                 player.Render((float)NetTime.Now);
                 break;
             }
+            case MessageType.ItemAdd:
+            {
+                MonsterActor item = new MonsterActor(index, message, this);
+                item.IsMarked = message.ReadBoolean();
+                if (roundManager.State == MatchPhase.Playing || isLocalOnly)
+                {
+                    roundManager.Ticker.Register(item);
+                }
+                break;
+            }
+            case MessageType.ItemRemove:
+                roundManager.Ticker.Unregister(message.ReadInt16());
+                break;
+            case MessageType.ItemUpdate:
+                while (message.Position != message.LengthBits)
+                {
+                    short itemId = message.ReadInt16();
+                    if (roundManager.Ticker.ContainsKey(itemId))
+                    {
+                        roundManager.Ticker[itemId].ReadState(message);
+                    }
+                    else
+                    {
+                        message.ReadBytes(11);
+                    }
+                }
+                break;
+            case MessageType.Death:
+            {
+                byte cause = message.ReadByte();
+                byte killer = 255;
+                byte weapon = 255;
+                bool isCustom = false;
+                uint customWeapon = 0;
+                if (message.Position != message.LengthBits)
+                {
+                    killer = message.ReadByte();
+                    isCustom = message.ReadBoolean();
+                    if (isCustom)
+                    {
+                        customWeapon = message.ReadUInt32();
+                    }
+                    else
+                    {
+                        weapon = message.ReadByte();
+                    }
+                }
+                deaths.Add(new DeathEvent { Major = index, Minor = cause, Patch = killer, Build = weapon, IsStable = isCustom, Revision = customWeapon });
+                GameMode mode = GameState.Session.Mode;
+                if (mode == GameMode.FreeBuild)
+                {
+                    player.Respawn((float)uptime.Elapsed.TotalSeconds);
+                }
+                else
+                {
+                    player.Health = (float)uptime.Elapsed.TotalSeconds + GameState.Session.hmc[(byte)mode] / 1000f;
+                    player.RespawnPending = true;
+                }
+                if (mode == GameMode.Onslaught)
+                {
+                    GameState.Session.hmc[6] += 1000;
+                }
+                roundManager.SpleefAlive.Remove(index);
+                if ((mode == GameMode.LavaSurvival || mode == GameMode.HideAndACeek || mode == GameMode.MeteorSurvival) && !roundManager.IsEnding && !roundManager.Eliminated.Contains(index))
+                {
+                    roundManager.Eliminated.Add(index);
+                }
+                if (mode == GameMode.MeteorSurvival)
+                {
+                    player.Score += (short)(5 * (roundManager.Eliminated.Count - 1));
+                }
+                roundManager.RegisterKill(killer != 255 && roundManager.players.ContainsKey(killer) ? roundManager.players[killer] : null, player, null);
+                if (GameState.Session.LivesLimit > 0)
+                {
+                    player.SpawnPointIndex--;
+                    if (player.SpawnPointIndex == 0)
+                    {
+                        int alive = 0;
+                        int aliveRed = 0;
+                        int aliveBlue = 0;
+                        foreach (RemotePlayer other in roundManager.players.Values)
+                        {
+                            if (other.SpawnPointIndex <= 0 || !other.IsBot || other.CurrentTeam == Team.XYZ_Spectator)
+                            {
+                                continue;
+                            }
+                            if (other.CurrentTeam == Team.XYZ_Red)
+                            {
+                                aliveRed++;
+                            }
+                            else if (other.CurrentTeam == Team.XYZ_Blue)
+                            {
+                                aliveBlue++;
+                            }
+                            else
+                            {
+                                alive++;
+                            }
+                        }
+                        if ((GameState.Session.IsTeamMode() && (aliveBlue == 0 || aliveRed == 0)) || (!GameState.Session.IsTeamMode() && alive <= 1))
+                        {
+                            roundManager.EndGame(true);
+                        }
+                    }
+                }
+                break;
+            }
+            case MessageType.FlagCapture:
+                roundManager.RegisterKill(player, null, null);
+                break;
+            case MessageType.Kicked:
+            {
+                byte kicked = message.ReadByte();
+                if (IsAdmin(player.Name.ToUpperInvariant()) && roundManager.players.ContainsKey(kicked))
+                {
+                    ResetPlayer(kicked);
+                }
+                break;
+            }
+            case MessageType.Locked:
+                player.IsSprinting = message.ReadBoolean();
+                isDisposed = true;
+                break;
+            case MessageType.Team:
+            {
+                Team newTeam = (Team)message.ReadByte();
+                LoadoutData raceTeam = (LoadoutData)message.ReadByte();
+                bool forceJoin = message.ReadBoolean();
+                bool teams = GameState.Session.IsTeamMode();
+                if ((teams && newTeam == Team.XYZ_Solo) || (!teams && (newTeam == Team.XYZ_Red || newTeam == Team.XYZ_Blue)) || player.IsSprinting
+                    || (GameState.Session.hmf && teams && player.CurrentTeam != Team.XYZ_Spectator))
+                {
+                    break;
+                }
+                if (teams && newTeam != Team.XYZ_Spectator)
+                {
+                    int teamCount = 0;
+                    foreach (RemotePlayer other in roundManager.players.Values)
+                    {
+                        if (other.IsBot && other.CurrentTeam == newTeam)
+                        {
+                            teamCount++;
+                        }
+                    }
+                    if (teamCount >= 8)
+                    {
+                        break;
+                    }
+                }
+                if (roundManager.State == MatchPhase.Loading || forceJoin)
+                {
+                    player.CurrentTeam = newTeam;
+                    TeamsAssigned = true;
+                }
+                else if (player.CurrentTeam == Team.XYZ_Spectator)
+                {
+                    player.RespawnPending = true;
+                    player.Health = (float)uptime.Elapsed.TotalSeconds;
+                }
+                player.PendingTeam = newTeam;
+                player.Loadout = raceTeam;
+                break;
+            }
+            case MessageType.Enter:
+            {
+                short itemId = message.ReadInt16();
+                bool passenger = message.ReadBoolean();
+                if (roundManager.Ticker.ContainsKey(itemId))
+                {
+                    bool alreadyInItem = false;
+                    foreach (MonsterActor vehicle in roundManager.Ticker.Values)
+                    {
+                        if ((vehicle.Seat == index || vehicle.WaitingSeats.Contains(index)) && (vehicle.Kind != CreatureKind.Flag || !passenger))
+                        {
+                            alreadyInItem = true;
+                            break;
+                        }
+                    }
+                    if (!alreadyInItem)
+                    {
+                        roundManager.Ticker[itemId].TryClaim(index, passenger);
+                    }
+                }
+                break;
+            }
+            case MessageType.Exit:
+            {
+                short itemId = message.ReadInt16();
+                if (roundManager.Ticker.ContainsKey(itemId))
+                {
+                    roundManager.Ticker[itemId].Release(index);
+                }
+                else
+                {
+                    MonsterActor.SendExit(itemId, index, this);
+                }
+                break;
+            }
+            case MessageType.CustomGunList:
+                if (message.Position != message.LengthBits)
+                {
+                    List<uint> guns = new List<uint>();
+                    NetOutgoingMessage gunList = Server.CreateMessage();
+                    gunList.Write((byte)62);
+                    gunList.Write(index);
+                    while (message.Position != message.LengthBits)
+                    {
+                        uint gun = message.ReadUInt32();
+                        guns.Add(gun);
+                        gunList.Write(gun);
+                    }
+                    lock (gunIdsByPlayer)
+                    {
+                        gunIdsByPlayer[index] = guns;
+                    }
+                    foreach (RemotePlayer other in roundManager.players.Values)
+                    {
+                        if (other.IsBot && other.PlayerId != index)
+                        {
+                            if (!sentGunKeys.ContainsKey(other.PlayerId))
+                            {
+                                sentGunKeys.Add(other.PlayerId, new List<byte>());
+                            }
+                            sentGunKeys[other.PlayerId].Add(index);
+                        }
+                    }
+                    Broadcast(MessageType.CustomGunList, gunList, Server.Connections, NetDeliveryMethod.ReliableOrdered, 7);
+                }
+                else if (!sentGunKeys.ContainsKey(index) || sentGunKeys[index].Count == 0)
+                {
+                    player.IsHidden = true;
+                    if (roundManager.State == MatchPhase.Playing && player.IsDown)
+                    {
+                        SyncJoiningPlayer(index);
+                    }
+                }
+                break;
+            case MessageType.ConfirmGunDownload:
+            {
+                byte owner = message.ReadByte();
+                bool passed = message.ReadBoolean();
+                if (sentGunKeys.ContainsKey(index))
+                {
+                    sentGunKeys[index].Remove(owner);
+                }
+                if (!passed)
+                {
+                    player.Connection.Disconnect(string.Empty);
+                }
+                else if (sentGunKeys.ContainsKey(index) && sentGunKeys[index].Count == 0)
+                {
+                    player.IsHidden = true;
+                    if (roundManager.State == MatchPhase.Playing && player.IsDown)
+                    {
+                        SyncJoiningPlayer(index);
+                    }
+                }
+                break;
+            }
+            case MessageType.CustomSkinList:
+                if (message.Position != message.LengthBits)
+                {
+                    List<uint> skins = new List<uint>();
+                    NetOutgoingMessage skinList = Server.CreateMessage();
+                    skinList.Write((byte)65);
+                    skinList.Write(index);
+                    while (message.Position != message.LengthBits)
+                    {
+                        uint skin = message.ReadUInt32();
+                        skins.Add(skin);
+                        skinList.Write(skin);
+                    }
+                    skinIdsByPlayer[index] = skins;
+                    Broadcast(MessageType.CustomSkinList, skinList, Server.Connections, NetDeliveryMethod.ReliableOrdered, 7);
+                }
+                break;
+            case MessageType.Sound:
+            {
+                byte sound = message.ReadByte();
+                roundManager.SendCommand(index, sound, message.ReadBoolean());
+                break;
+            }
             case MessageType.Flags:
                 player.HasJetpack = message.ReadBoolean();
                 player.HasShield = message.ReadBoolean();
@@ -753,7 +1035,7 @@ internal sealed partial class GameHost2
                 break;
             case MessageType.DataSyncEnd:
                 player.IsDown = true;
-                if (roundManager.State == MatchPhase.Playing)
+                if (roundManager.State == MatchPhase.Playing && player.IsHidden)
                 {
                     SyncJoiningPlayer(index);
                 }

@@ -56,13 +56,13 @@ internal sealed partial class GameLobbyScreen
         MapImages.Clear();
         foreach (MapInfo team in GameState2.ModPackages.als())
         {
-            string path = Path.Combine(Path.GetDirectoryName(team.jbk), Path.GetFileNameWithoutExtension(team.jbk) + ".png");
+            string path = Path.Combine(Path.GetDirectoryName(team.FilePath), Path.GetFileNameWithoutExtension(team.FilePath) + ".png");
             if (File.Exists(path))
             {
                 using (FileStream fileStream = new FileStream(path, FileMode.Open, FileAccess.Read))
                 {
                     Texture2D value = Texture2D.FromStream(GameContext.GetDevice(), fileStream);
-                    MapImages.Add(team.jbj, value);
+                    MapImages.Add(team.Id, value);
                 }
             }
         }
@@ -75,10 +75,10 @@ internal sealed partial class GameLobbyScreen
     internal void ProcessInput(bool enabled)
     {
         inputEnabled = enabled;
-        if (GameContext.Session.ihf)
+        if (GameContext.Session.MapNameChanged)
         {
             RefitNameButton();
-            GameContext.Session.ihf = false;
+            GameContext.Session.MapNameChanged = false;
         }
         if ((GameState.Session.hnk == GameMode.Race && teamMode != TeamMode.Race) || (GameState.Session.hnn() && teamMode != TeamMode.Teams) || (!GameState.Session.hnn() && teamMode != TeamMode.FreeForAll))
         {
@@ -104,27 +104,27 @@ internal sealed partial class GameLobbyScreen
                     case ControlFocus.MapButton:
                     case ControlFocus.ReadyButton:
                     case ControlFocus.MapOrderToggle:
-                        if (!GameState.Session.hmf && !GameContext.Session.iiy().ejl)
+                        if (!GameState.Session.hmf && !GameContext.Session.iiy().IsLocked)
                         {
                             focus = ControlFocus.TeamDropdown;
                         }
-                        else if (GameContext.Session.iej.fey)
+                        else if (GameContext.Session.iej.IsHost)
                         {
                             focus = ControlFocus.GameModeDropdown;
                         }
                         break;
                     case ControlFocus.TeamDropdown:
-                        if (GameContext.Session.iej.fey)
+                        if (GameContext.Session.iej.IsHost)
                         {
                             focus = ControlFocus.GameModeDropdown;
                         }
-                        else if (!GameContext.Session.ihd)
+                        else if (!GameContext.Session.IsMapVoting)
                         {
                             focus = ControlFocus.ReadyButton;
                         }
                         break;
                     case ControlFocus.SettingsButton:
-                        if (GameContext.Session.iej.fey)
+                        if (GameContext.Session.iej.IsHost)
                         {
                             focus = ControlFocus.MapButton;
                         }
@@ -145,21 +145,21 @@ internal sealed partial class GameLobbyScreen
                     case ControlFocus.MapButton:
                     case ControlFocus.ReadyButton:
                     case ControlFocus.MapOrderToggle:
-                        if (GameContext.Session.iej.fey)
+                        if (GameContext.Session.iej.IsHost)
                         {
                             focus = ControlFocus.SettingsButton;
                         }
-                        else if (!(GameState.Session.hmf || GameContext.Session.iiy().ejl))
+                        else if (!(GameState.Session.hmf || GameContext.Session.iiy().IsLocked))
                         {
                             focus = ControlFocus.TeamDropdown;
                         }
                         break;
                     case ControlFocus.TeamDropdown:
-                        if (GameContext.Session.iej.fey && !GameContext.Session.iej.fez)
+                        if (GameContext.Session.iej.IsHost && !GameContext.Session.iej.IsLocal)
                         {
                             focus = ControlFocus.MapOrderToggle;
                         }
-                        else if (!GameContext.Session.ihd)
+                        else if (!GameContext.Session.IsMapVoting)
                         {
                             focus = ControlFocus.ReadyButton;
                         }
@@ -180,9 +180,9 @@ internal sealed partial class GameLobbyScreen
                         focus = ControlFocus.ReadyButton;
                         break;
                     case ControlFocus.MapButton:
-                        if (GameContext.Session.iej.fey)
+                        if (GameContext.Session.iej.IsHost)
                         {
-                            if (!GameContext.Session.iej.fez)
+                            if (!GameContext.Session.iej.IsLocal)
                             {
                                 focus = ControlFocus.MapOrderToggle;
                             }
@@ -193,7 +193,7 @@ internal sealed partial class GameLobbyScreen
                         }
                         break;
                     case ControlFocus.ReadyButton:
-                        if (GameContext.Session.iej.fey)
+                        if (GameContext.Session.iej.IsHost)
                         {
                             focus = ControlFocus.MapButton;
                         }
@@ -208,9 +208,9 @@ internal sealed partial class GameLobbyScreen
                         focus = ControlFocus.ReadyButton;
                         break;
                     case ControlFocus.ReadyButton:
-                        if (GameContext.Session.iej.fey)
+                        if (GameContext.Session.iej.IsHost)
                         {
-                            if (!GameContext.Session.iej.fez)
+                            if (!GameContext.Session.iej.IsLocal)
                             {
                                 focus = ControlFocus.MapOrderToggle;
                             }
@@ -221,7 +221,7 @@ internal sealed partial class GameLobbyScreen
                         }
                         break;
                     case ControlFocus.MapOrderToggle:
-                        if (GameContext.Session.iej.fey)
+                        if (GameContext.Session.iej.IsHost)
                         {
                             focus = ControlFocus.MapButton;
                         }
@@ -258,7 +258,7 @@ internal sealed partial class GameLobbyScreen
             }
         }
         teamDropdown.SelectedValue = ((GameState.Session.hnk == GameMode.Race) ? CategoryLabels.fym[(int)GameContext.Session.iiy().TeamIndex] : CategoryLabels.fyl[(int)GameContext.Session.iiy().Team]);
-        if (GameContext.Session.iiy().ejl)
+        if (GameContext.Session.iiy().IsLocked)
         {
             teamDropdown.Close();
         }
@@ -289,7 +289,7 @@ internal sealed partial class GameLobbyScreen
                 return;
             }
         }
-        if (GameContext.Session.iej.fey && !GameContext.Session.ihl)
+        if (GameContext.Session.iej.IsHost && !GameContext.Session.IsStarting)
         {
             modeDropdown.Update();
             int? num2 = modeDropdown.GetClickedIndex();
@@ -300,7 +300,7 @@ internal sealed partial class GameLobbyScreen
                 {
                     EventBridge bridge = new EventBridge("Map Status", "Onslaught mode requires an external mod and is consequently disabled.", "You've been notified of the update already and we'll let you know when the mod becomes available.");
                     bridge.AddTriggered(OnOnslaughtChosen);
-                    GameContext.GetGame().gpu().jst(bridge, null);
+                    GameContext.GetGame().GetScreenManager().AddScreen(bridge, null);
                 }
                 else
                 {
@@ -318,7 +318,7 @@ internal sealed partial class GameLobbyScreen
             {
                 ToggleReady();
             }
-            if (GameContext.Session.iej.fey && !GameContext.Session.ihl)
+            if (GameContext.Session.iej.IsHost && !GameContext.Session.IsStarting)
             {
                 mapPreview.HandleClick();
                 mapNameButton.HandleClick();
@@ -329,14 +329,14 @@ internal sealed partial class GameLobbyScreen
                     bool toggled = false;
                     mapPreview.Toggled = toggled;
                     nameButton.Toggled = toggled;
-                    GameContext.GetGame().gpu().jst(new MapSelectScreen(this), PlayerIndex.One);
+                    GameContext.GetGame().GetScreenManager().AddScreen(new MapSelectScreen(this), PlayerIndex.One);
                 }
                 if (settingsButton.Toggled)
                 {
                     settingsButton.Toggled = false;
-                    GameContext.GetGame().gpu().jst(new GameModeMenuScreen(this), PlayerIndex.One);
+                    GameContext.GetGame().GetScreenManager().AddScreen(new GameModeMenuScreen(this), PlayerIndex.One);
                 }
-                if (!GameContext.Session.iej.fez)
+                if (!GameContext.Session.iej.IsLocal)
                 {
                     mapOrderToggle.HandleClick();
                     if (mapOrderToggle.Toggled)
@@ -347,7 +347,7 @@ internal sealed partial class GameLobbyScreen
                     }
                 }
             }
-            if (GameContext.Session.ihd)
+            if (GameContext.Session.IsMapVoting)
             {
                 voteButton.HandleClick();
                 if (voteButton.Toggled)
@@ -357,18 +357,18 @@ internal sealed partial class GameLobbyScreen
                     netOutgoingMessage.Write(GameContext.Session.iiw());
                     GameContext.Session.ilk(netOutgoingMessage, NetDeliveryMethod.ReliableOrdered, 31);
                     voteButton.Toggled = false;
-                    GameContext.Session.ihj = true;
+                    GameContext.Session.HasVoted = true;
                 }
             }
         }
-        if (GameContext.Session.iiy().eml || GameContext.Session.iej.fey)
+        if (GameContext.Session.iiy().IsAdmin || GameContext.Session.iej.IsHost)
         {
             for (int i = 0; i < kickButtons.Count; i++)
             {
                 kickButtons[i].HandleClick();
                 if (kickButtons[i].Toggled)
                 {
-                    if (!players[i].eml)
+                    if (!players[i].IsAdmin)
                     {
                         SendKickPlayer(players[i].PlayerId);
                     }
@@ -376,14 +376,14 @@ internal sealed partial class GameLobbyScreen
                 }
             }
         }
-        if (GameContext.Session.iej.fey && GameState.Session.hnn())
+        if (GameContext.Session.iej.IsHost && GameState.Session.hnn())
         {
             for (int i = 0; i < lockButtons.Count; i++)
             {
                 lockButtons[i].HandleClick();
                 if (lockButtons[i].Toggled)
                 {
-                    SendLockState(players[i].PlayerId, !players[i].ejl);
+                    SendLockState(players[i].PlayerId, !players[i].IsLocked);
                     lockButtons[i].Toggled = false;
                 }
             }
@@ -395,10 +395,10 @@ internal sealed partial class GameLobbyScreen
     {
         if (GameContext.SoundPlayer != null)
         {
-            GameContext.SoundPlayer.fhn = new Vector2((float)(loadoutArea.Left + 10), (float)loadoutArea.Top);
-            GameContext.SoundPlayer.fho = new Vector2((float)(loadoutBanner.X + 15), (float)(loadoutBanner.Y + 2));
-            GameContext.SoundPlayer.fid(new Vector2((float)loadoutArea.Width, (float)loadoutArea.Height));
-            GameContext.SoundPlayer.fhp = loadoutBanner.Width - 15;
+            GameContext.SoundPlayer.Position = new Vector2((float)(loadoutArea.Left + 10), (float)loadoutArea.Top);
+            GameContext.SoundPlayer.InputPosition = new Vector2((float)(loadoutBanner.X + 15), (float)(loadoutBanner.Y + 2));
+            GameContext.SoundPlayer.SetSize(new Vector2((float)loadoutArea.Width, (float)loadoutArea.Height));
+            GameContext.SoundPlayer.InputWidth = loadoutBanner.Width - 15;
         }
     }
 
@@ -495,31 +495,31 @@ internal sealed partial class GameLobbyScreen
     void ToggleReady()
     {
         readyButton.Toggled = false;
-        if (GameContext.Session.iej.fey)
+        if (GameContext.Session.iej.IsHost)
         {
-            if (GameContext.Session.ijr() > GameState.Session.hmg)
+            if (GameContext.Session.CountLivingPlayers() > GameState.Session.hmg)
             {
-                GameContext.SoundPlayer.fip(ResourceStrings2.czr(), 255, new GameTime());
+                GameContext.SoundPlayer.AddMessage(ResourceStrings2.czr(), 255, new GameTime());
                 return;
             }
-            if (GameState2.ModPackages.alp(GameContext.Session.ier) == null && !GameContext.Session.igw && GameContext.Session.igx == 0)
+            if (GameState2.ModPackages.alp(GameContext.Session.ServerIndex) == null && !GameContext.Session.IsDead && GameContext.Session.Loadout == 0)
             {
-                GameContext.SoundPlayer.fip(ResourceStrings2.bxl(), 255, new GameTime());
+                GameContext.SoundPlayer.AddMessage(ResourceStrings2.bxl(), 255, new GameTime());
                 return;
             }
         }
-        if (!GameContext.Session.iiy().IsInvulnerable || !GameContext.Session.ihl)
+        if (!GameContext.Session.iiy().IsInvulnerable || !GameContext.Session.IsStarting)
         {
             PlayerCharacter localPlayer = GameContext.Session.iiy();
             bool flag = !GameContext.Session.iiy().IsInvulnerable;
             localPlayer.IsInvulnerable = flag;
             SendReadyState(flag);
         }
-        if (GameContext.Session.iej.fey && !GameContext.Session.ihl)
+        if (GameContext.Session.iej.IsHost && !GameContext.Session.IsStarting)
         {
             GameContext.HideMouse();
             GameContext.Session.iet = -1L;
-            if (!GameContext.Session.iej.fez)
+            if (!GameContext.Session.iej.IsLocal)
             {
                 try
                 {
@@ -589,7 +589,7 @@ internal sealed partial class GameLobbyScreen
         netOutgoingMessage.Write((byte)58);
         netOutgoingMessage.Write(GameContext.Session.iiw());
         netOutgoingMessage.Write(GameContext.Session.iet);
-        netOutgoingMessage.Write(GameContext.Session.ier);
+        netOutgoingMessage.Write(GameContext.Session.ServerIndex);
         GameContext.Session.ilk(netOutgoingMessage, NetDeliveryMethod.ReliableOrdered, 15);
     }
 
@@ -599,7 +599,7 @@ internal sealed partial class GameLobbyScreen
         netOutgoingMessage.Write((byte)37);
         netOutgoingMessage.Write(GameContext.Session.iiw());
         netOutgoingMessage.Write(GameContext.Session.iet);
-        netOutgoingMessage.Write(GameContext.Session.ier);
+        netOutgoingMessage.Write(GameContext.Session.ServerIndex);
         GameContext.Session.ilk(netOutgoingMessage, NetDeliveryMethod.ReliableOrdered, 15);
     }
 
@@ -613,13 +613,13 @@ internal sealed partial class GameLobbyScreen
         spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, SamplerState.PointClamp, null, null);
         spriteBatch.Draw(SpriteHelper.atlasTexture, new Rectangle(19, 0, 4, 720), HudSourceRects.IconSmallStrip, Color.Lime);
         SpriteHelper.DrawSelectionFrame(spriteBatch, new Rectangle(51, 30, 1177, 20), true, true);
-        spriteBatch.DrawString(font, GameContext.Session.iej.ffa, new Vector2(60f, 30f), Color.White);
+        spriteBatch.DrawString(font, GameContext.Session.iej.ServerName, new Vector2(60f, 30f), Color.White);
         SpriteHelper.DrawRightAlignedString(spriteBatch, font, CategoryLabels.fyk[(int)GameState.Session.hnk], new Vector2(1220f, 30f), Color.White, null);//game mode
         DrawPlayerSlots(spriteBatch);
         DrawMapPanel(spriteBatch);
         DrawMapControls(spriteBatch);
         DrawSettingsPanel(spriteBatch);
-        if (!GameContext.Session.iiy().ejl)
+        if (!GameContext.Session.iiy().IsLocked)
         {
             if (!GameState.Session.hmf)
             {
@@ -636,10 +636,10 @@ internal sealed partial class GameLobbyScreen
 
     void DrawReadyButton(SpriteBatch spriteBatch)
     {
-        if (!GameContext.Session.ihd)
+        if (!GameContext.Session.IsMapVoting)
         {
             SpriteHelper.DrawShadowedRect(spriteBatch, readyButton.Bounds, (GameContext.Session.iiy().IsInvulnerable || ((readyButton.IsHovered() && inputEnabled && teamDropdown.IsCollapsed()) || (InputBindings.ActivePlayer != InputMode.Lost && focus == ControlFocus.ReadyButton))) ? Color.DarkGreen : Color.Black, Color.White);//ready button
-            if (GameContext.Session.iej.fey)
+            if (GameContext.Session.iej.IsHost)
             {
                 bool flag = true;
                 foreach (PlayerCharacter player in GameContext.Session.iek.Values)
@@ -680,7 +680,7 @@ internal sealed partial class GameLobbyScreen
                 Color color;
                 if (GameState.Session.hnk == GameMode.Race)
                 {
-                    color = player.epr();
+                    color = player.GetRaceColor();
                 }
                 else
                 {
@@ -700,18 +700,18 @@ internal sealed partial class GameLobbyScreen
                     vector = new Vector2(1240f, (float)((num / 2 * slotSize.Y) + 57));
                     flag = true;
                 }
-                if (player != GameContext.Session.iiy() && !player.eml)
+                if (player != GameContext.Session.iiy() && !player.IsAdmin)
                 {
-                    if (GameContext.Session.iej.fey || GameContext.Session.iiy().eml)
+                    if (GameContext.Session.iej.IsHost || GameContext.Session.iiy().IsAdmin)
                     {
                         DrawKickButton(spriteBatch, vector, flag, i);
                     }
                 }
-                if (!GameContext.Session.ihd)
+                if (!GameContext.Session.IsMapVoting)
                 {
                     DrawReadyMark(spriteBatch, player.IsInvulnerable, vector, flag);
                 }
-                string text = GameContext.Session.iej.fez ? player.Profile.fvh : GameSession.FormatPlayerName(player.Profile.fvh, true);
+                string text = GameContext.Session.iej.IsLocal ? player.Profile.fvh : GameSession.FormatPlayerName(player.Profile.fvh, true);
                 if (flag)
                 {
                     SpriteHelper.DrawRightAlignedString(spriteBatch, font, text, vector + new Vector2((float)(-2 * HudSourceRects.ButtonCellAlt.Width), 0f), ChatLayout.ixl(player.Profile.fvh), Color.Black);
@@ -794,19 +794,19 @@ internal sealed partial class GameLobbyScreen
                 vector2 = new Vector2(40f, (float)((slotSize.Y * (8 - leftExtra)) + 57));
                 flag2 = false;
             }
-            if (player != GameContext.Session.iiy() && !player.eml)
+            if (player != GameContext.Session.iiy() && !player.IsAdmin)
             {
-                if (GameContext.Session.iej.fey || GameContext.Session.iiy().eml)
+                if (GameContext.Session.iej.IsHost || GameContext.Session.iiy().IsAdmin)
                 {
                     DrawKickButton(spriteBatch, vector2, flag2, j);
                 }
             }
-            if (!GameContext.Session.ihd)
+            if (!GameContext.Session.IsMapVoting)
             {
                 DrawReadyMark(spriteBatch, player.IsInvulnerable, vector2, flag2);
             }
-            DrawLockButton(spriteBatch, player.ejl, vector2, flag2, j);
-            string text2 = GameContext.Session.iej.fez ? player.Profile.fvh : GameSession.FormatPlayerName(player.Profile.fvh, true);
+            DrawLockButton(spriteBatch, player.IsLocked, vector2, flag2, j);
+            string text2 = GameContext.Session.iej.IsLocal ? player.Profile.fvh : GameSession.FormatPlayerName(player.Profile.fvh, true);
             if (flag2)
             {
                 SpriteHelper.DrawRightAlignedString(spriteBatch, font, text2, vector2 + new Vector2((float)(-2 * HudSourceRects.ButtonCellAlt.Width), 0f), ChatLayout.ixl(player.Profile.fvh), Color.Black);
@@ -852,45 +852,45 @@ internal sealed partial class GameLobbyScreen
     void DrawMapPanel(SpriteBatch spriteBatch)
     {
         SpriteHelper.FillRect(spriteBatch, mapPreview.Bounds, Color.Black);//map > background
-        if (GameContext.Session.igw || GameContext.Session.igx != 0)
+        if (GameContext.Session.IsDead || GameContext.Session.Loadout != 0)
         {
-            string text = GameContext.Session.igy + "\n" + GameContext.Session.igz;
-            if (GameContext.Session.igw)
+            string text = GameContext.Session.MaxPlayers + "\n" + GameContext.Session.MaxTeamSize;
+            if (GameContext.Session.IsDead)
             {
-                text = text + "\n" + (GameContext.Session.iha ? ResourceStrings.ResolveString(474048871) : ResourceStrings.ResolveString(474048861));
+                text = text + "\n" + (GameContext.Session.IsRespawning ? ResourceStrings.ResolveString(474048871) : ResourceStrings.ResolveString(474048861));
             }
             string text2;
-            if (GameContext.Session.igw)
+            if (GameContext.Session.IsDead)
             {
-                text2 = (GameContext.Session.ihr ? ResourceStrings2.cqa() : ResourceStrings2.byi());
+                text2 = (GameContext.Session.HasPendingRespawn ? ResourceStrings2.cqa() : ResourceStrings2.byi());
             }
             else
             {
-                text2 = CategoryLabels.fyi[(int)GameContext.Session.igx];
+                text2 = CategoryLabels.fyi[(int)GameContext.Session.Loadout];
             }
             SpriteHelper.DrawOutlinedString(spriteBatch, font, GameContext.WithSuffix(text2) + text, new Vector2((float)(mapPreview.Bounds.Left + 50), (float)(mapPreview.Bounds.Bottom - 25)), Color.White, Color.DarkGreen);
         }
-        else if (MapImages.ContainsKey(GameContext.Session.ier))
+        else if (MapImages.ContainsKey(GameContext.Session.ServerIndex))
         {
-            spriteBatch.Draw(MapImages[GameContext.Session.ier], mapPreview.Bounds, Color.White);//map > thumbnail
+            spriteBatch.Draw(MapImages[GameContext.Session.ServerIndex], mapPreview.Bounds, Color.White);//map > thumbnail
         }
-        MapInfo map = GameState2.ModPackages.alp(GameContext.Session.ier);
-        if (map != null && map.hyg != -1)
+        MapInfo map = GameState2.ModPackages.alp(GameContext.Session.ServerIndex);
+        if (map != null && map.MinPlayers != -1)
         {
             SpriteHelper.FillRect(spriteBatch, new Rectangle(mapPreview.Bounds.Left, mapPreview.Bounds.Top, mapPreview.Bounds.Width, 24), Color.Black * 0.5f);
             SpriteHelper.DrawCenteredString(spriteBatch, font, string.Concat(new object[]
             {
-                GameContext.WithSuffix(ResourceStrings2.cyf()), map.hyg, ": ", map.hyh
+                GameContext.WithSuffix(ResourceStrings2.cyf()), map.MinPlayers, ": ", map.MaxPlayers
             }), new Vector2((float)mapPreview.Bounds.Center.X, (float)(mapPreview.Bounds.Top + 10)), Color.White, Color.DarkGreen);
         }
-        if (GameContext.Session.ihd)
+        if (GameContext.Session.IsMapVoting)
         {
-            spriteBatch.Draw(SpriteHelper.GetPixelTexture(), voteButton.Bounds, (!GameContext.Session.ihj) ? new Color(0, 0, 0, 192) : new Color(128, 128, 128, 64));
-            if (GameContext.Session.ihh)
+            spriteBatch.Draw(SpriteHelper.GetPixelTexture(), voteButton.Bounds, (!GameContext.Session.HasVoted) ? new Color(0, 0, 0, 192) : new Color(128, 128, 128, 64));
+            if (GameContext.Session.IsVoteRunning)
             {
                 string text3 = string.Concat(new object[]
                 {
-                    GameContext.Session.ihi, "/", (int)((float)GameContext.Session.ijr() * 0.5f + 1f)
+                    GameContext.Session.VoteCount, "/", (int)((float)GameContext.Session.CountLivingPlayers() * 0.5f + 1f)
                 });
                 SpriteHelper.DrawOutlinedString(spriteBatch, font, ResourceStrings2.cwq() + @"/" + text3, new Vector2((float)voteButton.GetPosition().X + 20f, (float)voteButton.GetPosition().Y + voteButton.GetHeight() / 2), Color.WhiteSmoke, Color.Black);
             }
@@ -907,7 +907,7 @@ internal sealed partial class GameLobbyScreen
 
     void DrawMapControls(SpriteBatch spriteBatch)
     {
-        if (GameContext.Session.iej.fey)
+        if (GameContext.Session.iej.IsHost)
         {
             SpriteHelper.DrawShadowedRect(spriteBatch, mapNameButton.Bounds, (mapNameButton.IsHovered() && inputEnabled && teamDropdown.IsCollapsed()) || (InputBindings.ActivePlayer != InputMode.Lost && focus == ControlFocus.MapButton) ? Color.DarkGreen : Color.Black, Color.White);
         }
@@ -925,9 +925,9 @@ internal sealed partial class GameLobbyScreen
             }
         }
         spriteBatch.DrawString(font, GameContext.WithSuffix(ResourceStrings2.cpn()) + num + "/" + GameState.Session.hmg, new Vector2((float)mapPreview.Bounds.Left, (float)mapPreview.Bounds.Bottom + 12 + lineHeight), Color.White);//player counter
-        if (!GameContext.Session.iej.fez && GameState.Session.hnk != GameMode.Onslaught)
+        if (!GameContext.Session.iej.IsLocal && GameState.Session.hnk != GameMode.Onslaught)
         {
-            if ((GameContext.Session.iej.fey && mapOrderToggle.IsHovered() && teamDropdown.IsCollapsed() && modeDropdown.IsCollapsed()) || (InputBindings.ActivePlayer != InputMode.Lost && focus == ControlFocus.MapOrderToggle))
+            if ((GameContext.Session.iej.IsHost && mapOrderToggle.IsHovered() && teamDropdown.IsCollapsed() && modeDropdown.IsCollapsed()) || (InputBindings.ActivePlayer != InputMode.Lost && focus == ControlFocus.MapOrderToggle))
             {
                 SpriteHelper.FillRect(spriteBatch, mapOrderToggle.Bounds, Color.Gray * 0.5f);
             }
@@ -945,7 +945,7 @@ internal sealed partial class GameLobbyScreen
     {
         Vector2 vector = new Vector2((float)(settingsPanel.X + 8), (float)(settingsPanel.Y + 10));
         Vector2 vector2 = new Vector2((float)(settingsPanel.Right - 8), (float)(settingsPanel.Y + 10));
-        MapInfo map = GameState2.ModPackages.alp(GameContext.Session.ier);
+        MapInfo map = GameState2.ModPackages.alp(GameContext.Session.ServerIndex);
         if (modeDropdown != null)
         {
             modeDropdown.Draw(spriteBatch, font, Color.ForestGreen, (InputBindings.ActivePlayer != InputMode.Lost && focus == ControlFocus.GameModeDropdown && modeDropdown.IsCollapsed()) ? Color.Green : Color.Black, Color.White);
@@ -973,7 +973,7 @@ internal sealed partial class GameLobbyScreen
             vector.Y += lineHeight;
             vector2.Y += lineHeight;
         }
-        if (GameState.Session.hnk == GameMode.Onslaught || GameState.Session.hnk == GameMode.HideAndACeek || (map != null && map.hxz && (GameState.Session.hnk == GameMode.CaptureTheFlag || GameState.Session.hnk == GameMode.SiegeMode)))
+        if (GameState.Session.hnk == GameMode.Onslaught || GameState.Session.hnk == GameMode.HideAndACeek || (map != null && map.AllowsPrepPhase && (GameState.Session.hnk == GameMode.CaptureTheFlag || GameState.Session.hnk == GameMode.SiegeMode)))
         {
             spriteBatch.DrawString(font, GameContext.WithSuffix(ResourceStrings2.cqi()), vector, Color.White);
             SpriteHelper.DrawRightAlignedString(spriteBatch, font, GameState.Session.hmk.ToString(), vector2, Color.White, null);
@@ -991,7 +991,7 @@ internal sealed partial class GameLobbyScreen
         SpriteHelper.DrawArrow(spriteBatch, new Rectangle((int)vector.X + 3, (int)vector.Y, 0, (int)lineHeight));
         vector.Y += lineHeight;
         vector2.Y += lineHeight;
-        if (GameContext.Session.iej.fey)
+        if (GameContext.Session.iej.IsHost)
         {
             SpriteHelper.DrawSelectionFrame(spriteBatch, settingsButton.Bounds, (settingsButton.IsHovered() && inputEnabled && teamDropdown.IsCollapsed()) || (InputBindings.ActivePlayer != InputMode.Lost && focus == ControlFocus.SettingsButton), true);
             SpriteHelper.DrawCenteredString(spriteBatch, font, ResourceStrings2.btn(), new Vector2((float)settingsButton.Bounds.Center.X, (float)settingsButton.Bounds.Center.Y), Color.White, null);
@@ -1061,7 +1061,7 @@ internal sealed partial class GameLobbyScreen
             }
             spriteBatch.Draw(SpriteHelper.atlasTexture, vector, new Rectangle?(HudSourceRects.ButtonCellDisabled), Color.GreenYellow);
         }
-        if (GameContext.Session.iej.fey)
+        if (GameContext.Session.iej.IsHost)
         {
             lockButtons[index].SetPosition(vector);
         }
@@ -1073,9 +1073,9 @@ internal sealed partial class GameLobbyScreen
         {
             return;
         }
-        if (!GameState.Session.hnn() && GameContext.Session.iif.ContainsKey(player.PlayerId))
+        if (!GameState.Session.hnn() && GameContext.Session.ChunkSizes.ContainsKey(player.PlayerId))
         {
-            Tuple<int, int> tuple = GameContext.Session.iif[player.PlayerId];
+            Tuple<int, int> tuple = GameContext.Session.ChunkSizes[player.PlayerId];
             string text = string.Format("B{0}: {1}/{2}", player.emq, tuple.Item1, tuple.Item2);
             if (alignRight)
             {
@@ -1085,9 +1085,9 @@ internal sealed partial class GameLobbyScreen
             spriteBatch.DrawString(font, text, position + new Vector2((float)(2 * HudSourceRects.ButtonCellHover.Width), (float)HudSourceRects.ButtonCellHover.Height), ChatLayout.ixl(player.Profile.fvh));
             return;
         }
-        else if (GameState.Session.hnn() && GameContext.Session.iie.ContainsKey(player.PlayerId))
+        else if (GameState.Session.hnn() && GameContext.Session.ChunkOffsets.ContainsKey(player.PlayerId))
         {
-            Tuple<int, int> tuple2 = GameContext.Session.iie[player.PlayerId];
+            Tuple<int, int> tuple2 = GameContext.Session.ChunkOffsets[player.PlayerId];
             string text2 = string.Format("B{0}: {1}/{2}", player.emq, tuple2.Item1, tuple2.Item2);
             if (alignRight)
             {
@@ -1108,16 +1108,16 @@ internal sealed partial class GameLobbyScreen
     internal void ChangeMap()
     {
         uint num = GameSession.ResolveSpawnHash(GameState.Session.hnk);
-        GameContext.Session.ier = num;
+        GameContext.Session.ServerIndex = num;
         if (GameState2.ModPackages.alp(num) != null)
         {
-            GameContext.Session.ies = GameState2.ModPackages.alp(num).jbl;
+            GameContext.Session.ies = GameState2.ModPackages.alp(num).Name;
         }
         else
         {
             GameContext.Session.ies = string.Empty;
         }
-        GameContext.Session.ilz();
+        GameContext.Session.SendStatusUpdate();
         RefitNameButton();
     }
 

@@ -87,8 +87,8 @@ sealed class GameModeMenuScreen : MenuScreen3 {
 		modeDropdown = new DropdownMenu(items, CategoryLabels.fyk[(Byte)settings.hnk], new Rectangle(0, 0, 250, 32), true);
 
 		RefreshMenu();
-		hpf(TimeSpan.Zero);
-		hph(TimeSpan.Zero);
+		SetTransitionOnTime(TimeSpan.Zero);
+		SetTransitionOffTime(TimeSpan.Zero);
 	}
 
 
@@ -136,7 +136,7 @@ sealed class GameModeMenuScreen : MenuScreen3 {
 						ResourceStrings.ResolveString(474050063),
 						ResourceStrings.ResolveString(474050064));
 					msgBox.AddTriggered(OnQuickStartClicked);
-					GameContext.GetGame().gpu().jst(msgBox, null);
+					GameContext.GetGame().GetScreenManager().AddScreen(msgBox, null);
 				}
 
 				settings.hnl();
@@ -144,7 +144,7 @@ sealed class GameModeMenuScreen : MenuScreen3 {
 				RefreshMenu();
 
 				if (settings.hnk != GameMode.FreeBuild) {
-					GameContext.Session.ihr = GameContext.Session.ihq = false;
+					GameContext.Session.HasPendingRespawn = GameContext.Session.IsChatOpen = false;
 				}
 			});
 
@@ -197,9 +197,9 @@ sealed class GameModeMenuScreen : MenuScreen3 {
 			timeLimitField.VerticalOffset = -10;
 		}
 
-		MapInfo map = GameState2.ModPackages.alp(GameContext.Session.ier);
+		MapInfo map = GameState2.ModPackages.alp(GameContext.Session.ServerIndex);
 		if (settings.hnk == GameMode.Onslaught || settings.hnk == GameMode.HideAndACeek ||
-		    map != null && map.hxz && (settings.hnk == GameMode.CaptureTheFlag || settings.hnk == GameMode.SiegeMode)) {
+		    map != null && map.AllowsPrepPhase && (settings.hnk == GameMode.CaptureTheFlag || settings.hnk == GameMode.SiegeMode)) {
 			roundCountField = (TextInputField)itemList.AddItem(new TextInputField(ResourceStrings2.cqi() + ResourceStrings.ResolveString(474071618), settings.hmk.ToString(), HighlightFont)
 				{
 					NumericOnly = true,
@@ -251,7 +251,7 @@ sealed class GameModeMenuScreen : MenuScreen3 {
 
 		itemList.AddItem(new MenuItem(ResourceStrings2.ResourceText040(), HighlightFont)).AddSelected((sender, e) => {
 			if (!TextUtility.IsBlank(maxPlayersField.Text)) {
-				int maxPlayers = Math.Min(Math.Max(int.Parse(maxPlayersField.Text, CultureInfo.InvariantCulture), GameContext.Session.ijr()), maxPlayersField.MaxNumber);
+				int maxPlayers = Math.Min(Math.Max(int.Parse(maxPlayersField.Text, CultureInfo.InvariantCulture), GameContext.Session.CountLivingPlayers()), maxPlayersField.MaxNumber);
 				if (maxPlayers > 0)
 					settings.hmg = maxPlayers;
 			}
@@ -317,7 +317,7 @@ sealed class GameModeMenuScreen : MenuScreen3 {
 					ResourceStrings.ResolveString(474050063),
 					ResourceStrings.ResolveString(474050064));
 				msgBox.AddTriggered(OnQuickStartClicked);
-				GameContext.GetGame().gpu().jst(msgBox, null);
+				GameContext.GetGame().GetScreenManager().AddScreen(msgBox, null);
 			} else {
 				settings.hnk = modes[(Int32)clickedIndex];
 				settings.hnl();
@@ -332,22 +332,22 @@ sealed class GameModeMenuScreen : MenuScreen3 {
 	}
 
 	internal override void Draw3(GameTime gt) {
-		hpp().jso().Begin();
+		GetScreenManager().GetSpriteBatch().Begin();
 
-		SpriteHelper.FillRect(hpp().jso(), panelBounds, Color.Black);
-		SpriteHelper.DrawNineSlice(hpp().jso(), frameTexture, panelBounds, 6, 6, Color.White, new Rectangle(0, 0, frameTexture.Width, frameTexture.Height));
-		SpriteHelper.DrawCenteredString(hpp().jso(), Font, ResourceStrings2.cdg(), new Vector2(panelBounds.Center.X, panelBounds.Top + lineHeight),
+		SpriteHelper.FillRect(GetScreenManager().GetSpriteBatch(), panelBounds, Color.Black);
+		SpriteHelper.DrawNineSlice(GetScreenManager().GetSpriteBatch(), frameTexture, panelBounds, 6, 6, Color.White, new Rectangle(0, 0, frameTexture.Width, frameTexture.Height));
+		SpriteHelper.DrawCenteredString(GetScreenManager().GetSpriteBatch(), Font, ResourceStrings2.cdg(), new Vector2(panelBounds.Center.X, panelBounds.Top + lineHeight),
 			Color.White, null);
-		hpp().jso().Draw(headerTexture, new Vector2(panelBounds.Center.X - headerTexture.Width/2, panelBounds.Top + 1.5f*lineHeight), Color.White);
-		hpp().jso().End();
+		GetScreenManager().GetSpriteBatch().Draw(headerTexture, new Vector2(panelBounds.Center.X - headerTexture.Width/2, panelBounds.Top + 1.5f*lineHeight), Color.White);
+		GetScreenManager().GetSpriteBatch().End();
 
 		base.Draw3(gt);
 		if (Menu == itemList) {
-			hpp().jso().Begin();
+			GetScreenManager().GetSpriteBatch().Begin();
 
-			modeDropdown.Draw(hpp().jso(), HighlightFont, Color.ForestGreen, Color.Black, Color.White);
+			modeDropdown.Draw(GetScreenManager().GetSpriteBatch(), HighlightFont, Color.ForestGreen, Color.Black, Color.White);
 
-			hpp().jso().End();
+			GetScreenManager().GetSpriteBatch().End();
 		}
 	}
 
@@ -366,9 +366,9 @@ sealed class GameModeMenuScreen : MenuScreen3 {
 
 	internal void ApplyMode() {
 		UInt32 spawnHash = GameSession.ResolveSpawnHash(settings.hnk);
-		GameContext.Session.ier = spawnHash;
-		GameContext.Session.ies = GameState2.ModPackages.alp(spawnHash) != null ? GameState2.ModPackages.alp(spawnHash).jbl : String.Empty;
-		GameContext.Session.ilz();
+		GameContext.Session.ServerIndex = spawnHash;
+		GameContext.Session.ies = GameState2.ModPackages.alp(spawnHash) != null ? GameState2.ModPackages.alp(spawnHash).Name : String.Empty;
+		GameContext.Session.SendStatusUpdate();
 
 		lobbyScreen.RefitNameButton();
 	}

@@ -42,15 +42,20 @@ internal sealed class ClassLoadout
     internal WeaponKind gkk { get { return this.PrimaryWeapon; } set { this.PrimaryWeapon = value; } }
     internal WeaponKind Primary { get { return this.PrimaryWeapon; } set { this.PrimaryWeapon = value; } }
     internal WeaponKind displayName { get { return this.PrimaryWeapon; } set { this.PrimaryWeapon = value; } }
+    internal WeaponKind WeaponType { get { return this.PrimaryWeapon; } set { this.PrimaryWeapon = value; } }
     internal bool gkl { get { return this.IsAdmin; } set { this.IsAdmin = value; } }
     internal bool HasCustomWeapon { get { return this.IsAdmin; } set { this.IsAdmin = value; } }
     internal bool HasCustomPrimary { get { return this.IsAdmin; } set { this.IsAdmin = value; } }
     internal bool UsesCustomPrimary { get { return this.IsAdmin; } set { this.IsAdmin = value; } }
     internal bool usesDisplayName { get { return this.IsAdmin; } set { this.IsAdmin = value; } }
+    internal bool UsesSkin { get { return this.IsAdmin; } set { this.IsAdmin = value; } }
+    internal bool UsesPrimarySkin { get { return this.IsAdmin; } set { this.IsAdmin = value; } }
     internal uint gkm { get { return this.Score; } set { this.Score = value; } }
     internal uint CustomWeaponId { get { return this.Score; } set { this.Score = value; } }
     internal uint CustomPrimaryId { get { return this.Score; } set { this.Score = value; } }
     internal uint displayNameId { get { return this.Score; } set { this.Score = value; } }
+    internal uint SkinName { get { return this.Score; } set { this.Score = value; } }
+    internal uint PrimarySkinId { get { return this.Score; } set { this.Score = value; } }
     internal WeaponKind gkn { get { return this.SecondaryWeapon; } set { this.SecondaryWeapon = value; } }
     internal WeaponKind Secondary { get { return this.SecondaryWeapon; } set { this.SecondaryWeapon = value; } }
     internal WeaponKind originalClassType { get { return this.SecondaryWeapon; } set { this.SecondaryWeapon = value; } }
@@ -60,6 +65,7 @@ internal sealed class ClassLoadout
     internal GrenadeKind[] gkp { get { return this.Consumables; } }
     internal GrenadeKind[] Grenades { get { return this.Consumables; } }
     internal GrenadeKind[] skinColors { get { return this.Consumables; } }
+    internal GrenadeKind[] StatTypes { get { return this.Consumables; } }
     internal ClassKind gkq { get { return this.Gear; } set { this.Gear = value; } }
     internal ClassKind Kind { get { return this.Gear; } set { this.Gear = value; } }
     internal ClassKind Class { get { return this.Gear; } set { this.Gear = value; } }
@@ -77,10 +83,12 @@ internal sealed class ClassLoadout
     internal bool UsesCustomSkin { get { return this.IsReady; } set { this.IsReady = value; } }
     internal bool HasCustomAcquisition { get { return this.IsReady; } set { this.IsReady = value; } }
     internal bool usesCapName { get { return this.IsReady; } set { this.IsReady = value; } }
+    internal bool UsesPackage { get { return this.IsReady; } set { this.IsReady = value; } }
     internal uint gku { get { return this.Experience; } set { this.Experience = value; } }
     internal uint CustomSkinId { get { return this.Experience; } set { this.Experience = value; } }
     internal uint CustomAcquisitionId { get { return this.Experience; } set { this.Experience = value; } }
     internal uint capNameId { get { return this.Experience; } set { this.Experience = value; } }
+    internal uint PackageId { get { return this.Experience; } set { this.Experience = value; } }
     internal Entity[] gkv { get { return this.Attachments; } }
     internal Entity[] Equipment { get { return this.Attachments; } }
     internal Entity[] Equipped { get { return this.Attachments; } }

@@ -130,15 +130,15 @@ internal abstract partial class GameScreen {
     /// checkpoint is not found.
     /// </summary>
     internal static void UpdateSelection(GameTime gt) {
-        if (GameState.IsPaused && !GameContext.Session.GetPlayer().InMenu && !GameContext.Session.GetPlayer().IsChatting) {
+        if (GameState.IsPaused && !GameContext.Session.GetPlayer().IsInMenu && !GameContext.Session.GetPlayer().IsChatOpen) {
             if (GameContext.Session.GetPlayer().TargetBlock.HasValue
-                && GameContext.Session.GetPlayer().TargetBlock.Value.Block.Type == BlockType.XYZ_Checkpoint) {
+                && GameContext.Session.GetPlayer().TargetBlock.Value.Target.Type == BlockType.XYZ_Checkpoint) {
                 
                 // Searches linearly for the checkpoint whose position equals the targeted block;
                 // if none matches, the method returns early.
                 int cp_index = 0;
                 for (; cp_index < WorldManager.Checkpoints.Count; cp_index++) {
-                    if (WorldManager.Checkpoints[cp_index].Item1 == GameContext.Session.GetPlayer().TargetBlock.Value.Position)
+                    if (WorldManager.Checkpoints[cp_index].Item1 == GameContext.Session.GetPlayer().TargetBlock.Value.Model)
                         break;
                 }
                 if (cp_index >= WorldManager.Checkpoints.Count)
@@ -147,24 +147,24 @@ internal abstract partial class GameScreen {
                 // For checkpoint bounds, bindings 33 and 34 grow and shrink Z, and 35 and 36 grow
                 // and shrink Y; neither goes below 1, and X is always written as 0.
                 if (InputBindings.IsBinding33DownUnmodified()) {
-                    WorldManager.Checkpoints[cp_index].Item2.Bounds =
-                        new GridPoint(0u, WorldManager.Checkpoints[cp_index].Item2.Bounds.Y,
-                                      WorldManager.Checkpoints[cp_index].Item2.Bounds.Z + 1u);
+                    WorldManager.Checkpoints[cp_index].Item2.Scale =
+                        new GridPoint(0u, WorldManager.Checkpoints[cp_index].Item2.Scale.Y,
+                                      WorldManager.Checkpoints[cp_index].Item2.Scale.Z + 1u);
                 }
-                if (InputBindings.IsBinding34DownUnmodified() && WorldManager.Checkpoints[cp_index].Item2.Bounds.Z > 1u) {
-                    WorldManager.Checkpoints[cp_index].Item2.Bounds =
-                        new GridPoint(0u, WorldManager.Checkpoints[cp_index].Item2.Bounds.Y,
-                                      WorldManager.Checkpoints[cp_index].Item2.Bounds.Z - 1u);
+                if (InputBindings.IsBinding34DownUnmodified() && WorldManager.Checkpoints[cp_index].Item2.Scale.Z > 1u) {
+                    WorldManager.Checkpoints[cp_index].Item2.Scale =
+                        new GridPoint(0u, WorldManager.Checkpoints[cp_index].Item2.Scale.Y,
+                                      WorldManager.Checkpoints[cp_index].Item2.Scale.Z - 1u);
                 }
                 if (InputBindings.IsBinding35DownUnmodified()) {
-                    WorldManager.Checkpoints[cp_index].Item2.Bounds =
-                        new GridPoint(0u, WorldManager.Checkpoints[cp_index].Item2.Bounds.Y + 1u,
-                                      WorldManager.Checkpoints[cp_index].Item2.Bounds.Z);
+                    WorldManager.Checkpoints[cp_index].Item2.Scale =
+                        new GridPoint(0u, WorldManager.Checkpoints[cp_index].Item2.Scale.Y + 1u,
+                                      WorldManager.Checkpoints[cp_index].Item2.Scale.Z);
                 }
-                if (InputBindings.IsBinding36DownUnmodified() && WorldManager.Checkpoints[cp_index].Item2.Bounds.Y > 1u) {
-                    WorldManager.Checkpoints[cp_index].Item2.Bounds =
-                        new GridPoint(0u, WorldManager.Checkpoints[cp_index].Item2.Bounds.Y - 1u,
-                                      WorldManager.Checkpoints[cp_index].Item2.Bounds.Z);
+                if (InputBindings.IsBinding36DownUnmodified() && WorldManager.Checkpoints[cp_index].Item2.Scale.Y > 1u) {
+                    WorldManager.Checkpoints[cp_index].Item2.Scale =
+                        new GridPoint(0u, WorldManager.Checkpoints[cp_index].Item2.Scale.Y - 1u,
+                                      WorldManager.Checkpoints[cp_index].Item2.Scale.Z);
                 }
             } else {
                 if (InputBindings.IsBinding33DownUnmodified()) {
@@ -296,8 +296,8 @@ internal abstract partial class GameScreen {
         // X and Y are shrunk by 0.05 so the box sits slightly inside the block edges; Z keeps its
         // full size.
         Effect.World = Matrix.CreateScale(s.X - 0.05f, s.Y - 0.05f, s.Z) * Matrix.CreateTranslation(position);
-        Effect.View = GameContext.Session.Camera.GetViewMatrix();
-        Effect.Projection = GameContext.Session.Camera.GetProjectionMatrix();
+        Effect.View = GameContext.Session.Camera.GetView();
+        Effect.Projection = GameContext.Session.Camera.GetProjection();
         Effect.Texture = Texture;
         Effect.TextureEnabled = true;
         // Read-only depth keeps the box from hiding later geometry, no culling draws its inner
@@ -359,7 +359,7 @@ internal abstract partial class GameScreen {
 
     protected internal void PlaceBlock(GridPoint edge, BlockType type, BlockFace face, BlockFace offset, byte orientation) {
         // The offset is turned to match the camera side and facing before it is added to edge.
-        BlockFace delta = RotateOffset(GameContext.Session.Camera.GetViewSide(), offset);
+        BlockFace delta = RotateOffset(GameContext.Session.Camera.GetHeading(), offset);
         BlockState newBlock = new BlockState(type);
         newBlock.SetOrientation(orientation);
 
@@ -371,7 +371,7 @@ internal abstract partial class GameScreen {
         if (GameContext.Session.GetPlayer().PlacePowered && !TileTable.Tiles[(byte)type].IsStatic)
             newBlock.SetPowered(true);
         
-        BlastFlags dir = GameContext.Session.Camera.GetViewSide();
+        BlastFlags dir = GameContext.Session.Camera.GetHeading();
 
         // The block and any mirrored copies are placed with the camera view side as their
         // direction.
@@ -386,20 +386,20 @@ internal abstract partial class GameScreen {
                 if ((WorldManager.BoundaryAxes & WorldManager.AxisFlags.XYZ_Z) != 0) {
                     diffZ = (int)(edge.Z + delta.Z - WorldManager.TeamAnchor.Z);
 
-                    BlastFlags inverse = GameContext.Session.Camera.GetViewSide();
+                    BlastFlags inverse = GameContext.Session.Camera.GetHeading();
                     WorldManager.PlaceBlockAt(new GridPoint((uint)(edge.X + delta.X), (uint)(edge.Y + delta.Y), (uint)(WorldManager.TeamAnchor.Z - diffZ.Value)),
                         newBlock, face, inverse, true);
                 }
                 if ((WorldManager.BoundaryAxes & WorldManager.AxisFlags.XYZ_X) != 0) {
                     diffX = (int)(edge.X + delta.X - WorldManager.TeamAnchor.X);
                     
-                    BlastFlags inverse = GameContext.Session.Camera.GetViewSide();
+                    BlastFlags inverse = GameContext.Session.Camera.GetHeading();
                     WorldManager.PlaceBlockAt(new GridPoint((uint)(WorldManager.TeamAnchor.X - diffX.Value), (uint)(edge.Y + delta.Y), (uint)(edge.Z + delta.Z)),
                         newBlock, face, inverse, true);
                 }
                 // When both axes mirror, a fourth copy fills the diagonally opposite corner.
                 if (diffX.HasValue && diffZ.HasValue) {
-                    BlastFlags inverse = GameContext.Session.Camera.GetViewSide();
+                    BlastFlags inverse = GameContext.Session.Camera.GetHeading();
                     WorldManager.PlaceBlockAt(new GridPoint((uint)(WorldManager.TeamAnchor.X - diffX.Value), (uint)(edge.Y + delta.Y), (uint)(WorldManager.TeamAnchor.Z - diffZ.Value)),
                         newBlock, face, inverse, true);
                 }

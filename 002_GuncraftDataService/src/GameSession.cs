@@ -383,18 +383,18 @@ internal static class GameSession
     internal static Vector2? WorldToScreen(Vector3 pos)
 	{
 		var projectionSource = (float)Math.Atan2(720.0 *
-			Math.Tan(GameContext.Session.Camera.azx()), 1280d);
-		var posview = Vector3.Transform(pos, GameContext.Session.Camera.azr());
+			Math.Tan(GameContext.Session.Camera.GetFieldOfView()), 1280d);
+		var posview = Vector3.Transform(pos, GameContext.Session.Camera.GetView());
 		var xdir = posview;
 		xdir.Y = 0;
 		var ydir = posview;
 		ydir.X = 0;
 		var xdot = Vector3.Dot(Vector3.Forward, Vector3.Normalize(xdir));
 		var ydot = Vector3.Dot(Vector3.Forward, Vector3.Normalize(ydir));
-		if (xdot > Math.Cos(GameContext.Session.Camera.azx())
+		if (xdot > Math.Cos(GameContext.Session.Camera.GetFieldOfView())
 			&& ydot > Math.Cos(projectionSource))
 		{
-			var s = 1f / (float)Math.Tan(GameContext.Session.Camera.azx()
+			var s = 1f / (float)Math.Tan(GameContext.Session.Camera.GetFieldOfView()
 				/ 2f);
 			var proj = new Matrix(s / 1.7777778f, 0, 0, 0, 0, s, 0, 0, 0,
 				0, -1.0000228f, -0.020000227f, 0, 0, -1, 0);
@@ -481,7 +481,7 @@ internal static class GameSession
     				ChatLayout.ixl(msg.GetSender()), Color.Orange);
     			if (GameContext.SoundPlayer != null)
     			{
-    				GameContext.SoundPlayer.fip(GameContext.WithSuffix(e.From.Nickname) + e.Text, 255, new GameTime());
+    				GameContext.SoundPlayer.AddMessage(GameContext.WithSuffix(e.From.Nickname) + e.Text, 255, new GameTime());
 					conv.NeedsNotify = false;
     			}
     			return;
@@ -492,7 +492,7 @@ internal static class GameSession
     		ChatLayout.ixl(msg.GetSender()), Color.Orange);
     	if (GameContext.SoundPlayer != null)
     	{
-    		GameContext.SoundPlayer.fip(GameContext.WithSuffix(e.From.Nickname) + e.Text, 255, new GameTime());
+    		GameContext.SoundPlayer.AddMessage(GameContext.WithSuffix(e.From.Nickname) + e.Text, 255, new GameTime());
 	    	PrivateChats[PrivateChats.Count - 1].NeedsNotify = false;
     	}
     }
@@ -889,11 +889,11 @@ internal static class GameSession
 		if (gun == null)
 			return 0;
 		
-	    if (!gun.hyi(slr))
+	    if (!gun.IsPlayableIn(slr))
 	    {
 		    foreach (MapInfo og in GameState2.ModPackages.als())
 		    {
-		        if (og.hyi(slr))
+		        if (og.IsPlayableIn(slr))
 					return og.jbj;
 		    }
 	    }

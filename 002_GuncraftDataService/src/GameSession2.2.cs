@@ -555,14 +555,14 @@ sealed partial class GameSession2
                             {
                                 if (weaponKind == 255)
                                 {
-                                    if (GetLocalPlayer().Statistics.CustomWeaponStats.ContainsKey(customWeaponId))
+                                    if (GetLocalPlayer().Statistics.WeaponStatsById.ContainsKey(customWeaponId))
                                     {
-                                        GetLocalPlayer().Statistics.CustomWeaponStats[customWeaponId].kills += 1;
+                                        GetLocalPlayer().Statistics.WeaponStatsById[customWeaponId].kills += 1;
                                     }
                                 }
-                                else if (weaponKind != 56 && GetLocalPlayer().Statistics.WeaponStats.ContainsKey((WeaponKind)weaponKind))
+                                else if (weaponKind != 56 && GetLocalPlayer().Statistics.WeaponStatsByType.ContainsKey((WeaponKind)weaponKind))
                                 {
-                                    GetLocalPlayer().Statistics.WeaponStats[(WeaponKind)weaponKind].kills += 1;
+                                    GetLocalPlayer().Statistics.WeaponStatsByType[(WeaponKind)weaponKind].kills += 1;
                                 }
                             }
                             if (GameState.Session.Mode != GameMode.Onslaught)
@@ -591,12 +591,12 @@ sealed partial class GameSession2
                                     uint z = (packed & 15u) + (uint)(chunkZ * Chunk.ChunkSize.Z);
                                     GridPoint point = new GridPoint(x, (uint)height, z);
                                     BlockState state = new BlockState((WeldaVo.Guncraft.model.BlockType)blockType) { flags = blockFlags };
-                                    if (TileTable.Tiles[(byte)state.Type].IsEmpty)
+                                    if (TileTable.Tiles[(byte)state.Type].IsNone)
                                     {
                                         BlockState previous = WorldManager.GetBlock(x, height, z);
-                                        if (!TileTable.Tiles[(byte)previous.Type].IsEmpty && !silent)
+                                        if (!TileTable.Tiles[(byte)previous.Type].IsNone && !silent)
                                         {
-                                            Effects.Push(ParticleSpawner.Obtain(new GridPoint(x, (uint)height, z), previous));
+                                            Effects.Emit(ParticleSpawner.Obtain(new GridPoint(x, (uint)height, z), previous));
                                         }
                                     }
                                     BlockPositions.Remove(point);
@@ -676,7 +676,7 @@ sealed partial class GameSession2
                                     }
                                     if (playerId != GetLocalTeamId())
                                     {
-                                        Players[playerId].GetWeapons().FireRemote(new Vector3(originX, originY, originZ), new Vector3(directionX, directionY, directionZ), weapon, aiming, spreadX, spreadY, time, shotId, Players[playerId].GetPositions());
+                                        Players[playerId].GetWeapons().FireShots(new Vector3(originX, originY, originZ), new Vector3(directionX, directionY, directionZ), weapon, aiming, spreadX, spreadY, time, shotId, Players[playerId].GetPositions());
                                     }
                                 }
                             }
@@ -740,14 +740,14 @@ sealed partial class GameSession2
                                     {
                                         if (weaponKind == 255)
                                         {
-                                            if (GetLocalPlayer().Statistics.CustomWeaponStats.ContainsKey(customWeaponId))
+                                            if (GetLocalPlayer().Statistics.WeaponStatsById.ContainsKey(customWeaponId))
                                             {
-                                                GetLocalPlayer().Statistics.CustomWeaponStats[customWeaponId].kills += 1;
+                                                GetLocalPlayer().Statistics.WeaponStatsById[customWeaponId].kills += 1;
                                             }
                                         }
-                                        else if (weaponKind != 56 && GetLocalPlayer().Statistics.WeaponStats.ContainsKey((WeaponKind)weaponKind))
+                                        else if (weaponKind != 56 && GetLocalPlayer().Statistics.WeaponStatsByType.ContainsKey((WeaponKind)weaponKind))
                                         {
-                                            GetLocalPlayer().Statistics.WeaponStats[(WeaponKind)weaponKind].kills += 1;
+                                            GetLocalPlayer().Statistics.WeaponStatsByType[(WeaponKind)weaponKind].kills += 1;
                                         }
                                     }
                                     if (Players.ContainsKey(killerId))
@@ -876,14 +876,14 @@ sealed partial class GameSession2
                                 {
                                     if (weaponKind == 255)
                                     {
-                                        if (GetLocalPlayer().Statistics.CustomWeaponStats.ContainsKey(customWeaponId))
+                                        if (GetLocalPlayer().Statistics.WeaponStatsById.ContainsKey(customWeaponId))
                                         {
-                                            GetLocalPlayer().Statistics.CustomWeaponStats[customWeaponId].hits += 1;
+                                            GetLocalPlayer().Statistics.WeaponStatsById[customWeaponId].hits += 1;
                                         }
                                     }
-                                    else if (weaponKind != 56 && GetLocalPlayer().Statistics.WeaponStats.ContainsKey((WeaponKind)weaponKind))
+                                    else if (weaponKind != 56 && GetLocalPlayer().Statistics.WeaponStatsByType.ContainsKey((WeaponKind)weaponKind))
                                     {
-                                        GetLocalPlayer().Statistics.WeaponStats[(WeaponKind)weaponKind].hits += 1;
+                                        GetLocalPlayer().Statistics.WeaponStatsByType[(WeaponKind)weaponKind].hits += 1;
                                     }
                                 }
                             }
@@ -1023,7 +1023,7 @@ sealed partial class GameSession2
                             {
                                 break;
                             }
-                            GameSession.Equipments[(byte)perk].Deactivate(Players[playerId]);
+                            GameSession.Equipments[(byte)perk].SendDropRequest(Players[playerId]);
                             break;
                         }
                         case MessageType.GameOver:
@@ -1060,19 +1060,19 @@ sealed partial class GameSession2
                             }
                             if (GameState.Session.Mode == GameMode.SiegeMode && Aim != null && outcome != GameOutcome.Tie)
                             {
-                                List<List<GridPoint>> sections = Aim.Sections[outcome == GameOutcome.RedWin ? Team.XYZ_Blue : Team.XYZ_Red];
+                                List<List<GridPoint>> sections = Aim.teamSlots[outcome == GameOutcome.RedWin ? Team.XYZ_Blue : Team.XYZ_Red];
                                 for (byte i = 0; i < GameState2.ConfigFileNames.Length; i++)
                                 {
-                                    Aim.SetSectionDestroyed(outcome == GameOutcome.BlueWin ? Team.XYZ_Blue : Team.XYZ_Red, i, true);
+                                    Aim.DeployTeam(outcome == GameOutcome.BlueWin ? Team.XYZ_Blue : Team.XYZ_Red, i, true);
                                 }
                                 foreach (List<GridPoint> section in sections)
                                 {
                                     foreach (GridPoint point in section)
                                     {
                                         BlockState block = WorldManager.GetBlockAtPosition(point);
-                                        if (!TileTable.Tiles[(byte)block.Type].IsEmpty)
+                                        if (!TileTable.Tiles[(byte)block.Type].IsNone)
                                         {
-                                            Effects.Push(ParticleSpawner.Obtain(point, block));
+                                            Effects.Emit(ParticleSpawner.Obtain(point, block));
                                         }
                                         WorldManager.SetBlock(point, BlockState.Empty);
                                     }
@@ -1080,7 +1080,7 @@ sealed partial class GameSession2
                             }
                             if (GameContext.SoundPlayer != null)
                             {
-                                GameContext.SoundPlayer.IsEnabled = false;
+                                GameContext.SoundPlayer.CanSend = false;
                             }
                             Screen[] screens = GameContext.GetGame().GetScreenManager().GetScreensSnapshot();
                             foreach (Screen screen in screens)
@@ -1330,7 +1330,7 @@ sealed partial class GameSession2
                                     if (playerId != GetLocalTeamId() && isKnown)
                                     {
                                         GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474082167) + playerId + ResourceStrings.ResolveString(474082096) + animation);
-                                        if ((byte)animation >= GameContext.Session.Scoreboard.Clips.Length)
+                                        if ((byte)animation >= GameContext.Session.Scoreboard.Animations.Length)
                                         {
                                             GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474082005));
                                             string dump = string.Empty;
@@ -1341,15 +1341,15 @@ sealed partial class GameSession2
                                             GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474082045) + dump + ResourceStrings.ResolveString(474081932) + message.LengthBits);
                                         }
                                         Players[playerId].Animator.SetDirection(direction);
-                                        Players[playerId].Animator.PlayAnimation(animation);
+                                        Players[playerId].Animator.SetMotionState(animation);
                                         Players[playerId].SetAnimationSound();
                                         if (animation == Animation.CrouchIronsights || animation == Animation.IronSights || animation == Animation.CrouchIronSightsIdle || animation == Animation.IronSightsIdle)
                                         {
-                                            Players[playerId].GetWeapons().EnterIronSights();
+                                            Players[playerId].GetWeapons().EnterZoom();
                                         }
-                                        else if (Players[playerId].GetWeapons().IsAiming)
+                                        else if (Players[playerId].GetWeapons().IsZoomed)
                                         {
-                                            Players[playerId].GetWeapons().ExitIronSights();
+                                            Players[playerId].GetWeapons().ExitZoom();
                                         }
                                     }
                                 }
@@ -1373,17 +1373,17 @@ sealed partial class GameSession2
                                     {
                                         if (GameState.Session.Mode == GameMode.Spleef)
                                         {
-                                            Players[playerId].Animator.SetWeapon(WeaponKind.Drill);
+                                            Players[playerId].Animator.SetWeaponType(WeaponKind.Drill);
                                         }
                                         else if (weaponKind == 255)
                                         {
                                             GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474082167) + playerId + ResourceStrings.ResolveString(474081960) + customWeaponId);
-                                            Players[playerId].Animator.SetCustomWeapon(customWeaponId);
+                                            Players[playerId].Animator.SetModelId(customWeaponId);
                                         }
                                         else
                                         {
                                             GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474082167) + playerId + ResourceStrings.ResolveString(474081960) + weaponKind);
-                                            Players[playerId].Animator.SetWeapon((WeaponKind)weaponKind);
+                                            Players[playerId].Animator.SetWeaponType((WeaponKind)weaponKind);
                                         }
                                     }
                                 }
@@ -1589,7 +1589,7 @@ sealed partial class GameSession2
                                     if (localPlayer.WeaponSlots[i].Item.ItemType == VehicleKind.Jetpack)
                                     {
                                         JetpackItem jetpack = (JetpackItem)localPlayer.WeaponSlots[i].Item;
-                                        jetpack.Deactivate(localPlayer);
+                                        jetpack.SendDropRequest(localPlayer);
                                         if (jetpack.GetLinkedEffect() != null)
                                         {
                                             jetpack.GetLinkedEffect().RemainingLife = 0;
@@ -1625,20 +1625,20 @@ sealed partial class GameSession2
                             }
                             if (InputBindings.IsBinding14Pressed() && localPlayer.GetWeapons().Current.Data.Rules.SupportsAim && localPlayer.Vehicle == null && localPlayer.GetMode() == PlayerMode.Default)
                             {
-                                localPlayer.GetWeapons().EnterIronSights();
+                                localPlayer.GetWeapons().EnterZoom();
                             }
                             localPlayer.IsJumping = false;
                             localPlayer.IsCrouching = false;
                             localPlayer.IsFiring = false;
                             localPlayer.IsSprinting = false;
-                            localPlayer.Animator.PlayAnimation(Animation.Idle);
-                            localPlayer.Animator.SetCameraMode(CameraMode.FirstPerson);
+                            localPlayer.Animator.SetMotionState(Animation.Idle);
+                            localPlayer.Animator.SetViewMode(CameraMode.FirstPerson);
                             if (keptWeapon != null)
                             {
                                 localPlayer.GetWeapons().Current = keptWeapon;
                                 if (keptWeapon.Data.Kind == WeaponKind.HomingMissile)
                                 {
-                                    localPlayer.Animator.SetWeapon(WeaponKind.HomingMissile);
+                                    localPlayer.Animator.SetWeaponType(WeaponKind.HomingMissile);
                                 }
                             }
                             else
@@ -1659,15 +1659,15 @@ sealed partial class GameSession2
                                 }
                                 if (GameState.Session.MeleeOnly)
                                 {
-                                    localPlayer.Animator.SetWeapon(localPlayer.MeleeWeapon.Data.Kind);
+                                    localPlayer.Animator.SetWeaponType(localPlayer.MeleeWeapon.Data.Kind);
                                 }
                                 else if (localPlayer.GetWeapons().Current.Data.IsNetworked)
                                 {
-                                    localPlayer.Animator.SetCustomWeapon(localPlayer.GetWeapons().Current.Data.NetworkId);
+                                    localPlayer.Animator.SetModelId(localPlayer.GetWeapons().Current.Data.NetworkId);
                                 }
                                 else
                                 {
-                                    localPlayer.Animator.SetWeapon(localPlayer.GetWeapons().Current.Data.Kind);
+                                    localPlayer.Animator.SetWeaponType(localPlayer.GetWeapons().Current.Data.Kind);
                                 }
                             }
                             localPlayer.SetResources(message.ReadUInt32(), false);
@@ -1727,14 +1727,14 @@ sealed partial class GameSession2
                             }
                             if (destroyed)
                             {
-                                Aim.SetSectionDestroyed(team, section, false);
+                                Aim.DeployTeam(team, section, false);
                                 break;
                             }
                             if (GameState.CurrentStage == GetLocalTeamId())
                             {
                                 break;
                             }
-                            Aim.SetSectionState(team, section, state);
+                            Aim.SetSlot(team, section, state);
                             break;
                         }
                         case MessageType.StartSpleefRound:
@@ -1795,7 +1795,7 @@ sealed partial class GameSession2
                         {
                             if (GameContext.SoundPlayer != null)
                             {
-                                GameContext.SoundPlayer.PlayMessage(ResourceStrings2.GetForceStartText(), 255, new GameTime());
+                                GameContext.SoundPlayer.AddMessage(ResourceStrings2.GetForceStartText(), 255, new GameTime());
                             }
                             if (!GetLocalPlayer().IsInvulnerable && !Config.IsHost)
                             {
@@ -1819,7 +1819,7 @@ sealed partial class GameSession2
                             {
                                 break;
                             }
-                            Players[playerId].Batcher.PlayEvent((NetEvent)eventId, eventFlag);
+                            Players[playerId].Batcher.DispatchItemEvent((NetEvent)eventId, eventFlag);
                             break;
                         }
                         case MessageType.Checkpoint:
@@ -2006,13 +2006,13 @@ sealed partial class GameSession2
                             localPlayer.Team = (Team)message.ReadByte();
                             if (GameState.Session.Mode == GameMode.SiegeMode && previousTeam != localPlayer.Team)
                             {
-                                localPlayer.GetBuildInventory().Reset();
+                                localPlayer.GetBuildInventory().ResetWeapons();
                             }
                             localPlayer.SpawnIndex = message.ReadInt32();
                             localPlayer.Respawn();
                             localPlayer.SetPosition(new Vector3(message.ReadFloat() + 0.5f, message.ReadFloat() + 1.5f, message.ReadFloat() + 0.5f));
-                            localPlayer.Animator.PlayAnimation(Animation.Idle);
-                            localPlayer.Animator.SetCameraMode(CameraMode.FirstPerson);
+                            localPlayer.Animator.SetMotionState(Animation.Idle);
+                            localPlayer.Animator.SetViewMode(CameraMode.FirstPerson);
                             break;
                         }
                         case MessageType.ClassOverride:

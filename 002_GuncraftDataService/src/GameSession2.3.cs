@@ -337,14 +337,14 @@ internal sealed partial class GameSession2
 		{
 			if (GameContext.SoundPlayer != null)
 			{
-				GameContext.SoundPlayer.fif(false);
-				GameContext.SoundPlayer.fhq = true;
-				GameContext.SoundPlayer.fhn = new Vector2(10f, 10f);
-				GameContext.SoundPlayer.fho = new Vector2(10f, GameContext.SoundPlayer.fic().Y);
-				GameContext.SoundPlayer.fhp = GameContext.SoundPlayer.fic().X;
-				GameContext.SoundPlayer.fid(new Vector2(426f, 235f));
-				GameContext.SoundPlayer.fhr = true;
-				GameContext.SoundPlayer.fir();
+				GameContext.SoundPlayer.SetOpen(false);
+				GameContext.SoundPlayer.CanSend = true;
+				GameContext.SoundPlayer.Position = new Vector2(10f, 10f);
+				GameContext.SoundPlayer.InputPosition = new Vector2(10f, GameContext.SoundPlayer.GetSize().Y);
+				GameContext.SoundPlayer.InputWidth = GameContext.SoundPlayer.GetSize().X;
+				GameContext.SoundPlayer.SetSize(new Vector2(426f, 235f));
+				GameContext.SoundPlayer.IsFading = true;
+				GameContext.SoundPlayer.ResetScroll();
 			}
 			if (GetLocalPlayer() != null)
 			{
@@ -374,7 +374,7 @@ internal sealed partial class GameSession2
 				{
 					GameState.Volume = GameState2.ComputeFalloff((GetCurrentMatch().DurationMinutes * 60 - GetCurrentMatch().TimeRemaining) / (GetCurrentMatch().DurationMinutes * 60));
 				}
-				GetLocalPlayer().Batcher.fuw(new Vector3(GetLocalPlayer().Position.X, GameState.Volume, GetLocalPlayer().GetPosition().Z));
+				GetLocalPlayer().Batcher.PlayHitWallSound(new Vector3(GetLocalPlayer().Position.X, GameState.Volume, GetLocalPlayer().GetPosition().Z));
 			}
 			if (GameState.Session.hnk == GameMode.SiegeMode && !IsPaused && Aim != null && GameState.CurrentStage == GetLocalTeamId())
 			{
@@ -415,17 +415,17 @@ internal sealed partial class GameSession2
 			}
 			UpdateTimers(gameTime);
 			WorldManager.FlushNetworkBlocks();
-			GetLocalPlayer().GetWeapons().iud();
+			GetLocalPlayer().GetWeapons().SendQueuedShots();
 			Camera2.SendQueuedChanges();
 			UpdateDelayTimer(gameTime);
 			UpdateSecondTimer(gameTime);
 			Hud.Update(gameTime);
-			if (GameContext.Network.IsTrackPlaying() && WorldManager.GetBlockAt(Camera.azv()).euh == WeldaVo.Guncraft.model.BlockType.XYZ_Water)
+			if (GameContext.Network.IsTrackPlaying() && WorldManager.GetBlockAt(Camera.GetPosition()).Type == WeldaVo.Guncraft.model.BlockType.XYZ_Water)
 			{
 				GameContext.Network.PlayAmbient();
 				return;
 			}
-			if (GameContext.Network.IsAmbientPlaying() && WorldManager.GetBlockAt(Camera.azv()).euh != WeldaVo.Guncraft.model.BlockType.XYZ_Water)
+			if (GameContext.Network.IsAmbientPlaying() && WorldManager.GetBlockAt(Camera.GetPosition()).Type != WeldaVo.Guncraft.model.BlockType.XYZ_Water)
 			{
 				GameContext.Network.PlayTrack(WorldManager.CurrentMap);
 			}

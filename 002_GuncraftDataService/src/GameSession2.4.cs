@@ -114,13 +114,13 @@ internal sealed partial class GameSession2 {
                 player.FireRate = GameState2.ClassDefinitions[(int)player.CurrentClass.Kind];
                 player.ReloadRate = GameState2.TradeDefinitions[(int)player.CurrentClass.Trade];
             }
-            player.GetWeapons().Reset();
+            player.GetWeapons().InitializeSlots();
             if (isRespawn == false) {
                 if (GameState.Session.Mode == GameMode.Spleef) {
-                    player.Animator.SetWeapon(WeaponKind.Drill);
+                    player.Animator.SetWeaponType(WeaponKind.Drill);
                 }
                 else {
-                    player.Animator.SetWeapon(player.GetWeapons().Current.Data.Kind);
+                    player.Animator.SetWeaponType(player.GetWeapons().Current.Data.Kind);
                 }
             }
             player.CreateAbilities();
@@ -211,7 +211,7 @@ internal sealed partial class GameSession2 {
                     }
                 }
             }
-            GetLocalPlayer().GetBuildTool().Reset();
+            GetLocalPlayer().GetBuildTool().SetTeamBlock();
         }
         else if ((WorldManager.ActiveBlockTypes[0] == WeldaVo.Guncraft.model.BlockType.XYZ_RedTeamBlock) 
                     || (WorldManager.ActiveBlockTypes[0] == WeldaVo.Guncraft.model.BlockType.XYZ_BlueTeamBlock)) {
@@ -219,7 +219,7 @@ internal sealed partial class GameSession2 {
         }
         GameState.Volume = 0F;
         if (GameState.Session.Mode == GameMode.LavaSurvival) {
-            GameContext.Session.GetLocalPlayer().Batcher.MoveTo(new Microsoft.Xna.Framework.Vector3(GetLocalPlayer().Position.X, GameState.Volume, GetLocalPlayer().Position.Z));
+            GameContext.Session.GetLocalPlayer().Batcher.PlayHitWallSound(new Microsoft.Xna.Framework.Vector3(GetLocalPlayer().Position.X, GameState.Volume, GetLocalPlayer().Position.Z));
             if (isRespawn) {
                 GetLocalPlayer().RemainingLife = 0;
                 GetLocalPlayer().ShowNotice(PlayerCharacter.PlayerNotice.XYZ_StatsLava);
@@ -368,7 +368,7 @@ internal sealed partial class GameSession2 {
             }
             if ((player.IsPaused == false) 
                         && (player.IsEliminated == false)) {
-                if (player.Animator.GetMode() == CameraMode.XYZ_ThirdPerson) {
+                if (player.Animator.GetViewMode() == CameraMode.XYZ_ThirdPerson) {
                     player.OnUpdate(gameTime);
                     player.UpdateModel();
                 }
@@ -392,7 +392,7 @@ internal sealed partial class GameSession2 {
         foreach (PlayerCharacter player in Players.Values) {
             if ((player.IsPaused == false) 
                         && (player.IsEliminated == false) 
-                        && (player.Animator.GetMode() == default(CameraMode))) {
+                        && (player.Animator.GetViewMode() == default(CameraMode))) {
                 player.OnUpdate(gameTime);
                 player.UpdateModel();
             }
@@ -401,13 +401,13 @@ internal sealed partial class GameSession2 {
         if ((GetLocalPlayer().IsDeadState == false) 
                     && (GetLocalPlayer().Team != Team.XYZ_Spectator) 
                     && ((GetLocalPlayer().Vehicle is Crate) == false)) {
-            GetLocalPlayer().GetWeapons().Draw(spriteBatch);
+            GetLocalPlayer().GetWeapons().DrawWeaponIcon(spriteBatch);
             return;
         }
         if ((GetLocalPlayer().IsOnFoot() == false) 
                     && Players.ContainsKey(GetLocalPlayer().GetSpectatedId()) 
-                    && Players[GetLocalPlayer().GetSpectatedId()].GetWeapons().IsVisible) {
-            Players[GetLocalPlayer().GetSpectatedId()].GetWeapons().Draw(spriteBatch);
+                    && Players[GetLocalPlayer().GetSpectatedId()].GetWeapons().IsZoomed) {
+            Players[GetLocalPlayer().GetSpectatedId()].GetWeapons().DrawWeaponIcon(spriteBatch);
         }
     }
 
@@ -591,10 +591,10 @@ internal sealed partial class GameSession2 {
         player.IsDeadState = false;
         if (player == GetLocalPlayer()) {
             player.ResetView();
-            player.Animator.SetMode(CameraMode.XYZ_FirstPerson);
+            player.Animator.SetViewMode(CameraMode.XYZ_FirstPerson);
         }
         else {
-            player.Animator.SetMode(CameraMode.XYZ_ThirdPerson);
+            player.Animator.SetViewMode(CameraMode.XYZ_ThirdPerson);
         }
     }
 }

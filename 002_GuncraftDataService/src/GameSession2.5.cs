@@ -287,7 +287,7 @@ internal sealed partial class GameSession2
 
 	internal void LoadSelectedMap()
 	{
-		WorldManager.World.Load(GameState2.ModPackages.Find(this.ServerIndex).FilePath);
+		WorldManager.World.LoadMap(GameState2.ModPackages.Find(this.ServerIndex).FilePath);
 		this.IsScoreVisible = false;
 	}
 

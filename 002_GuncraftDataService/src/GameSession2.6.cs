@@ -93,14 +93,14 @@ internal sealed partial class GameSession2
 			position.Y = Chunk.ChunkSize.Y + GameState2.RandomSource.Next(-6, 7);
 			position.X = Microsoft.Xna.Framework.MathHelper.Clamp(position.X, WorldManager.WorldBounds.Min.X, WorldManager.WorldBounds.Max.X - 1f);
 			position.Z = Microsoft.Xna.Framework.MathHelper.Clamp(position.Z, WorldManager.WorldBounds.Min.Z, WorldManager.WorldBounds.Max.Z - 1f);
-			this.GetLocalPlayer().GetWeapons().Spawn(this.BonusWeaponOne, position, Microsoft.Xna.Framework.Vector3.Down, 0f, gameTime, null);
+			this.GetLocalPlayer().GetWeapons().TryFire(this.BonusWeaponOne, position, Microsoft.Xna.Framework.Vector3.Down, 0f, gameTime, null);
 		}
 		bool flag12 = spawnBeacon && localIndex % 2 == 0;
 		if (flag12)
 		{
 			Microsoft.Xna.Framework.Vector3 vector2 = WorldManager.RandomWorldPosition();
 			vector2.Y = Chunk.ChunkSize.Y;
-			this.GetLocalPlayer().GetWeapons().Spawn(this.BeaconSpawner, vector2, Microsoft.Xna.Framework.Vector3.Down, 0f, gameTime, null);
+			this.GetLocalPlayer().GetWeapons().TryFire(this.BeaconSpawner, vector2, Microsoft.Xna.Framework.Vector3.Down, 0f, gameTime, null);
 		}
 		foreach (PlayerCharacter current3 in this.Candidates)
 		{
@@ -143,7 +143,7 @@ internal sealed partial class GameSession2
 			}
 			foreach (KeyValuePair<BlockFace, Structure.BlockEntry> entry in GameState2.ContentPackages.GetStructure(this.SourceId).blocks)
 			{
-				bool flag2 = entry.Key.OffsetY != (long)this.FrameIndex;
+				bool flag2 = entry.Key.Y != (long)this.FrameIndex;
 				if (flag2)
 				{
 					continue;
@@ -154,23 +154,23 @@ internal sealed partial class GameSession2
 					continue;
 				}
 				BlockFace rotated = GameScreen.RotateOffset(this.Context, entry.Key);
-				bool flag4 = !WorldManager.IsPositionLoaded((uint)((long)this.OriginX + rotated.OffsetX), (uint)((long)this.OriginY + rotated.OffsetY), (uint)((long)this.OriginZ + rotated.OffsetZ));
+				bool flag4 = !WorldManager.IsPositionLoaded((uint)((long)this.OriginX + rotated.X), (uint)((long)this.OriginY + rotated.Y), (uint)((long)this.OriginZ + rotated.Z));
 				if (flag4)
 				{
 					continue;
 				}
 				bool flag5 = !GameContext.Session.EnableBlur
 					|| (GameState.Session.Mode != GameMode.SiegeMode && GameState.Session.Mode != GameMode.CaptureTheFlag)
-					|| (((WorldManager.BoundaryAxes & WorldManager.AxisFlags.Z) == 0 || this.OriginZ >= WorldManager.TeamAnchor.Z - 1U || (long)this.OriginZ + rotated.OffsetZ <= (long)(WorldManager.TeamAnchor.Z - 1U))
-						&& (this.OriginZ <= WorldManager.TeamAnchor.Z + 1U || (long)this.OriginZ + rotated.OffsetZ >= (long)(WorldManager.TeamAnchor.Z + 1U))
-						&& ((WorldManager.BoundaryAxes & WorldManager.AxisFlags.X) == 0 || this.OriginX >= WorldManager.TeamAnchor.X - 1U || (long)this.OriginX + rotated.OffsetX <= (long)(WorldManager.TeamAnchor.X - 1U))
-						&& (this.OriginX <= WorldManager.TeamAnchor.X + 1U || (long)this.OriginX + rotated.OffsetX >= (long)(WorldManager.TeamAnchor.X + 1U)));
+					|| (((WorldManager.BoundaryAxes & WorldManager.AxisFlags.Z) == 0 || this.OriginZ >= WorldManager.TeamAnchor.Z - 1U || (long)this.OriginZ + rotated.Z <= (long)(WorldManager.TeamAnchor.Z - 1U))
+						&& (this.OriginZ <= WorldManager.TeamAnchor.Z + 1U || (long)this.OriginZ + rotated.Z >= (long)(WorldManager.TeamAnchor.Z + 1U))
+						&& ((WorldManager.BoundaryAxes & WorldManager.AxisFlags.X) == 0 || this.OriginX >= WorldManager.TeamAnchor.X - 1U || (long)this.OriginX + rotated.X <= (long)(WorldManager.TeamAnchor.X - 1U))
+						&& (this.OriginX <= WorldManager.TeamAnchor.X + 1U || (long)this.OriginX + rotated.X >= (long)(WorldManager.TeamAnchor.X + 1U)));
 				if (!flag5)
 				{
 					continue;
 				}
 				BlockState current = WorldManager.GetBlockAt(new Microsoft.Xna.Framework.Vector3(this.OriginX, this.OriginY, this.OriginZ) + rotated.ToVector3());
-				GridPoint point = new GridPoint((uint)((long)this.OriginX + rotated.OffsetX), (uint)((long)this.OriginY + rotated.OffsetY), (uint)((long)this.OriginZ + rotated.OffsetZ));
+				GridPoint point = new GridPoint((uint)((long)this.OriginX + rotated.X), (uint)((long)this.OriginY + rotated.Y), (uint)((long)this.OriginZ + rotated.Z));
 				bool flag6 = current.IsPowered();
 				if (flag6)
 				{

@@ -296,7 +296,7 @@ sealed partial class GameSession2
         {
             foreach (MapInfo map in GameState2.ModPackages.als())
             {
-                if (!map.hyb && !map.hyc)
+                if (!map.IsSpleefMap && !map.IsRaceMap)
                 {
                     ServerIndex = map.jbj;
                     LocalPlayerName = map.jbl;
@@ -560,7 +560,7 @@ sealed partial class GameSession2
         {
             if (previousKeyboardState.IsKeyUp(Keys.Home) && currentState.IsKeyDown(Keys.Home))
                 if (GetLocalPlayer().TargetBlock != null)
-                    Palette[GetLocalPlayer().GetBuildTool().SelectedIndex()] = GetLocalPlayer().TargetBlock.Value.Target.euv();
+                    Palette[GetLocalPlayer().GetBuildTool().SelectedIndex()] = GetLocalPlayer().TargetBlock.Value.Target.GetTint();
         }
         #endregion
 
@@ -571,10 +571,10 @@ sealed partial class GameSession2
             if (currentState.IsKeyDown(Keys.LeftControl) || currentState.IsKeyDown(Keys.RightControl))
             {
                 if (previousKeyboardState.IsKeyUp(Keys.D9) && currentState.IsKeyDown(Keys.D9))
-                    WorldManager.ReplaceBlockType(GetLocalPlayer().TargetBlock.Value.Target.euh, GetLocalPlayer().GetBuildTool().fwn());
+                    WorldManager.ReplaceBlockType(GetLocalPlayer().TargetBlock.Value.Target.Type, GetLocalPlayer().GetBuildTool().SelectedBlockType());
             }
 
-            if (GetLocalPlayer().TargetBlock.Value.Target.euh == BlockType.XYZ_Checkpoint)
+            if (GetLocalPlayer().TargetBlock.Value.Target.Type == BlockType.XYZ_Checkpoint)
             {
                 var direction = (bool?)null;
                 if (previousKeyboardState.IsKeyUp(Keys.Down) && currentState.IsKeyDown(Keys.Down))
@@ -658,7 +658,7 @@ sealed partial class GameSession2
             window.Cursor = System.Windows.Forms.Cursors.WaitCursor;
             GameContext.GetGame().SetLoading(true);
             GameContext.GetGame().ShowLoadingProgress = true;
-            WorldManager.World.ImportMinecraftWorld(value.kwc, value.kwd, value.kwe, value.kwf, value.kwg);
+            WorldManager.World.ImportMinecraftWorld(value.WorldPath, value.ChunkX, value.ChunkCountX, value.ChunkZ, value.ChunkCountZ);
             WorldManager.RecalculateWorldBounds();
             WorldManager.EnsureChunksLoaded();
             GetLocalPlayer().Position = WorldManager.WorldCenter;
@@ -706,7 +706,7 @@ sealed partial class GameSession2
     internal Dictionary<byte, PlayerCharacter> players { get { return Players; } }
     internal CameraRig2 iei { get { return Camera; } }
     internal CameraRig2 _RenderOwnershipData { get { return Camera; } }
-    internal CameraRig2 CameraRotation { get { return Camera; } }
+    internal CameraRig2 CameraRotation { get { return Camera; } set { Camera = value; } }
     internal EntityMap iem { get { return Camera2; } }
     internal EntityMap Objects { get { return Camera2; } }
     internal EntityMap Units { get { return Camera2; } }
@@ -739,4 +739,33 @@ sealed partial class GameSession2
     internal List<GridPoint> ChangedBlocks { get { return BlockPositions; } }
     internal uint WorldWidth { get { return MaxPlayers; } }
     internal uint WorldDepth { get { return MaxTeamSize; } }
+    internal int ijr() { return CountLivingPlayers(); }
+    internal void ili(PlayerCharacter player, GridPoint location, int spaceRadius, int oxygenRadius) { ClearSpawnArea(player, location, spaceRadius, oxygenRadius); }
+    internal void ill(string reason) { Disconnect(reason); }
+    internal void ilz() { SendStatusUpdate(); }
+    internal Dictionary<byte, Tuple<int, int>> iie { get { return ChunkOffsets; } }
+    internal Dictionary<byte, Tuple<int, int>> iif { get { return ChunkSizes; } }
+    internal bool igw { get { return IsDead; } set { IsDead = value; } }
+    internal ColorChoice igx { get { return Loadout; } set { Loadout = value; } }
+    internal ColorChoice ColorChoice { get { return Loadout; } set { Loadout = value; } }
+    internal uint igy { get { return MaxPlayers; } set { MaxPlayers = value; } }
+    internal uint igz { get { return MaxTeamSize; } set { MaxTeamSize = value; } }
+    internal bool iha { get { return IsRespawning; } set { IsRespawning = value; } }
+    internal bool ihq { get { return IsChatOpen; } set { IsChatOpen = value; } }
+    internal bool ihr { get { return HasPendingRespawn; } set { HasPendingRespawn = value; } }
+    internal PlayerCharacter LocalCharacter { get { return GetLocalPlayer(); } }
+    internal uint MapId { get { return ServerIndex; } set { ServerIndex = value; } }
+    internal List<SceneObject> iel { get { return Projectiles; } }
+    internal bool iev { get { return IsPaused; } set { IsPaused = value; } }
+    internal float iez { get { return RespawnTimer; } set { RespawnTimer = value; } }
+    internal float ifd { get { return Friction; } set { Friction = value; } }
+    internal bool IsNetworked { get { return IsDead; } set { IsDead = value; } }
+
+    // Lobby state GameLobbyScreen keeps (map vote, map name change, start request).
+    internal bool IsMapVoting;
+    internal bool MapNameChanged;
+    internal bool IsVoteRunning;
+    internal int VoteCount;
+    internal bool HasVoted;
+    internal bool IsStarting;
 }

@@ -236,6 +236,7 @@ internal sealed class GameSettings2
 	internal int[] RedSecondaryCounts { get { return TimeLimitMs; } }
 	internal int[] Options { get { return TimeLimitMs; } }
 	internal int[] RoundCounts { get { return TimeLimitMs; } }
+	internal int[] RespawnDelays { get { return TimeLimitMs; } }
 	internal bool hmi { get { return IsHideMode; } set { IsHideMode = value; } }
 	internal bool numGreenInitialBlocks { get { return IsHideMode; } set { IsHideMode = value; } }
 	internal bool hmj { get { return ShowHud; } set { ShowHud = value; } }
@@ -259,6 +260,7 @@ internal sealed class GameSettings2
 	internal bool moonSizeMultiplier { get { return AllowSprint; } set { AllowSprint = value; } }
 	internal int hmx { get { return Laps; } set { Laps = value; } }
 	internal int spectatorModeAllowed { get { return Laps; } set { Laps = value; } }
+	internal int LapCount { get { return Laps; } set { Laps = value; } }
 	internal float hmm { get { return Volume; } set { Volume = value; } }
 	internal float buildingAllowed { get { return Volume; } set { Volume = value; } }
 	internal float GravityScale { get { return Volume; } set { Volume = value; } }
@@ -274,6 +276,7 @@ internal sealed class GameSettings2
 	internal int LivesLimit { get { return ScoreLimit; } set { ScoreLimit = value; } }
 	internal float hmv { get { return SpeedScale; } set { SpeedScale = value; } }
 	internal float spawnTimer { get { return SpeedScale; } set { SpeedScale = value; } }
+	internal float MoveSpeedScale { get { return SpeedScale; } set { SpeedScale = value; } }
 	internal bool hmz { get { return ShowHealth; } set { ShowHealth = value; } }
 	internal bool hasDefaultKit { get { return ShowHealth; } set { ShowHealth = value; } }
 	internal bool ShowRadar { get { return ShowHealth; } set { ShowHealth = value; } }

@@ -25,7 +25,7 @@ internal sealed class GameSetupScreen : MenuScreen3
 		this.Menu.ShowItemFrames = false;
 
 		this.lobby = lobbyScreen;
-		hpd(true);
+		SetPopup(true);
 		(this.firstValueField = (TextInputField)(this.Menu.AddItem(new TextInputField(GameContext.WithSuffix(ResourceStrings2.ddg()), ResourceStrings.ResolveString(474050293), this.Font) {
 			NumericOnly = true,
 			MaxNumber = 25,
@@ -73,27 +73,27 @@ internal sealed class GameSetupScreen : MenuScreen3
 				value = 25U;
 			}
 
-			GameContext.Session.igy = value;
+			GameContext.Session.MaxPlayers = value;
 		}
 		if (uint.TryParse(secondValueField.Text, out value)) {
 			if (value > 25U) {
 				value = 25U;
 			}
 
-			GameContext.Session.igz = value;
+			GameContext.Session.MaxTeamSize = value;
 		}
 
-		GameContext.Session.iha = firstOption.ShowIcon;
+		GameContext.Session.IsRespawning = firstOption.ShowIcon;
 
-		GameContext.Session.igw = true;
+		GameContext.Session.IsDead = true;
 
-		GameContext.Session.ier = 0;
+		GameContext.Session.ServerIndex = 0;
 
-		GameContext.Session.ihr = secondOption.ShowIcon;
+		GameContext.Session.HasPendingRespawn = secondOption.ShowIcon;
 
-		GameContext.Session.igx = ColorChoice.XYZ_Easy;
+		GameContext.Session.Loadout = ColorChoice.None;
 
-		GameContext.Session.ilz();
+		GameContext.Session.SendStatusUpdate();
 
 		lobby.RefitNameButton();
 		HandleBack(PlayerIndex.One);
@@ -104,11 +104,11 @@ internal sealed class GameSetupScreen : MenuScreen3
 	}
 
 	internal override void Draw3(GameTime gameTime) {
-		SpriteBatch spriteBatch = this.hpp().jso();
+		SpriteBatch spriteBatch = this.GetScreenManager().GetSpriteBatch();
 
 		spriteBatch.Begin();
 
-		Rectangle bounds = new Rectangle((int)this.Menu.ListPosition.X - 10, (int)this.Menu.ListPosition.Y - 10 + (int)ScrollOffset, (int)this.Menu.GetMaxItemExtent() + 20, this.Menu.Items.Count * this.Menu.Items[0].__nf97b4be8b7b8e2ba11a2bdde() + 20);
+		Rectangle bounds = new Rectangle((int)this.Menu.ListPosition.X - 10, (int)this.Menu.ListPosition.Y - 10 + (int)ScrollOffset, (int)this.Menu.GetMaxItemExtent() + 20, this.Menu.Items.Count * this.Menu.Items[0].GetHeight() + 20);
 		SpriteHelper.FillRect(spriteBatch, bounds, Color.Black);
 		SpriteHelper.DrawNineSlice(spriteBatch, SpriteHelper.atlasTexture, new Rectangle(bounds.X - 4, bounds.Y - 4, bounds.Width + 8, bounds.Height + 8), 4, 4, Color.Lime, HudSourceRects.SlotSquareLarge);
 		SpriteHelper.DrawTiledRect(spriteBatch, bounds);

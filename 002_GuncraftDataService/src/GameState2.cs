@@ -1366,7 +1366,7 @@ internal static partial class GameState2
         AuthenticationService.Stop();
         if (!string.IsNullOrEmpty(ClientId))
         {
-            using (GuncraftDataService.UserAuthenticationClient client = new GuncraftDataService.UserAuthenticationClient(ResourceStrings.ResolveString(474078204), GetClientDataPath()))
+            using (UserAuthenticationClient client = new UserAuthenticationClient(ResourceStrings.ResolveString(474078204), GetClientDataPath()))
             {
                 try
                 {

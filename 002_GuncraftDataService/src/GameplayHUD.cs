@@ -207,7 +207,7 @@ internal sealed partial class StatusPanel
                     break;
                 }
                 header_skinTexture = SpriteHelper.secondaryTexture;
-                header_skinSourceRect = SpriteAtlas.HeaderIcons[(int)this.Loadout.ClassType];
+                header_skinSourceRect = SpriteAtlas.HeaderIcons[(int)this.Loadout.Kind];
                 break;
             default:
                 header_skinTexture = SpriteHelper.secondaryTexture;
@@ -268,9 +268,9 @@ internal sealed partial class StatusPanel
             SpriteAtlas.HeaderIcons[(int)this.Loadout.RoleType].Value,
             Color.White);
         // 3 ícones
-        Rectangle? properties = SpriteAtlas.PerkIcons[(int)this.Loadout.Perks[0].Type];
-        Rectangle? properties2 = SpriteAtlas.PerkIcons[(int)this.Loadout.Perks[1].Type];
-        Rectangle? properties3 = SpriteAtlas.PerkIcons[(int)this.Loadout.Perks[2].Type];
+        Rectangle? properties = SpriteAtlas.PerkIcons[(int)this.Loadout.Attachments[0].ItemType];
+        Rectangle? properties2 = SpriteAtlas.PerkIcons[(int)this.Loadout.Attachments[1].ItemType];
+        Rectangle? properties3 = SpriteAtlas.PerkIcons[(int)this.Loadout.Attachments[2].ItemType];
         spriteBatch.Draw(
             SpriteHelper.secondaryTexture,
             new Vector2(

@@ -24,7 +24,7 @@ internal static class GraphicsSettings
     }
 
     /// <summary>Plays a sound coming from an object; unless several may overlap, one already playing from it is left alone.</summary>
-    internal static void fec(SoundEffect sound, PlayerCharacter listener, SceneObject source, bool loop, float volume, bool overlap)
+    internal static void fec(SoundEffect sound, SceneObject listener, SceneObject source, bool loop, float volume, bool overlap)
     {
         if (!overlap && Find(sound, source, null) != null)
             return;
@@ -32,7 +32,7 @@ internal static class GraphicsSettings
     }
 
     /// <summary>Plays a sound at a place; unless several may overlap, one already playing there is left alone.</summary>
-    internal static void fed(SoundEffect sound, PlayerCharacter listener, Vector3 position, bool loop, float volume, bool overlap)
+    internal static void fed(SoundEffect sound, SceneObject listener, Vector3 position, bool loop, float volume, bool overlap)
     {
         if (!overlap && Find(sound, null, position) != null)
             return;
@@ -40,7 +40,7 @@ internal static class GraphicsSettings
     }
 
     /// <summary>A shot: the near sound within range of the listener, the far one beyond it.</summary>
-    internal static void feb(SoundEffect near, SoundEffect far, PlayerCharacter listener, Vector3 position, int range)
+    internal static void feb(SoundEffect near, SoundEffect far, SceneObject listener, Vector3 position, int range)
     {
         bool isNear = listener == null || Vector3.Distance(listener.Position, position) <= range;
         Start(isNear ? near : far, null, position, isNear ? Falloff(listener, position, range) : Falloff(listener, position, range * 2f), false, 0.5f);
@@ -108,7 +108,7 @@ internal static class GraphicsSettings
         ActiveSounds.Clear();
     }
 
-    private static float Falloff(PlayerCharacter listener, Vector3 position, float range)
+    private static float Falloff(SceneObject listener, Vector3 position, float range)
     {
         if (listener == null)
             return 1f;

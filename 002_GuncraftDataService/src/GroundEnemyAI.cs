@@ -39,7 +39,7 @@ sealed class GroundEnemyAI : PathWalker
 		RemainingLife = InitialLife = 1;
 		this.walkingSpeed = walkMultiplier * speedMultiplier;
 		
-		SetBehaviour(new FallingEntity(GameContext.Session.GetRandom(), this));
+		SetBehaviour(new FallingEntity(GameContext.Session.GetLocalPlayer(), this));
 
 		/* load animations */
 		Target = FindNearestTarget();

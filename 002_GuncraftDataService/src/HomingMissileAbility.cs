@@ -9,8 +9,8 @@ internal sealed class HomingMissileAbility : Entity
 
     internal override void SendPickupRequest(PlayerCharacter player, bool charge)
     {
-        player.GetWeapons().isy = new WeaponInstance(WeaponKind.XYZ_HomingMissile, player);
-        player.Animator.acf(WeaponKind.XYZ_HomingMissile);
+        player.GetWeapons().Current = new WeaponInstance(WeaponKind.XYZ_HomingMissile, player);
+        player.Animator.SetWeaponType(WeaponKind.XYZ_HomingMissile);
         if (GameContext.Session.GetCurrentMatch().UsesStock)
         {
             if (charge)

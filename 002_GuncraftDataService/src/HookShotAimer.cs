@@ -15,9 +15,9 @@ internal sealed class HookShotAimer : AimControllerBase
         PlayerCharacter player = (PlayerCharacter)ownerScreen;
         GetRotation().SetRoll(0f);
         player.CanHook = false;
-        if (player.GetWeapons().Current.Definition.Kind == WeaponKind.XYZ_HookShot)
+        if (player.GetWeapons().Current.Data.Kind == WeaponKind.XYZ_HookShot)
         {
-            foreach (TargetPair cell in WorldManager.EnumerateRayCells(GetRotation().GetPosition(), GetRotation().GetPosition() + GetRotation().GetForward() * (float)player.GetWeapons().Current.Definition.Projectile.Range))
+            foreach (TargetPair cell in WorldManager.EnumerateRayCells(GetRotation().GetPosition(), GetRotation().GetPosition() + GetRotation().GetForward() * (float)player.GetWeapons().Current.Data.Stats.Level))
             {
                 if (TileTable.Tiles[(byte)cell.Target.Type].ShowBorders)
                 {

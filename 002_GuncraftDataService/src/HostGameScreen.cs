@@ -5,6 +5,18 @@ using Microsoft.Xna.Framework;
 
 internal sealed class HostGameScreen : MenuScreen3
 {
+    internal HostGameScreen()
+        : base(ResourceStrings2.HostGameTitle())
+    {
+        this.Menu.AddItem(new MenuItem(ResourceStrings2.HostFlatWorldItem(), null)).AddSelected(this.OnHostSelected);
+        this.Menu.AddItem(new MenuItem(ResourceStrings2.HostLoadMapItem(), null)).AddSelected(this.OnLoadMapSelected);
+        this.Menu.AddItem(new MenuItem(ResourceStrings2.HostStartGameItem(), null)).AddSelected(this.OnReadyToggled);
+        this.Menu.AddItem(new MenuItem(ResourceStrings2.HostTextureEditorItem(), null)).AddSelected(this.OnPlayersToggled);
+        this.Menu.AddItem(new MenuItem(ResourceStrings2.HostBattleStageItem(), null)).AddSelected(this.OnCancelSelected);
+        this.Menu.AddItem(new MenuItem(ResourceStrings2.HostMobSpawnerItem(), null)).AddSelected(this.OnBackSelected);
+        this.Menu.AddItem(new MenuItem(ResourceStrings2.ResourceText057(), null)).AddSelected(this.OnBackRequested);
+    }
+
     /// <summary>
     /// Opens the listen server on a flat world
     /// </summary>
@@ -40,7 +52,7 @@ internal sealed class HostGameScreen : MenuScreen3
 
             PlayerCharacter localPlayer = GameContext.Session.GetLocalPlayer();
             localPlayer.IsRespawning = false;
-            localPlayer.IsSpectating = false;
+            localPlayer.SetSpectating(false);
 
             GameContext.Session.GetLocalPlayer().ResetState();
             GameContext.Session.Preferences = new GameOptions2();
@@ -61,8 +73,8 @@ internal sealed class HostGameScreen : MenuScreen3
     private void StartHosting()
     {
         GameOptions options = new GameOptions { IsHost = true, Port = 20501, Password = string.Empty };
-        options.Name = string.Concat(ResourceStrings.ResolveString(474050302), options.Port);
-        options.IsLan = true;
+        options.ServerName = string.Concat(ResourceStrings.ResolveString(474050302), options.Port);
+        options.IsLocal = true;
         options.Address = System.Net.IPAddress.Parse(ResourceStrings.ResolveString(474073915));
 
         GameState.IsPaused = true;
@@ -70,7 +82,7 @@ internal sealed class HostGameScreen : MenuScreen3
 
         try
         {
-            this.GetScreenManager().AddScreen(new RoundTimerHud(options), this.GetControllingPlayer());
+            this.GetScreenManager().AddScreen(new HostScreen(options, true), this.GetControllingPlayer());
             this.GetScreenManager().RemoveScreen(this);
         }
         catch (SocketException ex)
@@ -81,7 +93,7 @@ internal sealed class HostGameScreen : MenuScreen3
                 GameState2.ShowMessage(string.Format(ResourceStrings2.PortInUseFormat(), options.Port),
                     ResourceStrings.ResolveString(474073803), MessageBoxButtons.OK, MessageBoxIcon.None);
 
-                GameContext.GetGame().SetActive(false);
+                GameContext.GetGame().SetLoading(false);
             }
             else
             {

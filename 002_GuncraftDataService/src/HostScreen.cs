@@ -24,11 +24,11 @@ internal sealed class HostScreen : Screen
 
         GameSession.IsPrerelease = false;
 
-        GameContext.GetGame().gpy(true);
+        GameContext.GetGame().SetLoading(true);
 
-        if (!menu.fez)
+        if (!menu.IsLocal)
         {
-            AuthenticationService.Start(menu.fff);
+            AuthenticationService.Start(menu.ClientId);
         }
 
         this.options = menu;
@@ -53,7 +53,7 @@ internal sealed class HostScreen : Screen
             {
                 if (ufo.ErrorCode == 10048 || ufo.ErrorCode == 10013)
                 {
-                    GameContext.GetGame().gpy(false);
+                    GameContext.GetGame().SetLoading(false);
                     throw new NetworkException();
                 }
                 else
@@ -69,7 +69,7 @@ internal sealed class HostScreen : Screen
 
         GameContext.Session.GetLocalPlayer().eid = cursor.IsOpen();
 
-        if (!this.options.fey)
+        if (!this.options.IsHost)
         {
             config = GameState.Session;
         }
@@ -84,15 +84,15 @@ internal sealed class HostScreen : Screen
         return this.lobby.MapImages;
     }
 
-    internal override void UnloadContent()
+    internal override void LoadContent()
     {
         this.cursor.LoadContent();
 
-        foreach (Screen accumulatedState in hpp().jsv())
+        foreach (Screen accumulatedState in GetScreenManager().GetScreensSnapshot())
         {
             if (!(accumulatedState is HostScreen))
             {
-                hpp().jsu(accumulatedState);
+                GetScreenManager().RemoveScreen(accumulatedState);
             }
         }
 
@@ -135,17 +135,17 @@ internal sealed class HostScreen : Screen
             cursor.UsePageKeys = true;
             GameContext.ShowMouse();
 
-            lobby.ProcessInput(hpo());
+            lobby.ProcessInput(IsActive());
         }
 
 
         if (!GameContext.Session.IsActive)
         {
-            if (GameContext.GetGame().IsMouseVisible && hpo())
+            if (GameContext.GetGame().IsMouseVisible && IsActive())
             {
                 cursor.SetOpen(true);
             }
-            else if (!hpo())
+            else if (!IsActive())
             {
                 cursor.SetOpen(false);
             }
@@ -159,13 +159,13 @@ internal sealed class HostScreen : Screen
 
         if (GameContext.Session.IsDiscovering && !GameActive)
         {
-            GameContext.GetGame().gpy(false);
+            GameContext.GetGame().SetLoading(false);
             GameActive = true;
             cursor.SetOpen(true);
 
             GameContext.Session.GetLocalPlayer().eid = true;
 
-            if (this.options.fey)
+            if (this.options.IsHost)
             {         
                 GameContext.Session.SendStatusUpdate();  
                 lobby.RefitNameButton();
@@ -199,40 +199,40 @@ internal sealed class HostScreen : Screen
         if (GameContext.Session.IsPaused && !GameContext.Session.IsFullscreen)
         {
             GameContext.Session.IsFullscreen = true;
-            hpp().jst(new TitleScreen3(), hpr().Value);
+            GetScreenManager().AddScreen(new TitleScreen3(), GetControllingPlayer().Value);
         }
     }
 
     internal void ShowMessage(string v)
     {
-        GameContext.GetGame().gpy(false);
+        GameContext.GetGame().SetLoading(false);
 
-        if (!this.options.fez)
+        if (!this.options.IsLocal)
         {
             GameState2.Log.iec(v);
             GameState2.Log.ief();
             DebugOverlay ip = new DebugOverlay();
-            hpp().jst(ip, PlayerIndex.One);
+            GetScreenManager().AddScreen(ip, PlayerIndex.One);
             LobbyScreen lobbyScreen = new LobbyScreen();
             lobbyScreen.StatusText = v;
-            hpp().jst(lobbyScreen, PlayerIndex.One);
+            GetScreenManager().AddScreen(lobbyScreen, PlayerIndex.One);
 
-            hpu();
+            ExitScreen();
             
 
             return;
         }
 
         DebugOverlay ip2 = new DebugOverlay();
-        hpp().jst(ip2, PlayerIndex.One);
+        GetScreenManager().AddScreen(ip2, PlayerIndex.One);
 
         ServerBrowserScreen res = new ServerBrowserScreen();
-        hpp().jst(res, PlayerIndex.One);
-        hpu();
+        GetScreenManager().AddScreen(res, PlayerIndex.One);
+        ExitScreen();
         
     }
 
-    internal override void ApplyInput(InputSnapshot input)
+    internal override void HandleInput(InputSnapshot input)
     {
         if (input == null)
         {
@@ -240,10 +240,10 @@ internal sealed class HostScreen : Screen
         }
 
 
-        if (hpr().HasValue)
+        if (GetControllingPlayer().HasValue)
         {
             InputSnapshot snapshot = input;
-            Microsoft.Xna.Framework.PlayerIndex? playerIndex = hpr();
+            Microsoft.Xna.Framework.PlayerIndex? playerIndex = GetControllingPlayer();
 
             if (playerIndex != null)
             {
@@ -258,14 +258,14 @@ internal sealed class HostScreen : Screen
         bool flag = !gamePadState.IsConnected && support.Connected[(int)i];
         if (support.WasStartOrEscapePressed(new PlayerIndex?(i)) || flag)
         {
-            GameContext.Session.GetLocalPlayer().Batcher.fuo();
+            GameContext.Session.GetLocalPlayer().Batcher.StopAllSounds();
             GameContext.Session.GetLocalPlayer().eid = flag;
 
             this.cursor.SetOpen(false);
             this.cursor.IsFading = true;
             if (GameContext.Session.IsActive || !this.lobby.IsTeamDropdownClosed())
             {
-                hpp().jst(new MainMenuScreen3(), new PlayerIndex?(i));
+                GetScreenManager().AddScreen(new MainMenuScreen3(), new PlayerIndex?(i));
             }
             if (flag)
             {
@@ -286,13 +286,13 @@ internal sealed class HostScreen : Screen
         if (!GameContext.Session.IsPaused)
         {
             GameContext.Session.IsWireframe = false;
-            hpp().jst(new RoundScreen(), PlayerIndex.One);
+            GetScreenManager().AddScreen(new RoundScreen(), PlayerIndex.One);
         }
     }
 
-    internal override void Draw(GameTime fwy)
+    internal override void Draw3(GameTime fwy)
     {
-        SpriteBatch rlg = hpp().jso();
+        SpriteBatch rlg = GetScreenManager().GetSpriteBatch();
 
         if (GameHasBegun)
         {
@@ -316,34 +316,34 @@ internal sealed class HostScreen : Screen
 
         ((ChunkRenderer)GameContext.Session.Hud).StopWorker();
 
-        Screen[] acv = hpp().jsv();
+        Screen[] acv = GetScreenManager().GetScreensSnapshot();
 
         for (int p = acv.Length - 1; p >= 0; p--)
         {
-            hpp().jsu(acv[p]);
+            GetScreenManager().RemoveScreen(acv[p]);
             if (acv[p] is HostScreen)
             {
                 break;
             }
         }
 
-        if (GameContext.Session.Config.fez)
+        if (GameContext.Session.Config.IsLocal)
         {
             ServerBrowserScreen resumer2 = new ServerBrowserScreen();
             DebugOverlay resume = new DebugOverlay();
-            hpp().jst(resume, PlayerIndex.One);
-            hpp().jst(resumer2, PlayerIndex.One);
+            GetScreenManager().AddScreen(resume, PlayerIndex.One);
+            GetScreenManager().AddScreen(resumer2, PlayerIndex.One);
         }
         else
         {
             DebugOverlay resume = new DebugOverlay();
-            hpp().jst(resume, PlayerIndex.One);
+            GetScreenManager().AddScreen(resume, PlayerIndex.One);
             LobbyScreen lobbyScreen = new LobbyScreen();
-            hpp().jst(lobbyScreen, PlayerIndex.One);
+            GetScreenManager().AddScreen(lobbyScreen, PlayerIndex.One);
             lobbyScreen.StatusText = GameContext.Session.ChatLog;
         }
 
-        GameContext.GetGame().gpy(false);
+        GameContext.GetGame().SetLoading(false);
     }
 
     internal override void OnLeave()

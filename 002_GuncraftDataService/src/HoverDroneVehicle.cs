@@ -68,14 +68,14 @@ internal sealed class HoverDroneVehicle : Vehicle {
         GetAttachments().Clear();
         if (GameState.Session.Mode != GameMode.Race) {
             GetAttachments().Add(new WeaponInstance(WeaponKind.DroneGun, theChar));
-            theChar.GetWeapons().ActiveWeapon = GetAttachments()[0];
+            theChar.GetWeapons().Current = GetAttachments()[0];
         }
         else {
             GetAttachments().Add(new WeaponInstance(WeaponKind.VehicleDefault, theChar));
         }
 
         if (theChar == GameContext.Session.GetLocalPlayer()) {
-            theChar.Animator.SetCameraMode(CameraMode.XYZ_ThirdPerson);
+            theChar.Animator.SetViewMode(CameraMode.XYZ_ThirdPerson);
         }
 
         base.Board(theChar, false);
@@ -83,7 +83,7 @@ internal sealed class HoverDroneVehicle : Vehicle {
 
     internal override void Dismount(PlayerCharacter theChar) {
         if (GetDriver() == GameContext.Session.GetLocalPlayer() && GetDriver() == theChar) {
-            GetDriver().Animator.SetCameraMode(CameraMode.XYZ_FirstPerson);
+            GetDriver().Animator.SetViewMode(CameraMode.XYZ_FirstPerson);
             GetDriver().RestoreWeapons();
             RemainingLife = 0;
         }

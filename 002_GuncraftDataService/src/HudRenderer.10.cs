@@ -14,8 +14,8 @@ internal sealed partial class HudRenderer
         else if (GameContext.Session.ifc) {
             textToDraw = GameContext.Session.ifd;
         }
-        else if (GameContext.Session.igu) {
-            SpriteHelper.DrawTime(spritebatch, this.Font, (int)GameContext.Session.igt, new Vector2(664f, 328f), Color.LightGreen, Color.DarkGreen);
+        else if (GameContext.Session.IsFrozen) {
+            SpriteHelper.DrawTime(spritebatch, this.Font, (int)GameContext.Session.Fov, new Vector2(664f, 328f), Color.LightGreen, Color.DarkGreen);
 
             return;
         }
@@ -71,7 +71,7 @@ internal sealed partial class HudRenderer
         SpriteHelper.DrawNineSlice(spritebatch, SpriteHelper.atlasTexture, new Rectangle(640 - this.SlotButtons[0].Bounds.Width / 2 - 4, this.PanelBounds.Y - 34, this.SlotButtons[0].GetWidth() + 8, this.SlotButtons[0].GetHeight() + 8), 4, 4, Color.Lime, HudSourceRects.SlotSquareLarge);
         SpriteHelper.FillRect(spritebatch, new Rectangle(640 - this.SlotButtons[0].Bounds.Width / 2, this.PanelBounds.Y - 30, this.SlotButtons[0].GetWidth(), this.SlotButtons[0].GetHeight()), Color.Black * 0.4f);
 
-        SpriteHelper.DrawCenteredString(spritebatch, Font, this.Loadout.Blocks[this.SelectedIndex].afw, new Vector2(this.PanelBounds.X + this.PanelBounds.Width / 2, this.SlotButtons[0].Bounds.Center.Y), Color.White, Color.Black);
+        SpriteHelper.DrawCenteredString(spritebatch, Font, this.Loadout.Blocks[this.SelectedIndex].Name, new Vector2(this.PanelBounds.X + this.PanelBounds.Width / 2, this.SlotButtons[0].Bounds.Center.Y), Color.White, Color.Black);
 
         SpriteHelper.DrawNineSlice(spritebatch, SpriteHelper.atlasTexture, new Rectangle(this.PanelBounds.X - 4, this.PanelBounds.Y - 4, this.PanelBounds.Width + 8, this.PanelBounds.Height + 8), 4, 4, Color.Lime, HudSourceRects.SlotSquareLarge);
 
@@ -96,8 +96,8 @@ internal sealed partial class HudRenderer
             nextSkinIndex = this.SelectedIndex + 1;
         }
 
-        SpriteHelper.DrawCenteredString(spritebatch, Font, this.Loadout.Blocks[lastSkinIndex].afw, new Vector2(this.SlotButtons[0].Bounds.Center.X, this.SlotButtons[0].Bounds.Center.Y), Color.White * 0.5f, Color.Black * 0.5f);
-        SpriteHelper.DrawCenteredString(spritebatch, Font, this.Loadout.Blocks[nextSkinIndex].afw, new Vector2(this.SlotButtons[1].Bounds.Center.X, this.SlotButtons[1].Bounds.Center.Y), Color.White * 0.5f, Color.Black * 0.5f);
+        SpriteHelper.DrawCenteredString(spritebatch, Font, this.Loadout.Blocks[lastSkinIndex].Name, new Vector2(this.SlotButtons[0].Bounds.Center.X, this.SlotButtons[0].Bounds.Center.Y), Color.White * 0.5f, Color.Black * 0.5f);
+        SpriteHelper.DrawCenteredString(spritebatch, Font, this.Loadout.Blocks[nextSkinIndex].Name, new Vector2(this.SlotButtons[1].Bounds.Center.X, this.SlotButtons[1].Bounds.Center.Y), Color.White * 0.5f, Color.Black * 0.5f);
 
         int actualX = CursorIndex / 9;
         int actualY = CursorIndex - 9 * actualX;
@@ -105,13 +105,13 @@ internal sealed partial class HudRenderer
         SpriteHelper.FillRect(spritebatch, new Rectangle(this.PanelBounds.X + 32 + 8 + actualY * 80, this.PanelBounds.Y + 45 - 8 + actualX * 80, 80, 80), Color.GreenYellow);
 
 
-        for (i2 = 0; i2 < this.Loadout.Blocks[this.SelectedIndex].afx.Count; i2++) {
+        for (i2 = 0; i2 < this.Loadout.Blocks[this.SelectedIndex].BlockTypes.Count; i2++) {
             if (i2 > 8 && column > 8) {
                 line += 1;
                 column = 0;
             }
             Rectangle textureInfo = new Rectangle(this.PanelBounds.X + 32 + 16 + column * 80, this.PanelBounds.Y + 45 + line * 80, 64, 64);
-            this.DrawBlockIcon(this.Loadout.Blocks[this.SelectedIndex].afx[i2], spritebatch, textureInfo, Color.White);
+            this.DrawBlockIcon(this.Loadout.Blocks[this.SelectedIndex].BlockTypes[i2], spritebatch, textureInfo, Color.White);
             this.ItemButtons.Add(new ClickableRegion(64, 64));
             this.ItemButtons[i2].SetPosition(new Vector2(textureInfo.X, textureInfo.Y));
             column += 1;
@@ -184,7 +184,7 @@ internal sealed partial class HudRenderer
                         ToolbarBounds.Top + 1, propertiesSize.X, propertiesSize.Y);
 
                     Color color = blockType == BlockType.XYZ_SolidColorGC
-                        ? GameContext.Session.ihs[i]
+                        ? GameContext.Session.Palette[i]
                         : Color.White;
 
                     DrawBlockIcon(blockType, spritebatch, drawPosition, color);
@@ -193,11 +193,11 @@ internal sealed partial class HudRenderer
                 spritebatch.Draw(SpriteHelper.secondaryTexture, new Vector2(gridPosition.Left - 11, gridPosition.Top - 12), SpriteAtlas.jme, GetLocalPlayer().GetNameColor());
             }
 
-            int maxXp = Math.Max(0, (int)TileTable.Tiles[(byte)WorldManager.ActiveBlockTypes[huddieReferece.SelectedIndex()]].kbr + GetLocalPlayer().ReloadRate.adf());
+            int maxXp = Math.Max(0, (int)TileTable.Tiles[(byte)WorldManager.ActiveBlockTypes[huddieReferece.SelectedIndex()]].kbr + GetLocalPlayer().ReloadRate.GetTotalBonus());
 
             string puschart = huddieReferece.SelectedBlockType() != BlockType.XYZ_SolidColorGC
                ? CategoryLabels.fyj[(byte)WorldManager.ActiveBlockTypes[huddieReferece.SelectedIndex()]]
-               : $"{GameContext.Session.ihs[GameContext.Session.iiy().GetBuildTool().SelectedIndex()]}";
+               : $"{GameContext.Session.Palette[GameContext.Session.iiy().GetBuildTool().SelectedIndex()]}";
 
             if (!GameState.IsPaused) {
                 puschart += ResourceStrings.ResolveString(474061144) + maxXp + ResourceStrings.ResolveString(474071202);
@@ -227,13 +227,13 @@ internal sealed partial class HudRenderer
 
     private void DrawAmmoCount(SpriteBatch spritebatch) {
         if (GetLocalPlayer().GetAbility() is WeaponSelector casted && casted.GetSelectedWeapon() != null) {
-            int pu = (int)((float)casted.GetSelectedWeapon().evp() * this.GetLocalPlayer().ReloadRate.adi());
+            int pu = (int)((float)casted.GetSelectedWeapon().GetWeight() * GetLocalPlayer().ReloadRate.GetRangeMultiplier());
 
 
             SpriteHelper.DrawCenteredString(spritebatch, this.Font, casted.GetSelectedWeapon().jbl + ResourceStrings.ResolveString(474075632) + pu + ResourceStrings.ResolveString(474071202), new Vector2(this.TextX, this.BottomEdge - 20 - 25), Color.White, Color.Black);
 
-            if (!GameState.IsPaused && casted.GetSelectedWeapon().euy > 0) {
-                SpriteHelper.DrawTime(spritebatch, Font, (int)casted.GetSelectedWeapon().euy, new Vector2(this.TextX, this.BottomEdge - 20 - 15), Color.White, Color.Black);
+            if (!GameState.IsPaused && casted.GetSelectedWeapon().Scale > 0) {
+                SpriteHelper.DrawTime(spritebatch, Font, (int)casted.GetSelectedWeapon().Scale, new Vector2(this.TextX, this.BottomEdge - 20 - 15), Color.White, Color.Black);
             }
         }
     }
@@ -252,7 +252,7 @@ internal sealed partial class HudRenderer
             Color.Black);
 
         spritebatch.Draw(SpriteHelper.secondaryTexture, new Vector2(32 + this.StatusBounds.Right, this.StatusBounds.Bottom - 32 - SpriteAtlas.jnh.Height),
-            SpriteAtlas.jnh, this.GetLocalPlayer().GetNameColor());
+            SpriteAtlas.jnh, GetLocalPlayer().GetNameColor());
     }
 
     private void DrawTeamBanner(SpriteBatch spritebatch) {
@@ -392,7 +392,7 @@ internal sealed partial class HudRenderer
                 this.Lobby.LayoutItems(0.0f, RoundOption.XYZ_Everything);
                 this.Lobby.Update(comarcaPalanciana, GameContext.GetGame().IsActive);
 
-                this.Lobby.HandleInput(null, GameContext.GetGame().gpu().jsh, null);
+                this.Lobby.HandleInput(null, GameContext.GetGame().GetScreenManager().inputState, null);
 
                 for (int i = this.Lobby.GetFirstVisibleIndex(); i < this.Lobby.GetLastVisibleIndex(); i++) {
                     MenuItem current = this.Lobby.Items[i];
@@ -433,13 +433,13 @@ internal sealed partial class HudRenderer
 
     internal void DrawPlayerTag(PlayerCharacter sender, SpriteBatch spriteBatch) {
         if (sender.Vehicle is Crate) {
-            sender.GetWeapons().itx(spriteBatch);
+            sender.GetWeapons().DrawScopeOverlay(spriteBatch);
 
             return;
         }
 
         if (!(sender.IsDeadState || sender.Team == Team.XYZ_Spectator) || GameState.Session.hnk == GameMode.MeteorSurvival) {
-            sender.GetWeapons().itv(spriteBatch);
+            sender.GetWeapons().DrawCrosshair(spriteBatch);
         }
     }
 }

@@ -11,7 +11,7 @@ internal sealed partial class HudRenderer {
         Color healthColor;
         float barWidth;
         if (GameContext.Session.GetLocalPlayer().ControlledVehicle != null) {
-            float healthRatio = (float)GameContext.Session.GetLocalPlayer().ControlledVehicle.Health / (float)GameContext.Session.GetLocalPlayer().ControlledVehicle.MaxHealth;
+            float healthRatio = (float)GameContext.Session.GetLocalPlayer().ControlledVehicle.RemainingLife / (float)GameContext.Session.GetLocalPlayer().ControlledVehicle.InitialLife;
             Vector3 blended = (Color.LawnGreen * healthRatio).ToVector3() + (Color.Red * (1f - healthRatio)).ToVector3();
             healthColor = new Color(blended.X, blended.Y, blended.Z);
             barWidth = healthRatio * SpriteAtlas.HealthBarLarge.Width;
@@ -21,8 +21,8 @@ internal sealed partial class HudRenderer {
             barWidth = SpriteAtlas.HealthBarLarge.Width;
         }
         Vector2 screenCenter = new Vector2(640f, 360f);
-        Vector2 horizonPosition = new Vector2(screenCenter.X, 500f - 1000f * GameContext.Session.GetLocalPlayer().ControlledVehicle.Pitch);
-        spriteBatch.Draw(SpriteHelper.tertiaryTexture, horizonPosition, UiAtlas.TitleBanner, new Color(0, 255, 0, 64), -GameContext.Session.GetLocalPlayer().ControlledVehicle.GetTransform().GetRotation().GetRoll(), new Vector2((float)(UiAtlas.TitleBanner.Width / 2), (float)(UiAtlas.TitleBanner.Height / 2)), 8f, SpriteEffects.None, 0f);
+        Vector2 horizonPosition = new Vector2(screenCenter.X, 500f - 1000f * GameContext.Session.GetLocalPlayer().ControlledVehicle.Scale);
+        spriteBatch.Draw(SpriteHelper.tertiaryTexture, horizonPosition, UiAtlas.TitleBanner, new Color(0, 255, 0, 64), -GameContext.Session.GetLocalPlayer().ControlledVehicle.Alpha, new Vector2((float)(UiAtlas.TitleBanner.Width / 2), (float)(UiAtlas.TitleBanner.Height / 2)), 8f, SpriteEffects.None, 0f);
         Color borderColor = new Color(133, 124, 1);
         SpriteHelper.FillRect(spriteBatch, new Rectangle(0, 0, 32, 4), borderColor);
         SpriteHelper.FillRect(spriteBatch, new Rectangle(28, 4, 4, 49), borderColor);
@@ -152,7 +152,7 @@ internal sealed partial class HudRenderer {
         Color healthColor;
         float barWidth;
         if (GameContext.Session.GetLocalPlayer().ControlledVehicle != null) {
-            float healthRatio = (float)GameContext.Session.GetLocalPlayer().ControlledVehicle.Health / (float)GameContext.Session.GetLocalPlayer().ControlledVehicle.MaxHealth;
+            float healthRatio = (float)GameContext.Session.GetLocalPlayer().ControlledVehicle.RemainingLife / (float)GameContext.Session.GetLocalPlayer().ControlledVehicle.InitialLife;
             Vector3 blended = (Color.LawnGreen * healthRatio).ToVector3() + (Color.Red * (1f - healthRatio)).ToVector3();
             healthColor = new Color(blended.X, blended.Y, blended.Z);
             barWidth = healthRatio * SpriteAtlas.HealthBarMedium.Width;
@@ -175,7 +175,7 @@ internal sealed partial class HudRenderer {
         Color healthColor;
         float barWidth;
         if (GameContext.Session.GetLocalPlayer().ControlledVehicle != null) {
-            float healthRatio = (float)GameContext.Session.GetLocalPlayer().ControlledVehicle.Health / (float)GameContext.Session.GetLocalPlayer().ControlledVehicle.MaxHealth;
+            float healthRatio = (float)GameContext.Session.GetLocalPlayer().ControlledVehicle.RemainingLife / (float)GameContext.Session.GetLocalPlayer().ControlledVehicle.InitialLife;
             Vector3 blended = (Color.LawnGreen * healthRatio).ToVector3() + (Color.Red * (1f - healthRatio)).ToVector3();
             healthColor = new Color(blended.X, blended.Y, blended.Z);
             barWidth = healthRatio * SpriteAtlas.HealthBarSmall.Width;

@@ -92,7 +92,7 @@ internal sealed partial class HudRenderer
 						}
 					}
 
-					if (GameContext.Session.GetOptions().DebugOverlay && slot.Item.ItemType != VehicleKind.None)
+					if (GameContext.GetGame().GetScreenManager().IsDebugOverlayOn() && slot.Item.ItemType != VehicleKind.None)
 					{
 						SpriteHelper.DrawOutlinedString(
 							spriteBatch,
@@ -162,10 +162,10 @@ internal sealed partial class HudRenderer
 
 		for (int entryIndex = 0; entryIndex < 4 && entryIndex < players.Count; entryIndex++)
 		{
-			if (players[entryIndex].Animator.Portrait != null)
+			if (players[entryIndex].Animator.DiffuseTexture != null)
 			{
 				spriteBatch.Draw(
-					players[entryIndex].Animator.Portrait,
+					players[entryIndex].Animator.DiffuseTexture,
 					entryRectangle,
 					cellBounds,
 					Color.White);
@@ -300,17 +300,17 @@ internal sealed partial class HudRenderer
 			Loadout.Blocks.Count
 		}));
 
-		if (Loadout.Blocks[SelectedIndex].Entries.Count > CursorIndex)
+		if (Loadout.Blocks[SelectedIndex].BlockTypes.Count > CursorIndex)
 		{
 			GameState2.Log.BufferInfo(string.Concat(new object[]
 			{
 				ResourceStrings.ResolveString(474062351),
 				CursorIndex,
 				ResourceStrings.ResolveString(474062372),
-				Loadout.Blocks[SelectedIndex].Entries.Count
+				Loadout.Blocks[SelectedIndex].BlockTypes.Count
 			}));
 
-			BlockType selectedBlock = Loadout.Blocks[SelectedIndex].Entries[CursorIndex];
+			BlockType selectedBlock = Loadout.Blocks[SelectedIndex].BlockTypes[CursorIndex];
 			BlockBuildTool buildTool = GetLocalPlayer().GetAbility() as BlockBuildTool;
 
 			if (buildTool != null)
@@ -351,7 +351,7 @@ internal sealed partial class HudRenderer
 
 		if (InputBindings.IsFireChordHeld())
 		{
-			if (CursorIndex < Loadout.Blocks[SelectedIndex].Entries.Count - 1)
+			if (CursorIndex < Loadout.Blocks[SelectedIndex].BlockTypes.Count - 1)
 				CursorIndex++;
 			else
 				CursorIndex = 0;
@@ -362,7 +362,7 @@ internal sealed partial class HudRenderer
 			if (CursorIndex > 0)
 				CursorIndex--;
 			else
-				CursorIndex = Loadout.Blocks[SelectedIndex].Entries.Count - 1;
+				CursorIndex = Loadout.Blocks[SelectedIndex].BlockTypes.Count - 1;
 		}
 
 		if (InputBindings.IsMenuChordHeld() && CursorIndex >= 9)
@@ -372,11 +372,11 @@ internal sealed partial class HudRenderer
 
 		if (InputBindings.IsPauseChordHeld())
 		{
-			int rows = (int)Math.Round((decimal)Loadout.Blocks[SelectedIndex].Entries.Count / 8m);
-			int lastIndex = Loadout.Blocks[SelectedIndex].Entries.Count - 1;
+			int rows = (int)Math.Round((decimal)Loadout.Blocks[SelectedIndex].BlockTypes.Count / 8m);
+			int lastIndex = Loadout.Blocks[SelectedIndex].BlockTypes.Count - 1;
 			int paddedCount = rows * 8 + 1;
 
-			if (CursorIndex < Loadout.Blocks[SelectedIndex].Entries.Count - 1 - 8)
+			if (CursorIndex < Loadout.Blocks[SelectedIndex].BlockTypes.Count - 1 - 8)
 			{
 				CursorIndex += 9;
 			}
@@ -384,9 +384,9 @@ internal sealed partial class HudRenderer
 			{
 				decimal overflow = paddedCount - lastIndex;
 
-				if (CursorIndex < (Loadout.Blocks[SelectedIndex].Entries.Count - 1) - overflow)
+				if (CursorIndex < (Loadout.Blocks[SelectedIndex].BlockTypes.Count - 1) - overflow)
 				{
-					CursorIndex = Loadout.Blocks[SelectedIndex].Entries.Count - 1;
+					CursorIndex = Loadout.Blocks[SelectedIndex].BlockTypes.Count - 1;
 				}
 			}
 		}
@@ -647,7 +647,7 @@ internal sealed partial class HudRenderer
 
 	private void DrawWeaponIcon(SpriteBatch spriteBatch)
 	{
-		Rectangle iconRectangle = SpriteAtlas.WeaponIcons[(byte)GetLocalPlayer().CurrentWeapon.Definition.Kind].Value;
+		Rectangle iconRectangle = SpriteAtlas.WeaponIcons[(byte)GetLocalPlayer().CurrentWeapon.Data.Kind];
 
 		this.radarArea.X = RightEdge - 20 - iconRectangle.Width;
 		this.radarArea.Y = anchorY + 32 - 20;
@@ -676,7 +676,7 @@ internal sealed partial class HudRenderer
 		this.leftPanelArea.X = ammoPanelRect.Right - leftPanelArea.Width + 3;
 		this.leftPanelArea.Y = ammoPanelRect.Bottom + 15 - 3;
 
-		if (!GameState2.IsMeleeTool(GetViewedEntity().Definition.Kind) ||
+		if (!GameState2.IsMeleeTool(GetViewedEntity().Data.Kind) ||
 			GameContext.Session.GetPlayer().PresetTimer > 0f)
 		{
 			Texture2D usedTexture = null;
@@ -689,9 +689,9 @@ internal sealed partial class HudRenderer
 			}
 			else
 			{
-				if (GetViewedEntity().Definition.IsCustom)
+				if (GetViewedEntity().Data.IsNetworked)
 				{
-					WeaponModel2 customModel = GameState2.SkinPackages.Find(GetViewedEntity().Definition.ModelName);
+					WeaponModel2 customModel = GameState2.SkinPackages.Find(GetViewedEntity().Data.NetworkId);
 					if (customModel != null)
 					{
 						usedTexture = customModel.GetPreviewTexture();
@@ -708,7 +708,7 @@ internal sealed partial class HudRenderer
 				else
 				{
 					usedTexture = SpriteHelper.secondaryTexture;
-					usedRectangle = SpriteAtlas.WeaponIcons[(byte)GetViewedEntity().Definition.Kind];
+					usedRectangle = SpriteAtlas.WeaponIcons[(byte)GetViewedEntity().Data.Kind];
 				}
 			}
 
@@ -731,14 +731,14 @@ internal sealed partial class HudRenderer
 
 	private void DrawAmmoPanel(SpriteBatch spriteBatch)
 	{
-		if (GetViewedEntity().Definition.Display.HideAmmo)
+		if (GetViewedEntity().Data.Model.RowCount == 0)
 			return;
 
 		WeaponKind usedWeapon;
 
-		if (GetViewedEntity().Definition.IsCustom)
+		if (GetViewedEntity().Data.IsNetworked)
 		{
-			WeaponModel2 customModel = GameState2.SkinPackages.Find(GetViewedEntity().Definition.ModelName);
+			WeaponModel2 customModel = GameState2.SkinPackages.Find(GetViewedEntity().Data.NetworkId);
 
 			if (customModel == null)
 			{
@@ -783,7 +783,7 @@ internal sealed partial class HudRenderer
 		}
 		else
 		{
-			usedWeapon = GetViewedEntity().Definition.Kind;
+			usedWeapon = GetViewedEntity().Data.Kind;
 		}
 
 		Rectangle? selectedRectangle = null;
@@ -861,9 +861,9 @@ internal sealed partial class HudRenderer
 
 		textBuffer.Length = 0;
 		textBuffer.Append('(');
-		TextFormatter.AppendInt(textBuffer, GetViewedEntity().Definition.Ammo.Reserve);
+		TextFormatter.AppendInt(textBuffer, GetViewedEntity().Capacity);
 		textBuffer.Append(ResourceStrings.ResolveString(474061237));
-		TextFormatter.AppendInt(textBuffer, GetLocalPlayer().GetWeapons().Capacity);
+		TextFormatter.AppendInt(textBuffer, GetViewedEntity().Data.Model.RowCount * (GetViewedEntity().Data.Model.ColumnCount - 1));
 		textBuffer.Append(')');
 
 		SpriteHelper.DrawOutlinedText(
@@ -878,7 +878,7 @@ internal sealed partial class HudRenderer
 
 		int right = ammoPanelRect.Right;
 
-		ammoPanelRect.Width = 32 + (this.GetWeaponIndex() * (selectedRectanglePoint.X + 5)) + 5;
+		ammoPanelRect.Width = 32 + (GetWeaponIndex() * (selectedRectanglePoint.X + 5)) + 5;
 		ammoPanelRect.X -= (ammoPanelRect.Width + 5);
 
 		Rectangle ammoRectangle = new Rectangle(

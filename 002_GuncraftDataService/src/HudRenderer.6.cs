@@ -11,7 +11,7 @@ internal sealed partial class HudRenderer {
 
         // Draw our frags
         this.textBuffer.Length = 0;
-        TextFormatter.ScoreToString(this.textBuffer, GetLocalPlayer().GetKills());
+        TextFormatter.AppendInt(this.textBuffer, GetLocalPlayer().GetKills());
         spriteBatch.DrawString(this.Font, this.textBuffer, new Vector2(this.AnchorBounds.Left + 50, this.AnchorBounds.Top + 6), Color.LightGreen);
 
         // Draw the skull
@@ -22,7 +22,7 @@ internal sealed partial class HudRenderer {
             int frags = GetLocalPlayer().Participants[GetLocalPlayer().IndexOnStage].GetKills();
 
             this.textBuffer.Length = 0;
-            TextFormatter.NumberToString(this.textBuffer, frags);
+            TextFormatter.AppendInt(this.textBuffer, frags);
             spriteBatch.DrawString(this.Font, this.textBuffer, new Vector2(this.AnchorBounds.Left + 50, this.AnchorBounds.Top + 32), Color.LightGreen);
 
             // Draw the icon of the first player
@@ -34,7 +34,7 @@ internal sealed partial class HudRenderer {
             int frags = GetLocalPlayer().Participants[(GetLocalPlayer().IndexOnStage + 1) % 2].GetKills();
 
             this.textBuffer.Length = 0;
-            TextFormatter.NumberToString(this.textBuffer, frags);
+            TextFormatter.AppendInt(this.textBuffer, frags);
             spriteBatch.DrawString(this.Font, this.textBuffer, new Vector2(this.AnchorBounds.Right - 40, this.AnchorBounds.Top + 32), Color.LightGreen);
 
             // Draw the icon of the second player

@@ -118,14 +118,14 @@ internal sealed partial class HudRenderer
             case GameMode.SiegeMode:
                 if (GameContext.Session.iek.Count > 0 && GameContext.Session.igo != null)
                 {
-                    var redSiegeWidth = (barBounds.Width - 5) * (float)GameContext.Session.igo.hzy / GameState2.ConfigFileNames.Length;
-                    var blueSiegeWidth = (barBounds.Width - 5) * (float)GameContext.Session.igo.hzz / GameState2.ConfigFileNames.Length;
-                    if (GameContext.Session.igo.hzy < GameContext.Session.igo.hzz)
+                    var redSiegeWidth = (barBounds.Width - 5) * (float)GameContext.Session.igo.RedSlot / GameState2.ConfigFileNames.Length;
+                    var blueSiegeWidth = (barBounds.Width - 5) * (float)GameContext.Session.igo.BlueSlot / GameState2.ConfigFileNames.Length;
+                    if (GameContext.Session.igo.RedSlot < GameContext.Session.igo.BlueSlot)
                     {
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 20, barBounds.Width - 5, 24),
                                   Color.White * 0.1f);
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 20, (int)redSiegeWidth, 24), Color.Red);
-                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GameContext.Session.igo.hzy.ToString(),
+                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GameContext.Session.igo.RedSlot.ToString(),
                                new Vector2(
                                    barBounds.Right - 15 - Font.MeasureString(GameContext.Session.iji().ToString()).X, barBounds.Top - 20),
                                Color.LightSalmon, Color.Black);
@@ -133,7 +133,7 @@ internal sealed partial class HudRenderer
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, barBounds.Width - 5, 24),
                                   Color.White * 0.1f);
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, (int)blueSiegeWidth, 24), Color.Blue);
-                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GameContext.Session.igo.hzz.ToString(),
+                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GameContext.Session.igo.BlueSlot.ToString(),
                                new Vector2(
                                    barBounds.Right - 15 - Font.MeasureString(GameContext.Session.ijk().ToString()).X, barBounds.Top - 64),
                                Color.LightBlue, Color.Black);
@@ -144,7 +144,7 @@ internal sealed partial class HudRenderer
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 20, barBounds.Width - 5, 24),
                                   Color.White * 0.1f);
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 20, (int)blueSiegeWidth, 24), Color.Blue);
-                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GameContext.Session.igo.hzz.ToString(),
+                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GameContext.Session.igo.BlueSlot.ToString(),
                                new Vector2(
                                    barBounds.Right - 15 - Font.MeasureString(GameContext.Session.ijk().ToString()).X, barBounds.Top - 20),
                                Color.LightBlue, Color.Black);
@@ -152,7 +152,7 @@ internal sealed partial class HudRenderer
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, barBounds.Width - 5, 24),
                                   Color.White * 0.1f);
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, (int)redSiegeWidth, 24), Color.Red);
-                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GameContext.Session.igo.hzy.ToString(),
+                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GameContext.Session.igo.RedSlot.ToString(),
                                new Vector2(
                                    barBounds.Right - 15 - Font.MeasureString(GameContext.Session.iji().ToString()).X, barBounds.Top - 64),
                                Color.LightSalmon, Color.Black);

@@ -79,7 +79,7 @@ internal sealed partial class HudRenderer
                 for (var row = 0; row < leftPlayers.Count; row++)
                 {
                     var player = leftPlayers[row];
-                    var name = GameContext.Session.Settings.UseRawNames ? player.Profile.Name : GameSession.FormatPlayerName(player.Profile.Name, true);
+                    var name = GameContext.Session.Settings.IsLocal ? player.Profile.Name : GameSession.FormatPlayerName(player.Profile.Name, true);
                     rowY = killFeedArea.Top + (row + 2 + teamHeaderRows) * 24 + 8;
                     SignalBarsRenderer.DrawSignalBars(sb, player.PlayerId, new Vector2(killFeedArea.Left + 80, rowY + 5f));
                     if (player == GameContext.Session.GetLocalPlayer())
@@ -176,7 +176,7 @@ internal sealed partial class HudRenderer
                         player = rightPlayers[row - blueCount];
                         rank = row - blueCount + 1;
                     }
-                    var name = GameContext.Session.Settings.UseRawNames ? player.Profile.Name : GameSession.FormatPlayerName(player.Profile.Name, true);
+                    var name = GameContext.Session.Settings.IsLocal ? player.Profile.Name : GameSession.FormatPlayerName(player.Profile.Name, true);
                     SignalBarsRenderer.DrawSignalBars(sb, player.PlayerId, new Vector2(killFeedArea.Left + 80, rowY + 5f));
                     if (player == GameContext.Session.GetLocalPlayer())
                     {
@@ -194,7 +194,7 @@ internal sealed partial class HudRenderer
                 {
                     if (player.IsEliminated || player.IsPaused || player.Team == Team.XYZ_Spectator) { continue; }
 
-                    var name = GameContext.Session.Settings.UseRawNames ? player.Profile.Name : GameSession.FormatPlayerName(player.Profile.Name, true);
+                    var name = GameContext.Session.Settings.IsLocal ? player.Profile.Name : GameSession.FormatPlayerName(player.Profile.Name, true);
                     rowY = killFeedArea.Top + (listed + 2 + teamHeaderRows) * 24 + 8;
                     SignalBarsRenderer.DrawSignalBars(sb, player.PlayerId, new Vector2(killFeedArea.Left + 80, rowY + 5f));
                     if (player == GameContext.Session.GetLocalPlayer())
@@ -226,7 +226,7 @@ internal sealed partial class HudRenderer
                 for (var row = 0; row < leftPlayers.Count; row++)
                 {
                     var player = leftPlayers[row];
-                    var name = GameContext.Session.Settings.UseRawNames ? player.Profile.Name : GameSession.FormatPlayerName(player.Profile.Name, true);
+                    var name = GameContext.Session.Settings.IsLocal ? player.Profile.Name : GameSession.FormatPlayerName(player.Profile.Name, true);
                     var rowColor = (player.GetDeaths() == 0 ? Color.White : Color.Gray);
                     rowY = killFeedArea.Top + (row + 2 + teamHeaderRows) * 24 + 8;
                     SignalBarsRenderer.DrawSignalBars(sb, player.PlayerId, new Vector2(killFeedArea.Left + 80, rowY + 5f));
@@ -257,7 +257,7 @@ internal sealed partial class HudRenderer
                 for (var row = 0; row < leftPlayers.Count; row++)
                 {
                     var player = leftPlayers[row];
-                    var name = GameContext.Session.Settings.UseRawNames ? player.Profile.Name : GameSession.FormatPlayerName(player.Profile.Name, true);
+                    var name = GameContext.Session.Settings.IsLocal ? player.Profile.Name : GameSession.FormatPlayerName(player.Profile.Name, true);
                     var rowColor = (player.GetDeaths() == 0 ? Color.White : Color.Gray);
                     rowY = killFeedArea.Top + (row + 2 + teamHeaderRows) * 24 + 8;
                     SignalBarsRenderer.DrawSignalBars(sb, player.PlayerId, new Vector2(killFeedArea.Left + 80, rowY + 5f));
@@ -289,7 +289,7 @@ internal sealed partial class HudRenderer
                 for (var row = 0; row < leftPlayers.Count; row++)
                 {
                     var player = leftPlayers[row];
-                    var name = GameContext.Session.Settings.UseRawNames ? player.Profile.Name : GameSession.FormatPlayerName(player.Profile.Name, true);
+                    var name = GameContext.Session.Settings.IsLocal ? player.Profile.Name : GameSession.FormatPlayerName(player.Profile.Name, true);
                     rowY = killFeedArea.Top + (row + 2 + teamHeaderRows) * 24 + 8;
                     SignalBarsRenderer.DrawSignalBars(sb, player.PlayerId, new Vector2(killFeedArea.Left + 80, rowY + 5f));
                     if (player == GameContext.Session.GetLocalPlayer())
@@ -326,7 +326,7 @@ internal sealed partial class HudRenderer
         for (var row = 0; row < leftPlayers.Count; row++)
         {
             var player = leftPlayers[row];
-            var name = GameContext.Session.Settings.UseRawNames ? player.Profile.Name : GameSession.FormatPlayerName(player.Profile.Name, true);
+            var name = GameContext.Session.Settings.IsLocal ? player.Profile.Name : GameSession.FormatPlayerName(player.Profile.Name, true);
             rowY = killFeedArea.Top + (row + 2 + teamHeaderRows) * 24 + 8;
             SignalBarsRenderer.DrawSignalBars(sb, player.PlayerId, new Vector2(killFeedArea.Left + 80, rowY + 5f));
             if (player == GameContext.Session.GetLocalPlayer())

@@ -104,7 +104,7 @@ internal sealed partial class HudRenderer
         }));
         Lobby.AddItem(new MenuItem(ResourceStrings2.ResourceText013(), null)).AddSelected(new EventHandler<ClickEventArgs>((sender, args) =>
         {
-            List<Color> colors = GameContext.Session.PlayerColors;
+            List<Color> colors = GameContext.Session.Palette;
             colors[GameContext.Session.GetLocalPlayer().GetBuildTool().SelectedIndex()] = this.Inventory.GetColor();
         }));
     }
@@ -150,7 +150,7 @@ internal sealed partial class HudRenderer
     }
     private static int GetWeaponIndex()
     {
-        return GetViewedEntity().Data.Definition.Index;
+        return GetViewedEntity().Data.Model.RowCount;
     }
     private static readonly string[] labelNames = new string[] { ResourceStrings2.HudLabel01(), ResourceStrings2.HudLabel02(), ResourceStrings2.HudLabel03(), ResourceStrings2.HudLabel04(), ResourceStrings2.HudLabel05(), ResourceStrings2.HudLabel06(), ResourceStrings2.HudLabel07(), ResourceStrings2.HudLabel08(), ResourceStrings2.HudLabel09(), ResourceStrings2.HudLabel10(), ResourceStrings2.HudLabel11(), ResourceStrings2.HudLabel12(), ResourceStrings2.HudLabel13(), ResourceStrings2.HudLabel14(), ResourceStrings2.HudLabel15(), ResourceStrings2.HudLabel16() };
     internal Nullable<HudPanel> GetPanelState()
@@ -213,7 +213,7 @@ internal sealed partial class HudRenderer
         Lobby.ResetItems();
         Lobby.ListPosition = new Vector2(300f, 200f);
         foreach (MenuItem item in Lobby.Items)
-            item.Font = GameContext.GetGame().GetFontManager().GetSmallFont();
+            item.Font = GameContext.GetGame().GetScreenManager().GetFont();
     }
     internal void Draw(GameTime it, SpriteBatch ks)
     {
@@ -235,7 +235,7 @@ internal sealed partial class HudRenderer
                 GameState2.Log.Error(ResourceStrings.ResolveString(474062641));
             }
 
-            if (GameContext.Session.IsRoundEnded && GameState.Session.Mode != GameMode.FreeBuild) {
+            if (GameContext.Session.IsPaused && GameState.Session.Mode != GameMode.FreeBuild) {
                 ks.Draw(SpriteHelper.GetPixelTexture(), new Rectangle(0, 0, 1280, 720), (Color.Gray * 0.5f));
             }
             if (!fc.IsDeadState && (fc.Team != Team.XYZ_Spectator)) {
@@ -365,7 +365,7 @@ internal sealed partial class HudRenderer
                 Vector2 vector = Font.MeasureString(str);
                 SpriteHelper.DrawOutlinedString(ks, Font, str, new Vector2((float)(int)(640d - ((double)vector.X / 2d)), 300f), Color.WhiteSmoke, Color.Black);
             }
-            if (!GameContext.Session.IsRoundEnded && GameState.Session.Mode == GameMode.Race) {
+            if (!GameContext.Session.IsPaused && GameState.Session.Mode == GameMode.Race) {
                 DrawRaceInfo(fc, ks);
             }
             if (((fc.Vehicle != null) && fc.Vehicle.IsTimerRunning()) && (!WorldManager.IsPositionLoaded((uint)fc.Vehicle.Position.X, (uint)fc.Vehicle.Position.Y, (uint)fc.Vehicle.Position.Z) && (GameState.Session.Mode != GameMode.Race))) {
@@ -390,12 +390,12 @@ internal sealed partial class HudRenderer
                 SpriteHelper.DrawOutlinedString(ks, Font, string.Format(ResourceStrings2.ScoreboardFormat(), GameContext.Session.ScoreboardValue), new Vector2(540f), Color.White, Color.Black);
             }
 
-            if (GameContext.Session.Countdown > 0f)
+            if (GameContext.Session.MatchSecondsLeft > 0f)
             {
-                SpriteHelper.DrawCenteredString(ks, Font, string.Format(ResourceStrings2.CountdownFormat(), (int)GameContext.Session.Countdown), new Vector2(640f, 360f), Color.Yellow, Color.Black);
+                SpriteHelper.DrawCenteredString(ks, Font, string.Format(ResourceStrings2.CountdownFormat(), (int)GameContext.Session.MatchSecondsLeft), new Vector2(640f, 360f), Color.Yellow, Color.Black);
             }
 
-            if (GameState.Session.Mode == GameMode.Onslaught && !GameContext.Session.IsRoundEnded && !GameContext.Session.IsIntermission && GameContext.Session.CurrentObjective != null)
+            if (GameState.Session.Mode == GameMode.Onslaught && !GameContext.Session.IsPaused && !GameContext.Session.IsFrozen && GameContext.Session.Onslaught != null)
             {
                 Vector2 size = Font.MeasureString(ResourceStrings.ResolveString(474077870));
                 TooltipBounds.Width = 125;
@@ -403,7 +403,7 @@ internal sealed partial class HudRenderer
                 TooltipBounds.X = 1280 - 20 - SpriteAtlas.PanelBackground.Width;
                 TooltipBounds.Y = (AnchorBounds.Top - 64);
                 ks.Draw(SpriteHelper.secondaryTexture, new Rectangle(TooltipBounds.Left - 3, TooltipBounds.Top + 3, SpriteAtlas.PanelBackground.Width, SpriteAtlas.PanelBackground.Height), SpriteAtlas.PanelBackground, Color.White);
-                SpriteHelper.DrawCenteredString(ks, Font, GameContext.Session.CurrentObjective.Label, new Vector2(this.TooltipBounds.Center.X, this.TooltipBounds.Center.Y + 10), Color.WhiteSmoke, Color.Black);
+                SpriteHelper.DrawCenteredString(ks, Font, GameContext.Session.Onslaught.WaveText, new Vector2(this.TooltipBounds.Center.X, this.TooltipBounds.Center.Y + 10), Color.WhiteSmoke, Color.Black);
             }
 
             if (GameState.IsPaused && fc.IsMenuOpen)

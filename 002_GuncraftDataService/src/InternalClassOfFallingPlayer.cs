@@ -28,14 +28,14 @@ internal sealed class PlayerPhysics : ModeRule
 
     internal void ApplyMovement(float seconds, bool moving)
     {
-        if (!TileTable.Tiles[(int)WorldManager.GetBlockAt(this.soldier.Position + new Vector3(0f, -0.01f, 0f)).Id].IsSolid)
+        if (!TileTable.Tiles[(int)WorldManager.GetBlockAt(this.soldier.Position + new Vector3(0f, -0.01f, 0f)).Type].IsSolid)
         {
             this.Gravity.Y += -15f;
         }
         else
         {
-            bool solidLow = TileTable.Tiles[(int)WorldManager.GetBlock((uint)this.soldier.moveTarget.X, (uint)(this.soldier.Position.Y + 0.1f), (uint)this.soldier.moveTarget.Z).Id].IsSolid;
-            bool solidHigh = TileTable.Tiles[(int)WorldManager.GetBlock((uint)this.soldier.moveTarget.X, (uint)(this.soldier.Position.Y + 1.1f), (uint)this.soldier.moveTarget.Z).Id].IsSolid;
+            bool solidLow = TileTable.Tiles[(int)WorldManager.GetBlock((uint)this.soldier.moveTarget.X, (uint)(this.soldier.Position.Y + 0.1f), (uint)this.soldier.moveTarget.Z).Type].IsSolid;
+            bool solidHigh = TileTable.Tiles[(int)WorldManager.GetBlock((uint)this.soldier.moveTarget.X, (uint)(this.soldier.Position.Y + 1.1f), (uint)this.soldier.moveTarget.Z).Type].IsSolid;
             if ((solidLow || solidHigh) && this.soldier.Velocity.Y <= 0f)
             {
                 if (solidHigh)
@@ -47,7 +47,7 @@ internal sealed class PlayerPhysics : ModeRule
                     this.soldier.Velocity.Y = 6f;
                 }
             }
-            else if (this.soldier.Velocity.Y < 0f || TileTable.Tiles[(int)WorldManager.GetBlock((uint)this.soldier.Position.X, (uint)this.soldier.Position.Y + 2U, (uint)this.soldier.Position.Z).Id].IsSolid)
+            else if (this.soldier.Velocity.Y < 0f || TileTable.Tiles[(int)WorldManager.GetBlock((uint)this.soldier.Position.X, (uint)this.soldier.Position.Y + 2U, (uint)this.soldier.Position.Z).Type].IsSolid)
             {
                 this.soldier.Velocity.Y = 0f;
             }

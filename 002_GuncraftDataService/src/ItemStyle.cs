@@ -1,13 +1,15 @@
+// The client's state of an Onslaught match (GameSession2.Onslaught): current wave, enemy tier, difficulty,
+// round and the damage multiplier the enemies are spawned with.
 internal sealed class ItemStyle
 {
-    internal bool isEnabled;
-    internal float speed;
-    internal int width;
-    internal int height;
-    internal int positionX;
-    internal int positionY;
-    internal float scale = 1f;
-    internal string label = string.Empty;
+    internal bool IsWaveActive;
+    internal float WaveTimer;
+    internal int WaveIndex;
+    internal int EnemyTier;
+    internal int Difficulty;
+    internal int Round;
+    internal float DamageMultiplier = 1f;
+    internal string WaveText = string.Empty;
 
     public ItemStyle()
     {

@@ -32,9 +32,9 @@ sealed class JetpackController : ModeRule
 
         if (driver != null)
         {
-            unit.Yaw = Microsoft.Xna.Framework.MathHelper.WrapAngle(GameContext.Session.iei.hnu());
-            unit.Scale = -GameContext.Session.iei.hnw();
-            unit.Alpha = GameContext.Session.iei.hny();
+            unit.Yaw = Microsoft.Xna.Framework.MathHelper.WrapAngle(GameContext.Session.iei.GetYaw());
+            unit.Scale = -GameContext.Session.iei.GetPitch();
+            unit.Alpha = GameContext.Session.iei.GetRoll();
             driver.Position = unit.Position + new Microsoft.Xna.Framework.Vector3(0f, 2f, 0f);
             driver.Yaw = unit.Yaw;
             driver.Scale = unit.Scale;
@@ -160,7 +160,7 @@ sealed class JetpackController : ModeRule
         {
             BoundingSphere mybs = mod.fdl.Transform( boundToWorld );
 
-            if ( TileTable.Tiles[ (int)(byte)WorldManager.GetBlockAt( mybs.Center - new Vector3( 0, mybs.Radius + 0.01f, 0 ) ).euh ].kbs == false )
+            if ( TileTable.Tiles[ (int)(byte)WorldManager.GetBlockAt( mybs.Center - new Vector3( 0, mybs.Radius + 0.01f, 0 ) ).Type ].kbs == false )
             {
                 grounded = false;
                 return;

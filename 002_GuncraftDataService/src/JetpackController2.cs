@@ -30,6 +30,11 @@ sealed class JetpackController2 : Unit
         dagTime = 1;
     }
 
+    internal override void Use()
+    {
+        dagTime = 1;
+    }
+
     internal float GetFuel()
     {
         return _dagValue;
@@ -205,7 +210,7 @@ sealed class JetpackController2 : Unit
             {
                 if (it.Item is JetpackItem)
                 {
-                    if (it.IsUnlocked || GameSession.IsPrerelease)
+                    if (it.IsOwned || GameSession.IsPrerelease)
                     {
                         JetpackItem jetpack = it.Item as JetpackItem;
                         jetpack.SetLinkedEffect(this);

@@ -92,7 +92,7 @@ internal sealed class LanBrowserScreen : MenuScreen3
                 {
                     if (syncedHostname == hostname)
                     {
-                        ip = string.Join(ResourceStrings.ResolveString(474074340), GameSession.WrapText(Font, ResourceStrings2.cly(), UiHost.bex.X - 60f).ToArray());
+                        ip = string.Join(ResourceStrings.ResolveString(474074340), GameSession.WrapText(Font, ResourceStrings2.cly(), Menu.ListPosition.X - 60f).ToArray());
                         break;
                     }
                 }
@@ -140,12 +140,12 @@ internal sealed class LanBrowserScreen : MenuScreen3
                     NetUtility.GetMyAddress(out adress);
                     GameOptions conn = new GameOptions()
                     {
-                        fey = true,
-                        ffd = serverPort,
-                        ffa = hostname,
-                        ffe = password,
-                        fez = true,
-                        ffc = IPAddress.Parse(ResourceStrings.ResolveString(474073915))
+                        IsHost = true,
+                        Port = serverPort,
+                        ServerName = hostname,
+                        Password = password,
+                        IsLocal = true,
+                        Address = IPAddress.Parse(ResourceStrings.ResolveString(474073915))
                     };
                     try
                     {
@@ -153,7 +153,7 @@ internal sealed class LanBrowserScreen : MenuScreen3
                     }
                     catch (NetworkException)
                     {
-                        GameState2.ShowMessage(String.Format(ResourceStrings2.cvw(), conn.ffd),
+                        GameState2.ShowMessage(String.Format(ResourceStrings2.cvw(), conn.Port),
                             ResourceStrings.ResolveString(474073803),
                             MessageBoxButtons.OK, MessageBoxIcon.None);
                     }
@@ -165,9 +165,9 @@ internal sealed class LanBrowserScreen : MenuScreen3
     private void CreateClient(GameOptions conn)
     {
         HostScreen hostScreen = new HostScreen(conn, true);
-        hpp().jst(hostScreen, PlayerIndex.One);
+        GetScreenManager().AddScreen(hostScreen, PlayerIndex.One);
 
-        hpp().jsu(this);
+        GetScreenManager().RemoveScreen(this);
     }
 
     protected override void HandleBack(PlayerIndex playerIndex)
@@ -199,16 +199,16 @@ internal sealed class LanBrowserScreen : MenuScreen3
 
     internal override void Draw3(GameTime gameTime)
     {
-        SpriteBatch b = hpp().jso();
+        SpriteBatch b = GetScreenManager().GetSpriteBatch();
         b.Begin();
         if (syncUpdateTimer.IsRunning) //Are we syncing at the moment?
         {
-            SpriteHelper.DrawOutlinedString(b, hpp().jsp(), ResourceStrings2.dch(), new Vector2(880, 520), Color.LightGreen, Color.DarkGreen);
+            SpriteHelper.DrawOutlinedString(b, GetScreenManager().GetFont(), ResourceStrings2.dch(), new Vector2(880, 520), Color.LightGreen, Color.DarkGreen);
         }
 
         if (ip != null)
         {
-            SpriteHelper.DrawCenteredLines(b, hpp().jsp(), ip, new Vector2(UiHost.bex.X / 2, Position.Y + TitleFont.MeasureString(Text).Y), Color.White, null);
+            SpriteHelper.DrawCenteredLines(b, GetScreenManager().GetFont(), ip, new Vector2(Menu.ListPosition.X / 2, Position.Y + TitleFont.MeasureString(Text).Y), Color.White, null);
         }
 
         b.End();

@@ -28,7 +28,7 @@ internal sealed class LateActionState : Entity
    {
       if (GameContext.Session.GetLocalPlayer() != player)
          return;
-      if (!(player.RangedAbility.GetItem() is Turret))
+      if (!(player.RangedAbility.GetCurrentVehicle() is Turret))
       {
          Turret turret = new Turret(player.PlayerId, 0, true);
          turret.SetMode(player.Team);

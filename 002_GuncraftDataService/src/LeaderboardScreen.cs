@@ -18,26 +18,26 @@ internal sealed class LeaderboardScreen : ChatScreen
         SecondaryMenu.AddItem(new MenuItem(ResourceStrings2.LeaderboardMenuNextGameType(), null)).AddSelected(new EventHandler<ClickEventArgs>(OnNextGameType));
         SecondaryMenu.AddItem(new MenuItem(ResourceStrings2.LeaderboardMenuPageDown(), null)).AddSelected(new EventHandler<ClickEventArgs>((sender, e) =>
         {
-            if (PrimaryMenu.FirstVisibleIndex + PrimaryMenu.VisibleCount > PrimaryMenu.Items.Count)
+            if (PrimaryMenu.selectedIndex + PrimaryMenu.VisibleCount > PrimaryMenu.Items.Count)
             {
                 FetchLeaderboard();
             }
 
-            PrimaryMenu.FirstVisibleIndex = Math.Min(PrimaryMenu.FirstVisibleIndex + PrimaryMenu.VisibleCount, PrimaryMenu.Items.Count - 1);
-            PrimaryMenu.SetScrollPosition(Math.Max(0, Math.Min(PrimaryMenu.GetScrollPosition() + PrimaryMenu.VisibleCount, PrimaryMenu.Items.Count - PrimaryMenu.VisibleCount)));
-            PrimaryMenu.SetLastVisibleIndex(Math.Min(PrimaryMenu.GetScrollPosition() + PrimaryMenu.VisibleCount, PrimaryMenu.Items.Count));
+            PrimaryMenu.selectedIndex = Math.Min(PrimaryMenu.selectedIndex + PrimaryMenu.VisibleCount, PrimaryMenu.Items.Count - 1);
+            PrimaryMenu.SetFirstVisibleIndex(Math.Max(0, Math.Min(PrimaryMenu.GetFirstVisibleIndex() + PrimaryMenu.VisibleCount, PrimaryMenu.Items.Count - PrimaryMenu.VisibleCount)));
+            PrimaryMenu.SetLastVisibleIndex(Math.Min(PrimaryMenu.GetFirstVisibleIndex() + PrimaryMenu.VisibleCount, PrimaryMenu.Items.Count));
         }));
         SecondaryMenu.AddItem(new MenuItem(ResourceStrings2.LeaderboardMenuPageUp(), null)).AddSelected(new EventHandler<ClickEventArgs>(OnScrollUp));
         SecondaryMenu.AddItem(new MenuItem(ResourceStrings2.LeaderboardMenuChangeScope(), null)).AddSelected(new EventHandler<ClickEventArgs>((sender, e) =>
         {
             m_type++;
-            if (m_type > GuncraftDataService.PlayerLeaderboardRank.Scope.Crew)
+            if (m_type > GuncraftDataService.PlayerLeaderboardRank.Scope.Clan)
             {
                 m_type = GuncraftDataService.PlayerLeaderboardRank.Scope.Top;
             }
             RebuildRows();
-            PrimaryMenu.FirstVisibleIndex = 0;
-            PrimaryMenu.SetScrollPosition(0);
+            PrimaryMenu.selectedIndex = 0;
+            PrimaryMenu.SetFirstVisibleIndex(0);
             PrimaryMenu.SetLastVisibleIndex(Math.Min(PrimaryMenu.VisibleCount, PrimaryMenu.Items.Count));
         }));
         SecondaryMenu.AddItem(new MenuItem(ResourceStrings2.ResourceText057(), null)).AddSelected(new EventHandler<ClickEventArgs>(OnBackRequested));
@@ -110,7 +110,7 @@ internal sealed class LeaderboardScreen : ChatScreen
         if (!m_leaderboards.ContainsKey(LeaderboardRowView.key) ||
             !m_leaderboards[LeaderboardRowView.key].ContainsKey(m_type) ||
             m_leaderboards[LeaderboardRowView.key][m_type].Count == 0 ||
-            Menu.FirstVisibleIndex >= Menu.Items.Count - 4)
+            Menu.selectedIndex >= Menu.Items.Count - 4)
         {
             FetchLeaderboard();
         }
@@ -182,8 +182,8 @@ internal sealed class LeaderboardScreen : ChatScreen
             LeaderboardRowView.key = GuncraftDataService.PlayerLeaderboardRank.GameType.Onslaught;
         }
         RebuildRows();
-        PrimaryMenu.FirstVisibleIndex = 0;
-        PrimaryMenu.SetScrollPosition(0);
+        PrimaryMenu.selectedIndex = 0;
+        PrimaryMenu.SetFirstVisibleIndex(0);
         PrimaryMenu.SetLastVisibleIndex(Math.Min(PrimaryMenu.VisibleCount, PrimaryMenu.Items.Count));
         Labels = m_archivedColumns[LeaderboardRowView.key];
     }
@@ -208,47 +208,47 @@ internal sealed class LeaderboardScreen : ChatScreen
             LeaderboardRowView.key = GuncraftDataService.PlayerLeaderboardRank.GameType.Summary;
         }
         RebuildRows();
-        PrimaryMenu.FirstVisibleIndex = 0;
-        PrimaryMenu.SetScrollPosition(0);
+        PrimaryMenu.selectedIndex = 0;
+        PrimaryMenu.SetFirstVisibleIndex(0);
         PrimaryMenu.SetLastVisibleIndex(Math.Min(PrimaryMenu.VisibleCount, PrimaryMenu.Items.Count));
         Labels = m_archivedColumns[LeaderboardRowView.key];
     }
 
     internal void OnScrollDown(object sender, ClickEventArgs e)
     {
-        if (PrimaryMenu.FirstVisibleIndex + PrimaryMenu.VisibleCount > PrimaryMenu.Items.Count)
+        if (PrimaryMenu.selectedIndex + PrimaryMenu.VisibleCount > PrimaryMenu.Items.Count)
         {
             FetchLeaderboard();
         }
 
-        PrimaryMenu.FirstVisibleIndex = Math.Min(PrimaryMenu.FirstVisibleIndex + PrimaryMenu.VisibleCount, PrimaryMenu.Items.Count - 1);
-        PrimaryMenu.SetScrollPosition(Math.Max(0, Math.Min(PrimaryMenu.GetScrollPosition() + PrimaryMenu.VisibleCount, PrimaryMenu.Items.Count - PrimaryMenu.VisibleCount)));
-        PrimaryMenu.SetLastVisibleIndex(Math.Min(PrimaryMenu.GetScrollPosition() + PrimaryMenu.VisibleCount, PrimaryMenu.Items.Count));
+        PrimaryMenu.selectedIndex = Math.Min(PrimaryMenu.selectedIndex + PrimaryMenu.VisibleCount, PrimaryMenu.Items.Count - 1);
+        PrimaryMenu.SetFirstVisibleIndex(Math.Max(0, Math.Min(PrimaryMenu.GetFirstVisibleIndex() + PrimaryMenu.VisibleCount, PrimaryMenu.Items.Count - PrimaryMenu.VisibleCount)));
+        PrimaryMenu.SetLastVisibleIndex(Math.Min(PrimaryMenu.GetFirstVisibleIndex() + PrimaryMenu.VisibleCount, PrimaryMenu.Items.Count));
     }
 
     internal void OnScrollUp(object sender, ClickEventArgs e)
     {
-        PrimaryMenu.FirstVisibleIndex = Math.Max(PrimaryMenu.FirstVisibleIndex - PrimaryMenu.VisibleCount, 0);
-        PrimaryMenu.SetScrollPosition(Math.Max(0, PrimaryMenu.GetScrollPosition() - PrimaryMenu.VisibleCount));
-        PrimaryMenu.SetLastVisibleIndex(Math.Min(PrimaryMenu.GetScrollPosition() + PrimaryMenu.VisibleCount, PrimaryMenu.Items.Count));
+        PrimaryMenu.selectedIndex = Math.Max(PrimaryMenu.selectedIndex - PrimaryMenu.VisibleCount, 0);
+        PrimaryMenu.SetFirstVisibleIndex(Math.Max(0, PrimaryMenu.GetFirstVisibleIndex() - PrimaryMenu.VisibleCount));
+        PrimaryMenu.SetLastVisibleIndex(Math.Min(PrimaryMenu.GetFirstVisibleIndex() + PrimaryMenu.VisibleCount, PrimaryMenu.Items.Count));
     }
 
     internal void OnScopeChanged(object sender, ClickEventArgs e)
     {
         m_type++;
-        if (m_type > GuncraftDataService.PlayerLeaderboardRank.Scope.Crew)
+        if (m_type > GuncraftDataService.PlayerLeaderboardRank.Scope.Clan)
         {
             m_type = GuncraftDataService.PlayerLeaderboardRank.Scope.Top;
         }
         RebuildRows();
-        PrimaryMenu.FirstVisibleIndex = 0;
-        PrimaryMenu.SetScrollPosition(0);
+        PrimaryMenu.selectedIndex = 0;
+        PrimaryMenu.SetFirstVisibleIndex(0);
         PrimaryMenu.SetLastVisibleIndex(Math.Min(PrimaryMenu.VisibleCount, PrimaryMenu.Items.Count));
     }
 
     internal override void Update(GameTime gameTime, bool otherCovered, bool coveredByOtherFrame)
     {
-        if (IsDrawing && !IsBusy())
+        if (IsDrawing && !IsExiting())
         {
             if (GameSession.IsUserLoading || InputBindings.IsBinding39Down())
             {
@@ -257,7 +257,7 @@ internal sealed class LeaderboardScreen : ChatScreen
             else
             {
                 // Should we fetch more data
-                if (PrimaryMenu.FirstVisibleIndex >= PrimaryMenu.Items.Count - 4)
+                if (PrimaryMenu.selectedIndex >= PrimaryMenu.Items.Count - 4)
                 {
                     FetchLeaderboard();
                 }

@@ -10,6 +10,31 @@ internal sealed class LoadoutScreen : MenuScreen2
     private Rectangle bulletsRec;
     private List<Hint> hints;
 
+    // One toggle per equipment choice; the three slots hold the indices of the toggled ones.
+    internal LoadoutScreen(List<Hint> hints, LoadoutScreen2 owner, string title, LoadoutScreen2 campaign)
+        : base(title, campaign)
+    {
+        this.hints = hints;
+        this.gundatas = new List<Entity>();
+        this.slots = new TextToggle[] { new TextToggle(false, null), new TextToggle(false, null), new TextToggle(false, null) };
+        foreach (Hint hint in hints)
+        {
+            Entity entity = GameSession.Equipments[(byte)hint.Id];
+            bool equipped = false;
+            for (int i = 0; i < this.slots.Length; i++)
+            {
+                if (!this.slots[i].Enabled && campaign.Loadout.Equipped[i].ItemType == entity.ItemType)
+                {
+                    this.slots[i] = new TextToggle(true, this.gundatas.Count.ToString());
+                    equipped = true;
+                    break;
+                }
+            }
+            this.gundatas.Add(entity);
+            this.Menu.AddItem(new IconLabel(hint.Label, equipped, null)).AddSelected(this.OnItemToggled);
+        }
+    }
+
     internal override void LoadContent()
     {
         base.LoadContent();
@@ -89,7 +114,7 @@ internal sealed class LoadoutScreen : MenuScreen2
     {
         SpriteBatch batch = base.GetScreenManager().GetSpriteBatch();
         batch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, SamplerState.PointClamp, null, null);
-        SpriteHelper.DrawOutlinedString(batch, base.Campaign.HighlightFont, ResourceStrings2.GetLoadoutCaption(), new Vector2(base.Menu.Origin.X, this.bulletsRec.Bottom + base.ScrollOffset), Color.Yellow, Color.Red);
+        SpriteHelper.DrawOutlinedString(batch, base.Campaign.HighlightFont, ResourceStrings2.GetLoadoutCaption(), new Vector2(base.Menu.ListPosition.X, this.bulletsRec.Bottom + base.ScrollOffset), Color.Yellow, Color.Red);
         this.DisplaySelectedItem(batch);
         batch.End();
         base.Draw3(gameTime);
@@ -97,10 +122,10 @@ internal sealed class LoadoutScreen : MenuScreen2
 
     private void DisplaySelectedItem(SpriteBatch spriteBatch)
     {
-        if (base.Menu.SelectedIndex < this.gundatas.Count)
+        if (base.Menu.selectedIndex < this.gundatas.Count)
         {
-            VehicleKind kind = this.gundatas[base.Menu.SelectedIndex].ItemType;
-            spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2((float) this.bulletsRec.X, this.bulletsRec.Y + base.ScrollOffset), new Rectangle?(SpriteAtlas.Frames[(byte) kind].Value), Color.White);
+            VehicleKind kind = this.gundatas[base.Menu.selectedIndex].ItemType;
+            spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2((float) this.bulletsRec.X, this.bulletsRec.Y + base.ScrollOffset), new Rectangle?(SpriteAtlas.Frames[(byte) kind]), Color.White);
             LabeledValue wrapped = SpriteHelper.WrapText(GameSession.Equipments[(byte) kind].localizedDescription, 1280 - this.bulletsRec.Right, base.Campaign.HighlightFont);
             spriteBatch.DrawString(base.Campaign.HighlightFont, wrapped.Label, new Vector2((float) this.bulletsRec.Right, this.bulletsRec.Y + base.ScrollOffset), Color.White);
         }

@@ -47,9 +47,9 @@ internal sealed class LoadoutScreen2 : MenuScreen3
         GameState2.Log.BufferInfo(string.Concat((object)ResourceStrings.ResolveString(474074678), (object)this.Loadout.Equipment[1]));
         GameState2.Log.BufferInfo(string.Concat((object)ResourceStrings.ResolveString(474073538), (object)this.Loadout.Equipment[2]));
         this.camera = new CameraRig2();
-        this.camera.Initialize();
+        this.camera.RefreshAll();
         this.camera.SetPosition(this.previewOrigin.Translation + Microsoft.Xna.Framework.Vector3.Right * 2.25f);
-        this.camera.UpdateView();
+        this.camera.RefreshAll();
         WeaponViewModel model = new WeaponViewModel(GameSession.Profile.Loadouts[index], this.camera, Animation.XYZ_Idle);
         model.isAiming = false;
         this.preview = model;
@@ -58,8 +58,8 @@ internal sealed class LoadoutScreen2 : MenuScreen3
         this.nameField.CaretOffsetY = 4;
         this.nameField.VerticalOffset = -10;
         this.nameField.BeginEdit();
-        (this.skinItem = (ShadowedLabel)this.Menu.Add(new ShadowedLabel(ResourceStrings2.SkinLabel(), string.Empty, 0, null))).AddSelected(new System.EventHandler<ClickEventArgs>(this.OnSkinSelected));
-        (this.primaryItem = (ShadowedLabel)this.Menu.Add(new ShadowedLabel(ResourceStrings2.PrimaryLabel(), string.Empty, 0, null))).AddSelected(delegate(object sender, ClickEventArgs e)
+        (this.skinItem = (ShadowedLabel)this.Menu.AddItem(new ShadowedLabel(ResourceStrings2.SkinLabel(), string.Empty, 0, null))).AddSelected(new System.EventHandler<ClickEventArgs>(this.OnSkinSelected));
+        (this.primaryItem = (ShadowedLabel)this.Menu.AddItem(new ShadowedLabel(ResourceStrings2.PrimaryLabel(), string.Empty, 0, null))).AddSelected(delegate(object sender, ClickEventArgs e)
         {
             this.choices.Clear();
             foreach (ItemDefinition weapon in GameState2.WeaponDefinitions.Values)
@@ -95,7 +95,7 @@ internal sealed class LoadoutScreen2 : MenuScreen3
             }
             this.GetScreenManager().AddScreen(new PlayerHud(this.choices, this, HudLayout.Primary), new Microsoft.Xna.Framework.PlayerIndex?(e.GetPlayerIndex()));
         });
-        (this.secondaryItem = (ShadowedLabel)this.Menu.Add(new ShadowedLabel(ResourceStrings2.SecondaryLabel(), string.Empty, 0, null))).AddSelected(delegate(object sender, ClickEventArgs e)
+        (this.secondaryItem = (ShadowedLabel)this.Menu.AddItem(new ShadowedLabel(ResourceStrings2.SecondaryLabel(), string.Empty, 0, null))).AddSelected(delegate(object sender, ClickEventArgs e)
         {
             this.choices.Clear();
             foreach (ItemDefinition weapon in GameState2.WeaponDefinitions.Values)
@@ -115,8 +115,8 @@ internal sealed class LoadoutScreen2 : MenuScreen3
             }
             this.GetScreenManager().AddScreen(new PlayerHud(this.choices, this, HudLayout.Secondary), new Microsoft.Xna.Framework.PlayerIndex?(e.GetPlayerIndex()));
         });
-        (this.meleeItem = (ShadowedLabel)this.Menu.Add(new ShadowedLabel(ResourceStrings2.MeleeLabel(), string.Empty, 0, null))).AddSelected(new System.EventHandler<ClickEventArgs>(this.OnMeleeSelected));
-        (this.lethalItem = (ShadowedLabel)this.Menu.Add(new ShadowedLabel(GameContext.WithSuffix(ResourceStrings2.LethalLabel()), string.Empty, 0, null))).AddSelected(delegate(object sender, ClickEventArgs e)
+        (this.meleeItem = (ShadowedLabel)this.Menu.AddItem(new ShadowedLabel(ResourceStrings2.MeleeLabel(), string.Empty, 0, null))).AddSelected(new System.EventHandler<ClickEventArgs>(this.OnMeleeSelected));
+        (this.lethalItem = (ShadowedLabel)this.Menu.AddItem(new ShadowedLabel(GameContext.WithSuffix(ResourceStrings2.LethalLabel()), string.Empty, 0, null))).AddSelected(delegate(object sender, ClickEventArgs e)
         {
             this.choices.Clear();
             foreach (LocalizedLabel grenade in GameState2.GrenadeDefinitions.Values)
@@ -133,7 +133,7 @@ internal sealed class LoadoutScreen2 : MenuScreen3
             }
             this.GetScreenManager().AddScreen(new PlayerHud(this.choices, this, HudLayout.Lethal), new Microsoft.Xna.Framework.PlayerIndex?(e.GetPlayerIndex()));
         });
-        (this.tacticalItem = (ShadowedLabel)this.Menu.Add(new ShadowedLabel(GameContext.WithSuffix(ResourceStrings2.TacticalLabel()), string.Empty, 0, null))).AddSelected(delegate(object sender, ClickEventArgs e)
+        (this.tacticalItem = (ShadowedLabel)this.Menu.AddItem(new ShadowedLabel(GameContext.WithSuffix(ResourceStrings2.TacticalLabel()), string.Empty, 0, null))).AddSelected(delegate(object sender, ClickEventArgs e)
         {
             this.choices.Clear();
             foreach (LocalizedLabel grenade in GameState2.GrenadeDefinitions.Values)
@@ -153,7 +153,7 @@ internal sealed class LoadoutScreen2 : MenuScreen3
             }
             this.GetScreenManager().AddScreen(new PlayerHud(this.choices, this, HudLayout.Tactical), new Microsoft.Xna.Framework.PlayerIndex?(e.GetPlayerIndex()));
         });
-        (this.classItem = (ShadowedLabel)this.Menu.Add(new ShadowedLabel(GameContext.WithSuffix(ResourceStrings2.ClassLabel()), string.Empty, 0, null))).AddSelected(delegate(object sender, ClickEventArgs e)
+        (this.classItem = (ShadowedLabel)this.Menu.AddItem(new ShadowedLabel(GameContext.WithSuffix(ResourceStrings2.ClassLabel()), string.Empty, 0, null))).AddSelected(delegate(object sender, ClickEventArgs e)
         {
             this.choices.Clear();
             foreach (ModifierSet modifierSet in GameState2.ClassDefinitions.Values)
@@ -166,8 +166,8 @@ internal sealed class LoadoutScreen2 : MenuScreen3
             }
             this.GetScreenManager().AddScreen(new PlayerHud(this.choices, this, HudLayout.Class), new Microsoft.Xna.Framework.PlayerIndex?(e.GetPlayerIndex()));
         });
-        (this.tradeItem = (ShadowedLabel)this.Menu.Add(new ShadowedLabel(GameContext.WithSuffix(ResourceStrings2.TradeLabel()), string.Empty, 0, null))).AddSelected(new System.EventHandler<ClickEventArgs>(this.OnTradeSelected));
-        (this.equipmentItem = (ShadowedLabel)this.Menu.Add(new ShadowedLabel(GameContext.WithSuffix(ResourceStrings2.EquipmentLabel()), string.Empty, 0, null))).AddSelected(delegate(object sender, ClickEventArgs e)
+        (this.tradeItem = (ShadowedLabel)this.Menu.AddItem(new ShadowedLabel(GameContext.WithSuffix(ResourceStrings2.TradeLabel()), string.Empty, 0, null))).AddSelected(new System.EventHandler<ClickEventArgs>(this.OnTradeSelected));
+        (this.equipmentItem = (ShadowedLabel)this.Menu.AddItem(new ShadowedLabel(GameContext.WithSuffix(ResourceStrings2.EquipmentLabel()), string.Empty, 0, null))).AddSelected(delegate(object sender, ClickEventArgs e)
         {
             this.choices.Clear();
             foreach (Entity entity in GameSession.Equipments.Values)
@@ -257,12 +257,12 @@ internal sealed class LoadoutScreen2 : MenuScreen3
                 System.Collections.Generic.List<Hint> list2 = this.choices;
                 Hint item2 = default(Hint);
                 item2.Label = textureAsset.Name;
-                item2.Id = textureAsset.Hash;
+                item2.Id = textureAsset.Id;
                 item2.IsCustom = true;
                 list2.Add(item2);
             }
         }
-        this.GetScreenManager().AddScreen(new SkinPickerScreen(this.choices, this), new Microsoft.Xna.Framework.PlayerIndex?(e.GetPlayerIndex()));
+        this.GetScreenManager().AddScreen(new PlayerHud(this.choices, this, HudLayout.Skin), new Microsoft.Xna.Framework.PlayerIndex?(e.GetPlayerIndex()));
     }
     private void OnMeleeSelected(object sender, ClickEventArgs e)
     {
@@ -467,7 +467,7 @@ internal sealed class LoadoutScreen2 : MenuScreen3
         Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch = this.GetScreenManager().GetSpriteBatch();
         if (this.GetTransitionPosition() == 0f)
         {
-            if (this.IsActiveScreen())
+            if (this.IsActive())
             {
                 this.DrawPreviewModel(gameTime, this.Loadout.Skin, this.Loadout.UsesCustomSkin ? GameState2.CosmeticPackages.Find(this.Loadout.CustomSkinId) : null);
                 this.DrawInfoPanel(spriteBatch);

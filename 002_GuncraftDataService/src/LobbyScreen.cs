@@ -93,13 +93,13 @@ internal sealed class LobbyScreen : ChatScreen
 
             for (int i = 0; i < PrimaryMenu.Items.Count; i++)
             {
-                if (((DetailEntry)PrimaryMenu.Items[i]).GetItem().iqs[1].Address.Equals(e.UserState))
+                if (((DetailEntry)PrimaryMenu.Items[i]).GetItem().EndPoints[1].Address.Equals(e.UserState))
                 {
                     QueuedEvent server = ((DetailEntry)PrimaryMenu.Items[i]).GetItem();
-                    server.iqv = true;
+                    server.IsPinged = true;
                     if (e.Reply.Status == IPStatus.Success)
                     {
-                        server.iqu = e.Reply.RoundtripTime / 1000f;
+                        server.Latency = e.Reply.RoundtripTime / 1000f;
                     }
                     ((DetailEntry)PrimaryMenu.Items[i]).SetItem(server);
                 }
@@ -113,14 +113,14 @@ internal sealed class LobbyScreen : ChatScreen
 
         SecondaryMenu.AddItem(new MenuItem(ResourceStrings2.but(), null)).AddSelected(delegate(object sender, ClickEventArgs e)
         {
-            qx screen = new qx(false);
-            hpp().AddScreen(screen, new PlayerIndex?(PlayerIndex.One));
+            ExtrasScreen screen = new ExtrasScreen(false);
+            GetScreenManager().AddScreen(screen, new PlayerIndex?(PlayerIndex.One));
         });
         SecondaryMenu.AddItem(new MenuItem(ResourceStrings2.cvy(), null)).AddSelected(delegate(object sender, ClickEventArgs e)
                               {
-                                  ScreenManager manager = hpp();
+                                  ScreenManager manager = GetScreenManager();
                                   SettingsScreen settings = new SettingsScreen();
-                                  manager.AddScreen(settings, hpr());
+                                  manager.AddScreen(settings, GetControllingPlayer());
                               });
         SecondaryMenu.AddItem(new MenuItem(ResourceStrings2.cgy(), null)).AddSelected(OnServerChosen);
         SecondaryMenu.AddItem(new MenuItem(ResourceStrings2.ceu(), null)).AddSelected(OnConnectChosen);
@@ -144,16 +144,16 @@ internal sealed class LobbyScreen : ChatScreen
         sortByModeRegion = new ClickableRegion(1030, TitleBounds.Y, 153, TitleBounds.Height);
     }
 
-    internal override void BuildMenuItems()
+    internal override void BuildMenu()
     {
         Labels.Clear();
-        Labels.Add(new Label2() { jgq = ResourceStrings2.cry().ToUpper(), jgp = 45 });
-        Labels.Add(new Label2() { jgq = ResourceStrings2.clx().ToUpper(), jgp = 112 });
-        Labels.Add(new Label2 { jgq = ResourceStrings2.coo().ToUpper(), jgp = 436 });
-        Labels.Add(new Label2 { jgq = ResourceStrings2.btb().ToUpper(), jgp = 555 });
-        Labels.Add(new Label2 { jgq = ResourceStrings2.cpa().ToUpper(), jgp = 685 });
-        Labels.Add(new Label2 { jgq = ResourceStrings2.cjm().ToUpper(), jgp = 830 });
-        Labels.Add(new Label2 { jgq = ResourceStrings2.cdh().ToUpper(), jgp = 1040 });
+        Labels.Add(new Label2() { Title = ResourceStrings2.cry().ToUpper(), Position = 45 });
+        Labels.Add(new Label2() { Title = ResourceStrings2.clx().ToUpper(), Position = 112 });
+        Labels.Add(new Label2 { Title = ResourceStrings2.coo().ToUpper(), Position = 436 });
+        Labels.Add(new Label2 { Title = ResourceStrings2.btb().ToUpper(), Position = 555 });
+        Labels.Add(new Label2 { Title = ResourceStrings2.cpa().ToUpper(), Position = 685 });
+        Labels.Add(new Label2 { Title = ResourceStrings2.cjm().ToUpper(), Position = 830 });
+        Labels.Add(new Label2 { Title = ResourceStrings2.cdh().ToUpper(), Position = 1040 });
     }
 
     internal override void LoadContent()
@@ -171,9 +171,9 @@ internal sealed class LobbyScreen : ChatScreen
                 if (socketError.ErrorCode == 10048 || socketError.ErrorCode == 10013)
                 {
                     GameState2.ShowMessage(ResourceStrings2.cdj(), ResourceStrings.ResolveString(474075537), MessageBoxButtons.OK, MessageBoxIcon.None);
-                    hpp().RemoveScreen(this);
-                    hpp().AddScreen(new MainMenuScreen2(), new PlayerIndex?(PlayerIndex.One));
-                    GameContext.GetGame().gpy(false);
+                    GetScreenManager().RemoveScreen(this);
+                    GetScreenManager().AddScreen(new MainMenuScreen2(), new PlayerIndex?(PlayerIndex.One));
+                    GameContext.GetGame().SetLoading(false);
                 }
                 else
                 {
@@ -187,37 +187,37 @@ internal sealed class LobbyScreen : ChatScreen
 
         passwordField = new TextInputField(GameContext.WithSuffix(ResourceStrings2.coo()), password, HighlightFont) { TextWidth = 170, IsMasked = true };
         ReservedHook();
-        BuildMenuItems();
+        BuildMenu();
     }
 
     private void RequestIntroduction()
     {
         if (PrimaryMenu.Items.Count > 0)
         {
-            if (selectedServer.iqs == null)
+            if (selectedServer.EndPoints == null)
             {
                 GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474075467));
             }
-            else if (selectedServer.iqs[0] == null)
+            else if (selectedServer.EndPoints[0] == null)
             {
                 GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474075407));
             }
-            internalHost = selectedServer.iqs[0].Address.ToString();
-            internalPort = selectedServer.iqs[0].Port;
-            if (selectedServer.iqs[1] == null)
+            internalHost = selectedServer.EndPoints[0].Address.ToString();
+            internalPort = selectedServer.EndPoints[0].Port;
+            if (selectedServer.EndPoints[1] == null)
             {
                 GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474075342));
             }
-            if (selectedServer.iqs[1].Address != null)
+            if (selectedServer.EndPoints[1].Address != null)
             {
-                externalHost = selectedServer.iqs[1].Address.ToString();
-                externalPort = selectedServer.iqs[1].Port;
+                externalHost = selectedServer.EndPoints[1].Address.ToString();
+                externalPort = selectedServer.EndPoints[1].Port;
             }
-            if (selectedServer.iqr == null)
+            if (selectedServer.Name == null)
             {
                 GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474075266));
             }
-            selectedServerName = selectedServer.iqr;
+            selectedServerName = selectedServer.Name;
             SendPunchThrough(externalHost, externalPort);
         }
     }
@@ -272,32 +272,32 @@ internal sealed class LobbyScreen : ChatScreen
                                 bool serverFlag = message.ReadBoolean();
                                 for (int i = 0; i < PrimaryMenu.Items.Count; i++)
                                 {
-                                    if (((DetailEntry)PrimaryMenu.Items[i]).GetItem().iqs[0].Equals(internalEndPoint)
-                                        && ((DetailEntry)PrimaryMenu.Items[i]).GetItem().iqs[1].Equals(externalEndPoint)
-                                        && ((DetailEntry)PrimaryMenu.Items[i]).GetItem().iqv)
+                                    if (((DetailEntry)PrimaryMenu.Items[i]).GetItem().EndPoints[0].Equals(internalEndPoint)
+                                        && ((DetailEntry)PrimaryMenu.Items[i]).GetItem().EndPoints[1].Equals(externalEndPoint)
+                                        && ((DetailEntry)PrimaryMenu.Items[i]).GetItem().IsPinged)
                                     {
-                                        ping = ((DetailEntry)PrimaryMenu.Items[i]).GetItem().iqu;
-                                        pinged = ((DetailEntry)PrimaryMenu.Items[i]).GetItem().iqv;
+                                        ping = ((DetailEntry)PrimaryMenu.Items[i]).GetItem().Latency;
+                                        pinged = ((DetailEntry)PrimaryMenu.Items[i]).GetItem().IsPinged;
                                         break;
                                     }
                                 }
                                 var server = new QueuedEvent
                                     {
-                                        iqr = name,
-                                        iqs = new[]
+                                        Name = name,
+                                        EndPoints = new[]
                                             {
                                                 internalEndPoint, externalEndPoint
                                             },
-                                        iqt = hasPassword,
-                                        iqz = (GameMode) (byte) mode,
-                                        iqy = map,
-                                        iqw = maxPlayers,
-                                        iqx = players,
-                                        iqu = ping,
-                                        ira = version,
-                                        iqv = pinged,
-                                        irb = sessionTick,
-                                        irc = serverFlag,
+                                        IsEnabled = hasPassword,
+                                        Category = (GameMode) (byte) mode,
+                                        Detail = map,
+                                        Capacity = maxPlayers,
+                                        Count = players,
+                                        Latency = ping,
+                                        Version = version,
+                                        IsPinged = pinged,
+                                        SessionTick = sessionTick,
+                                        IsLocked = serverFlag,
                                     };
 
                                 if (version == GameState2.GetShortVersion())
@@ -308,7 +308,7 @@ internal sealed class LobbyScreen : ChatScreen
                             if (serverPages.Count == pageCount)
                             {
                                 IPEndPoint previousEndPoint = PrimaryMenu.Items.Count > 0
-                                                     ? ((DetailEntry)PrimaryMenu.Items[PrimaryMenu.selectedIndex]).GetItem().iqs[1]
+                                                     ? ((DetailEntry)PrimaryMenu.Items[PrimaryMenu.selectedIndex]).GetItem().EndPoints[1]
                                                      : new IPEndPoint(0L, 0);
                                 int previousIndex = PrimaryMenu.selectedIndex;
                                 PrimaryMenu.Items.Clear();
@@ -320,7 +320,7 @@ internal sealed class LobbyScreen : ChatScreen
                                     {
                                         foreach (QueuedEvent candidate in pageServers)
                                         {
-                                            if (candidate.irb == GameContext.LastTick)
+                                            if (candidate.SessionTick == GameContext.LastTick)
                                             {
                                                 PrimaryMenu.AddItem(new DetailEntry(candidate, HighlightFont)).AddSelected(OnServerChosen);
                                                 found = true;
@@ -354,7 +354,7 @@ internal sealed class LobbyScreen : ChatScreen
                                 {
                                     for (int i = 0; i < PrimaryMenu.Items.Count; i++)
                                     {
-                                        if (((DetailEntry)PrimaryMenu.Items[i]).GetItem().iqs[0].Equals(previousEndPoint))
+                                        if (((DetailEntry)PrimaryMenu.Items[i]).GetItem().EndPoints[0].Equals(previousEndPoint))
                                         {
                                             PrimaryMenu.selectedIndex = i;
                                             break;
@@ -371,7 +371,7 @@ internal sealed class LobbyScreen : ChatScreen
                                 hostEndPoint = message.SenderEndPoint;
                                 GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474076099) + message.SenderEndPoint);
                                 StartJoin();
-                                GameContext.GetGame().gpy(true);
+                                GameContext.GetGame().SetLoading(true);
                                 introductionReceived = false;
                                 return;
                             }
@@ -532,7 +532,7 @@ internal sealed class LobbyScreen : ChatScreen
         if (isEnteringPassword)
         {
             PlayerIndex playerIndex;
-            if (input.WasEscapePressed(hpr(), out playerIndex))
+            if (input.WasEscapePressed(GetControllingPlayer(), out playerIndex))
             {
                 ResetInput();
             }
@@ -560,7 +560,7 @@ internal sealed class LobbyScreen : ChatScreen
                         password = passwordField.Text;
                         passwordField.EndEdit();
 
-                        GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474075812) + selectedServer.iqs);
+                        GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474075812) + selectedServer.EndPoints);
                         RequestIntroduction();
                         StatusText = ResourceStrings2.dci() + ResourceStrings.ResolveString(474076782);
                         isConnecting = true;
@@ -622,21 +622,21 @@ internal sealed class LobbyScreen : ChatScreen
 
     private void JoinSelectedServer()
     {
-        if (!((DetailEntry)PrimaryMenu.Items[PrimaryMenu.selectedIndex]).GetItem().iqt) password = string.Empty;
+        if (!((DetailEntry)PrimaryMenu.Items[PrimaryMenu.selectedIndex]).GetItem().IsEnabled) password = string.Empty;
         if (hostEndPoint == null) GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474075680));
         if (password == null) GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474075706));
 
-        var options = new GameOptions { ffc = hostEndPoint.Address, fey = false, fez = false, ffe = password, ffd = hostEndPoint.Port, ffa = selectedServerName, fff = GameState2.ClientId };
+        var options = new GameOptions { Address = hostEndPoint.Address, IsHost = false, IsLocal = false, Password = password, Port = hostEndPoint.Port, ServerName = selectedServerName, ClientId = GameState2.ClientId };
         ResetChatView();
         try
         {
             var hostScreen = new HostScreen(options, true);
-            hpp().AddScreen(hostScreen, new PlayerIndex?(PlayerIndex.One));
-            hpp().RemoveScreen(this);
+            GetScreenManager().AddScreen(hostScreen, new PlayerIndex?(PlayerIndex.One));
+            GetScreenManager().RemoveScreen(this);
         }
         catch (NetworkException)
         {
-            GameState2.ShowMessage(string.Format(ResourceStrings2.cvw(), options.ffd), ResourceStrings.ResolveString(474073803), MessageBoxButtons.OK, MessageBoxIcon.None);
+            GameState2.ShowMessage(string.Format(ResourceStrings2.cvw(), options.Port), ResourceStrings.ResolveString(474073803), MessageBoxButtons.OK, MessageBoxIcon.None);
         }
     }
 
@@ -644,27 +644,27 @@ internal sealed class LobbyScreen : ChatScreen
     {
         ResetChatView();
         var connectScreen = new ConnectScreen();
-        hpp().AddScreen(connectScreen, new PlayerIndex?(PlayerIndex.One));
+        GetScreenManager().AddScreen(connectScreen, new PlayerIndex?(PlayerIndex.One));
     }
 
     private void OnLeaderboardChosen(object sender, ClickEventArgs e)
     {
         var leaderboard = new LeaderboardScreen();
-        hpp().AddScreen(leaderboard, hpr());
+        GetScreenManager().AddScreen(leaderboard, GetControllingPlayer());
         leaderboard.Chat = Chat;
         leaderboard.Users = Users;
         leaderboard.Target = Target;
-        GameSession.GameChat = Chat.iwh;
+        GameSession.GameChat = Chat.Channel;
     }
 
     private void OnFriendsChosen(object sender, ClickEventArgs e)
     {
         var friends = new FriendsMenu();
-        hpp().AddScreen(friends, hpr());
+        GetScreenManager().AddScreen(friends, GetControllingPlayer());
         friends.Chat = Chat;
         friends.Users = Users;
         friends.Target = Target;
-        GameSession.GameChat = Chat.iwh;
+        GameSession.GameChat = Chat.Channel;
     }
 
     private void ShowPasswordPrompt()
@@ -677,7 +677,7 @@ internal sealed class LobbyScreen : ChatScreen
             Menu.RemoveItem(Input);
         }
         passwordField.Text = string.Empty;
-        passwordField.__n65f2d7d8ba8dadd5ad78b4a4(PlayerIndex.One);
+        passwordField.Select(PlayerIndex.One);
         passwordField.BeginEdit();
     }
 
@@ -690,7 +690,7 @@ internal sealed class LobbyScreen : ChatScreen
     internal override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
     {
         ProcessIncomingMessages();
-        if (GameContext.GetGame().gpx() && joinRequested)
+        if (GameContext.GetGame().IsLoading() && joinRequested)
         {
             if (!introductionReceived)
             {
@@ -700,17 +700,17 @@ internal sealed class LobbyScreen : ChatScreen
                     retryElapsedSeconds = 0f;
                     if (retryCount > 2)
                     {
-                        GameContext.GetGame().gpy(false);
+                        GameContext.GetGame().SetLoading(false);
                         StatusText = ResourceStrings2.dae();
                         GameState2.Log.BufferInfo(StatusText);
                         GameState2.Log.FlushToFile();
                         retryCount = 0;
-                        hostEndPoint = selectedServer.iqs[1];
-                        GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474078687) + ((DetailEntry)PrimaryMenu.Items[PrimaryMenu.selectedIndex]).GetItem().iqs[1]);
+                        hostEndPoint = selectedServer.EndPoints[1];
+                        GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474078687) + ((DetailEntry)PrimaryMenu.Items[PrimaryMenu.selectedIndex]).GetItem().EndPoints[1]);
                         StartJoin();
                         return;
                     }
-                    GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474078620) + selectedServer.iqs);
+                    GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474078620) + selectedServer.EndPoints);
                     RequestIntroduction();
                     retryCount++;
                     return;
@@ -832,7 +832,7 @@ internal sealed class LobbyScreen : ChatScreen
             foreach (MenuItem item in PrimaryMenu.Items)
             {
                 QueuedEvent server = ((DetailEntry)item).GetItem();
-                if (!server.iqv)
+                if (!server.IsPinged)
                 {
                     PingServer(server);
                     break;
@@ -861,7 +861,7 @@ internal sealed class LobbyScreen : ChatScreen
                         DiscoverHost();
                         return;
                     }
-                    GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474078468) + selectedServer.iqs);
+                    GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474078468) + selectedServer.EndPoints);
                     RequestIntroduction();
                     return;
                 }
@@ -1051,15 +1051,15 @@ internal sealed class LobbyScreen : ChatScreen
         spriteBatch.DrawString(HighlightFont, hint, new Vector2(passwordPanelBounds.Left + (passwordPanelBounds.Width / 2 - HighlightFont.MeasureString(hint).X / 2f), passwordPanelBounds.Top + 96), Color.Yellow * 0.9f);
         spriteBatch.DrawString(HighlightFont, title, new Vector2(passwordPanelBounds.Left + (passwordPanelBounds.Width / 2 - HighlightFont.MeasureString(title).X / 2f), passwordPanelBounds.Top + 4), Color.Yellow);
         passwordField.Position = new Vector2(passwordPanelBounds.Left + 64, passwordPanelBounds.Top + 50);
-        passwordField.Draw2(true, gameTime, 0f, hpi() != 0f);
+        passwordField.Draw2(true, gameTime, 0f, GetTransitionPosition() != 0f);
     }
 
     internal override void Draw3(GameTime gameTime)
     {
         base.Draw3(gameTime);
-        SpriteBatch spriteBatch = hpp().GetSpriteBatch();
+        SpriteBatch spriteBatch = GetScreenManager().GetSpriteBatch();
         spriteBatch.Begin();
-        passwordField.__n49c81deeed8286f44a84b1b0(0f);
+        passwordField.UpdateBounds(0f);
         DrawEmptyListNotice(spriteBatch);
         DrawMasterServerStatus(spriteBatch);
         DrawNews(spriteBatch);
@@ -1074,7 +1074,7 @@ internal sealed class LobbyScreen : ChatScreen
     {
         try
         {
-            pinger.SendAsync(server.iqs[1].Address, 3000, server.iqs[1].Address);
+            pinger.SendAsync(server.EndPoints[1].Address, 3000, server.EndPoints[1].Address);
             pingIdle = false;
         }
         catch (Exception)
@@ -1098,13 +1098,13 @@ internal sealed class LobbyScreen : ChatScreen
         foreach (MenuItem item in PrimaryMenu.Items)
         {
             QueuedEvent server = ((DetailEntry)item).GetItem();
-            if (server.iqs[0].Equals(endPoint) || server.iqs[1].Equals(endPoint))
+            if (server.EndPoints[0].Equals(endPoint) || server.EndPoints[1].Equals(endPoint))
             {
-                if (server.iqr == name)
+                if (server.Name == name)
                 {
                     selectedServer = server;
                     joinRequested = true;
-                    if (server.iqt)
+                    if (server.IsEnabled)
                     {
                         ShowPasswordPrompt();
                     }
@@ -1112,7 +1112,7 @@ internal sealed class LobbyScreen : ChatScreen
                     {
                         RequestIntroduction();
                     }
-                    GameContext.GetGame().gpy(!server.iqt);
+                    GameContext.GetGame().SetLoading(!server.IsEnabled);
                     bool selected = true;
                     return selected;
                 }
@@ -1125,7 +1125,7 @@ internal sealed class LobbyScreen : ChatScreen
     {
         if (PrimaryMenu.Items.Count > 0)
         {
-            ScrollToServer(((DetailEntry)PrimaryMenu.Items[PrimaryMenu.selectedIndex]).GetItem().iqs[1]);
+            ScrollToServer(((DetailEntry)PrimaryMenu.Items[PrimaryMenu.selectedIndex]).GetItem().EndPoints[1]);
         }
     }
 
@@ -1134,7 +1134,7 @@ internal sealed class LobbyScreen : ChatScreen
         PrimaryMenu.Items.Sort(CompareServers);
         for (int i = 0; i < PrimaryMenu.Items.Count; i++)
         {
-            if (((DetailEntry)PrimaryMenu.Items[i]).GetItem().iqs[0].Equals(endPoint))
+            if (((DetailEntry)PrimaryMenu.Items[i]).GetItem().EndPoints[0].Equals(endPoint))
             {
                 PrimaryMenu.selectedIndex = i;
                 break;
@@ -1164,14 +1164,14 @@ internal sealed class LobbyScreen : ChatScreen
             GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474078258) + PrimaryMenu.selectedIndex + ResourceStrings.ResolveString(474079204));
             selectedServer = ((DetailEntry)PrimaryMenu.Items[PrimaryMenu.selectedIndex]).GetItem();
             joinRequested = true;
-            if (selectedServer.iqt)
+            if (selectedServer.IsEnabled)
             {
                 ShowPasswordPrompt();
                 return;
             }
-            GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474079212) + selectedServer.iqs);
+            GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474079212) + selectedServer.EndPoints);
             RequestIntroduction();
-            GameContext.GetGame().gpy(true);
+            GameContext.GetGame().SetLoading(true);
         }
     }
 
@@ -1191,7 +1191,7 @@ internal sealed class LobbyScreen : ChatScreen
 
             if (latestVersion != null && Convert.ToDecimal(latestVersion.Trim(), CultureInfo.InvariantCulture.NumberFormat) > Convert.ToDecimal(GameState2.GetShortVersion(), CultureInfo.InvariantCulture.NumberFormat))
             {
-                Users.dfz(new ChatMessage(0, null, ResourceStrings2.cmg(), default(ChatKind)), ChatLayout.ivz.Width, Color.Orange, Color.Orange);
+                Users.AddLogMessage(new ChatMessage(0, null, ResourceStrings2.cmg(), default(ChatKind)), ChatLayout.ivz.Width, Color.Orange, Color.Orange);
             }
         }
         catch (Exception ex)
@@ -1207,23 +1207,23 @@ internal sealed class LobbyScreen : ChatScreen
         switch (sortMode)
         {
             case ServerSortMode.Name:
-                return sortDirection * left.iqr.CompareTo(right.iqr);
+                return sortDirection * left.Name.CompareTo(right.Name);
             case ServerSortMode.Password:
-                return sortDirection * left.iqt.CompareTo(right.iqt);
+                return sortDirection * left.IsEnabled.CompareTo(right.IsEnabled);
             case ServerSortMode.Players:
                 {
-                    if (left.iqx == right.iqx)
+                    if (left.Count == right.Count)
                     {
-                        return sortDirection * left.iqw.CompareTo(right.iqw);
+                        return sortDirection * left.Capacity.CompareTo(right.Capacity);
                     }
-                    return sortDirection * left.iqx.CompareTo(right.iqx);
+                    return sortDirection * left.Count.CompareTo(right.Count);
                 }
             case ServerSortMode.Ping:
-                return sortDirection * left.iqu.CompareTo(right.iqu);
+                return sortDirection * left.Latency.CompareTo(right.Latency);
             case ServerSortMode.Map:
-                return sortDirection * left.iqy.CompareTo(right.iqy);
+                return sortDirection * left.Detail.CompareTo(right.Detail);
             default:
-                return sortDirection * left.iqz.CompareTo(right.iqz);
+                return sortDirection * left.Category.CompareTo(right.Category);
         }
     }
 }

@@ -24,7 +24,7 @@ internal sealed class LogUploader
 			{
 				inputStream = System.IO.File.Open(sourcePath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
 				outputStream = System.IO.File.Open(targetPath, System.IO.FileMode.OpenOrCreate, System.IO.FileAccess.Write);
-				gZipStream = new Ionic.Zlib.GZipStream(outputStream, Ionic.Zlib.CompressionMode.Compress, Ionic.Zlib.CompressionLevel.Default, false, true);
+				gZipStream = new Ionic.Zlib.GZipStream(outputStream, Ionic.Zlib.CompressionMode.Compress, Ionic.Zlib.CompressionLevel.Default, false);
 				byte[] buffer = new byte[1024];
 
 				int read;
@@ -89,7 +89,7 @@ internal sealed class LogUploader
 
 	private static void OnUploadCompleted(object sender, System.Net.UploadFileCompletedEventArgs args)
 	{
-		if (GameContext.Session != null && GameContext.Session.iej.fey && !LogUploader.retried)
+		if (GameContext.Session != null && GameContext.Session.iej.IsHost && !LogUploader.retried)
 		{
 			try
 			{

@@ -191,7 +191,7 @@ internal sealed class MainGame : Game
 		Thread.Sleep(3000);
 		if (!AuthenticationService.CheckIn(GameState2.ClientId))
 		{
-			GameState2.jqh();
+			GameState2.LogSystemInfo();
 			GameSession.IsPreorderOwner = false;
 			GameSession.UserInfo = null;
 			DebugOverlay item = new DebugOverlay();
@@ -220,7 +220,7 @@ internal sealed class MainGame : Game
 	{
 		GameState2.FlushPlayTime("-----DEACTIVATED------");
 		GameState2.Log.BufferStatus("Set simulation running in lobby");
-		GameState2.jqh();
+		GameState2.LogSystemInfo();
 		if (GameContext.Session != null)
 		{
 			GameState2.Log.BufferInfo("Pausing streaming service");

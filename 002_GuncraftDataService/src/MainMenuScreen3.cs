@@ -75,7 +75,7 @@ internal sealed class MainMenuScreen3 : CaptionPanel
 						GameContext.Session.GetLocalPlayer().IsCrouching = false;
 						GameContext.Session.GetLocalPlayer().IsSprinting = false;
 						GameContext.Session.GetLocalPlayer().ResetState();
-						GameContext.Session.MatchOptions = new GameOptions2();
+						GameContext.Session.Preferences = new GameOptions2();
 						WorldManager.BackgroundColor = new Vector4(1f, 1f, 1f, 1f);
 						ResetGameState();
 						OnBackRequested(sender, e);
@@ -280,7 +280,7 @@ internal sealed class MainMenuScreen3 : CaptionPanel
 		{
 			GameContext.Session.StartLocalMatch();
 			GetScreenManager().AddScreen(new DebugOverlay(), GetControllingPlayer());
-			if (GameContext.Session.MatchOptions.Mode == ModelKind.Skin)
+			if (GameContext.Session.Preferences.Mode == ModelKind.Skin)
 			{
 				GetScreenManager().AddScreen(new MainMenuScreen4(), GetControllingPlayer());
 			}

@@ -76,7 +76,7 @@ internal sealed class MannedTurret : Vehicle
         GetAttachments().Clear();
         GetAttachments().Add(new WeaponInstance(WeaponKind.XYZ_GrenadeLauncher, other));
 
-        other.GetWeapons().ActiveWeapon = GetAttachments()[0];
+        other.GetWeapons().Current = GetAttachments()[0];
 
         if (other == GameContext.Session.GetLocalPlayer())
         {

@@ -90,7 +90,7 @@ internal sealed class MapSelectScreen : MenuScreen3
         this.primaryTab.SetPosition(new Vector2((float)this.listArea.Left, (float)(this.listArea.Top - 32)));
         this.secondaryTab = new ClickableRegion(this.listArea.Width / 2, 32);
         this.secondaryTab.SetPosition(new Vector2((float)(this.listArea.Right - this.listArea.Width / 2), (float)(this.listArea.Top - 32)));
-        this.SetTransitionTime(TimeSpan.Zero);
+        this.SetTransitionOnTime(TimeSpan.Zero);
     }
 
     internal override void LoadContent()
@@ -119,7 +119,7 @@ internal sealed class MapSelectScreen : MenuScreen3
         this.primaryTab.HandleClick();
         this.secondaryTab.HandleClick();
         PlayerIndex playerIndex;
-        if (this.GetScreenManager().Input.IsMenuCancel(this.GetControllingPlayer(), out playerIndex))
+        if (this.GetScreenManager().inputState.WasEscapePressed(this.GetControllingPlayer(), out playerIndex))
             this.HandleBack(playerIndex);
         if (this.GetTransitionPosition() == 0f)
         {
@@ -322,10 +322,10 @@ internal sealed class MapSelectScreen : MenuScreen3
                     break;
                 position += 1u;
             }
-            GameContext.Session.ColorOverride = false;
-            GameContext.Session.ColorChoice = ColorChoice.Default;
+            GameContext.Session.IsDead = false;
+            GameContext.Session.Loadout = ColorChoice.None;
             GameContext.Session.MapId = GameState2.ModPackages.MapIds[(int)position];
-            GameContext.Session.Apply();
+            GameContext.Session.SendStatusUpdate();
             this.owner2.RefitNameButton();
             if (GameState.Session.BotCount > 0 && GameState.Session.Mode != GameMode.Onslaught && GameState.Session.Mode != GameMode.HideAndACeek && !GameState2.ModPackages.GetMap(GameContext.Session.MapId).SupportsBots)
             {

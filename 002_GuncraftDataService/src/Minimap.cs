@@ -50,19 +50,19 @@ internal sealed class Minimap {
         Rectangle oldScissor = spriteBatch.GraphicsDevice.ScissorRectangle;
         Vector3 center;
         if (Texture.Width < viewSize.X && Texture.Height < viewSize.Y)
-            center = GameContext.Session.iei.azv();
+            center = GameContext.Session.iei.GetPosition();
         else if (Texture.Width < viewSize.X)
-            center = new Vector3(GameContext.Session.iei.azv().X, 0f,
-                MathHelper.Clamp(GameContext.Session.iei.azv().Z,
+            center = new Vector3(GameContext.Session.iei.GetPosition().X, 0f,
+                MathHelper.Clamp(GameContext.Session.iei.GetPosition().Z,
                 WorldManager.WorldBounds.Min.Z + viewSize.Y / 2f, WorldManager.WorldBounds.Max.Z - viewSize.Y / 2f));
         else if (Texture.Height < viewSize.Y)
-            center = new Vector3(MathHelper.Clamp(GameContext.Session.iei.azv().X,
+            center = new Vector3(MathHelper.Clamp(GameContext.Session.iei.GetPosition().X,
                 WorldManager.WorldBounds.Min.X + viewSize.X / 2f, WorldManager.WorldBounds.Max.X - viewSize.X / 2f), 0f,
-                GameContext.Session.iei.azv().Z);
+                GameContext.Session.iei.GetPosition().Z);
         else
-            center = new Vector3(MathHelper.Clamp(GameContext.Session.iei.azv().X,
+            center = new Vector3(MathHelper.Clamp(GameContext.Session.iei.GetPosition().X,
                 WorldManager.WorldBounds.Min.X + viewSize.X / 2f, WorldManager.WorldBounds.Max.X - viewSize.X / 2f), 0f,
-                MathHelper.Clamp(GameContext.Session.iei.azv().Z, WorldManager.WorldBounds.Min.Z + viewSize.Y / 2f,
+                MathHelper.Clamp(GameContext.Session.iei.GetPosition().Z, WorldManager.WorldBounds.Min.Z + viewSize.Y / 2f,
                 WorldManager.WorldBounds.Max.Z - viewSize.Y / 2f));
 
         RasterizerState rasterizer = new RasterizerState();

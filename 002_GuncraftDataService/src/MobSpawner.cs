@@ -6,7 +6,7 @@ internal sealed class MobSpawner : ScreenBase
     internal override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
     {
         base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
-        DualToggleWidget selected = UiHost.Items[UiHost.SelectedIndex] as DualToggleWidget;
+        DualToggleWidget selected = Menu.Items[Menu.selectedIndex] as DualToggleWidget;
         if (selected != null)
         {
             if (!preview.IsShown || selected.parentScreen.SelectedAsset != preview.Asset)
@@ -17,40 +17,40 @@ internal sealed class MobSpawner : ScreenBase
         }
     }
 
-    internal override void PopulateEntries(object sender, DoWorkEventArgs e)
+    internal override void SpawnUnits(object sender, DoWorkEventArgs e)
     {
         foreach (TextureAsset asset in GameState2.CosmeticPackages.GetAll())
         {
-            if (UiHost.Items.Count >= 12)
+            if (Menu.Items.Count >= 12)
             {
                 break;
             }
-            DualToggleWidget widget = new DualToggleWidget(asset, hostScreen);
+            DualToggleWidget widget = new DualToggleWidget(asset, Font);
             widget.IsVisible = true;
             widget.Row = 550;
-            UiHost.InsertItem(UiHost.Items.Count - 2, widget);
+            Menu.InsertItem(Menu.Items.Count - 2, widget);
         }
     }
 
-    internal override void PruneEntries(object sender, ClickEventArgs e)
+    internal override void RemoveDeadUnits(object sender, ClickEventArgs e)
     {
         int i = 0;
-        while (i < UiHost.Items.Count)
+        while (i < Menu.Items.Count)
         {
-            DualToggleWidget widget = UiHost.Items[i] as DualToggleWidget;
+            DualToggleWidget widget = Menu.Items[i] as DualToggleWidget;
             if (widget == null)
             {
                 break;
             }
             if (widget.leftChecked || widget.rightChecked)
             {
-                UiHost.Items.RemoveAt(i);
+                Menu.Items.RemoveAt(i);
             }
             else
             {
                 i++;
             }
         }
-        RefreshLayout();
+        RelayoutItems();
     }
 }

@@ -63,7 +63,7 @@ internal abstract class ModeRule
         BoundingSphere boundingSphere;
         foreach (Hitbox hitbox in sceneObject.OverlayPrimitives)
         {
-            boundingSphere = hitbox._boundingSphere.Transform(matrix);
+            boundingSphere = hitbox.Sphere.Transform(matrix);
             if ((double)(boundingSphere.Center.Y - boundingSphere.Radius) <= GameState.Volume)
             {
                 return true;

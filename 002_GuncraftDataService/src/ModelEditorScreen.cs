@@ -67,7 +67,7 @@ internal sealed partial class ModelEditorScreen : MenuScreen3
 	internal ModelEditorScreen()
 		: base(ResourceStrings2.ResourceText050())
 	{
-		Menu.MaxVisibleItems = 10;
+		Menu.VisibleCount = 10;
 		WrapText = false;
 		nameField = (TextInputField)Menu.AddItem(new TextInputField(GameContext.WithSuffix(ResourceStrings2.NameLabel()), WorldManager.MapName ?? string.Empty, null));
 		nameField.AddSelected(new System.EventHandler<ClickEventArgs>(ShowSaveDialog));
@@ -364,14 +364,14 @@ internal sealed partial class ModelEditorScreen : MenuScreen3
 		}
 		previewModel = new WeaponModel2();
 		previewModel.Profile = new ItemDefinition(0u, ResourceStrings.ResolveString(474049640), default(Faction), fireMode, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(0, 0f, 0f, 0, 0f, 0, false, false, 0f, 0, false, 1), new ItemEffects(Microsoft.Xna.Framework.Color.White, false, false, null), new SlotInfo(0, 0, false, false), new ArenaLayout(false, 0, 0, 0, false, false), false);
-		GameState2.SkinPackages.Register(0u, previewModel);
+		GameState2.SkinPackages.Put(0u, previewModel);
 		CameraRig2 camera = new CameraRig2();
-		camera.Initialize();
-		camera.SetOffset(Microsoft.Xna.Framework.Vector3.Left * 2f);
-		camera.Refresh();
+		camera.RefreshAll();
+		camera.SetPosition(Microsoft.Xna.Framework.Vector3.Left * 2f);
+		camera.RefreshAll();
 		ClassLoadout loadout = new ClassLoadout(ResourceStrings.ResolveString(474049640));
-		loadout.IsLocal = true;
-		loadout.PlayerId = 0u;
+		loadout.UsesPrimarySkin = true;
+		loadout.PrimarySkinId = 0u;
 		weaponView = new WeaponViewModel(loadout, camera, Animation.XYZ_Idle);
 	}
 
@@ -826,10 +826,10 @@ internal sealed partial class ModelEditorScreen : MenuScreen3
 		weaponView.LoadModels();
 		weaponView.SwitchSecondaryModel(fireMode);
 		backgroundTexture = GameContext.GetContent().Load<Microsoft.Xna.Framework.Graphics.Texture2D>(ResourceStrings.ResolveString(474049651));
-		Menu.Origin = new Microsoft.Xna.Framework.Vector2(222f, 245f);
+		Menu.ListPosition = new Microsoft.Xna.Framework.Vector2(222f, 245f);
 		Font = GameContext.GetContent().Load<Microsoft.Xna.Framework.Graphics.SpriteFont>(ResourceStrings.ResolveString(474080264));
 		ApplyItemFonts();
-		Menu.ArrangeItems();
+		Menu.ResetItems();
 		LayoutFixed = true;
 		Position = new Microsoft.Xna.Framework.Vector2(640f, 80f);
 	}
@@ -1012,10 +1012,10 @@ internal sealed partial class ModelEditorScreen : MenuScreen3
 		{
 			using (System.IO.FileStream fileStream = System.IO.File.Open(GameContext.Session.MapName, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.Read))
 			{
-				using (Ionic.Zlib.GZipStream gZipStream = new Ionic.Zlib.GZipStream(fileStream, Ionic.Zlib.CompressionMode.Compress, Ionic.Zlib.CompressionLevel.Default, false, true))
+				using (Ionic.Zlib.GZipStream gZipStream = new Ionic.Zlib.GZipStream(fileStream, Ionic.Zlib.CompressionMode.Compress, Ionic.Zlib.CompressionLevel.Default, false))
 				{
 					System.IO.BinaryWriter binaryWriter = new System.IO.BinaryWriter(gZipStream);
-					WorldManager.World.Save(binaryWriter);
+					WorldManager.World.WriteSchematic(binaryWriter);
 					binaryWriter.Flush();
 					binaryWriter.Close();
 					gZipStream.Close();
@@ -1039,9 +1039,9 @@ internal sealed partial class ModelEditorScreen : MenuScreen3
 			model.LoadOverrideTexture(texturePath);
 		}
 		model.WeaponType = WeaponModel2.WeaponTypes[weaponTypeIndex];
-		if (WorldManager.GunHandlePositions.ContainsKey(WeldaVo.Guncraft.model.BlockType.MeshedFlag))
+		if (WorldManager.GunHandlePositions.ContainsKey(WeldaVo.Guncraft.model.BlockType.XYZ_MuzzleFlash))
 		{
-			foreach (GridPoint point in WorldManager.GunHandlePositions[WeldaVo.Guncraft.model.BlockType.MeshedFlag])
+			foreach (GridPoint point in WorldManager.GunHandlePositions[WeldaVo.Guncraft.model.BlockType.XYZ_MuzzleFlash])
 			{
 				Microsoft.Xna.Framework.Vector3 vector = point.ToVector3() + new Microsoft.Xna.Framework.Vector3(0.5f, 0.5f, 0.5f);
 				vector -= GameContext.Session.SpawnOffset;
@@ -1055,10 +1055,10 @@ internal sealed partial class ModelEditorScreen : MenuScreen3
 		Microsoft.Xna.Framework.Graphics.IndexBuffer indexBuffer = null;
 		ChunkMeshBuilder meshBuilder = new ChunkMeshBuilder(GameContext.GetDevice());
 		meshBuilder.minLayer = 1;
-		meshBuilder.RebuildWorldMesh(WorldManager.GunHandlePositions[WeldaVo.Guncraft.model.BlockType.MeshedSpawn][0].ToVector3(), 0.1f * (scaleSlider.Value * 0.9f + 0.1f), ref vertexBuffer, ref indexBuffer);
+		meshBuilder.RebuildWorldMesh(WorldManager.GunHandlePositions[WeldaVo.Guncraft.model.BlockType.XYZ_GunHandle][0].ToVector3(), 0.1f * (scaleSlider.Value * 0.9f + 0.1f), ref vertexBuffer, ref indexBuffer);
 		model.SetBuffers(vertexBuffer, indexBuffer);
 		GameContext.Session.HasPendingRespawn = false;
-		WorldManager.World.LoadFromFile(System.IO.Path.Combine(GameState2.GetExeDirectory(), ResourceStrings.ResolveString(474049538)));
+		WorldManager.World.LoadMap(System.IO.Path.Combine(GameState2.GetExeDirectory(), ResourceStrings.ResolveString(474049538)));
 		WorldManager.RebuildSpecialBlocks();
 		GetScreenManager().RemoveScreen(this);
 		Screen[] array = GetScreenManager().GetScreensSnapshot();
@@ -1069,7 +1069,7 @@ internal sealed partial class ModelEditorScreen : MenuScreen3
 				GetScreenManager().RemoveScreen(screen);
 			}
 		}
-		GameState2.SkinPackages.Register(0u, model);
+		GameState2.SkinPackages.Put(0u, model);
 		GameContext.Session.GetLocalPlayer().SetPosition(WorldManager.SpawnPoints[WeldaVo.Guncraft.model.BlockType.FloatingSpawn][0].ToVector3() + new Microsoft.Xna.Framework.Vector3(0.5f, 1.5f, 0.5f));
 		GameContext.Session.GetLocalPlayer().Weapon = new WeaponInstance(0u, GameContext.Session.GetLocalPlayer());
 		if (GameContext.Session.GetLocalPlayer().GetEquippedItemId() != 0u)
@@ -1087,12 +1087,12 @@ internal sealed partial class ModelEditorScreen : MenuScreen3
 			statusMessage = ResourceStrings2.NameMissingText();
 			return false;
 		}
-		if (!WorldManager.GunHandlePositions.ContainsKey(WeldaVo.Guncraft.model.BlockType.MeshedSpawn))
+		if (!WorldManager.GunHandlePositions.ContainsKey(WeldaVo.Guncraft.model.BlockType.XYZ_GunHandle))
 		{
 			statusMessage = ResourceStrings2.SpawnMissingText();
 			return false;
 		}
-		if (!WorldManager.GunHandlePositions.ContainsKey(WeldaVo.Guncraft.model.BlockType.MeshedFlag))
+		if (!WorldManager.GunHandlePositions.ContainsKey(WeldaVo.Guncraft.model.BlockType.XYZ_MuzzleFlash))
 		{
 			statusMessage = ResourceStrings2.FlagMissingText();
 			return false;
@@ -1158,7 +1158,7 @@ internal sealed partial class ModelEditorScreen : MenuScreen3
 	{
 		using (System.IO.FileStream fileStream = System.IO.File.Open(path, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.Read))
 		{
-			using (Ionic.Zlib.GZipStream gZipStream = new Ionic.Zlib.GZipStream(fileStream, Ionic.Zlib.CompressionMode.Compress, Ionic.Zlib.CompressionLevel.Default, false, true))
+			using (Ionic.Zlib.GZipStream gZipStream = new Ionic.Zlib.GZipStream(fileStream, Ionic.Zlib.CompressionMode.Compress, Ionic.Zlib.CompressionLevel.Default, false))
 			{
 				System.IO.BinaryWriter binaryWriter = new System.IO.BinaryWriter(gZipStream);
 				binaryWriter.Write(7);
@@ -1189,8 +1189,8 @@ internal sealed partial class ModelEditorScreen : MenuScreen3
 				binaryWriter.Write(GameContext.Session.Preferences.Mode != ModelKind.CapturePoints && GameContext.Session.Preferences.Mode != ModelKind.DomBlocks);
 				binaryWriter.Write(GameContext.Session.Preferences.Mode == ModelKind.CapturePoints);
 				binaryWriter.Write((byte)GameContext.Session.Preferences.Mode);
-				binaryWriter.Write(WorldManager.GunHandlePositions[WeldaVo.Guncraft.model.BlockType.MeshedFlag].Count);
-				foreach (GridPoint point in WorldManager.GunHandlePositions[WeldaVo.Guncraft.model.BlockType.MeshedFlag])
+				binaryWriter.Write(WorldManager.GunHandlePositions[WeldaVo.Guncraft.model.BlockType.XYZ_MuzzleFlash].Count);
+				foreach (GridPoint point in WorldManager.GunHandlePositions[WeldaVo.Guncraft.model.BlockType.XYZ_MuzzleFlash])
 				{
 					Microsoft.Xna.Framework.Vector3 vector = point.ToVector3() + new Microsoft.Xna.Framework.Vector3(0.5f, 0.5f, 0.5f);
 					vector -= GameContext.Session.SpawnOffset;
@@ -1285,7 +1285,7 @@ internal sealed partial class ModelEditorScreen : MenuScreen3
 		base.HandleBack(playerIndex);
 	}
 
-	internal override void OnSelectEntry(int entryIndex, Microsoft.Xna.Framework.PlayerIndex playerIndex)
+	internal override void OnItemSelected(int entryIndex, Microsoft.Xna.Framework.PlayerIndex playerIndex)
 	{
 		ScoreDisplay stat = Menu.Items[entryIndex] as ScoreDisplay;
 		if (stat != null)
@@ -1297,7 +1297,7 @@ internal sealed partial class ModelEditorScreen : MenuScreen3
 			points -= stat.Step;
 		}
 		statusMessage = string.Empty;
-		base.OnSelectEntry(entryIndex, playerIndex);
+		base.OnItemSelected(entryIndex, playerIndex);
 	}
 
 	internal override void Update(Microsoft.Xna.Framework.GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
@@ -1330,9 +1330,9 @@ internal sealed partial class ModelEditorScreen : MenuScreen3
 	internal override void HandleInput(InputSnapshot input)
 	{
 		base.HandleInput(input);
-		if (input.WasCancelButtonPressed(GetControllingPlayer(), out var _) && Menu.Items.Count > Menu.SelectedIndex)
+		if (input.WasCancelButtonPressed(GetControllingPlayer(), out var _) && Menu.Items.Count > Menu.selectedIndex)
 		{
-			ScoreDisplay stat = Menu.Items[Menu.SelectedIndex] as ScoreDisplay;
+			ScoreDisplay stat = Menu.Items[Menu.selectedIndex] as ScoreDisplay;
 			if (stat != null && stat.GetLevel() >= stat.Step)
 			{
 				stat.Decrease();
@@ -1341,12 +1341,12 @@ internal sealed partial class ModelEditorScreen : MenuScreen3
 		}
 		if (InputBindings.IsMouseRightPressed() && Menu.Items.Count > 0)
 		{
-			for (int i = Menu.FirstVisibleIndex(); i < Menu.LastVisibleIndex() && i < Menu.Items.Count; i++)
+			for (int i = Menu.GetFirstVisibleIndex(); i < Menu.GetLastVisibleIndex() && i < Menu.Items.Count; i++)
 			{
 				ScoreDisplay stat2 = Menu.Items[i] as ScoreDisplay;
-				if (stat2 != null && IsPointInside(stat2.Bounds, new Microsoft.Xna.Framework.Point(InputBindings.GetMousePosition().X, InputBindings.GetMousePosition().Y)) && stat2.GetLevel() >= stat2.Step)
+				if (stat2 != null && ContainsPoint(stat2.Bounds, new Microsoft.Xna.Framework.Point(InputBindings.GetMousePosition().X, InputBindings.GetMousePosition().Y)) && stat2.GetLevel() >= stat2.Step)
 				{
-					Menu.SelectedIndex = i;
+					Menu.selectedIndex = i;
 					stat2.Decrease();
 					points += stat2.Step;
 				}

@@ -1,5 +1,6 @@
 /*
- * Declares two plain value structs. PartStats holds a float position and an integer size.
+ * Declares two plain value structs. PartStats holds a weapon part's stat: base value, multiplier,
+ * step and highest level.
  * NetworkState is one unit in an ItemUpdate message: id, packed position, three angle bytes, state
  * and weapon type.
  */
@@ -12,10 +13,10 @@ using System.ServiceModel.Description;
 
 internal struct PartStats
 {
-    internal float X;
-    internal float Y;
-    internal int Width;
-    internal int Height;
+    internal float BaseValue;
+    internal float Multiplier;
+    internal int Step;
+    internal int MaxLevel;
 }
 internal struct NetworkState
 {

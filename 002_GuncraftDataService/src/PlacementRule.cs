@@ -42,15 +42,15 @@ internal sealed class PlacementRule : GameScreen
                 if (!GameState.IsPaused)
                 {
                     GameState2.Log.Write(ResourceStrings.ResolveString(474041449));
-                    if (player.ReloadRate.HasControl(ItemDefinition2.Controls.WomStyle))
+                    if (player.ReloadRate.HasFlag(ItemDefinition2.Controls.WomStyle))
                     {
                         GameState2.Log.Write(ResourceStrings.ResolveString(474041357) + blk);
-                        player.RestoreStock(TileTable.Tiles[(int)blk].Value * 2, false);
+                        player.RestoreStock(TileTable.Tiles[(int)blk].Cost * 2, false);
                     }
                     else
                     {
                         GameState2.Log.Write(ResourceStrings.ResolveString(474041383) + blk);
-                        player.RestoreStock(TileTable.Tiles[(int)blk].Value, false);
+                        player.RestoreStock(TileTable.Tiles[(int)blk].Cost, false);
                     }
                 }
                 //Place block

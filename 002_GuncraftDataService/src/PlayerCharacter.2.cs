@@ -203,11 +203,11 @@ internal sealed partial class PlayerCharacter
         PlayerCharacter killer = lastHit.HasValue ? lastHit.Value.Source : null;
         if (lastHit.HasValue && lastHit.Value.Category == HitboxKind.Head)
         {
-            this.Animator.PlayAnimation(Animation.DeathHeadShot);
+            this.Animator.SetMotionState(Animation.DeathHeadShot);
         }
         else
         {
-            this.Animator.PlayAnimation(Animation.Death01);
+            this.Animator.SetMotionState(Animation.Death01);
         }
         if (this != GameContext.Session.GetLocalPlayer())
         {
@@ -553,12 +553,12 @@ internal sealed partial class PlayerCharacter
 
     internal void ShowHeadshotMarker(Vector3 direction)
     {
-        this.Animator.PlayAnimation(Animation.DeathHeadShot);
+        this.Animator.SetMotionState(Animation.DeathHeadShot);
     }
 
     internal void ShowBodyshotMarker(Vector3 direction)
     {
-        this.Animator.PlayAnimation(Animation.DeathBodyShot);
+        this.Animator.SetMotionState(Animation.DeathBodyShot);
     }
 
     internal void ShowHitFeedback(Vector3 position)
@@ -617,6 +617,27 @@ internal sealed partial class PlayerCharacter
             }
             previous = cell;
         }
+    }
+
+    /// <summary>
+    /// The unit the camera looks at within reach, or null (the editor removes it with a key).
+    /// </summary>
+    internal Unit epg()
+    {
+        CameraRig2 camera = GameContext.Session.Camera;
+        Ray ray = new Ray(camera.GetPosition(), camera.GetForward());
+        Unit nearest = null;
+        float nearestDistance = this.ReachDistance;
+        foreach (Unit unit in GameContext.Session.Camera2.Values)
+        {
+            float? distance = unit.Bounds.Transform(unit.GetWorldMatrix()).Intersects(ray);
+            if (distance.HasValue && distance.Value < nearestDistance)
+            {
+                nearestDistance = distance.Value;
+                nearest = unit;
+            }
+        }
+        return nearest;
     }
 
     private Vector3 lastRayStart;

@@ -76,10 +76,8 @@ internal sealed partial class PlayerCharacter : SceneObject
     internal bool IsInputLocked;
     internal bool InputEnabled = true;
     internal bool IsInMenu;
-    internal bool InMenu;
     internal bool IsMenuOpen;
     internal bool IsChatOpen;
-    internal bool IsChatting;
     internal bool IsScoreboardRequested;
     internal bool ActionRequested;
     internal bool IsTimerRunning;
@@ -293,7 +291,7 @@ internal sealed partial class PlayerCharacter : SceneObject
     {
         this.weapons.Current = this.MeleeWeapon;
         this.HasSwitchedWeapon = true;
-        this.Animator.SetWeapon(this.MeleeWeapon.Data.Kind);
+        this.Animator.SetWeaponType(this.MeleeWeapon.Data.Kind);
         if (playSound)
         {
             this.Batcher.PlayEquipSound(this.MeleeWeapon.Data.Kind);
@@ -303,7 +301,7 @@ internal sealed partial class PlayerCharacter : SceneObject
     internal void ResetWeapon()
     {
         this.weapons.Current = this.IsPrimarySelected ? this.PrimaryWeapon : this.SecondaryWeapon;
-        this.Animator.SetWeapon(this.weapons.Current.Data.Kind);
+        this.Animator.SetWeaponType(this.weapons.Current.Data.Kind);
     }
 
     internal void RestoreWeapons()
@@ -425,7 +423,7 @@ internal sealed partial class PlayerCharacter : SceneObject
     /// <summary>True while the player looks through a scope.</summary>
     internal bool eot()
     {
-        return this.weapons.IsScoped;
+        return this.weapons.IsZoomed;
     }
 
     internal void SetInMatch(bool value)
@@ -480,7 +478,7 @@ internal sealed partial class PlayerCharacter : SceneObject
     internal void ResetView()
     {
         this.cameraAttached = true;
-        this.Animator.SetCameraMode(CameraMode.XYZ_FirstPerson);
+        this.Animator.SetViewMode(CameraMode.XYZ_FirstPerson);
         if (this.Camera != null)
         {
             this.Camera.SetRotation(GameContext.Session.Camera);
@@ -498,7 +496,7 @@ internal sealed partial class PlayerCharacter : SceneObject
         this.IsSpawned = true;
         this.Velocity = Vector3.Zero;
         this.RestoreWeapons();
-        this.Animator.PlayAnimation(Animation.Idle);
+        this.Animator.SetMotionState(Animation.Idle);
         if (this == GameContext.Session.GetLocalPlayer())
         {
             this.SendSpawned();
@@ -532,9 +530,18 @@ internal sealed partial class PlayerCharacter : SceneObject
         this.Progress = 0f;
     }
 
+    internal void SetVerticalSpeed(float speed)
+    {
+        this.Velocity.Y = speed;
+    }
+
+    /// <summary>
+    /// The head above the feet (Position), at the height of the head hit sphere of a standing or a
+    /// crouching player (the host's hit sphere table).
+    /// </summary>
     internal Vector3 GetHeadPosition()
     {
-        return this.Position + new Vector3(0f, this.IsCrouching ? 1.2f : 1.6f, 0f);
+        return this.Position + new Vector3(0f, this.IsCrouching ? 1.566937f : 1.810218f, 0f);
     }
 
     /// <summary>
@@ -700,11 +707,11 @@ internal sealed partial class PlayerCharacter : SceneObject
         WeaponInstance current = this.weapons.Current;
         if (current.Data.IsNetworked)
         {
-            this.Animator.SetCustomWeapon(current.Data.NetworkId);
+            this.Animator.SetModelId(current.Data.NetworkId);
         }
         else
         {
-            this.Animator.SetWeapon(current.Data.Kind);
+            this.Animator.SetWeaponType(current.Data.Kind);
         }
     }
 

@@ -38,7 +38,7 @@ internal class PlayerController : ModeRule
         if (((Owner).GetMode()) == PlayerMode.Default)
         {
             speed *= (Owner).FireRate.GetCombinedSpeed();
-            if ((((Owner).CurrentWeapon).Definition.Kind == WeaponKind.Sword) || (((Owner).CurrentWeapon).Definition.Kind == WeaponKind.BeamSaber))
+            if ((((Owner).CurrentWeapon).Data.Kind == WeaponKind.Sword) || (((Owner).CurrentWeapon).Data.Kind == WeaponKind.BeamSaber))
             {
                 speed *= (float)(1.25);
             }
@@ -68,10 +68,10 @@ internal class PlayerController : ModeRule
         if (((Owner).CarriedObjectState) == PlayerModel.Retracting)
         {
             Vector3 startPosition = (Owner).Position;
-            Vector3 toAnchor = ((Owner).Grapple.AnchorPoint - (Owner).Position);
+            Vector3 toAnchor = ((Owner).Grapple.Position - (Owner).Position);
             if ((toAnchor.LengthSquared()) > 3f)
             {
-                (Owner).Position = ((Owner).Position + (((float)((gameTime).ElapsedGameTime.TotalSeconds)) * (((Owner).Grapple).Item.Stats.GetPullSpeed() * Vector3.Normalize(toAnchor))));
+                (Owner).Position = ((Owner).Position + (((float)((gameTime).ElapsedGameTime.TotalSeconds)) * (((Owner).Grapple).Definition.Stats.GetScaledSize() * Vector3.Normalize(toAnchor))));
             }
             Matrix world = (Owner).GetWorldMatrix();
             foreach (Hitbox hitbox in (Owner).OverlayPrimitives)
@@ -106,7 +106,7 @@ internal class PlayerController : ModeRule
             (Owner).Yaw = MathHelper.WrapAngle((GameContext.Session.Camera).GetYaw());
             (Owner).Scale = (GameContext.Session.Camera).GetPitch();
         }
-        if ((((((Owner).Animator).IsLoaded && (!((Owner).IsDeadState))) && (((Owner).Team) != Team.XYZ_Spectator)) && (ModeRule.IsBelowLavaLevel(Owner))) && (!(lavaHandled)))
+        if ((((((Owner).Animator.ThirdPersonPlayer != null) && (!((Owner).IsDeadState))) && (((Owner).Team) != Team.XYZ_Spectator)) && (ModeRule.IsBelowLavaLevel(Owner))) && (!(lavaHandled)))
         {
             (Owner).RemainingLife = 0;
             (Owner).IsBurning = true;
@@ -297,7 +297,7 @@ internal class PlayerController : ModeRule
                 delta -= contact.Value;
                 Vector3 contactPoint = (sphere.Center + (Vector3.Normalize(contact.Value) * sphere.Radius));
                 BlockState block = WorldManager.GetBlockAt(contactPoint);
-                if ((block.Type == WeldaVo.Guncraft.model.BlockType.Lava) && ((GameState.Session).Mode != GameMode.FreeBuild) && ((Owner).StunTime <= 0f))
+                if ((block.Type == WeldaVo.Guncraft.model.BlockType.XYZ_Lava) && ((GameState.Session).Mode != GameMode.FreeBuild) && ((Owner).StunTime <= 0f))
                 {
                     if (((GameState.Session).Mode) != GameMode.Spleef)
                     {
@@ -309,11 +309,11 @@ internal class PlayerController : ModeRule
                     }
                     (Owner).IsCountingDown = false;
                     (Owner).IsBurning = true;
-                    PlayerCharacter.PlayerMarker.Spawn(Owner.GetPosition(), Vector3.Zero);
+                    PlayerCharacter.PlayerMarker.AddParticle(Owner.GetPosition(), Vector3.Zero);
                     if (((Owner).RemainingLife) <= 0)
                     {
                         (Owner).RemainingLife = 0;
-                        PlayerCharacter.PlayerMarker.Spawn(Owner.GetPosition(), Vector3.Zero);
+                        PlayerCharacter.PlayerMarker.AddParticle(Owner.GetPosition(), Vector3.Zero);
                     }
                 }
             }
@@ -352,7 +352,7 @@ internal class PlayerController : ModeRule
     {
         Vector3 middle = (position + new Vector3(0f, -0.7f, 0f));
         Vector3 bottom = (position + new Vector3(0f, -1.4f, 0f));
-        foreach (SceneObject sceneObject in (GameContext.Session).Objects)
+        foreach (SceneObject sceneObject in (GameContext.Session).Objects.Values)
         {
             if ((sceneObject != (Owner)) && (!(sceneObject is FlagCarrier)))
             {
@@ -389,9 +389,9 @@ internal class PlayerController : ModeRule
         {
             (GameContext.Session.Camera).SetPosition(Owner.Position);
         }
-        if (((Owner).GetWeapons().IsAiming) && (!((Owner).IsProne)))
+        if (((Owner).GetWeapons().IsZoomed) && (!((Owner).IsProne)))
         {
-            (GameContext.Session.Camera).SetFieldOfView((GameSession.FieldOfView) / ((Owner).GetWeapons().Current.Definition.Scope.Magnification));
+            (GameContext.Session.Camera).SetFieldOfView((GameSession.FieldOfView) / ((Owner).GetWeapons().Current.Data.Rules.Opacity));
         }
         else
         {
@@ -413,7 +413,7 @@ internal class PlayerController : ModeRule
         {
             if (((Owner).Velocity.Y) <= 0)
             {
-                (Owner).Batcher.SetEmitting(false);
+                (Owner).Batcher.PlayToggleSound(false);
                 (Owner).SetDeadState(false);
                 SetBaseSpeed(GetDefaultBaseSpeed());
             }
@@ -469,13 +469,13 @@ internal class PlayerController : ModeRule
             if ((fallRatio) <= 0.75)
             {
                 (Owner).Velocity.Y = 0;
-                if ((!((Owner).IsSprinting)) && (!((Owner).IsCrouching)) && (!((Owner).GetWeapons().IsAiming)))
+                if ((!((Owner).IsSprinting)) && (!((Owner).IsCrouching)) && (!((Owner).GetWeapons().IsZoomed)))
                 {
                     SetBaseSpeed(GetDefaultBaseSpeed());
                 }
             }
         }
-        if ((blockType == WeldaVo.Guncraft.model.BlockType.Lava) && ((GameState.Session).Mode != GameMode.FreeBuild) && ((Owner).StunTime <= 0f) && (!((Owner).IsEliminated)) && ((Owner).Team != Team.XYZ_Spectator))
+        if ((blockType == WeldaVo.Guncraft.model.BlockType.XYZ_Lava) && ((GameState.Session).Mode != GameMode.FreeBuild) && ((Owner).StunTime <= 0f) && (!((Owner).IsEliminated)) && ((Owner).Team != Team.XYZ_Spectator))
         {
             (Owner).IsBurning = true;
             if (((GameState.Session).Mode) == GameMode.Spleef)
@@ -487,7 +487,7 @@ internal class PlayerController : ModeRule
                 (Owner).RemainingLife -= (int)(elapsedSeconds * 100f);
             }
             (Owner).IsCountingDown = false;
-            PlayerCharacter.PlayerMarker.Spawn(Owner.GetPosition(), Vector3.Zero);
+            PlayerCharacter.PlayerMarker.AddParticle(Owner.GetPosition(), Vector3.Zero);
             if (InputBindings.ActivePlayer != InputMode.KeyboardMouse)
             {
                 VibrationManager.Vibrate((PlayerIndex)(InputBindings.ActivePlayer), (int)(elapsedSeconds * 100f) / 100f, (int)(elapsedSeconds * 100f) / 100f, 0.5f);
@@ -495,7 +495,7 @@ internal class PlayerController : ModeRule
             if (((Owner).RemainingLife) <= 0)
             {
                 (Owner).RemainingLife = 0;
-                PlayerCharacter.PlayerMarker.Spawn(Owner.GetPosition(), Vector3.Zero);
+                PlayerCharacter.PlayerMarker.AddParticle(Owner.GetPosition(), Vector3.Zero);
                 if (InputBindings.ActivePlayer != InputMode.KeyboardMouse)
                 {
                     VibrationManager.Vibrate((PlayerIndex)(InputBindings.ActivePlayer), 0.75f, 0.75f, 2f);
@@ -688,7 +688,7 @@ internal class PlayerController : ModeRule
 
     internal float GetDefaultBaseSpeed()
     {
-        if (((Owner).IsReloading()) || ((Owner).GetWeapons().IsAiming))
+        if (((Owner).IsReloading()) || ((Owner).GetWeapons().IsZoomed))
         {
             return (float)(1);
         }

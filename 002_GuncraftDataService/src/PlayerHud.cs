@@ -57,6 +57,20 @@ internal sealed class PlayerHud : MenuScreen2
         { GrenadeKind.MedKit, ResourceStrings2.ResourceText602() }
     };
 
+    // One item per choice; choosing one hands it to the loadout (OnItemSelected).
+    internal PlayerHud(List<Hint> choices, LoadoutScreen2 campaign, HudLayout layout)
+        : base(string.Empty, campaign)
+    {
+        this.choices = choices;
+        this.entries = choices;
+        this.layout = layout;
+        this.statLabels = new string[] { ResourceStrings2.FireRateLabel(), ResourceStrings2.DamageLabel(), ResourceStrings2.RangeLabel(), ResourceStrings2.ClipSizeLabel() };
+        foreach (Hint hint in choices)
+        {
+            Menu.AddItem(new MenuItem(hint.Label, null));
+        }
+    }
+
     internal override void LoadContent()
     {
         base.LoadContent();
@@ -71,7 +85,7 @@ internal sealed class PlayerHud : MenuScreen2
         }
 
         GameState2.Log.Info(categoryNames[(int)layout] + ResourceStrings.ResolveString(474074319) + Menu.Items[index].GetText());
-        Campaign.SelectItem(layout, choices[index]);
+        Campaign.ApplyChoice(layout, choices[index]);
         base.OnItemSelected(index, playerIndex);
         HandleBack(playerIndex);
     }
@@ -123,7 +137,7 @@ internal sealed class PlayerHud : MenuScreen2
         GrenadeKind grenade;
         if (Menu == PrimaryList)
         {
-            grenade = (GrenadeKind)entries[Menu.selectedIndex].Value;
+            grenade = (GrenadeKind)entries[Menu.selectedIndex].Id;
         }
         else if (layout == HudLayout.Grenade1)
         {
@@ -172,7 +186,7 @@ internal sealed class PlayerHud : MenuScreen2
         SpriteHelper.FillRect(spriteBatch, panelBounds, Color.Black);
         SpriteHelper.DrawNineSlice(spriteBatch, SpriteHelper.atlasTexture, panelBounds, 4, 4, Color.Lime, HudSourceRects.SlotSquareLarge);
 
-        uint selectedValue = entries[Menu.selectedIndex].Value;
+        uint selectedValue = entries[Menu.selectedIndex].Id;
         ItemDefinition definition = null;
         Texture2D texture = null;
         Rectangle? source = null;
@@ -211,9 +225,9 @@ internal sealed class PlayerHud : MenuScreen2
                 source = SpriteAtlas.WeaponIcons[(int)Campaign.Loadout.MeleeWeapon];
             }
         }
-        else if (entries[Menu.selectedIndex].IsSkin)
+        else if (entries[Menu.selectedIndex].IsCustom)
         {
-            uint skinId = entries[Menu.selectedIndex].Value;
+            uint skinId = entries[Menu.selectedIndex].Id;
             definition = GameState2.SkinPackages.Find(skinId).Profile;
             texture = GameState2.SkinPackages.Find(skinId).GetPreviewTexture();
             if (texture != null)
@@ -269,15 +283,15 @@ internal sealed class PlayerHud : MenuScreen2
 
         if (definition.IsNetworked || !GameState2.IsMeleeTool(definition.Kind))
         {
-            SpriteHelper.FillRect(spriteBatch, new Rectangle(panelBounds.Left, panelBounds.Bottom + 12 + HighlightFont.LineSpacing + 45, (int)(MathHelper.Clamp((float)definition.Stats.Damage / (float)WeaponStatLimits.MaxDamage, 0f, 1f) * panelBounds.Width), 16), Color.Lime);
+            SpriteHelper.FillRect(spriteBatch, new Rectangle(panelBounds.Left, panelBounds.Bottom + 12 + HighlightFont.LineSpacing + 45, (int)(MathHelper.Clamp((float)definition.Stats.cost / (float)WeaponStatLimits.MaxDamage, 0f, 1f) * panelBounds.Width), 16), Color.Lime);
         }
         else
         {
-            SpriteHelper.FillRect(spriteBatch, new Rectangle(panelBounds.Left, panelBounds.Bottom + 12 + HighlightFont.LineSpacing + 45, (int)(MathHelper.Clamp((float)definition.Stats.Damage / (float)WeaponStatLimits.MaxMeleeDamage, 0f, 1f) * panelBounds.Width), 16), Color.Lime);
+            SpriteHelper.FillRect(spriteBatch, new Rectangle(panelBounds.Left, panelBounds.Bottom + 12 + HighlightFont.LineSpacing + 45, (int)(MathHelper.Clamp((float)definition.Stats.cost / (float)WeaponStatLimits.MaxMeleeDamage, 0f, 1f) * panelBounds.Width), 16), Color.Lime);
         }
 
-        SpriteHelper.FillRect(spriteBatch, new Rectangle(panelBounds.Left, panelBounds.Bottom + 12 + HighlightFont.LineSpacing + 90, (int)(MathHelper.Clamp(definition.Stats.Range / WeaponStatLimits.MaxRange, 0f, 1f) * panelBounds.Width), 16), Color.Lime);
-        SpriteHelper.FillRect(spriteBatch, new Rectangle(panelBounds.Left, panelBounds.Bottom + 12 + HighlightFont.LineSpacing + 135, (int)(MathHelper.Clamp((float)definition.Model.Capacity / (float)WeaponStatLimits.MaxCapacity, 0f, 1f) * panelBounds.Width), 16), Color.Lime);
+        SpriteHelper.FillRect(spriteBatch, new Rectangle(panelBounds.Left, panelBounds.Bottom + 12 + HighlightFont.LineSpacing + 90, (int)(MathHelper.Clamp(definition.Stats.Level / WeaponStatLimits.MaxRange, 0f, 1f) * panelBounds.Width), 16), Color.Lime);
+        SpriteHelper.FillRect(spriteBatch, new Rectangle(panelBounds.Left, panelBounds.Bottom + 12 + HighlightFont.LineSpacing + 135, (int)(MathHelper.Clamp((float)definition.Model.RowCount / (float)WeaponStatLimits.MaxCapacity, 0f, 1f) * panelBounds.Width), 16), Color.Lime);
     }
 
     internal void DrawWeaponName(SpriteBatch spriteBatch)
@@ -298,9 +312,9 @@ internal sealed class PlayerHud : MenuScreen2
                 weapon = Campaign.Loadout.MeleeWeapon;
             }
         }
-        else if (!entries[Menu.selectedIndex].IsSkin)
+        else if (!entries[Menu.selectedIndex].IsCustom)
         {
-            weapon = (WeaponKind)entries[Menu.selectedIndex].Value;
+            weapon = (WeaponKind)entries[Menu.selectedIndex].Id;
         }
 
         if (weaponDescriptions.ContainsKey(weapon))
@@ -316,7 +330,7 @@ internal sealed class PlayerHud : MenuScreen2
         GrenadeKind grenade;
         if (Menu == PrimaryList)
         {
-            grenade = (GrenadeKind)entries[Menu.selectedIndex].Value;
+            grenade = (GrenadeKind)entries[Menu.selectedIndex].Id;
         }
         else if (layout == HudLayout.Grenade1)
         {
@@ -340,7 +354,7 @@ internal sealed class PlayerHud : MenuScreen2
         ClassKind classKind;
         if (Menu == PrimaryList)
         {
-            classKind = (ClassKind)entries[Menu.selectedIndex].Value;
+            classKind = (ClassKind)entries[Menu.selectedIndex].Id;
         }
         else
         {
@@ -367,11 +381,11 @@ internal sealed class PlayerHud : MenuScreen2
         ItemDataSource perk;
         if (Menu == PrimaryList)
         {
-            perk = (ItemDataSource)entries[Menu.selectedIndex].Value;
+            perk = (ItemDataSource)entries[Menu.selectedIndex].Id;
         }
         else
         {
-            perk = Campaign.Loadout.Perk;
+            perk = Campaign.Loadout.Trade;
         }
 
         WeaponPartSet parts = GameState2.TradeDefinitions[(int)perk];

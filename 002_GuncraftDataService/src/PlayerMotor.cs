@@ -207,11 +207,11 @@ internal sealed class PlayerMotor : ModeRule
       }
       if (moving && !wasMoving)
       {
-        Owner.Batcher.Start();
+        Owner.Batcher.PlayDropSound();
       }
       else if (wasMoving && !moving)
       {
-        Owner.Batcher.Stop();
+        Owner.Batcher.StopDropSound();
       }
       wasMoving = moving;
       if (direction != Vector3.Zero)
@@ -220,15 +220,15 @@ internal sealed class PlayerMotor : ModeRule
         {
           tank.Yaw = MathHelper.WrapAngle(tank.Yaw + angle * elapsed);
         }
-        else if (GameContext.Session.Camera.GetYawOffset() != 0f)
+        else if (GameContext.Session.Camera.GetYaw() != 0f)
         {
-          float smoothed = TankUnit.SmoothAngle(GameContext.Session.Camera.GetYawOffset(), 0f, 0.4f, elapsed);
-          float delta = GameContext.Session.Camera.GetYawOffset() - smoothed;
+          float smoothed = TankUnit.SmoothAngle(GameContext.Session.Camera.GetYaw(), 0f, 0.4f, elapsed);
+          float delta = GameContext.Session.Camera.GetYaw() - smoothed;
           if (angle == 0f || (delta + 1E-05f > angle * elapsed && delta - 1E-05f < angle * elapsed))
           {
             tank.Yaw += delta;
-            GameContext.Session.Camera.SetYawOffset(smoothed);
-            tank.yaw = GameContext.Session.Camera.GetYawOffset();
+            GameContext.Session.Camera.SetYaw(smoothed);
+            tank.yaw = GameContext.Session.Camera.GetYaw();
           }
         }
 

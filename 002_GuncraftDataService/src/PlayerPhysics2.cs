@@ -43,7 +43,7 @@ internal sealed class PlayerPhysics2 : ModeRule
     internal void ApplyGravity(float elapsed)
     {
         Microsoft.Xna.Framework.Vector3 vector;
-        if (TileTable.Tiles[(int)(byte)WorldManager.GetBlockAt(new Microsoft.Xna.Framework.Vector3(this.target.Position.X, this.target.Position.Y - 0.05f, this.target.Position.Z)).Id].IsSolid)
+        if (TileTable.Tiles[(int)(byte)WorldManager.GetBlockAt(new Microsoft.Xna.Framework.Vector3(this.target.Position.X, this.target.Position.Y - 0.05f, this.target.Position.Z)).Type].IsSolid)
         {
             vector = Microsoft.Xna.Framework.Vector3.Zero;
             this.target.Velocity.Y = 0f;

@@ -79,8 +79,8 @@ class Projectile
 
 		if (isServer)
 		{
-			var players = GameState.CurrentInput.roundManager.gcl;
-			var monsters = GameState.CurrentInput.roundManager.gcm;
+			var players = GameState.CurrentInput.roundManager.players;
+			var monsters = GameState.CurrentInput.roundManager.Ticker;
 			RemotePlayer owner = players[(byte)ownerSlot];
 
 			for (int blockX = x - range + 1; blockX < x + range; blockX++)
@@ -91,7 +91,7 @@ class Projectile
 					{
 						Vector3 block = new Vector3(blockX, blockY, blockZ);
 
-						if (!IsInSpawnSafeZone(center, block) && CanReachTarget(block, force * owner.Body.kwr(), center, item.Kind))
+						if (!IsInSpawnSafeZone(center, block) && CanReachTarget(block, force * owner.Body.GetCombinedRate(), center, item.Kind))
 						{
 							GameState.CurrentInput.RecordBlockChange(BlockState.Empty, new GridPoint((uint)blockX, (uint)blockY, (uint)blockZ));
 
@@ -211,8 +211,8 @@ class Projectile
 
 			if (item.Kind == WeaponKind.XYZ_C4 || item.Kind == WeaponKind.XYZ_BouncingBetty)
 			{
-				if (GameState.CurrentInput.roundManager.gcn.ContainsKey((byte)ownerSlot) && GameState.CurrentInput.roundManager.gcn[(byte)ownerSlot].ContainsKey(id))
-					GameState.CurrentInput.roundManager.gcn[(byte)ownerSlot].Remove(id);
+				if (GameState.CurrentInput.roundManager.loadouts.ContainsKey((byte)ownerSlot) && GameState.CurrentInput.roundManager.loadouts[(byte)ownerSlot].ContainsKey(id))
+					GameState.CurrentInput.roundManager.loadouts[(byte)ownerSlot].Remove(id);
 			}
 
 			BroadcastExplosion(ownerSlot, position, (byte)range, item, (ushort)damage, (ushort)force, (ushort)splashDamage, time, id, index);
@@ -251,7 +251,7 @@ class Projectile
 
 	static float GetLavaProbability()
 	{
-		float t = (float)GameState.CurrentInput.roundManager.gbq.Elapsed.TotalSeconds / (GameState.Session.hmd[11] * 60); 
+		float t = (float)GameState.CurrentInput.roundManager.FreeBuildTimer.Elapsed.TotalSeconds / (GameState.Session.hmd[11] * 60); 
 
 		float obsidianProbability = 0.8f; 
 
@@ -268,7 +268,7 @@ class Projectile
 	{
 		float obsidianProbability = 0.4f; 
 
-		return obsidianProbability * (float)GameState.CurrentInput.roundManager.gbq.Elapsed.TotalSeconds / (GameState.Session.hmd[11] * 60); 
+		return obsidianProbability * (float)GameState.CurrentInput.roundManager.FreeBuildTimer.Elapsed.TotalSeconds / (GameState.Session.hmd[11] * 60); 
 	}
 
 	internal static bool IsInSpawnSafeZone(Vector3 position, Vector3 direction)

@@ -219,7 +219,7 @@ internal static class ProjectileManager {
         }
 
         if (projectile != null) {
-            projectile.__ndf0ee037d54698057ceace2a(item);
+            projectile.Initialize(item);
         }
 
         projectile.Position = position;
@@ -261,13 +261,13 @@ internal static class ProjectileManager {
             GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474041990));
         }
 
-        if (item.SpawnInfo.axz) {
+        if (item.SpawnInfo.Visible) {
             projectile.Damage = (int)Math.Round(
-                (item.Stats.knd / (float)item.SpawnInfo.axv));
+                (item.Stats.knd / (float)item.SpawnInfo.Stride));
             projectile.Force = (int)Math.Round(
-                (item.Stats.kne / item.SpawnInfo.axv));
+                (item.Stats.kne / item.SpawnInfo.Stride));
             projectile.SplashDamage = (int)Math.Round(
-                (item.Stats.knf / (float)item.SpawnInfo.axv));
+                (item.Stats.knf / (float)item.SpawnInfo.Stride));
         } else {
             projectile.Damage = item.Stats.knd;
             projectile.Force = (int)item.Stats.kne;
@@ -565,7 +565,7 @@ internal static class ProjectileManager {
             }
         }
 
-        GameContext.Session.GetLocalPlayer().Batcher.fun(center);
+        GameContext.Session.GetLocalPlayer().Batcher.PlaySwingSound(center);
     }
 
     private static void CheckBlockDestroyed(BlockDamage damage, bool awardScore, byte ownerSlot) {
@@ -581,7 +581,7 @@ internal static class ProjectileManager {
 
                 GameState.CurrentInput.RecordBlockChange(emptyBlock, damage.Target);
                 if (awardScore) {
-                    GameState.CurrentInput.roundManager.gcl[ownerSlot].RoundScore++;
+                    GameState.CurrentInput.roundManager.players[ownerSlot].RoundScore++;
                 }
             }
         }
@@ -605,7 +605,7 @@ internal static class ProjectileManager {
         foreach (var current in WorldManager.EnumerateRayCells(start, end)) {
             var cell = current.Model;
             var block = current.Target;
-            if ((isServer && GameState.CurrentInput.roundManager.gbz)
+            if ((isServer && GameState.CurrentInput.roundManager.IsEnding)
                 || (!isServer && GameContext.Session.EnableBlur)) {
                 if (GameState.Session.hnk != GameMode.Onslaught) {
                     if (WorldManager.BoundaryAxes == WorldManager.AxisFlags.Z && cell.Z == WorldManager.TeamAnchor.Z) {
@@ -713,9 +713,9 @@ internal static class ProjectileManager {
 
                     var force = item.Stats.kne;
                     if (item.Stats.knh) {
-                        force *= remote.Body.kwr();
+                        force *= remote.Body.GetCombinedRate();
                     } else {
-                        force *= remote.Body.kwq();
+                        force *= remote.Body.GetCombinedScale();
                     }
 
                     blockDamage[ownerSlot][slot].RemainingHealth -= force;
@@ -746,14 +746,14 @@ internal static class ProjectileManager {
         var ray = new Ray(
             origin,
             Vector3.Normalize(direction));
-        RemotePlayer shooter = GameState.CurrentInput.roundManager.gcl[projectile.OwnerSlot];
-        foreach (var candidate in GameState.CurrentInput.roundManager.gcl.Values) {
+        RemotePlayer shooter = GameState.CurrentInput.roundManager.players[projectile.OwnerSlot];
+        foreach (var candidate in GameState.CurrentInput.roundManager.players.Values) {
             if (TestHitTarget(projectile, candidate, shooter, ref closest, ref hitIndex)) {
                 hit = candidate;
             }
         }
 
-        foreach (var monster in GameState.CurrentInput.roundManager.gcm.Values) {
+        foreach (var monster in GameState.CurrentInput.roundManager.Ticker.Values) {
             if (TestHitTarget(projectile, monster, shooter, ref closest, ref hitIndex)) {
                 hit = monster;
             }
@@ -770,9 +770,9 @@ internal static class ProjectileManager {
                     var endpoint = projectile.Position
                                  + Vector3.Normalize(projectile.Direction)
                                  * distance;
-                    var offset = endpoint - projectile.Target.iuq;
+                    var offset = endpoint - projectile.Target.Position;
                     var scaleFactor = offset.Length();
-                    projectile.Target.iup = scaleFactor / projectile.Target.iur.Length();
+                    projectile.Target.TimeToLive = scaleFactor / projectile.Target.Velocity.Length();
                 }
 
                 return;
@@ -783,8 +783,8 @@ internal static class ProjectileManager {
             var endpoint = projectile.Position
                            + Vector3.Normalize(projectile.Direction)
                            * distance;
-            float scaleFactor2 = (endpoint - projectile.Target.iuq).Length();
-            projectile.Target.iup = scaleFactor2 / projectile.Target.iur.Length();
+            float scaleFactor2 = (endpoint - projectile.Target.Position).Length();
+            projectile.Target.TimeToLive = scaleFactor2 / projectile.Target.Velocity.Length();
         }
 
         if (hit != null) {
@@ -860,9 +860,9 @@ internal static class ProjectileManager {
                     var endpoint = projectile.Position
                                  + Vector3.Normalize(projectile.Direction)
                                  * distance;
-                    var offset = endpoint - projectile.Target.iuq;
+                    var offset = endpoint - projectile.Target.Position;
                     var scaleFactor = offset.Length();
-                    projectile.Target.iup = scaleFactor / projectile.Target.iur.Length();
+                    projectile.Target.TimeToLive = scaleFactor / projectile.Target.Velocity.Length();
                 }
 
                 return;
@@ -872,8 +872,8 @@ internal static class ProjectileManager {
         if (projectile.Target != null) {
             var endpoint = projectile.Position
                            + Vector3.Normalize(projectile.Direction) * distance;
-            float scaleFactor2 = (endpoint - projectile.Target.iuq).Length();
-            projectile.Target.iup = scaleFactor2 / projectile.Target.iur.Length();
+            float scaleFactor2 = (endpoint - projectile.Target.Position).Length();
+            projectile.Target.TimeToLive = scaleFactor2 / projectile.Target.Velocity.Length();
         }
 
         if (hit != null) {
@@ -932,9 +932,9 @@ internal static class ProjectileManager {
             if (targetRemote.RespawnPending
                 || targetRemote.CurrentTeam == Team.XYZ_Spectator
                 || !targetRemote.IsBot
-                || (GameState.CurrentInput.roundManager.gcm.ContainsKey(targetRemote.SequenceNumber)
-                    && (GameState.CurrentInput.roundManager.gcm[targetRemote.SequenceNumber].Kind == 0
-                        || GameState.CurrentInput.roundManager.gcm[targetRemote.SequenceNumber].Kind == CreatureKind.XYZ_Tank))
+                || (GameState.CurrentInput.roundManager.Ticker.ContainsKey(targetRemote.SequenceNumber)
+                    && (GameState.CurrentInput.roundManager.Ticker[targetRemote.SequenceNumber].Kind == 0
+                        || GameState.CurrentInput.roundManager.Ticker[targetRemote.SequenceNumber].Kind == CreatureKind.XYZ_Tank))
                 || (shooterRemote.RespawnPending
                     && (item.Kind == WeaponKind.XYZ_Meteor
                         || item.Kind == WeaponKind.XYZ_SuperMeteor))
@@ -957,8 +957,8 @@ internal static class ProjectileManager {
 
                 if (GameState.Session.hnk == GameMode.Race && targetRemote.Loadout != 0
                     && (shooterRemote.Loadout == targetRemote.Loadout
-                        || (GameState.CurrentInput.roundManager.gcm.ContainsKey(targetRemote.SequenceNumber)
-                            && GameState.CurrentInput.roundManager.gcm[targetRemote.SequenceNumber].Kind == CreatureKind.XYZ_HoverDrone))) {
+                        || (GameState.CurrentInput.roundManager.Ticker.ContainsKey(targetRemote.SequenceNumber)
+                            && GameState.CurrentInput.roundManager.Ticker[targetRemote.SequenceNumber].Kind == CreatureKind.XYZ_HoverDrone))) {
                     return false;
                 }
             }
@@ -968,14 +968,14 @@ internal static class ProjectileManager {
         if (monster != null) {
             if (!GameState2.IsHostileThreat(item.Kind) || GameState.Session.hnk != GameMode.Onslaught) {
                 if (shooterRemote.PlayerId == monster.Seat || monster.WaitingSeats.Contains(shooterRemote.PlayerId)
-                    || (GameState.CurrentInput.roundManager.gcl.ContainsKey(monster.Seat) && GameState.Session.hnn()
+                    || (GameState.CurrentInput.roundManager.players.ContainsKey(monster.Seat) && GameState.Session.hnn()
                         && shooterRemote.CurrentTeam
-                        == GameState.CurrentInput.roundManager.gcl[monster.Seat].CurrentTeam)
-                    || (GameState.CurrentInput.roundManager.gcl.ContainsKey(monster.Seat)
+                        == GameState.CurrentInput.roundManager.players[monster.Seat].CurrentTeam)
+                    || (GameState.CurrentInput.roundManager.players.ContainsKey(monster.Seat)
                         && GameState.Session.hnk
-                        == GameMode.Race && GameState.CurrentInput.roundManager.gcl[monster.Seat].Loadout == shooterRemote.Loadout
+                        == GameMode.Race && GameState.CurrentInput.roundManager.players[monster.Seat].Loadout == shooterRemote.Loadout
                         && shooterRemote.Loadout != 0)
-                    || (GameState.CurrentInput.roundManager.gcl.ContainsKey(monster.Seat)
+                    || (GameState.CurrentInput.roundManager.players.ContainsKey(monster.Seat)
                         && GameState.Session.hnk
                         == GameMode.Onslaught)
                     || (GameState.Session.hnk == GameMode.HideAndACeek
@@ -1195,7 +1195,7 @@ internal static class ProjectileManager {
     }
 
     private static void UpdateServerProjectile(Projectile projectile, GameTime gameTime) {
-        RemotePlayer shooter = GameState.CurrentInput.roundManager.gcl[projectile.OwnerSlot];
+        RemotePlayer shooter = GameState.CurrentInput.roundManager.players[projectile.OwnerSlot];
         var offset = projectile.Position - shooter.Position;
         if (CheckOutOfRange(projectile, shooter, offset)) {
             return;
@@ -1232,7 +1232,7 @@ internal static class ProjectileManager {
                 projectile.Velocity,
                 projectile.Position - projectile.Velocity);
 
-            foreach (var candidate in GameState.CurrentInput.roundManager.gcl.Values) {
+            foreach (var candidate in GameState.CurrentInput.roundManager.players.Values) {
                 if (candidate.RespawnPending) {
                     continue;
                 }
@@ -1251,15 +1251,15 @@ internal static class ProjectileManager {
                 }
             }
 
-            foreach (var monster in GameState.CurrentInput.roundManager.gcm.Values) {
+            foreach (var monster in GameState.CurrentInput.roundManager.Ticker.Values) {
                 if (!GameState2.IsHostileThreat(projectile.Definition.Kind)) {
                     if (shooter.PlayerId == monster.Seat || monster.WaitingSeats.Contains(shooter.PlayerId)
                         || (monster.Seat != 255 && GameState.Session.hnn()
                             && shooter.CurrentTeam
-                            == GameState.CurrentInput.roundManager.gcl[monster.Seat].CurrentTeam)
+                            == GameState.CurrentInput.roundManager.players[monster.Seat].CurrentTeam)
                         || (monster.Seat != 255 && GameState.Session.hnk
                             == GameMode.Race
-                            && GameState.CurrentInput.roundManager.gcl[monster.Seat].Loadout == shooter.Loadout
+                            && GameState.CurrentInput.roundManager.players[monster.Seat].Loadout == shooter.Loadout
                             && shooter.Loadout != 0)
                         || (monster.Seat != 255 && GameState.Session.hnk == GameMode.Onslaught)
                         || (GameState.Session.hnk == GameMode.HideAndACeek
@@ -1303,7 +1303,7 @@ internal static class ProjectileManager {
 
     private static void SpawnBossGroundEnemies(Projectile projectile) {
         if (random.Next(2) == 0) {
-            GameState.CurrentInput.roundManager.gcm.ata(
+            GameState.CurrentInput.roundManager.Ticker.Register(
                 new MonsterActor(
                     GameState.CurrentStage,
                     new HalfSingle(projectile.Position.X - WorldManager.WorldCenter.X).
@@ -1315,7 +1315,7 @@ internal static class ProjectileManager {
                     CreatureKind.XYZ_MiniGraboid,
                     GameState.CurrentInput));
         } else {
-            GameState.CurrentInput.roundManager.gcm.ata(
+            GameState.CurrentInput.roundManager.Ticker.Register(
                 new MonsterActor(
                     GameState.CurrentStage,
                     new HalfSingle(
@@ -1326,7 +1326,7 @@ internal static class ProjectileManager {
                         PackedValue,
                     CreatureKind.XYZ_GroundAIEnemy,
                     GameState.CurrentInput));
-            GameState.CurrentInput.roundManager.gcm.ata(
+            GameState.CurrentInput.roundManager.Ticker.Register(
                 new MonsterActor(
                     GameState.CurrentStage,
                     new HalfSingle(
@@ -1337,7 +1337,7 @@ internal static class ProjectileManager {
                         PackedValue,
                     CreatureKind.XYZ_GroundAIEnemy,
                     GameState.CurrentInput));
-            GameState.CurrentInput.roundManager.gcm.ata(
+            GameState.CurrentInput.roundManager.Ticker.Register(
                 new MonsterActor(
                     GameState.CurrentStage,
                     new HalfSingle(projectile.Position.X - WorldManager.WorldCenter.X).
@@ -1594,7 +1594,7 @@ internal static class ProjectileManager {
                     if (sticky != null && sticky.attachment.HasValue && sticky.attachment.Value.isEntity
                             && sticky.attachment.Value.targetId == GameContext.Session.GetLocalTeamId()) {
                         pendingDraws.Add(projectile);
-                    } else if (GameContext.Session.Camera.azp.Intersects(
+                    } else if (GameContext.Session.Camera.Frustum.Intersects(
                             new BoundingSphere(
                                 projectile.Position,
                                 1f))) {
@@ -1613,9 +1613,9 @@ internal static class ProjectileManager {
                                     projectile.GetWorldMatrix(
                                         gameTime);
                                 skinnedEffect.View =
-                                    GameContext.Session.Camera.azr();
+                                    GameContext.Session.Camera.GetView();
                                 skinnedEffect.Projection =
-                                    GameContext.Session.Camera.azt();
+                                    GameContext.Session.Camera.GetProjection();
                                 skinnedEffect.Alpha = 1f;
                                 skinnedEffect.EnableDefaultLighting();
                                 skinnedEffect.DirectionalLight0.
@@ -1650,8 +1650,8 @@ internal static class ProjectileManager {
                 sphereEffect.Parameters[ResourceStrings.ResolveString(474067592)].
                     SetValue(Matrix.Identity);
                 sphereEffect.Parameters[ResourceStrings.ResolveString(474084930)].SetValue(
-                    GameContext.Session.Camera.azr());
-                sphereEffect.Parameters[ResourceStrings.ResolveString(474084949)].SetValue(GameContext.Session.Camera.azt());
+                    GameContext.Session.Camera.GetView());
+                sphereEffect.Parameters[ResourceStrings.ResolveString(474084949)].SetValue(GameContext.Session.Camera.GetProjection());
                 sphereEffect.CurrentTechnique.Passes[0].Apply();
                 GameContext.GetDevice().SetVertexBuffer(sphereVertexBuffer);
                 GameContext.GetDevice().DrawPrimitives(PrimitiveType.TriangleList, 0, count / 3);
@@ -1673,9 +1673,9 @@ internal static class ProjectileManager {
                             projectile.GetWorldMatrix(
                                 gameTime);
                         skinnedEffect.View =
-                            GameContext.Session.Camera.azr();
+                            GameContext.Session.Camera.GetView();
                         skinnedEffect.Projection =
-                            GameContext.Session.Camera.azt();
+                            GameContext.Session.Camera.GetProjection();
                         skinnedEffect.Alpha = 1f;
                         skinnedEffect.EnableDefaultLighting();
                         skinnedEffect.DirectionalLight0.SpecularColor =
@@ -1697,7 +1697,7 @@ internal static class ProjectileManager {
 
     internal static void UpdatePlayerHighlights() {
         foreach (var player in highlightedPlayers) {
-            var offset = player.Position - GameContext.Session.Camera.azv();
+            var offset = player.Position - GameContext.Session.Camera.GetPosition();
             float distance = offset.Length();
             player.OnAnimate(
                 Math.Min(10f, Math.Max(1f, distance / 10f)));
@@ -1746,10 +1746,10 @@ internal static class ProjectileManager {
         float elapsed,
         bool isServer,
         GameTime gameTime) {
-        RemotePlayer remote = (!isServer) ? null : GameState.CurrentInput.roundManager.gcl[projectile.OwnerSlot];
+        RemotePlayer remote = (!isServer) ? null : GameState.CurrentInput.roundManager.players[projectile.OwnerSlot];
         PlayerCharacter player = GameContext.Session.Players[projectile.OwnerSlot];
 
-        if (isServer && GameState.CurrentInput.roundManager.gbz || !isServer && GameContext.Session.EnableBlur) {
+        if (isServer && GameState.CurrentInput.roundManager.IsEnding || !isServer && GameContext.Session.EnableBlur) {
             if (WorldManager.BoundaryAxes == WorldManager.AxisFlags.Z && (uint)cell.Z == WorldManager.TeamAnchor.Z
                 || WorldManager.BoundaryAxes == WorldManager.AxisFlags.X && (uint)cell.X == WorldManager.TeamAnchor.X) {
                 projectile.Detonate(isServer, gameTime);
@@ -1826,7 +1826,7 @@ internal static class ProjectileManager {
                                 foreach (
                                     var candidate in
                                         GameState.CurrentInput
-                                          .dns.gcl.Values) {
+                                          .roundManager.players.Values) {
                                     if (candidate.CurrentTeam != Team.XYZ_Spectator
                                         && candidate.IsBot && !candidate.RespawnPending
                                         && candidate.Position.Y < projectile.Position.Y - 3f
@@ -1965,8 +1965,8 @@ internal static class ProjectileManager {
                     } else if (!projectile.IsTriggered) {
                         projectile.Velocity = projectile.Position;
                         if (projectile.Definition.Kind == WeaponKind.XYZ_HookShot) {
-                            if (GameState.CurrentInput.roundManager.gcl.ContainsKey(projectile.OwnerSlot) && GameState.CurrentInput.roundManager.gcl[projectile.OwnerSlot].Model == PlayerModel.XYZ_Returning) {
-                                var owner = GameState.CurrentInput.roundManager.gcl[projectile.OwnerSlot];
+                            if (GameState.CurrentInput.roundManager.players.ContainsKey(projectile.OwnerSlot) && GameState.CurrentInput.roundManager.players[projectile.OwnerSlot].Model == PlayerModel.XYZ_Returning) {
+                                var owner = GameState.CurrentInput.roundManager.players[projectile.OwnerSlot];
                                 Vector3 offset = projectile.Position - owner.Position;
                                 if (offset.LengthSquared() > 1f) {
                                     projectile.Position -= (float)gameTime.ElapsedGameTime.TotalSeconds * projectile.Definition.Stats.knm() * Vector3.Normalize(offset);

@@ -120,14 +120,14 @@ internal sealed class RadarRenderer
 			this.spriteBatch.End();
 			return;
 		}
-		Microsoft.Xna.Framework.Vector3 cameraPosition = GameContext.Session.iei.azv();
+		Microsoft.Xna.Framework.Vector3 cameraPosition = GameContext.Session.iei.GetPosition();
 		if (localPlayer.Vehicle is TankUnit)
 		{
-			rotation = GameContext.Session.iei.hnu() + localPlayer.Vehicle.Yaw;
+			rotation = GameContext.Session.iei.GetYaw() + localPlayer.Vehicle.Yaw;
 		}
 		else
 		{
-			rotation = GameContext.Session.iei.hnu();
+			rotation = GameContext.Session.iei.GetYaw();
 		}
 		this.spriteBatch.Begin(Microsoft.Xna.Framework.Graphics.SpriteSortMode.Deferred, null, null, null, RadarRenderer.scissorRasterizerState, null, Microsoft.Xna.Framework.Matrix.CreateTranslation(-cameraPosition.X, -cameraPosition.Z, 0f) * Microsoft.Xna.Framework.Matrix.CreateRotationZ(rotation) * this.scaleMatrix * Microsoft.Xna.Framework.Matrix.CreateTranslation(this.center.X, this.center.Y, 0f));
 		this.spriteBatch.GraphicsDevice.ScissorRectangle = this.innerBounds;

@@ -4199,11 +4199,17 @@ internal sealed class ResourceStrings2 {
     internal static string GetWaveFormat() { return GetResourceManager().GetString("GetWaveFormat", _resourceCulture); }
     internal static string GraphicsErrorText() { return GetResourceManager().GetString("GraphicsErrorText", _resourceCulture); }
     internal static string HeadshotDamageLabel() { return GetResourceManager().GetString("HeadshotDamageLabel", _resourceCulture); }
+    internal static string HostBattleStageItem() { return GetResourceManager().GetString("HostBattleStageItem", _resourceCulture); }
     internal static string HostClosedMessage() { return GetResourceManager().GetString("HostClosedMessage", _resourceCulture); }
+    internal static string HostFlatWorldItem() { return GetResourceManager().GetString("HostFlatWorldItem", _resourceCulture); }
     internal static string HostGameButtonText() { return GetResourceManager().GetString("HostGameButtonText", _resourceCulture); }
     internal static string HostGameTitle() { return GetResourceManager().GetString("HostGameTitle", _resourceCulture); }
     internal static string HostHint() { return GetResourceManager().GetString("HostHint", _resourceCulture); }
     internal static string HostLeftMessage() { return GetResourceManager().GetString("HostLeftMessage", _resourceCulture); }
+    internal static string HostLoadMapItem() { return GetResourceManager().GetString("HostLoadMapItem", _resourceCulture); }
+    internal static string HostMobSpawnerItem() { return GetResourceManager().GetString("HostMobSpawnerItem", _resourceCulture); }
+    internal static string HostStartGameItem() { return GetResourceManager().GetString("HostStartGameItem", _resourceCulture); }
+    internal static string HostTextureEditorItem() { return GetResourceManager().GetString("HostTextureEditorItem", _resourceCulture); }
     internal static string HudLabel01() { return GetResourceManager().GetString("HudLabel01", _resourceCulture); }
     internal static string HudLabel02() { return GetResourceManager().GetString("HudLabel02", _resourceCulture); }
     internal static string HudLabel03() { return GetResourceManager().GetString("HudLabel03", _resourceCulture); }
@@ -4358,6 +4364,7 @@ internal sealed class ResourceStrings2 {
     internal static string ProjectileSpeedLabel() { return GetResourceManager().GetString("ProjectileSpeedLabel", _resourceCulture); }
     internal static string PromoteInputErrorText() { return GetResourceManager().GetString("PromoteInputErrorText", _resourceCulture); }
     internal static string PromoteMemberText() { return GetResourceManager().GetString("PromoteMemberText", _resourceCulture); }
+    internal static string RangeLabel() { return GetResourceManager().GetString("RangeLabel", _resourceCulture); }
     internal static string RankColumnText() { return GetResourceManager().GetString("RankColumnText", _resourceCulture); }
     internal static string RankTooLowText() { return GetResourceManager().GetString("RankTooLowText", _resourceCulture); }
     internal static string RankedLeaveWarningText() { return GetResourceManager().GetString("RankedLeaveWarningText", _resourceCulture); }

@@ -9,7 +9,7 @@ sealed class RespawnAction : Entity
 		if (GameContext.Session.GetLocalPlayer() != toCheck)
 			return;
 
-		if (toCheck.RangedAbility.fga() is CannonTurret)
+		if (toCheck.RangedAbility.GetCurrentVehicle() is CannonTurret)
 		{
 			toCheck.EquipItem(null, 0);
 

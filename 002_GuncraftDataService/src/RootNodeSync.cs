@@ -11,7 +11,7 @@ internal sealed class RootNodeSync : Entity
 		{
 			return;
 		}
-		if (player.RangedAbility.GetCurrentItem() is WeaponMount)
+		if (player.RangedAbility.GetCurrentVehicle() is WeaponMount)
 		{
 			player.EquipItem(null, 0);
 			return;

@@ -41,7 +41,7 @@ internal sealed class RotatingTurret : Vehicle
 
 		if (GameState.Session.Mode == GameMode.HideAndACeek)
 		{
-			angle = uid * (2.0f * (float)Math.PI) / GameContext.Session.GetPowerUpCount();
+			angle = uid * (2.0f * (float)Math.PI) / GameContext.Session.CountMatchingEntities();
 			IsDestroyed = true;
 		}
 		else
@@ -128,7 +128,7 @@ internal sealed class RotatingTurret : Vehicle
                     activeWeapon = (activeWeapon == 0) ? 2 : 0;
 
                     if (GetDriver() != null)
-                        GetDriver().GetWeapons().ActiveWeapon = GetAttachments()[activeWeapon];
+                        GetDriver().GetWeapons().Current = GetAttachments()[activeWeapon];
                 }
             }
 
@@ -137,7 +137,7 @@ internal sealed class RotatingTurret : Vehicle
                 massiveExplosion.Update(gameTime);
 
                 if (InputBindings.IsBinding17Down() && GetDriver() != null)
-                    GetDriver().GetWeapons().TryFire(massiveExplosion, Position, GameContext.Session.Camera.GetAimPitch(), 0.0f, gameTime, GetDriver().GetPositions());
+                    GetDriver().GetWeapons().TryFire(massiveExplosion, Position, GameContext.Session.Camera.GetForward(), 0.0f, gameTime, GetDriver().GetPositions());
             }
 
             if (GameState.Session.Mode == GameMode.HideAndACeek && GetAttachments().Count > 2)
@@ -211,7 +211,7 @@ internal sealed class RotatingTurret : Vehicle
 			massiveExplosion = new WeaponInstance(WeaponKind.XYZ_AC1337MotherLoad, other);
         }
 
-		other.GetWeapons().ActiveWeapon = GetAttachments()[activeWeapon];
+		other.GetWeapons().Current = GetAttachments()[activeWeapon];
 
 		if (other == GameContext.Session.GetLocalPlayer())
 		{
@@ -225,7 +225,7 @@ internal sealed class RotatingTurret : Vehicle
 			Yaw = (float)Math.Atan2(Position.Z - center.Z, Position.X - center.X);
 			Scale = -0.7853982f;
 
-			other.Animator.SetCameraMode(CameraMode.XYZ_ThirdPerson);
+			other.Animator.SetViewMode(CameraMode.XYZ_ThirdPerson);
 		}
 
 		base.Board(other, false);
@@ -235,7 +235,7 @@ internal sealed class RotatingTurret : Vehicle
 	{
 		if (GetDriver() == GameContext.Session.GetLocalPlayer() && GetDriver() == other)
 		{
-			GetDriver().Animator.SetCameraMode(CameraMode.XYZ_FirstPerson);
+			GetDriver().Animator.SetViewMode(CameraMode.XYZ_FirstPerson);
 			GetDriver().ExitVehicle();
 			RemainingLife = 0;
 			Deactivate(new GameTime());
@@ -305,7 +305,7 @@ internal sealed class RotatingTurret : Vehicle
 
 	private bool CanFireMassiveExplosion()
 	{
-		return GameContext.Session.GetLivingPlayerCount() <= 2;
+		return GameContext.Session.CountActivePlayers() <= 2;
 	}
 
 };

@@ -31,14 +31,14 @@ internal sealed class RoundScreen : CaptionPanel
          {
          this.AddItem(ResourceStrings2.cxf(), new EventHandler<ClickEventArgs>(this.OnSpectateSelected));
          }
-      this.Menu.bfa=new ScrollBar(368, Vector2.Zero);
-      this.Menu.bfb=new Vector2(-14f, this.Menu.bex.Y - 14f);
+      this.Menu.Scrollbar=new ScrollBar(368, Vector2.Zero);
+      this.Menu.ScrollbarOffset=new Vector2(-14f, this.Menu.ListPosition.Y - 14f);
       }
 
     private void OnMainMenuSelected(Object sender, ClickEventArgs e)
       {
-      this.hpp().RemoveScreen(this);
-      this.hpp().AddScreen(new MainMenuScreen3(), this.hpr());
+      this.GetScreenManager().RemoveScreen(this);
+      this.GetScreenManager().AddScreen(new MainMenuScreen3(), this.GetControllingPlayer());
       }
 
     private void OnLoadoutSelected(Object sender, ClickEventArgs e)
@@ -47,8 +47,8 @@ internal sealed class RoundScreen : CaptionPanel
          {
          if (GameState.Session.hnk==GameMode.LavaSurvival||GameState.Session.hnk==GameMode.Race||GameState.Session.hnk==GameMode.MeteorSurvival)
             {
-            float elapsed=GameContext.Session.ija().dvy;
-            TimeSpan roundLength=TimeSpan.FromMinutes(GameContext.Session.ija().dvo);
+            float elapsed=GameContext.Session.ija().TimeRemaining;
+            TimeSpan roundLength=TimeSpan.FromMinutes(GameContext.Session.ija().DurationMinutes);
             if (elapsed<(float)(roundLength.TotalSeconds-60.0))
                {
                this.OnSpectateSelected(sender, e);
@@ -61,23 +61,23 @@ internal sealed class RoundScreen : CaptionPanel
             return;
             }
          }
-      GameContext.Session.iiy().eiu=this.Menu.bew;
+      GameContext.Session.iiy().ClassIndex=this.Menu.selectedIndex;
       this.EnterSpectatorMode();
       this.ReturnToMenu();
       }
 
     private void OnSpectateSelected(Object sender, ClickEventArgs e)
       {
-      GameContext.Session.iiy().eiu=0;
+      GameContext.Session.iiy().ClassIndex=0;
       if (!GameContext.Session.iiy().ejh)
          {
-         GameContext.Session.iiy().ehq=Team.XYZ_Spectator;
+         GameContext.Session.iiy().Team=Team.XYZ_Spectator;
          }
       NetOutgoingMessage message=GameContext.Session.ilj();
       message.Write((byte)16);
       message.Write(GameContext.Session.iiw());
       message.Write((byte)3);
-      message.Write((byte)GameContext.Session.iiy().emt);
+      message.Write((byte)GameContext.Session.iiy().TeamIndex);
       message.Write(true);
       GameContext.Session.ilk(message, NetDeliveryMethod.ReliableSequenced, 31);
       this.EnterSpectatorMode();
@@ -87,7 +87,7 @@ internal sealed class RoundScreen : CaptionPanel
     internal void ReturnToMenu()
       {
       GameContext.HideMouse();
-      this.hpp().RemoveScreen(this);
+      this.GetScreenManager().RemoveScreen(this);
       }
 
     internal void EnterSpectatorMode()
@@ -105,14 +105,14 @@ internal sealed class RoundScreen : CaptionPanel
       if (GameContext.Session.iiy().ejh)
          {
          base.HandleBack(index);
-         this.hpp().AddScreen(new MainMenuScreen3(), this.hpr());
+         this.GetScreenManager().AddScreen(new MainMenuScreen3(), this.GetControllingPlayer());
          }
       }
 
     internal override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
       {
       base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
-      if (GameContext.Session.iiy().ehq==Team.XYZ_Spectator)
+      if (GameContext.Session.iiy().Team==Team.XYZ_Spectator)
          {
          this.OnSpectateSelected(this, new ClickEventArgs(PlayerIndex.One));
          }
@@ -124,33 +124,33 @@ internal sealed class RoundScreen : CaptionPanel
       {
       this.DrawShadowedString(spriteBatch, ResourceStrings2.crg()+ResourceStrings.ResolveString(474071618), new Vector2(600f, 196f), Color.OrangeRed);
       string text;
-      if (GameSession.Profile.fvk[this.Menu.bew].gkl)
+      if (GameSession.Profile.fvk[this.Menu.selectedIndex].gkl)
          {
-         text=GameState2.SkinPackages.alp(GameSession.Profile.fvk[this.Menu.bew].gkm).jbl;
+         text=GameState2.SkinPackages.alp(GameSession.Profile.fvk[this.Menu.selectedIndex].gkm).Name;
          }
       else
          {
-         text=GameState2.WeaponDefinitions[GameSession.Profile.fvk[this.Menu.bew].gkk].fgk;
+         text=GameState2.WeaponDefinitions[GameSession.Profile.fvk[this.Menu.selectedIndex].gkk].Name;
          }
       this.DrawShadowedString(spriteBatch, text, new Vector2(835f, 196f), Color.White);
       this.DrawShadowedString(spriteBatch, ResourceStrings2.cve()+ResourceStrings.ResolveString(474071618), new Vector2(600f, 228f), Color.OrangeRed);
-      text=GameState2.WeaponDefinitions[GameSession.Profile.fvk[this.Menu.bew].gkn].fgk;
+      text=GameState2.WeaponDefinitions[GameSession.Profile.fvk[this.Menu.selectedIndex].gkn].Name;
       this.DrawShadowedString(spriteBatch, text, new Vector2(835f, 228f), Color.White);
       this.DrawShadowedString(spriteBatch, ResourceStrings2.ckn()+ResourceStrings.ResolveString(474071618), new Vector2(600f, 260f), Color.OrangeRed);
-      text=GameState2.WeaponDefinitions[GameSession.Profile.fvk[this.Menu.bew].gko].fgk;
+      text=GameState2.WeaponDefinitions[GameSession.Profile.fvk[this.Menu.selectedIndex].gko].Name;
       this.DrawShadowedString(spriteBatch, text, new Vector2(835f, 260f), Color.White);
       this.DrawShadowedString(spriteBatch, ResourceStrings2.bvi()+ResourceStrings.ResolveString(474071618), new Vector2(600f, 292f), Color.OrangeRed);
-      this.DrawShadowedString(spriteBatch, GameState2.GrenadeDefinitions[GameSession.Profile.fvk[this.Menu.bew].gkp[0]].arb, new Vector2(835f, 292f), Color.White);
+      this.DrawShadowedString(spriteBatch, GameState2.GrenadeDefinitions[GameSession.Profile.fvk[this.Menu.selectedIndex].gkp[0]].text, new Vector2(835f, 292f), Color.White);
       this.DrawShadowedString(spriteBatch, ResourceStrings2.bvj()+ResourceStrings.ResolveString(474071618), new Vector2(600f, 324f), Color.OrangeRed);
-      this.DrawShadowedString(spriteBatch, GameState2.GrenadeDefinitions[GameSession.Profile.fvk[this.Menu.bew].gkp[1]].arb, new Vector2(835f, 324f), Color.White);
+      this.DrawShadowedString(spriteBatch, GameState2.GrenadeDefinitions[GameSession.Profile.fvk[this.Menu.selectedIndex].gkp[1]].text, new Vector2(835f, 324f), Color.White);
       this.DrawShadowedString(spriteBatch, ResourceStrings2.buz()+ResourceStrings.ResolveString(474071618), new Vector2(600f, 356f), Color.OrangeRed);
-      this.DrawShadowedString(spriteBatch, GameState2.ClassDefinitions[(int)GameSession.Profile.fvk[this.Menu.bew].gkq].kwk, new Vector2(835f, 356f), Color.White);
+      this.DrawShadowedString(spriteBatch, GameState2.ClassDefinitions[(int)GameSession.Profile.fvk[this.Menu.selectedIndex].gkq].DisplayName, new Vector2(835f, 356f), Color.White);
       this.DrawShadowedString(spriteBatch, ResourceStrings2.bvh()+ResourceStrings.ResolveString(474071618), new Vector2(600f, 388f), Color.OrangeRed);
-      this.DrawShadowedString(spriteBatch, GameState2.TradeDefinitions[(int)GameSession.Profile.fvk[this.Menu.bew].gkr].ada, new Vector2(835f, 388f), Color.White);
+      this.DrawShadowedString(spriteBatch, GameState2.TradeDefinitions[(int)GameSession.Profile.fvk[this.Menu.selectedIndex].gkr].DisplayName, new Vector2(835f, 388f), Color.White);
       this.DrawShadowedString(spriteBatch, ResourceStrings2.cox(), new Vector2(600f, 420f), Color.OrangeRed);
-      for (int index=GameSession.Profile.fvk[this.Menu.bew].gkv.Length-1; index>=0; index--)
+      for (int index=GameSession.Profile.fvk[this.Menu.selectedIndex].gkv.Length-1; index>=0; index--)
          {
-         this.DrawShadowedString(spriteBatch, index+1+ResourceStrings.ResolveString(474073590)+GameSession.Profile.fvk[this.Menu.bew].gkv[index].ww, new Vector2(835f, (float)(196+(GameSession.Profile.fvk[this.Menu.bew].gkv.Length-1-index+7)*32)), Color.White);
+         this.DrawShadowedString(spriteBatch, index+1+ResourceStrings.ResolveString(474073590)+GameSession.Profile.fvk[this.Menu.selectedIndex].gkv[index].localizedName, new Vector2(835f, (float)(196+(GameSession.Profile.fvk[this.Menu.selectedIndex].gkv.Length-1-index+7)*32)), Color.White);
          }
       }
 
@@ -170,9 +170,9 @@ internal sealed class RoundScreen : CaptionPanel
     internal override void Draw3(GameTime gameTime)
       {
       base.Draw3(gameTime);
-      SpriteBatch spriteBatch=this.hpp().GetSpriteBatch();
+      SpriteBatch spriteBatch=this.GetScreenManager().GetSpriteBatch();
       spriteBatch.Begin();
-      if (this.Menu.bew<GameSession.Profile.fvk.Count)
+      if (this.Menu.selectedIndex<GameSession.Profile.fvk.Count)
          {
          this.DrawLoadoutDetails(spriteBatch);
          }
@@ -181,7 +181,7 @@ internal sealed class RoundScreen : CaptionPanel
 
     internal void OnRoundEnded(Object sender, ClickEventArgs e)
       {
-      GameContext.Session.iiy().eiu=-1;
+      GameContext.Session.iiy().ClassIndex=-1;
       this.EnterSpectatorMode();
       this.ReturnToMenu();
       }

@@ -51,14 +51,14 @@ internal sealed class ServerBrowserScreen : MenuScreen3
             this.Menu.Items.Clear();
             this.servers.Clear();
             this.AddItem(ResourceStrings2.RefreshText(), new EventHandler<ClickEventArgs>(this.OnRefreshSelected));
-            this.Menu.Add(this.backItem);
+            this.Menu.AddItem(this.backItem);
         }
         this.client.DiscoverLocalPeers(20500);
     }
 
     private void OnServerSelected(object sender, ClickEventArgs e)
     {
-        GameOptions server = this.servers[this.Menu.SelectedIndex - 1];
+        GameOptions server = this.servers[this.Menu.selectedIndex - 1];
 
         if (!TextUtility.IsBlank(server.Version) && server.Version == GameState2.GetShortVersion())
         {
@@ -139,8 +139,8 @@ internal sealed class ServerBrowserScreen : MenuScreen3
                 {
                     IsHost = false,
                     Password = password,
-                    Name = serverName,
-                    IsLan = true,
+                    ServerName = serverName,
+                    IsLocal = true,
                     Port = 20500,
                     Version = version
                 };
@@ -152,7 +152,7 @@ internal sealed class ServerBrowserScreen : MenuScreen3
                 {
                     foreach (GameOptions existing in this.servers)
                     {
-                        if (existing.Name == server.Name)
+                        if (existing.ServerName == server.ServerName)
                         {
                             isNew = false;
                             break;
@@ -163,7 +163,7 @@ internal sealed class ServerBrowserScreen : MenuScreen3
                 if (isNew)
                 {
                     this.servers.Add(server);
-                    this.Menu.Remove(this.backItem);
+                    this.Menu.RemoveItem(this.backItem);
 
                     if (server.Version != GameState2.GetShortVersion())
                     {
@@ -180,7 +180,7 @@ internal sealed class ServerBrowserScreen : MenuScreen3
                         this.AddItem(serverName + ResourceStrings.ResolveString(474071193) + ResourceStrings2.PasswordText() +
                             ResourceStrings.ResolveString(474071202), new EventHandler<ClickEventArgs>(this.OnServerSelected));
 
-                    this.Menu.Add(this.backItem);
+                    this.Menu.AddItem(this.backItem);
                 }
 
                 this.status = String.Concat(this.header, ResourceStrings.ResolveString(474075632), this.servers.Count, ResourceStrings.ResolveString(474071202));
@@ -200,7 +200,7 @@ internal sealed class ServerBrowserScreen : MenuScreen3
         SpriteFont font = this.GetScreenManager().GetFont();
         spriteBatch.Begin();
         SpriteHelper.DrawCenteredString(spriteBatch, font, this.status,
-            new Vector2(this.Menu.Size.X / 2f, this.Position.Y + 2 * this.TitleFont.LineSpacing), Color.White, null);
+            new Vector2(this.Menu.ListPosition.X / 2f, this.Position.Y + 2 * this.TitleFont.LineSpacing), Color.White, null);
         spriteBatch.End();
     }
 }

@@ -11,7 +11,7 @@ sealed class ServerConnectScreen : MenuScreen3 {
 	string error = string.Empty;
 
 	internal ServerConnectScreen(GameOptions serverUri, NetClient netClient)
-		: base( string.Format( ResourceStrings2.JoinGameMenuTitle(), serverUri.Name ) ) {
+		: base( string.Format( ResourceStrings2.JoinGameMenuTitle(), serverUri.ServerName ) ) {
 		uri = serverUri;
 		this.client = netClient;
 

@@ -58,7 +58,7 @@ internal sealed class SettingsMenu : MenuScreen3
 
 	internal void StartGame(object sender, ClickEventArgs e)
 	{
-		GameContext.Session.Color = selectedColor;
+		GameContext.Session.Loadout = selectedColor;
 		uint parsed;
 		if (uint.TryParse(firstLimitField.Text, out parsed))
 		{
@@ -66,7 +66,7 @@ internal sealed class SettingsMenu : MenuScreen3
 			{
 				parsed = 25u;
 			}
-			GameContext.Session.FirstLimit = parsed;
+			GameContext.Session.MaxPlayers = parsed;
 		}
 		if (uint.TryParse(secondLimitField.Text, out parsed))
 		{
@@ -74,7 +74,7 @@ internal sealed class SettingsMenu : MenuScreen3
 			{
 				parsed = 25u;
 			}
-			GameContext.Session.SecondLimit = parsed;
+			GameContext.Session.MaxTeamSize = parsed;
 		}
 		int seed;
 		if (int.TryParse(seedField.Text, out seed))
@@ -82,10 +82,10 @@ internal sealed class SettingsMenu : MenuScreen3
 			WorldManager.Seed = seed;
 		}
 		GameContext.Session.IsNetworked = false;
-		GameContext.Session.ServerId = 0u;
+		GameContext.Session.ServerIndex = 0u;
 		GameContext.Session.IsRanked = false;
 		GameContext.Session.IsPaused = false;
-		GameContext.Session.Apply();
+		GameContext.Session.SendStatusUpdate();
 		lobbyScreen.RefitNameButton();
 		HandleBack(Microsoft.Xna.Framework.PlayerIndex.One);
 	}

@@ -13,7 +13,7 @@ internal sealed class SpectateRule : Entity
         if (GameContext.Session.GetLocalPlayer() != assets)
             return;
 
-        if (assets.RangedAbility.GetItem() is Catapult)
+        if (assets.RangedAbility.GetCurrentVehicle() is Catapult)
         {
             assets.EquipItem(null, 0);
             if (GameContext.Session.GetServerInfo().IsHost && notify)

@@ -10,7 +10,7 @@ internal sealed class SurvivalLobbyScreen : MenuScreen3
 
     internal SurvivalLobbyScreen() : base(string.Empty)
     {
-        this.SetIsPopup(true);
+        this.SetPopup(true);
         this.Menu.ListPosition.X = 640f;
         TimeSpan timeSpan = TimeSpan.Zero;
         this.SetTransitionOnTime(timeSpan);
@@ -32,9 +32,9 @@ internal sealed class SurvivalLobbyScreen : MenuScreen3
         this.Menu.AddItem(menuItem).AddSelected(new EventHandler<ClickEventArgs>(this.OnBackRequested));
     }
 
-    internal override void HandleInput(int inputIndex, PlayerIndex playerIndex)
+    internal override void OnItemSelected(int inputIndex, PlayerIndex playerIndex)
     {
-        base.HandleInput(inputIndex, playerIndex);
+        base.OnItemSelected(inputIndex, playerIndex);
         if (this.ShowHelp)
         {
             this.HandleBack(playerIndex);

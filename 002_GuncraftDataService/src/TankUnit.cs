@@ -106,7 +106,7 @@ internal sealed class TankUnit : Vehicle
             {
                 this.GetAttachments().Add(new WeaponInstance(WeaponKind.AntirocketLaser, player));
             }
-            player.GetWeapons().ActiveWeapon = this.GetAttachments()[0];
+            player.GetWeapons().Current = this.GetAttachments()[0];
         }
 
         if (this.GetDriver() != null && this.passengers.Count > 0)

@@ -14,7 +14,7 @@ sealed class TextureAsset : AssetBase {
         if (TextureAsset.spriteBatch == null || TextureAsset.spriteBatch.IsDisposed)
             TextureAsset.spriteBatch = new SpriteBatch(GameContext.GetDevice());
         using (FileStream fileStream = File.Open(this.FilePath, FileMode.Open, FileAccess.Read, FileShare.Read))
-        using (GZipStream gzipStream = new GZipStream(fileStream, CompressionMode.Decompress, CompressionLevel.Default, false, true))
+        using (GZipStream gzipStream = new GZipStream(fileStream, CompressionMode.Decompress, CompressionLevel.Default, false))
         using (BinaryReader binaryReader = new BinaryReader((Stream)gzipStream))
         {
             int version = binaryReader.ReadInt32();
@@ -47,7 +47,7 @@ sealed class TextureAsset : AssetBase {
 
     override internal void LoadHeader() {
         using (FileStream fileStream = File.Open(this.FilePath, FileMode.Open, FileAccess.Read, FileShare.Read))
-        using (GZipStream gzipStream = new GZipStream((Stream)fileStream, CompressionMode.Decompress, CompressionLevel.Default, false, false))
+        using (GZipStream gzipStream = new GZipStream((Stream)fileStream, CompressionMode.Decompress, CompressionLevel.Default, false))
         using (BinaryReader binaryReader = new BinaryReader((Stream)gzipStream))
         {
             binaryReader.ReadInt32();

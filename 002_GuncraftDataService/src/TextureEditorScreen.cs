@@ -27,23 +27,23 @@ internal sealed class TextureEditorScreen : MenuScreen3
     internal TextureEditorScreen()
         : base(ResourceStrings2.TextureEditorTitle())
     {
-        label = (TextInputField)Menu.Add(new TextInputField(GameContext.WithSuffix(ResourceStrings2.TextureNameLabel()), string.Empty, null));
+        label = (TextInputField)Menu.AddItem(new TextInputField(GameContext.WithSuffix(ResourceStrings2.TextureNameLabel()), string.Empty, null));
 
-        Menu.Add(new MenuItem(GameContext.WithSuffix(ResourceStrings2.PrimaryTextureLabel()), null)).AddSelected(new EventHandler<ClickEventArgs>(OnOpenPrimaryTexture));
-        Menu.Add(new MenuItem(GameContext.WithSuffix(ResourceStrings2.MaskTextureLabel()), null)).AddSelected(new EventHandler<ClickEventArgs>(HandleLoadModel));
-        Menu.Add(new MenuItem(ResourceStrings2.UploadLabel(), null)).AddSelected(new EventHandler<ClickEventArgs>(UploadTexture));
-        Menu.Add(new MenuItem(ResourceStrings2.ExportDefaultLabel(), null)).AddSelected(new EventHandler<ClickEventArgs>(OnExportDefault));
-        Menu.Add(new MenuItem(ResourceStrings2.ResourceText057(), null)).AddSelected(new EventHandler<ClickEventArgs>(OnBackRequested));
+        Menu.AddItem(new MenuItem(GameContext.WithSuffix(ResourceStrings2.PrimaryTextureLabel()), null)).AddSelected(new EventHandler<ClickEventArgs>(OnOpenPrimaryTexture));
+        Menu.AddItem(new MenuItem(GameContext.WithSuffix(ResourceStrings2.MaskTextureLabel()), null)).AddSelected(new EventHandler<ClickEventArgs>(HandleLoadModel));
+        Menu.AddItem(new MenuItem(ResourceStrings2.UploadLabel(), null)).AddSelected(new EventHandler<ClickEventArgs>(UploadTexture));
+        Menu.AddItem(new MenuItem(ResourceStrings2.ExportDefaultLabel(), null)).AddSelected(new EventHandler<ClickEventArgs>(OnExportDefault));
+        Menu.AddItem(new MenuItem(ResourceStrings2.ResourceText057(), null)).AddSelected(new EventHandler<ClickEventArgs>(OnBackRequested));
 
         label.BeginEdit();
 
-        colorSlider = new ColorSlider(new Rectangle((int)Menu.Origin.X - 250, 420, 150, 150));
-        Menu.Origin.Y += 80f;
+        colorSlider = new ColorSlider(new Rectangle((int)Menu.ListPosition.X - 250, 420, 150, 150));
+        Menu.ListPosition.Y += 80f;
 
         CameraRig2 camera = new CameraRig2();
-        camera.Initialize();
+        camera.RefreshAll();
         camera.SetPosition(Vector3.Right * 7f);
-        camera.UpdateView();
+        camera.RefreshAll();
 
         currentSkinModel = new WeaponViewModel(GameSession.Profile.Weapons[0], camera, Animation.XYZ_Idle);
     }
@@ -97,7 +97,7 @@ internal sealed class TextureEditorScreen : MenuScreen3
             FileAccess.Write,
             FileShare.Read))
         {
-            stream = new GZipStream(fs, CompressionMode.Compress, CompressionLevel.Default, false, true);
+            stream = new GZipStream(fs, CompressionMode.Compress, CompressionLevel.Default, false);
             using (BinaryWriter writer = new BinaryWriter(stream))
             {
                 writer.Write(3);
@@ -167,8 +167,8 @@ internal sealed class TextureEditorScreen : MenuScreen3
         }
 
         TextureAsset asset = new TextureAsset();
-        asset.FileName = saveFileName;
-        asset.Sign();
+        asset.FilePath = saveFileName;
+        asset.Load();
 
         string signedZipFilenameA = Path.Combine(tempPath, asset.Id.ToString() + ResourceStrings.ResolveString(474050419));
         File.Copy(saveFileName, signedZipFilenameA, true);

@@ -33,7 +33,7 @@ internal sealed class TurretSlot : Entity
         {
             VehicleSelector.SendSpawnMessage(CreatureKind.XYZ_AC1337, 0f, 0f, 0f, 0, Vector3.UnitX, player,
                 Unit.GetSeatCount(CreatureKind.XYZ_AC1337), Unit.GetPassengerCount(CreatureKind.XYZ_AC1337), player.Team, false);
-            player.GetWeapons().Reset();
+            player.GetWeapons().InitializeSlots();
         }
         base.SendPickupRequest(player, flag);
     }

@@ -357,6 +357,10 @@ internal abstract class Unit : SceneObject
         SpawnHitEffect(hitbox);
     }
 
+    // GameItemUsed (42) from the unit's owner: the unit shows its use (the jetpack's thrust).
+    internal virtual void Use() {
+    }
+
     internal virtual void ResetAttachments() {
     }
 

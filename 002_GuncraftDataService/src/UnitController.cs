@@ -51,7 +51,7 @@ sealed class UnitController : ModeRule
                     target.Y = 0f;
                 }
                 IsChasing = false;
-                GameContext.Session.GetScene().Batcher.Detach(worm);
+                GameContext.Session.GetLocalPlayer().Batcher.StopProjectileSound(worm);
             }
         }
         else
@@ -77,7 +77,7 @@ sealed class UnitController : ModeRule
                 {
                     Projectile.Explode(worm.segments[0].Position, GameContext.Session.GetLocalPlayerId(), 2, GameState2.WeaponDefinitions[WeaponKind.XYZ_WormBurst], 40, 20, 50, 0, 0, (float)NetTime.Now, false, true, gameTime);
                 }
-                GameContext.Session.GetScene().Batcher.Attach(worm);
+                GameContext.Session.GetLocalPlayer().Batcher.PlayProjectileSound(worm);
             }
         }
     }

@@ -122,7 +122,7 @@ internal abstract class Vehicle : Unit
          GameState2.Log.Error(ResourceStrings.ResolveString(474069027));
       else if (player.Batcher == null)
          GameState2.Log.Error(ResourceStrings.ResolveString(474069973));
-      player.Batcher.Clear();
+      player.Batcher.StopAllSounds();
       ((PlayerController)(object)player.GetBehaviour()).moveVelocity = Vector3.Zero;
       player.Vehicle = this;
       if (!asPassenger)

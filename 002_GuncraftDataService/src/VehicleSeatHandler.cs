@@ -11,7 +11,7 @@ sealed class VehicleSeatHandler : Entity
         if( GameContext.Session.GetLocalPlayer() != Player )
             return;
 
-        if (Player.RangedAbility.GetEquipped() is TankUnit)
+        if (Player.RangedAbility.GetCurrentVehicle() is TankUnit)
             Player.EquipItem(null, 0);
         else
             Player.EquipItem(new TankUnit(Player.PlayerId, 0, true), 0);

@@ -11,6 +11,12 @@ internal sealed class VehicleSelector : GameScreen
     private GridPoint lastTarget;
     private Unit currentVehicle;
 
+    internal VehicleSelector(PlayerCharacter player)
+        : base(player)
+    {
+        vehicleKinds = new CreatureKind[] { CreatureKind.MannedTurret, CreatureKind.Helicopter, CreatureKind.Catapult, CreatureKind.Cannon, CreatureKind.AttackBike, CreatureKind.Tank, CreatureKind.PassengerBike };
+    }
+
     internal Unit GetCurrentVehicle()
     {
         return currentVehicle;
@@ -23,33 +29,33 @@ internal sealed class VehicleSelector : GameScreen
 
     internal override bool IsActive()
     {
-        if (!gen.SecondaryTarget.HasValue)
+        if (!player.SecondaryTarget.HasValue)
         {
             return false;
         }
 
-        GridPoint target = gen.SecondaryTarget.Value.awy;
-        GameContext.Session.iiy().Batcher.fuk(target.ToVector3());
+        GridPoint target = player.SecondaryTarget.Value.Model;
+        GameContext.Session.iiy().Batcher.PlayLandSound(target.ToVector3());
 
         if (GameState.IsPaused)
         {
-            SendSpawnMessage(GetCurrentVehicle().Kind, GetCurrentVehicle().Yaw, GetCurrentVehicle().Scale, GetCurrentVehicle().Alpha, GetCurrentVehicle().GetState(), target.ToVector3(), gen, 0, 0, Team.XYZ_Solo, false);
+            SendSpawnMessage(GetCurrentVehicle().Kind, GetCurrentVehicle().Yaw, GetCurrentVehicle().Scale, GetCurrentVehicle().Alpha, GetCurrentVehicle().GetState(), target.ToVector3(), player, 0, 0, Team.XYZ_Solo, false);
         }
         else
         {
-            SendSpawnMessage(GetCurrentVehicle().Kind, GetCurrentVehicle().Yaw, GetCurrentVehicle().Scale, GetCurrentVehicle().Alpha, GetCurrentVehicle().GetState(), target.ToVector3(), gen, Unit.GetSeatCount(GetCurrentVehicle().Kind), Unit.GetPassengerCount(GetCurrentVehicle().Kind), GetCurrentVehicle().GetMode(), false);
+            SendSpawnMessage(GetCurrentVehicle().Kind, GetCurrentVehicle().Yaw, GetCurrentVehicle().Scale, GetCurrentVehicle().Alpha, GetCurrentVehicle().GetState(), target.ToVector3(), player, Unit.GetSeatCount(GetCurrentVehicle().Kind), Unit.GetPassengerCount(GetCurrentVehicle().Kind), GetCurrentVehicle().GetMode(), false);
         }
 
         VehicleKind slotKind = VehicleKind.XYZ_None;
         switch (GetCurrentVehicle().Kind)
         {
-            case CreatureKind.XYZ_Helicopter:
+            case CreatureKind.Helicopter:
                 slotKind = VehicleKind.XYZ_Helicopter;
                 break;
-            case CreatureKind.XYZ_MannedTurret:
+            case CreatureKind.MannedTurret:
                 slotKind = VehicleKind.XYZ_MannedStationaryTurret;
                 break;
-            case CreatureKind.XYZ_AISAMSite:
+            case CreatureKind.AISAMSite:
                 slotKind = VehicleKind.XYZ_AiSamSite;
                 foreach (Unit unit in GameContext.Session.iem.Values)
                 {
@@ -59,7 +65,7 @@ internal sealed class VehicleSelector : GameScreen
                     }
                 }
                 break;
-            case CreatureKind.XYZ_AITurret:
+            case CreatureKind.AITurret:
                 slotKind = VehicleKind.XYZ_AiStationaryTurret;
                 foreach (Unit unit in GameContext.Session.iem.Values)
                 {
@@ -69,28 +75,28 @@ internal sealed class VehicleSelector : GameScreen
                     }
                 }
                 break;
-            case CreatureKind.XYZ_Cannon:
+            case CreatureKind.Cannon:
                 slotKind = VehicleKind.XYZ_Cannon;
                 break;
-            case CreatureKind.XYZ_Catapult:
+            case CreatureKind.Catapult:
                 slotKind = VehicleKind.XYZ_Catapult;
                 break;
-            case CreatureKind.XYZ_AttackBike:
+            case CreatureKind.AttackBike:
                 slotKind = VehicleKind.XYZ_AttackBike;
                 break;
-            case CreatureKind.XYZ_Tank:
+            case CreatureKind.Tank:
                 slotKind = VehicleKind.XYZ_Tank;
                 break;
-            case CreatureKind.XYZ_PassengerBike:
+            case CreatureKind.PassengerBike:
                 slotKind = VehicleKind.XYZ_PassengerBike;
                 break;
         }
 
         for (int i = 0; i < 3; i++)
         {
-            if (gen.WeaponSlots[i] != null && gen.WeaponSlots[i].fzm.ItemType == slotKind)
+            if (player.WeaponSlots[i] != null && player.WeaponSlots[i].Item.ItemType == slotKind)
             {
-                gen.WeaponSlots[i].fzo = false;
+                player.WeaponSlots[i].IsOwned = false;
                 break;
             }
         }
@@ -138,32 +144,32 @@ internal sealed class VehicleSelector : GameScreen
 
     internal override void HandleButtons(GameTime gt)
     {
-        if (gen.SecondaryTarget.HasValue && gen.SecondaryTarget.Value.awy != lastTarget)
+        if (player.SecondaryTarget.HasValue && player.SecondaryTarget.Value.Model != lastTarget)
         {
-            GetCurrentVehicle().Yaw = gen.Yaw + MathHelper.PiOver2;
-            lastTarget = gen.SecondaryTarget.Value.awy;
+            GetCurrentVehicle().Yaw = player.Yaw + MathHelper.PiOver2;
+            lastTarget = player.SecondaryTarget.Value.Model;
         }
 
         GetCurrentVehicle().UpdateSpatialIndex(gt);
         base.HandleButtons(gt);
 
-        if (GameState.IsPaused && InputBindings.IsBinding1Active(false) && gen.epg() != null)
+        if (GameState.IsPaused && InputBindings.IsBinding1Active(false) && player.epg() != null)
         {
-            gen.epg().Deactivate(gt);
+            player.epg().Deactivate(gt);
         }
     }
 
     internal override void RenderPreview(GameTime gt)
     {
-        if (!gen.SecondaryTarget.HasValue || GetCurrentVehicle() == null)
+        if (!player.SecondaryTarget.HasValue || GetCurrentVehicle() == null)
         {
             return;
         }
 
-        GridPoint target = gen.SecondaryTarget.Value.awy;
+        GridPoint target = player.SecondaryTarget.Value.Model;
         GetCurrentVehicle().Position = target.ToVector3();
 
-        if (Vector3.Distance(gen.Position, GetCurrentVehicle().Position) < 3f)
+        if (Vector3.Distance(player.Position, GetCurrentVehicle().Position) < 3f)
         {
             return;
         }
@@ -188,7 +194,7 @@ internal sealed class VehicleSelector : GameScreen
         return false;
     }
 
-    internal override void __n78bf3f0fcaf36a6cde62bf8c(int delta)
+    internal override void BlockTypeChanged(int delta)
     {
         if (GameState.IsPaused && delta != 0)
         {
@@ -204,7 +210,7 @@ internal sealed class VehicleSelector : GameScreen
 
             if (!GameSession.IsPreorderOwner)
             {
-                if (vehicleKinds[selectedIndex] == CreatureKind.XYZ_AttackBike || vehicleKinds[selectedIndex] == CreatureKind.XYZ_Tank || vehicleKinds[selectedIndex] == CreatureKind.XYZ_PassengerBike)
+                if (vehicleKinds[selectedIndex] == CreatureKind.AttackBike || vehicleKinds[selectedIndex] == CreatureKind.Tank || vehicleKinds[selectedIndex] == CreatureKind.PassengerBike)
                 {
                     if (delta > 0)
                     {
@@ -223,38 +229,38 @@ internal sealed class VehicleSelector : GameScreen
 
     internal override void OnButtonPressed(Buttons button)
     {
-        __n78bf3f0fcaf36a6cde62bf8c(button == InputBindings.Bindings[46].gzc ? 1 : -1);
+        BlockTypeChanged(button == InputBindings.Bindings[46].Button ? 1 : -1);
     }
 
     internal void SpawnSelected()
     {
         switch (vehicleKinds[selectedIndex])
         {
-            case CreatureKind.XYZ_MannedTurret:
+            case CreatureKind.MannedTurret:
                 AssignVehicle(new MannedTurret(GameContext.Session.iiw(), 0, true), 0);
                 break;
-            case CreatureKind.XYZ_Helicopter:
+            case CreatureKind.Helicopter:
                 AssignVehicle(new Crate(GameContext.Session.iiw(), 0, true), 0);
                 break;
-            case CreatureKind.XYZ_Catapult:
+            case CreatureKind.Catapult:
                 AssignVehicle(new Catapult(GameContext.Session.iiw(), 0, true), 0);
                 break;
-            case CreatureKind.XYZ_Cannon:
+            case CreatureKind.Cannon:
                 AssignVehicle(new CannonTurret(GameContext.Session.iiw(), 0, true), 0);
                 break;
-            case CreatureKind.XYZ_AttackBike:
+            case CreatureKind.AttackBike:
                 AssignVehicle(new AttackBike(GameContext.Session.iiw(), 0, true), 0);
                 break;
-            case CreatureKind.XYZ_Tank:
+            case CreatureKind.Tank:
                 AssignVehicle(new TankUnit(GameContext.Session.iiw(), 0, true), 0);
                 break;
-            case CreatureKind.XYZ_PassengerBike:
+            case CreatureKind.PassengerBike:
                 AssignVehicle(new WeaponMount(GameContext.Session.iiw(), 0, true), 0);
                 break;
         }
     }
 
-    internal override void __nb17d9f1032bedd04aa1b47a8()
+    internal override void RenderDebugInfo()
     {
         SpawnSelected();
     }

@@ -3,7 +3,7 @@ internal sealed class WeaponController {
     private static RayProbe thirdPersonSparks;
     private static EffectDefinition firstPersonFlash;
     private static RayProbe firstPersonSparks;
-    internal WeaponInstance PlayerState;
+    internal WeaponInstance Current;
     internal bool IsZoomed;
     internal Projectile PlantedExplosive;
     private readonly PlayerCharacter owner;
@@ -19,7 +19,7 @@ internal sealed class WeaponController {
     private readonly System.Collections.Generic.List<QueuedShot> queuedShots = new System.Collections.Generic.List<QueuedShot>();
     internal WeaponController(PlayerCharacter owner) {
         this.owner = owner;
-        this.PlayerState = owner.PrimaryWeapon;
+        this.Current = owner.PrimaryWeapon;
         this.owner.ejk = true;
         this.InitializeSlots();
         effectLayer = GameContext.Session.GetBootstrapper();
@@ -88,15 +88,15 @@ internal sealed class WeaponController {
         }
     }
     internal void EnterZoom() {
-        this.IsZoomed = this.PlayerState.Data.Rules.gbf;
-        this.PlayerState.Ammo = System.Math.Max(this.PlayerState.Data.Rules.gbl / 2, (int)((float)(this.PlayerState.Ammo - this.PlayerState.Data.Rules.gbj) / (float)(this.PlayerState.Data.Rules.gbi - this.PlayerState.Data.Rules.gbj) * (this.PlayerState.Data.Rules.gbl - this.PlayerState.Data.Rules.gbk) + this.PlayerState.Data.Rules.gbk));
+        this.IsZoomed = this.Current.Data.Rules.SupportsAim;
+        this.Current.Ammo = System.Math.Max(this.Current.Data.Rules.AimedMaximum / 2, (int)((float)(this.Current.Ammo - this.Current.Data.Rules.DefaultValue) / (float)(this.Current.Data.Rules.Maximum - this.Current.Data.Rules.DefaultValue) * (this.Current.Data.Rules.AimedMaximum - this.Current.Data.Rules.AimedMinimum) + this.Current.Data.Rules.AimedMinimum));
     }
     internal void ExitZoom() {
         this.IsZoomed = false;
-        this.PlayerState.Ammo = System.Math.Max(this.PlayerState.Data.Rules.gbj, (int)((float)(this.PlayerState.Ammo - this.PlayerState.Data.Rules.gbl / 2) / (float)(this.PlayerState.Data.Rules.gbl / 2) * (this.PlayerState.Data.Rules.gbi - this.PlayerState.Data.Rules.gbj) + this.PlayerState.Data.Rules.gbj));
+        this.Current.Ammo = System.Math.Max(this.Current.Data.Rules.DefaultValue, (int)((float)(this.Current.Ammo - this.Current.Data.Rules.AimedMaximum / 2) / (float)(this.Current.Data.Rules.AimedMaximum / 2) * (this.Current.Data.Rules.Maximum - this.Current.Data.Rules.DefaultValue) + this.Current.Data.Rules.DefaultValue));
     }
     internal float RandomSpread() {
-        int halfSpread = this.PlayerState.Ammo / 2;
+        int halfSpread = this.Current.Ammo / 2;
         return random.Next(-halfSpread, halfSpread);
     }
     internal bool HasNoAmmo() {
@@ -104,11 +104,11 @@ internal sealed class WeaponController {
             return this.owner.Vehicle.GetSeat().Rows == 0;
         } 
         else {
-            return this.PlayerState.Rows == 0;
+            return this.Current.Rows == 0;
         }
     }
     internal void Reload() {
-        WeaponInstance weapon = this.owner.Vehicle == null || this.owner.Vehicle.GetDriver() != this.owner ? this.PlayerState : this.owner.Vehicle.GetSeat();
+        WeaponInstance weapon = this.owner.Vehicle == null || this.owner.Vehicle.GetDriver() != this.owner ? this.Current : this.owner.Vehicle.GetSeat();
         ModifierSet modifiers = this.owner.FireRate;
         if (weapon.Rows != weapon.Data.Model.RowCount && (weapon.Capacity > 0 || (modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfinitePrimary) && weapon.Data.Icon == Faction.Primary || (modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfiniteSecondary) && weapon.Data.Icon == Faction.Secondary || (modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfiniteSpecial) && !weapon.Data.Stats.knh || modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfiniteExplosives) && weapon.Data.Kind == WeaponKind.None))))) {
             this.owner.eib = true;
@@ -139,19 +139,19 @@ internal sealed class WeaponController {
                 }
             }
             if (weapon.Data.IsNetworked) {
-                this.owner.Batcher.fup(GameState2.SkinPackages.Find(weapon.Data.NetworkId).WeaponType);
+                this.owner.Batcher.PlayWeaponFire(GameState2.SkinPackages.Find(weapon.Data.NetworkId).WeaponType);
             }
             else {
-                this.owner.Batcher.fup(weapon.Data.Kind);
+                this.owner.Batcher.PlayWeaponFire(weapon.Data.Kind);
             }
         }
         else if ((weapon.Capacity == 0 && this.owner.Resources == 0)) {
             if (weapon.Data.IsNetworked) {
-                this.owner.Batcher.fuq(GameState2.SkinPackages.Find(weapon.Data.NetworkId).WeaponType);
+                this.owner.Batcher.PlayEquipSound(GameState2.SkinPackages.Find(weapon.Data.NetworkId).WeaponType);
                 return;
             }
             else {
-                this.owner.Batcher.fuq(weapon.Data.Kind);
+                this.owner.Batcher.PlayEquipSound(weapon.Data.Kind);
                 return;
             }
         }
@@ -165,10 +165,10 @@ internal sealed class WeaponController {
                     this.owner.esg(-(int)refillCost);
                 }
                 if (weapon.Data.IsNetworked) {
-                    this.owner.Batcher.fup(GameState2.SkinPackages.Find(weapon.Data.NetworkId).WeaponType);
+                    this.owner.Batcher.PlayWeaponFire(GameState2.SkinPackages.Find(weapon.Data.NetworkId).WeaponType);
                 }
                 else {
-                    this.owner.Batcher.fup(weapon.Data.Kind);
+                    this.owner.Batcher.PlayWeaponFire(weapon.Data.Kind);
                 }
             }
             else if (this.owner.Resources > 0) {
@@ -178,10 +178,10 @@ internal sealed class WeaponController {
                 }
                 this.owner.Resources = 0;
                 if (weapon.Data.IsNetworked) {
-                    this.owner.Batcher.fup(GameState2.SkinPackages.Find(weapon.Data.NetworkId).WeaponType);
+                    this.owner.Batcher.PlayWeaponFire(GameState2.SkinPackages.Find(weapon.Data.NetworkId).WeaponType);
                 }
                 else {
-                    this.owner.Batcher.fup(weapon.Data.Kind);
+                    this.owner.Batcher.PlayWeaponFire(weapon.Data.Kind);
                 }
             }
             this.owner.eib = true;
@@ -195,9 +195,9 @@ internal sealed class WeaponController {
             this.PlantedExplosive = null;
             return false;
         }
-        if ((weapon.Cooldown >= weapon.Data.SpawnInfo.axu && !(this.owner.Vehicle is Catapult) && !(this.owner.Vehicle is CannonTurret) || (this.owner.Vehicle is Catapult && ((Catapult)this.owner.Vehicle).GetCooldown() <= 0f || (this.owner.Vehicle is CannonTurret && ((CannonTurret)this.owner.Vehicle).GetCooldownRemaining() <= 0f || (this.owner.eiz || (weapon.Burst > 0 && weapon.ReloadTime >= weapon.Data.SpawnInfo.axy)))))) {
+        if ((weapon.Cooldown >= weapon.Data.SpawnInfo.InitialCooldown && !(this.owner.Vehicle is Catapult) && !(this.owner.Vehicle is CannonTurret) || (this.owner.Vehicle is Catapult && ((Catapult)this.owner.Vehicle).GetCooldown() <= 0f || (this.owner.Vehicle is CannonTurret && ((CannonTurret)this.owner.Vehicle).GetCooldownRemaining() <= 0f || (this.owner.eiz || (weapon.Burst > 0 && weapon.ReloadTime >= weapon.Data.SpawnInfo.Count)))))) {
             ModifierSet modifiers = this.owner.FireRate;
-            bool unlimitedAmmo = (weapon.Data.SpawnInfo.axt || (GameSession.IsPrerelease || (modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfiniteThrowables) && weapon.Data.Icon == Faction.Throwable || modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfiniteExplosives) && weapon.Data.Kind == WeaponKind.C4))) && !(weapon.Data.Kind == WeaponKind.Empty);
+            bool unlimitedAmmo = (weapon.Data.SpawnInfo.HasNoAmmo || (GameSession.IsPrerelease || (modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfiniteThrowables) && weapon.Data.Icon == Faction.Throwable || modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfiniteExplosives) && weapon.Data.Kind == WeaponKind.C4))) && !(weapon.Data.Kind == WeaponKind.Empty);
             if (weapon.Rows > 0 || unlimitedAmmo && weapon.Data.Kind != WeaponKind.Medkit) {
                 if (InputBindings.ActivePlayer != InputMode.KeyboardMouse) {
                     if (weapon.Data.Stats.knd < 100) {
@@ -220,15 +220,15 @@ internal sealed class WeaponController {
                         if (this.owner.RemainingLife < this.owner.InitialLife) {
                             this.owner.ResetParticles();
                             weapon.Rows--;
-                            if (!this.owner.Statistics.apz.ContainsKey(weapon.Data.Kind)) {
+                            if (!this.owner.Statistics.WeaponStatsByType.ContainsKey(weapon.Data.Kind)) {
                                 GuncraftDataService.WeaponStatistics medkitStatistics = new GuncraftDataService.WeaponStatistics();
                                 medkitStatistics.hits = 0;
                                 medkitStatistics.kills = 0;
                                 medkitStatistics.shots = 0;
                                 medkitStatistics.weapon_id = (byte)weapon.Data.Kind;
-                                this.owner.Statistics.apz.Add(weapon.Data.Kind, medkitStatistics);
+                                this.owner.Statistics.WeaponStatsByType.Add(weapon.Data.Kind, medkitStatistics);
                             }
-                            this.owner.Statistics.apz[weapon.Data.Kind].shots++;
+                            this.owner.Statistics.WeaponStatsByType[weapon.Data.Kind].shots++;
                             return false;
                         }
                         else {
@@ -240,13 +240,13 @@ internal sealed class WeaponController {
                             this.owner.IsThrowingGrenade = true;
                         }
                         float throwPitch;
-                        if (GameContext.Session.Camera.hnw() > 0f) {
-                            throwPitch = Microsoft.Xna.Framework.MathHelper.Lerp(0.19634955f, 1.5707964f, GameContext.Session.Camera.hnw() / 1.5707964f);
+                        if (GameContext.Session.Camera.GetPitch() > 0f) {
+                            throwPitch = Microsoft.Xna.Framework.MathHelper.Lerp(0.19634955f, 1.5707964f, GameContext.Session.Camera.GetPitch() / 1.5707964f);
                         }
                         else {
-                            throwPitch = Microsoft.Xna.Framework.MathHelper.Lerp(0.19634955f, -1.5707964f, GameContext.Session.Camera.hnw() / -1.5707964f);
+                            throwPitch = Microsoft.Xna.Framework.MathHelper.Lerp(0.19634955f, -1.5707964f, GameContext.Session.Camera.GetPitch() / -1.5707964f);
                         }
-                        Microsoft.Xna.Framework.Matrix throwRotation = Microsoft.Xna.Framework.Matrix.CreateRotationX(throwPitch) * Microsoft.Xna.Framework.Matrix.CreateRotationY(GameContext.Session.Camera.hnu());
+                        Microsoft.Xna.Framework.Matrix throwRotation = Microsoft.Xna.Framework.Matrix.CreateRotationX(throwPitch) * Microsoft.Xna.Framework.Matrix.CreateRotationY(GameContext.Session.Camera.GetYaw());
                         shotDirection = Microsoft.Xna.Framework.Vector3.Transform(Microsoft.Xna.Framework.Vector3.Forward, throwRotation);
                     }
                 }
@@ -266,7 +266,7 @@ internal sealed class WeaponController {
                     damage = weapon.Data.Stats.knm();
                 }
                 if (weapon.Data.Kind == WeaponKind.HomingMissile) {
-                    VehicleSelector.SendSpawnMessage(CreatureKind.HomingMissile, GameContext.Session.Camera.hnu(), -GameContext.Session.Camera.hnw(), this.owner.Alpha, 0, shotOrigin, this.owner, 0, 0, this.owner.Team, false);
+                    VehicleSelector.SendSpawnMessage(CreatureKind.HomingMissile, GameContext.Session.Camera.GetYaw(), -GameContext.Session.Camera.GetPitch(), this.owner.Alpha, 0, shotOrigin, this.owner, 0, 0, this.owner.Team, false);
                     weapon.Rows--;
                     return false;
                 }
@@ -275,11 +275,11 @@ internal sealed class WeaponController {
                         GameState2.Log.iec(ResourceStrings.ResolveString(474041073));
                         this.owner.SetGrappling(false);
                     }
-                    for (int shot = 0; shot < weapon.Data.SpawnInfo.axv && (shot < weapon.Rows || unlimitedAmmo); shot++) {
+                    for (int shot = 0; shot < weapon.Data.SpawnInfo.Stride && (shot < weapon.Rows || unlimitedAmmo); shot++) {
                         if (!GameState2.IsHostileThreat(weapon.Data.Kind)) {
                             if (weapon.Data.IsNetworked) {
-                                if (!this.owner.Statistics.aqa.ContainsKey(weapon.Data.NetworkId)) {
-                                    System.Collections.Generic.Dictionary<uint, GuncraftDataService.WeaponStatistics> skinStatistics = this.owner.Statistics.aqa;
+                                if (!this.owner.Statistics.WeaponStatsById.ContainsKey(weapon.Data.NetworkId)) {
+                                    System.Collections.Generic.Dictionary<uint, GuncraftDataService.WeaponStatistics> skinStatistics = this.owner.Statistics.WeaponStatsById;
                                     uint networkId = weapon.Data.NetworkId;
                                     GuncraftDataService.WeaponStatistics statistics = new GuncraftDataService.WeaponStatistics();
                                     statistics.hits = 0;
@@ -288,11 +288,11 @@ internal sealed class WeaponController {
                                     statistics.weapon_id = (int)weapon.Data.NetworkId;
                                     skinStatistics.Add(networkId, statistics);
                                 }
-                                this.owner.Statistics.aqa[weapon.Data.NetworkId].shots++;
+                                this.owner.Statistics.WeaponStatsById[weapon.Data.NetworkId].shots++;
                             }
                             else {
-                                if (!this.owner.Statistics.apz.ContainsKey(weapon.Data.Kind)) {
-                                    System.Collections.Generic.Dictionary<WeaponKind, GuncraftDataService.WeaponStatistics> kindStatistics = this.owner.Statistics.apz;
+                                if (!this.owner.Statistics.WeaponStatsByType.ContainsKey(weapon.Data.Kind)) {
+                                    System.Collections.Generic.Dictionary<WeaponKind, GuncraftDataService.WeaponStatistics> kindStatistics = this.owner.Statistics.WeaponStatsByType;
                                     WeaponKind kind = weapon.Data.Kind;
                                     GuncraftDataService.WeaponStatistics statistics = new GuncraftDataService.WeaponStatistics();
                                     statistics.hits = 0;
@@ -301,7 +301,7 @@ internal sealed class WeaponController {
                                     statistics.weapon_id = (byte)weapon.Data.Kind;
                                     kindStatistics.Add(kind, statistics);
                                 }
-                                this.owner.Statistics.apz[weapon.Data.Kind].shots++;
+                                this.owner.Statistics.WeaponStatsByType[weapon.Data.Kind].shots++;
                             }
                         }
                         Projectile projectile = this.FireShots(shotOrigin, shotDirection, weapon.Data, isProjectile, damage, range, (float)(Lidgren.Network.NetTime.Now), 0, muzzlePositions);
@@ -309,22 +309,22 @@ internal sealed class WeaponController {
                             this.QueueShot(shotOrigin, shotDirection, weapon.Data, isProjectile, projectile.Id, damage, range, muzzlePositions);
                             projectile.Index = projectile.Id;
                             shotDirection = GameState2.OffsetOnSphere(direction, this.RandomSpread(), this.RandomSpread());
-                            if (weapon.Data.SpawnInfo.axx || weapon.Data.SpawnInfo.axz) {
+                            if (weapon.Data.SpawnInfo.Repeat || weapon.Data.SpawnInfo.Visible) {
                                 break;
                             }
                         }
                     }
                 }
                 if (!unlimitedAmmo) {
-                    if (weapon.Data.SpawnInfo.axz || weapon.Data.SpawnInfo.axx) {
+                    if (weapon.Data.SpawnInfo.Visible || weapon.Data.SpawnInfo.Repeat) {
                         weapon.Rows--;
                     }
                     else {
-                        weapon.Rows = System.Math.Max(weapon.Rows - weapon.Data.SpawnInfo.axv, 0);
+                        weapon.Rows = System.Math.Max(weapon.Rows - weapon.Data.SpawnInfo.Stride, 0);
                     }
                 }
                 if (!GameState2.IsMeleeTool(weapon.Data.Kind) && Faction.Throwable != weapon.Data.Icon) {
-                    weapon.Ammo = System.Math.Min(weapon.Ammo + weapon.Data.Rules.gbg, this.IsZoomed ? weapon.Data.Rules.gbl : weapon.Data.Rules.gbi);
+                    weapon.Ammo = System.Math.Min(weapon.Ammo + weapon.Data.Rules.RecoveryStep, this.IsZoomed ? weapon.Data.Rules.AimedMaximum : weapon.Data.Rules.Maximum);
                 }
                 weapon.Elapsed = 0f;
                 if (weapon.Burst > 0) {
@@ -333,8 +333,8 @@ internal sealed class WeaponController {
                 }
                 else {
                     weapon.Cooldown = 0f;
-                    if (weapon.Data.SpawnInfo.axx) {
-                        weapon.Burst = weapon.Data.SpawnInfo.axv - 1;
+                    if (weapon.Data.SpawnInfo.Repeat) {
+                        weapon.Burst = weapon.Data.SpawnInfo.Stride - 1;
                     }
                 }
                 if (this.owner.Vehicle is Catapult) {
@@ -352,18 +352,18 @@ internal sealed class WeaponController {
     }
     internal Projectile FireShots(Microsoft.Xna.Framework.Vector3 origin, Microsoft.Xna.Framework.Vector3 direction, ItemDefinition definition, bool isProjectile, float damage, float range, float timestamp, ushort seed, System.Collections.Generic.List<Microsoft.Xna.Framework.Vector3> muzzlePositions) {
         Projectile projectile = null;
-        for (int i = 0; i < definition.SpawnInfo.axv; i++) {
-            Microsoft.Xna.Framework.Vector3 pelletDirection = GameState2.GetCircularPosition(i, definition.SpawnInfo.axv, direction);
-            if (!GameContext.Session.Config.fey || this.owner == GameContext.Session.GetLocalPlayer()) {
-                projectile = ProjectileManager.dgy(origin, pelletDirection, definition, isProjectile, damage, range, timestamp, this.owner, seed);
+        for (int i = 0; i < definition.SpawnInfo.Stride; i++) {
+            Microsoft.Xna.Framework.Vector3 pelletDirection = GameState2.GetCircularPosition(i, definition.SpawnInfo.Stride, direction);
+            if (!GameContext.Session.Config.IsHost || this.owner == GameContext.Session.GetLocalPlayer()) {
+                projectile = ProjectileManager.CreateProjectile(origin, pelletDirection, definition, isProjectile, damage, range, timestamp, this.owner, seed);
                 if (definition.Kind == WeaponKind.C4) {
                     this.PlantedExplosive = projectile;
                 }
             }
-            else if (GameContext.Session.Config.fey && this.owner != GameContext.Session.GetLocalPlayer()) {
+            else if (GameContext.Session.Config.IsHost && this.owner != GameContext.Session.GetLocalPlayer()) {
                 ProjectileManager.AssignHookShotTarget(this.owner, seed);
             }
-            if (definition.SpawnInfo.axx || !definition.SpawnInfo.axz) {
+            if (definition.SpawnInfo.Repeat || !definition.SpawnInfo.Visible) {
                 break;
             }
         }
@@ -398,7 +398,7 @@ internal sealed class WeaponController {
         return projectile;
     }
     private void SpawnMuzzleFlash(Microsoft.Xna.Framework.Vector3 position) {
-        if (this.owner.Animator.acc() == CameraMode.ThirdPerson) {
+        if (this.owner.Animator.GetViewMode() == CameraMode.ThirdPerson) {
             thirdPersonFlash.AddParticle(position, Microsoft.Xna.Framework.Vector3.Zero);
             for (int i = 0; i < 3; i++) {
                 thirdPersonSparks.AddParticle(position, Microsoft.Xna.Framework.Vector3.Zero);
@@ -416,17 +416,17 @@ internal sealed class WeaponController {
             if (definition.IsNetworked) {
                 WeaponModel2 skin = GameState2.SkinPackages.Find(definition.NetworkId);
                 if (skin != null) {
-                    this.owner.Batcher.fur(skin.WeaponType, default(Microsoft.Xna.Framework.Vector3?));
+                    this.owner.Batcher.PlayWeaponSound(skin.WeaponType, default(Microsoft.Xna.Framework.Vector3?));
                     return;
                 }
             }
             else {
-                this.owner.Batcher.fur(definition.Kind, position);
+                this.owner.Batcher.PlayWeaponSound(definition.Kind, position);
             }
         }
     }
     internal void DrawCrosshair(Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch) {
-        if (this.PlayerState.Data.Kind == WeaponKind.HookShot) {
+        if (this.Current.Data.Kind == WeaponKind.HookShot) {
             if (this.owner.emo) {
                 this.DrawSpreadLines(spriteBatch);
             }
@@ -434,24 +434,24 @@ internal sealed class WeaponController {
                 this.DrawScopeFrame(spriteBatch);
             }
         }
-        else if (this.owner.GetWeapons().PlayerState.Data.Kind != WeaponKind.SniperRifle || this.IsZoomed) {
+        else if (this.owner.GetWeapons().Current.Data.Kind != WeaponKind.SniperRifle || this.IsZoomed) {
             this.DrawSpreadLines(spriteBatch);
         }
     }
     private void DrawSpreadLines(Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch) {
         if ((!GameSession.IsUpdateAvailable && !GameSession.IsRegistering)) {
             int spread;
-            if ((object)this.owner == (object)GameContext.Session.GetLocalPlayer() && !this.owner.IsSprinting && !this.owner.eib && (int)this.owner.GetMode() == 0 && InputBindings.IsBinding17Pressed() && GameState2.GrenadeDefinitions[GameContext.Session.GetLocalPlayer().ejg.gkp[this.owner.eje]].arf && (this.owner.GrenadeSlots[this.owner.eje].Rows > 0 || GameSession.IsPrerelease)) {
+            if ((object)this.owner == (object)GameContext.Session.GetLocalPlayer() && !this.owner.IsSprinting && !this.owner.eib && (int)this.owner.GetMode() == 0 && InputBindings.IsBinding17Pressed() && GameState2.GrenadeDefinitions[GameContext.Session.GetLocalPlayer().CurrentClass.gkp[this.owner.eje]].isVisible && (this.owner.GrenadeSlots[this.owner.eje].Rows > 0 || GameSession.IsPrerelease)) {
                 spread = (int)(25f + 95f * (this.owner.elg - (int)this.owner.elg));
             }
-            else if ((object)this.owner == (object)GameContext.Session.GetLocalPlayer() && !this.owner.IsSprinting && !this.owner.eib && (int)this.owner.GetMode() == 0 && InputBindings.IsBinding18Pressed() && GameState2.GrenadeDefinitions[GameContext.Session.GetLocalPlayer().ejg.gkp[(this.owner.eje + 1) % 2]].arf && (this.owner.GrenadeSlots[(this.owner.eje + 1) % 2].Rows > 0 || GameSession.IsPrerelease)) {
+            else if ((object)this.owner == (object)GameContext.Session.GetLocalPlayer() && !this.owner.IsSprinting && !this.owner.eib && (int)this.owner.GetMode() == 0 && InputBindings.IsBinding18Pressed() && GameState2.GrenadeDefinitions[GameContext.Session.GetLocalPlayer().CurrentClass.gkp[(this.owner.eje + 1) % 2]].isVisible && (this.owner.GrenadeSlots[(this.owner.eje + 1) % 2].Rows > 0 || GameSession.IsPrerelease)) {
                 spread = (int)(25f + 95f * (this.owner.elh - (int)this.owner.elh));
             }
             else {
-                spread = this.PlayerState.Ammo;
+                spread = this.Current.Ammo;
             }
 
-            Microsoft.Xna.Framework.Vector3 offset = Microsoft.Xna.Framework.Vector3.Transform(new Microsoft.Xna.Framework.Vector3((float)spread, (float)spread, 1200f), GameContext.Session.Camera.azt());
+            Microsoft.Xna.Framework.Vector3 offset = Microsoft.Xna.Framework.Vector3.Transform(new Microsoft.Xna.Framework.Vector3((float)spread, (float)spread, 1200f), GameContext.Session.Camera.GetProjection());
             offset /= -offset.Z;
             this.DrawScopeOverlay(spriteBatch);
             spriteBatch.Draw(SpriteHelper.secondaryTexture, new Microsoft.Xna.Framework.Rectangle(640 - SpriteAtlas.jnd.Width / 2, 360 - ((int)(offset.X * 1280f / 2f) + SpriteAtlas.jnd.Height / 2), SpriteAtlas.jnd.Width, SpriteAtlas.jnd.Height), new Microsoft.Xna.Framework.Rectangle?(SpriteAtlas.jnd), Microsoft.Xna.Framework.Color.White, 0f, Microsoft.Xna.Framework.Vector2.Zero, Microsoft.Xna.Framework.Graphics.SpriteEffects.FlipVertically, 0f);
@@ -467,9 +467,9 @@ internal sealed class WeaponController {
         spriteBatch.Draw(SpriteHelper.secondaryTexture, new Microsoft.Xna.Framework.Rectangle(640 - SpriteAtlas.jnf.Width / 3, 360 - SpriteAtlas.jnf.Height / 3, 2 * SpriteAtlas.jnf.Width / 3, 2 * SpriteAtlas.jnf.Height / 3), new Microsoft.Xna.Framework.Rectangle?(SpriteAtlas.jnf), Microsoft.Xna.Framework.Color.White);
     }
     internal void DrawWeaponIcon(Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch) {
-        if (this.owner.Animator.acg() != null) {
-            if (this.IsZoomed && !this.owner.eib && !this.owner.ehu && this.owner.Animator.acc() != CameraMode.ThirdPerson && !this.owner.IsDeadState && this.owner.Team != Team.XYZ_Spectator) {
-                WeaponModel2 skin = GameState2.SkinPackages.Find(this.owner.Animator.acg().Value);
+        if (this.owner.Animator.GetModelId() != null) {
+            if (this.IsZoomed && !this.owner.eib && !this.owner.ehu && this.owner.Animator.GetViewMode() != CameraMode.ThirdPerson && !this.owner.IsDeadState && this.owner.Team != Team.XYZ_Spectator) {
+                WeaponModel2 skin = GameState2.SkinPackages.Find(this.owner.Animator.GetModelId().Value);
                 if (skin.GetOverrideTexture() != null) {
                     int scale;
                     if (skin.HasExtendedData) {
@@ -479,7 +479,7 @@ internal sealed class WeaponController {
                         scale = 1;
                     }
                     spriteBatch.Begin(Microsoft.Xna.Framework.Graphics.SpriteSortMode.Deferred, null, Microsoft.Xna.Framework.Graphics.SamplerState.PointClamp, null, null);
-                    Microsoft.Xna.Framework.Rectangle bounds = new Microsoft.Xna.Framework.Rectangle(640 - skin.GetOverrideTexture().Width / 2 * scale - this.PlayerState.Ammo / 2, 720 - skin.GetOverrideTexture().Height * scale - this.PlayerState.Ammo / 4, skin.GetOverrideTexture().Width * scale + this.PlayerState.Ammo, skin.GetOverrideTexture().Height * scale + this.PlayerState.Ammo);
+                    Microsoft.Xna.Framework.Rectangle bounds = new Microsoft.Xna.Framework.Rectangle(640 - skin.GetOverrideTexture().Width / 2 * scale - this.Current.Ammo / 2, 720 - skin.GetOverrideTexture().Height * scale - this.Current.Ammo / 4, skin.GetOverrideTexture().Width * scale + this.Current.Ammo, skin.GetOverrideTexture().Height * scale + this.Current.Ammo);
                     spriteBatch.Draw(skin.GetOverrideTexture(), bounds, Microsoft.Xna.Framework.Color.White);
                     spriteBatch.End();
                     return;
@@ -492,11 +492,11 @@ internal sealed class WeaponController {
                 return;
             }
         }
-        WeaponKind kind = (object)this.owner == (object)GameContext.Session.GetLocalPlayer() ? this.PlayerState.Data.Kind : this.owner.Animator.ace();
+        WeaponKind kind = (object)this.owner == (object)GameContext.Session.GetLocalPlayer() ? this.Current.Data.Kind : this.owner.Animator.GetWeaponType();
         if (this.IsZoomed) {
-            if (!this.owner.eib && !this.owner.ehu && this.owner.Animator.acc() != CameraMode.ThirdPerson && !this.owner.IsDeadState && this.owner.Team != Team.XYZ_Spectator && weaponIcons[(int)(byte)kind] != null) {
+            if (!this.owner.eib && !this.owner.ehu && this.owner.Animator.GetViewMode() != CameraMode.ThirdPerson && !this.owner.IsDeadState && this.owner.Team != Team.XYZ_Spectator && weaponIcons[(int)(byte)kind] != null) {
                 spriteBatch.Begin(Microsoft.Xna.Framework.Graphics.SpriteSortMode.Deferred, null, Microsoft.Xna.Framework.Graphics.SamplerState.PointClamp, null, null);
-                Microsoft.Xna.Framework.Rectangle bounds = new Microsoft.Xna.Framework.Rectangle(640 - weaponIcons[(int)(byte)kind].Width * 8 - this.PlayerState.Ammo / 2, 720 - weaponIcons[(int)(byte)kind].Height * 16 - this.PlayerState.Ammo / 4, weaponIcons[(int)(byte)kind].Width * 16 + this.PlayerState.Ammo, weaponIcons[(int)(byte)kind].Height * 16 + this.PlayerState.Ammo);
+                Microsoft.Xna.Framework.Rectangle bounds = new Microsoft.Xna.Framework.Rectangle(640 - weaponIcons[(int)(byte)kind].Width * 8 - this.Current.Ammo / 2, 720 - weaponIcons[(int)(byte)kind].Height * 16 - this.Current.Ammo / 4, weaponIcons[(int)(byte)kind].Width * 16 + this.Current.Ammo, weaponIcons[(int)(byte)kind].Height * 16 + this.Current.Ammo);
                 spriteBatch.Draw(weaponIcons[(int)(byte)kind], bounds, Microsoft.Xna.Framework.Color.White);
                 if (kind == WeaponKind.SniperRifle) {
                     SpriteHelper.FillRect(spriteBatch, new Microsoft.Xna.Framework.Rectangle(0, 0, bounds.X, 720), Microsoft.Xna.Framework.Color.Black);
@@ -522,22 +522,22 @@ internal sealed class WeaponController {
     }
 
     public void EquipSlot(WeaponInstance weapon) {
-        if (GameState.Session.hnk == GameMode.Race && this.PlayerState.Data.Kind != WeaponKind.HookShot) {
-            if (this.owner.PrimaryWeapon == this.PlayerState) {
-                this.owner.PrimaryWeapon = this.PlayerState = new WeaponInstance(WeaponKind.RaceItem, this.owner);
+        if (GameState.Session.hnk == GameMode.Race && this.Current.Data.Kind != WeaponKind.HookShot) {
+            if (this.owner.PrimaryWeapon == this.Current) {
+                this.owner.PrimaryWeapon = this.Current = new WeaponInstance(WeaponKind.RaceItem, this.owner);
             }
-            else if (this.owner.SecondaryWeapon == this.PlayerState) {
-                this.owner.SecondaryWeapon = this.PlayerState = new WeaponInstance(WeaponKind.RaceItem, this.owner);
+            else if (this.owner.SecondaryWeapon == this.Current) {
+                this.owner.SecondaryWeapon = this.Current = new WeaponInstance(WeaponKind.RaceItem, this.owner);
             }
-            this.owner.Animator.acf(WeaponKind.Empty);
+            this.owner.Animator.SetWeaponType(WeaponKind.Empty);
         }
         if (weapon.Data.IsNetworked) {
-            this.owner.Batcher.fuq(GameState2.SkinPackages.Find(weapon.Data.NetworkId).WeaponType);
+            this.owner.Batcher.PlayEquipSound(GameState2.SkinPackages.Find(weapon.Data.NetworkId).WeaponType);
         }
         else {
-            this.owner.Batcher.fuq(weapon.Data.Kind);
+            this.owner.Batcher.PlayEquipSound(weapon.Data.Kind);
         }
-        weapon.Cooldown = weapon.Data.SpawnInfo.axu;
+        weapon.Cooldown = weapon.Data.SpawnInfo.InitialCooldown;
         weapon.Burst = 0;
     }
     internal void QueueShot(Microsoft.Xna.Framework.Vector3 origin, Microsoft.Xna.Framework.Vector3 direction, ItemDefinition definition, bool isProjectile, ushort seed, float damage, float range, System.Collections.Generic.List<Microsoft.Xna.Framework.Vector3> muzzlePositions) {

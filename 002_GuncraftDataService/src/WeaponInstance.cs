@@ -41,7 +41,7 @@ sealed class WeaponInstance
         Cooldown = Data.SpawnInfo.InitialCooldown;
         Ammo = Data.Rules.DefaultValue;
         Burst = 0;
-        ReloadTime = Data.SpawnInfo.ReloadDuration;
+        ReloadTime = Data.SpawnInfo.Offset;
     }
 
     internal void Update(GameTime gameTime)
@@ -56,7 +56,7 @@ sealed class WeaponInstance
         {
             if (Elapsed >= Data.Rules.DecayInterval)
             {
-                if (Data.Rules.SupportsAim && Owner.GetWeapons().IsAiming)
+                if (Data.Rules.SupportsAim && Owner.GetWeapons().IsZoomed)
                 {
                     Ammo = Math.Max(Ammo - Data.Rules.DecayStep, Data.Rules.AimedMinimum);
                 }
@@ -68,14 +68,14 @@ sealed class WeaponInstance
             }
             if (Data.Rules.DecayInterval == 0f)
             {
-                Ammo = Math.Min(Owner.GetWeapons().IsAiming ? Data.Rules.AimedMaximum : Data.Rules.Maximum, Ammo);
+                Ammo = Math.Min(Owner.GetWeapons().IsZoomed ? Data.Rules.AimedMaximum : Data.Rules.Maximum, Ammo);
             }
         }
-        if (!Owner.GetWeapons().IsAiming && Ammo < Data.Rules.DefaultValue)
+        if (!Owner.GetWeapons().IsZoomed && Ammo < Data.Rules.DefaultValue)
         {
             Ammo = Math.Min(Ammo + Data.Rules.RecoveryStep, Data.Rules.DefaultValue);
         }
-        if (Data.Rules.SupportsAim && Owner.GetWeapons().IsAiming && Ammo > Data.Rules.AimedMaximum)
+        if (Data.Rules.SupportsAim && Owner.GetWeapons().IsZoomed && Ammo > Data.Rules.AimedMaximum)
         {
             Ammo = Data.Rules.AimedMaximum / 2;
         }

@@ -87,10 +87,10 @@ using System.Collections.Generic;
                 if (modelId.HasValue)
                 {
                     WeaponModel2 model = GameState2.SkinPackages.GetPackage(modelId.Value);
-                    if (model != null) AttachPoint = model.Profile.Mode;
+                    if (model != null) AttachPoint = model.Profile.Sound;
                     else AttachPoint = FireMode.Rifle;
                 }
-                else AttachPoint = GameState2.WeaponDefinitions[weaponType].Mode;
+                else AttachPoint = GameState2.WeaponDefinitions[weaponType].Sound;
                 RebuildPlayers();
             }
         }
@@ -106,7 +106,7 @@ using System.Collections.Generic;
             {
                 PreviousWeaponType = weaponType;
                 weaponType = value;
-                AttachPoint = GameState2.WeaponDefinitions[weaponType].Mode;
+                AttachPoint = GameState2.WeaponDefinitions[weaponType].Sound;
                 RebuildPlayers();
                 modelId = null;
             }
@@ -126,7 +126,7 @@ using System.Collections.Generic;
                 weaponType = WeaponKind.None;
                 WeaponModel2 model = GameState2.SkinPackages.GetPackage(modelId.Value);
                 if (model != null && model.Profile != null)
-                    AttachPoint = model.Profile.Mode;
+                    AttachPoint = model.Profile.Sound;
                 RebuildPlayers();
             }
         }
@@ -227,7 +227,7 @@ using System.Collections.Generic;
                         modelMeshCollection = Models.Animations[(int)motionState].FirstPersonWeapons[(int)AttachPoint].Meshes;
 
                     if (modelId.HasValue && GameState2.SkinPackages.GetPackage(modelId.Value) != null)
-                        lookTo = GameContext.Session.Camera.GetPosition() + GripOffsets[(int)GameState2.SkinPackages.GetPackage(modelId.Value).Profile.Mode];
+                        lookTo = GameContext.Session.Camera.GetPosition() + GripOffsets[(int)GameState2.SkinPackages.GetPackage(modelId.Value).Profile.Sound];
                     else if (weaponType == WeaponKind.None)
                         lookTo = GameContext.Session.Camera.GetPosition();
                     else
@@ -282,11 +282,11 @@ using System.Collections.Generic;
 
         protected void DrawSkinnedMesh(SkinningData skinningData, AnimationPlayer animPlayer, Color color, Vector4 vec)
         {
-            if (modelId.HasValue || GameState2.WeaponDefinitions[weaponType].Skin.ItemKey != null)
+            if (modelId.HasValue || GameState2.WeaponDefinitions[weaponType].Effects.ize != null)
             {
                 WeaponModel2 model = modelId.HasValue
                     ? GameState2.SkinPackages.GetPackage(modelId.Value)
-                    : GameSession.ItemDefinitions[GameState2.WeaponDefinitions[weaponType].Skin.ItemKey];
+                    : GameSession.ItemDefinitions[GameState2.WeaponDefinitions[weaponType].Effects.ize];
                 if (model == null || model.GetVertexBuffer() == null || model.GetIndexBuffer() == null)
                     return;
 
@@ -375,7 +375,7 @@ using System.Collections.Generic;
 
             Vector3 lookTo;
             if (modelId.HasValue && GameState2.SkinPackages.GetPackage(modelId.Value) != null)
-                lookTo = GameContext.Session.Camera.GetPosition() + GripOffsets[(int)GameState2.SkinPackages.GetPackage(modelId.Value).Profile.Mode];
+                lookTo = GameContext.Session.Camera.GetPosition() + GripOffsets[(int)GameState2.SkinPackages.GetPackage(modelId.Value).Profile.Sound];
             else if (weaponType == WeaponKind.None)
                 lookTo = GameContext.Session.Camera.GetPosition();
             else

@@ -8,6 +8,11 @@ using Microsoft.Xna.Framework.Input;
 
 internal sealed class WeaponSelector : GameScreen
 {
+    internal WeaponSelector(PlayerCharacter player)
+        : base(player)
+    {
+    }
+
     // Methods
     internal override bool IsActive()
     {
@@ -15,18 +20,18 @@ internal sealed class WeaponSelector : GameScreen
         {
             return false;
         }
-        int price = (int) (GetSelectedWeapon().GetWeight() * BuildState.els.adi());
-        if ((BuildState.ehm != null) && ((((BuildState.epx((uint) price) && (GameState.IsPaused || (GetSelectedWeapon().Scale <= 0.0)))) || BuildState.eiz)))
+        int price = (int) (GetSelectedWeapon().GetWeight() * player.ReloadRate.GetRangeMultiplier());
+        if ((player.TargetBlock != null) && ((((player.HasBlocks((uint) price) && (GameState.IsPaused || (GetSelectedWeapon().Scale <= 0.0)))) || player.eiz)))
         {
-            GridPoint target = BuildState.ehm.Value.awy;
-            GameContext.Session.GetLocalPlayer().Batcher.fum(target.ToVector3());
-            GameContext.Session.ChunkRequests.Add(new GameSession2.ChunkRequest { OriginX = target.X, OriginY = target.Y, OriginZ = target.Z, SourceId = GetSelectedWeapon().jbj, img = GetSelectedWeapon().GetMaxHeight(), Context = GameContext.Session.Camera.hod(), LocalSlot = BuildState.ehk, CurrentTime = (!GameState.IsPaused && (BuildState.els.adj() < price)) ? 2f : ((float) 0), LastTick = 0.0, FrameIndex = 0u });
+            GridPoint target = player.TargetBlock.Value.Model;
+            GameContext.Session.GetLocalPlayer().Batcher.PlayClimbSound(target.ToVector3());
+            GameContext.Session.ChunkRequests.Add(new GameSession2.ChunkRequest { OriginX = target.X, OriginY = target.Y, OriginZ = target.Z, SourceId = GetSelectedWeapon().Id, Limit = GetSelectedWeapon().GetMaxHeight(), Context = GameContext.Session.Camera.GetHeading(), LocalSlot = player.PlayerId, CurrentTime = (!GameState.IsPaused && (player.ReloadRate.GetMaxLevel() < price)) ? 2f : ((float) 0), LastTick = 0.0, FrameIndex = 0u });
             GetSelectedWeapon().Scale = (int) (GetSelectedWeapon().GetBlockCount() * GameContext.Session.GetLocalPlayer().esd());
-            if (BuildState.els.adl(ItemDefinition2.Controls.aak))
+            if (player.ReloadRate.HasFlag(ItemDefinition2.Controls.aak))
             {
                 GetSelectedWeapon().Scale = Math.Min((double) 120.0, (double) GetSelectedWeapon().Scale);
             }
-            BuildState.eqa((uint) price);
+            player.ConsumeStock((uint) price);
             return true;
         }
         return false;
@@ -34,16 +39,16 @@ internal sealed class WeaponSelector : GameScreen
 
     internal override void RenderPreview(GameTime gameTime)
     {
-        if ((BuildState.ehm != null) && (GetSelectedWeapon() != null))
+        if ((player.TargetBlock != null) && (GetSelectedWeapon() != null))
         {
             GridPoint boxSize = new GridPoint(GetSelectedWeapon().GetSizeX(), GetSelectedWeapon().GetSizeY(), GetSelectedWeapon().GetSizeZ());
-            BlastFlags mat = GameContext.Session.Camera.hod();
+            BlastFlags mat = GameContext.Session.Camera.GetHeading();
             DrawGhost(GameScreen.RotateOffset(mat, GetSelectedWeapon().GetCenter()), GameScreen.RotateOffset(mat, new BlockFace(1, 0, 1)), boxSize);
             DrawGhost(BlockFace.jjd, BlockFace.jjd, GridPoint.One);
         }
     }
 
-    internal override void __n78bf3f0fcaf36a6cde62bf8c(int offset)
+    internal override void BlockTypeChanged(int offset)
     {
         if (GetWeaponCount() > 0)
         {
@@ -54,7 +59,7 @@ internal sealed class WeaponSelector : GameScreen
     internal override void OnButtonPressed(Buttons button)
     {
         base.OnButtonPressed(button);
-        if (button == InputBindings.Bindings[0x2e].gzc)
+        if (button == InputBindings.Bindings[0x2e].Button)
         {
             if (GetSelectedIndex() < (GetWeaponCount() - 1))
             {
@@ -65,7 +70,7 @@ internal sealed class WeaponSelector : GameScreen
                 SetSelectedIndex(0);
             }
         }
-        if (button == InputBindings.Bindings[0x2f].gzc)
+        if (button == InputBindings.Bindings[0x2f].Button)
         {
             if (GetSelectedIndex() > 0)
             {

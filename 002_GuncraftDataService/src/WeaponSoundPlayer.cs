@@ -446,7 +446,7 @@ internal sealed class WeaponSoundPlayer
         {
             return;
         }
-        int axw = GameState2.WeaponDefinitions[(int)weapon].fgr.axw;
+        int axw = GameState2.WeaponDefinitions[weapon].SpawnInfo.Offset;
         if (array[0] != null && array[1] != null)
         {
             GraphicsSettings.feb(array[0], array[1], GameContext.Session.iiy(), this.owner.GetPositions()[0], axw);

@@ -12,14 +12,14 @@ internal sealed class WeaponStripper : Entity
         bool flag = GameContext.Session.GetLocalPlayer() != player;
         if (!flag)
         {
-            bool flag2 = !(player.RangedAbility.fga() is AttackBike);
+            bool flag2 = !(player.RangedAbility.GetCurrentVehicle() is AttackBike);
             if (flag2)
             {
-                player.esb(new AttackBike(player.PlayerId, 0, true), 0);
+                player.EquipItem(new AttackBike(player.PlayerId, 0, true), 0);
             }
             else
             {
-                player.esb(null, 0);
+                player.EquipItem(null, 0);
             }
         }
     }

@@ -212,9 +212,9 @@ internal sealed class WeaponViewModel
 
             this.mainWeaponModel = null;
         }
-        else if (GameState2.WeaponDefinitions[this.loadout.gkk].fgp.ize != null)
+        else if (GameState2.WeaponDefinitions[this.loadout.gkk].Effects.ize != null)
         {
-            this.mainWeaponPart = GameSession.ItemDefinitions[GameState2.WeaponDefinitions[this.loadout.gkk].fgp.ize];
+            this.mainWeaponPart = GameSession.ItemDefinitions[GameState2.WeaponDefinitions[this.loadout.gkk].Effects.ize];
 
             this.mainWeaponModel = null;
         }
@@ -232,9 +232,9 @@ internal sealed class WeaponViewModel
         }
 
 
-        if (GameState2.WeaponDefinitions[this.loadout.gkn].fgp.ize != null)
+        if (GameState2.WeaponDefinitions[this.loadout.gkn].Effects.ize != null)
         {
-            this.sideWeaponPart = GameSession.ItemDefinitions[GameState2.WeaponDefinitions[this.loadout.gkn].fgp.ize];
+            this.sideWeaponPart = GameSession.ItemDefinitions[GameState2.WeaponDefinitions[this.loadout.gkn].Effects.ize];
 
             this.sideWeaponModel = null;
         }
@@ -250,9 +250,9 @@ internal sealed class WeaponViewModel
         }
 
 
-        if (GameState2.WeaponDefinitions[this.loadout.gko].fgp.ize != null)
+        if (GameState2.WeaponDefinitions[this.loadout.gko].Effects.ize != null)
         {
-            this.tertiaryWeaponPart = GameSession.ItemDefinitions[GameState2.WeaponDefinitions[this.loadout.gko].fgp.ize];
+            this.tertiaryWeaponPart = GameSession.ItemDefinitions[GameState2.WeaponDefinitions[this.loadout.gko].Effects.ize];
 
             this.tertiaryWeaponModel = null;
         }
@@ -269,7 +269,7 @@ internal sealed class WeaponViewModel
 
         if (this.loadout.gkl && GameState2.SkinPackages.alp(this.loadout.gkm) != null)
         {
-            this.SwitchSecondaryModel(GameState2.SkinPackages.alp(this.loadout.gkm).Profile.fgm);
+            this.SwitchSecondaryModel(GameState2.SkinPackages.alp(this.loadout.gkm).Profile.Sound);
         }
         else
         {
@@ -349,9 +349,9 @@ internal sealed class WeaponViewModel
 
         GameContext.GetDevice().BlendState = BlendState.Opaque;
 
-        this.DrawSkinnedModel(this.primaryModel, PlayerCharacter.BlockTextures[(byte)method], method, PlayerCharacter.eps(method), this.primaryPlayer, world, this.camera.azr(), this.camera.azt(), drawAttachments, partScale);
+        this.DrawSkinnedModel(this.primaryModel, PlayerCharacter.BlockTextures[(byte)method], method, PlayerCharacter.eps(method), this.primaryPlayer, world, this.camera.GetView(), this.camera.GetProjection(), drawAttachments, partScale);
 
-        this.DrawSkinnedModel(this.secondaryModel, PlayerCharacter.BlockTextures[(byte)method], method, PlayerCharacter.eps(method), this.secondaryPlayer, world, this.camera.azr(), this.camera.azt(), drawAttachments, partScale);
+        this.DrawSkinnedModel(this.secondaryModel, PlayerCharacter.BlockTextures[(byte)method], method, PlayerCharacter.eps(method), this.secondaryPlayer, world, this.camera.GetView(), this.camera.GetProjection(), drawAttachments, partScale);
     }
 
     internal void DrawPreview(GameTime gameTime, Texture2D texture, Vector4 shade, Matrix world, bool drawAttachments, float partScale)
@@ -362,9 +362,9 @@ internal sealed class WeaponViewModel
 
         GameContext.GetDevice().BlendState = BlendState.Opaque;
 
-        this.DrawSkinnedModel(this.primaryModel, texture, AcquisitionMethod.Crafty, shade, this.primaryPlayer, world, this.camera.azr(), this.camera.azt(), drawAttachments, partScale);
+        this.DrawSkinnedModel(this.primaryModel, texture, AcquisitionMethod.Crafty, shade, this.primaryPlayer, world, this.camera.GetView(), this.camera.GetProjection(), drawAttachments, partScale);
 
-        this.DrawSkinnedModel(this.secondaryModel, texture, AcquisitionMethod.Crafty, shade, this.secondaryPlayer, world, this.camera.azr(), this.camera.azt(), drawAttachments, partScale);
+        this.DrawSkinnedModel(this.secondaryModel, texture, AcquisitionMethod.Crafty, shade, this.secondaryPlayer, world, this.camera.GetView(), this.camera.GetProjection(), drawAttachments, partScale);
     }
 
     private void DrawSkinnedModel(Model model, Texture2D texture, AcquisitionMethod method, Vector4 shade, AnimationPlayer player, Matrix world, Matrix view, Matrix projection, bool drawAttachments, float partScale)

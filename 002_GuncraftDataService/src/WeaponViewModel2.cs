@@ -109,7 +109,7 @@ internal sealed class WeaponViewModel2 : WeaponModel
 
 			if (mCharacter.Vehicle is WeaponMount)
 			{
-				if (mCharacter.Vehicle.IsInFrontOf(mCharacter))
+				if (mCharacter.Vehicle.GetDriver() == mCharacter)
 				{
 					if (!ThirdPersonSkinning.BoneIndices.ContainsKey(ResourceStrings.ResolveString(474067729)))
 						GameState2.Log.Error(ResourceStrings.ResolveString(474023362));
@@ -126,7 +126,7 @@ internal sealed class WeaponViewModel2 : WeaponModel
 			ThirdPersonPlayer.UpdateSkinTransforms();
 		}
 
-		if (!Models.Animations[(int)GetMotionState()].Continous)
+		if (!Models.Animations[(int)GetMotionState()].HidesWeapon)
 			ActivePlayer.Update(lIdleTimeSpan, true, Matrix.Identity, ResourceStrings.ResolveString(474023415));
 
 		UpdateWorldMatrix();
@@ -239,7 +239,7 @@ internal sealed class WeaponViewModel2 : WeaponModel
 		{
 			for (int i = 0; i < Models.itemModels.Length; i++)
 			{
-				if ((mCharacter.GetWeapons().IsScoped || (i != 5 && i != 3)) && GetViewMode() != CameraMode.XYZ_ThirdPerson)
+				if ((mCharacter.GetWeapons().IsZoomed || (i != 5 && i != 3)) && GetViewMode() != CameraMode.XYZ_ThirdPerson)
 					continue;
 
 				if (Models.itemModels[i] == null)
@@ -356,7 +356,7 @@ internal sealed class WeaponViewModel2 : WeaponModel
 					{
 						Matrix lBoneMatrix;
 
-						if (Models.Animations[(int)GetMotionState()].Continous)
+						if (Models.Animations[(int)GetMotionState()].HidesWeapon)
 						{
 							lBoneMatrix = ComputeBoneMatrix(ThirdPersonSkinning, ThirdPersonPlayer, BoneName);
 						}
@@ -380,8 +380,8 @@ internal sealed class WeaponViewModel2 : WeaponModel
 
 					SharedEffect.Parameters[ResourceStrings.ResolveString(474067592)].SetValue(lWorldMatrix);
 					SharedEffect.Parameters[ResourceStrings.ResolveString(474067612)].SetValue(Matrix.Transpose(Matrix.Invert(lWorldMatrix)));
-					SharedEffect.Parameters[ResourceStrings.ResolveString(474067632)].SetValue(lWorldMatrix * GameContext.Session._RenderOwnershipData.GetViewMatrix() * GameContext.Session._RenderOwnershipData.GetProjectionMatrix());
-					SharedEffect.Parameters[ResourceStrings.ResolveString(474067532)].SetValue(GameContext.Session._RenderOwnershipData.GetViewportPositionVector3());
+					SharedEffect.Parameters[ResourceStrings.ResolveString(474067632)].SetValue(lWorldMatrix * GameContext.Session._RenderOwnershipData.GetView() * GameContext.Session._RenderOwnershipData.GetProjection());
+					SharedEffect.Parameters[ResourceStrings.ResolveString(474067532)].SetValue(GameContext.Session._RenderOwnershipData.GetPosition());
 
 					SharedEffect.CurrentTechnique.Passes[0].Apply();
 
@@ -391,13 +391,13 @@ internal sealed class WeaponViewModel2 : WeaponModel
 				}
 			}
 
-			bool lFirstPersonWeapon = !Models.Animations[(int)GetMotionState()].Continous
-				&& (!mCharacter.GetWeapons().IsScoped || GetViewMode() == CameraMode.XYZ_ThirdPerson)
+			bool lFirstPersonWeapon = !Models.Animations[(int)GetMotionState()].HidesWeapon
+				&& (!mCharacter.GetWeapons().IsZoomed || GetViewMode() == CameraMode.XYZ_ThirdPerson)
 				&& (GetViewMode() != CameraMode.XYZ_FirstPerson || mCharacter.Vehicle == null || mCharacter.CanShowWeaponInVehicle());
 
 			if (lFirstPersonWeapon)
 			{
-				bool lHidden = (mCharacter == GameContext.Session.GetLocalPlayer() && mCharacter.GetWeapons().IsScoped && !mCharacter.ForceWeaponVisible)
+				bool lHidden = (mCharacter == GameContext.Session.GetLocalPlayer() && mCharacter.GetWeapons().IsZoomed && !mCharacter.ForceWeaponVisible)
 					|| (GetMotionState() == Animation.XYZ_GrenadeThrow || GetMotionState() == Animation.XYZ_CrouchGrenadeThrow)
 					|| (mCharacter.Vehicle != null && !mCharacter.CanShowWeaponInVehicle())
 					|| mCharacter.Objective != null;
@@ -414,7 +414,7 @@ internal sealed class WeaponViewModel2 : WeaponModel
 		{
 			bool lShowWeapon;
 
-			if (!Models.Animations[(int)GetMotionState()].Continous && (!mCharacter.GetWeapons().IsScoped || GetViewMode() == CameraMode.XYZ_ThirdPerson))
+			if (!Models.Animations[(int)GetMotionState()].HidesWeapon && (!mCharacter.GetWeapons().IsZoomed || GetViewMode() == CameraMode.XYZ_ThirdPerson))
 			{
 				lShowWeapon = GetViewMode() != CameraMode.XYZ_FirstPerson || mCharacter.Vehicle == null || mCharacter.CanShowWeaponInVehicle();
 			}
@@ -423,7 +423,7 @@ internal sealed class WeaponViewModel2 : WeaponModel
 				lShowWeapon = false;
 			}
 
-			bool lShowHands = (GetViewMode() == CameraMode.XYZ_ThirdPerson || !mCharacter.GetWeapons().IsScoped || mCharacter.ForceWeaponVisible)
+			bool lShowHands = (GetViewMode() == CameraMode.XYZ_ThirdPerson || !mCharacter.GetWeapons().IsZoomed || mCharacter.ForceWeaponVisible)
 				&& (GetMotionState() != Animation.XYZ_GrenadeThrow && GetMotionState() != Animation.XYZ_CrouchGrenadeThrow)
 				&& (mCharacter.Vehicle == null || mCharacter.CanShowWeaponInVehicle())
 				&& mCharacter.Objective == null;
@@ -461,8 +461,8 @@ internal sealed class WeaponViewModel2 : WeaponModel
 
 					SharedEffect.Parameters[ResourceStrings.ResolveString(474067592)].SetValue(lWorldMatrix);
 					SharedEffect.Parameters[ResourceStrings.ResolveString(474067612)].SetValue(Matrix.Transpose(Matrix.Invert(lWorldMatrix)));
-					SharedEffect.Parameters[ResourceStrings.ResolveString(474067632)].SetValue(lWorldMatrix * GameContext.Session._RenderOwnershipData.GetViewMatrix() * GameContext.Session._RenderOwnershipData.GetProjectionMatrix());
-					SharedEffect.Parameters[ResourceStrings.ResolveString(474067532)].SetValue(GameContext.Session._RenderOwnershipData.GetViewportPositionVector3());
+					SharedEffect.Parameters[ResourceStrings.ResolveString(474067632)].SetValue(lWorldMatrix * GameContext.Session._RenderOwnershipData.GetView() * GameContext.Session._RenderOwnershipData.GetProjection());
+					SharedEffect.Parameters[ResourceStrings.ResolveString(474067532)].SetValue(GameContext.Session._RenderOwnershipData.GetPosition());
 
 					SharedEffect.CurrentTechnique.Passes[0].Apply();
 
@@ -491,8 +491,8 @@ internal sealed class WeaponViewModel2 : WeaponModel
 					SharedEffect.Parameters[ResourceStrings.ResolveString(474067588)].SetValue(lSkinTransforms);
 					SharedEffect.Parameters[ResourceStrings.ResolveString(474067592)].SetValue(lWorldMatrix);
 					SharedEffect.Parameters[ResourceStrings.ResolveString(474067612)].SetValue(Matrix.Transpose(Matrix.Invert(lWorldMatrix)));
-					SharedEffect.Parameters[ResourceStrings.ResolveString(474067632)].SetValue(lWorldMatrix * GameContext.Session._RenderOwnershipData.GetViewMatrix() * GameContext.Session._RenderOwnershipData.GetProjectionMatrix());
-					SharedEffect.Parameters[ResourceStrings.ResolveString(474067532)].SetValue(GameContext.Session._RenderOwnershipData.GetViewportPositionVector3());
+					SharedEffect.Parameters[ResourceStrings.ResolveString(474067632)].SetValue(lWorldMatrix * GameContext.Session._RenderOwnershipData.GetView() * GameContext.Session._RenderOwnershipData.GetProjection());
+					SharedEffect.Parameters[ResourceStrings.ResolveString(474067532)].SetValue(GameContext.Session._RenderOwnershipData.GetPosition());
 					SharedEffect.Parameters[ResourceStrings.ResolveString(474067580)].SetValue(pColor.ToVector3() * Color.Gray.ToVector3());
 					SharedEffect.Parameters[ResourceStrings.ResolveString(474067464)].SetValue(Vector4.One);
 					SharedEffect.Parameters[ResourceStrings.ResolveString(474067564)].SetValue(Vector4.One);
@@ -523,7 +523,7 @@ internal sealed class WeaponViewModel2 : WeaponModel
 
 		if (GetViewMode() == CameraMode.XYZ_ThirdPerson)
 		{
-			if (!Models.Animations[(int)GetMotionState()].Continous)
+			if (!Models.Animations[(int)GetMotionState()].HidesWeapon)
 			{
 				var lBoneIndex = ThirdPersonSkinning.BoneIndices[ResourceStrings.ResolveString(474053134)];
 				lPerBoneWorldTransforms = lPerBoneWorldTransforms
@@ -541,26 +541,26 @@ internal sealed class WeaponViewModel2 : WeaponModel
 
 		if (lModelId.HasValue && GameState2.SkinPackages.Find(lModelId.Value) != null)
 		{
-			lOffset = GripOffsets[(int)GameState2.SkinPackages.Find(lModelId.Value).Definition.GripType];
+			lOffset = GripOffsets[(int)GameState2.SkinPackages.Find(lModelId.Value).Profile.Sound];
 		}
 		else if (GetWeaponType() == WeaponKind.None)
 		{
-			lOffset = GameContext.Session._RenderOwnershipData.GetViewportPositionVector3();
+			lOffset = GameContext.Session._RenderOwnershipData.GetPosition();
 		}
 		else
 		{
 			lOffset = AttachOffsets[(int)GetWeaponType()];
 		}
 
-		var lAnchor = new Vector3(GameContext.Session._RenderOwnershipData.GetViewportPositionVector3().X + lOffset.X,
-								  GameContext.Session._RenderOwnershipData.GetViewportPositionVector3().Y + lOffset.Y,
-								  GameContext.Session._RenderOwnershipData.GetViewportPositionVector3().Z);
+		var lAnchor = new Vector3(GameContext.Session._RenderOwnershipData.GetPosition().X + lOffset.X,
+								  GameContext.Session._RenderOwnershipData.GetPosition().Y + lOffset.Y,
+								  GameContext.Session._RenderOwnershipData.GetPosition().Z);
 
 		return (lPerBoneWorldTransforms
 				* Matrix.CreateTranslation(-(lAnchor - mCharacter.GetPosition()))
 				* Matrix.CreateRotationX(GameContext.Session._RenderOwnershipData.GetPitch())
 				* Matrix.CreateRotationY(GameContext.Session._RenderOwnershipData.GetYaw())
-				* Matrix.CreateTranslation(GameContext.Session._RenderOwnershipData.GetViewportPositionVector3() - mCharacter.GetPosition())
+				* Matrix.CreateTranslation(GameContext.Session._RenderOwnershipData.GetPosition() - mCharacter.GetPosition())
 				* Matrix.CreateTranslation(mCharacter.GetPosition()));
 	}
 
@@ -577,8 +577,8 @@ internal sealed class WeaponViewModel2 : WeaponModel
 
 	internal override void ResetHitFlags()
 	{
-		SceneBounds.Primitives = Models.Animations[(int)GetMotionState()].Primitives;
-		SceneBounds.UpdateBounds();
+		Owner.Primitives = Models.Animations[(int)GetMotionState()].Hitboxes;
+		Owner.UpdateBounds();
 	}
 
 	internal override void UpdateWorldMatrix()

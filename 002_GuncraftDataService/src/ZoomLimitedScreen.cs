@@ -15,6 +15,6 @@ internal class ZoomLimitedScreen : AimControllerBase
     {
         base.UpdateRotation(gameTime, otherScreenHasFocus);
         base.GetRotation().SetPitch(MathHelper.Clamp(base.GetRotation().GetPitch(), this.minscale, this.maxscale));
-        GameContext.Session.Camera.LookAt(((Unit) base.ownerScreen).GetBonePosition(ResourceStrings.ResolveString(474073507)));
+        GameContext.Session.Camera.LookAtPoint(((Unit) base.ownerScreen).GetBonePosition(ResourceStrings.ResolveString(474073507)));
     }
 }

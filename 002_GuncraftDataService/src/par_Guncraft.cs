@@ -237,7 +237,7 @@ internal sealed class MainMenuScreen : MenuScreen3
     {
         this.Menu.ListPosition.Y = 100f;
         this.ScrollUpFactor = 1;
-        GameState2.ResetClientState();
+        GameState2.LogSystemInfo();
         if (GameSession.ChatSession != null)
         {
             GameSession.ChatSession.Quit(ResourceStrings.ResolveString(474043599));

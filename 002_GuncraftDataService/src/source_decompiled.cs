@@ -190,6 +190,27 @@ sealed class ProjectileSettings
 	{
 		this.baseSize = size;
 	}
+
+	internal float GetBaseSize()
+	{
+		return this.baseSize;
+	}
+
+	// The names other classes use for the members above (obfuscated, in declaration order).
+	internal int kmz { get { return this.Level; } }
+	internal float kna { get { return this.weight; } }
+	internal WeaponKind knc { get { return this.Kind; } set { this.Kind = value; } }
+	internal int knd { get { return this.cost; } }
+	internal float kne { get { return this.delay; } }
+	internal int knf { get { return this.charges; } }
+	internal bool kng { get { return this.IsAutomatic; } }
+	internal bool knh { get { return this.IsPiercing; } }
+	internal bool PiercesArmor { get { return this.IsPiercing; } }
+	internal float kni { get { return this.spread; } }
+	internal int knj { get { return this.burstCount; } }
+	internal bool knk { get { return this.IsHoming; } }
+	internal int knl { get { return this.ammo; } }
+	internal float knm() { return this.GetScaledSize(); }
 }
 
 internal sealed class EmptyItem : Entity

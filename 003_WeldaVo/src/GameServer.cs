@@ -343,6 +343,7 @@ internal sealed partial class GameServer
       player.TeamIndex = GlobalState.DefaultInput.RoundCount;
     nextMeteorTime = 0f;
     nextWaveTime = (float) GlobalState.DefaultInput.RespawnLimits[11] / 2f * 60f;
+    ChunkQueries.RandomSeed = ModeIndex; // the host's terrain seed, as the clients generate with it
     ChunkQueries.LoadMap(IsCustomMap, AllowSpectators, Locked, ModeKind, MapId);
     if (GlobalState.DefaultInput.ShowHud)
     {

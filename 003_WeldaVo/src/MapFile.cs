@@ -42,6 +42,7 @@ sealed class MapFile : FileEntry
 
             Name = reader.ReadString();
 
+            gzip.CopyTo(Stream.Null); // DotNetZip checks the trailer's CRC on close: read to the end first.
             reader.Close();
 
             gzip.Close();

@@ -175,6 +175,7 @@ internal sealed class VoxelMap : FileEntry
 					Name = binaryReader.ReadString();
 				else
 					Name = System.IO.Path.GetFileNameWithoutExtension(Path);
+				gzipStream.CopyTo(Stream.Null); // DotNetZip checks the trailer's CRC on close: read to the end first.
 				binaryReader.Close();
 				gzipStream.Close();
 			}

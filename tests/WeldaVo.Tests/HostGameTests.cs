@@ -9,7 +9,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // The server window's hosting jobs, driven as LobbyForm drives GameServer; a Lidgren client on loopback plays the game client.
-public sealed class HostGameTests : IDisposable
+public sealed partial class HostGameTests : IDisposable
 {
     private const int LanPort = 20500;
     private const uint MapHash = 0x1234;
@@ -17,7 +17,7 @@ public sealed class HostGameTests : IDisposable
     private NetClient client;
 
     // LobbyForm's constructor, HostServer (local game) and setup_server_settings with the window's defaults.
-    private GameServer Host(string password, GameMode mode, int maxPlayers)
+    private GameServer Host(string password, GameMode mode, int maxPlayers, int scoreLimit = 10)
     {
         AppState.LoadState();
         ChunkQueries.ResetState();
@@ -25,7 +25,7 @@ public sealed class HostGameTests : IDisposable
         server = new GameServer(info, true);
         server.SetMapLocked(MapHash, "Map");
         byte type = (byte) mode;
-        server.ApplyGameSettingsLocked(mode, maxPlayers, true, 15, 10, 0, GlobalState.DefaultInput.ShowAmmo[type], false, GlobalState.DefaultInput.EnabledByMode[type], GlobalState.DefaultInput.IsScoreBased[type], GlobalState.DefaultInput.TimeLimits[type], false, true, false, 1f);
+        server.ApplyGameSettingsLocked(mode, maxPlayers, true, 15, scoreLimit, 0, GlobalState.DefaultInput.ShowAmmo[type], false, GlobalState.DefaultInput.EnabledByMode[type], GlobalState.DefaultInput.IsScoreBased[type], GlobalState.DefaultInput.TimeLimits[type], false, true, false, 1f);
         return server;
     }
 
@@ -49,9 +49,9 @@ public sealed class HostGameTests : IDisposable
         peer.Connect("127.0.0.1", LanPort, hail);
     }
 
-    private static NetIncomingMessage Next(NetPeer peer, Func<NetIncomingMessage, bool> match, string what = "message")
+    private static NetIncomingMessage Next(NetPeer peer, Func<NetIncomingMessage, bool> match, string what = "message", int seconds = 5)
     {
-        DateTime end = DateTime.UtcNow.AddSeconds(5);
+        DateTime end = DateTime.UtcNow.AddSeconds(seconds);
         while (DateTime.UtcNow < end)
         {
             NetIncomingMessage message;
@@ -65,9 +65,9 @@ public sealed class HostGameTests : IDisposable
         throw new TimeoutException("no " + what);
     }
 
-    private static NetIncomingMessage Data(NetPeer peer, MessageType type)
+    private static NetIncomingMessage Data(NetPeer peer, MessageType type, int seconds = 5)
     {
-        return Next(peer, m => m.MessageType == NetIncomingMessageType.Data && m.PeekByte() == (byte) type, type.ToString());
+        return Next(peer, m => m.MessageType == NetIncomingMessageType.Data && m.PeekByte() == (byte) type, type.ToString(), seconds);
     }
 
     private static NetIncomingMessage Status(NetPeer peer, NetConnectionStatus status)
@@ -88,6 +88,8 @@ public sealed class HostGameTests : IDisposable
     {
         if (client != null)
             client.Shutdown("bye");
+        if (second != null)
+            second.Shutdown("bye");
         if (server != null)
         {
             server.RequestRestart();
@@ -96,6 +98,8 @@ public sealed class HostGameTests : IDisposable
                 Thread.Sleep(10);
         }
         AppState.FlaggedNames.Remove("BANNED");
+        if (exeFolder != null)
+            ActiveFolder.SetValue(null, exeFolder);
     }
 
     [Fact]

@@ -127,6 +127,7 @@ namespace WeldaVo.Guncraft.model
                         CanBeRaceMode = false;
 
                     // Closing the reader also closes the stream beneath it.
+                    gzip.CopyTo(Stream.Null); // DotNetZip checks the trailer's CRC on close: read to the end first.
                     binaryReader.Close();
                     gzip.Close();
                 }
@@ -150,6 +151,7 @@ namespace WeldaVo.Guncraft.model
                     else
                         Name = System.IO.Path.GetFileNameWithoutExtension(Path);
 
+                    gzip.CopyTo(Stream.Null); // DotNetZip checks the trailer's CRC on close: read to the end first.
                     binaryReader.Close();
                     gzip.Close();
                 }
