@@ -48,11 +48,11 @@ internal sealed class BlockBuildTool : GameScreen
         {
             return false;
         }
-        if (GameContext.Session.BuildZones != null)
+        if (GameContext.Session.Aim != null)
         {
             Team enemy = player.Team == Team.XYZ_Red ? Team.XYZ_Blue : Team.XYZ_Red;
-            if (GameContext.Session.BuildZones.IsProtected(target, enemy) ||
-                (GameContext.Session.ProtectOwnZone && GameContext.Session.BuildZones.IsProtected(target, player.Team)))
+            if (GameContext.Session.Aim.IsInSlot(target, enemy) ||
+                (GameContext.Session.ProtectOwnZone && GameContext.Session.Aim.IsInSlot(target, player.Team)))
             {
                 return false;
             }
@@ -85,7 +85,7 @@ internal sealed class BlockBuildTool : GameScreen
             }
         }
 
-        if (!WorldManager.IsPositionLoaded(target.X, target.Y, target.Z) || GameContext.Session.PendingBlocks.Contains(target))
+        if (!WorldManager.IsPositionLoaded(target.X, target.Y, target.Z) || GameContext.Session.ChangedBlocks.Contains(target))
         {
             return false;
         }

@@ -27,7 +27,7 @@ internal sealed class ChaseCameraScreen : AimControllerBase
             tank.position = Vector3.Up * 3f + Vector3.Transform(Vector3.Forward * 4f, tank.worldTransform);
             tank.yaw = GetRotation().GetYaw();
             tank.pitch = GetRotation().GetPitch();
-            GetRotation().SetView(tank.position, Vector3.Transform(Vector3.Up, tank.worldTransform) - tank.Position);
+            GetRotation().LookAtPointWithUp(tank.position, Vector3.Transform(Vector3.Up, tank.worldTransform) - tank.Position);
             ((FrustumCamera)GetRotation()).SetPosition(Vector3.Normalize(tank.position - GetRotation().GetPosition()));
         }
         else if (tank.passengers.Count > 0 && tank.passengers[0] == GameContext.Session.GetLocalPlayer())
@@ -42,7 +42,7 @@ internal sealed class ChaseCameraScreen : AimControllerBase
             GetRotation().SetPosition(ownerScreen.Position + Vector3.Up * 3f);
             tank.turretTransform = Matrix.CreateRotationX(GetRotation().GetPitch()) * Matrix.CreateRotationY(GetRotation().GetYaw()) * tank.GetWorldMatrix();
             tank.velocity = Vector3.Up * 3f + Vector3.Transform(Vector3.Forward, tank.turretTransform);
-            GetRotation().SetView(tank.velocity, Vector3.Transform(Vector3.Up, tank.turretTransform) - tank.Position);
+            GetRotation().LookAtPointWithUp(tank.velocity, Vector3.Transform(Vector3.Up, tank.turretTransform) - tank.Position);
             ((FrustumCamera)GetRotation()).SetPosition(Vector3.Normalize(tank.velocity - GetRotation().GetPosition()));
         }
 

@@ -78,6 +78,10 @@ internal sealed class ClassLoadout
     internal AcquisitionMethod Skin { get { return this.Appearance; } set { this.Appearance = value; } }
     internal AcquisitionMethod Acquisition { get { return this.Appearance; } set { this.Appearance = value; } }
     internal AcquisitionMethod hatType { get { return this.Appearance; } set { this.Appearance = value; } }
+    // GameplayHUD draws Consumables, then these three, then Attachments: the fields in between, in order.
+    internal ClassKind PrimaryStatLevel { get { return this.Gear; } set { this.Gear = value; } }
+    internal ItemDataSource SecondaryStatLevel { get { return this.PlayerClass; } set { this.PlayerClass = value; } }
+    internal AcquisitionMethod RoleType { get { return this.Appearance; } set { this.Appearance = value; } }
     internal bool gkt { get { return this.IsReady; } set { this.IsReady = value; } }
     internal bool HasCustomSkin { get { return this.IsReady; } set { this.IsReady = value; } }
     internal bool UsesCustomSkin { get { return this.IsReady; } set { this.IsReady = value; } }

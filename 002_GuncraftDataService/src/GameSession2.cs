@@ -768,4 +768,32 @@ sealed partial class GameSession2
     internal int VoteCount;
     internal bool HasVoted;
     internal bool IsStarting;
+
+    // Editor state (ShowSaveDialog tests HasPendingRespawn, IsChatOpen in the same order the pause menu tests model, map editing).
+    internal bool IsModelEditing { get { return HasPendingRespawn; } set { HasPendingRespawn = value; } }
+    internal bool IsMapEditing { get { return IsChatOpen; } set { IsChatOpen = value; } }
+    internal bool IsEditor;
+    internal string PendingSessionName;
+    internal bool HasUnsavedChanges;
+    internal bool IsCountingDown;
+    internal float Countdown;
+    internal bool UseFlatLighting;
+    internal bool UseTeamColors;
+    internal bool ProtectOwnZone;
+    internal bool ShowScoreboard;
+    internal int ScoreboardValue;
+    internal bool ShowPortrait;
+    internal bool TrackBlockStats;
+    internal bool FreeCamEnabled;
+    internal bool HasMapBounds;
+    internal bool IsReplay;
+    internal bool igq;
+    internal GameSettings2 GetSettings() { return GameState.Session; }
+    internal void Resume() { IsPaused = false; }
+    // No screen in the tree is named for these; they do nothing yet.
+    internal void StartLocalMatch() { }
+    internal void OpenExclusiveContent() { }
+    internal void OpenOptions() { }
+    internal void ShowOptions() { }
+    internal void ild() { }
 }

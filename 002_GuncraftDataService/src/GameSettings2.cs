@@ -348,4 +348,6 @@ internal sealed class GameSettings2
 	{
 		return IsEnabledForMode();
 	}
+	// Read by PlayerController only; nothing in the tree sets it.
+	internal bool FallDeathEnabled;
 }

@@ -263,9 +263,9 @@ internal sealed partial class StatusPanel
         spriteBatch.Draw(
             SpriteHelper.secondaryTexture,
             new Vector2(
-                Position.X + _mamplUpsAndBars.Center.X - (SpriteAtlas.HeaderIcons[(int)this.Loadout.RoleType].Value.Width / 2),
-                Position.Y + _mamplUpsAndBars.Center.Y - (SpriteAtlas.HeaderIcons[(int)this.Loadout.RoleType].Value.Height / 2)),
-            SpriteAtlas.HeaderIcons[(int)this.Loadout.RoleType].Value,
+                Position.X + _mamplUpsAndBars.Center.X - (SpriteAtlas.HeaderIcons[(int)this.Loadout.RoleType].Width / 2),
+                Position.Y + _mamplUpsAndBars.Center.Y - (SpriteAtlas.HeaderIcons[(int)this.Loadout.RoleType].Height / 2)),
+            SpriteAtlas.HeaderIcons[(int)this.Loadout.RoleType],
             Color.White);
         // 3 ícones
         Rectangle? properties = SpriteAtlas.PerkIcons[(int)this.Loadout.Attachments[0].ItemType];

@@ -258,7 +258,7 @@ internal sealed class MainMenuScreen3 : CaptionPanel
 
 	internal void OnJoinGame(object sender, ClickEventArgs e)
 	{
-		WorldManager.World.Save();
+		WorldManager.World.ShowSaveDialog(GameContext.Session.GetLocalPlayer());
 		OnBackRequested(sender, e);
 	}
 
@@ -276,7 +276,7 @@ internal sealed class MainMenuScreen3 : CaptionPanel
 
 	internal void OnStartMatch(object sender, ClickEventArgs e)
 	{
-		if (WorldManager.GunHandlePositions.ContainsKey(BlockType.GripPrimary) && WorldManager.GunHandlePositions.ContainsKey(BlockType.GripSecondary))
+		if (WorldManager.GunHandlePositions.ContainsKey(BlockType.XYZ_GunHandle) && WorldManager.GunHandlePositions.ContainsKey(BlockType.XYZ_MuzzleFlash))
 		{
 			GameContext.Session.StartLocalMatch();
 			GetScreenManager().AddScreen(new DebugOverlay(), GetControllingPlayer());
@@ -304,7 +304,7 @@ internal sealed class MainMenuScreen3 : CaptionPanel
 		ResetGameState();
 		string sessionName = GameContext.Session.PendingSessionName;
 		GameContext.Session.PendingSessionName = null;
-		WorldManager.World.Load(sessionName, new GridPoint((uint)(1000 * Chunk.ChunkSize.X + Chunk.ChunkSize.X / 2), 0u, (uint)(1000 * Chunk.ChunkSize.Z + Chunk.ChunkSize.Z / 2)));
+		WorldManager.World.LoadSchematic(sessionName, new GridPoint((uint)(1000 * Chunk.ChunkSize.X + Chunk.ChunkSize.X / 2), 0u, (uint)(1000 * Chunk.ChunkSize.Z + Chunk.ChunkSize.Z / 2)));
 		if (GameContext.Session.GetLocalPlayer().GetMode() == 0)
 		{
 			GameContext.Session.GetLocalPlayer().SwitchToKnife(true);

@@ -89,4 +89,7 @@ internal sealed class MapInfo : AssetBase
                 return !this.IsSpleefMap;
         }
     }
+
+    // Read by MapSelectScreen only; the map header holds no such flag.
+    internal bool SupportsBots;
 }

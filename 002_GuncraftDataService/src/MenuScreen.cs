@@ -69,7 +69,7 @@ sealed class MenuScreen : CaptionPanel
             this.backgroundColorSlider = slider;
         }
 
-        if (WorldManager.Checkpoints.Count > 0 && WorldManager.SpawnPoints[BlockType.CheckpointSpawn].Count <= 0)
+        if (WorldManager.Checkpoints.Count > 0 && WorldManager.SpawnPoints[BlockType.XYZ_Spleef].Count <= 0)
         {
             (this.primaryToggle = (IconLabel)Menu.AddItem(new IconLabel(ResourceStrings2.PrimaryOptionLabel(), false, null))).AddSelected((sender, e) =>
             {
@@ -105,7 +105,7 @@ sealed class MenuScreen : CaptionPanel
 
     private void ConfirmMapName(object sender, ClickEventArgs e)
     {
-        if (WorldManager.SpawnPoints[BlockType.CheckpointSpawn].Count > 0 && WorldManager.Checkpoints.Count > 0)
+        if (WorldManager.SpawnPoints[BlockType.XYZ_Spleef].Count > 0 && WorldManager.Checkpoints.Count > 0)
         {
             return;
         }
@@ -136,7 +136,7 @@ sealed class MenuScreen : CaptionPanel
             GetScreenManager().GetSpriteBatch().End();
         }
 
-        if (WorldManager.Checkpoints.Count <= 0 && WorldManager.SpawnPoints[BlockType.CheckpointSpawn].Count > 0
+        if (WorldManager.Checkpoints.Count <= 0 && WorldManager.SpawnPoints[BlockType.XYZ_Spleef].Count > 0
             && WorldManager.Checkpoints.Count > 0 && !GameContext.Session.IsClient)
         {
             if (WorldManager.TrebuchetState != SpawnStatus.Valid
@@ -199,7 +199,7 @@ sealed class MenuScreen : CaptionPanel
                 return;
             }
         }
-        else if (WorldManager.SpawnPoints[BlockType.CheckpointSpawn].Count > 0 && WorldManager.Checkpoints.Count > 0)
+        else if (WorldManager.SpawnPoints[BlockType.XYZ_Spleef].Count > 0 && WorldManager.Checkpoints.Count > 0)
         {
             string conflictText = ResourceStrings2.CheckpointConflictText();
 

@@ -1070,13 +1070,13 @@ internal sealed partial class ModelEditorScreen : MenuScreen3
 			}
 		}
 		GameState2.SkinPackages.Put(0u, model);
-		GameContext.Session.GetLocalPlayer().SetPosition(WorldManager.SpawnPoints[WeldaVo.Guncraft.model.BlockType.FloatingSpawn][0].ToVector3() + new Microsoft.Xna.Framework.Vector3(0.5f, 1.5f, 0.5f));
+		GameContext.Session.GetLocalPlayer().SetPosition(WorldManager.SpawnPoints[WeldaVo.Guncraft.model.BlockType.XYZ_Spleef][0].ToVector3() + new Microsoft.Xna.Framework.Vector3(0.5f, 1.5f, 0.5f));
 		GameContext.Session.GetLocalPlayer().Weapon = new WeaponInstance(0u, GameContext.Session.GetLocalPlayer());
 		if (GameContext.Session.GetLocalPlayer().GetEquippedItemId() != 0u)
 		{
 			GameContext.Session.GetLocalPlayer().RefreshEquipment(true);
 		}
-		GameContext.Session.GetLocalPlayer().Camera.Reset();
+		GameContext.Session.GetLocalPlayer().Camera.CenterMouse();
 		GameContext.HideMouse();
 	}
 

@@ -263,7 +263,7 @@ internal sealed class PlayerHud : MenuScreen2
         }
 
         int autoScale = 1;
-        if (definition.Rules.IsAutomatic)
+        if (definition.Stats.IsAutomatic)
         {
             if (definition.Rules.AutoFireDelay == WeaponStatLimits.MinAutoFireDelay)
             {

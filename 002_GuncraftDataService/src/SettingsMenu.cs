@@ -83,7 +83,7 @@ internal sealed class SettingsMenu : MenuScreen3
 		}
 		GameContext.Session.IsNetworked = false;
 		GameContext.Session.ServerIndex = 0u;
-		GameContext.Session.IsRanked = false;
+		GameState.Session.IsRanked = false;
 		GameContext.Session.IsPaused = false;
 		GameContext.Session.SendStatusUpdate();
 		lobbyScreen.RefitNameButton();

@@ -616,4 +616,6 @@ internal sealed class WeaponController {
         internal bool HasAlternateId;
         internal uint AlternateId;
     }
+    // FlagCarrier calls it on pickup; no holster logic is in the tree.
+    internal void HolsterAll() { }
 }

@@ -695,6 +695,24 @@ internal sealed class WeaponSoundPlayer
         }
     }
 
+    // Callers name these sounds and effects, but no asset for them is in the tree: they play nothing.
+    internal void StartBikeSound() { }
+    internal void StopBikeSound() { }
+    internal void StartEngineSound() { }
+    internal void StopEngineSound() { }
+    internal void Suspend() { }
+    internal void Resume() { }
+    internal void Reset() { }
+    internal void AddEffect(Vector3 position) { }
+    internal void Burst() { }
+    internal void PlayDeathSound() { }
+    internal void PlayFallSound() { }
+    internal void PlayHitSound() { }
+    internal void PlayGhostSound() { }
+    internal void LoadTeleportParticle() { }
+    internal void LoadDagStream() { }
+    internal void LoadDagParticle() { }
+
     internal void PlayDropSound()
     {
         GraphicsSettings.fec(WeaponSoundPlayer.dropSound, GameContext.Session.iiy(), this.owner, true, 0.3f, false);

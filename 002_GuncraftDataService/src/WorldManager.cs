@@ -1105,7 +1105,7 @@ internal static partial class WorldManager
 		}
 		else
 		{
-			alpha = GameContext.Session.ElapsedSeconds >= 30 * GameState.Session.BuildMinutes ? 1f : GameContext.Session.ElapsedSeconds / (30 * GameState.Session.BuildMinutes);
+			alpha = GameState.Session.ElapsedSeconds >= 30 * GameState.Session.BuildMinutes ? 1f : GameState.Session.ElapsedSeconds / (30 * GameState.Session.BuildMinutes);
 		}
 		if ((BoundaryAxes & AxisFlags.SplitX) != 0)
 		{

@@ -210,8 +210,8 @@ internal sealed class ShotgunSpawnMode : Entity
         player.BonusRatio = 0.4f;
         player.HasBonus = true;
         player.IsSprinting = false;
-        player.GetWeapons().Secondary = new WeaponInstance(WeaponKind.XYZ_Shotgun, player);
-        player.Animator.SetWeapon(WeaponKind.XYZ_Pistol);
+        player.SecondaryWeapon = new WeaponInstance(WeaponKind.XYZ_Shotgun, player);
+        player.Animator.SetWeaponType(WeaponKind.XYZ_Pistol);
         base.SendPickupRequest(player, notify);
     }
     internal override void SendDropRequest(PlayerCharacter player)
