@@ -3,6 +3,8 @@ using Microsoft.Xna.Framework;
 
 sealed class BattleStage : ScreenBase
 {
+    private (bool HasSelection, uint SelectedId) Preview;
+
     internal override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
     {
         base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
@@ -16,7 +18,7 @@ sealed class BattleStage : ScreenBase
         {
             Preview.HasSelection = true;
             Preview.SelectedId = widget.parentScreen.Id;
-            PreviewModel.Rebuild();
+            ((WeaponModel2)widget.parentScreen).BuildPreview();
         }
     }
 

@@ -54,6 +54,7 @@ internal sealed partial class GameHost2
     internal bool TimerPending;
     internal float NextTimerTime;
     internal WaveSpawner Onslaught;
+    internal Entity Overlay;
     private bool waitingForPlayers;
     private int countdownSeconds;
     private uint defaultMapId;

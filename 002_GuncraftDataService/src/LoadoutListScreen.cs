@@ -4,7 +4,7 @@ using Microsoft.Xna.Framework;
 // Lists the profile's loadouts; LoadoutScreen2 edits one of them and reports back here.
 internal sealed class LoadoutListScreen : MenuScreen3
 {
-    internal StatusPanel Preview;
+    internal WeaponViewModel Preview;
 
     internal LoadoutListScreen() : base(string.Empty)
     {
@@ -18,7 +18,7 @@ internal sealed class LoadoutListScreen : MenuScreen3
         }
         if (GameSession.Profile.Loadouts.Count > 0)
         {
-            Preview = new StatusPanel(GameSession.Profile.Loadouts[0], new Vector2(50f, 210f));
+            Preview = new WeaponViewModel(GameSession.Profile.Loadouts[0], new CameraRig2(), Animation.XYZ_Idle);
         }
     }
 
@@ -36,6 +36,6 @@ internal sealed class LoadoutListScreen : MenuScreen3
     internal void SaveLoadout(int index)
     {
         Menu.Items[index].SetText(GameSession.Profile.Loadouts[index].Name);
-        Preview = new StatusPanel(GameSession.Profile.Loadouts[index], new Vector2(50f, 210f));
+        Preview.loadout = GameSession.Profile.Loadouts[index];
     }
 }

@@ -16,6 +16,7 @@ internal sealed class LoadoutScreen2 : MenuScreen3
     private bool isNew;
     private readonly System.Collections.Generic.List<Hint> choices = new System.Collections.Generic.List<Hint>();
     private readonly WeaponViewModel preview;
+    internal WeaponViewModel Preview { get { return this.preview; } }
     private readonly CameraRig2 camera;
     private readonly Microsoft.Xna.Framework.Matrix previewOrigin = Microsoft.Xna.Framework.Matrix.Identity;
     internal StatusPanel InfoPanel;

@@ -53,10 +53,16 @@ public static class Localization
             //	if the current culture does not belong in the applied languages, pick the first one
             if (!isSupported)
             {
-                Strings.SetCulture(new CultureInfo(CultureNames[languages[0]]));
+                Strings.SetCulture(GetCulture(CultureNames[languages[0]]));
                 ReloadTexts();
             }
         }
+    }
+
+    // The culture of that name, or the invariant culture where the name is a hidden string's placeholder.
+    internal static CultureInfo GetCulture(string name)
+    {
+        return CultureInfo.GetCultures(CultureTypes.AllCultures).FirstOrDefault(c => c.Name == name) ?? CultureInfo.InvariantCulture;
     }
 
     public static void ReloadTexts()

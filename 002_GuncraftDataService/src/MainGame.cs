@@ -54,8 +54,11 @@ internal sealed class MainGame : Game
 	internal Texture2D scoreSheet;
 	private bool waitingForInput;
 	private bool fullscreen;
-	[DllImport("kernel32.dll")]
-	private static extern bool IsDebuggerPresent();
+	// kernel32's IsDebuggerPresent does not exist under Mono; the runtime's own flag answers the same question there.
+	private static bool IsDebuggerPresent()
+	{
+		return Debugger.IsAttached;
+	}
 	static MainGame()
 	{
 		MainGame.modeBannerRects = new Rectangle[12];
@@ -84,6 +87,7 @@ internal sealed class MainGame : Game
 		SystemEvents.SessionSwitch += new SessionSwitchEventHandler(this.OnSessionSwitch);
 		SystemEvents.PowerModeChanged += new PowerModeChangedEventHandler(this.OnPowerModeChanged);
 		GameSettingsLoader.Initialize(null, this.screenManager);
+		GameSession.SetCulture(System.Globalization.CultureInfo.CurrentCulture);
 		this.screenManager.AddScreen(new DebugOverlay(), new PlayerIndex?(PlayerIndex.One));
 		this.screenManager.AddScreen(new MainMenuScreen(), new PlayerIndex?(PlayerIndex.One));
 	}

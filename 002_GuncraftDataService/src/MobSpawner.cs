@@ -3,16 +3,18 @@ using Microsoft.Xna.Framework;
 
 internal sealed class MobSpawner : ScreenBase
 {
+    private (bool IsShown, AssetBase Asset) preview;
+
     internal override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
     {
         base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
         DualToggleWidget selected = Menu.Items[Menu.selectedIndex] as DualToggleWidget;
         if (selected != null)
         {
-            if (!preview.IsShown || selected.parentScreen.SelectedAsset != preview.Asset)
+            if (!preview.IsShown || selected.parentScreen != preview.Asset)
             {
                 preview.IsShown = true;
-                preview.Asset = selected.parentScreen.SelectedAsset;
+                preview.Asset = selected.parentScreen;
             }
         }
     }

@@ -265,11 +265,11 @@ internal sealed class PlayerHud : MenuScreen2
         int autoScale = 1;
         if (definition.Stats.IsAutomatic)
         {
-            if (definition.Rules.AutoFireDelay == WeaponStatLimits.MinAutoFireDelay)
+            if (definition.SpawnInfo.InitialCooldown == WeaponStatLimits.MinAutoFireDelay)
             {
                 autoScale = 2;
             }
-            SpriteHelper.FillRect(spriteBatch, new Rectangle(panelBounds.Left, panelBounds.Bottom + 12 + HighlightFont.LineSpacing, (int)(MathHelper.Clamp(autoScale - (float)WeaponStatLimits.MinAutoFireDelay / (float)definition.Rules.AutoFireDelay, 0f, 1f) * panelBounds.Width), 16), new Color(0, 255, 0, 64));
+            SpriteHelper.FillRect(spriteBatch, new Rectangle(panelBounds.Left, panelBounds.Bottom + 12 + HighlightFont.LineSpacing, (int)(MathHelper.Clamp(autoScale - (float)WeaponStatLimits.MinAutoFireDelay / (float)definition.SpawnInfo.InitialCooldown, 0f, 1f) * panelBounds.Width), 16), new Color(0, 255, 0, 64));
         }
 
         if (!definition.IsNetworked && definition.Kind == WeaponKind.HookShot)
@@ -278,7 +278,7 @@ internal sealed class PlayerHud : MenuScreen2
         }
         else
         {
-            SpriteHelper.FillRect(spriteBatch, new Rectangle(panelBounds.Left, panelBounds.Bottom + 12 + HighlightFont.LineSpacing, (int)(MathHelper.Clamp((float)WeaponStatLimits.MinShotDelay / (float)definition.Rules.ShotDelay, 0f, 1f) * panelBounds.Width), 16), Color.Lime);
+            SpriteHelper.FillRect(spriteBatch, new Rectangle(panelBounds.Left, panelBounds.Bottom + 12 + HighlightFont.LineSpacing, (int)(MathHelper.Clamp((float)WeaponStatLimits.MinShotDelay / (float)definition.SpawnInfo.InitialCooldown, 0f, 1f) * panelBounds.Width), 16), Color.Lime);
         }
 
         if (definition.IsNetworked || !GameState2.IsMeleeTool(definition.Kind))

@@ -98,11 +98,11 @@ internal sealed class SettingsScreen : MenuScreen3
     static SettingsScreen()
     {
         CultureInfo[] list = new CultureInfo[5];
-        list[0] = new CultureInfo(ResourceStrings.ResolveString(474072565));
-        list[1] = new CultureInfo(ResourceStrings.ResolveString(474072530));
-        list[2] = new CultureInfo(ResourceStrings.ResolveString(474072512));
-        list[3] = new CultureInfo(ResourceStrings.ResolveString(474072521));
-        list[4] = new CultureInfo(ResourceStrings.ResolveString(474072539));
+        list[0] = Localization.GetCulture(ResourceStrings.ResolveString(474072565));
+        list[1] = Localization.GetCulture(ResourceStrings.ResolveString(474072530));
+        list[2] = Localization.GetCulture(ResourceStrings.ResolveString(474072512));
+        list[3] = Localization.GetCulture(ResourceStrings.ResolveString(474072521));
+        list[4] = Localization.GetCulture(ResourceStrings.ResolveString(474072539));
         cultures = list;
     }
 

@@ -429,6 +429,15 @@ using System.Collections.Generic;
             return probePoints;
         }
 
+        internal void Play(string clipName)
+        {
+            AnimationClip clip;
+            if (baseSkinning.AnimationClips.TryGetValue(clipName, out clip))
+            {
+                BasePlayer.StartClip(clip, Direction.Forward, Loop.PlayOnce);
+            }
+        }
+
         internal void Load2()
         {
             RebuildPlayers();

@@ -72,6 +72,8 @@ internal sealed class WeaponViewModel
 
     internal bool isAiming;
 
+    internal bool NeedsRefresh;
+
     private BasicEffect partEffect;
 
     #endregion
@@ -356,6 +358,11 @@ internal sealed class WeaponViewModel
 
     internal void DrawPreview(GameTime gameTime, Texture2D texture, Vector4 shade, Matrix world, bool drawAttachments, float partScale)
     {
+        if (this.NeedsRefresh)
+        {
+            this.NeedsRefresh = false;
+            this.ResolveAttachments();
+        }
         GameContext.GetDevice().DepthStencilState = DepthStencilState.Default;
 
         GameContext.GetDevice().SamplerStates[0] = SamplerState.PointClamp;

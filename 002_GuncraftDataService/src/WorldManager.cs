@@ -436,7 +436,7 @@ internal static partial class WorldManager
 			BlockState previous = GetBlock(x, y, z);
 			if (GameState.IsPaused)
 			{
-				if (GameContext.Session.Replay == null)
+				if (!GameContext.Session.IsReplay)
 				{
 					if (previous.Type != block.Type)
 					{

@@ -25,6 +25,8 @@ internal sealed partial class OptionFlags
     internal bool EnableHints = true;
     internal bool Particles;
     internal bool Subtitles;
+    internal bool IsBouncy;
+    internal bool IsStatic;
 
     // The client's names for these fields (by the blocks TileTable.cs sets them on).
     internal bool IsTransparent { get { return ShowHud; } }

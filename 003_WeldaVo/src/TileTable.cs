@@ -369,6 +369,9 @@ static class TileTable
         Tiles[145].EnableHints = false;
         Tiles[146].EnableHints = false;
         Tiles[11].Particles = true;
+        Tiles[186].IsBouncy = true;
+        Tiles[187].IsBouncy = true;
+        Tiles[188].IsBouncy = true;
         Tiles[10].Particles = true;
         Tiles[9].Particles = true;
         Tiles[0].Subtitles = true;

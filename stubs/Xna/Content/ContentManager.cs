@@ -43,8 +43,11 @@ namespace Microsoft.Xna.Framework.Content
             object asset;
             if (type == typeof(Texture2D) || type == typeof(Texture))
             {
-                Texture2D texture = new Texture2D(device, 1, 1);
-                texture.SetData(new[] { Color.White });
+                // A white power-of-two square: the game builds mip levels of its textures by halving them.
+                Texture2D texture = new Texture2D(device, 128, 128);
+                Color[] white = new Color[128 * 128];
+                for (int i = 0; i < white.Length; i++) white[i] = Color.White;
+                texture.SetData(white);
                 asset = texture;
             }
             else if (type == typeof(SpriteFont)) asset = new SpriteFont(16);
