@@ -94,7 +94,8 @@ internal sealed class Catapult : Vehicle
 		vertices.Add(new VertexPositionTexture(new Vector3(0.5f, 0f, -0.5f), new Vector2((float)SpriteAtlas.AimMarker.Right / (float)SpriteHelper.secondaryTexture.Width, (float)SpriteAtlas.AimMarker.Y / (float)SpriteHelper.secondaryTexture.Height)));
 		vertices.Add(new VertexPositionTexture(new Vector3(0.5f, 0f, 0.5f), new Vector2((float)SpriteAtlas.AimMarker.Right / (float)SpriteHelper.secondaryTexture.Width, (float)SpriteAtlas.AimMarker.Bottom / (float)SpriteHelper.secondaryTexture.Height)));
 		vertices.Add(new VertexPositionTexture(new Vector3(-0.5f, 0f, 0.5f), new Vector2((float)SpriteAtlas.AimMarker.X / (float)SpriteHelper.secondaryTexture.Width, (float)SpriteAtlas.AimMarker.Bottom / (float)SpriteHelper.secondaryTexture.Height)));
-		VertexPositionTexture[] items = (VertexPositionTexture[])this.listItemsField.GetValue(vertices);
+		// The list's own array is read by a field name that is a hidden string; ToArray gives the same items.
+		VertexPositionTexture[] items = vertices.ToArray();
 		this.indicatorVertices.SetData<VertexPositionTexture>(items, 0, 6);
 	}
 

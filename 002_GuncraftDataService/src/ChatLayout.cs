@@ -97,8 +97,15 @@ internal sealed class ChatLayout {
         }
     }
 
-    // Sends a line to the channel and shows it in the log.
+    // Sends a line to the channel and shows it in the log; a command line is run instead and its answer shown.
     internal void ixc(string text) {
+        List<string> answer = ChatConsole.ExecuteCommandText(text);
+        if (answer != null) {
+            foreach (string line in answer) {
+                Channel.AddLogMessage(new ChatMessage(0, null, line, (ChatKind)0), ivz.Width, Color.Orange, Color.Orange);
+            }
+            return;
+        }
         if (GameSession.ChatSession == null) {
             return;
         }

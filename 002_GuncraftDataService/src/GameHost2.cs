@@ -116,7 +116,7 @@ internal sealed partial class GameHost2
         {
             masterEndPoint = NetUtility.Resolve(NetworkDiagnostics.LocalAddress, 28960);
         }
-        networkConfig = new NetPeerConfiguration(ResourceStrings.ResolveString(474073142));
+        networkConfig = new NetPeerConfiguration(WeldaVo.Guncraft.NetworkHelper.AppName);
         networkConfig.EnableMessageType(NetIncomingMessageType.DiscoveryRequest);
         networkConfig.EnableMessageType(NetIncomingMessageType.ConnectionApproval);
         networkConfig.EnableMessageType(NetIncomingMessageType.NatIntroductionSuccess);
@@ -596,6 +596,10 @@ internal sealed partial class GameHost2
     // A client message: kind, the sender's player index, then the fields (protocol.md section 4.3).
     private void HandleDataMessage(NetIncomingMessage message)
     {
+        if (Connections.Contains(message.SenderConnection))
+        {
+            return;
+        }
         MessageType kind = (MessageType)message.ReadByte();
         byte index = message.ReadByte();
         if (!roundManager.players.ContainsKey(index) || roundManager.players[index].Connection != message.SenderConnection)
@@ -705,63 +709,9 @@ internal sealed partial class GameHost2
                     }
                 }
                 deaths.Add(new DeathEvent { Major = index, Minor = cause, Patch = killer, Build = weapon, IsStable = isCustom, Revision = customWeapon });
-                GameMode mode = GameState.Session.Mode;
-                if (mode == GameMode.FreeBuild)
-                {
-                    player.Respawn((float)uptime.Elapsed.TotalSeconds);
-                }
-                else
-                {
-                    player.Health = (float)uptime.Elapsed.TotalSeconds + GameState.Session.hmc[(byte)mode] / 1000f;
-                    player.RespawnPending = true;
-                }
-                if (mode == GameMode.Onslaught)
-                {
-                    GameState.Session.hmc[6] += 1000;
-                }
-                roundManager.SpleefAlive.Remove(index);
-                if ((mode == GameMode.LavaSurvival || mode == GameMode.HideAndACeek || mode == GameMode.MeteorSurvival) && !roundManager.IsEnding && !roundManager.Eliminated.Contains(index))
-                {
-                    roundManager.Eliminated.Add(index);
-                }
-                if (mode == GameMode.MeteorSurvival)
-                {
-                    player.Score += (short)(5 * (roundManager.Eliminated.Count - 1));
-                }
+                PlayerDied(index, player);
                 roundManager.RegisterKill(killer != 255 && roundManager.players.ContainsKey(killer) ? roundManager.players[killer] : null, player, null);
-                if (GameState.Session.LivesLimit > 0)
-                {
-                    player.SpawnPointIndex--;
-                    if (player.SpawnPointIndex == 0)
-                    {
-                        int alive = 0;
-                        int aliveRed = 0;
-                        int aliveBlue = 0;
-                        foreach (RemotePlayer other in roundManager.players.Values)
-                        {
-                            if (other.SpawnPointIndex <= 0 || !other.IsBot || other.CurrentTeam == Team.XYZ_Spectator)
-                            {
-                                continue;
-                            }
-                            if (other.CurrentTeam == Team.XYZ_Red)
-                            {
-                                aliveRed++;
-                            }
-                            else if (other.CurrentTeam == Team.XYZ_Blue)
-                            {
-                                aliveBlue++;
-                            }
-                            else
-                            {
-                                alive++;
-                            }
-                        }
-                        if ((GameState.Session.IsTeamMode() && (aliveBlue == 0 || aliveRed == 0)) || (!GameState.Session.IsTeamMode() && alive <= 1))
-                        {
-                            roundManager.EndGame(true);
-                        }
-                    }
-                }
+                CheckLives(player);
                 break;
             }
             case MessageType.FlagCapture:
@@ -942,7 +892,12 @@ internal sealed partial class GameHost2
             case MessageType.Flags:
                 player.HasJetpack = message.ReadBoolean();
                 player.HasShield = message.ReadBoolean();
-                player.HasRadar = message.ReadBoolean();
+                bool frozen = message.ReadBoolean();
+                if (!frozen && player.HasRadar)
+                {
+                    player.RespawnTime = (float)uptime.Elapsed.TotalSeconds + 1.5f;
+                }
+                player.HasRadar = frozen;
                 player.HasNightVision = message.ReadBoolean();
                 player.HasArmor = message.ReadBoolean();
                 player.HasMedkit = message.ReadBoolean();
@@ -974,9 +929,30 @@ internal sealed partial class GameHost2
                 break;
             }
             case MessageType.Ready:
-                player.IsPerkActive = message.ReadBoolean();
-                byteListA.Add(index);
+            {
+                bool ready = message.ReadBoolean();
+                if (!waitingForPlayers || ready)
+                {
+                    player.IsPerkActive = ready;
+                    byteListA.Add(index);
+                }
+                if (waitingForPlayers)
+                {
+                    bool allReady = true;
+                    foreach (RemotePlayer other in roundManager.players.Values)
+                    {
+                        if (!other.IsPerkActive)
+                        {
+                            allReady = false;
+                        }
+                    }
+                    if (allReady)
+                    {
+                        ResetMatch(roundManager.GameId, unassignedTeam, defaultMapId);
+                    }
+                }
                 break;
+            }
             case MessageType.ChooseInitialClass:
                 player.IsSpectator = true;
                 player.HasCustomSkin = message.ReadBoolean();
@@ -1021,6 +997,31 @@ internal sealed partial class GameHost2
                     message.ReadBoolean(), message.ReadBoolean(), message.ReadBoolean(), message.ReadBoolean(), message.ReadBoolean(),
                     message.ReadBoolean(), message.ReadBoolean(), message.ReadBoolean(), message.ReadBoolean(), message.ReadBoolean(),
                     message.ReadInt32(), message.ReadFloat(), message.ReadFloat(), message.ReadBoolean(), message.ReadInt32(), message.ReadFloat(), message.ReadBoolean());
+                GameSettings2 settings = GameState.Session;
+                if (settings.hnb = message.ReadBoolean())
+                {
+                    settings.hnd = message.ReadUInt32();
+                }
+                else
+                {
+                    settings.hnc = (AcquisitionMethod)message.ReadByte();
+                }
+                if (settings.hne = message.ReadBoolean())
+                {
+                    settings.hng = message.ReadUInt32();
+                }
+                else
+                {
+                    settings.hnf = (AcquisitionMethod)message.ReadByte();
+                }
+                if (settings.hnh = message.ReadBoolean())
+                {
+                    settings.hnj = message.ReadUInt32();
+                }
+                else
+                {
+                    settings.hni = (AcquisitionMethod)message.ReadByte();
+                }
                 break;
             case MessageType.HostRequestsStart:
             {
@@ -1053,10 +1054,191 @@ internal sealed partial class GameHost2
             case MessageType.ActivatePerk:
                 payloadA.Add(index);
                 byteListC.Add(message.ReadByte());
+                player.PerkQueue.Add(byteListC[byteListC.Count - 1]);
                 break;
             case MessageType.DeactivatePerk:
                 deactivatedPlayers.Add(index);
                 deactivatedPerkIds.Add(message.ReadByte());
+                player.PerkQueue.Remove(deactivatedPerkIds[deactivatedPerkIds.Count - 1]);
+                break;
+            case MessageType.Fire:
+                ReceiveFire(index, player, message);
+                break;
+            case MessageType.KillHookshot:
+                entryListB.Add(new ChatEntry { Kind = index, IsLocked = true });
+                player.Model = PlayerModel.XYZ_None;
+                break;
+            case MessageType.Explode:
+            {
+                ExplosionEvent explosion = new ExplosionEvent { Layer = index, X = message.ReadInt16(), Y = message.ReadInt16(), Z = message.ReadInt16(), Rotation = message.ReadByte(), IsSolid = message.ReadBoolean() };
+                if (explosion.IsSolid)
+                {
+                    explosion.Flags = message.ReadUInt32();
+                    explosion.Variant = 255;
+                }
+                else
+                {
+                    explosion.Variant = message.ReadByte();
+                }
+                explosion.Left = message.ReadUInt16();
+                explosion.Top = message.ReadUInt16();
+                explosion.Right = message.ReadUInt16();
+                explosion.Scale = (float)message.ReadTime(false) - message.SenderConnection.AverageRoundtripTime / 2f;
+                explosion.Count = message.ReadUInt16();
+                ItemDefinition weapon = WeaponFor(explosion.IsSolid, explosion.Flags, explosion.Variant);
+                GameTime now = new GameTime(uptime.Elapsed, TimeSpan.Zero);
+                if (weapon.Kind == WeaponKind.C4)
+                {
+                    ProjectileManager.DetonateChargeWithEffect(index, explosion, now);
+                }
+                else
+                {
+                    Projectile.Explode(new Vector3(explosion.X + WorldManager.WorldCenter.X, explosion.Y + WorldManager.WorldCenter.Y, explosion.Z + WorldManager.WorldCenter.Z), index, explosion.Rotation, weapon,
+                        explosion.Left, explosion.Top, explosion.Right, explosion.Count, 0xFFFF, explosion.Scale, true, false, now);
+                }
+                break;
+            }
+            case MessageType.Kill:
+            {
+                KeyframeData kill = new KeyframeData { Red = index, Green = message.ReadByte(), Blue = message.ReadByte(), Flags = message.ReadByte(), IsSet = message.ReadBoolean() };
+                if (kill.IsSet)
+                {
+                    kill.Stamp = message.ReadUInt32();
+                    kill.Alpha = 255;
+                }
+                else
+                {
+                    kill.Alpha = message.ReadByte();
+                }
+                entryListD.Add(kill);
+                roundManager.RegisterKill(roundManager.players[kill.Green], player, kill.Blue == 255 ? null : roundManager.players[kill.Blue]);
+                PlayerDied(index, player);
+                CheckLives(player);
+                break;
+            }
+            case MessageType.Score:
+                if ((GameMode)message.ReadByte() == GameMode.Onslaught)
+                {
+                    player.ObjectiveCount += message.ReadInt32();
+                    player.Cooldown += message.ReadByte();
+                    TimerPending = true;
+                }
+                else
+                {
+                    message.Position = message.LengthBits;
+                }
+                break;
+            case MessageType.Resources:
+                if (player.CurrentTeam == Team.XYZ_Blue)
+                {
+                    roundManager.PlayerIndex = Math.Max(0, roundManager.PlayerIndex + message.ReadInt32());
+                }
+                else
+                {
+                    roundManager.ResourceTotal = Math.Max(0, roundManager.ResourceTotal + message.ReadInt32());
+                }
+                pendingFlush = true;
+                break;
+            case MessageType.Frozen:
+            {
+                byte freezer = message.ReadByte();
+                player.HasRadar = true;
+                player.IsFrozen = true;
+                if (freezer != index && freezer != 255)
+                {
+                    roundManager.players[freezer].Kills++;
+                    frozenPlayers.Add(new Tuple<byte, byte>(index, freezer));
+                    if (GameState.Session.Mode == GameMode.MeteorSurvival)
+                    {
+                        roundManager.players[freezer].ObjectiveCount += roundManager.Eliminated.Contains(freezer) || roundManager.players[freezer].CurrentTeam == Team.XYZ_Spectator ? 2 : 10;
+                    }
+                }
+                TimerPending = true;
+                break;
+            }
+            case MessageType.ForceStart:
+            {
+                unassignedTeam = index;
+                roundManager.GameId = message.ReadInt64();
+                defaultMapId = message.ReadUInt32();
+                waitingForPlayers = true;
+                countdownSeconds = 0;
+                abandonClock.Reset();
+                abandonClock.Start();
+                NetOutgoingMessage forceStart = Server.CreateMessage();
+                forceStart.Write((byte)58);
+                Broadcast(MessageType.ForceStart, forceStart, Server.Connections, NetDeliveryMethod.ReliableOrdered, 5);
+                break;
+            }
+            case MessageType.Checkpoint:
+            {
+                player.SpawnTimerTicks = message.ReadInt32();
+                player.SpawnDelayTicks = message.ReadInt32();
+                player.IsSpawnQueued = message.ReadBoolean();
+                player.SpawnTimer = message.ReadBoolean() ? message.ReadFloat() : (float)roundManager.FreeBuildTimer.Elapsed.TotalSeconds;
+                NetOutgoingMessage checkpoint = Server.CreateMessage();
+                checkpoint.Write((byte)60);
+                checkpoint.Write(index);
+                checkpoint.Write(player.SpawnTimerTicks);
+                checkpoint.Write(player.SpawnDelayTicks);
+                checkpoint.Write(player.SpawnTimer);
+                checkpoint.Write(player.IsSpawnQueued);
+                Broadcast(MessageType.Checkpoint, checkpoint, Server.Connections, NetDeliveryMethod.ReliableOrdered, 12);
+                break;
+            }
+            case MessageType.TrebuchetSection:
+            {
+                Team team = (Team)message.ReadByte();
+                bool finished = message.ReadBoolean();
+                if (team == Team.XYZ_Red)
+                {
+                    roundManager.RedSiege = SectionDone(team, roundManager.RedSiege, finished);
+                }
+                else
+                {
+                    roundManager.BlueSiege = SectionDone(team, roundManager.BlueSiege, finished);
+                }
+                break;
+            }
+            case MessageType.ClassOverride:
+                GameState.Session.ClassOverrides.Clear();
+                while (message.Position != message.LengthBits)
+                {
+                    ClassLoadout loadout = new ClassLoadout(message.ReadString());
+                    if (loadout.HasCustomWeapon = message.ReadBoolean())
+                    {
+                        loadout.CustomWeaponId = message.ReadUInt32();
+                    }
+                    else
+                    {
+                        loadout.PrimaryWeapon = (WeaponKind)message.ReadByte();
+                    }
+                    loadout.SecondaryWeapon = (WeaponKind)message.ReadByte();
+                    loadout.MeleeWeapon = (WeaponKind)message.ReadByte();
+                    loadout.Grenades[0] = (GrenadeKind)message.ReadByte();
+                    loadout.Grenades[1] = (GrenadeKind)message.ReadByte();
+                    loadout.Kind = (ClassKind)message.ReadByte();
+                    loadout.DataSource = (ItemDataSource)message.ReadByte();
+                    if (loadout.HasCustomSkin = message.ReadBoolean())
+                    {
+                        loadout.CustomSkinId = message.ReadUInt32();
+                    }
+                    else
+                    {
+                        loadout.Skin = (AcquisitionMethod)message.ReadByte();
+                    }
+                    loadout.Equipment[0] = GameSession.Equipments[message.ReadByte()];
+                    loadout.Equipment[1] = GameSession.Equipments[message.ReadByte()];
+                    loadout.Equipment[2] = GameSession.Equipments[message.ReadByte()];
+                    GameState.Session.ClassOverrides.Add(loadout);
+                }
+                break;
+            case MessageType.PlayerClass:
+                player.Body = GameState2.ClassDefinitions[message.ReadByte()];
+                player.Skeleton = GameState2.TradeDefinitions[message.ReadByte()];
+                break;
+            case MessageType.AdminCommand:
+                ReceiveAdminCommand(player, message);
                 break;
             case MessageType.Build:
                 while (message.Position < message.LengthBits)
@@ -1078,6 +1260,268 @@ internal sealed partial class GameHost2
                         }
                     }
                 }
+                break;
+        }
+    }
+
+    // Death and Kill: respawn timer, Onslaught's growing delay, survival death order and Meteor score.
+    private void PlayerDied(byte index, RemotePlayer player)
+    {
+        GameMode mode = GameState.Session.Mode;
+        if (mode == GameMode.FreeBuild)
+        {
+            player.Respawn((float)uptime.Elapsed.TotalSeconds);
+        }
+        else
+        {
+            player.Health = (float)uptime.Elapsed.TotalSeconds + GameState.Session.hmc[(byte)mode] / 1000f;
+            player.RespawnPending = true;
+        }
+        if (mode == GameMode.Onslaught)
+        {
+            GameState.Session.hmc[6] += 1000;
+        }
+        roundManager.SpleefAlive.Remove(index);
+        if ((mode == GameMode.LavaSurvival || mode == GameMode.HideAndACeek || mode == GameMode.MeteorSurvival) && !roundManager.IsEnding && !roundManager.Eliminated.Contains(index))
+        {
+            roundManager.Eliminated.Add(index);
+        }
+        if (mode == GameMode.MeteorSurvival)
+        {
+            player.ObjectiveCount += 5 * (roundManager.Eliminated.Count - 1);
+            TimerPending = true;
+        }
+    }
+
+    // With lives, the game is over when one side (or one player) is left.
+    private void CheckLives(RemotePlayer player)
+    {
+        if (GameState.Session.LivesLimit > 0)
+        {
+            player.SpawnPointIndex--;
+            if (player.SpawnPointIndex == 0)
+            {
+                int alive = 0;
+                int aliveRed = 0;
+                int aliveBlue = 0;
+                foreach (RemotePlayer other in roundManager.players.Values)
+                {
+                    if (other.SpawnPointIndex <= 0 || !other.IsBot || other.CurrentTeam == Team.XYZ_Spectator)
+                    {
+                        continue;
+                    }
+                    if (other.CurrentTeam == Team.XYZ_Red)
+                    {
+                        aliveRed++;
+                    }
+                    else if (other.CurrentTeam == Team.XYZ_Blue)
+                    {
+                        aliveBlue++;
+                    }
+                    else
+                    {
+                        alive++;
+                    }
+                }
+                if ((GameState.Session.IsTeamMode() && (aliveBlue == 0 || aliveRed == 0)) || (!GameState.Session.IsTeamMode() && alive <= 1))
+                {
+                    roundManager.EndGame(true);
+                }
+            }
+        }
+    }
+
+    // Fire: a shot far ahead of the host's clock marks a cheater; else each shot is relayed and flown here as the owner's.
+    private void ReceiveFire(byte index, RemotePlayer player, NetIncomingMessage message)
+    {
+        if ((float)message.ReadTime(false) - NetTime.Now > 10)
+        {
+            ushort zero = new Microsoft.Xna.Framework.Graphics.PackedVector.HalfSingle(0f).PackedValue;
+            player.Level = zero;
+            player.Tier = zero;
+            player.Rank = zero;
+            player.SendExtendedInfo = true;
+            Connections.Add(message.SenderConnection);
+            if (index == GameState.CurrentStage)
+            {
+                roundManager.ElectControllingPlayer();
+            }
+            player.IsDown = true;
+            message.Position = message.LengthBits;
+            return;
+        }
+        while (message.Position != message.LengthBits)
+        {
+            ChatEntry shot = new ChatEntry { Kind = index };
+            shot.MinBounds = new Vector3(message.ReadFloat(), message.ReadFloat(), message.ReadFloat());
+            shot.MaxBounds = new Vector3(message.ReadFloat(), message.ReadFloat(), message.ReadFloat());
+            if (shot.IsVisible = message.ReadBoolean())
+            {
+                shot.Id = message.ReadUInt32();
+                shot.Team = 255;
+            }
+            else
+            {
+                shot.Team = message.ReadByte();
+            }
+            shot.IsActive = message.ReadBoolean();
+            shot.Index = message.ReadUInt16();
+            shot.Width = message.ReadFloat();
+            shot.Height = message.ReadFloat();
+            shot.Depth = (float)message.ReadTime(false) - message.SenderConnection.AverageRoundtripTime / 2f;
+            entryListB.Add(shot);
+            if (shot.Team == (byte)WeaponKind.C4)
+            {
+                if (!roundManager.loadouts.ContainsKey(index))
+                {
+                    roundManager.loadouts.Add(index, new Dictionary<ushort, ChatEntry>());
+                }
+                if (!roundManager.loadouts[index].ContainsKey(shot.Index))
+                {
+                    roundManager.loadouts[index].Add(shot.Index, shot);
+                }
+            }
+            ItemDefinition weapon = WeaponFor(shot.IsVisible, shot.Id, shot.Team);
+            for (int i = 0; i < weapon.SpawnInfo.Stride; i++)
+            {
+                ProjectileManager.CreateProjectile(shot.MinBounds, GameState2.GetCircularPosition(i, weapon.SpawnInfo.Stride, shot.MaxBounds), weapon, shot.IsActive, shot.Width, shot.Height, shot.Depth, player, shot.Index);
+                if (weapon.SpawnInfo.Repeat || !weapon.SpawnInfo.Visible)
+                {
+                    break;
+                }
+            }
+        }
+    }
+
+    // A custom gun (the assault rifle when it is gone), else a built-in weapon.
+    private static ItemDefinition WeaponFor(bool isCustom, uint customId, byte id)
+    {
+        if (!isCustom)
+        {
+            return GameState2.WeaponDefinitions[(WeaponKind)id];
+        }
+        WeaponModel2 custom = GameState2.SkinPackages.Find(customId);
+        return custom != null && custom.Profile != null ? custom.Profile : GameState2.WeaponDefinitions[WeaponKind.AssaultRifle];
+    }
+
+    // TrebuchetSection: a finished section is announced and the next one begins; past the last one the game is over.
+    private GameRoundManager.TeamScore SectionDone(Team team, GameRoundManager.TeamScore state, bool finished)
+    {
+        state.Active = finished;
+        if (finished)
+        {
+            SendTrebuchetStatus(team, state.Points, true, true, null);
+            state.Points++;
+            state.Active = false;
+            if (state.Points >= GameState2.ConfigFileNames.Length)
+            {
+                roundManager.EndGame(true);
+            }
+        }
+        SendTrebuchetStatus(team, state.Points, finished, false, null);
+        return state;
+    }
+
+    // AdminCommand: ban, kick, promote, vote kick, list admins and bans, demote, unban, status.
+    private void ReceiveAdminCommand(RemotePlayer player, NetIncomingMessage message)
+    {
+        WeldaVo.Guncraft.AdminCommands command = (WeldaVo.Guncraft.AdminCommands)message.ReadByte();
+        string name = message.ReadString().ToUpperInvariant();
+        string senderName = player.Name.ToUpperInvariant();
+        switch (command)
+        {
+            case WeldaVo.Guncraft.AdminCommands.XYZ_Ban:
+                if (IsAdmin(senderName) && !IsAdmin(name))
+                {
+                    if (!GameState2.ReportedWords.Contains(name))
+                    {
+                        GameState2.ReportedWords.Add(name);
+                    }
+                    SendChatMessage(255, string.Format(WeldaVo.Guncraft.GuncraftResources.GuncraftStrings.HasBeenBanned, name), false, message.SenderConnection);
+                }
+                goto case WeldaVo.Guncraft.AdminCommands.XYZ_Kick;
+            case WeldaVo.Guncraft.AdminCommands.XYZ_Kick:
+                if (IsAdmin(senderName) && !IsAdmin(name))
+                {
+                    foreach (RemotePlayer other in new List<RemotePlayer>(roundManager.players.Values))
+                    {
+                        if (other.Name.ToUpperInvariant() == name)
+                        {
+                            ResetPlayer(other.PlayerId);
+                        }
+                    }
+                }
+                break;
+            case WeldaVo.Guncraft.AdminCommands.XYZ_Promote:
+                if (IsAdmin(senderName) && !IsAdmin(name))
+                {
+                    AddAdminByName(name);
+                    LogPlayerEvent(255, string.Format(WeldaVo.Guncraft.GuncraftResources.GuncraftStrings.PromoteToAdmin, name), false);
+                }
+                break;
+            case WeldaVo.Guncraft.AdminCommands.XYZ_VoteKick:
+            {
+                if (IsAdmin(name))
+                {
+                    break;
+                }
+                int total = 0;
+                RemotePlayer kicked = null;
+                foreach (RemotePlayer other in roundManager.players.Values)
+                {
+                    if (other.IsBot)
+                    {
+                        total++;
+                        if (other.Name.ToUpperInvariant() == name)
+                        {
+                            kicked = other;
+                        }
+                    }
+                }
+                if (kicked == null)
+                {
+                    break;
+                }
+                if (!aliases.ContainsKey(name))
+                {
+                    aliases.Add(name, new List<string>());
+                }
+                if (!aliases[name].Contains(senderName))
+                {
+                    aliases[name].Add(senderName);
+                    LogPlayerEvent(255, string.Format(WeldaVo.Guncraft.GuncraftResources.GuncraftStrings.VotedToKick + " ({2}/{3})", senderName, name, aliases[name].Count, (int)Math.Ceiling(total * 0.51f)), false);
+                }
+                if (aliases[name].Count >= total * 0.51f)
+                {
+                    ResetPlayer(kicked.PlayerId);
+                }
+                break;
+            }
+            case WeldaVo.Guncraft.AdminCommands.XYZ_ListAdmins:
+                SendChatMessage(255, WeldaVo.Guncraft.GuncraftResources.GuncraftStrings.Admins + ": " + string.Join(", ", GameState2.BannedWords), false, message.SenderConnection);
+                break;
+            case WeldaVo.Guncraft.AdminCommands.XYZ_ListBans:
+                if (IsAdmin(senderName))
+                {
+                    SendChatMessage(255, WeldaVo.Guncraft.GuncraftResources.GuncraftStrings.Bans + ": " + string.Join(", ", GameState2.ReportedWords), false, message.SenderConnection);
+                }
+                break;
+            case WeldaVo.Guncraft.AdminCommands.XYZ_Demote:
+                if (IsAdmin(senderName) && GameState2.BannedWords.Contains(name))
+                {
+                    RemoveAdminByName(name);
+                    LogPlayerEvent(255, string.Format(WeldaVo.Guncraft.GuncraftResources.GuncraftStrings.HasBeenDemoted, name), false);
+                }
+                break;
+            case WeldaVo.Guncraft.AdminCommands.XYZ_Unban:
+                if (IsAdmin(senderName) && GameState2.ReportedWords.Contains(name))
+                {
+                    GameState2.ReportedWords.Remove(name);
+                    LogPlayerEvent(255, string.Format(WeldaVo.Guncraft.GuncraftResources.GuncraftStrings.HasBeenUnbanned, name), false);
+                }
+                break;
+            case WeldaVo.Guncraft.AdminCommands.XYZ_Status:
+                SendPlayerList(message.SenderConnection);
                 break;
         }
     }

@@ -37,6 +37,40 @@ internal sealed partial class GameLobbyScreen
     TeamMode teamMode;
     bool inputEnabled;
 
+    // Eight rows of player slots on each side (from y 57), the map in the middle, settings and loadout panels below.
+    internal GameLobbyScreen()
+    {
+        slotSize = new Point(340, 40);
+        MapImages = new Dictionary<uint, Texture2D>();
+        players = new List<PlayerCharacter>();
+        playerComparer = new PlayerComparer();
+        kickButtons = new List<ClickableRegion>();
+        lockButtons = new List<ClickableRegion>();
+        mapPreview = new ClickableRegion(490, 57, 300, 200);
+        voteButton = new ClickableRegion(490, 217, 300, 40);
+        readyButton = new ClickableRegion(0, 340, 0, 36);
+        settingsPanel = new Rectangle(40, 420, 396, 280);
+        loadoutArea = new Rectangle(440, 420, 800, 280);
+        loadoutBanner = new Rectangle(440, 392, 160, 24);
+        soloTeams = new Team[] { Team.XYZ_Solo, Team.XYZ_Spectator };
+        teamOptions = new Team[] { Team.XYZ_Red, Team.XYZ_Blue, Team.XYZ_Spectator };
+        raceLoadouts = new LoadoutData[] { LoadoutData.None, LoadoutData.Racing, LoadoutData.Spectator };
+        focus = ControlFocus.ReadyButton;
+        RebuildTeamDropdown();
+        if (GameContext.Session.iej.IsHost)
+        {
+            modeOptions = GameSession.IsPreorderOwner
+                ? new GameMode[] { GameMode.DeathMatch, GameMode.TeamDeathMatch, GameMode.CaptureTheFlag, GameMode.LavaSurvival, GameMode.SiegeMode, GameMode.Onslaught, GameMode.Spleef, GameMode.MeteorSurvival, GameMode.FreeBuild }
+                : new GameMode[] { GameMode.DeathMatch, GameMode.TeamDeathMatch, GameMode.CaptureTheFlag, GameMode.LavaSurvival, GameMode.SiegeMode, GameMode.Spleef, GameMode.MeteorSurvival, GameMode.FreeBuild };
+            string[] names = new string[modeOptions.Length];
+            for (int i = 0; i < names.Length; i++)
+            {
+                names[i] = CategoryLabels.fyk[(int)modeOptions[i]];
+            }
+            modeDropdown = new DropdownMenu(names, CategoryLabels.fyk[(int)GameState.Session.hnk], new Rectangle(settingsPanel.X + 8, settingsPanel.Y + 10, 250, 24), true);
+        }
+    }
+
     internal bool IsTeamDropdownClosed()
     {
         return !teamDropdown.IsCollapsed();

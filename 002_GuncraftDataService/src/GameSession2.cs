@@ -224,7 +224,7 @@ sealed partial class GameSession2
         // Start Lidgren.Network (UPnP).
         peerConfig = new NetPeerConfiguration(Config.ServerName);
 
-        peerConfig = new NetPeerConfiguration(ResourceStrings.ResolveString(474073142));
+        peerConfig = new NetPeerConfiguration(WeldaVo.Guncraft.NetworkHelper.AppName);
 
         peerConfig.EnableMessageType(NetIncomingMessageType.DiscoveryResponse);
         peerConfig.EnableMessageType(NetIncomingMessageType.UnconnectedData);
@@ -794,6 +794,5 @@ sealed partial class GameSession2
     internal void StartLocalMatch() { }
     internal void OpenExclusiveContent() { }
     internal void OpenOptions() { }
-    internal void ShowOptions() { }
     internal void ild() { }
 }

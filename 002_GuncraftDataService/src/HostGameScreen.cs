@@ -75,7 +75,7 @@ internal sealed class HostGameScreen : MenuScreen3
         GameOptions options = new GameOptions { IsHost = true, Port = 20501, Password = string.Empty };
         options.ServerName = string.Concat(ResourceStrings.ResolveString(474050302), options.Port);
         options.IsLocal = true;
-        options.Address = System.Net.IPAddress.Parse(ResourceStrings.ResolveString(474073915));
+        options.Address = System.Net.IPAddress.Parse(System.Configuration.ConfigurationManager.AppSettings["HostAddress"] ?? ResourceStrings.ResolveString(474073915));
 
         GameState.IsPaused = true;
         GameSession.IsPrerelease = true;

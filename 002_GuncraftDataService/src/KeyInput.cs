@@ -76,7 +76,14 @@ internal sealed class KeyInput
             {
                 nint hGlobal = System.Runtime.InteropServices.Marshal.AllocHGlobal(System.Runtime.InteropServices.Marshal.SizeOf(message));
                 System.Runtime.InteropServices.Marshal.StructureToPtr(message, hGlobal, true);
-                KeyInput.KeyMessageFilter.TranslateMessage(hGlobal);
+                try
+                {
+                    KeyInput.KeyMessageFilter.TranslateMessage(hGlobal);
+                }
+                catch (System.TypeLoadException)
+                {
+                    // no user32 (Mono): the window's message loop (Application.DoEvents) makes the WM_CHAR itself
+                }
                 System.Runtime.InteropServices.Marshal.FreeHGlobal(hGlobal);
                 if (KeyInput.keyHandlers != null)
                 {

@@ -27,7 +27,7 @@ internal sealed class LanBrowserScreen : MenuScreen3
 
     internal LanBrowserScreen() : base(ResourceStrings2.bvu())
     {
-        config = new NetPeerConfiguration(ResourceStrings.ResolveString(474073142));
+        config = new NetPeerConfiguration(WeldaVo.Guncraft.NetworkHelper.AppName);
         config.EnableMessageType(NetIncomingMessageType.DiscoveryResponse);
         config.EnableUPnP = true;
 
@@ -145,7 +145,7 @@ internal sealed class LanBrowserScreen : MenuScreen3
                         ServerName = hostname,
                         Password = password,
                         IsLocal = true,
-                        Address = IPAddress.Parse(ResourceStrings.ResolveString(474073915))
+                        Address = IPAddress.Parse(System.Configuration.ConfigurationManager.AppSettings["HostAddress"] ?? ResourceStrings.ResolveString(474073915))
                     };
                     try
                     {

@@ -71,6 +71,7 @@ internal sealed class MainGame : Game
 		this.Graphics = new GraphicsDeviceManager(this);
 		this.Graphics.PreferredBackBufferWidth = 1280;
 		this.Graphics.PreferredBackBufferHeight = 720;
+		base.Content = new ContentLoader(base.Services);
 		base.Content.RootDirectory = "Content";
 		GameContext.Install(this, this.Graphics);
 		this.screenManager = new ScreenManager(this);
@@ -86,8 +87,9 @@ internal sealed class MainGame : Game
 		this.renderLock = new object();
 		SystemEvents.SessionSwitch += new SessionSwitchEventHandler(this.OnSessionSwitch);
 		SystemEvents.PowerModeChanged += new PowerModeChangedEventHandler(this.OnPowerModeChanged);
-		GameSettingsLoader.Initialize(null, this.screenManager);
 		GameSession.SetCulture(System.Globalization.CultureInfo.CurrentCulture);
+		GameSettingsLoader.Initialize(null, this.screenManager);
+		GameState2.InitializeContent(); // first scan of the map and content packages; later scans follow the file watchers it starts
 		this.screenManager.AddScreen(new DebugOverlay(), new PlayerIndex?(PlayerIndex.One));
 		this.screenManager.AddScreen(new MainMenuScreen(), new PlayerIndex?(PlayerIndex.One));
 	}

@@ -90,7 +90,7 @@ sealed class MenuScreen : CaptionPanel
 
     private void OnSettingsSelected(object sender, ClickEventArgs e)
     {
-        GameContext.Session.ShowOptions();
+        GameContext.Session.ShowSettingsForm();
     }
 
     internal override void LoadContent()

@@ -1640,7 +1640,8 @@ internal static class ProjectileManager {
             if (sphereVertices.Count > 0) {
                 GameContext.GetDevice().SetVertexBuffer(null);
                 int count = sphereVertices.Count > 3600 ? 3600 : sphereVertices.Count;
-                var items = (VertexPositionColor[])listItemsField.GetValue(sphereVertices);
+                // The list's own array is read by a field name that is a hidden string; ToArray gives the same items.
+                var items = sphereVertices.ToArray();
                 sphereVertexBuffer.SetData(
                     items,
                     0,

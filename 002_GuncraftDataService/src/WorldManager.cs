@@ -1127,7 +1127,8 @@ internal static partial class WorldManager
 		}
 		if (boundaryVertices.Count > 0)
 		{
-			VertexPositionColor[] vertices = (VertexPositionColor[])listItemsField.GetValue(boundaryVertices);
+			// The list's own array is read by a field name that is a hidden string; ToArray gives the same items.
+			VertexPositionColor[] vertices = boundaryVertices.ToArray();
 			boundaryVertexBuffer.SetData<VertexPositionColor>(vertices, 0, boundaryVertices.Count);
 			GameContext.GetDevice().DepthStencilState = DepthStencilState.Default;
 			GameContext.GetDevice().BlendState = BlendState.AlphaBlend;
@@ -1295,7 +1296,8 @@ internal static partial class WorldManager
 		quad.Add(new VertexPositionColor(new Vector3(0f, 0f, -1f), Color.White));
 		quad.Add(new VertexPositionColor(new Vector3(0f, 1f, 1f), Color.White));
 		quad.Add(new VertexPositionColor(new Vector3(0f, 0f, 1f), Color.White));
-		VertexPositionColor[] quadVertices = (VertexPositionColor[])listItemsField.GetValue(quad);
+		// The list's own array is read by a field name that is a hidden string; ToArray gives the same items.
+		VertexPositionColor[] quadVertices = quad.ToArray();
 		checkpointVertexBuffer = new VertexBuffer(GameContext.GetDevice(), typeof(VertexPositionColor), 6, BufferUsage.WriteOnly);
 		checkpointVertexBuffer.SetData<VertexPositionColor>(quadVertices, 0, 6);
 	}

@@ -49,9 +49,17 @@ internal sealed class PistolSpawnMode : Entity
 }
 public sealed class ContentLoader : ContentManager
 {
+    public ContentLoader(IServiceProvider serviceProvider) : base(serviceProvider)
+    {
+    }
+
     public override T Load<T>(string id)
     {
         T result = base.Load<T>(id);
+        // A model whose art is missing comes back blank, without the skinning data its content would carry.
+        Model model = result as Model;
+        if (model != null && model.Tag == null)
+            model.Tag = WeldaVo.GunCraft.SkinnedAnimation.SkinningData.Blank();
         return result;
     }
 }
@@ -104,6 +112,34 @@ internal sealed class BlockPalette
     internal BlockPalette2 Liquid;
     internal BlockPalette2 Pickup;
     internal System.Collections.Generic.List<BlockPalette2> Spawn;
+
+    // Which block types each named category holds is not in the tree: the categories stay empty, and Blocks holds one
+    // palette of every block type isBlockValid admits.
+    internal BlockPalette()
+    {
+        this.Floor = new BlockPalette2();
+        this.Wall = new BlockPalette2();
+        this.Ceiling = new BlockPalette2();
+        this.Door = new BlockPalette2();
+        this.Window = new BlockPalette2();
+        this.Ramp = new BlockPalette2();
+        this.Stairs = new BlockPalette2();
+        this.Cover = new BlockPalette2();
+        this.Hazard = new BlockPalette2();
+        this.Decor = new BlockPalette2();
+        this.Light = new BlockPalette2();
+        this.Liquid = new BlockPalette2();
+        this.Pickup = new BlockPalette2();
+        this.Spawn = new System.Collections.Generic.List<BlockPalette2>();
+        BlockPalette2 all = new BlockPalette2();
+        for (int i = 0; i < 255; i++)
+        {
+            if (this.isBlockValid(i))
+                all.BlockTypes.Add((WeldaVo.Guncraft.model.BlockType)(byte)(i + 1));
+        }
+        this.Blocks = new System.Collections.Generic.List<BlockPalette2> { all };
+    }
+
     private bool isBlockValid(int intBlockType)
     {
         WeldaVo.Guncraft.model.BlockType tempType = (WeldaVo.Guncraft.model.BlockType)(byte)((byte)intBlockType + 1);

@@ -1,5 +1,7 @@
 // Stands in for the Substrate library (Minecraft world files): a world folder with level.dat and region files.
+using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using Substrate.Core;
 
 namespace Substrate
@@ -15,15 +17,22 @@ namespace Substrate
             this.extension = extension;
         }
 
-        // Null when the folder holds no level.dat or no region files (Anvil .mca first, else MCRegion .mcr).
+        // Null when the folder holds no level.dat or no region folder. level.dat (gzip NBT) gives Data.version:
+        // 19133 Anvil (.mca), 19132 MCRegion (.mcr).
         public static NbtWorld Open(string path)
         {
+            string levelPath = Path.Combine(path, "level.dat");
             string regionPath = Path.Combine(path, "region");
-            if (!File.Exists(Path.Combine(path, "level.dat")) || !Directory.Exists(regionPath))
+            if (!File.Exists(levelPath) || !Directory.Exists(regionPath))
                 return null;
-            if (Directory.GetFiles(regionPath, "r.*.mca").Length > 0)
+            Dictionary<string, object> level;
+            using (var stream = new GZipStream(File.OpenRead(levelPath), CompressionMode.Decompress))
+                level = NbtReader.ReadRoot(stream);
+            var data = level == null || !level.ContainsKey("Data") ? null : (Dictionary<string, object>)level["Data"];
+            object version = data != null && data.ContainsKey("version") ? data["version"] : null;
+            if (version is int && (int)version == 19133)
                 return new NbtWorld(regionPath, ".mca");
-            if (Directory.GetFiles(regionPath, "r.*.mcr").Length > 0)
+            if (version is int && (int)version == 19132)
                 return new NbtWorld(regionPath, ".mcr");
             return null;
         }

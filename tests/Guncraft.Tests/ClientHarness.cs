@@ -13,6 +13,9 @@ public sealed class ClientHarness : IDisposable
 
     public ClientHarness()
     {
+        // Every run starts as a first start: no saved data left by an earlier run (the storage stand-in's folder).
+        string saved = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "SavedGames", "Microsoft.Xna.Framework");
+        if (System.IO.Directory.Exists(saved)) System.IO.Directory.Delete(saved, true);
         Exception failure = null;
         MainGame game = null;
         var ready = new ManualResetEventSlim();
@@ -30,7 +33,7 @@ public sealed class ClientHarness : IDisposable
         thread.SetApartmentState(ApartmentState.STA);
         thread.IsBackground = true;
         thread.Start();
-        ready.Wait();
+        Assert.True(ready.Wait(TimeSpan.FromSeconds(120)), "the game was not constructed (a modal message box?)");
         if (failure != null) throw failure;
         Game = game;
         foreach (IGameComponent c in game.Components) if (c is Pump p) pump = p;
@@ -40,6 +43,7 @@ public sealed class ClientHarness : IDisposable
     // Runs the action inside the game loop and returns its result.
     internal T Do<T>(Func<T> action)
     {
+        if (Thread.CurrentThread == thread) return action();
         T result = default(T);
         Exception failure = null;
         var done = new ManualResetEventSlim();
@@ -68,6 +72,20 @@ public sealed class ClientHarness : IDisposable
         {
             Screen[] screens = GameContext.GetGame().GetScreenManager().GetScreensSnapshot();
             return screens.Length == 0 ? null : screens[screens.Length - 1] as T;
+        });
+    }
+
+    // Leaves the background screen alone and puts the given screen on top of it, as a menu does when it opens another.
+    internal T Show<T>(Func<T> create) where T : Screen
+    {
+        return Do(() =>
+        {
+            ScreenManager manager = GameContext.GetGame().GetScreenManager();
+            foreach (Screen screen in manager.GetScreensSnapshot())
+                if (!(screen is DebugOverlay)) manager.RemoveScreen(screen);
+            T shown = create();
+            manager.AddScreen(shown, PlayerIndex.One);
+            return shown;
         });
     }
 

@@ -1,0 +1,63 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+
+// The screenshot and fullscreen keys, pressed on the game window as its key events report them.
+[Collection("client")]
+public class KeyTests
+{
+    readonly ClientHarness client;
+    public KeyTests(ClientHarness client) { this.client = client; }
+
+    void PressKey(Keys key, Func<bool> until)
+    {
+        Form form = (Form)Control.FromHandle(client.Game.Window.Handle);
+        MethodInfo down = typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance);
+        MethodInfo up = typeof(Control).GetMethod("OnKeyUp", BindingFlags.NonPublic | BindingFlags.Instance);
+        client.Do(() => down.Invoke(form, new object[] { new System.Windows.Forms.KeyEventArgs(key) }));
+        client.WaitFor(until, 30);
+        client.Do(() => up.Invoke(form, new object[] { new System.Windows.Forms.KeyEventArgs(key) }));
+    }
+
+    [Fact]
+    public void PrintScreenSavesAScreenshotInTheDocumentsFolder()
+    {
+        client.Show(() => new MainMenuScreen());
+        string folder = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + "/guncraft-shots";
+        DateTime start = DateTime.Now.AddSeconds(-1);
+        Func<FileInfo> shot = () => Directory.Exists(folder) ? Array.Find(new DirectoryInfo(folder).GetFiles("screenshot-*.jpg"),
+            f => f.LastWriteTime >= start && f.Length > 0) : null;
+        FileInfo file = null;
+        try
+        {
+            PressKey(Keys.PrintScreen, () => (file = shot()) != null);
+            Assert.Equal(0xFF, File.ReadAllBytes(file.FullName)[0]);     // a JPEG (SOI marker)
+        }
+        finally
+        {
+            foreach (FileInfo f in Directory.Exists(folder) ? new DirectoryInfo(folder).GetFiles("screenshot-*.jpg") : new FileInfo[0])
+                if (f.LastWriteTime >= start) f.Delete();
+        }
+    }
+
+    [Fact]
+    public void F12TogglesTheBorderlessFullscreenWindowAndBack()
+    {
+        client.Show(() => new MainMenuScreen());
+        Form form = (Form)Control.FromHandle(client.Game.Window.Handle);
+        FormBorderStyle border = client.Do(() => form.FormBorderStyle);
+        System.Drawing.Size size = client.Do(() => form.ClientSize);
+        Assert.False(client.Do(() => client.Game.IsFullscreen()));
+
+        PressKey(Keys.F12, () => client.Game.IsFullscreen());
+        Assert.Equal(FormBorderStyle.None, client.Do(() => form.FormBorderStyle));
+        Assert.Equal(System.Windows.Forms.Screen.PrimaryScreen.Bounds.Size, client.Do(() => form.ClientSize));
+
+        PressKey(Keys.F12, () => !client.Game.IsFullscreen());
+        Assert.Equal(border, client.Do(() => form.FormBorderStyle));
+        Assert.Equal(FormWindowState.Normal, client.Do(() => form.WindowState));
+        Assert.Equal(size, client.Do(() => form.ClientSize));
+    }
+}

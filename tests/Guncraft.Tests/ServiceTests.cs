@@ -1,0 +1,86 @@
+using System.Reflection;
+using Microsoft.Xna.Framework;
+using Xunit;
+
+// The web-service screens: each runs to its call on the data service, whose address is a hidden string, so the call
+// fails and the screen shows its own error text (a resource placeholder).
+[Collection("client")]
+public class ServiceTests
+{
+    readonly ClientHarness client;
+    public ServiceTests(ClientHarness client) { this.client = client; }
+
+    internal static object Field(object owner, string name)
+    {
+        for (System.Type type = owner.GetType(); ; type = type.BaseType)
+        {
+            FieldInfo field = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
+            if (field != null) return field.GetValue(owner);
+        }
+    }
+
+    // The leaderboards, friends and clan screens open from the online lobby (LobbyScreen), whose own start ends at the
+    // hidden master-server address, after a login, which ends at the hidden service address; so the test runs the login's
+    // chat step (GameSession.ConnectChat, which their chat area needs) and opens the screen as the lobby's item does.
+    // (The clan screen opens from the friends' [Clan] item only when the service says the player is in a clan.)
+    internal static T ShowChatScreen<T>(ClientHarness client, System.Func<T> create) where T : ChatScreen
+    {
+        client.Do(() => { if (GameSession.ChatSession == null) GameSession.ConnectChat(); });
+        return client.Show(create);
+    }
+
+    // The main menu's upgrade, gamer-name and register items open these; the menu drops them when the version check,
+    // also on the hidden service address, fails, so the test opens each screen as the item would.
+    [Fact]
+    public void AccountScreensRunToTheServiceAndShowItsError()
+    {
+        AccountUpgradeScreen upgrade = client.Show(() => new AccountUpgradeScreen("player", "secret"));
+        client.Do(() => { ((TextInputField)upgrade.Menu.Items[2]).Text = "KEY"; upgrade.Menu.Items[3].Select(PlayerIndex.One); });
+        Assert.Equal(ResourceStrings2.Error_GENERALERROR(), client.Do(() => Field(upgrade, "message")));
+
+        NameEntryScreen gamer = client.Show(() => new NameEntryScreen("player"));
+        client.Do(() => { ((TextInputField)gamer.Menu.Items[1]).Text = "player@example.org"; gamer.Menu.Items[2].Select(PlayerIndex.One); });
+        Assert.Equal(ResourceStrings2.CreateGamerError(), client.Do(() => Field(gamer, "statusText")));
+
+        GameSetupScreen2 register = client.Show(() => new GameSetupScreen2("player", "secret", GameContext.GetGame().GetScreenManager().GetFont()));
+        client.Do(() => register.Menu.Items[4].Select(PlayerIndex.One));
+        Assert.Equal(ResourceStrings2.GenericErrorMessage(), client.Do(() => Field(register, "message")));
+        Assert.Same(register, client.Top<GameSetupScreen2>());
+    }
+
+    [Fact]
+    public void ClanCreationChecksItsFieldsThenRunsToCreateClan()
+    {
+        ClanCreationScreen creation = client.Show(() => new ClanCreationScreen());
+        client.Do(() => creation.Menu.Items[4].Select(PlayerIndex.One));
+        Assert.Equal(ResourceStrings2.BlankClanNameMessage(), client.Do(() => Field(creation, "errorMessage")));
+        client.Do(() =>
+        {
+            ((TextInputField)creation.Menu.Items[0]).Text = "Diggers";
+            ((TextInputField)creation.Menu.Items[1]).Text = "DIG";
+            creation.Menu.Items[4].Select(PlayerIndex.One);
+        });
+        Assert.Equal(ResourceStrings2.ClanErrorMessage(), client.Do(() => Field(creation, "errorMessage")));
+    }
+
+    [Fact]
+    public void LeaderboardAndClanScreensFetchOnOpenAndShowTheirLoadError()
+    {
+        LeaderboardScreen board = ShowChatScreen(client, () => new LeaderboardScreen());
+        client.WaitFor(() => board.StatusText == ResourceStrings2.NetworkError());
+        Assert.Equal(0, client.Do(() => board.Menu.Items.Count));
+
+        ClanScreen clan = ShowChatScreen(client, () => new ClanScreen());
+        client.WaitFor(() => clan.StatusText == ResourceStrings2.ErrorLoadingClanText());
+    }
+
+    [Fact]
+    public void FriendsShowTheLoadErrorAndTheClanButtonStopsAtTheService()
+    {
+        FriendsMenu friends = ShowChatScreen(client, () => new FriendsMenu());
+        client.WaitFor(() => friends.StatusText == ResourceStrings2.FriendsLoadErrorText());
+        client.Do(() => ((ItemList)Field(friends, "SecondaryMenu")).Items[4].Select(PlayerIndex.One));
+        Assert.Equal(ResourceStrings2.ClanLoadErrorText(), client.Do(() => friends.StatusText));
+        Assert.Same(friends, client.Top<FriendsMenu>());
+    }
+}

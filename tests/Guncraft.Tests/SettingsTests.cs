@@ -1,0 +1,69 @@
+using System.IO;
+using Microsoft.Xna.Framework;
+using Xunit;
+
+// Settings and key bindings changed on their screens, saved, and read back by the start's load path.
+[Collection("client")]
+public class SettingsTests
+{
+    readonly ClientHarness client;
+    public SettingsTests(ClientHarness client) { this.client = client; }
+
+    // The save file and the loadouts in memory as they were, so no later start reads what this test left.
+    void Restore(byte[] saved, ClassLoadout[] loadouts)
+    {
+        client.Do(() =>
+        {
+            SaveHost host = (SaveHost)GameSession.Server;
+            if (saved == null) host.DeleteFile(GameSession.SaveChannel, GameSession.SaveHandlerName);
+            else host.WriteFile(new MemoryStream(saved), GameSession.SaveChannel, GameSession.SaveHandlerName);
+            GameSession.Profile.Loadouts.Clear();
+            GameSession.Profile.Loadouts.AddRange(loadouts);
+        });
+    }
+
+    [Fact]
+    public void ChangedSettingsAndBindingsAreSavedAndReadBackAtTheNextStart()
+    {
+        byte[] saved = client.Do(() =>
+        {
+            SaveHost host = (SaveHost)GameSession.Server;
+            MemoryStream copy = null;
+            if (host.FileExists(GameSession.SaveChannel, GameSession.SaveHandlerName))
+                host.ReadFile(GameSession.SaveChannel, GameSession.SaveHandlerName, s => s.CopyTo(copy = new MemoryStream()));
+            return copy == null ? null : copy.ToArray();
+        });
+        ClassLoadout[] loadouts = client.Do(() => GameSession.Profile.Loadouts.ToArray());
+        try { SaveAndReadBack(); }
+        finally { Restore(saved, loadouts); }
+    }
+
+    void SaveAndReadBack()
+    {
+        SettingsScreen settings = client.Show(() => new SettingsScreen());
+        bool hints = !client.Do(() => GameSession.ShowHints);
+        client.Do(() => settings.OnItemSelected(3, PlayerIndex.One));       // the hints toggle (first page)
+
+        client.Do(() => settings.OnItemSelected(0, PlayerIndex.One));       // Controls: the key-binding pages
+        client.WaitFor(() => MenuTests.TopScreen() is PagedMenuScreen);
+        PagedMenuScreen controls = (PagedMenuScreen)client.Do(() => MenuTests.TopScreen());
+        client.Do(() => controls.OnItemSelected(0, PlayerIndex.One));       // the first binding waits for a key
+        int bound = -1;
+        MenuTests.PressKey(client, System.Windows.Forms.Keys.K, () =>
+            (bound = System.Array.FindIndex(InputBindings.Bindings, b => b.Key == Microsoft.Xna.Framework.Input.Keys.K)) >= 0);
+        client.Do(() => controls.OnItemSelected(controls.Menu.Items.Count - 1, PlayerIndex.One));   // Back
+
+        client.Do(() => settings.OnItemSelected(11, PlayerIndex.One));      // Apply: stores and saves
+        Assert.Equal(hints, client.Do(() => GameSession.ShowHints));
+
+        // The next start: fresh defaults in memory, then the start's own load of the saved data.
+        client.Do(() =>
+        {
+            GameSession.ShowHints = !hints;
+            InputBindings.InitBindings();
+            GameSettingsLoader.Initialize(null, GameContext.GetGame().GetScreenManager());
+        });
+        Assert.Equal(hints, client.Do(() => GameSession.ShowHints));
+        Assert.Equal(Microsoft.Xna.Framework.Input.Keys.K, client.Do(() => InputBindings.Bindings[bound].Key));
+    }
+}
