@@ -1920,8 +1920,8 @@ internal static partial class GameState2
 			},
 
 			{
-				WeaponKind.XYZ_Grenadier,
-				new ItemDefinition(WeaponKind.XYZ_Grenadier, ResourceStrings.ResolveString(474062008), Faction.XYZ_Secondary, FireMode.Bazooka, new DisplayOptions(false, 0, 0, 160, 40, 160, 40, 0f, 1f), new ProjectileSettings(1000, 0.2f, 60f, 150, 15f, 300, true, true, 0f, 2, false, 1), new ItemEffects(Color.Gray, false, true, null), new SlotInfo(4, 7, false, false), new ArenaLayout(false, 1000, 1, 0, false, false), false)
+				WeaponKind.BlockBuster,
+				new ItemDefinition(WeaponKind.BlockBuster, ResourceStrings.ResolveString(474062008), Faction.XYZ_Secondary, FireMode.Bazooka, new DisplayOptions(false, 0, 0, 160, 40, 160, 40, 0f, 1f), new ProjectileSettings(1000, 0.2f, 60f, 150, 15f, 300, true, true, 0f, 2, false, 1), new ItemEffects(Color.Gray, false, true, null), new SlotInfo(4, 7, false, false), new ArenaLayout(false, 1000, 1, 0, false, false), false)
 			},
 
 			{

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Xunit;
 
@@ -41,6 +42,11 @@ public class SettingsTests
     void SaveAndReadBack()
     {
         SettingsScreen settings = client.Show(() => new SettingsScreen());
+        client.Do(() =>     // the profile holds the starting loadout (a start adds it when the file has none)
+        {
+            GameSession.Profile.Loadouts.Clear();
+            GameSession.Profile.Loadouts.Add(new ClassLoadout("Saved"));
+        });
         bool hints = !client.Do(() => GameSession.ShowHints);
         client.Do(() => settings.OnItemSelected(3, PlayerIndex.One));       // the hints toggle (first page)
 
@@ -59,11 +65,14 @@ public class SettingsTests
         // The next start: fresh defaults in memory, then the start's own load of the saved data.
         client.Do(() =>
         {
+            GameSession.Profile.Loadouts.Clear();
             GameSession.ShowHints = !hints;
             InputBindings.InitBindings();
             GameSettingsLoader.Initialize(null, GameContext.GetGame().GetScreenManager());
         });
         Assert.Equal(hints, client.Do(() => GameSession.ShowHints));
         Assert.Equal(Microsoft.Xna.Framework.Input.Keys.K, client.Do(() => InputBindings.Bindings[bound].Key));
+        // The loadout is read back as saved, not dropped by its check nor lost to the corrupt-file path (a modal box).
+        Assert.Equal("Saved", client.Do(() => GameSession.Profile.Loadouts.Single().Name));
     }
 }
