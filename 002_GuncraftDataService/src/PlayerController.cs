@@ -17,7 +17,6 @@ internal class PlayerController : ModeRule
     internal PlayerController(PlayerCharacter owner)
         : base(owner)
     {
-        baseSpeed = GetDefaultBaseSpeed();
     }
 
     internal float GetFlightSpeed()

@@ -10,6 +10,7 @@ public sealed class ClientHarness : IDisposable
     internal readonly MainGame Game;
     readonly Thread thread;
     readonly Pump pump;
+    Exception died;
 
     public ClientHarness()
     {
@@ -28,7 +29,7 @@ public sealed class ClientHarness : IDisposable
                 ready.Set();
                 game.Run();
             }
-            catch (Exception e) { failure = e; ready.Set(); }
+            catch (Exception e) { failure = died = e; ready.Set(); }
         });
         thread.SetApartmentState(ApartmentState.STA);
         thread.IsBackground = true;
@@ -48,7 +49,8 @@ public sealed class ClientHarness : IDisposable
         Exception failure = null;
         var done = new ManualResetEventSlim();
         pump.Post(() => { try { result = action(); } catch (Exception e) { failure = e; } done.Set(); });
-        Assert.True(done.Wait(TimeSpan.FromSeconds(60)), "the game loop did not run the action");
+        if (!done.Wait(TimeSpan.FromSeconds(60)))
+            throw new Exception("the game loop did not run the action", died);
         if (failure != null) throw new Exception("in the game loop: " + failure.Message, failure);
         return result;
     }
