@@ -417,21 +417,21 @@ internal sealed class ChatConsole
             commandString = m_willBeSent.Substring(firstSpace + 1);
         }
 
-        Common.ClientCommands commandToSend = Common.ClientCommands.Null;
+        WeldaVo.Guncraft.AdminCommands? commandToSend = null;
         if (TextUtility.IsBlank(commandString))
         {
             // Similar commands, where its okay to have no string afterwards
             if (command == ResourceStrings.ResolveString(474071468))
             {
-                commandToSend = Common.ClientCommands.F;
+                commandToSend = WeldaVo.Guncraft.AdminCommands.XYZ_ListAdmins;
             }
             else if (command == ResourceStrings.ResolveString(474071473))
             {
-                commandToSend = Common.ClientCommands.Mute;
+                commandToSend = WeldaVo.Guncraft.AdminCommands.XYZ_ListBans;
             }
             else if (command == ResourceStrings.ResolveString(474071364))
             {
-                commandToSend = Common.ClientCommands.UnMute;
+                commandToSend = WeldaVo.Guncraft.AdminCommands.XYZ_Status;
             }
 
             // Regardless if the command will be sent out by a client, we need to clear the local commandString
@@ -441,27 +441,27 @@ internal sealed class ChatConsole
         {
             if (command == ResourceStrings.ResolveString(474071369))
             {
-                commandToSend = Common.ClientCommands.Global;
+                commandToSend = WeldaVo.Guncraft.AdminCommands.XYZ_Ban;
             }
             else if (command == ResourceStrings.ResolveString(474071388))
             {
-                commandToSend = Common.ClientCommands.Me;
+                commandToSend = WeldaVo.Guncraft.AdminCommands.XYZ_Promote;
             }
             else if (command == ResourceStrings.ResolveString(474071398))
             {
-                commandToSend = Common.ClientCommands.Broadcast;
+                commandToSend = WeldaVo.Guncraft.AdminCommands.XYZ_VoteKick;
             }
             else if (command == ResourceStrings.ResolveString(474071412))
             {
-                commandToSend = Common.ClientCommands.Tell;
+                commandToSend = WeldaVo.Guncraft.AdminCommands.XYZ_Demote;
             }
             else if (command == ResourceStrings.ResolveString(474071419))
             {
-                commandToSend = Common.ClientCommands.Reply;
+                commandToSend = WeldaVo.Guncraft.AdminCommands.XYZ_Unban;
             }
             else if (command == ResourceStrings.ResolveString(474071304))
             {
-                commandToSend = Common.ClientCommands.Kick;
+                commandToSend = WeldaVo.Guncraft.AdminCommands.XYZ_Kick;
             }
             else if (command == ResourceStrings.ResolveString(474071324))
             {
@@ -482,12 +482,12 @@ internal sealed class ChatConsole
                 return true;
             }
         }
-        if (commandToSend != Common.ClientCommands.Null)
+        if (commandToSend != null)
         {
             // This is a valid command that was sent by someone.
             chatNetMessage.Write((byte)51);
             chatNetMessage.Write(GameContext.Session.GetLocalPlayerId());
-            chatNetMessage.Write((byte)commandToSend);
+            chatNetMessage.Write((byte)commandToSend.Value);
             chatNetMessage.Write(commandString);
             GameContext.Session.SendMessage(chatNetMessage, NetDeliveryMethod.ReliableOrdered, 13);
             return true;

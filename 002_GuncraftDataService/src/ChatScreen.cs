@@ -186,8 +186,21 @@ internal class ChatScreen : MenuScreen3
 		}
 	}
 
+	// The list's first row is the channel, the others the private conversations: the one clicked is shown and written to.
 	private void HandlePrivateChatClick()
 	{
+		int row = (InputBindings.GetMousePosition().Y - this.privateChatListBounds.Y) / 17 + this.privateChatScroll;
+		if (row == 0)
+		{
+			this.Users = this.Chat.Channel;
+			this.Target = new IrcTarget(ResourceStrings.ResolveString(474061024));
+		}
+		else if (row <= GameSession.PrivateChats.Count)
+		{
+			this.Users = GameSession.PrivateChats[row - 1].Log;
+			this.Target = new IrcTarget(GameSession.PrivateChats[row - 1].Nickname);
+			GameSession.PrivateChats[row - 1].NeedsNotify = false;
+		}
 	}
 
 	protected virtual void HandleMouseClicks()
@@ -388,6 +401,12 @@ internal class ChatScreen : MenuScreen3
 
 	private void DrawPrivateChats(SpriteBatch spriteBatch)
 	{
+		for (int i = this.privateChatScroll; i <= GameSession.PrivateChats.Count && i < this.privateChatScroll + 14; i++)
+		{
+			string text = (i == 0) ? ResourceStrings.ResolveString(474061024) : GameSession.FormatPlayerName(GameSession.PrivateChats[i - 1].Nickname, false);
+			TextLogPanel log = (i == 0) ? this.Chat.Channel : GameSession.PrivateChats[i - 1].Log;
+			spriteBatch.DrawString(this.HighlightFont, text, new Vector2((float)this.privateChatListBounds.X, (float)(this.privateChatListBounds.Y + (i - this.privateChatScroll) * 17)), (this.Users == log) ? Color.Lime : Color.White);
+		}
 	}
 
 	internal override void DrawItems(GameTime gameTime, SpriteBatch spriteBatch)

@@ -1232,8 +1232,4 @@ internal sealed class ChunkMap : CellGrid<Chunk>
             }
         }
     }
-
-    // Callers (MainMenuScreen3.ResetGameState, MenuScreen.ConfirmMapName) show no effect; they do nothing yet.
-    internal void ResetEntities() { }
-    internal void Initialize(GameSettings2 settings) { }
 }

@@ -118,10 +118,11 @@ internal sealed class ChunkMeshBuilder
 	internal bool UploadMeshBuffers(Chunk chunk)
 	{
 		this.BuildFaces(chunk);
-		BillboardVertex[] vertices = (BillboardVertex[])this.vertexItemsField.GetValue(this.opaqueVertices);
-		BillboardVertex[] waterVertices = (BillboardVertex[])this.vertexItemsField.GetValue(this.transparentVertices);
-		ushort[] indices = (ushort[])this.indexItemsField.GetValue(this.opaqueIndices);
-		ushort[] waterIndices = (ushort[])this.indexItemsField.GetValue(this.transparentIndices);
+		// The lists' own arrays are read by a field name that is a hidden string; ToArray gives the same items.
+		BillboardVertex[] vertices = this.opaqueVertices.ToArray();
+		BillboardVertex[] waterVertices = this.transparentVertices.ToArray();
+		ushort[] indices = this.opaqueIndices.ToArray();
+		ushort[] waterIndices = this.transparentIndices.ToArray();
 		lock (chunk.VertexLock)
 		{
 			if (this.opaqueVertices.Count > 0)

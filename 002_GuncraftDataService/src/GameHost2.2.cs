@@ -24,7 +24,7 @@ internal sealed partial class GameHost2
 			int num = 0;
 			foreach (RemotePlayer current in roundManager.players.Values)
 			{
-				if (!current.IsBot)
+				if (!current.StillConnected)
 				{
 					num++;
 				}
@@ -49,7 +49,7 @@ internal sealed partial class GameHost2
 			int num = 0;
 			foreach (RemotePlayer current in roundManager.players.Values)
 			{
-				if (current.IsBot && current.Connection.AverageRoundtripTime >= 0f)
+				if (current.StillConnected && current.Connection.AverageRoundtripTime >= 0f)
 				{
 					result += current.Connection.AverageRoundtripTime;
 					num++;

@@ -7,7 +7,7 @@ internal sealed partial class GameHost2
 {
     private void ResetPlayer(byte playerId)
     {
-        this.roundManager.players[playerId].IsBot = false;
+        this.roundManager.players[playerId].StillConnected = false;
         this.roundManager.players[playerId].IsAiming = true;
         this.ghostPending = true;
         this.RemoveFromGroups(this.roundManager.players[playerId].Name);
@@ -75,7 +75,7 @@ internal sealed partial class GameHost2
             player.IsFrozen = false;
             if (GameState.Session.hnk == GameMode.Race || GameState.Session.hnk == GameMode.Spleef)
             {
-                player.IsSpectator = true;
+                player.ChooseInitialClass = true;
             }
         }
         this.deaths.Clear();
@@ -255,12 +255,12 @@ internal sealed partial class GameHost2
         GameHost2.Log.BufferInfo(ResourceStrings.ResolveString(474052123));
         foreach (RemotePlayer player in this.roundManager.players.Values)
         {
-            if (!player.IsBot)
+            if (!player.StillConnected)
             {
-                player.IsDown = true;
+                player.DataIsSyncd = true;
                 continue;
             }
-            player.IsDown = false;
+            player.DataIsSyncd = false;
         }
         NetOutgoingMessage message = this.Server.CreateMessage();
         message.Write((byte)34);

@@ -41,7 +41,7 @@ internal sealed partial class GameHost2
 			RemotePlayer firstPlayer = null;
 			foreach (RemotePlayer value in roundManager.players.Values)
 			{
-				if (value.IsBot)
+				if (value.StillConnected)
 				{
 					if (firstPlayer == null && value.CurrentTeam != Team.XYZ_Spectator)
 					{
@@ -73,32 +73,32 @@ internal sealed partial class GameHost2
 		if (isReconnect)
 		{
 			AppendLog(string.Concat(roundManager.players[playerId].Connection.RemoteEndPoint.Address, ResourceStrings.ResolveString(474052159)));
-			AppendLog(string.Concat(ResourceStrings.ResolveString(474051024), lastMessageKind));
+			AppendLog(string.Concat(ResourceStrings.ResolveString(474051024), nextPlayerId));
 			foreach (RemotePlayer value2 in roundManager.players.Values)
 			{
 				AppendLog(string.Concat(new object[] { value2.PlayerId, ResourceStrings.ResolveString(474048696), value2.Level, ResourceStrings.ResolveString(474083325), value2.Tier, ResourceStrings.ResolveString(474083325), value2.Rank }));
 			}
-			roundManager.players[playerId].IsSpectator = false;
-			roundManager.players[playerId].IsBot = true;
+			roundManager.players[playerId].ChooseInitialClass = false;
+			roundManager.players[playerId].StillConnected = true;
 			roundManager.players[playerId].Level = (roundManager.players[playerId].Tier = (roundManager.players[playerId].Rank = 0));
 			roundManager.players[playerId].Connection = msg.SenderConnection;
 			roundManager.players[playerId].IsAiming = false;
-			roundManager.players[playerId].IsDown = false;
+			roundManager.players[playerId].DataIsSyncd = false;
 			roundManager.players[playerId].IsVisible = isVisible;
 			roundManager.players[playerId].CurrentTeam = team;
 			roundManager.players[playerId].PendingTeam = team;
 			roundManager.players[playerId].Loadout = ((team != Team.XYZ_Spectator) ? LoadoutData.Default : LoadoutData.Spectator);
 			roundManager.players[playerId].IsRespawning = false;
-			roundManager.players[playerId].IsHidden = false;
+			roundManager.players[playerId].GunsSyncd = false;
 			connection = msg.SenderConnection;
 			SendIndexReply(playerId, msg);
 		}
 		else
 		{
 			RemotePlayer player = null;
-			if (lastMessageKind < networkConfig.MaximumConnections)
+			if (nextPlayerId < networkConfig.MaximumConnections)
 			{
-				RemotePlayer newPlayer = new RemotePlayer(lastMessageKind, this);
+				RemotePlayer newPlayer = new RemotePlayer(nextPlayerId, this);
 				newPlayer.CurrentTeam = team;
 				newPlayer.PendingTeam = team;
 				newPlayer.Loadout = ((team != Team.XYZ_Spectator) ? LoadoutData.Default : LoadoutData.Spectator);
@@ -107,20 +107,21 @@ internal sealed partial class GameHost2
 				newPlayer.Rank = 0;
 				newPlayer.Connection = msg.SenderConnection;
 				newPlayer.Name = name;
-				newPlayer.IsBot = true;
-				newPlayer.IsDown = false;
+				newPlayer.StillConnected = true;
+				newPlayer.DataIsSyncd = false;
 				newPlayer.IsVisible = isVisible;
-				newPlayer.IsHidden = false;
+				newPlayer.GunsSyncd = false;
 				newPlayer.SpawnPointIndex = GameState.Session.defaultSpawnPoint;
 				player = newPlayer;
-				playerId = lastMessageKind;
+				playerId = nextPlayerId;
 				roundManager.players.Add(playerId, player);
+				nextPlayerId++;
 			}
 			else if (roundManager.players.Count > 1)
 			{
 				foreach (byte key2 in roundManager.players.Keys)
 				{
-					if (!roundManager.players[key2].IsBot)
+					if (!roundManager.players[key2].StillConnected)
 					{
 						playerId = key2;
 						RemotePlayer replacement = new RemotePlayer(playerId, this);
@@ -132,11 +133,11 @@ internal sealed partial class GameHost2
 						replacement.Rank = 0;
 						replacement.Connection = msg.SenderConnection;
 						replacement.Name = name;
-						replacement.IsBot = true;
-						replacement.IsDown = false;
-						replacement.IsSpectator = false;
+						replacement.StillConnected = true;
+						replacement.DataIsSyncd = false;
+						replacement.ChooseInitialClass = false;
 						replacement.IsVisible = isVisible;
-						replacement.IsHidden = false;
+						replacement.GunsSyncd = false;
 						player = replacement;
 						roundManager.players[key2] = player;
 						break;
@@ -144,7 +145,7 @@ internal sealed partial class GameHost2
 				}
 			}
 			AppendLog(string.Concat(new object[] { player.Connection.RemoteUniqueIdentifier, ResourceStrings.ResolveString(474051060), player.Connection.RemoteEndPoint.Address, ResourceStrings.ResolveString(474052089) }));
-			AppendLog(string.Concat(ResourceStrings.ResolveString(474051024), lastMessageKind));
+			AppendLog(string.Concat(ResourceStrings.ResolveString(474051024), nextPlayerId));
 			foreach (RemotePlayer value3 in roundManager.players.Values)
 			{
 				AppendLog(string.Concat(new object[] { value3.PlayerId, ResourceStrings.ResolveString(474048696), value3.Level, ResourceStrings.ResolveString(474083325), value3.Tier, ResourceStrings.ResolveString(474083325), value3.Rank }));
@@ -212,7 +213,7 @@ internal sealed partial class GameHost2
 				joinMessage.Write(roundManager.players[key5].Name);
 				joinMessage.Write((byte)roundManager.players[key5].CurrentTeam);
 				joinMessage.Write((byte)roundManager.players[key5].Loadout);
-				joinMessage.Write(!roundManager.players[key5].IsBot);
+				joinMessage.Write(!roundManager.players[key5].StillConnected);
 				joinMessage.Write(roundManager.players[key5].IsAiming);
 				joinMessage.Write(roundManager.players[key5].IsPerkActive);
 				joinMessage.Write(roundManager.players[key5].IsVisible);
@@ -226,7 +227,7 @@ internal sealed partial class GameHost2
 				ownJoinMessage.Write(roundManager.players[key5].Name);
 				ownJoinMessage.Write((byte)roundManager.players[key5].CurrentTeam);
 				ownJoinMessage.Write((byte)roundManager.players[key5].Loadout);
-				ownJoinMessage.Write(!roundManager.players[key5].IsBot);
+				ownJoinMessage.Write(!roundManager.players[key5].StillConnected);
 				ownJoinMessage.Write(roundManager.players[key5].IsAiming);
 				ownJoinMessage.Write(roundManager.players[key5].IsPerkActive);
 				ownJoinMessage.Write(roundManager.players[key5].IsVisible);
@@ -243,7 +244,7 @@ internal sealed partial class GameHost2
 		}
 		foreach (byte key7 in roundManager.players.Keys)
 		{
-			if (roundManager.players[key7].IsSpectator)
+			if (roundManager.players[key7].ChooseInitialClass)
 			{
 				NetOutgoingMessage classMessage = Server.CreateMessage();
 				classMessage.Write((byte)22);
@@ -392,7 +393,7 @@ internal sealed partial class GameHost2
 		}
 		if (roundManager.State != MatchPhase.Lobby)
 		{
-			roundManager.players[playerId].IsDown = false;
+			roundManager.players[playerId].DataIsSyncd = false;
 			NetOutgoingMessage syncMessage = Server.CreateMessage();
 			syncMessage.Write((byte)34);
 			syncMessage.Write(AllowWeapons);

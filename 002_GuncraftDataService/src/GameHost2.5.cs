@@ -85,7 +85,7 @@ internal sealed partial class GameHost2
         {
             foreach (byte key1 in this.roundManager.players.Keys)
             {
-                if (!this.roundManager.players[key1].IsBot)
+                if (!this.roundManager.players[key1].StillConnected)
                 {
                     netOutgoingMessage1 = this.Server.CreateMessage();
                     netOutgoingMessage1.Write((byte)MessageType.Ghost);
@@ -291,7 +291,7 @@ internal sealed partial class GameHost2
 
             foreach (RemotePlayer current4 in this.roundManager.players.Values)
             {
-                if (current4.IsBot)
+                if (current4.StillConnected)
                 {
                     if (current4.SendExtendedInfo || current4.SendClassData || current4.SendWeaponData)
                     {
@@ -537,7 +537,7 @@ internal sealed partial class GameHost2
                     int b2 = 0;
                     foreach (RemotePlayer current9 in this.roundManager.players.Values)
                     {
-                        if (current9.IsBot)
+                        if (current9.StillConnected)
                         {
                             b2++;
                         }
@@ -608,7 +608,7 @@ internal sealed partial class GameHost2
 
         foreach (RemotePlayer current0 in this.roundManager.players.Values)
         {
-            if (current0.IsBot)
+            if (current0.StillConnected)
             {
                 continue;
             }

@@ -321,7 +321,7 @@ internal sealed partial class GameHost2
         System.Collections.Generic.List<string> list = new System.Collections.Generic.List<string>();
         foreach (RemotePlayer player in this.roundManager.players.Values)
         {
-            if (!player.IsBot)
+            if (!player.StillConnected)
             {
                 continue;
             }
@@ -368,7 +368,7 @@ internal sealed partial class GameHost2
         netOutgoingMessage.Write((byte)64);
         foreach (RemotePlayer player in this.roundManager.players.Values)
         {
-            if (player.IsBot)
+            if (player.StillConnected)
             {
                 netOutgoingMessage.Write(player.PlayerId);
                 netOutgoingMessage.Write(player.TargetIndex);
@@ -389,11 +389,11 @@ internal sealed partial class GameHost2
         int bots = 0;
         foreach (RemotePlayer player in this.roundManager.players.Values)
         {
-            if (!this.roundManager.Eliminated.Contains(player.PlayerId) && player.IsBot && player.CurrentTeam != Team.XYZ_Spectator && player.IsSpectator)
+            if (!this.roundManager.Eliminated.Contains(player.PlayerId) && player.StillConnected && player.CurrentTeam != Team.XYZ_Spectator && player.ChooseInitialClass)
             {
                 remaining++;
             }
-            if (player.IsSpectator)
+            if (player.ChooseInitialClass)
             {
                 flagged++;
             }
@@ -401,7 +401,7 @@ internal sealed partial class GameHost2
             {
                 spectators++;
             }
-            if (player.IsBot)
+            if (player.StillConnected)
             {
                 bots++;
             }
@@ -418,11 +418,11 @@ internal sealed partial class GameHost2
                 object[] parts = new object[8];
                 parts[0] = player.Name;
                 parts[1] = ResourceStrings.ResolveString(474071535);
-                parts[2] = player.IsDown;
+                parts[2] = player.DataIsSyncd;
                 parts[3] = ResourceStrings.ResolveString(474071252);
-                parts[4] = player.IsHidden;
+                parts[4] = player.GunsSyncd;
                 parts[5] = ResourceStrings.ResolveString(474071252);
-                parts[6] = player.IsBot;
+                parts[6] = player.StillConnected;
                 parts[7] = ResourceStrings.ResolveString(474074340);
                 this.SendChatMessage(255, string.Concat(parts), false, connection);
             }
@@ -440,11 +440,11 @@ internal sealed partial class GameHost2
                     parts[1] = ResourceStrings.ResolveString(474071535);
                     parts[2] = this.roundManager.Eliminated.Contains(player.PlayerId);
                     parts[3] = ResourceStrings.ResolveString(474071252);
-                    parts[4] = player.IsBot;
+                    parts[4] = player.StillConnected;
                     parts[5] = ResourceStrings.ResolveString(474071252);
                     parts[6] = player.CurrentTeam;
                     parts[7] = ResourceStrings.ResolveString(474071252);
-                    parts[8] = player.IsSpectator;
+                    parts[8] = player.ChooseInitialClass;
                     parts[9] = ResourceStrings.ResolveString(474074340);
                     this.SendChatMessage(255, string.Concat(parts), false, connection);
                 }
@@ -457,11 +457,11 @@ internal sealed partial class GameHost2
                     parts[1] = ResourceStrings.ResolveString(474071535);
                     parts[2] = this.roundManager.SpleefAlive.Contains(player.PlayerId);
                     parts[3] = ResourceStrings.ResolveString(474071252);
-                    parts[4] = player.IsBot;
+                    parts[4] = player.StillConnected;
                     parts[5] = ResourceStrings.ResolveString(474071252);
                     parts[6] = player.CurrentTeam;
                     parts[7] = ResourceStrings.ResolveString(474071252);
-                    parts[8] = player.IsSpectator;
+                    parts[8] = player.ChooseInitialClass;
                     parts[9] = ResourceStrings.ResolveString(474074340);
                     this.SendChatMessage(255, string.Concat(parts), false, connection);
                 }

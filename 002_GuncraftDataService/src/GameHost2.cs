@@ -11,7 +11,7 @@ using Microsoft.Xna.Framework.Graphics;
 internal sealed partial class GameHost2
 {
     internal NetState NetState;
-    private byte lastMessageKind;
+    private byte nextPlayerId;
     internal GameRoundManager roundManager;
     internal bool TeamsAssigned;
     internal uint lastPackageId;
@@ -116,7 +116,7 @@ internal sealed partial class GameHost2
         {
             masterEndPoint = NetUtility.Resolve(NetworkDiagnostics.LocalAddress, 28960);
         }
-        networkConfig = new NetPeerConfiguration(WeldaVo.Guncraft.NetworkHelper.AppName);
+        networkConfig = new NetPeerConfiguration(ResourceStrings.ResolveString(474073142));
         networkConfig.EnableMessageType(NetIncomingMessageType.DiscoveryRequest);
         networkConfig.EnableMessageType(NetIncomingMessageType.ConnectionApproval);
         networkConfig.EnableMessageType(NetIncomingMessageType.NatIntroductionSuccess);
@@ -231,7 +231,7 @@ internal sealed partial class GameHost2
                             roundManager.SpleefAlive.Clear();
                             foreach (RemotePlayer player in roundManager.players.Values)
                             {
-                                if (player.IsSpectator && player.IsBot && player.CurrentTeam == Team.XYZ_Solo)
+                                if (player.ChooseInitialClass && player.StillConnected && player.CurrentTeam == Team.XYZ_Solo)
                                 {
                                     roundManager.SpleefAlive.Add(player.PlayerId);
                                 }
@@ -260,7 +260,7 @@ internal sealed partial class GameHost2
                     {
                         foreach (RemotePlayer player in roundManager.players.Values)
                         {
-                            if (player.IsBot && player.CurrentTeam != Team.XYZ_Spectator && player.IsSpectator)
+                            if (player.StillConnected && player.CurrentTeam != Team.XYZ_Spectator && player.ChooseInitialClass)
                             {
                                 MonsterActor monster = new MonsterActor(player.PlayerId, (ushort)1, (ushort)1, (ushort)1, CreatureKind.Hunter, this);
                                 roundManager.Ticker.Register(monster);
@@ -334,7 +334,7 @@ internal sealed partial class GameHost2
                     {
                         foreach (RemotePlayer player in roundManager.players.Values)
                         {
-                            if (player.RespawnPending && (player.IsSpectator && (GameState.Session.LivesLimit == 0 || player.SpawnPointIndex > 0) || ForceSync) && uptime.Elapsed.TotalSeconds >= player.Health)
+                            if (player.RespawnPending && (player.ChooseInitialClass && (GameState.Session.LivesLimit == 0 || player.SpawnPointIndex > 0) || ForceSync) && uptime.Elapsed.TotalSeconds >= player.Health)
                             {
                                 player.Respawn((float)uptime.Elapsed.TotalSeconds);
                             }
@@ -348,7 +348,7 @@ internal sealed partial class GameHost2
                             {
                                 foreach (RemotePlayer player in roundManager.players.Values)
                                 {
-                                    if (!roundManager.Eliminated.Contains(player.PlayerId) && player.IsBot && player.CurrentTeam != Team.XYZ_Spectator && player.IsSpectator)
+                                    if (!roundManager.Eliminated.Contains(player.PlayerId) && player.StillConnected && player.CurrentTeam != Team.XYZ_Spectator && player.ChooseInitialClass)
                                     {
                                         player.ObjectiveCount += 100;
                                     }
@@ -367,7 +367,7 @@ internal sealed partial class GameHost2
                         while (index < roundManager.SpleefAlive.Count)
                         {
                             byte playerId = roundManager.SpleefAlive[index];
-                            if (roundManager.players.ContainsKey(playerId) && roundManager.players[playerId].IsBot && roundManager.players[playerId].CurrentTeam == Team.XYZ_Solo)
+                            if (roundManager.players.ContainsKey(playerId) && roundManager.players[playerId].StillConnected && roundManager.players[playerId].CurrentTeam == Team.XYZ_Solo)
                             {
                                 index++;
                             }
@@ -397,7 +397,7 @@ internal sealed partial class GameHost2
                         bool allFinished = true;
                         foreach (RemotePlayer player in roundManager.players.Values)
                         {
-                            if (player.CurrentTeam != Team.XYZ_Spectator && player.IsSpectator)
+                            if (player.CurrentTeam != Team.XYZ_Spectator && player.ChooseInitialClass)
                             {
                                 allFinished = false;
                                 break;
@@ -423,7 +423,7 @@ internal sealed partial class GameHost2
                         {
                             if (!player.IsPerkActive)
                             {
-                                roundManager.players[player.PlayerId].IsBot = false;
+                                roundManager.players[player.PlayerId].StillConnected = false;
                                 roundManager.players[player.PlayerId].IsAiming = true;
                                 ghostPending = true;
                                 RemoveFromGroups(roundManager.players[player.PlayerId].Name);
@@ -560,7 +560,7 @@ internal sealed partial class GameHost2
                     {
                         foreach (RemotePlayer player in roundManager.players.Values)
                         {
-                            if (player.Connection == message.SenderConnection && player.IsBot)
+                            if (player.Connection == message.SenderConnection && player.StillConnected)
                             {
                                 ResetPlayer(player.PlayerId);
                                 break;
@@ -746,7 +746,7 @@ internal sealed partial class GameHost2
                     int teamCount = 0;
                     foreach (RemotePlayer other in roundManager.players.Values)
                     {
-                        if (other.IsBot && other.CurrentTeam == newTeam)
+                        if (other.StillConnected && other.CurrentTeam == newTeam)
                         {
                             teamCount++;
                         }
@@ -756,7 +756,7 @@ internal sealed partial class GameHost2
                         break;
                     }
                 }
-                if (roundManager.State == MatchPhase.Loading || forceJoin)
+                if (roundManager.State == MatchPhase.Lobby || forceJoin)
                 {
                     player.CurrentTeam = newTeam;
                     TeamsAssigned = true;
@@ -824,7 +824,7 @@ internal sealed partial class GameHost2
                     }
                     foreach (RemotePlayer other in roundManager.players.Values)
                     {
-                        if (other.IsBot && other.PlayerId != index)
+                        if (other.StillConnected && other.PlayerId != index)
                         {
                             if (!sentGunKeys.ContainsKey(other.PlayerId))
                             {
@@ -837,8 +837,8 @@ internal sealed partial class GameHost2
                 }
                 else if (!sentGunKeys.ContainsKey(index) || sentGunKeys[index].Count == 0)
                 {
-                    player.IsHidden = true;
-                    if (roundManager.State == MatchPhase.Playing && player.IsDown)
+                    player.GunsSyncd = true;
+                    if (roundManager.State == MatchPhase.Playing && player.DataIsSyncd)
                     {
                         SyncJoiningPlayer(index);
                     }
@@ -858,8 +858,8 @@ internal sealed partial class GameHost2
                 }
                 else if (sentGunKeys.ContainsKey(index) && sentGunKeys[index].Count == 0)
                 {
-                    player.IsHidden = true;
-                    if (roundManager.State == MatchPhase.Playing && player.IsDown)
+                    player.GunsSyncd = true;
+                    if (roundManager.State == MatchPhase.Playing && player.DataIsSyncd)
                     {
                         SyncJoiningPlayer(index);
                     }
@@ -954,7 +954,7 @@ internal sealed partial class GameHost2
                 break;
             }
             case MessageType.ChooseInitialClass:
-                player.IsSpectator = true;
+                player.ChooseInitialClass = true;
                 player.HasCustomSkin = message.ReadBoolean();
                 if (player.HasCustomSkin)
                 {
@@ -1036,8 +1036,8 @@ internal sealed partial class GameHost2
                 ReceiveMapChunk(message);
                 break;
             case MessageType.DataSyncEnd:
-                player.IsDown = true;
-                if (roundManager.State == MatchPhase.Playing && player.IsHidden)
+                player.DataIsSyncd = true;
+                if (roundManager.State == MatchPhase.Playing && player.GunsSyncd)
                 {
                     SyncJoiningPlayer(index);
                 }
@@ -1306,7 +1306,7 @@ internal sealed partial class GameHost2
                 int aliveBlue = 0;
                 foreach (RemotePlayer other in roundManager.players.Values)
                 {
-                    if (other.SpawnPointIndex <= 0 || !other.IsBot || other.CurrentTeam == Team.XYZ_Spectator)
+                    if (other.SpawnPointIndex <= 0 || !other.StillConnected || other.CurrentTeam == Team.XYZ_Spectator)
                     {
                         continue;
                     }
@@ -1346,7 +1346,7 @@ internal sealed partial class GameHost2
             {
                 roundManager.ElectControllingPlayer();
             }
-            player.IsDown = true;
+            player.DataIsSyncd = true;
             message.Position = message.LengthBits;
             return;
         }
@@ -1469,7 +1469,7 @@ internal sealed partial class GameHost2
                 RemotePlayer kicked = null;
                 foreach (RemotePlayer other in roundManager.players.Values)
                 {
-                    if (other.IsBot)
+                    if (other.StillConnected)
                     {
                         total++;
                         if (other.Name.ToUpperInvariant() == name)
@@ -1533,11 +1533,11 @@ internal sealed partial class GameHost2
             bool allReady = true;
             foreach (RemotePlayer player in roundManager.players.Values)
             {
-                if (!player.IsBot)
+                if (!player.StillConnected)
                 {
                     continue;
                 }
-                if (!player.IsDown || !player.IsHidden)
+                if (!player.DataIsSyncd || !player.GunsSyncd)
                 {
                     allReady = false;
                 }
@@ -1637,7 +1637,7 @@ internal sealed partial class GameHost2
             List<RemotePlayer> ranked = new List<RemotePlayer>();
             foreach (RemotePlayer player in roundManager.players.Values)
             {
-                if (player.IsBot)
+                if (player.StillConnected)
                 {
                     ranked.Add(player);
                 }
@@ -1667,7 +1667,7 @@ internal sealed partial class GameHost2
             }
             foreach (RemotePlayer player in ranked)
             {
-                if (player.IsBot)
+                if (player.StillConnected)
                 {
                     if (player.IsSprinting && player.CurrentTeam != Team.XYZ_Solo)
                     {
@@ -1698,7 +1698,7 @@ internal sealed partial class GameHost2
             for (int i = 0; i < ranked.Count; i++)
             {
                 RemotePlayer player = ranked[i];
-                if ((!player.IsSprinting || player.CurrentTeam == Team.XYZ_Solo) && player.CurrentTeam != Team.XYZ_Spectator && player.IsBot)
+                if ((!player.IsSprinting || player.CurrentTeam == Team.XYZ_Solo) && player.CurrentTeam != Team.XYZ_Spectator && player.StillConnected)
                 {
                     Team team;
                     if (redScore > blueScore)
@@ -1748,7 +1748,7 @@ internal sealed partial class GameHost2
             bool? firstIsBlue = null;
             foreach (RemotePlayer player in roundManager.players.Values)
             {
-                if (player.IsBot)
+                if (player.StillConnected)
                 {
                     if (!firstIsBlue.HasValue)
                     {
@@ -1777,7 +1777,7 @@ internal sealed partial class GameHost2
             }
             foreach (RemotePlayer player in roundManager.players.Values)
             {
-                if (player.IsBot)
+                if (player.StillConnected)
                 {
                     if (player.IsSprinting && player.CurrentTeam != Team.XYZ_Solo)
                     {
@@ -1806,7 +1806,7 @@ internal sealed partial class GameHost2
             foreach (byte playerId in roundManager.players.Keys)
             {
                 RemotePlayer player = roundManager.players[playerId];
-                if ((!player.IsSprinting || player.CurrentTeam == Team.XYZ_Solo) && player.CurrentTeam != Team.XYZ_Spectator && player.IsBot)
+                if ((!player.IsSprinting || player.CurrentTeam == Team.XYZ_Solo) && player.CurrentTeam != Team.XYZ_Spectator && player.StillConnected)
                 {
                     Team team = (Team)random.Next(1, 3);
                     if (team == Team.XYZ_Red)

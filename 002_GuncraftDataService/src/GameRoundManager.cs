@@ -116,7 +116,7 @@ internal sealed class GameRoundManager
 		GameState.CurrentStage = 0xff;
 		foreach (var player in players.Values)
 		{
-			if (!player.IsBot)
+			if (!player.StillConnected)
 			{
 				continue;
 			}
@@ -150,7 +150,7 @@ internal sealed class GameRoundManager
 	{
 		foreach (var player in players.Values)
 		{
-			if (!player.IsBot)
+			if (!player.StillConnected)
 			{
 				continue;
 			}
@@ -219,7 +219,7 @@ internal sealed class GameRoundManager
 			Int32 blueCount = 0;
 			foreach (var player in players.Values)
 			{
-				if (!player.IsBot)
+				if (!player.StillConnected)
 				{
 					continue;
 				}
@@ -255,7 +255,7 @@ internal sealed class GameRoundManager
 		{
 			if (!host.Connections.Contains(player.Connection))
 			{
-				player.IsDown = false;
+				player.DataIsSyncd = false;
 			}
 		}
 		var outcome = GameOutcome.Tie;
@@ -391,7 +391,7 @@ internal sealed class GameRoundManager
 			{
 				foreach (var player in players.Values)
 				{
-					if (player.CurrentTeam == Team.XYZ_Spectator || !player.IsSpectator || !player.IsBot || Eliminated.Contains(player.PlayerId))
+					if (player.CurrentTeam == Team.XYZ_Spectator || !player.ChooseInitialClass || !player.StillConnected || Eliminated.Contains(player.PlayerId))
 					{
 						continue;
 					}
@@ -454,7 +454,7 @@ internal sealed class GameRoundManager
 						List<GameState2.ScoredEntry> entries = new List<GameState2.ScoredEntry>();
 						foreach (var player in players.Values)
 						{
-							if ((player.IsBot || player.IsRespawning) && player.CurrentTeam != Team.XYZ_Spectator && player.TargetIndex != -1)
+							if ((player.StillConnected || player.IsRespawning) && player.CurrentTeam != Team.XYZ_Spectator && player.TargetIndex != -1)
 							{
 								entries.Add(new GameState2.ScoredEntry() { Id = player.PlayerId, Color = player.CurrentTeam, Value = player.TargetIndex });
 							}
@@ -499,7 +499,7 @@ internal sealed class GameRoundManager
 						var standings = new List<Tuple<GameState2.ScoredEntry, Int32>>();
 						foreach (var player in players.Values)
 						{
-							if (!player.IsBot)
+							if (!player.StillConnected)
 							{
 								continue;
 							}
@@ -603,7 +603,7 @@ internal sealed class GameRoundManager
 		host.Broadcast(MessageType.GameOver, gameOver, netServer.Connections, NetDeliveryMethod.ReliableOrdered, 6);
 		foreach (var player in players.Values)
 		{
-			if (!player.IsBot)
+			if (!player.StillConnected)
 			{
 				player.IsAiming = true;
 			}
@@ -619,7 +619,7 @@ internal sealed class GameRoundManager
 				}
 			}
 			player.PendingTeam = player.CurrentTeam;
-			player.IsSpectator = false;
+			player.ChooseInitialClass = false;
 		}
 		IsFinished = true;
 		RoundTimer.Stop();
@@ -814,11 +814,11 @@ internal sealed class GameRoundManager
 		}
 		foreach (var player in players.Values)
 		{
-			if (!player.IsBot)
+			if (!player.StillConnected)
 			{
 				continue;
 			}
-			if (player.IsSpectator && player.CurrentTeam == Team.XYZ_Solo && player.GetClassIndex() != 10
+			if (player.ChooseInitialClass && player.CurrentTeam == Team.XYZ_Solo && player.GetClassIndex() != 10
 				&& player.GetClassIndex() != 11 && player.GetClassIndex() != 16
 				&& player.GetClassIndex() != 9)
 			{
@@ -847,7 +847,7 @@ internal sealed class GameRoundManager
 		SpleefAlive.Clear();
 		foreach (var player in players.Values)
 		{
-			if (player.IsSpectator && player.IsBot && player.CurrentTeam == Team.XYZ_Solo)
+			if (player.ChooseInitialClass && player.StillConnected && player.CurrentTeam == Team.XYZ_Solo)
 			{
 				SpleefAlive.Add(player.PlayerId);
 			}

@@ -380,7 +380,7 @@ sealed partial class GameSession2
                             LocalPlayerName = mapName;
                             IsDead = false;
                             Loadout = ColorChoice.None;
-                            IsInitialized = true;
+                            MapNameChanged = true;
                             if (IsKeyboardEnabled)
                             {
                                 break;
@@ -1101,7 +1101,7 @@ sealed partial class GameSession2
                             SelectedSlot = 0;
                             IsRunning = IsTeamBased;
                             Camera2.Clear();
-                            IsDeathCam = false;
+                            IsStarting = false;
                             GetLocalPlayer().SetInMatch(false);
                             GraphicsSettings.Reset();
                             GameContext.Network.PlayLoopingSong();
@@ -1789,7 +1789,7 @@ sealed partial class GameSession2
                             IsRespawning = message.ReadBoolean();
                             IsChatOpen = message.ReadBoolean();
                             HasPendingRespawn = message.ReadBoolean();
-                            IsInitialized = true;
+                            MapNameChanged = true;
                             break;
                         case MessageType.ForceStart:
                         {
@@ -1807,7 +1807,7 @@ sealed partial class GameSession2
                                 menu.AddItem(item).AddSelected(new EventHandler<ClickEventArgs>(BroadcastWorldUpdate));
                                 panel.IsDismissable = false;
                             }
-                            IsDeathCam = true;
+                            IsStarting = true;
                             break;
                         }
                         case MessageType.Sound:
@@ -1997,7 +1997,7 @@ sealed partial class GameSession2
                             MaxTeamSize = message.ReadUInt32();
                             IsRespawning = message.ReadBoolean();
                             WorldManager.Seed = message.ReadInt32();
-                            IsInitialized = true;
+                            MapNameChanged = true;
                             break;
                         case MessageType.Respawn:
                         {

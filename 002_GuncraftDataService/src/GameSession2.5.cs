@@ -218,6 +218,7 @@ internal sealed partial class GameSession2
 			}
 			this.Client.Disconnect(reason);
 			this.Client.Shutdown(reason);
+			GameSession.GameNetwork = null;
 			GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474083352) + reason);
 			GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474083388) + this.Client.Statistics.SentMessages);
 			GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474084296) + this.Client.Statistics.SentPackets);

@@ -72,7 +72,6 @@ sealed partial class GameSession2
     internal int SelectedSlot;
     internal bool IsScopeActive;
     internal bool IsKeyboardEnabled;
-    internal bool IsDeathCam;
     internal float Health;
     internal float Armor;
     internal uint MaxPlayers = 11u;
@@ -111,7 +110,7 @@ sealed partial class GameSession2
     internal bool IsRespawning;
 
     internal bool IsDead;
-    internal bool IsInitialized;
+    internal bool MapNameChanged;
     internal VertexBuffer MarkerVertices;
     internal IndexBuffer MarkerIndices;
     internal BasicEffect MarkerEffect;
@@ -224,7 +223,7 @@ sealed partial class GameSession2
         // Start Lidgren.Network (UPnP).
         peerConfig = new NetPeerConfiguration(Config.ServerName);
 
-        peerConfig = new NetPeerConfiguration(WeldaVo.Guncraft.NetworkHelper.AppName);
+        peerConfig = new NetPeerConfiguration(ResourceStrings.ResolveString(474073142));
 
         peerConfig.EnableMessageType(NetIncomingMessageType.DiscoveryResponse);
         peerConfig.EnableMessageType(NetIncomingMessageType.UnconnectedData);
@@ -310,7 +309,7 @@ sealed partial class GameSession2
             LocalPlayerName = string.Empty;
         }
 
-        IsInitialized = true;
+        MapNameChanged = true;
 
         ProjectileManager.ResetProjectiles();
     }
@@ -723,8 +722,6 @@ sealed partial class GameSession2
     internal GameOptions Settings { get { return Config; } }
     internal GameOptions Mode { get { return Config; } }
     internal GameOptions GetServerInfo() { return Config; }
-    internal bool IsHost { get { return Config.IsHost; } }
-    internal bool IsClient { get { return !Config.IsHost; } }
     internal GameHost Renderer { get { return Hud; } }
     internal GameSettings2 GetMatchSettings() { return GameState.Session; }
     internal bool IsConnected { get { return Connection != null && Connection.Status == NetConnectionStatus.Connected; } }
@@ -761,9 +758,8 @@ sealed partial class GameSession2
     internal float ifd { get { return Friction; } set { Friction = value; } }
     internal bool IsNetworked { get { return IsDead; } set { IsDead = value; } }
 
-    // Lobby state GameLobbyScreen keeps (map vote, map name change, start request).
+    // Lobby state GameLobbyScreen keeps (map vote, start request).
     internal bool IsMapVoting;
-    internal bool MapNameChanged;
     internal bool IsVoteRunning;
     internal int VoteCount;
     internal bool HasVoted;
@@ -772,7 +768,6 @@ sealed partial class GameSession2
     // Editor state (ShowSaveDialog tests HasPendingRespawn, IsChatOpen in the same order the pause menu tests model, map editing).
     internal bool IsModelEditing { get { return HasPendingRespawn; } set { HasPendingRespawn = value; } }
     internal bool IsMapEditing { get { return IsChatOpen; } set { IsChatOpen = value; } }
-    internal bool IsEditor;
     internal string PendingSessionName;
     internal bool HasUnsavedChanges;
     internal bool IsCountingDown;
@@ -788,11 +783,8 @@ sealed partial class GameSession2
     internal bool HasMapBounds;
     internal bool IsReplay;
     internal bool igq;
-    internal GameSettings2 GetSettings() { return GameState.Session; }
-    internal void Resume() { IsPaused = false; }
     // No screen in the tree is named for these; they do nothing yet.
     internal void StartLocalMatch() { }
     internal void OpenExclusiveContent() { }
     internal void OpenOptions() { }
-    internal void ild() { }
 }

@@ -1900,23 +1900,23 @@ internal static partial class GameState2
 			},
 
 			{
-				WeaponKind.Pistol,
-				new ItemDefinition(WeaponKind.Pistol, ResourceStrings.ResolveString(474062070), Faction.XYZ_Primary, FireMode.Pistol, new DisplayOptions(true, 5, 5, 120, 30, 60, 15, 50f, 1.25f), new ProjectileSettings(900, 0.03f, 80f, 20, 1f, 10, true, false, 0f, 0, false, 1), new ItemEffects(Color.Orange, false, false, null), new SlotInfo(54, 7, true, true), new ArenaLayout(false, 66, 1, 0, false, false), false)
+				WeaponKind.SubmachineGun,
+				new ItemDefinition(WeaponKind.SubmachineGun, ResourceStrings.ResolveString(474062070), Faction.XYZ_Primary, FireMode.Pistol, new DisplayOptions(true, 5, 5, 120, 30, 60, 15, 50f, 1.25f), new ProjectileSettings(900, 0.03f, 80f, 20, 1f, 10, true, false, 0f, 0, false, 1), new ItemEffects(Color.Orange, false, false, null), new SlotInfo(54, 7, true, true), new ArenaLayout(false, 66, 1, 0, false, false), false)
 			},
 
 			{
-				WeaponKind.XYZ_MachineGun,
-				new ItemDefinition(WeaponKind.XYZ_MachineGun, ResourceStrings.ResolveString(474061954), Faction.XYZ_Primary, FireMode.Rifle, new DisplayOptions(true, 5, 5, 200, 80, 160, 40, 500f, 1f), new ProjectileSettings(100, 0.5f, 50f, 250, 1f, 100, true, false, 0f, 0, false, 1), new ItemEffects(Color.Orange, false, false, null), new SlotInfo(6, 7, false, true), new ArenaLayout(false, 1000, 8, 0, false, true), false)
+				WeaponKind.Shotgun,
+				new ItemDefinition(WeaponKind.Shotgun, ResourceStrings.ResolveString(474061954), Faction.XYZ_Primary, FireMode.Rifle, new DisplayOptions(true, 5, 5, 200, 80, 160, 40, 500f, 1f), new ProjectileSettings(100, 0.5f, 50f, 250, 1f, 100, true, false, 0f, 0, false, 1), new ItemEffects(Color.Orange, false, false, null), new SlotInfo(6, 7, false, true), new ArenaLayout(false, 1000, 8, 0, false, true), false)
 			},
 
 			{
-				WeaponKind.XYZ_Rifle,
-				new ItemDefinition(WeaponKind.XYZ_Rifle, ResourceStrings.ResolveString(474061968), Faction.XYZ_Primary, FireMode.Rifle, new DisplayOptions(true, 7, 5, 160, 40, 40, 25, 20f, 1.5f), new ProjectileSettings(900, 0.05f, 60f, 27, 1.5f, 23, true, false, 0f, 0, false, 1), new ItemEffects(Color.OrangeRed, false, false, null), new SlotInfo(42, 6, true, true), new ArenaLayout(false, 71, 1, 0, false, false), false)
+				WeaponKind.LightMachineGun,
+				new ItemDefinition(WeaponKind.LightMachineGun, ResourceStrings.ResolveString(474061968), Faction.XYZ_Primary, FireMode.Rifle, new DisplayOptions(true, 7, 5, 160, 40, 40, 25, 20f, 1.5f), new ProjectileSettings(900, 0.05f, 60f, 27, 1.5f, 23, true, false, 0f, 0, false, 1), new ItemEffects(Color.OrangeRed, false, false, null), new SlotInfo(42, 6, true, true), new ArenaLayout(false, 71, 1, 0, false, false), false)
 			},
 
 			{
-				WeaponKind.XYZ_Awp,
-				new ItemDefinition(WeaponKind.XYZ_Awp, ResourceStrings.ResolveString(474061998), Faction.XYZ_Primary, FireMode.Rifle, new DisplayOptions(true, 8, 6, 450, 200, 60, 1, 100f, 10f), new ProjectileSettings(900, 0.01f, 200f, 75, 5f, 75, true, false, 0f, 0, false, 1), new ItemEffects(Color.WhiteSmoke, false, false, null), new SlotInfo(1, 12, false, true), new ArenaLayout(false, 1000, 1, 0, false, false), false)
+				WeaponKind.SniperRifle,
+				new ItemDefinition(WeaponKind.SniperRifle, ResourceStrings.ResolveString(474061998), Faction.XYZ_Primary, FireMode.Rifle, new DisplayOptions(true, 8, 6, 450, 200, 60, 1, 100f, 10f), new ProjectileSettings(900, 0.01f, 200f, 75, 5f, 75, true, false, 0f, 0, false, 1), new ItemEffects(Color.WhiteSmoke, false, false, null), new SlotInfo(1, 12, false, true), new ArenaLayout(false, 1000, 1, 0, false, false), false)
 			},
 
 			{
@@ -1925,13 +1925,13 @@ internal static partial class GameState2
 			},
 
 			{
-				WeaponKind.XYZ_Silenced,
-				new ItemDefinition(WeaponKind.XYZ_Silenced, ResourceStrings.ResolveString(474061898), Faction.XYZ_Secondary, FireMode.Pistol, new DisplayOptions(true, 8, 8, 250, 30, 60, 15, 100f, 1.1f), new ProjectileSettings(1000, 0.03f, 60f, 20, 1f, 20, true, false, 0f, 0, false, 1), new ItemEffects(Color.OrangeRed, false, false, null), new SlotInfo(9, 5, false, true), new ArenaLayout(false, 0, 1, 0, false, false), false)
+				WeaponKind.Pistol,
+				new ItemDefinition(WeaponKind.Pistol, ResourceStrings.ResolveString(474061898), Faction.XYZ_Secondary, FireMode.Pistol, new DisplayOptions(true, 8, 8, 250, 30, 60, 15, 100f, 1.1f), new ProjectileSettings(1000, 0.03f, 60f, 20, 1f, 20, true, false, 0f, 0, false, 1), new ItemEffects(Color.OrangeRed, false, false, null), new SlotInfo(9, 5, false, true), new ArenaLayout(false, 0, 1, 0, false, false), false)
 			},
 
 			{
-				WeaponKind.XYZ_VortexGun,
-				new ItemDefinition(WeaponKind.XYZ_VortexGun, ResourceStrings.ResolveString(474061919), Faction.XYZ_Secondary, FireMode.Pistol, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(80, 0.5f, 40f, 0, 0f, 0, false, false, 0f, 0, false, 1), new ItemEffects(Color.White, false, false, null), new SlotInfo(0, 0, false, false), new ArenaLayout(true, 1000, 1, 0, false, false), false)
+				WeaponKind.HookShot,
+				new ItemDefinition(WeaponKind.HookShot, ResourceStrings.ResolveString(474061919), Faction.XYZ_Secondary, FireMode.Pistol, new DisplayOptions(false, 0, 0, 0, 0, 0, 0, 0f, 1f), new ProjectileSettings(80, 0.5f, 40f, 0, 0f, 0, false, false, 0f, 0, false, 1), new ItemEffects(Color.White, false, false, null), new SlotInfo(0, 0, false, false), new ArenaLayout(true, 1000, 1, 0, false, false), false)
 			},
 
 			{
@@ -2110,13 +2110,13 @@ internal static partial class GameState2
 			},
 
 			{
-				WeaponKind.XYZ_Carbine,
-				new ItemDefinition(WeaponKind.XYZ_Carbine, ResourceStrings.ResolveString(474061886), Faction.XYZ_Primary, FireMode.Rifle, new DisplayOptions(true, 7, 4, 80, 45, 50, 30, 10f, 2f), new ProjectileSettings(900, 0.01f, 80f, 37, 1f, 25, true, false, 0f, 0, false, 1), new ItemEffects(Color.Orange, false, false, null), new SlotInfo(25, 7, true, true), new ArenaLayout(false, 150, 1, 0, false, false), false)
+				WeaponKind.AK1337,
+				new ItemDefinition(WeaponKind.AK1337, ResourceStrings.ResolveString(474061886), Faction.XYZ_Primary, FireMode.Rifle, new DisplayOptions(true, 7, 4, 80, 45, 50, 30, 10f, 2f), new ProjectileSettings(900, 0.01f, 80f, 37, 1f, 25, true, false, 0f, 0, false, 1), new ItemEffects(Color.Orange, false, false, null), new SlotInfo(25, 7, true, true), new ArenaLayout(false, 150, 1, 0, false, false), false)
 			},
 
 			{
-				WeaponKind.XYZ_Smg,
-				new ItemDefinition(WeaponKind.XYZ_Smg, ResourceStrings.ResolveString(474062787), Faction.XYZ_Primary, FireMode.Rifle, new DisplayOptions(true, 2, 5, 120, 30, 60, 15, 50f, 1.25f), new ProjectileSettings(900, 0.03f, 80f, 9, 1f, 5, true, false, 0f, 0, false, 1), new ItemEffects(Color.Orange, false, false, null), new SlotInfo(90, 5, true, true), new ArenaLayout(false, 20, 1, 0, false, false), false)
+				WeaponKind.RCP9000,
+				new ItemDefinition(WeaponKind.RCP9000, ResourceStrings.ResolveString(474062787), Faction.XYZ_Primary, FireMode.Rifle, new DisplayOptions(true, 2, 5, 120, 30, 60, 15, 50f, 1.25f), new ProjectileSettings(900, 0.03f, 80f, 9, 1f, 5, true, false, 0f, 0, false, 1), new ItemEffects(Color.Orange, false, false, null), new SlotInfo(90, 5, true, true), new ArenaLayout(false, 20, 1, 0, false, false), false)
 			},
 
 			{

@@ -20,8 +20,6 @@ internal sealed class HostScreen : Screen
     internal HostScreen(GameOptions menu, bool ser)
     {
 
-        GameState.IsPaused = false;
-
         GameSession.IsPrerelease = false;
 
         GameContext.GetGame().SetLoading(true);
@@ -346,7 +344,7 @@ internal sealed class HostScreen : Screen
         GameContext.GetGame().SetLoading(false);
     }
 
-    internal override void OnLeave()
+    internal override void ResetFocus()
     {
         if (GameContext.Session != null)
         {
@@ -374,7 +372,7 @@ internal sealed class HostScreen : Screen
 
         GameContext.SoundPlayer = null;
 
-        base.OnLeave();
+        base.ResetFocus();
 
     }
 

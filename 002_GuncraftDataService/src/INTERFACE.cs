@@ -14,7 +14,7 @@ internal sealed class TitleScreen3 : MenuScreen3
 
         AddItem(ResourceStrings2.ContinueLabel(), new EventHandler<ClickEventArgs>((object sender, ClickEventArgs e) =>
         {
-            GameContext.Session.Resume();
+            GameContext.Session.ResetMatch();
             ExitScreen();
         }));
 
@@ -36,7 +36,7 @@ internal sealed class TitleScreen3 : MenuScreen3
     {
         if (GameContext.Session.IsCountingDown && GameContext.Session.Countdown <= 0f)
         {
-            GameContext.Session.Resume();
+            GameContext.Session.ResetMatch();
             ExitScreen();
         }
 

@@ -27,7 +27,7 @@ internal sealed class LanBrowserScreen : MenuScreen3
 
     internal LanBrowserScreen() : base(ResourceStrings2.bvu())
     {
-        config = new NetPeerConfiguration(WeldaVo.Guncraft.NetworkHelper.AppName);
+        config = new NetPeerConfiguration(ResourceStrings.ResolveString(474073142));
         config.EnableMessageType(NetIncomingMessageType.DiscoveryResponse);
         config.EnableUPnP = true;
 

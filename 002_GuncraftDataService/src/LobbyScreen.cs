@@ -71,7 +71,7 @@ internal sealed class LobbyScreen : ChatScreen
     private ServerSortMode sortMode = ServerSortMode.None;
     internal LobbyScreen()
     {
-        NetPeerConfiguration config = new NetPeerConfiguration(WeldaVo.Guncraft.NetworkHelper.AppName);
+        NetPeerConfiguration config = new NetPeerConfiguration(ResourceStrings.ResolveString(474073142));
         config.EnableMessageType(NetIncomingMessageType.UnconnectedData);
         config.EnableMessageType(NetIncomingMessageType.NatIntroductionSuccess);
         config.EnableMessageType(NetIncomingMessageType.DiscoveryResponse);

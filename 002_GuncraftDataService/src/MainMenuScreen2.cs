@@ -30,6 +30,7 @@ internal sealed class MainMenuScreen2 : MenuScreen3
         Form gameWindowForm = Control.FromHandle(GameContext.GetGame().Window.Handle) as Form;
         gameWindow = gameWindowForm;
         GameSession.IsPrerelease = false;
+        GameState.IsPaused = false;
         AuthenticationService.QueueStatus(UserInfo.GameStatus.InMenu, string.Empty);
         BuildMenu();
     } // MainMenuScreen2()

@@ -45,7 +45,7 @@ internal sealed class MainMenuScreen3 : CaptionPanel
 				GetScreenManager().AddScreen(new DebugOverlay(), PlayerIndex.One);
 				GetScreenManager().AddScreen(new SettingsScreen(), PlayerIndex.One);
 			});
-			if (GameContext.Session.Config.IsHost && !GameContext.Session.IsEditor)
+			if (GameContext.Session.Config.IsHost && !GameContext.Session.IsKeyboardEnabled)
 			{
 				AddItem(ResourceStrings2.OptionsText(), new EventHandler<ClickEventArgs>(OnOptionsRequested));
 			}
@@ -65,7 +65,7 @@ internal sealed class MainMenuScreen3 : CaptionPanel
 			else if (GameContext.Session.IsModelEditing)
 			{
 				AddItem(ResourceStrings2.LeaveModelEditorText(), new EventHandler<ClickEventArgs>(OnHostGameRequested));
-				if (GameContext.Session.IsEditor)
+				if (GameContext.Session.IsKeyboardEnabled)
 				{
 					AddItem(ResourceStrings2.SaveModelText(), new EventHandler<ClickEventArgs>(OnJoinGame));
 					AddItem(ResourceStrings2.NewText(), (sender, e) =>
@@ -86,7 +86,7 @@ internal sealed class MainMenuScreen3 : CaptionPanel
 			else if (GameContext.Session.IsMapEditing)
 			{
 				AddItem(ResourceStrings2.LeaveMapEditorText(), new EventHandler<ClickEventArgs>(OnHostGameRequested));
-				if (GameContext.Session.IsEditor)
+				if (GameContext.Session.IsKeyboardEnabled)
 				{
 					AddItem(ResourceStrings2.SaveMapText(), new EventHandler<ClickEventArgs>(OnJoinGame));
 					AddItem(ResourceStrings2.NewText(), new EventHandler<ClickEventArgs>(OnSpectate));
@@ -96,7 +96,7 @@ internal sealed class MainMenuScreen3 : CaptionPanel
 			{
 				AddItem(ResourceStrings2.LeaveEditorText(), new EventHandler<ClickEventArgs>(OnHostGameRequested));
 				AddItem(ResourceStrings2.LeaveWithoutSavingText(), (sender, e) => ResetAndNavigate(sender, e, false));
-				if (GameContext.Session.IsEditor)
+				if (GameContext.Session.IsKeyboardEnabled)
 				{
 					AddItem(ResourceStrings2.SaveWorldText(), new EventHandler<ClickEventArgs>(OnJoinGame));
 					AddItem(ResourceStrings2.ExclusiveContentText(), new EventHandler<ClickEventArgs>(OnQuitRequested));
@@ -316,7 +316,7 @@ internal sealed class MainMenuScreen3 : CaptionPanel
 	internal void ResetGameState()
 	{
 		WorldManager.ClearSpecialBlocks();
-		WorldManager.World.ResetEntities();
+		WorldManager.World.ResetChunkIndex();
 		GameContext.Session.Hud.Reset();
 	}
 

@@ -16,7 +16,7 @@ sealed class MenuScreen : CaptionPanel
     private readonly ColorSlider backgroundColorSlider;
 
     internal MenuScreen(bool startGameOnClose, bool allowConfirm)
-        : base(GameContext.Session.IsClient ? ResourceStrings2.JoinGameTitle() : GameContext.Session.IsHost ? ResourceStrings2.HostGameTitle() : ResourceStrings2.NewMapTitle())
+        : base(GameContext.Session.IsModelEditing ? ResourceStrings2.JoinGameTitle() : GameContext.Session.IsMapEditing ? ResourceStrings2.HostGameTitle() : ResourceStrings2.NewMapTitle())
     {
         this.startGameOnClose = startGameOnClose;
 
@@ -29,11 +29,11 @@ sealed class MenuScreen : CaptionPanel
         this.mapNameField.MaxLength = 16;
         this.mapNameField.TextWidth = this.mapNameField.MaxLength * 14;
 
-        if (GameContext.Session.IsClient)
+        if (GameContext.Session.IsModelEditing)
         {
             this.mapNameField.SetText(ResourceStrings2.JoinHint());
         }
-        else if (GameContext.Session.IsHost)
+        else if (GameContext.Session.IsMapEditing)
         {
             this.mapNameField.SetText(ResourceStrings2.HostHint());
         }
@@ -46,7 +46,7 @@ sealed class MenuScreen : CaptionPanel
         this.mapNameField.HasOutline = true;
         this.mapNameField.BeginEdit();
 
-        if (!GameContext.Session.IsClient && !GameContext.Session.IsHost)
+        if (!GameContext.Session.IsModelEditing && !GameContext.Session.IsMapEditing)
         {
             this.settingsItem = new MenuItem(ResourceStrings2.EditSettingsLabel(), null);
             this.settingsItem.AddSelected(this.OnSettingsSelected);
@@ -113,7 +113,7 @@ sealed class MenuScreen : CaptionPanel
         if (!string.IsNullOrEmpty(this.mapNameField.Text) && GameState2.FilterBannedWords(this.mapNameField.Text, GameState2.FilterMode.Censor, out this.mapNameField.Text))
         {
             WorldManager.MapName = this.mapNameField.Text ?? string.Empty;
-            WorldManager.World.Initialize(GameContext.Session.GetSettings());
+            WorldManager.World.ShowSaveDialog(GameContext.Session.GetLocalPlayer());
             this.Close();
         }
     }
@@ -137,7 +137,7 @@ sealed class MenuScreen : CaptionPanel
         }
 
         if (WorldManager.Checkpoints.Count <= 0 && WorldManager.SpawnPoints[BlockType.XYZ_Spleef].Count > 0
-            && WorldManager.Checkpoints.Count > 0 && !GameContext.Session.IsClient)
+            && WorldManager.Checkpoints.Count > 0 && !GameContext.Session.IsModelEditing)
         {
             if (WorldManager.TrebuchetState != SpawnStatus.Valid
                 || !WorldManager.FlagPositions.ContainsKey(BlockType.XYZ_RedFlag) || !WorldManager.FlagPositions.ContainsKey(BlockType.XYZ_BlueFlag))

@@ -569,7 +569,7 @@ internal sealed partial class PlayerCharacter
 
     /// <summary>
     /// Note a hit the player took from <paramref name="attacker"/>: the local player's hit indicator
-    /// (front, right, left) lights up.
+    /// (one of the eight border tiles, clockwise from the front) lights up.
     /// </summary>
     internal void erv(PlayerCharacter attacker, PlayerCharacter victim)
     {
@@ -578,7 +578,7 @@ internal sealed partial class PlayerCharacter
         if (victim == GameContext.Session.GetLocalPlayer())
         {
             Vector3 direction = attacker.Position - victim.Position;
-            int index = Math.Abs(MathHelper.WrapAngle((float)Math.Atan2(direction.X, direction.Z) - victim.Yaw)) < MathHelper.PiOver4 ? 0 : (direction.X > 0f ? 1 : 2);
+            int index = ((int)Math.Round(MathHelper.WrapAngle((float)Math.Atan2(direction.X, direction.Z) - victim.Yaw) / MathHelper.PiOver4) + 8) % 8;
             victim.HitCooldowns[index] = 1f;
         }
     }

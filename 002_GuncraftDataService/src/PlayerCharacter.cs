@@ -138,7 +138,7 @@ internal sealed partial class PlayerCharacter : SceneObject
     internal SceneObject LastTarget;
     internal short LockedTargetId = -1;
     internal float AimTimer;
-    internal readonly float[] HitCooldowns = new float[3];
+    internal readonly float[] HitCooldowns = new float[8];
     internal int PresetIndex;
     internal float PresetTimer;
     private WeaponController weapons;
@@ -242,7 +242,7 @@ internal sealed partial class PlayerCharacter : SceneObject
     }
 
     /// <summary>
-    /// Give the player the weapons of its current class and hold the primary one; with
+    /// Give the player the weapons and equipment of its current class and hold the primary one; with
     /// <paramref name="initialize"/> the weapons are also loaded as new.
     /// </summary>
     internal void EquipWeapons(bool initialize)
@@ -256,6 +256,11 @@ internal sealed partial class PlayerCharacter : SceneObject
             bool hasGrenade = loadout.Consumables != null && i < loadout.Consumables.Length
                 && GameState2.GrenadeDefinitions[loadout.Consumables[i]].Weapon != WeaponKind.None;
             this.GrenadeSlots[i] = hasGrenade ? new WeaponInstance(loadout.Consumables[i], this) : null;
+        }
+        for (int i = 0; i < this.WeaponSlots.Length; i++)
+        {
+            this.WeaponSlots[i].Item = loadout.Equipment[i];
+            this.WeaponSlots[i].IsActive = false;
         }
         if (this.weapons != null)
         {

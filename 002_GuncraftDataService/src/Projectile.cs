@@ -134,7 +134,7 @@ class Projectile
 
 			foreach (RemotePlayer player in players.Values)
 			{
-				if (player.RespawnPending || !player.IsBot)
+				if (player.RespawnPending || !player.StillConnected)
 					continue;
 
 				if (monsters.ContainsKey(player.SequenceNumber) && (monsters[player.SequenceNumber].Kind == 0 || monsters[player.SequenceNumber].Kind == CreatureKind.XYZ_Tank))

@@ -931,14 +931,14 @@ internal static class ProjectileManager {
         } else if (shooterRemote != null && targetRemote != null) {
             if (targetRemote.RespawnPending
                 || targetRemote.CurrentTeam == Team.XYZ_Spectator
-                || !targetRemote.IsBot
+                || !targetRemote.StillConnected
                 || (GameState.CurrentInput.roundManager.Ticker.ContainsKey(targetRemote.SequenceNumber)
                     && (GameState.CurrentInput.roundManager.Ticker[targetRemote.SequenceNumber].Kind == 0
                         || GameState.CurrentInput.roundManager.Ticker[targetRemote.SequenceNumber].Kind == CreatureKind.XYZ_Tank))
                 || (shooterRemote.RespawnPending
                     && (item.Kind == WeaponKind.XYZ_Meteor
                         || item.Kind == WeaponKind.XYZ_SuperMeteor))
-                || !shooterRemote.IsSpectator) {
+                || !shooterRemote.ChooseInitialClass) {
                 return false;
             }
 
@@ -1237,7 +1237,7 @@ internal static class ProjectileManager {
                     continue;
                 }
 
-                if (candidate.CurrentTeam != Team.XYZ_Spectator && candidate.IsBot
+                if (candidate.CurrentTeam != Team.XYZ_Spectator && candidate.StillConnected
                     && (!candidate.RespawnPending
                         || (projectile.Definition.Kind != WeaponKind.XYZ_Meteor
                             && projectile.Definition.Kind
@@ -1829,7 +1829,7 @@ internal static class ProjectileManager {
                                         GameState.CurrentInput
                                           .roundManager.players.Values) {
                                     if (candidate.CurrentTeam != Team.XYZ_Spectator
-                                        && candidate.IsBot && !candidate.RespawnPending
+                                        && candidate.StillConnected && !candidate.RespawnPending
                                         && candidate.Position.Y < projectile.Position.Y - 3f
                                         && Math.Abs(
                                             candidate.Position.X - projectile.Position.X

@@ -232,8 +232,8 @@ sealed class RemotePlayer : UnitBase {
     internal byte SkinId;
     internal bool HasCustomSkin = false;
     internal uint CustomSkinId = 0;
-    internal bool IsSpectator = false;
-    internal bool IsBot = false;
+    internal bool ChooseInitialClass = false;
+    internal bool StillConnected = false;
     internal double LastUpdateTime = NetTime.Now;
     internal NetConnection Connection = null;
     internal string Name;
@@ -261,8 +261,8 @@ sealed class RemotePlayer : UnitBase {
     internal bool IsAiming = false;
     internal bool IsPerkActive = false;
     internal short PendingAckId = -1;
-    internal bool IsDown = false;
-    internal bool IsHidden = false;
+    internal bool DataIsSyncd = false;
+    internal bool GunsSyncd = false;
     internal short Cooldown;
     internal bool IsVisible = false;
     internal bool HasAmmoOverride = false;

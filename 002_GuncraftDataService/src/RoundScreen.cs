@@ -96,7 +96,7 @@ internal sealed class RoundScreen : CaptionPanel
          {
          GameContext.Session.iiy().eqq(false);
          GameContext.Session.iiy().ejh=true;
-         GameContext.Session.ild();
+         GameContext.Session.SendPlayerState();
          }
       }
 

@@ -10,7 +10,6 @@ using System;
 
 internal abstract class Screen
 {
-	private bool isActive;
 	private RoundOption transitionState;
 	private bool isExiting;
 	private bool isPopup;
@@ -29,12 +28,7 @@ internal abstract class Screen
 
 	protected internal bool IsActive ()
 	{
-		return isActive;
-	}
-
-	protected void SetActive ( bool value )
-	{
-		isActive = value;
+		return CanAcceptInput();
 	}
 
 	protected internal TimeSpan GetTransitionOnTime ()
@@ -232,10 +226,6 @@ internal abstract class Screen
 	}
 
 	internal virtual void ResetFocus ()
-	{
-	}
-
-	internal virtual void OnLeave ()
 	{
 	}
 

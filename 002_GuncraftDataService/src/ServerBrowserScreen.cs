@@ -28,7 +28,7 @@ internal sealed class ServerBrowserScreen : MenuScreen3
     {
         this.status = this.header;
 
-        this.configuration = new NetPeerConfiguration(WeldaVo.Guncraft.NetworkHelper.AppName);
+        this.configuration = new NetPeerConfiguration(ResourceStrings.ResolveString(474073142));
         this.configuration.EnableMessageType(NetIncomingMessageType.DiscoveryResponse);
         this.configuration.EnableMessageType(NetIncomingMessageType.UnconnectedData);
 

@@ -26,7 +26,7 @@ sealed class TargetAttachment : SpinningModel
                     {
                         Position = Vector3.Transform(attachment.Value.offset, player.GetWorldMatrix());
                     }
-                    else if (GameContext.Session.Mode.IsLocal && GameState.CurrentInput.roundManager.players.TryGetValue((byte)attachment.Value.targetId, out bot) && bot.IsBot && !bot.RespawnPending)
+                    else if (GameContext.Session.Mode.IsLocal && GameState.CurrentInput.roundManager.players.TryGetValue((byte)attachment.Value.targetId, out bot) && bot.StillConnected && !bot.RespawnPending)
                     {
                         Position = Vector3.Transform(attachment.Value.offset, bot.GetWorldMatrix());
                     }

@@ -73,17 +73,17 @@ public enum WeaponKind : byte
     None = 56,
     // From 57 on: weapons the other weapon tables and loadout lists name, numbered in name order after None.
     XYZ_AC1337 = 57,
-    XYZ_AC1337Artillery, XYZ_AC1337Bot, XYZ_AC1337MotherLoad, XYZ_Arrow, XYZ_Awp, Beacon,
-    XYZ_BossMine, XYZ_Carbine, Crossbow, CustomGun, Default, XYZ_EnemyBossBazooka,
+    XYZ_AC1337Artillery, XYZ_AC1337Bot, XYZ_AC1337MotherLoad, XYZ_Arrow, Beacon,
+    XYZ_BossMine, Crossbow, CustomGun, Default, XYZ_EnemyBossBazooka,
     XYZ_EnemyBossBoobyMines, XYZ_EnemyBossRifle, XYZ_EnemyBossStickyMines, XYZ_EnemyCannon, XYZ_EnemyEliteRifle, XYZ_EnemyEliteSniper,
     XYZ_EnemyFlameThrower, XYZ_EnemyGrenadier, XYZ_EnemyHomingRocket, XYZ_EnemyMarksman, XYZ_EnemyMelee, XYZ_EnemyMortar,
     XYZ_EnemyScout, XYZ_EnemyShotgun, XYZ_EnemySniperHeadshotImmune, XYZ_Environment, XYZ_Explosion, XYZ_Fall,
-    FireDamage, Fists, XYZ_FlashGrenade, GraboidBite, XYZ_GrenadeLauncher, XYZ_Grenadier,
-    HandCannon, XYZ_IceGrenade, Knife, XYZ_MachineGun, MachinePistol, Magnum,
+    FireDamage, Fists, XYZ_FlashGrenade, GraboidBite, XYZ_GrenadeLauncher,
+    HandCannon, XYZ_IceGrenade, Knife, MachinePistol, Magnum,
     MeteorBonus, XYZ_MiniGatling, Minigun, MountedGun, XYZ_PlasmaBullet, RaceItem,
-    Rifle, RocketLauncher, XYZ_SeekerLauncher, XYZ_ShockGrenade, Shovel, XYZ_Silenced,
-    XYZ_SmallItem_SplitterGun, XYZ_SmallItem_SplitxGun, Smg, SupplyDrop, Unarmed, VehicleDefault,
-    XYZ_VortexGun, XYZ_WormBurst,
+    RocketLauncher, XYZ_SeekerLauncher, XYZ_ShockGrenade, Shovel,
+    XYZ_SmallItem_SplitterGun, XYZ_SmallItem_SplitxGun, SupplyDrop, Unarmed, VehicleDefault,
+    XYZ_WormBurst,
     // The same weapons under the callers' other names.
     XYZ_AC1337MachineGun = AC1337MachineGun, XYZ_AC1337MassiveExplosion = AC1337MassiveExplosion, XYZ_AC1337PlayerDetector = AC1337PlayerDetector, XYZ_AC1337RapidFireBazooka = AC1337RapidFireBazooka, XYZ_AK1337 = AK1337,
     XYZ_ArrowTrap = ArrowTrap, XYZ_AssaultRifle = AssaultRifle, XYZ_AttackBikeGun = AttackBikeGun, XYZ_BeamSaber = BeamSaber, XYZ_BlockBuster = BlockBuster,
@@ -94,7 +94,7 @@ public enum WeaponKind : byte
     XYZ_Meteor = Meteor, XYZ_PickAxe = PickAxe, XYZ_Pistol = Pistol, XYZ_RCP9000 = RCP9000, XYZ_Revolver = Revolver,
     XYZ_Shotgun = Shotgun, XYZ_SmokeBomb = SmokeBomb, XYZ_SniperRifle = SniperRifle, XYZ_SpectatorGun = SpectatorGun, XYZ_StickyGrenade = StickyGrenade,
     XYZ_SubmachineGun = SubmachineGun, XYZ_SuperMeteor = SuperMeteor, XYZ_TankGun = TankGun, XYZ_TankMachineGun = TankMachineGun, XYZ_Turret = Turret,
-    XYZ_Rifle = Rifle, XYZ_Shovel = Shovel, XYZ_Smg = Smg, Pickaxe = PickAxe, DroneGun = HoverDroneGun,
+    Rifle = AssaultRifle, XYZ_Shovel = Shovel, Smg = SubmachineGun, Pickaxe = PickAxe, DroneGun = HoverDroneGun,
     GrapplingHook = HookShot, Flag = FlagCarry, EnemyProjectile = AerialEnemy, ClassicRocket = TankGun, AntirocketLaser = TankMachineGun,
     Mg42 = AITurret
 }

@@ -1,10 +1,12 @@
+using System.Reflection;
 using System.Threading;
+using System.Windows.Forms;
 using Lidgren.Network;
 using Microsoft.Xna.Framework;
 using Xunit;
 
-// Hosting from the main menu (MainMenuScreen2 -> HostGameScreen -> flat world): the client's own host, GameHost2, on
-// port 20501 at the address the HostAddress setting gives (this machine), and the local session (HostScreen) joining it.
+// Hosting: the client's own host, GameHost2, at the address the HostAddress setting gives (this machine), and the local
+// session (HostScreen) joining it; from the host-game menu (flat world, port 20501) and as a LAN game (port 20500).
 [Collection("client")]
 public class HostTests
 {
@@ -35,8 +37,55 @@ public class HostTests
         }
         finally
         {
-            client.Do(() => server.RequestStop());
+            client.Show(() => new MainMenuScreen2()); // leaving the session stops the host
             SpinWait.SpinUntil(() => server.Server.Status == NetPeerStatus.NotRunning, 20000);
+        }
+    }
+
+    // A LAN game (main menu -> multiplayer -> LAN): "Host" in the LAN screen starts GameHost2 on port 20500 and its lobby
+    // (HostScreen). The host picks generated terrain (map preview -> first tile, the custom game -> start) and presses
+    // ready, which starts the round: the host generates the world, the local player spawns in it, and its class reaches the host.
+    [Fact]
+    public void HostingALanGameStartsTheRoundAndTheHostSpawnsInGeneratedTerrain()
+    {
+        MainMenuScreen2 menu = client.Show(() => new MainMenuScreen2());
+        client.Do(() => System.Linq.Enumerable.First(menu.Menu.Items, i => i.GetText() == ResourceStrings2.OptionsButtonText().ToUpper(GameSession.GetCulture())).Select(PlayerIndex.One));
+        client.Do(() => client.Top<OptionsMenu>().Menu.Items[0].Select(PlayerIndex.One));
+        LanBrowserScreen lan = client.Top<LanBrowserScreen>();
+        client.Do(() => { ((TextInputField)lan.Menu.Items[0]).Text = "Host"; lan.Menu.Items[2].Select(PlayerIndex.One); });
+        client.WaitFor(() => client.Top<HostScreen>() != null, 60);
+        GameHost2 server = client.Do(() => GameState.CurrentInput);
+        try
+        {
+            client.WaitFor(() => GameContext.Session.IsDiscovering && GameContext.Session.Players.Count == 1, 60);
+            Click(640, 150);
+            client.WaitFor(() => client.Top<MapSelectScreen>() != null);
+            Click(100, 100);
+            client.WaitFor(() => client.Top<SettingsMenu>() != null);
+            client.Do(() => client.Top<SettingsMenu>().Menu.Items[4].Select(PlayerIndex.One));
+            client.WaitFor(() => client.Top<HostScreen>() != null);
+            Click(640, 358);
+            client.WaitFor(() => GameContext.Session.GetLocalPlayer().IsSpawned && WorldManager.World.Count > 0 && client.Top<RoundScreen>() != null, 120);
+            client.Do(() => client.Top<RoundScreen>().Menu.Items[0].Select(PlayerIndex.One));
+            client.WaitFor(() => server.roundManager.players[GameContext.Session.iiw()].ChooseInitialClass && GameContext.Session.GetLocalPlayer().HasChosenClass);
+        }
+        finally
+        {
+            client.Show(() => new MainMenuScreen2()); // leaving the session stops the host
+            SpinWait.SpinUntil(() => server.Server.Status == NetPeerStatus.NotRunning, 20000);
+        }
+    }
+
+    // A left click at a point of the 1280x720 screen, through the window's mouse events.
+    void Click(int x, int y)
+    {
+        Form form = client.Do(() => (Form)Control.FromHandle(client.Game.Window.Handle));
+        Point at = client.Do(() => new Point((int)(x / InputBindings.ScaleX + InputBindings.OffsetX), (int)(y / InputBindings.ScaleY + InputBindings.OffsetY)));
+        foreach (string name in new[] { "OnMouseMove", "OnMouseDown", "OnMouseUp" })
+        {
+            MethodInfo raise = typeof(Control).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance);
+            client.Do(() => raise.Invoke(form, new object[] { new MouseEventArgs(name == "OnMouseMove" ? MouseButtons.None : MouseButtons.Left, 1, at.X, at.Y, 0) }));
+            Thread.Sleep(200);
         }
     }
 }

@@ -29,7 +29,7 @@ public class JoinTests : IDisposable
 
     static NetClient Peer()
     {
-        var config = new NetPeerConfiguration(WeldaVo.Guncraft.NetworkHelper.AppName);
+        var config = new NetPeerConfiguration(ResourceStrings.ResolveString(474073142)); // the client's app id
         config.EnableMessageType(NetIncomingMessageType.UnconnectedData);
         var peer = new NetClient(config);
         peer.Start();
@@ -64,6 +64,7 @@ public class JoinTests : IDisposable
     // Hosts "Host" through the LAN screen, then the second client joins by address; returns its player index.
     byte HostAndJoin()
     {
+        client.Show(() => new MainMenuScreen2()); // the main menu leaves editor mode, as on the way to the LAN list
         LanBrowserScreen lan = client.Show(() => new LanBrowserScreen());
         client.Do(() => { ((TextInputField)lan.Menu.Items[0]).Text = "Host"; lan.Menu.Items[2].Select(PlayerIndex.One); });
         client.WaitFor(() => GameContext.Session != null && GameContext.Session.IsDiscovering && GameContext.Session.Players.Count == 1, 60);
@@ -97,7 +98,10 @@ public class JoinTests : IDisposable
         }
     }
 
-    [Fact(Skip = Pending)]
+    // The second client joins, both see each other and the chat; the round starts (the host picks generated terrain and
+    // presses ready, the second client takes the world), each sees the other move and the host sees it shoot and build; the
+    // round ends and the next begins.
+    [Fact]
     public void ASecondClientJoinsByAddressAndEachSeesTheOtherAndTheirChat()
     {
         byte index = HostAndJoin();
@@ -109,30 +113,73 @@ public class JoinTests : IDisposable
         // chat from the second client reaches the host's player, and the other way round
         Send(other, MessageType.Chat, index, m => { m.Write("Other: hello"); m.Write(false); });
         Assert.Equal(index, Data(other, MessageType.Chat).ReadByte());
+        // the round: the second client is ready; the host picks the custom game (map preview, first tile, start) and readies
+        Send(other, MessageType.Ready, index, m => m.Write(true));
+        client.WaitFor(() => GameContext.Session.Players[index].IsInvulnerable);
+        Click(640, 150);
+        client.WaitFor(() => Top() is MapSelectScreen);
+        Click(100, 100);
+        client.WaitFor(() => Top() is SettingsMenu);
+        client.Do(() => ((SettingsMenu)Top()).Menu.Items[4].Select(PlayerIndex.One));
+        client.WaitFor(() => Top() is HostScreen);
+        Click(640, 358);
+        Data(other, MessageType.DataSyncStart);
+        Send(other, MessageType.DataSyncEnd, index, m => { });
+        Send(other, MessageType.CustomGunList, index, m => { });
+        Data(other, MessageType.StartGame);
+        client.WaitFor(() => Top() is RoundScreen, 60);
+        client.Do(() => ((RoundScreen)Top()).Menu.Items[0].Select(PlayerIndex.One));
+        // moves: the host's player is seen by the second client, the second client's by the host
+        NetIncomingMessage state;
+        do state = Data(other, MessageType.PlayerState); while (state.PeekByte() != host);
+        ushort three = new Microsoft.Xna.Framework.Graphics.PackedVector.HalfSingle(3f).PackedValue;
+        Send(other, MessageType.PlayerState, index, m => { m.Write(three); m.Write(three); m.Write(three); m.Write(new byte[4]); m.Write(false); m.Write((byte)0); });
+        client.WaitFor(() => GameContext.Session.Players[index].StartPosition == WorldManager.WorldCenter + new Vector3(3f));
+        // shoots and builds: the host relays the shot and the block, and the host's world gets the block
+        Send(other, MessageType.Fire, index, m => { m.WriteTime(false); for (int i = 0; i < 6; i++) m.Write(1f); m.Write(false); m.Write((byte)1); m.Write(false); m.Write((ushort)1); m.Write(0f); m.Write(0f); m.WriteTime(false); });
+        Assert.Equal(index, Data(other, MessageType.Fire).ReadByte());
+        Send(other, MessageType.Build, index, m => { m.Write((short)1000); m.Write((short)1000); m.Write((byte)1); m.Write((byte)0x55); m.Write((byte)100); m.Write((byte)1); m.Write((byte)0); });
+        client.WaitFor(() => (byte)WorldManager.GetBlock(1000 * (uint)Chunk.ChunkSize.X + 5, 100, 1000 * (uint)Chunk.ChunkSize.Z + 5).Type == 1);
+        // the round ends when the host's player reaches the deathmatch score (30 kills of the second client's player)
+        for (int i = 0; i < 30; i++) Send(other, MessageType.Death, index, m => { m.Write((byte)1); m.Write(host); m.Write(false); m.Write((byte)1); });
+        Data(other, MessageType.GameOver);
+        client.WaitFor(() => Top() is TitleScreen3);
+        // the next begins: the host goes on to the lobby, both ready again and the host starts it
+        client.Do(() => ((TitleScreen3)Top()).Menu.Items[0].Select(PlayerIndex.One));
+        client.WaitFor(() => Top() is HostScreen && !GameContext.Session.IsActive);
+        Send(other, MessageType.Ready, index, m => m.Write(true));
+        client.WaitFor(() => GameContext.Session.Players[index].IsInvulnerable);
+        Click(640, 358);
+        Data(other, MessageType.DataSyncStart);
+        Send(other, MessageType.DataSyncEnd, index, m => { });
+        Data(other, MessageType.StartGame);
     }
 
-    // The dedicated server answers the client (same app id) and takes the password, but the two programs build their
-    // version strings with hidden separators, so the join stops at the client's version check and returns to the list.
-    [Fact(Skip = Pending)]
+    // The dedicated server takes the password, but the two programs build their version strings with different hidden
+    // separators, so the client's version check turns the join away (state 6) before it connects and returns to the LAN
+    // list, whose read of the server's answer then stops at the same hidden string (see BrowseTests). (The app ids differ
+    // too, the client's hidden key against the server's "Guncraft", but Lidgren compares them only at connect.)
+    [Fact]
     public void JoiningTheDedicatedServerStopsAtTheHiddenVersionString()
     {
-        AppState.LoadState();
-        ChunkQueries.ResetState();
-        var server = new GameServer(new WeldaVo.Guncraft.ServerInfo { Description = string.Empty, IsLocal = true, IsPasswordProtected = true, GameVersion = "secret", HostName = "Dedicated", Port = Port }, true);
-        server.SetMapLocked(0x1234, "Map");
+        GameServer server = BrowseTests.Dedicated("secret");
+        var guard = new LanListGuard(client.Game, server);
         try
         {
-            NetClient browser = Peer();
-            ServerConnectScreen connect = client.Show(() => new ServerConnectScreen(new GameOptions { ServerName = "Dedicated", Password = "Protected", IsLocal = true, Port = Port, Address = IPAddress.Loopback }, browser));
+            other = Peer();
+            // the LAN list the user comes through (ServerBrowserScreen's constructor) drops the old session's network client
+            ServerConnectScreen connect = client.Show(() => { client.Game.Components.Add(guard); GameSession.GameNetwork = null; return new ServerConnectScreen(new GameOptions { ServerName = "Dedicated", Password = "Protected", IsLocal = true, Port = Port, Address = IPAddress.Loopback }, other); });
             client.Do(() => { ((TextInputField)connect.Menu.Items[0]).Text = "secret"; connect.Menu.Items[1].Select(PlayerIndex.One); });
-            client.WaitFor(() => Top() is ServerBrowserScreen, 60);
-            Assert.Equal(0, server.Server.ConnectionsCount);
+            client.WaitFor(() => guard.Done, 60);
+            Assert.Equal(6, client.Do(() => GameContext.Session.GetGameState()));
+            Assert.NotNull(client.Top<ServerBrowserScreen>());
+            Assert.True(guard.Failures > 0);
         }
-        finally { server.RequestRestart(); }
+        finally { BrowseTests.Stop(server); client.Do(() => client.Game.Components.Remove(guard)); }
     }
 
-    [Fact(Skip = Pending)]
-    public void TheLobbyTakesTeamReadyAndTheHostsModeAndKick()
+    [Fact]
+    public void TheLobbyTakesTeamReadyAndTheHostsModeMapKickAndStart()
     {
         byte index = HostAndJoin();
         client.WaitFor(() => Top() is HostScreen);
@@ -143,10 +190,29 @@ public class JoinTests : IDisposable
         // ready: the second client readies up and the host's lobby shows it
         Send(other, MessageType.Ready, index, m => m.Write(true));
         client.WaitFor(() => GameContext.Session.Players[index].IsInvulnerable);
-        // mode: the host picks team deathmatch (second entry of the mode dropdown at 48,430, opening downwards)
+        // mode: the host picks lava survival (fourth entry of the mode dropdown at 48,430, opening downwards)
         Click(100, 438);
-        Click(100, 430 + 64 + 8);
-        client.WaitFor(() => GameState.Session.hnk == GameMode.TeamDeathMatch);
-        Data(other, MessageType.GameSettings);
+        Click(100, 430 + 4 * 32 + 8);
+        client.WaitFor(() => GameState.Session.hnk == GameMode.LavaSurvival);
+        while (Data(other, MessageType.GameSettings).ReadByte() != (byte)GameMode.LavaSurvival) { }
+        // map: the map preview opens the map list; its first tile is the custom game, whose menu starts a generated world
+        Click(640, 150);
+        client.WaitFor(() => Top() is MapSelectScreen);
+        Click(100, 100);
+        client.WaitFor(() => Top() is SettingsMenu);
+        client.Do(() => ((SettingsMenu)Top()).Menu.Items[4].Select(PlayerIndex.One));
+        Assert.Equal((byte)1, Data(other, MessageType.RandomTerrain).ReadByte());
+        client.WaitFor(() => Top() is HostScreen);
+        // start: the second client is no longer ready, so the host's ready button forces the start (a countdown)
+        Send(other, MessageType.Ready, index, m => m.Write(false));
+        client.WaitFor(() => !GameContext.Session.Players[index].IsInvulnerable);
+        Click(640, 358);
+        Data(other, MessageType.ForceStart);
+        client.WaitFor(() => GameContext.Session.IsStarting);
+        // kick: the kick button of the second client's slot (right column, first row); the countdown then starts the match
+        Click(940, 77);
+        Assert.Equal(index, Data(other, MessageType.Kicked).ReadByte());
+        client.WaitFor(() => GameContext.Session.Players[index].IsPaused);
+        client.WaitFor(() => ((GameHost2)GameState.CurrentInput).roundManager.State != MatchPhase.Lobby, 30);
     }
 }

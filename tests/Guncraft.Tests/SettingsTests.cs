@@ -45,7 +45,9 @@ public class SettingsTests
         client.Do(() =>     // the profile holds the starting loadout (a start adds it when the file has none)
         {
             GameSession.Profile.Loadouts.Clear();
-            GameSession.Profile.Loadouts.Add(new ClassLoadout("Saved"));
+            ClassLoadout saved = new ClassLoadout("Saved");
+            saved.PrimaryWeapon = Named(saved.PrimaryWeapon, "SniperRifle");    // a row once filed under a made-up key
+            GameSession.Profile.Loadouts.Add(saved);
         });
         bool hints = !client.Do(() => GameSession.ShowHints);
         client.Do(() => settings.OnItemSelected(3, PlayerIndex.One));       // the hints toggle (first page)
@@ -74,5 +76,12 @@ public class SettingsTests
         Assert.Equal(Microsoft.Xna.Framework.Input.Keys.K, client.Do(() => InputBindings.Bindings[bound].Key));
         // The loadout is read back as saved, not dropped by its check nor lost to the corrupt-file path (a modal box).
         Assert.Equal("Saved", client.Do(() => GameSession.Profile.Loadouts.Single().Name));
+        Assert.True(client.Do(() => { var w = GameSession.Profile.Loadouts.Single().PrimaryWeapon; return w.Equals(Named(w, "SniperRifle")); }));
+    }
+
+    // WeaponKind is named in both the client and the server assembly; the test reads the client's through a value.
+    static T Named<T>(T kind, string name)
+    {
+        return (T)System.Enum.Parse(typeof(T), name);
     }
 }

@@ -223,7 +223,8 @@ public sealed partial class HostGameTests : IDisposable
         Assert.Equal((ushort) 1, state.ReadUInt16());
         Send(client, MessageType.Build, me, m => { m.Write((short) 0); m.Write((short) 0); m.Write((byte) 1); m.Write((byte) 0x11); m.Write((byte) 40); m.Write((byte) 1); m.Write((byte) 0); });
         Data(client, MessageType.Build);
-        Send(client, MessageType.Fire, me, m => { m.WriteTime(false); m.Write(1f); m.Write(50f); m.Write(1f); m.Write(0f); m.Write(0f); m.Write(1f); m.Write(false); m.Write((byte) WeaponKind.XYZ_Pistol); m.Write(false); m.Write((ushort) 7); m.Write(0f); m.Write(0f); m.WriteTime(false); });
+        // the starting loadout's rifle: the weapon table files its row under the kind the client sends
+        Send(client, MessageType.Fire, me, m => { m.WriteTime(false); m.Write(1f); m.Write(50f); m.Write(1f); m.Write(0f); m.Write(0f); m.Write(1f); m.Write(false); m.Write((byte) WeaponKind.XYZ_AssaultRifle); m.Write(false); m.Write((ushort) 7); m.Write(0f); m.Write(0f); m.WriteTime(false); });
         NetIncomingMessage fire = Data(client, MessageType.Fire);
         fire.ReadByte();
         Assert.Equal(me, fire.ReadByte());
