@@ -14,9 +14,6 @@ using Xunit;
 public class JoinTests : IDisposable
 {
     const int Port = 20500;
-    // Not yet verified in a run (16:25): the hosted/joined session first stopped in HudRenderer.LoadLayout, after that fix
-    // the run hung; enable when the client's host path (GameHost2, helper B) runs a session through HostScreen.
-    const string Pending = "hosted session not yet running in tests";
     readonly ClientHarness client;
     NetClient other;
     public JoinTests(ClientHarness client) { this.client = client; }
