@@ -58,13 +58,13 @@ public class HostTests
         try
         {
             client.WaitFor(() => GameContext.Session.IsDiscovering && GameContext.Session.Players.Count == 1, 60);
-            Click(640, 150);
+            Click(client, 640, 150);
             client.WaitFor(() => client.Top<MapSelectScreen>() != null);
-            Click(100, 100);
+            Click(client, 100, 100);
             client.WaitFor(() => client.Top<SettingsMenu>() != null);
             client.Do(() => client.Top<SettingsMenu>().Menu.Items[4].Select(PlayerIndex.One));
             client.WaitFor(() => client.Top<HostScreen>() != null);
-            Click(640, 358);
+            Click(client, 640, 358);
             client.WaitFor(() => GameContext.Session.GetLocalPlayer().IsSpawned && WorldManager.World.Count > 0 && client.Top<RoundScreen>() != null, 120);
             client.Do(() => client.Top<RoundScreen>().Menu.Items[0].Select(PlayerIndex.One));
             client.WaitFor(() => server.roundManager.players[GameContext.Session.iiw()].ChooseInitialClass && GameContext.Session.GetLocalPlayer().HasChosenClass);
@@ -77,7 +77,7 @@ public class HostTests
     }
 
     // A left click at a point of the 1280x720 screen, through the window's mouse events.
-    void Click(int x, int y)
+    internal static void Click(ClientHarness client, int x, int y)
     {
         Form form = client.Do(() => (Form)Control.FromHandle(client.Game.Window.Handle));
         Point at = client.Do(() => new Point((int)(x / InputBindings.ScaleX + InputBindings.OffsetX), (int)(y / InputBindings.ScaleY + InputBindings.OffsetY)));

@@ -82,19 +82,6 @@ public class JoinTests : IDisposable
         return screens[screens.Length - 1];
     }
 
-    // A left click at a point of the 1280x720 screen, through the window's mouse events.
-    void Click(int x, int y)
-    {
-        Form form = client.Do(() => (Form)Control.FromHandle(client.Game.Window.Handle));
-        Point at = client.Do(() => new Point((int)(x / InputBindings.ScaleX + InputBindings.OffsetX), (int)(y / InputBindings.ScaleY + InputBindings.OffsetY)));
-        foreach (string name in new[] { "OnMouseMove", "OnMouseDown", "OnMouseUp" })
-        {
-            MethodInfo raise = typeof(Control).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance);
-            client.Do(() => raise.Invoke(form, new object[] { new MouseEventArgs(name == "OnMouseMove" ? MouseButtons.None : MouseButtons.Left, 1, at.X, at.Y, 0) }));
-            Thread.Sleep(200);
-        }
-    }
-
     // The second client joins, both see each other and the chat; the round starts (the host picks generated terrain and
     // presses ready, the second client takes the world), each sees the other move and the host sees it shoot and build; the
     // round ends and the next begins.
@@ -113,13 +100,13 @@ public class JoinTests : IDisposable
         // the round: the second client is ready; the host picks the custom game (map preview, first tile, start) and readies
         Send(other, MessageType.Ready, index, m => m.Write(true));
         client.WaitFor(() => GameContext.Session.Players[index].IsInvulnerable);
-        Click(640, 150);
+        HostTests.Click(client, 640, 150);
         client.WaitFor(() => Top() is MapSelectScreen);
-        Click(100, 100);
+        HostTests.Click(client, 100, 100);
         client.WaitFor(() => Top() is SettingsMenu);
         client.Do(() => ((SettingsMenu)Top()).Menu.Items[4].Select(PlayerIndex.One));
         client.WaitFor(() => Top() is HostScreen);
-        Click(640, 358);
+        HostTests.Click(client, 640, 358);
         Data(other, MessageType.DataSyncStart);
         Send(other, MessageType.DataSyncEnd, index, m => { });
         Send(other, MessageType.CustomGunList, index, m => { });
@@ -146,7 +133,7 @@ public class JoinTests : IDisposable
         client.WaitFor(() => Top() is HostScreen && !GameContext.Session.IsActive);
         Send(other, MessageType.Ready, index, m => m.Write(true));
         client.WaitFor(() => GameContext.Session.Players[index].IsInvulnerable);
-        Click(640, 358);
+        HostTests.Click(client, 640, 358);
         Data(other, MessageType.DataSyncStart);
         Send(other, MessageType.DataSyncEnd, index, m => { });
         Data(other, MessageType.StartGame);
@@ -181,21 +168,21 @@ public class JoinTests : IDisposable
         byte index = HostAndJoin();
         client.WaitFor(() => Top() is HostScreen);
         // team: open the team dropdown (at 640,388) and pick its second entry (spectator), which opens upwards
-        Click(700, 396);
-        Click(700, 388 - 64 + 8);
+        HostTests.Click(client, 700, 396);
+        HostTests.Click(client, 700, 388 - 64 + 8);
         client.WaitFor(() => GameContext.Session.iiy().Team == WeldaVo.Guncraft.model.Team.XYZ_Spectator);
         // ready: the second client readies up and the host's lobby shows it
         Send(other, MessageType.Ready, index, m => m.Write(true));
         client.WaitFor(() => GameContext.Session.Players[index].IsInvulnerable);
         // mode: the host picks lava survival (fourth entry of the mode dropdown at 48,430, opening downwards)
-        Click(100, 438);
-        Click(100, 430 + 4 * 32 + 8);
+        HostTests.Click(client, 100, 438);
+        HostTests.Click(client, 100, 430 + 4 * 32 + 8);
         client.WaitFor(() => GameState.Session.hnk == GameMode.LavaSurvival);
         while (Data(other, MessageType.GameSettings).ReadByte() != (byte)GameMode.LavaSurvival) { }
         // map: the map preview opens the map list; its first tile is the custom game, whose menu starts a generated world
-        Click(640, 150);
+        HostTests.Click(client, 640, 150);
         client.WaitFor(() => Top() is MapSelectScreen);
-        Click(100, 100);
+        HostTests.Click(client, 100, 100);
         client.WaitFor(() => Top() is SettingsMenu);
         client.Do(() => ((SettingsMenu)Top()).Menu.Items[4].Select(PlayerIndex.One));
         Assert.Equal((byte)1, Data(other, MessageType.RandomTerrain).ReadByte());
@@ -203,11 +190,11 @@ public class JoinTests : IDisposable
         // start: the second client is no longer ready, so the host's ready button forces the start (a countdown)
         Send(other, MessageType.Ready, index, m => m.Write(false));
         client.WaitFor(() => !GameContext.Session.Players[index].IsInvulnerable);
-        Click(640, 358);
+        HostTests.Click(client, 640, 358);
         Data(other, MessageType.ForceStart);
         client.WaitFor(() => GameContext.Session.IsStarting);
         // kick: the kick button of the second client's slot (right column, first row); the countdown then starts the match
-        Click(940, 77);
+        HostTests.Click(client, 940, 77);
         Assert.Equal(index, Data(other, MessageType.Kicked).ReadByte());
         client.WaitFor(() => GameContext.Session.Players[index].IsPaused);
         client.WaitFor(() => ((GameHost2)GameState.CurrentInput).roundManager.State != MatchPhase.Lobby, 30);
