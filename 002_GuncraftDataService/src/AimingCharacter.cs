@@ -163,7 +163,7 @@ internal class AimingCharacter : Unit
 
     protected internal bool CanTargetEntity(PlayerCharacter player)
     {
-        if (GameState.Session.hnk != GameMode.Onslaught)
+        if (GameState.Session.Mode != GameMode.Onslaught)
         {
             if (player == null)
             {
@@ -175,7 +175,7 @@ internal class AimingCharacter : Unit
             }
             if (!player.IsEliminated)
             {
-                return !GameState.Session.hnn() || player.Team != GameContext.Session.Players[SpawnOwnerId].Team;
+                return !GameState.Session.IsEnabledForMode() || player.Team != GameContext.Session.Players[SpawnOwnerId].Team;
             }
         }
         return false;
@@ -183,7 +183,7 @@ internal class AimingCharacter : Unit
 
     protected internal bool CanAttackOwner(Vehicle vehicle)
     {
-        if (GameState.Session.hnk != GameMode.Onslaught)
+        if (GameState.Session.Mode != GameMode.Onslaught)
         {
             if (vehicle == null || vehicle.GetDriver() == null)
             {
@@ -193,7 +193,7 @@ internal class AimingCharacter : Unit
             {
                 return false;
             }
-            if (GameState.Session.hnn())
+            if (GameState.Session.IsEnabledForMode())
             {
                 return vehicle.GetDriver().Team != GameContext.Session.Players[SpawnOwnerId].Team;
             }
@@ -234,7 +234,7 @@ internal class AimingCharacter : Unit
         {
             return false;
         }
-        if (GameState.Session.hnn())
+        if (GameState.Session.IsEnabledForMode())
         {
             return vehicle.GetDriver().Team != GameContext.Session.Players[SpawnOwnerId].Team;
         }
@@ -254,7 +254,7 @@ internal class AimingCharacter : Unit
     {
         if (GameContext.Session.Players.TryGetValue(OwnerId, out var p))
         {
-            if (GameState.Session.hnk == GameMode.Race)
+            if (GameState.Session.Mode == GameMode.Race)
             {
                 return p.GetRaceColor().ToVector4();
             }

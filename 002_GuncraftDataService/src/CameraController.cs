@@ -100,7 +100,7 @@ internal sealed class CameraController : PhysicsBody
         System.TimeSpan timeSpan = assets.ElapsedGameTime;
         this.MoveOffset = vector3 * (speed * (float) timeSpan.TotalSeconds);
 
-        if (GameState.Session.Mode == GameMode.Race && (GameState.Session.IsRunning && (InputBindings.IsBinding10Pressed() && GameContext.Session.GetLocalPlayer().RemainingLife > 5)))
+        if (GameState.Session.Mode == GameMode.Race && (GameState.Session.IsStarted && (InputBindings.IsBinding10Pressed() && GameContext.Session.GetLocalPlayer().RemainingLife > 5)))
         {
             var racers = new List<PlayerCharacter>();
             foreach (PlayerCharacter player in GameContext.Session.Players.Values)

@@ -151,8 +151,9 @@ sealed class ChunkRenderer : GameHost
             Chunk.ClearPool();
             Chunk.Resize((byte)(alpha));
         }
-        WorldManager.ForEachBlockInRect(new Func<GridPoint, Chunk>(this.CreateChunk), GameContext.Session.WorldWidth, GameContext.Session.WorldDepth);
+        WorldManager.ForEachBlockInRect(new Func<GridPoint, Chunk>(this.CreateChunk), GameContext.Session.MaxPlayers, GameContext.Session.MaxTeamSize);
         WorldManager.World.LinkChunkNeighbors();
+        WorldManager.RecalculateWorldBounds();
 
         this.GenerateChunks();
         this.StartWorker();

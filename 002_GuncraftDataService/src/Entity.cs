@@ -136,7 +136,7 @@ internal abstract class Entity
 					if (fzo)
 					{
 						player.WeaponSlots[i].IsOwned = false;
-						bool flag3 = player.CurrentClass.gkv[i].ItemType == VehicleKind.XYZ_PandorasBox;
+						bool flag3 = player.CurrentClass.Equipment[i].ItemType == VehicleKind.XYZ_PandorasBox;
 						if (flag3)
 						{
 							player.WeaponSlots[i] = new Occupant

@@ -42,7 +42,7 @@ internal sealed class EntityMap:  Dictionary<short, Unit>
             actor.UpdateSpatialIndex(theTime);
         }
 
-        if (numberOfRealPlayers <= 4 && GameState.Session.hnk == GameMode.Onslaught && GameContext.Session.Onslaught != null)
+        if (numberOfRealPlayers <= 4 && GameState.Session.Mode == GameMode.Onslaught && GameContext.Session.Onslaught != null)
         {
             GameContext.Session.Onslaught.WaveTimer += (float)theTime.ElapsedGameTime.TotalSeconds;
 

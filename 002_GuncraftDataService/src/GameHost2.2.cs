@@ -30,12 +30,12 @@ internal sealed partial class GameHost2
 				}
 			}
 			netOutgoingMessage.Write(roundManager.players.Count - num);
-			netOutgoingMessage.Write(GameState.Session.hmg);
+			netOutgoingMessage.Write(GameState.Session.MaxPlayers);
 			netOutgoingMessage.Write(MapName);
-			netOutgoingMessage.Write((int)(byte)GameState.Session.hnk);
+			netOutgoingMessage.Write((int)(byte)GameState.Session.Mode);
 			netOutgoingMessage.Write(AverageLatency());
 			netOutgoingMessage.Write(roundManager.GameId);
-			netOutgoingMessage.Write(GameState.Session.hml);
+			netOutgoingMessage.Write(GameState.Session.IsRanked);
 			Server.SendUnconnectedMessage(netOutgoingMessage, masterEndPoint);
 		}
 	}
@@ -77,7 +77,7 @@ internal sealed partial class GameHost2
 		{
 			string text = netConnection.RemoteHailMessage.ReadString();
 			bool flag = netConnection.RemoteHailMessage.ReadBoolean();
-			if (Server.ConnectionsCount >= GameState.Session.hmg)
+			if (Server.ConnectionsCount >= GameState.Session.MaxPlayers)
 			{
 				netConnection.Deny(ResourceStrings2.cvq());
 				return;
@@ -87,7 +87,7 @@ internal sealed partial class GameHost2
 				netConnection.Deny(ResourceStrings2.ResourceText064());
 				return;
 			}
-			if (!flag && GameState.Session.hnk == GameMode.Onslaught)
+			if (!flag && GameState.Session.Mode == GameMode.Onslaught)
 			{
 				netConnection.Deny(ResourceStrings.ResolveString(474049235));
 				return;

@@ -73,7 +73,7 @@ internal sealed partial class GameHost2
             player.SendWeaponData = false;
             player.SkinChangePending = false;
             player.IsFrozen = false;
-            if (GameState.Session.hnk == GameMode.Race || GameState.Session.hnk == GameMode.Spleef)
+            if (GameState.Session.Mode == GameMode.Race || GameState.Session.Mode == GameMode.Spleef)
             {
                 player.ChooseInitialClass = true;
             }
@@ -106,40 +106,40 @@ internal sealed partial class GameHost2
     {
         GameSettings2 settings;
         GameSettings2 created = new GameSettings2();
-        created.hnk = mode;
-        created.hmg = setting1;
-        created.hmh = setting2;
+        created.Mode = mode;
+        created.MaxPlayers = setting1;
+        created.IsTimed = setting2;
         settings = created;
-        settings.hmd[(int)settings.hnk] = setting3;
-        settings.hma[(int)settings.hnk] = setting4;
-        settings.hmk = setting5;
-        settings.hlz[(int)settings.hnk] = setting6;
-        settings.hmf = setting7;
-        settings.hly[(int)settings.hnk] = setting8;
-        settings.hmb[(int)settings.hnk] = setting9;
-        settings.hmc[(int)settings.hnk] = setting10;
-        settings.hmi = setting11;
-        settings.hmj = setting12;
-        settings.hml = setting13;
-        settings.hmr = setting14;
-        settings.hmo = setting15;
-        settings.hmq = setting16;
-        settings.hms = setting17;
-        settings.hmn = setting18;
-        settings.hmy = setting19;
-        settings.hmp = setting20;
-        settings.hmx = setting21;
-        settings.hmm = setting22;
-        settings.hmu = setting23;
-        settings.hmt = setting24;
-        settings.hmw = setting25;
-        settings.hmv = setting26;
-        settings.hmz = setting27;
-        settings.hna = new List<ClassLoadout>(GameState.Session.hna);
+        settings.TimeLimits[(int)settings.Mode] = setting3;
+        settings.ScoreLimits[(int)settings.Mode] = setting4;
+        settings.PrepTimeMinutes = setting5;
+        settings.IsHidden[(int)settings.Mode] = setting6;
+        settings.RandomizedTeams = setting7;
+        settings.TeamModes[(int)settings.Mode] = setting8;
+        settings.IsLimited[(int)settings.Mode] = setting9;
+        settings.RespawnDelays[(int)settings.Mode] = setting10;
+        settings.IsHideMode = setting11;
+        settings.DestructionEnabled = setting12;
+        settings.IsRanked = setting13;
+        settings.AllowReload = setting14;
+        settings.AllowCrouch = setting15;
+        settings.AllowShoot = setting16;
+        settings.AllowMelee = setting17;
+        settings.AllowJump = setting18;
+        settings.ShowNames = setting19;
+        settings.AllowSprint = setting20;
+        settings.BlockStrengthModifier = setting21;
+        settings.GravityScale = setting22;
+        settings.InvincibilityTime = setting23;
+        settings.FriendlyFire = setting24;
+        settings.StartingLives = setting25;
+        settings.SpeedScale = setting26;
+        settings.ShowHealth = setting27;
+        settings.ClassOverrides = new List<ClassLoadout>(GameState.Session.ClassOverrides);
         this.pendingSettings.Add(settings);
-        bool hadFlag = GameState.Session.hmf;
+        bool hadFlag = GameState.Session.RandomizedTeams;
         GameState.Session = settings;
-        if (!GameState.Session.hnn())
+        if (!GameState.Session.IsEnabledForMode())
         {
             this.isRunning = true;
             foreach (RemotePlayer player in this.roundManager.players.Values)
@@ -158,11 +158,11 @@ internal sealed partial class GameHost2
             this.AssignTeams();
             this.isRunning = false;
         }
-        if (!hadFlag && settings.hmf)
+        if (!hadFlag && settings.RandomizedTeams)
         {
             this.AssignTeams();
         }
-        if (GameState.Session.hnk == GameMode.Onslaught)
+        if (GameState.Session.Mode == GameMode.Onslaught)
         {
             foreach (RemotePlayer player in this.roundManager.players.Values)
             {
@@ -172,7 +172,7 @@ internal sealed partial class GameHost2
                 }
             }
         }
-        if (GameState.Session.hnk == GameMode.Race && !GameState.Session.hmi)
+        if (GameState.Session.Mode == GameMode.Race && !GameState.Session.IsHideMode)
         {
             foreach (RemotePlayer player in this.roundManager.players.Values)
             {
@@ -198,7 +198,7 @@ internal sealed partial class GameHost2
         this.MapChanged = true;
         this.RegisterWithMasterServer();
         MapInfo info = GameState2.ModPackages.GetByNumber(mapId);
-        if (GameState.Session.hnk == GameMode.Race && (info == null || !info.VehiclesOnly || info.HoverDrones))
+        if (GameState.Session.Mode == GameMode.Race && (info == null || !info.VehiclesOnly || info.HoverDrones))
         {
             foreach (RemotePlayer player in this.roundManager.players.Values)
             {

@@ -30,11 +30,11 @@ internal sealed partial class GameHost2
 			roundManager.ElectControllingPlayer();
 		}
 		Team team = Team.XYZ_Solo;
-		if ((GameState.Session.currentGameMode == GameMode.LavaSurvival || GameState.Session.currentGameMode == GameMode.Race || GameState.Session.canRespawn || GameState.Session.currentGameMode == GameMode.HideAndACeek || GameState.Session.currentGameMode == GameMode.MeteorSurvival) && roundManager.State == MatchPhase.Playing)
+		if ((GameState.Session.Mode == GameMode.LavaSurvival || GameState.Session.Mode == GameMode.Race || GameState.Session.IsRanked || GameState.Session.Mode == GameMode.HideAndACeek || GameState.Session.Mode == GameMode.MeteorSurvival) && roundManager.State == MatchPhase.Playing)
 		{
 			team = Team.XYZ_Spectator;
 		}
-		else if (GameState.Session.IsTeamMode())
+		else if (GameState.Session.IsEnabledForMode())
 		{
 			int redCount = 0;
 			int blueCount = 0;
@@ -111,7 +111,7 @@ internal sealed partial class GameHost2
 				newPlayer.DataIsSyncd = false;
 				newPlayer.IsVisible = isVisible;
 				newPlayer.GunsSyncd = false;
-				newPlayer.SpawnPointIndex = GameState.Session.defaultSpawnPoint;
+				newPlayer.SpawnPointIndex = GameState.Session.StartingLives;
 				player = newPlayer;
 				playerId = nextPlayerId;
 				roundManager.players.Add(playerId, player);
@@ -265,94 +265,94 @@ internal sealed partial class GameHost2
 		{
 			NetOutgoingMessage settingsMessage = Server.CreateMessage();
 			settingsMessage.Write((byte)6);
-			settingsMessage.Write((byte)GameState.Session.currentGameMode);
-			settingsMessage.Write(GameState.Session.maxTileSetY);
-			settingsMessage.Write(GameState.Session.defaultTileSetY);
-			settingsMessage.Write(GameState.Session.WaterCounts[(int)GameState.Session.currentGameMode]);
-			settingsMessage.Write(GameState.Session.TotalBlueBlockBuffS[(int)GameState.Session.currentGameMode]);
-			settingsMessage.Write(GameState.Session.fog);
-			settingsMessage.Write(GameState.Session.TotalRedBlockBuffS[(int)GameState.Session.currentGameMode]);
-			settingsMessage.Write(GameState.Session.daytimeLength);
-			settingsMessage.Write(GameState.Session.TotalGreenBlockBuffS[(int)GameState.Session.currentGameMode]);
-			settingsMessage.Write(GameState.Session.BlueSecondaryCounts[(int)GameState.Session.currentGameMode]);
-			settingsMessage.Write(GameState.Session.RedSecondaryCounts[(int)GameState.Session.currentGameMode]);
-			settingsMessage.Write(GameState.Session.numGreenInitialBlocks);
-			settingsMessage.Write(GameState.Session.numBlueInitialBlocks);
-			settingsMessage.Write(GameState.Session.canRespawn);
-			settingsMessage.Write(GameState.Session.eNoStomp);
-			settingsMessage.Write(GameState.Session.rMACases);
-			settingsMessage.Write(GameState.Session.startDaylight);
-			settingsMessage.Write(GameState.Session.aTF);
-			settingsMessage.Write(GameState.Session.damageFactor);
-			settingsMessage.Write(GameState.Session.startDaylightTime);
-			settingsMessage.Write(GameState.Session.moonSizeMultiplier);
-			settingsMessage.Write(GameState.Session.spectatorModeAllowed);
-			settingsMessage.Write(GameState.Session.buildingAllowed);
-			settingsMessage.Write(GameState.Session.canZoom);
-			settingsMessage.Write(GameState.Session.hasStamina);
-			settingsMessage.Write(GameState.Session.defaultSpawnPoint);
-			settingsMessage.Write(GameState.Session.spawnTimer);
-			settingsMessage.Write(GameState.Session.hasDefaultKit);
-			settingsMessage.Write(GameState.Session.userDefinedName);
-			if (GameState.Session.userDefinedName)
+			settingsMessage.Write((byte)GameState.Session.Mode);
+			settingsMessage.Write(GameState.Session.MaxPlayers);
+			settingsMessage.Write(GameState.Session.IsTimed);
+			settingsMessage.Write(GameState.Session.TimeLimits[(int)GameState.Session.Mode]);
+			settingsMessage.Write(GameState.Session.ScoreLimits[(int)GameState.Session.Mode]);
+			settingsMessage.Write(GameState.Session.PrepTimeMinutes);
+			settingsMessage.Write(GameState.Session.IsHidden[(int)GameState.Session.Mode]);
+			settingsMessage.Write(GameState.Session.RandomizedTeams);
+			settingsMessage.Write(GameState.Session.TeamModes[(int)GameState.Session.Mode]);
+			settingsMessage.Write(GameState.Session.IsLimited[(int)GameState.Session.Mode]);
+			settingsMessage.Write(GameState.Session.RespawnDelays[(int)GameState.Session.Mode]);
+			settingsMessage.Write(GameState.Session.IsHideMode);
+			settingsMessage.Write(GameState.Session.DestructionEnabled);
+			settingsMessage.Write(GameState.Session.IsRanked);
+			settingsMessage.Write(GameState.Session.AllowReload);
+			settingsMessage.Write(GameState.Session.AllowCrouch);
+			settingsMessage.Write(GameState.Session.AllowShoot);
+			settingsMessage.Write(GameState.Session.AllowMelee);
+			settingsMessage.Write(GameState.Session.AllowJump);
+			settingsMessage.Write(GameState.Session.ShowNames);
+			settingsMessage.Write(GameState.Session.AllowSprint);
+			settingsMessage.Write(GameState.Session.BlockStrengthModifier);
+			settingsMessage.Write(GameState.Session.GravityScale);
+			settingsMessage.Write(GameState.Session.InvincibilityTime);
+			settingsMessage.Write(GameState.Session.FriendlyFire);
+			settingsMessage.Write(GameState.Session.StartingLives);
+			settingsMessage.Write(GameState.Session.SpeedScale);
+			settingsMessage.Write(GameState.Session.ShowHealth);
+			settingsMessage.Write(GameState.Session.IsPaused);
+			if (GameState.Session.IsPaused)
 			{
-				settingsMessage.Write(GameState.Session.userDefinedRedName);
+				settingsMessage.Write(GameState.Session.Seed);
 			}
 			else
 			{
-				settingsMessage.Write((byte)GameState.Session.userDefinedRedUnit);
+				settingsMessage.Write((byte)GameState.Session.Rank);
 			}
-			settingsMessage.Write(GameState.Session.userDefinedBlue);
-			if (GameState.Session.userDefinedBlue)
+			settingsMessage.Write(GameState.Session.HasSeed);
+			if (GameState.Session.HasSeed)
 			{
-				settingsMessage.Write(GameState.Session.userDefinedBlueName);
-			}
-			else
-			{
-				settingsMessage.Write((byte)GameState.Session.userDefinedBlueUnit);
-			}
-			settingsMessage.Write(GameState.Session.userDefinedMap);
-			if (GameState.Session.userDefinedMap)
-			{
-				settingsMessage.Write(GameState.Session.mapId);
+				settingsMessage.Write(GameState.Session.ElapsedTicks);
 			}
 			else
 			{
-				settingsMessage.Write((byte)GameState.Session.predefinedMap);
+				settingsMessage.Write((byte)GameState.Session.SecondaryRank);
+			}
+			settingsMessage.Write(GameState.Session.IsFinished);
+			if (GameState.Session.IsFinished)
+			{
+				settingsMessage.Write(GameState.Session.Score);
+			}
+			else
+			{
+				settingsMessage.Write((byte)GameState.Session.Tier);
 			}
 			SendTo(MessageType.GameSettings, settingsMessage, connection, NetDeliveryMethod.ReliableOrdered, 1);
 			NetOutgoingMessage overrideMessage = Server.CreateMessage();
 			overrideMessage.Write((byte)70);
-			foreach (ClassLoadout classOverride in GameState.Session.classOverrides)
+			foreach (ClassLoadout classOverride in GameState.Session.ClassOverrides)
 			{
-				overrideMessage.Write(classOverride.uniqueId);
-				overrideMessage.Write(classOverride.usesDisplayName);
-				if (classOverride.usesDisplayName)
+				overrideMessage.Write(classOverride.Name);
+				overrideMessage.Write(classOverride.HasCustomWeapon);
+				if (classOverride.HasCustomWeapon)
 				{
-					overrideMessage.Write(classOverride.displayNameId);
+					overrideMessage.Write(classOverride.CustomWeaponId);
 				}
 				else
 				{
-					overrideMessage.Write((byte)classOverride.displayName);
+					overrideMessage.Write((byte)classOverride.PrimaryWeapon);
 				}
-				overrideMessage.Write((byte)classOverride.originalClassType);
-				overrideMessage.Write((byte)classOverride.texture);
-				overrideMessage.Write((byte)classOverride.skinColors[0]);
-				overrideMessage.Write((byte)classOverride.skinColors[1]);
-				overrideMessage.Write((byte)classOverride.shirtColor);
-				overrideMessage.Write((byte)classOverride.pantsColor);
-				overrideMessage.Write(classOverride.usesCapName);
-				if (classOverride.usesCapName)
+				overrideMessage.Write((byte)classOverride.SecondaryWeapon);
+				overrideMessage.Write((byte)classOverride.MeleeWeapon);
+				overrideMessage.Write((byte)classOverride.Grenades[0]);
+				overrideMessage.Write((byte)classOverride.Grenades[1]);
+				overrideMessage.Write((byte)classOverride.Gear);
+				overrideMessage.Write((byte)classOverride.PlayerClass);
+				overrideMessage.Write(classOverride.HasCustomSkin);
+				if (classOverride.HasCustomSkin)
 				{
-					overrideMessage.Write(classOverride.capNameId);
+					overrideMessage.Write(classOverride.CustomSkinId);
 				}
 				else
 				{
-					overrideMessage.Write((byte)classOverride.hatType);
+					overrideMessage.Write((byte)classOverride.Skin);
 				}
-				overrideMessage.Write((byte)classOverride.accessories[0].ItemType);
-				overrideMessage.Write((byte)classOverride.accessories[1].ItemType);
-				overrideMessage.Write((byte)classOverride.accessories[2].ItemType);
+				overrideMessage.Write((byte)classOverride.Equipment[0].ItemType);
+				overrideMessage.Write((byte)classOverride.Equipment[1].ItemType);
+				overrideMessage.Write((byte)classOverride.Equipment[2].ItemType);
 			}
 			SendTo(MessageType.ClassOverride, overrideMessage, connection, NetDeliveryMethod.ReliableOrdered, 3);
 		}
@@ -481,7 +481,7 @@ internal sealed partial class GameHost2
 		joinMessage.Write(roundManager.GameId);
 		SendTo(MessageType.JoinGameInProgress, joinMessage, connection, NetDeliveryMethod.ReliableOrdered, 7);
 		SendBuildData(connection);
-		if (GameState.Session.currentGameMode == GameMode.SiegeMode)
+		if (GameState.Session.Mode == GameMode.SiegeMode)
 		{
 			for (int i = 0; i < roundManager.RedSiege.Points; i++)
 			{

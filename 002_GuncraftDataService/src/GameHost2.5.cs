@@ -97,7 +97,7 @@ internal sealed partial class GameHost2
                         netOutgoingMessage1 = this.Server.CreateMessage();
                         netOutgoingMessage1.Write((byte)MessageType.Kicked);
                         netOutgoingMessage1.Write(key1);
-                        netOutgoingMessage1.Write((GameState.Session.hnk != GameMode.Onslaught || this.roundManager.players[key1].IsVisible) ? ResourceStrings.ResolveString(474050689) : ResourceStrings.ResolveString(474050712));
+                        netOutgoingMessage1.Write((GameState.Session.Mode != GameMode.Onslaught || this.roundManager.players[key1].IsVisible) ? ResourceStrings.ResolveString(474050689) : ResourceStrings.ResolveString(474050712));
                         this.Broadcast(MessageType.Kicked, netOutgoingMessage1, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 4);
                     }
 
@@ -113,101 +113,101 @@ internal sealed partial class GameHost2
         {
             netOutgoingMessage1 = this.Server.CreateMessage();
             netOutgoingMessage1.Write((byte)MessageType.GameSettings);
-            netOutgoingMessage1.Write((byte)this.pendingSettings[index].hnk);
-            netOutgoingMessage1.Write(this.pendingSettings[index].hmg);
-            netOutgoingMessage1.Write(this.pendingSettings[index].hmh);
-            netOutgoingMessage1.Write(this.pendingSettings[index].hmd[(int)this.pendingSettings[index].hnk]);
-            netOutgoingMessage1.Write(this.pendingSettings[index].hma[(int)this.pendingSettings[index].hnk]);
-            netOutgoingMessage1.Write(this.pendingSettings[index].hmk);
-            netOutgoingMessage1.Write(this.pendingSettings[index].hlz[(int)this.pendingSettings[index].hnk]);
-            netOutgoingMessage1.Write(this.pendingSettings[index].hmf);
-            netOutgoingMessage1.Write(this.pendingSettings[index].hly[(int)this.pendingSettings[index].hnk]);
-            netOutgoingMessage1.Write(this.pendingSettings[index].hmb[(int)this.pendingSettings[index].hnk]);
-            netOutgoingMessage1.Write(this.pendingSettings[index].hmc[(int)this.pendingSettings[index].hnk]);
-            netOutgoingMessage1.Write(this.pendingSettings[index].hmi);
-            netOutgoingMessage1.Write(this.pendingSettings[index].hmj);
-            netOutgoingMessage1.Write(this.pendingSettings[index].hml);
-            netOutgoingMessage1.Write(this.pendingSettings[index].hmr);
-            netOutgoingMessage1.Write(this.pendingSettings[index].hmo);
-            netOutgoingMessage1.Write(this.pendingSettings[index].hmq);
-            netOutgoingMessage1.Write(this.pendingSettings[index].hms);
-            netOutgoingMessage1.Write(this.pendingSettings[index].hmn);
-            netOutgoingMessage1.Write(this.pendingSettings[index].hmy);
-            netOutgoingMessage1.Write(this.pendingSettings[index].hmp);
-            netOutgoingMessage1.Write(this.pendingSettings[index].hmx);
-            netOutgoingMessage1.Write(this.pendingSettings[index].hmm);
-            netOutgoingMessage1.Write(this.pendingSettings[index].hmu);
-            netOutgoingMessage1.Write(this.pendingSettings[index].hmt);
-            netOutgoingMessage1.Write(this.pendingSettings[index].hmw);
-            netOutgoingMessage1.Write(this.pendingSettings[index].hmv);
-            netOutgoingMessage1.Write(this.pendingSettings[index].hmz);
-            netOutgoingMessage1.Write(this.pendingSettings[index].hnb);
+            netOutgoingMessage1.Write((byte)this.pendingSettings[index].Mode);
+            netOutgoingMessage1.Write(this.pendingSettings[index].MaxPlayers);
+            netOutgoingMessage1.Write(this.pendingSettings[index].IsTimed);
+            netOutgoingMessage1.Write(this.pendingSettings[index].TimeLimits[(int)this.pendingSettings[index].Mode]);
+            netOutgoingMessage1.Write(this.pendingSettings[index].ScoreLimits[(int)this.pendingSettings[index].Mode]);
+            netOutgoingMessage1.Write(this.pendingSettings[index].PrepTimeMinutes);
+            netOutgoingMessage1.Write(this.pendingSettings[index].IsHidden[(int)this.pendingSettings[index].Mode]);
+            netOutgoingMessage1.Write(this.pendingSettings[index].RandomizedTeams);
+            netOutgoingMessage1.Write(this.pendingSettings[index].TeamModes[(int)this.pendingSettings[index].Mode]);
+            netOutgoingMessage1.Write(this.pendingSettings[index].IsLimited[(int)this.pendingSettings[index].Mode]);
+            netOutgoingMessage1.Write(this.pendingSettings[index].RespawnDelays[(int)this.pendingSettings[index].Mode]);
+            netOutgoingMessage1.Write(this.pendingSettings[index].IsHideMode);
+            netOutgoingMessage1.Write(this.pendingSettings[index].DestructionEnabled);
+            netOutgoingMessage1.Write(this.pendingSettings[index].IsRanked);
+            netOutgoingMessage1.Write(this.pendingSettings[index].AllowReload);
+            netOutgoingMessage1.Write(this.pendingSettings[index].AllowCrouch);
+            netOutgoingMessage1.Write(this.pendingSettings[index].AllowShoot);
+            netOutgoingMessage1.Write(this.pendingSettings[index].AllowMelee);
+            netOutgoingMessage1.Write(this.pendingSettings[index].AllowJump);
+            netOutgoingMessage1.Write(this.pendingSettings[index].ShowNames);
+            netOutgoingMessage1.Write(this.pendingSettings[index].AllowSprint);
+            netOutgoingMessage1.Write(this.pendingSettings[index].BlockStrengthModifier);
+            netOutgoingMessage1.Write(this.pendingSettings[index].GravityScale);
+            netOutgoingMessage1.Write(this.pendingSettings[index].InvincibilityTime);
+            netOutgoingMessage1.Write(this.pendingSettings[index].FriendlyFire);
+            netOutgoingMessage1.Write(this.pendingSettings[index].StartingLives);
+            netOutgoingMessage1.Write(this.pendingSettings[index].SpeedScale);
+            netOutgoingMessage1.Write(this.pendingSettings[index].ShowHealth);
+            netOutgoingMessage1.Write(this.pendingSettings[index].IsPaused);
 
-            if (this.pendingSettings[index].hnb)
+            if (this.pendingSettings[index].IsPaused)
             {
-                netOutgoingMessage1.Write(this.pendingSettings[index].hnd);
+                netOutgoingMessage1.Write(this.pendingSettings[index].Seed);
             }
             else
             {
-                netOutgoingMessage1.Write((byte)this.pendingSettings[index].hnc);
+                netOutgoingMessage1.Write((byte)this.pendingSettings[index].Rank);
             }
 
-            netOutgoingMessage1.Write(this.pendingSettings[index].hne);
+            netOutgoingMessage1.Write(this.pendingSettings[index].HasSeed);
 
-            if (this.pendingSettings[index].hne)
+            if (this.pendingSettings[index].HasSeed)
             {
-                netOutgoingMessage1.Write(this.pendingSettings[index].hng);
-            }
-            else
-            {
-                netOutgoingMessage1.Write((byte)this.pendingSettings[index].hnf);
-            }
-
-            netOutgoingMessage1.Write(this.pendingSettings[index].hnh);
-
-            if (this.pendingSettings[index].hnh)
-            {
-                netOutgoingMessage1.Write(this.pendingSettings[index].hnj);
+                netOutgoingMessage1.Write(this.pendingSettings[index].ElapsedTicks);
             }
             else
             {
-                netOutgoingMessage1.Write((byte)this.pendingSettings[index].hni);
+                netOutgoingMessage1.Write((byte)this.pendingSettings[index].SecondaryRank);
+            }
+
+            netOutgoingMessage1.Write(this.pendingSettings[index].IsFinished);
+
+            if (this.pendingSettings[index].IsFinished)
+            {
+                netOutgoingMessage1.Write(this.pendingSettings[index].Score);
+            }
+            else
+            {
+                netOutgoingMessage1.Write((byte)this.pendingSettings[index].Tier);
             }
 
             this.Broadcast(MessageType.GameSettings, netOutgoingMessage1, this.Server.Connections, NetDeliveryMethod.UnreliableSequenced, 29);
             netOutgoingMessage1 = this.Server.CreateMessage();
             netOutgoingMessage1.Write((byte)MessageType.ClassOverride);
 
-            foreach (ClassLoadout current in this.pendingSettings[index].hna)
+            foreach (ClassLoadout current in this.pendingSettings[index].ClassOverrides)
             {
-                netOutgoingMessage1.Write(current.gkj);
-                netOutgoingMessage1.Write(current.gkl);
-                if (current.gkl)
+                netOutgoingMessage1.Write(current.Name);
+                netOutgoingMessage1.Write(current.HasCustomWeapon);
+                if (current.HasCustomWeapon)
                 {
-                    netOutgoingMessage1.Write(current.gkm);
+                    netOutgoingMessage1.Write(current.CustomWeaponId);
                 }
                 else
                 {
-                    netOutgoingMessage1.Write((byte)current.gkk);
+                    netOutgoingMessage1.Write((byte)current.PrimaryWeapon);
                 }
-                netOutgoingMessage1.Write((byte)current.gkn);
-                netOutgoingMessage1.Write((byte)current.gko);
-                netOutgoingMessage1.Write((byte)current.gkp[0]);
-                netOutgoingMessage1.Write((byte)current.gkp[1]);
-                netOutgoingMessage1.Write((byte)current.gkq);
-                netOutgoingMessage1.Write((byte)current.gkr);
-                netOutgoingMessage1.Write(current.gkt);
-                if (current.gkt)
+                netOutgoingMessage1.Write((byte)current.SecondaryWeapon);
+                netOutgoingMessage1.Write((byte)current.MeleeWeapon);
+                netOutgoingMessage1.Write((byte)current.Grenades[0]);
+                netOutgoingMessage1.Write((byte)current.Grenades[1]);
+                netOutgoingMessage1.Write((byte)current.Gear);
+                netOutgoingMessage1.Write((byte)current.PlayerClass);
+                netOutgoingMessage1.Write(current.HasCustomSkin);
+                if (current.HasCustomSkin)
                 {
-                    netOutgoingMessage1.Write(current.gku);
+                    netOutgoingMessage1.Write(current.CustomSkinId);
                 }
                 else
                 {
-                    netOutgoingMessage1.Write((byte)current.gks);
+                    netOutgoingMessage1.Write((byte)current.Skin);
                 }
-                netOutgoingMessage1.Write((byte)current.gkv[0].ItemType);
-                netOutgoingMessage1.Write((byte)current.gkv[1].ItemType);
-                netOutgoingMessage1.Write((byte)current.gkv[2].ItemType);
+                netOutgoingMessage1.Write((byte)current.Equipment[0].ItemType);
+                netOutgoingMessage1.Write((byte)current.Equipment[1].ItemType);
+                netOutgoingMessage1.Write((byte)current.Equipment[2].ItemType);
             }
 
             this.Broadcast(MessageType.ClassOverride, netOutgoingMessage1, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 3);
@@ -529,7 +529,7 @@ internal sealed partial class GameHost2
                 this.NextTimerTime = (float)this.roundManager.FreeBuildTimer.Elapsed.TotalSeconds + 1f;
             }
 
-            if (GameState.Session.hnk == GameMode.MeteorSurvival && !this.roundManager.IsPreparing)
+            if (GameState.Session.Mode == GameMode.MeteorSurvival && !this.roundManager.IsPreparing)
             {
                 TimeSpan elapsed = this.roundManager.GameClock.Elapsed;
                 if (elapsed.TotalSeconds >= (double)this.elapsedTime)
@@ -565,7 +565,7 @@ internal sealed partial class GameHost2
     internal float GetMeteorInterval()
     {
         TimeSpan elapsed = this.roundManager.GameClock.Elapsed;
-        return (float)System.Math.Max(1.0, 5.0 * (1.0 - elapsed.TotalMinutes / (double)GameState.Session.hmd[11]));
+        return (float)System.Math.Max(1.0, 5.0 * (1.0 - elapsed.TotalMinutes / (double)GameState.Session.TimeLimits[11]));
     }
 
     internal void AppendLog(string text)

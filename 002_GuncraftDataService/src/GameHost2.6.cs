@@ -26,7 +26,7 @@ internal sealed partial class GameHost2
         {
             text = ResourceStrings2.cft();
             labelColor = Microsoft.Xna.Framework.Color.Yellow;
-            double limit = GameState.Session.hmd[(int)GameState.Session.hnk];
+            double limit = GameState.Session.TimeLimits[(int)GameState.Session.Mode];
             System.TimeSpan elapsed = this.roundManager.FreeBuildTimer.Elapsed;
             System.TimeSpan remaining = System.TimeSpan.FromMinutes(limit - elapsed.TotalMinutes);
             minutes = (int)remaining.TotalMinutes;
@@ -36,13 +36,13 @@ internal sealed partial class GameHost2
         {
             text = ResourceStrings2.cft();
             labelColor = Microsoft.Xna.Framework.Color.GreenYellow;
-            double limit = GameState.Session.hmd[(int)GameState.Session.hnk];
+            double limit = GameState.Session.TimeLimits[(int)GameState.Session.Mode];
             System.TimeSpan elapsed = this.roundManager.FreeBuildTimer.Elapsed;
             System.TimeSpan remaining = System.TimeSpan.FromMinutes(limit - elapsed.TotalMinutes);
             minutes = (int)remaining.TotalMinutes;
             seconds = 59 - this.roundManager.FreeBuildTimer.Elapsed.Seconds;
         }
-        if (GameState.Session.hmh)
+        if (GameState.Session.IsTimed)
         {
             spriteBatch.DrawString(this.debugFont, text + ResourceStrings.ResolveString(474071535), new Microsoft.Xna.Framework.Vector2((float)(this.hudArea.X + 32), (float)this.panelBounds.Y), labelColor);
             spriteBatch.DrawString(this.debugFont, string.Concat(minutes, ResourceStrings.ResolveString(474071618), seconds), new Microsoft.Xna.Framework.Vector2((float)(this.hudArea.X + this.hudArea.Width / 5), (float)this.panelBounds.Y), Microsoft.Xna.Framework.Color.White);
@@ -163,15 +163,15 @@ internal sealed partial class GameHost2
         this.roundManager.ResetRound();
         this.frameClock.Reset();
         this.frameClock.Start();
-        this.Onslaught = ((GameState.Session.hnk == GameMode.Onslaught) ? new WaveSpawner(this) : null);
+        this.Onslaught = ((GameState.Session.Mode == GameMode.Onslaught) ? new WaveSpawner(this) : null);
         foreach (RemotePlayer player in this.roundManager.players.Values)
         {
-            player.SpawnPointIndex = GameState.Session.hmw;
+            player.SpawnPointIndex = GameState.Session.StartingLives;
         }
         this.elapsedTime = 0f;
-        this.meteorLockTime = (float)GameState.Session.hmd[11] / 2f * 60f;
+        this.meteorLockTime = (float)GameState.Session.TimeLimits[11] / 2f * 60f;
         WorldManager.LoadWorld(this.AllowWeapons, this.AllowBuilds, this.AllowVehicles, this.Options, this.MapId);
-        if (GameState.Session.hmy)
+        if (GameState.Session.ShowNames)
         {
             foreach (GridPoint point in WorldManager.Projectiles.Keys)
             {
@@ -186,7 +186,7 @@ internal sealed partial class GameHost2
                 this.roundManager.Ticker.Register(actor);
             }
         }
-        if (GameState.Session.hnk == GameMode.CaptureTheFlag)
+        if (GameState.Session.Mode == GameMode.CaptureTheFlag)
         {
             if (WorldManager.FlagPositions.ContainsKey(WeldaVo.Guncraft.model.BlockType.XYZ_RedFlag))
             {
@@ -375,7 +375,7 @@ internal sealed partial class GameHost2
             }
         }
         this.Broadcast(MessageType.Ranks, netOutgoingMessage, this.Server.Connections, Lidgren.Network.NetDeliveryMethod.ReliableSequenced, 26);
-        if (this.roundManager.State == MatchPhase.Lobby && GameState.Session.hnn() && GameState.Session.hmf)
+        if (this.roundManager.State == MatchPhase.Lobby && GameState.Session.IsEnabledForMode() && GameState.Session.RandomizedTeams)
         {
             this.AssignTeams();
         }
@@ -428,7 +428,7 @@ internal sealed partial class GameHost2
             }
             return;
         }
-        switch (GameState.Session.hnk)
+        switch (GameState.Session.Mode)
         {
             case GameMode.LavaSurvival:
             case GameMode.HideAndACeek:
@@ -471,24 +471,24 @@ internal sealed partial class GameHost2
 
     internal void SendCustomSkins(Lidgren.Network.NetConnection connection)
     {
-        if (!GameState.Session.hnb && !GameState.Session.hne && !GameState.Session.hnh)
+        if (!GameState.Session.IsPaused && !GameState.Session.HasSeed && !GameState.Session.IsFinished)
         {
             return;
         }
         Lidgren.Network.NetOutgoingMessage netOutgoingMessage = this.Server.CreateMessage();
         netOutgoingMessage.Write((byte)65);
         netOutgoingMessage.Write((byte)255);
-        if (GameState.Session.hnb)
+        if (GameState.Session.IsPaused)
         {
-            netOutgoingMessage.Write(GameState.Session.hnd);
+            netOutgoingMessage.Write(GameState.Session.Seed);
         }
-        if (GameState.Session.hne)
+        if (GameState.Session.HasSeed)
         {
-            netOutgoingMessage.Write(GameState.Session.hng);
+            netOutgoingMessage.Write(GameState.Session.ElapsedTicks);
         }
-        if (GameState.Session.hnh)
+        if (GameState.Session.IsFinished)
         {
-            netOutgoingMessage.Write(GameState.Session.hnj);
+            netOutgoingMessage.Write(GameState.Session.Score);
         }
         if (connection != null)
         {
@@ -521,7 +521,7 @@ internal sealed partial class GameHost2
         }
         if (existing.Type == WeldaVo.Guncraft.model.BlockType.XYZ_RacePowerUp && block.Type != WeldaVo.Guncraft.model.BlockType.XYZ_RacePowerUp)
         {
-            if (GameState.Session.hnk == GameMode.Race && WorldManager.RacePowerUpTimers.ContainsKey(point))
+            if (GameState.Session.Mode == GameMode.Race && WorldManager.RacePowerUpTimers.ContainsKey(point))
             {
                 WorldManager.RacePowerUpTimers[point] = (float)this.uptime.Elapsed.TotalSeconds + 5f;
             }

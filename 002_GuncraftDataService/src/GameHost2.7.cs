@@ -90,7 +90,7 @@ internal sealed partial class GameHost2
                 {
                     if (player != other)
                     {
-                        if (!GameState.Session.IsTeamGame() || player.CurrentTeam != other.CurrentTeam)
+                        if (!GameState.Session.IsEnabledForMode() || player.CurrentTeam != other.CurrentTeam)
                         {
                             float distance = Vector3.DistanceSquared(candidate.ToVector3(), other.Position);
                             if (distance < nearestDistance)

@@ -237,7 +237,7 @@ internal sealed partial class GameHost2
                                 }
                             }
                         }
-                        else if (GameState.Session.TimeLimitEnabled)
+                        else if (GameState.Session.IsTimed)
                         {
                             roundManager.FreeBuildTimer.Start();
                         }
@@ -251,7 +251,7 @@ internal sealed partial class GameHost2
                 else if (roundManager.IsEnding && roundManager.PauseTimer != null && roundManager.PauseTimer.Elapsed.TotalMinutes >= GameState.Session.PrepTimeMinutes)
                 {
                     roundManager.FreeBuildTimer.Reset();
-                    if (GameState.Session.TimeLimitEnabled || mode == GameMode.Onslaught)
+                    if (GameState.Session.IsTimed || mode == GameMode.Onslaught)
                     {
                         roundManager.FreeBuildTimer.Start();
                     }
@@ -279,7 +279,7 @@ internal sealed partial class GameHost2
                     roundManager.FreeBuildTimer.Start();
                     roundManager.Tick();
                 }
-                if (GameState.Session.TimeLimitEnabled || roundManager.IsEnding)
+                if (GameState.Session.IsTimed || roundManager.IsEnding)
                 {
                     if (roundManager.RoundTimer.IsRunning && roundManager.RoundTimer.Elapsed.TotalMilliseconds > roundManager.LastTickTime)
                     {
@@ -287,7 +287,7 @@ internal sealed partial class GameHost2
                         roundManager.LastTickTime += roundManager.ThrottleMs;
                     }
                 }
-                if (GameState.Session.TimeLimitEnabled && roundManager.FreeBuildTimer.IsRunning)
+                if (GameState.Session.IsTimed && roundManager.FreeBuildTimer.IsRunning)
                 {
                     if (roundManager.FreeBuildTimer.Elapsed.TotalMilliseconds < GameState.Session.TimeLimits[(int)mode] * 60 * 1000)
                     {
@@ -334,7 +334,7 @@ internal sealed partial class GameHost2
                     {
                         foreach (RemotePlayer player in roundManager.players.Values)
                         {
-                            if (player.RespawnPending && (player.ChooseInitialClass && (GameState.Session.LivesLimit == 0 || player.SpawnPointIndex > 0) || ForceSync) && uptime.Elapsed.TotalSeconds >= player.Health)
+                            if (player.RespawnPending && (player.ChooseInitialClass && (GameState.Session.StartingLives == 0 || player.SpawnPointIndex > 0) || ForceSync) && uptime.Elapsed.TotalSeconds >= player.Health)
                             {
                                 player.Respawn((float)uptime.Elapsed.TotalSeconds);
                             }
@@ -518,7 +518,7 @@ internal sealed partial class GameHost2
                     response.Write(string.IsNullOrEmpty(Access.Password) ? string.Empty : "Protected");
                     response.Write(GameState2.GetShortVersion());
                     response.Write((byte)(MapId != 0 && !mapNames.ContainsKey(MapId) && roundManager.State == MatchPhase.Playing ? 1 : 0));
-                    response.Write(GameState.Session.IsTeamMode());
+                    response.Write(isLocalOnly);
                     Server.SendDiscoveryResponse(response, message.SenderEndPoint);
                     break;
                 }
@@ -735,9 +735,9 @@ internal sealed partial class GameHost2
                 Team newTeam = (Team)message.ReadByte();
                 LoadoutData raceTeam = (LoadoutData)message.ReadByte();
                 bool forceJoin = message.ReadBoolean();
-                bool teams = GameState.Session.IsTeamMode();
+                bool teams = GameState.Session.IsEnabledForMode();
                 if ((teams && newTeam == Team.XYZ_Solo) || (!teams && (newTeam == Team.XYZ_Red || newTeam == Team.XYZ_Blue)) || player.IsSprinting
-                    || (GameState.Session.hmf && teams && player.CurrentTeam != Team.XYZ_Spectator))
+                    || (GameState.Session.RandomizedTeams && teams && player.CurrentTeam != Team.XYZ_Spectator))
                 {
                     break;
                 }
@@ -998,29 +998,29 @@ internal sealed partial class GameHost2
                     message.ReadBoolean(), message.ReadBoolean(), message.ReadBoolean(), message.ReadBoolean(), message.ReadBoolean(),
                     message.ReadInt32(), message.ReadFloat(), message.ReadFloat(), message.ReadBoolean(), message.ReadInt32(), message.ReadFloat(), message.ReadBoolean());
                 GameSettings2 settings = GameState.Session;
-                if (settings.hnb = message.ReadBoolean())
+                if (settings.IsPaused = message.ReadBoolean())
                 {
-                    settings.hnd = message.ReadUInt32();
+                    settings.Seed = message.ReadUInt32();
                 }
                 else
                 {
-                    settings.hnc = (AcquisitionMethod)message.ReadByte();
+                    settings.Rank = (AcquisitionMethod)message.ReadByte();
                 }
-                if (settings.hne = message.ReadBoolean())
+                if (settings.HasSeed = message.ReadBoolean())
                 {
-                    settings.hng = message.ReadUInt32();
-                }
-                else
-                {
-                    settings.hnf = (AcquisitionMethod)message.ReadByte();
-                }
-                if (settings.hnh = message.ReadBoolean())
-                {
-                    settings.hnj = message.ReadUInt32();
+                    settings.ElapsedTicks = message.ReadUInt32();
                 }
                 else
                 {
-                    settings.hni = (AcquisitionMethod)message.ReadByte();
+                    settings.SecondaryRank = (AcquisitionMethod)message.ReadByte();
+                }
+                if (settings.IsFinished = message.ReadBoolean())
+                {
+                    settings.Score = message.ReadUInt32();
+                }
+                else
+                {
+                    settings.Tier = (AcquisitionMethod)message.ReadByte();
                 }
                 break;
             case MessageType.HostRequestsStart:
@@ -1217,8 +1217,8 @@ internal sealed partial class GameHost2
                     loadout.MeleeWeapon = (WeaponKind)message.ReadByte();
                     loadout.Grenades[0] = (GrenadeKind)message.ReadByte();
                     loadout.Grenades[1] = (GrenadeKind)message.ReadByte();
-                    loadout.Kind = (ClassKind)message.ReadByte();
-                    loadout.DataSource = (ItemDataSource)message.ReadByte();
+                    loadout.Gear = (ClassKind)message.ReadByte();
+                    loadout.PlayerClass = (ItemDataSource)message.ReadByte();
                     if (loadout.HasCustomSkin = message.ReadBoolean())
                     {
                         loadout.CustomSkinId = message.ReadUInt32();
@@ -1274,12 +1274,12 @@ internal sealed partial class GameHost2
         }
         else
         {
-            player.Health = (float)uptime.Elapsed.TotalSeconds + GameState.Session.hmc[(byte)mode] / 1000f;
+            player.Health = (float)uptime.Elapsed.TotalSeconds + GameState.Session.RespawnDelays[(byte)mode] / 1000f;
             player.RespawnPending = true;
         }
         if (mode == GameMode.Onslaught)
         {
-            GameState.Session.hmc[6] += 1000;
+            GameState.Session.RespawnDelays[6] += 1000;
         }
         roundManager.SpleefAlive.Remove(index);
         if ((mode == GameMode.LavaSurvival || mode == GameMode.HideAndACeek || mode == GameMode.MeteorSurvival) && !roundManager.IsEnding && !roundManager.Eliminated.Contains(index))
@@ -1296,7 +1296,7 @@ internal sealed partial class GameHost2
     // With lives, the game is over when one side (or one player) is left.
     private void CheckLives(RemotePlayer player)
     {
-        if (GameState.Session.LivesLimit > 0)
+        if (GameState.Session.StartingLives > 0)
         {
             player.SpawnPointIndex--;
             if (player.SpawnPointIndex == 0)
@@ -1323,7 +1323,7 @@ internal sealed partial class GameHost2
                         alive++;
                     }
                 }
-                if ((GameState.Session.IsTeamMode() && (aliveBlue == 0 || aliveRed == 0)) || (!GameState.Session.IsTeamMode() && alive <= 1))
+                if ((GameState.Session.IsEnabledForMode() && (aliveBlue == 0 || aliveRed == 0)) || (!GameState.Session.IsEnabledForMode() && alive <= 1))
                 {
                     roundManager.EndGame(true);
                 }

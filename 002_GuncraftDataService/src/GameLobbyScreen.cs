@@ -67,7 +67,7 @@ internal sealed partial class GameLobbyScreen
             {
                 names[i] = CategoryLabels.fyk[(int)modeOptions[i]];
             }
-            modeDropdown = new DropdownMenu(names, CategoryLabels.fyk[(int)GameState.Session.hnk], new Rectangle(settingsPanel.X + 8, settingsPanel.Y + 10, 250, 24), true);
+            modeDropdown = new DropdownMenu(names, CategoryLabels.fyk[(int)GameState.Session.Mode], new Rectangle(settingsPanel.X + 8, settingsPanel.Y + 10, 250, 24), true);
         }
     }
 
@@ -114,13 +114,13 @@ internal sealed partial class GameLobbyScreen
             RefitNameButton();
             GameContext.Session.MapNameChanged = false;
         }
-        if ((GameState.Session.hnk == GameMode.Race && teamMode != TeamMode.Race) || (GameState.Session.hnn() && teamMode != TeamMode.Teams) || (!GameState.Session.hnn() && teamMode != TeamMode.FreeForAll))
+        if ((GameState.Session.Mode == GameMode.Race && teamMode != TeamMode.Race) || (GameState.Session.IsEnabledForMode() && teamMode != TeamMode.Teams) || (!GameState.Session.IsEnabledForMode() && teamMode != TeamMode.FreeForAll))
         {
             RebuildTeamDropdown();
         }
         players.Clear();
         players.AddRange(GameContext.Session.iek.Values);
-        if (GameState.Session.hnn())
+        if (GameState.Session.IsEnabledForMode())
         {
             players.Sort(playerComparer);
         }
@@ -138,7 +138,7 @@ internal sealed partial class GameLobbyScreen
                     case ControlFocus.MapButton:
                     case ControlFocus.ReadyButton:
                     case ControlFocus.MapOrderToggle:
-                        if (!GameState.Session.hmf && !GameContext.Session.iiy().IsLocked)
+                        if (!GameState.Session.RandomizedTeams && !GameContext.Session.iiy().IsLocked)
                         {
                             focus = ControlFocus.TeamDropdown;
                         }
@@ -152,7 +152,7 @@ internal sealed partial class GameLobbyScreen
                         {
                             focus = ControlFocus.GameModeDropdown;
                         }
-                        else if (!GameContext.Session.IsMapVoting)
+                        else if (!GameContext.Session.IsTeamBased)
                         {
                             focus = ControlFocus.ReadyButton;
                         }
@@ -183,7 +183,7 @@ internal sealed partial class GameLobbyScreen
                         {
                             focus = ControlFocus.SettingsButton;
                         }
-                        else if (!(GameState.Session.hmf || GameContext.Session.iiy().IsLocked))
+                        else if (!(GameState.Session.RandomizedTeams || GameContext.Session.iiy().IsLocked))
                         {
                             focus = ControlFocus.TeamDropdown;
                         }
@@ -193,7 +193,7 @@ internal sealed partial class GameLobbyScreen
                         {
                             focus = ControlFocus.MapOrderToggle;
                         }
-                        else if (!GameContext.Session.IsMapVoting)
+                        else if (!GameContext.Session.IsTeamBased)
                         {
                             focus = ControlFocus.ReadyButton;
                         }
@@ -291,7 +291,7 @@ internal sealed partial class GameLobbyScreen
                 }
             }
         }
-        teamDropdown.SelectedValue = ((GameState.Session.hnk == GameMode.Race) ? CategoryLabels.fym[(int)GameContext.Session.iiy().TeamIndex] : CategoryLabels.fyl[(int)GameContext.Session.iiy().Team]);
+        teamDropdown.SelectedValue = ((GameState.Session.Mode == GameMode.Race) ? CategoryLabels.fym[(int)GameContext.Session.iiy().TeamIndex] : CategoryLabels.fyl[(int)GameContext.Session.iiy().Team]);
         if (GameContext.Session.iiy().IsLocked)
         {
             teamDropdown.Close();
@@ -338,8 +338,8 @@ internal sealed partial class GameLobbyScreen
                 }
                 else
                 {
-                    GameState.Session.hnk = modeOptions[num2.Value];
-                    GameState.Session.hnl();
+                    GameState.Session.Mode = modeOptions[num2.Value];
+                    GameState.Session.ApplyModeRules();
                     ChangeMap();
                 }
                 GameModeMenuScreen.SendSettings();
@@ -376,12 +376,12 @@ internal sealed partial class GameLobbyScreen
                     if (mapOrderToggle.Toggled)
                     {
                         mapOrderToggle.Toggled = false;
-                        GameState.Session.hml = !GameState.Session.hml;
+                        GameState.Session.IsRanked = !GameState.Session.IsRanked;
                         GameModeMenuScreen.SendSettings();
                     }
                 }
             }
-            if (GameContext.Session.IsMapVoting)
+            if (GameContext.Session.IsTeamBased)
             {
                 voteButton.HandleClick();
                 if (voteButton.Toggled)
@@ -391,7 +391,7 @@ internal sealed partial class GameLobbyScreen
                     netOutgoingMessage.Write(GameContext.Session.iiw());
                     GameContext.Session.ilk(netOutgoingMessage, NetDeliveryMethod.ReliableOrdered, 31);
                     voteButton.Toggled = false;
-                    GameContext.Session.HasVoted = true;
+                    GameContext.Session.IsScopeActive = true;
                 }
             }
         }
@@ -410,7 +410,7 @@ internal sealed partial class GameLobbyScreen
                 }
             }
         }
-        if (GameContext.Session.iej.IsHost && GameState.Session.hnn())
+        if (GameContext.Session.iej.IsHost && GameState.Session.IsEnabledForMode())
         {
             for (int i = 0; i < lockButtons.Count; i++)
             {
@@ -449,7 +449,7 @@ internal sealed partial class GameLobbyScreen
     {
         string[] array;
         string text;
-        if (GameState.Session.hnk == GameMode.Race)
+        if (GameState.Session.Mode == GameMode.Race)
         {
             array = new string[raceLoadouts.Length];
             for (int i = 0; i < raceLoadouts.Length; i++)
@@ -459,7 +459,7 @@ internal sealed partial class GameLobbyScreen
             teamMode = TeamMode.Race;
             text = CategoryLabels.fym[(int)GameContext.Session.iiy().TeamIndex];
         }
-        else if (GameState.Session.hnn())
+        else if (GameState.Session.IsEnabledForMode())
         {
             array = new string[teamOptions.Length];
             for (int j = 0; j < teamOptions.Length; j++)
@@ -531,7 +531,7 @@ internal sealed partial class GameLobbyScreen
         readyButton.Toggled = false;
         if (GameContext.Session.iej.IsHost)
         {
-            if (GameContext.Session.CountLivingPlayers() > GameState.Session.hmg)
+            if (GameContext.Session.CountLivingPlayers() > GameState.Session.MaxPlayers)
             {
                 GameContext.SoundPlayer.AddMessage(ResourceStrings2.czr(), 255, new GameTime());
                 return;
@@ -648,14 +648,14 @@ internal sealed partial class GameLobbyScreen
         spriteBatch.Draw(SpriteHelper.atlasTexture, new Rectangle(19, 0, 4, 720), HudSourceRects.IconSmallStrip, Color.Lime);
         SpriteHelper.DrawSelectionFrame(spriteBatch, new Rectangle(51, 30, 1177, 20), true, true);
         spriteBatch.DrawString(font, GameContext.Session.iej.ServerName, new Vector2(60f, 30f), Color.White);
-        SpriteHelper.DrawRightAlignedString(spriteBatch, font, CategoryLabels.fyk[(int)GameState.Session.hnk], new Vector2(1220f, 30f), Color.White, null);//game mode
+        SpriteHelper.DrawRightAlignedString(spriteBatch, font, CategoryLabels.fyk[(int)GameState.Session.Mode], new Vector2(1220f, 30f), Color.White, null);//game mode
         DrawPlayerSlots(spriteBatch);
         DrawMapPanel(spriteBatch);
         DrawMapControls(spriteBatch);
         DrawSettingsPanel(spriteBatch);
         if (!GameContext.Session.iiy().IsLocked)
         {
-            if (!GameState.Session.hmf)
+            if (!GameState.Session.RandomizedTeams)
             {
                 teamDropdown.Draw(spriteBatch, font, Color.ForestGreen, (InputBindings.ActivePlayer != InputMode.Lost && focus == ControlFocus.TeamDropdown && teamDropdown.IsCollapsed()) ? Color.Green : Color.Black, Color.White);
             }
@@ -670,7 +670,7 @@ internal sealed partial class GameLobbyScreen
 
     void DrawReadyButton(SpriteBatch spriteBatch)
     {
-        if (!GameContext.Session.IsMapVoting)
+        if (!GameContext.Session.IsTeamBased)
         {
             SpriteHelper.DrawShadowedRect(spriteBatch, readyButton.Bounds, (GameContext.Session.iiy().IsInvulnerable || ((readyButton.IsHovered() && inputEnabled && teamDropdown.IsCollapsed()) || (InputBindings.ActivePlayer != InputMode.Lost && focus == ControlFocus.ReadyButton))) ? Color.DarkGreen : Color.Black, Color.White);//ready button
             if (GameContext.Session.iej.IsHost)
@@ -698,7 +698,7 @@ internal sealed partial class GameLobbyScreen
     {
         int num = 0;
         SyncPlayerButtons();
-        if (!GameState.Session.hnn())
+        if (!GameState.Session.IsEnabledForMode())
         {
             for (int i = 0; i < players.Count; i++)
             {
@@ -712,7 +712,7 @@ internal sealed partial class GameLobbyScreen
                     continue;
                 }
                 Color color;
-                if (GameState.Session.hnk == GameMode.Race)
+                if (GameState.Session.Mode == GameMode.Race)
                 {
                     color = player.GetRaceColor();
                 }
@@ -741,7 +741,7 @@ internal sealed partial class GameLobbyScreen
                         DrawKickButton(spriteBatch, vector, flag, i);
                     }
                 }
-                if (!GameContext.Session.IsMapVoting)
+                if (!GameContext.Session.IsTeamBased)
                 {
                     DrawReadyMark(spriteBatch, player.IsInvulnerable, vector, flag);
                 }
@@ -756,7 +756,7 @@ internal sealed partial class GameLobbyScreen
                     SpriteHelper.DrawOutlinedString(spriteBatch, font, text, vector + new Vector2((float)(2 * HudSourceRects.ButtonCellAlt.Width), 0f), ChatLayout.ixl(player.Profile.fvh), Color.Black);
                     DrawSignal(spriteBatch, player.PlayerId, vector + new Vector2((float)HudSourceRects.ButtonCellAlt.Width, 5f));
                 }
-                if (player.emq != -1 && GameState.Session.hml)
+                if (player.emq != -1 && GameState.Session.IsRanked)
                 {
                     DrawBuildInfo(spriteBatch, player, vector, flag);
                 }
@@ -835,7 +835,7 @@ internal sealed partial class GameLobbyScreen
                     DrawKickButton(spriteBatch, vector2, flag2, j);
                 }
             }
-            if (!GameContext.Session.IsMapVoting)
+            if (!GameContext.Session.IsTeamBased)
             {
                 DrawReadyMark(spriteBatch, player.IsInvulnerable, vector2, flag2);
             }
@@ -851,7 +851,7 @@ internal sealed partial class GameLobbyScreen
                 SpriteHelper.DrawOutlinedString(spriteBatch, font, text2, vector2 + new Vector2((float)(2 * HudSourceRects.ButtonCellAlt.Width), 0f), ChatLayout.ixl(player.Profile.fvh), Color.Black);
                 DrawSignal(spriteBatch, player.PlayerId, vector2 + new Vector2((float)HudSourceRects.ButtonCellAlt.Width, 5f));
             }
-            if (player.emq != -1 && GameState.Session.hml)
+            if (player.emq != -1 && GameState.Session.IsRanked)
             {
                 DrawBuildInfo(spriteBatch, player, vector2, flag2);
             }
@@ -917,14 +917,14 @@ internal sealed partial class GameLobbyScreen
                 GameContext.WithSuffix(ResourceStrings2.cyf()), map.MinPlayers, ": ", map.MaxPlayers
             }), new Vector2((float)mapPreview.Bounds.Center.X, (float)(mapPreview.Bounds.Top + 10)), Color.White, Color.DarkGreen);
         }
-        if (GameContext.Session.IsMapVoting)
+        if (GameContext.Session.IsTeamBased)
         {
-            spriteBatch.Draw(SpriteHelper.GetPixelTexture(), voteButton.Bounds, (!GameContext.Session.HasVoted) ? new Color(0, 0, 0, 192) : new Color(128, 128, 128, 64));
-            if (GameContext.Session.IsVoteRunning)
+            spriteBatch.Draw(SpriteHelper.GetPixelTexture(), voteButton.Bounds, (!GameContext.Session.IsScopeActive) ? new Color(0, 0, 0, 192) : new Color(128, 128, 128, 64));
+            if (GameContext.Session.IsRunning)
             {
                 string text3 = string.Concat(new object[]
                 {
-                    GameContext.Session.VoteCount, "/", (int)((float)GameContext.Session.CountLivingPlayers() * 0.5f + 1f)
+                    GameContext.Session.SelectedSlot, "/", (int)((float)GameContext.Session.CountLivingPlayers() * 0.5f + 1f)
                 });
                 SpriteHelper.DrawOutlinedString(spriteBatch, font, ResourceStrings2.cwq() + @"/" + text3, new Vector2((float)voteButton.GetPosition().X + 20f, (float)voteButton.GetPosition().Y + voteButton.GetHeight() / 2), Color.WhiteSmoke, Color.Black);
             }
@@ -958,15 +958,15 @@ internal sealed partial class GameLobbyScreen
                 num++;
             }
         }
-        spriteBatch.DrawString(font, GameContext.WithSuffix(ResourceStrings2.cpn()) + num + "/" + GameState.Session.hmg, new Vector2((float)mapPreview.Bounds.Left, (float)mapPreview.Bounds.Bottom + 12 + lineHeight), Color.White);//player counter
-        if (!GameContext.Session.iej.IsLocal && GameState.Session.hnk != GameMode.Onslaught)
+        spriteBatch.DrawString(font, GameContext.WithSuffix(ResourceStrings2.cpn()) + num + "/" + GameState.Session.MaxPlayers, new Vector2((float)mapPreview.Bounds.Left, (float)mapPreview.Bounds.Bottom + 12 + lineHeight), Color.White);//player counter
+        if (!GameContext.Session.iej.IsLocal && GameState.Session.Mode != GameMode.Onslaught)
         {
             if ((GameContext.Session.iej.IsHost && mapOrderToggle.IsHovered() && teamDropdown.IsCollapsed() && modeDropdown.IsCollapsed()) || (InputBindings.ActivePlayer != InputMode.Lost && focus == ControlFocus.MapOrderToggle))
             {
                 SpriteHelper.FillRect(spriteBatch, mapOrderToggle.Bounds, Color.Gray * 0.5f);
             }
             spriteBatch.DrawString(font, GameContext.WithSuffix(ResourceStrings2.crz()), new Vector2(mapOrderToggle.GetPosition().X, mapOrderToggle.GetPosition().Y + 3f), Color.White);
-            if (GameState.Session.hml)
+            if (GameState.Session.IsRanked)
             {
                 spriteBatch.Draw(SpriteHelper.atlasTexture, new Vector2((float)(mapOrderToggle.Bounds.Right - 20), mapOrderToggle.GetPosition().Y + 5f), new Rectangle?(HudSourceRects.ButtonCellAlt), Color.White);
                 return;
@@ -986,42 +986,42 @@ internal sealed partial class GameLobbyScreen
         }
         else
         {
-            spriteBatch.DrawString(font, CategoryLabels.fyk[(int)GameState.Session.hnk], vector, Color.White);
+            spriteBatch.DrawString(font, CategoryLabels.fyk[(int)GameState.Session.Mode], vector, Color.White);
         }
         SpriteHelper.DrawArrow(spriteBatch, new Rectangle((int)vector.X + 3, (int)vector.Y, 0, (int)lineHeight));
         vector.Y += lineHeight;
         vector2.Y += lineHeight;
-        if (GameState.Session.hmh)
+        if (GameState.Session.IsTimed)
         {
-            spriteBatch.DrawString(font, (GameState.Session.hnk == GameMode.Spleef) ? GameContext.WithSuffix(ResourceStrings2.cun()) : GameContext.WithSuffix(ResourceStrings2.ckd()), vector, Color.White);
-            SpriteHelper.DrawRightAlignedString(spriteBatch, font, GameState.Session.hmd[(int)GameState.Session.hnk].ToString(), vector2, Color.White, null);
+            spriteBatch.DrawString(font, (GameState.Session.Mode == GameMode.Spleef) ? GameContext.WithSuffix(ResourceStrings2.cun()) : GameContext.WithSuffix(ResourceStrings2.ckd()), vector, Color.White);
+            SpriteHelper.DrawRightAlignedString(spriteBatch, font, GameState.Session.TimeLimits[(int)GameState.Session.Mode].ToString(), vector2, Color.White, null);
             SpriteHelper.DrawArrow(spriteBatch, new Rectangle((int)vector.X + 3, (int)vector.Y, 0, (int)lineHeight));
             vector.Y += lineHeight;
             vector2.Y += lineHeight;
         }
-        if (GameState.Session.hnk != GameMode.SiegeMode && GameState.Session.hnk != GameMode.LavaSurvival && GameState.Session.hnk != GameMode.Onslaught && GameState.Session.hnk != GameMode.FreeBuild && GameState.Session.hnk != GameMode.HideAndACeek && GameState.Session.hnk != GameMode.MeteorSurvival)
+        if (GameState.Session.Mode != GameMode.SiegeMode && GameState.Session.Mode != GameMode.LavaSurvival && GameState.Session.Mode != GameMode.Onslaught && GameState.Session.Mode != GameMode.FreeBuild && GameState.Session.Mode != GameMode.HideAndACeek && GameState.Session.Mode != GameMode.MeteorSurvival)
         {
             spriteBatch.DrawString(font, GameContext.WithSuffix(ResourceStrings2.cuw()), vector, Color.White);
-            SpriteHelper.DrawRightAlignedString(spriteBatch, font, GameState.Session.hma[(int)GameState.Session.hnk].ToString(), vector2, Color.White, null);
+            SpriteHelper.DrawRightAlignedString(spriteBatch, font, GameState.Session.ScoreLimits[(int)GameState.Session.Mode].ToString(), vector2, Color.White, null);
             SpriteHelper.DrawArrow(spriteBatch, new Rectangle((int)vector.X + 3, (int)vector.Y, 0, (int)lineHeight));
             vector.Y += lineHeight;
             vector2.Y += lineHeight;
         }
-        if (GameState.Session.hnk == GameMode.Onslaught || GameState.Session.hnk == GameMode.HideAndACeek || (map != null && map.AllowsPrepPhase && (GameState.Session.hnk == GameMode.CaptureTheFlag || GameState.Session.hnk == GameMode.SiegeMode)))
+        if (GameState.Session.Mode == GameMode.Onslaught || GameState.Session.Mode == GameMode.HideAndACeek || (map != null && map.AllowsPrepPhase && (GameState.Session.Mode == GameMode.CaptureTheFlag || GameState.Session.Mode == GameMode.SiegeMode)))
         {
             spriteBatch.DrawString(font, GameContext.WithSuffix(ResourceStrings2.cqi()), vector, Color.White);
-            SpriteHelper.DrawRightAlignedString(spriteBatch, font, GameState.Session.hmk.ToString(), vector2, Color.White, null);
+            SpriteHelper.DrawRightAlignedString(spriteBatch, font, GameState.Session.PrepTimeMinutes.ToString(), vector2, Color.White, null);
             SpriteHelper.DrawArrow(spriteBatch, new Rectangle((int)vector.X + 3, (int)vector.Y, 0, (int)lineHeight));
             vector.Y += lineHeight;
             vector2.Y += lineHeight;
         }
-        spriteBatch.DrawString(font, GameContext.WithSuffix((GameState.Session.hnk == GameMode.Race) ? ResourceStrings2.cpu() : ResourceStrings2.cfs()), vector, Color.White);
-        spriteBatch.Draw(SpriteHelper.atlasTexture, new Vector2(vector2.X - HudSourceRects.ButtonCellAlt.Width, vector2.Y), new Rectangle?(GameState.Session.hmi ? HudSourceRects.ButtonCellAlt : HudSourceRects.ButtonCellPressed), Color.White);
+        spriteBatch.DrawString(font, GameContext.WithSuffix((GameState.Session.Mode == GameMode.Race) ? ResourceStrings2.cpu() : ResourceStrings2.cfs()), vector, Color.White);
+        spriteBatch.Draw(SpriteHelper.atlasTexture, new Vector2(vector2.X - HudSourceRects.ButtonCellAlt.Width, vector2.Y), new Rectangle?(GameState.Session.IsHideMode ? HudSourceRects.ButtonCellAlt : HudSourceRects.ButtonCellPressed), Color.White);
         SpriteHelper.DrawArrow(spriteBatch, new Rectangle((int)vector.X + 3, (int)vector.Y, 0, (int)lineHeight));
         vector.Y += lineHeight;
         vector2.Y += lineHeight;
         spriteBatch.DrawString(font, GameContext.WithSuffix(ResourceStrings2.bxd()), vector, Color.White);
-        spriteBatch.Draw(SpriteHelper.atlasTexture, new Vector2(vector2.X - HudSourceRects.ButtonCellAlt.Width, vector2.Y), new Rectangle?(GameState.Session.hmj ? HudSourceRects.ButtonCellAlt : HudSourceRects.ButtonCellPressed), Color.White);
+        spriteBatch.Draw(SpriteHelper.atlasTexture, new Vector2(vector2.X - HudSourceRects.ButtonCellAlt.Width, vector2.Y), new Rectangle?(GameState.Session.DestructionEnabled ? HudSourceRects.ButtonCellAlt : HudSourceRects.ButtonCellPressed), Color.White);
         SpriteHelper.DrawArrow(spriteBatch, new Rectangle((int)vector.X + 3, (int)vector.Y, 0, (int)lineHeight));
         vector.Y += lineHeight;
         vector2.Y += lineHeight;
@@ -1103,11 +1103,11 @@ internal sealed partial class GameLobbyScreen
 
     void DrawBuildInfo(SpriteBatch spriteBatch, PlayerCharacter player, Vector2 position, bool alignRight)
     {
-        if (GameState.Session.hnk == GameMode.Onslaught)
+        if (GameState.Session.Mode == GameMode.Onslaught)
         {
             return;
         }
-        if (!GameState.Session.hnn() && GameContext.Session.ChunkSizes.ContainsKey(player.PlayerId))
+        if (!GameState.Session.IsEnabledForMode() && GameContext.Session.ChunkSizes.ContainsKey(player.PlayerId))
         {
             Tuple<int, int> tuple = GameContext.Session.ChunkSizes[player.PlayerId];
             string text = string.Format("B{0}: {1}/{2}", player.emq, tuple.Item1, tuple.Item2);
@@ -1119,7 +1119,7 @@ internal sealed partial class GameLobbyScreen
             spriteBatch.DrawString(font, text, position + new Vector2((float)(2 * HudSourceRects.ButtonCellHover.Width), (float)HudSourceRects.ButtonCellHover.Height), ChatLayout.ixl(player.Profile.fvh));
             return;
         }
-        else if (GameState.Session.hnn() && GameContext.Session.ChunkOffsets.ContainsKey(player.PlayerId))
+        else if (GameState.Session.IsEnabledForMode() && GameContext.Session.ChunkOffsets.ContainsKey(player.PlayerId))
         {
             Tuple<int, int> tuple2 = GameContext.Session.ChunkOffsets[player.PlayerId];
             string text2 = string.Format("B{0}: {1}/{2}", player.emq, tuple2.Item1, tuple2.Item2);
@@ -1141,7 +1141,7 @@ internal sealed partial class GameLobbyScreen
 
     internal void ChangeMap()
     {
-        uint num = GameSession.ResolveSpawnHash(GameState.Session.hnk);
+        uint num = GameSession.ResolveSpawnHash(GameState.Session.Mode);
         GameContext.Session.ServerIndex = num;
         if (GameState2.ModPackages.alp(num) != null)
         {
@@ -1157,9 +1157,9 @@ internal sealed partial class GameLobbyScreen
 
     internal void OnOnslaughtChosen(object sender, ClickEventArgs e)
     {
-        GameState.Session.hmg = Math.Min(GameState.Session.hmg, 4);
-        GameState.Session.hnk = GameMode.Onslaught;
-        GameState.Session.hnl();
+        GameState.Session.MaxPlayers = Math.Min(GameState.Session.MaxPlayers, 4);
+        GameState.Session.Mode = GameMode.Onslaught;
+        GameState.Session.ApplyModeRules();
         GameModeMenuScreen.SendSettings();
     }
 }

@@ -14,43 +14,43 @@ sealed class GameModeMenuScreen : MenuScreen3 {
 		lobbyScreen = lobby;
 		var copy = new GameSettings2();
 
-		copy.hnk = GameState.Session.hnk;
-		copy.hmj = GameState.Session.hmj;
-		copy.hmi = GameState.Session.hmi;
+		copy.Mode = GameState.Session.Mode;
+		copy.DestructionEnabled = GameState.Session.DestructionEnabled;
+		copy.IsHideMode = GameState.Session.IsHideMode;
 
-		copy.hmg = GameState.Session.hmg;
-		copy.hmk = GameState.Session.hmk;
-		copy.hmf = GameState.Session.hmf;
-		copy.hmh = GameState.Session.hmh;
-		copy.hml = GameState.Session.hml;
-		copy.hmr = GameState.Session.hmr;
-		copy.hmo = GameState.Session.hmo;
-		copy.hmq = GameState.Session.hmq;
-		copy.hms = GameState.Session.hms;
-		copy.hmn = GameState.Session.hmn;
-		copy.hmy = GameState.Session.hmy;
-		copy.hmp = GameState.Session.hmp;
-		copy.hmx = GameState.Session.hmx;
-		copy.hni = GameState.Session.hni;
-		copy.hnh = GameState.Session.hnh;
-		copy.hnj = GameState.Session.hnj;
-		copy.hng = GameState.Session.hng;
-		copy.hnd = GameState.Session.hnd;
-		copy.hmm = GameState.Session.hmm;
-		copy.hmu = GameState.Session.hmu;
-		copy.hmt = GameState.Session.hmt;
-		copy.hmw = GameState.Session.hmw;
-		copy.hmv = GameState.Session.hmv;
-		copy.hmz = GameState.Session.hmz;
-		copy.hnf = GameState.Session.hnf;
-		copy.hne = GameState.Session.hne;
-		copy.hnc = GameState.Session.hnc;
-		copy.hnb = GameState.Session.hnb;
+		copy.MaxPlayers = GameState.Session.MaxPlayers;
+		copy.PrepTimeMinutes = GameState.Session.PrepTimeMinutes;
+		copy.RandomizedTeams = GameState.Session.RandomizedTeams;
+		copy.IsTimed = GameState.Session.IsTimed;
+		copy.IsRanked = GameState.Session.IsRanked;
+		copy.AllowReload = GameState.Session.AllowReload;
+		copy.AllowCrouch = GameState.Session.AllowCrouch;
+		copy.AllowShoot = GameState.Session.AllowShoot;
+		copy.AllowMelee = GameState.Session.AllowMelee;
+		copy.AllowJump = GameState.Session.AllowJump;
+		copy.ShowNames = GameState.Session.ShowNames;
+		copy.AllowSprint = GameState.Session.AllowSprint;
+		copy.BlockStrengthModifier = GameState.Session.BlockStrengthModifier;
+		copy.Tier = GameState.Session.Tier;
+		copy.IsFinished = GameState.Session.IsFinished;
+		copy.Score = GameState.Session.Score;
+		copy.ElapsedTicks = GameState.Session.ElapsedTicks;
+		copy.Seed = GameState.Session.Seed;
+		copy.GravityScale = GameState.Session.GravityScale;
+		copy.InvincibilityTime = GameState.Session.InvincibilityTime;
+		copy.FriendlyFire = GameState.Session.FriendlyFire;
+		copy.StartingLives = GameState.Session.StartingLives;
+		copy.SpeedScale = GameState.Session.SpeedScale;
+		copy.ShowHealth = GameState.Session.ShowHealth;
+		copy.SecondaryRank = GameState.Session.SecondaryRank;
+		copy.HasSeed = GameState.Session.HasSeed;
+		copy.Rank = GameState.Session.Rank;
+		copy.IsPaused = GameState.Session.IsPaused;
 
 		settings = copy;
-		settings.hmd[(Byte)settings.hnk] = GameState.Session.hmd[(Byte)settings.hnk];
-		settings.hma[(Byte)settings.hnk] = GameState.Session.hma[(Byte)settings.hnk];
-		settings.hna = new List<ClassLoadout>(GameState.Session.hna);
+		settings.TimeLimits[(Byte)settings.Mode] = GameState.Session.TimeLimits[(Byte)settings.Mode];
+		settings.ScoreLimits[(Byte)settings.Mode] = GameState.Session.ScoreLimits[(Byte)settings.Mode];
+		settings.ClassOverrides = new List<ClassLoadout>(GameState.Session.ClassOverrides);
 
 		if (GameSession.IsPreorderOwner) {
 			modes = new GameMode[] {
@@ -80,11 +80,11 @@ sealed class GameModeMenuScreen : MenuScreen3 {
 		var items = new String[modes.Length];
 		for (int i = 0; i < items.Length; i++) {
 			items[i] = CategoryLabels.fyk[(Byte)modes[i]];
-			if (modes[i] == settings.hnk)
+			if (modes[i] == settings.Mode)
 				modeIndex = i;
 		}
 
-		modeDropdown = new DropdownMenu(items, CategoryLabels.fyk[(Byte)settings.hnk], new Rectangle(0, 0, 250, 32), true);
+		modeDropdown = new DropdownMenu(items, CategoryLabels.fyk[(Byte)settings.Mode], new Rectangle(0, 0, 250, 32), true);
 
 		RefreshMenu();
 		SetTransitionOnTime(TimeSpan.Zero);
@@ -126,11 +126,11 @@ sealed class GameModeMenuScreen : MenuScreen3 {
 		itemList.AddItem(new MenuItem(GameContext.WithSuffix(ResourceStrings2.cdc()), HighlightFont))
 			.AddSelected((sender, e) => {
 				modeIndex = (modeIndex + 1) % modes.Length;
-				settings.hnk = modes[modeIndex];
-				if (settings.hnk == GameMode.Onslaught)
+				settings.Mode = modes[modeIndex];
+				if (settings.Mode == GameMode.Onslaught)
 				{
 					modeIndex = (modeIndex + 1) % modes.Length;
-					settings.hnk = modes[modeIndex];
+					settings.Mode = modes[modeIndex];
 
 					var msgBox = new EventBridge(ResourceStrings.ResolveString(474050136),
 						ResourceStrings.ResolveString(474050063),
@@ -139,31 +139,31 @@ sealed class GameModeMenuScreen : MenuScreen3 {
 					GameContext.GetGame().GetScreenManager().AddScreen(msgBox, null);
 				}
 
-				settings.hnl();
+				settings.ApplyModeRules();
 
 				RefreshMenu();
 
-				if (settings.hnk != GameMode.FreeBuild) {
+				if (settings.Mode != GameMode.FreeBuild) {
 					GameContext.Session.HasPendingRespawn = GameContext.Session.IsChatOpen = false;
 				}
 			});
 
-		modeDropdown.SelectedValue = CategoryLabels.fyk[(Byte)settings.hnk];
+		modeDropdown.SelectedValue = CategoryLabels.fyk[(Byte)settings.Mode];
 
 		itemList.AddItem(new SeparatorItem(HighlightFont));
 
-		maxPlayersField = (TextInputField)itemList.AddItem(new TextInputField(ResourceStrings2.cpl() + ResourceStrings.ResolveString(474071618), settings.hmg.ToString(), HighlightFont)
+		maxPlayersField = (TextInputField)itemList.AddItem(new TextInputField(ResourceStrings2.cpl() + ResourceStrings.ResolveString(474071618), settings.MaxPlayers.ToString(), HighlightFont)
 			{
 				NumericOnly = true,
-				MaxNumber = settings.hnk == GameMode.Onslaught ? 4 : 16,
+				MaxNumber = settings.Mode == GameMode.Onslaught ? 4 : 16,
 				CaretOffsetY = 0
 			});
 		maxPlayersField.CaretOffsetY = 4;
 		maxPlayersField.VerticalOffset = -10;
 
-		if (settings.hnk != GameMode.Race && settings.hnk != GameMode.Onslaught && settings.hnk != GameMode.FreeBuild) {
-			if (settings.hnk != GameMode.LavaSurvival && settings.hnk != GameMode.Spleef && settings.hnk != GameMode.MeteorSurvival) {
-				limitToggle = (IconLabel)itemList.AddItem(new IconLabel(GameContext.WithSuffix(ResourceStrings2.czm()), settings.hmh, HighlightFont) {
+		if (settings.Mode != GameMode.Race && settings.Mode != GameMode.Onslaught && settings.Mode != GameMode.FreeBuild) {
+			if (settings.Mode != GameMode.LavaSurvival && settings.Mode != GameMode.Spleef && settings.Mode != GameMode.MeteorSurvival) {
+				limitToggle = (IconLabel)itemList.AddItem(new IconLabel(GameContext.WithSuffix(ResourceStrings2.czm()), settings.IsTimed, HighlightFont) {
 					BaselineOffset = 0x12,
 					IconSize = 0x08,
 				});
@@ -172,22 +172,22 @@ sealed class GameModeMenuScreen : MenuScreen3 {
 				});
 			}
 
-			string scoreLabel = settings.hnk == GameMode.Spleef ? ResourceStrings2.cun() : ResourceStrings2.ckd();
+			string scoreLabel = settings.Mode == GameMode.Spleef ? ResourceStrings2.cun() : ResourceStrings2.ckd();
 
-			scoreLimitField = (TextInputField)itemList.AddItem(new TextInputField(scoreLabel + ResourceStrings.ResolveString(474071618), settings.hmd[(Byte)settings.hnk].ToString(), HighlightFont)
+			scoreLimitField = (TextInputField)itemList.AddItem(new TextInputField(scoreLabel + ResourceStrings.ResolveString(474071618), settings.TimeLimits[(Byte)settings.Mode].ToString(), HighlightFont)
 				{
 					NumericOnly = true,
-					MaxNumber = settings.hnk == GameMode.Spleef ? 5 : 9999,
+					MaxNumber = settings.Mode == GameMode.Spleef ? 5 : 9999,
 					CaretOffsetY = 0
 				});
 			scoreLimitField.CaretOffsetY = 4;
 			scoreLimitField.VerticalOffset = -10;
 		}
 
-		if (settings.hnk != GameMode.LavaSurvival && settings.hnk != GameMode.Onslaught && settings.hnk != GameMode.SiegeMode &&
-		    settings.hnk != GameMode.FreeBuild && settings.hnk != GameMode.HideAndACeek &&
-		    settings.hnk != GameMode.MeteorSurvival) {
-			timeLimitField = (TextInputField)itemList.AddItem(new TextInputField(ResourceStrings2.cuw() + ResourceStrings.ResolveString(474071618), settings.hma[(Byte)settings.hnk].ToString(), HighlightFont)
+		if (settings.Mode != GameMode.LavaSurvival && settings.Mode != GameMode.Onslaught && settings.Mode != GameMode.SiegeMode &&
+		    settings.Mode != GameMode.FreeBuild && settings.Mode != GameMode.HideAndACeek &&
+		    settings.Mode != GameMode.MeteorSurvival) {
+			timeLimitField = (TextInputField)itemList.AddItem(new TextInputField(ResourceStrings2.cuw() + ResourceStrings.ResolveString(474071618), settings.ScoreLimits[(Byte)settings.Mode].ToString(), HighlightFont)
 				{
 					NumericOnly = true,
 					MaxNumber = 9999,
@@ -198,9 +198,9 @@ sealed class GameModeMenuScreen : MenuScreen3 {
 		}
 
 		MapInfo map = GameState2.ModPackages.alp(GameContext.Session.ServerIndex);
-		if (settings.hnk == GameMode.Onslaught || settings.hnk == GameMode.HideAndACeek ||
-		    map != null && map.AllowsPrepPhase && (settings.hnk == GameMode.CaptureTheFlag || settings.hnk == GameMode.SiegeMode)) {
-			roundCountField = (TextInputField)itemList.AddItem(new TextInputField(ResourceStrings2.cqi() + ResourceStrings.ResolveString(474071618), settings.hmk.ToString(), HighlightFont)
+		if (settings.Mode == GameMode.Onslaught || settings.Mode == GameMode.HideAndACeek ||
+		    map != null && map.AllowsPrepPhase && (settings.Mode == GameMode.CaptureTheFlag || settings.Mode == GameMode.SiegeMode)) {
+			roundCountField = (TextInputField)itemList.AddItem(new TextInputField(ResourceStrings2.cqi() + ResourceStrings.ResolveString(474071618), settings.PrepTimeMinutes.ToString(), HighlightFont)
 				{
 					NumericOnly = true,
 					MaxNumber = 5,
@@ -208,12 +208,12 @@ sealed class GameModeMenuScreen : MenuScreen3 {
 				});
 			roundCountField.CaretOffsetY = 4;
 			roundCountField.VerticalOffset = -10;
-			if (settings.hnk == GameMode.HideAndACeek)
+			if (settings.Mode == GameMode.HideAndACeek)
 				roundCountField.DefaultValue = 1;
 		}
 
-		if (settings.hnn()) {
-			extraToggle = (IconLabel) itemList.AddItem(new IconLabel(ResourceStrings2.crv(), settings.hmf, HighlightFont) {
+		if (settings.IsEnabledForMode()) {
+			extraToggle = (IconLabel) itemList.AddItem(new IconLabel(ResourceStrings2.crv(), settings.RandomizedTeams, HighlightFont) {
 				BaselineOffset = 0x12,
 				IconSize = 0x08,
 			});
@@ -222,17 +222,17 @@ sealed class GameModeMenuScreen : MenuScreen3 {
 			});
 		}
 
-		if (settings.hnk != GameMode.HideAndACeek) {
-			teamToggle = (IconLabel) itemList.AddItem(new IconLabel(settings.hnk == GameMode.Race
+		if (settings.Mode != GameMode.HideAndACeek) {
+			teamToggle = (IconLabel) itemList.AddItem(new IconLabel(settings.Mode == GameMode.Race
 				        ? GameContext.WithSuffix(ResourceStrings2.cpu())
 				        : GameContext.WithSuffix(ResourceStrings2.cfs()),
-					settings.hmi, HighlightFont) {
+					settings.IsHideMode, HighlightFont) {
 						BaselineOffset = 0x12,
 						IconSize = 0x08,
 				});
 			teamToggle.AddSelected(OnTeamToggled);
-			if (settings.hnk != GameMode.MeteorSurvival) {
-				optionToggle = (IconLabel) itemList.AddItem(new IconLabel(GameContext.WithSuffix(ResourceStrings2.bxd()), settings.hmj, HighlightFont) {
+			if (settings.Mode != GameMode.MeteorSurvival) {
+				optionToggle = (IconLabel) itemList.AddItem(new IconLabel(GameContext.WithSuffix(ResourceStrings2.bxd()), settings.DestructionEnabled, HighlightFont) {
 					BaselineOffset = 0x12,
 					IconSize = 0x08,
 				});
@@ -244,7 +244,7 @@ sealed class GameModeMenuScreen : MenuScreen3 {
 
 		itemList.AddItem(new MenuItem(ResourceStrings2.ctx(), HighlightFont)).AddSelected((sender, e) => {
 			if (Menu == itemList)
-				settings.hnl();
+				settings.ApplyModeRules();
 
 			RefreshMenu();
 		});
@@ -253,42 +253,42 @@ sealed class GameModeMenuScreen : MenuScreen3 {
 			if (!TextUtility.IsBlank(maxPlayersField.Text)) {
 				int maxPlayers = Math.Min(Math.Max(int.Parse(maxPlayersField.Text, CultureInfo.InvariantCulture), GameContext.Session.CountLivingPlayers()), maxPlayersField.MaxNumber);
 				if (maxPlayers > 0)
-					settings.hmg = maxPlayers;
+					settings.MaxPlayers = maxPlayers;
 			}
 
 			if (limitToggle != null)
-				settings.hmh = limitToggle.ShowIcon;
-			else if (settings.hnk == GameMode.LavaSurvival || settings.hnk == GameMode.Spleef || settings.hnk == GameMode.MeteorSurvival)
-				settings.hmh = true;
+				settings.IsTimed = limitToggle.ShowIcon;
+			else if (settings.Mode == GameMode.LavaSurvival || settings.Mode == GameMode.Spleef || settings.Mode == GameMode.MeteorSurvival)
+				settings.IsTimed = true;
 			else
-				settings.hmh = false;
+				settings.IsTimed = false;
 
 			if (scoreLimitField != null && !TextUtility.IsBlank(scoreLimitField.Text)) {
 				int scoreLimit = int.Parse(scoreLimitField.Text, CultureInfo.InvariantCulture);
 				if (scoreLimit > 0)
-					settings.hmd[(Byte)settings.hnk] = scoreLimit;
+					settings.TimeLimits[(Byte)settings.Mode] = scoreLimit;
 			}
 
 			if (timeLimitField != null && !TextUtility.IsBlank(timeLimitField.Text)) {
 				int timeLimit = int.Parse(timeLimitField.Text, CultureInfo.InvariantCulture);
 				if (timeLimit > 0)
-					settings.hma[(Byte)settings.hnk] = timeLimit;
+					settings.ScoreLimits[(Byte)settings.Mode] = timeLimit;
 			}
 
 			if (roundCountField != null && !TextUtility.IsBlank(roundCountField.Text)) {
 				int roundCount = int.Parse(roundCountField.Text, CultureInfo.InvariantCulture);
 				if (roundCount > 0)
-					settings.hmk = roundCount;
+					settings.PrepTimeMinutes = roundCount;
 			}
 
 			if (extraToggle != null)
-				settings.hmf = extraToggle.ShowIcon;
+				settings.RandomizedTeams = extraToggle.ShowIcon;
 
 			if (teamToggle != null)
-				settings.hmi = teamToggle.ShowIcon;
+				settings.IsHideMode = teamToggle.ShowIcon;
 
 			if (optionToggle != null)
-				settings.hmj = optionToggle.ShowIcon;
+				settings.DestructionEnabled = optionToggle.ShowIcon;
 
 			ApplyMode();
 
@@ -319,8 +319,8 @@ sealed class GameModeMenuScreen : MenuScreen3 {
 				msgBox.AddTriggered(OnQuickStartClicked);
 				GameContext.GetGame().GetScreenManager().AddScreen(msgBox, null);
 			} else {
-				settings.hnk = modes[(Int32)clickedIndex];
-				settings.hnl();
+				settings.Mode = modes[(Int32)clickedIndex];
+				settings.ApplyModeRules();
 				modeIndex = (Int32)clickedIndex;
 			}
 
@@ -356,16 +356,16 @@ sealed class GameModeMenuScreen : MenuScreen3 {
 	}
 
 	internal void OnQuickStartClicked(Object sender, ClickEventArgs e) {
-		settings.hmg = Math.Min(settings.hmg, 4);
-		maxPlayersField.Text = settings.hmg.ToString();
+		settings.MaxPlayers = Math.Min(settings.MaxPlayers, 4);
+		maxPlayersField.Text = settings.MaxPlayers.ToString();
 		maxPlayersField.MaxNumber = 4;
-		settings.hnk = GameMode.Onslaught;
-		settings.hnl();
+		settings.Mode = GameMode.Onslaught;
+		settings.ApplyModeRules();
 		RefreshMenu();
 	}
 
 	internal void ApplyMode() {
-		UInt32 spawnHash = GameSession.ResolveSpawnHash(settings.hnk);
+		UInt32 spawnHash = GameSession.ResolveSpawnHash(settings.Mode);
 		GameContext.Session.ServerIndex = spawnHash;
 		GameContext.Session.ies = GameState2.ModPackages.alp(spawnHash) != null ? GameState2.ModPackages.alp(spawnHash).Name : String.Empty;
 		GameContext.Session.SendStatusUpdate();
@@ -380,71 +380,71 @@ sealed class GameModeMenuScreen : MenuScreen3 {
 
 		message.Write(GameContext.Session.iiw());
 
-		message.Write((Byte)GameState.Session.hnk);
+		message.Write((Byte)GameState.Session.Mode);
 
-		message.Write(GameState.Session.hmg);
-		if (GameState.Session.hnk == GameMode.FreeBuild)
-			GameState.Session.hmh = false;
-		message.Write(GameState.Session.hmh);
+		message.Write(GameState.Session.MaxPlayers);
+		if (GameState.Session.Mode == GameMode.FreeBuild)
+			GameState.Session.IsTimed = false;
+		message.Write(GameState.Session.IsTimed);
 
-		message.Write(GameState.Session.hmd[(Byte)GameState.Session.hnk]);
+		message.Write(GameState.Session.TimeLimits[(Byte)GameState.Session.Mode]);
 
-		message.Write(GameState.Session.hma[(Byte)GameState.Session.hnk]);
+		message.Write(GameState.Session.ScoreLimits[(Byte)GameState.Session.Mode]);
 
-		message.Write(GameState.Session.hmk);
+		message.Write(GameState.Session.PrepTimeMinutes);
 
-		message.Write(GameState.Session.hlz[(Byte)GameState.Session.hnk]);
+		message.Write(GameState.Session.IsHidden[(Byte)GameState.Session.Mode]);
 
-		message.Write(GameState.Session.hmf);
+		message.Write(GameState.Session.RandomizedTeams);
 
-		message.Write(GameState.Session.hly[(Byte)GameState.Session.hnk]);
+		message.Write(GameState.Session.TeamModes[(Byte)GameState.Session.Mode]);
 
-		message.Write(GameState.Session.hmb[(Byte)GameState.Session.hnk]);
+		message.Write(GameState.Session.IsLimited[(Byte)GameState.Session.Mode]);
 
-		message.Write(GameState.Session.hmc[(Byte)GameState.Session.hnk]);
+		message.Write(GameState.Session.RespawnDelays[(Byte)GameState.Session.Mode]);
 
-		if (GameState.Session.hnk == GameMode.FreeBuild)
-			GameState.Session.hmi = true;
+		if (GameState.Session.Mode == GameMode.FreeBuild)
+			GameState.Session.IsHideMode = true;
 
-		message.Write(GameState.Session.hmi);
+		message.Write(GameState.Session.IsHideMode);
 
-		message.Write(GameState.Session.hmj);
+		message.Write(GameState.Session.DestructionEnabled);
 
-		message.Write(GameState.Session.hml);
+		message.Write(GameState.Session.IsRanked);
 
-		message.Write(GameState.Session.hmr);
+		message.Write(GameState.Session.AllowReload);
 
-		message.Write(GameState.Session.hmo);
-		message.Write(GameState.Session.hmq);
-		message.Write(GameState.Session.hms);
-		message.Write(GameState.Session.hmn);
-		message.Write(GameState.Session.hmy);
-		message.Write(GameState.Session.hmp);
-		message.Write(GameState.Session.hmx);
-		message.Write(GameState.Session.hmm);
-		message.Write(GameState.Session.hmu);
-		message.Write(GameState.Session.hmt);
-		message.Write(GameState.Session.hmw);
-		message.Write(GameState.Session.hmv);
-		message.Write(GameState.Session.hmz);
+		message.Write(GameState.Session.AllowCrouch);
+		message.Write(GameState.Session.AllowShoot);
+		message.Write(GameState.Session.AllowMelee);
+		message.Write(GameState.Session.AllowJump);
+		message.Write(GameState.Session.ShowNames);
+		message.Write(GameState.Session.AllowSprint);
+		message.Write(GameState.Session.BlockStrengthModifier);
+		message.Write(GameState.Session.GravityScale);
+		message.Write(GameState.Session.InvincibilityTime);
+		message.Write(GameState.Session.FriendlyFire);
+		message.Write(GameState.Session.StartingLives);
+		message.Write(GameState.Session.SpeedScale);
+		message.Write(GameState.Session.ShowHealth);
 
-		message.Write(GameState.Session.hnb);
-		if (GameState.Session.hnb)
-			message.Write(GameState.Session.hnd);
+		message.Write(GameState.Session.IsPaused);
+		if (GameState.Session.IsPaused)
+			message.Write(GameState.Session.Seed);
 		else
-			message.Write((Byte)GameState.Session.hnc);
+			message.Write((Byte)GameState.Session.Rank);
 
-		message.Write(GameState.Session.hne);
-		if (GameState.Session.hne)
-			message.Write(GameState.Session.hng);
+		message.Write(GameState.Session.HasSeed);
+		if (GameState.Session.HasSeed)
+			message.Write(GameState.Session.ElapsedTicks);
 		else
-			message.Write((Byte)GameState.Session.hnf);
+			message.Write((Byte)GameState.Session.SecondaryRank);
 
-		message.Write(GameState.Session.hnh);
-		if (GameState.Session.hnh)
-			message.Write(GameState.Session.hnj);
+		message.Write(GameState.Session.IsFinished);
+		if (GameState.Session.IsFinished)
+			message.Write(GameState.Session.Score);
 		else
-			message.Write((Byte)GameState.Session.hni);
+			message.Write((Byte)GameState.Session.Tier);
 
 		GameContext.Session.ilk(message, NetDeliveryMethod.ReliableSequenced, 29);
 	}

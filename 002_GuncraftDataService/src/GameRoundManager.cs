@@ -213,7 +213,7 @@ internal sealed class GameRoundManager
 		{
 			connection.Disconnect(ResourceStrings.ResolveString(474083941));
 		}
-		if (GameState.Session.IsTeamMode())
+		if (GameState.Session.IsEnabledForMode())
 		{
 			Int32 redCount = 0;
 			Int32 blueCount = 0;
@@ -449,7 +449,7 @@ internal sealed class GameRoundManager
 				if (outcome != GameOutcome.Tie)
 				{
 					// Team Game Modes
-					if (GameState.Session.IsTeamMode())
+					if (GameState.Session.IsEnabledForMode())
 					{
 						List<GameState2.ScoredEntry> entries = new List<GameState2.ScoredEntry>();
 						foreach (var player in players.Values)
@@ -494,7 +494,7 @@ internal sealed class GameRoundManager
 							}
 						}
 					}
-					else if (!GameState.Session.IsTeamMode())
+					else if (!GameState.Session.IsEnabledForMode())
 					{
 						var standings = new List<Tuple<GameState2.ScoredEntry, Int32>>();
 						foreach (var player in players.Values)
@@ -630,7 +630,7 @@ internal sealed class GameRoundManager
 		FreeBuildTimer.Reset();
 		Ticker.Clear();
 		ProjectileManager.ResetProjectiles();
-		GameState.Session.Options[6] = 1000;
+		GameState.Session.RespawnDelays[6] = 1000;
 	}
 	internal void RegisterKill(RemotePlayer killer, RemotePlayer target, RemotePlayer victim)
 	{
@@ -642,7 +642,7 @@ internal sealed class GameRoundManager
 			{
 				if (target != killer)
 				{
-					if (!GameState.Session.IsTeamMode() || killer.CurrentTeam != target.CurrentTeam)
+					if (!GameState.Session.IsEnabledForMode() || killer.CurrentTeam != target.CurrentTeam)
 					{
 						killer.Kills++;
 					}

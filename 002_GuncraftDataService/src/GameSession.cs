@@ -641,15 +641,15 @@ internal static class GameSession
 	{
 		foreach (ClassLoadout ig in Profile.fvk)
 		{
-			if (ig.gkl && !ApprovedGunHashes.Contains(ig.gkm))
+			if (ig.HasCustomWeapon && !ApprovedGunHashes.Contains(ig.CustomWeaponId))
 			{
-				ig.gkl = false;
-				ig.gkk = WeaponKind.AssaultRifle;
+				ig.HasCustomWeapon = false;
+				ig.PrimaryWeapon = WeaponKind.AssaultRifle;
 			}
-			if (ig.gkt && !ApprovedSkinHashes.Contains(ig.gku))
+			if (ig.HasCustomSkin && !ApprovedSkinHashes.Contains(ig.CustomSkinId))
 			{
-				ig.gkt = false;
-				ig.gks = AcquisitionMethod.Crafty;
+				ig.HasCustomSkin = false;
+				ig.Skin = AcquisitionMethod.Crafty;
 			}
 		}
 	}
@@ -910,37 +910,37 @@ internal static class GameSession
 			writer.WriteLine(Profile.fvk.Count.ToString(CultureInfo.InvariantCulture));
 			foreach (ClassLoadout loadout in Profile.fvk)
 			{
-				writer.WriteLine(loadout.gkj);
-				writer.WriteLine(loadout.gkl);
-				if (loadout.gkl)
-					writer.WriteLine(loadout.gkm.ToString(CultureInfo.InvariantCulture));
+				writer.WriteLine(loadout.Name);
+				writer.WriteLine(loadout.HasCustomWeapon);
+				if (loadout.HasCustomWeapon)
+					writer.WriteLine(loadout.CustomWeaponId.ToString(CultureInfo.InvariantCulture));
 				else
-					writer.WriteLine(((byte)loadout.gkk).ToString(CultureInfo.InvariantCulture));
-				writer.WriteLine(((byte)loadout.gkn).ToString(CultureInfo.InvariantCulture));
-				writer.WriteLine(((byte)loadout.gko).ToString(CultureInfo.InvariantCulture));
-				writer.WriteLine(((byte)loadout.gkp[0]).ToString(CultureInfo.InvariantCulture));
-				writer.WriteLine(((byte)loadout.gkp[1]).ToString(CultureInfo.InvariantCulture));
-				writer.WriteLine(((int)loadout.gkq).ToString(CultureInfo.InvariantCulture));
-				writer.WriteLine(((int)loadout.gkr).ToString(CultureInfo.InvariantCulture));
-				writer.WriteLine(loadout.gkt);
-				if (loadout.gkt)
-					writer.WriteLine(loadout.gku.ToString(CultureInfo.InvariantCulture));
+					writer.WriteLine(((byte)loadout.PrimaryWeapon).ToString(CultureInfo.InvariantCulture));
+				writer.WriteLine(((byte)loadout.SecondaryWeapon).ToString(CultureInfo.InvariantCulture));
+				writer.WriteLine(((byte)loadout.MeleeWeapon).ToString(CultureInfo.InvariantCulture));
+				writer.WriteLine(((byte)loadout.Grenades[0]).ToString(CultureInfo.InvariantCulture));
+				writer.WriteLine(((byte)loadout.Grenades[1]).ToString(CultureInfo.InvariantCulture));
+				writer.WriteLine(((int)loadout.Gear).ToString(CultureInfo.InvariantCulture));
+				writer.WriteLine(((int)loadout.PlayerClass).ToString(CultureInfo.InvariantCulture));
+				writer.WriteLine(loadout.HasCustomSkin);
+				if (loadout.HasCustomSkin)
+					writer.WriteLine(loadout.CustomSkinId.ToString(CultureInfo.InvariantCulture));
 				else
-					writer.WriteLine(((byte)loadout.gks).ToString(CultureInfo.InvariantCulture));
-				foreach (Entity item in loadout.gkv)
+					writer.WriteLine(((byte)loadout.Skin).ToString(CultureInfo.InvariantCulture));
+				foreach (Entity item in loadout.Equipment)
 					writer.WriteLine(((byte)item.ItemType).ToString(CultureInfo.InvariantCulture));
-				GameState2.Log.iec(ResourceStrings.ResolveString(474077842) + loadout.gkj);
-				GameState2.Log.iec(ResourceStrings.ResolveString(474074870) + loadout.gkk);
-				GameState2.Log.iec(ResourceStrings.ResolveString(474074765) + loadout.gkn);
-				GameState2.Log.iec(ResourceStrings.ResolveString(474074790) + loadout.gko);
-				GameState2.Log.iec(ResourceStrings.ResolveString(474074803) + loadout.gkp[0]);
-				GameState2.Log.iec(ResourceStrings.ResolveString(474074696) + loadout.gkp[1]);
-				GameState2.Log.iec(ResourceStrings.ResolveString(474074725) + loadout.gkq);
-				GameState2.Log.iec(ResourceStrings.ResolveString(474074738) + loadout.gkr);
-				GameState2.Log.iec(ResourceStrings.ResolveString(474074645) + loadout.gks);
-				GameState2.Log.iec(ResourceStrings.ResolveString(474074650) + loadout.gkv[0]);
-				GameState2.Log.iec(ResourceStrings.ResolveString(474074678) + loadout.gkv[1]);
-				GameState2.Log.iec(ResourceStrings.ResolveString(474073538) + loadout.gkv[2]);
+				GameState2.Log.iec(ResourceStrings.ResolveString(474077842) + loadout.Name);
+				GameState2.Log.iec(ResourceStrings.ResolveString(474074870) + loadout.PrimaryWeapon);
+				GameState2.Log.iec(ResourceStrings.ResolveString(474074765) + loadout.SecondaryWeapon);
+				GameState2.Log.iec(ResourceStrings.ResolveString(474074790) + loadout.MeleeWeapon);
+				GameState2.Log.iec(ResourceStrings.ResolveString(474074803) + loadout.Grenades[0]);
+				GameState2.Log.iec(ResourceStrings.ResolveString(474074696) + loadout.Grenades[1]);
+				GameState2.Log.iec(ResourceStrings.ResolveString(474074725) + loadout.Gear);
+				GameState2.Log.iec(ResourceStrings.ResolveString(474074738) + loadout.PlayerClass);
+				GameState2.Log.iec(ResourceStrings.ResolveString(474074645) + loadout.Skin);
+				GameState2.Log.iec(ResourceStrings.ResolveString(474074650) + loadout.Equipment[0]);
+				GameState2.Log.iec(ResourceStrings.ResolveString(474074678) + loadout.Equipment[1]);
+				GameState2.Log.iec(ResourceStrings.ResolveString(474073538) + loadout.Equipment[2]);
 			}
 			writer.WriteLine(EffectsVolume.ToString(CultureInfo.InvariantCulture));
 			writer.WriteLine(MasterVolume.ToString(CultureInfo.InvariantCulture));

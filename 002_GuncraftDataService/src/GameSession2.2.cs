@@ -295,8 +295,8 @@ sealed partial class GameSession2
                                 IsCollisionEnabled = false;
                                 EnableBlur = true;
                                 IsFrozen = false;
-                                CheckFrameStall(Friction, GameState.Session.RoundMinutes * 60 - elapsed);
-                                Friction = GameState.Session.RoundMinutes * 60 - elapsed;
+                                CheckFrameStall(Friction, GameState.Session.PrepTimeMinutes * 60 - elapsed);
+                                Friction = GameState.Session.PrepTimeMinutes * 60 - elapsed;
                                 break;
                             }
                             if (timerType == TimerType.PostGame)
@@ -394,61 +394,61 @@ sealed partial class GameSession2
                             GameSettings2 settings = new GameSettings2();
                             settings.Mode = (GameMode)message.ReadByte();
                             settings.MaxPlayers = message.ReadInt32();
-                            settings.hmh = message.ReadBoolean();
-                            settings.hmd[(byte)settings.Mode] = message.ReadInt32();
-                            settings.hma[(byte)settings.Mode] = message.ReadInt32();
-                            settings.hmk = message.ReadInt32();
-                            settings.hlz[(byte)settings.Mode] = message.ReadBoolean();
-                            settings.hmf = message.ReadBoolean();
-                            settings.hly[(byte)settings.Mode] = message.ReadBoolean();
-                            settings.hmb[(byte)settings.Mode] = message.ReadBoolean();
-                            settings.hmc[(byte)settings.Mode] = message.ReadInt32();
-                            settings.hmi = message.ReadBoolean();
-                            settings.hmj = message.ReadBoolean();
-                            settings.hml = message.ReadBoolean();
-                            settings.hmr = message.ReadBoolean();
-                            settings.hmo = message.ReadBoolean();
-                            settings.hmq = message.ReadBoolean();
-                            settings.hms = message.ReadBoolean();
-                            settings.hmn = message.ReadBoolean();
-                            settings.hmy = message.ReadBoolean();
-                            settings.hmp = message.ReadBoolean();
-                            settings.hmx = message.ReadInt32();
-                            settings.hmm = message.ReadFloat();
-                            settings.hmu = message.ReadFloat();
-                            settings.hmt = message.ReadBoolean();
-                            settings.hmw = message.ReadInt32();
-                            settings.hmv = message.ReadFloat();
-                            settings.hmz = message.ReadBoolean();
+                            settings.IsTimed = message.ReadBoolean();
+                            settings.TimeLimits[(byte)settings.Mode] = message.ReadInt32();
+                            settings.ScoreLimits[(byte)settings.Mode] = message.ReadInt32();
+                            settings.PrepTimeMinutes = message.ReadInt32();
+                            settings.IsHidden[(byte)settings.Mode] = message.ReadBoolean();
+                            settings.RandomizedTeams = message.ReadBoolean();
+                            settings.TeamModes[(byte)settings.Mode] = message.ReadBoolean();
+                            settings.IsLimited[(byte)settings.Mode] = message.ReadBoolean();
+                            settings.RespawnDelays[(byte)settings.Mode] = message.ReadInt32();
+                            settings.IsHideMode = message.ReadBoolean();
+                            settings.DestructionEnabled = message.ReadBoolean();
+                            settings.IsRanked = message.ReadBoolean();
+                            settings.AllowReload = message.ReadBoolean();
+                            settings.AllowCrouch = message.ReadBoolean();
+                            settings.AllowShoot = message.ReadBoolean();
+                            settings.AllowMelee = message.ReadBoolean();
+                            settings.AllowJump = message.ReadBoolean();
+                            settings.ShowNames = message.ReadBoolean();
+                            settings.AllowSprint = message.ReadBoolean();
+                            settings.BlockStrengthModifier = message.ReadInt32();
+                            settings.GravityScale = message.ReadFloat();
+                            settings.InvincibilityTime = message.ReadFloat();
+                            settings.FriendlyFire = message.ReadBoolean();
+                            settings.StartingLives = message.ReadInt32();
+                            settings.SpeedScale = message.ReadFloat();
+                            settings.ShowHealth = message.ReadBoolean();
                             bool hasCustom = message.ReadBoolean();
-                            settings.hnb = hasCustom;
+                            settings.IsPaused = hasCustom;
                             if (hasCustom)
                             {
-                                settings.hnd = message.ReadUInt32();
+                                settings.Seed = message.ReadUInt32();
                             }
                             else
                             {
-                                settings.hnc = (AcquisitionMethod)message.ReadByte();
+                                settings.Rank = (AcquisitionMethod)message.ReadByte();
                             }
                             hasCustom = message.ReadBoolean();
-                            settings.hne = hasCustom;
+                            settings.HasSeed = hasCustom;
                             if (hasCustom)
                             {
-                                settings.hng = message.ReadUInt32();
+                                settings.ElapsedTicks = message.ReadUInt32();
                             }
                             else
                             {
-                                settings.hnf = (AcquisitionMethod)message.ReadByte();
+                                settings.SecondaryRank = (AcquisitionMethod)message.ReadByte();
                             }
                             hasCustom = message.ReadBoolean();
-                            settings.hnh = hasCustom;
+                            settings.IsFinished = hasCustom;
                             if (hasCustom)
                             {
-                                settings.hnj = message.ReadUInt32();
+                                settings.Score = message.ReadUInt32();
                             }
                             else
                             {
-                                settings.hni = (AcquisitionMethod)message.ReadByte();
+                                settings.Tier = (AcquisitionMethod)message.ReadByte();
                             }
                             settings.ClassOverrides = new List<ClassLoadout>(GameState.Session.ClassOverrides);
                             if (!Config.IsHost)
@@ -1001,7 +1001,7 @@ sealed partial class GameSession2
                                 break;
                             }
                             GameSession.Equipments[(byte)perk].SendPickupRequest(Players[playerId], false);
-                            if (perk != VehicleKind.RadarJammer || GameState.Session.Mode == GameMode.Onslaught || GameState.Session.IsTeamMode() && Players[playerId].Team == GetLocalPlayer().Team)
+                            if (perk != VehicleKind.RadarJammer || GameState.Session.Mode == GameMode.Onslaught || GameState.Session.IsEnabledForMode() && Players[playerId].Team == GetLocalPlayer().Team)
                             {
                                 break;
                             }
@@ -2034,8 +2034,8 @@ sealed partial class GameSession2
                                 loadout.MeleeWeapon = (WeaponKind)message.ReadByte();
                                 loadout.Grenades[0] = (GrenadeKind)message.ReadByte();
                                 loadout.Grenades[1] = (GrenadeKind)message.ReadByte();
-                                loadout.Kind = (ClassKind)message.ReadByte();
-                                loadout.DataSource = (ItemDataSource)message.ReadByte();
+                                loadout.Gear = (ClassKind)message.ReadByte();
+                                loadout.PlayerClass = (ItemDataSource)message.ReadByte();
                                 bool hasCustomSkin = message.ReadBoolean();
                                 loadout.HasCustomSkin = hasCustomSkin;
                                 if (hasCustomSkin)

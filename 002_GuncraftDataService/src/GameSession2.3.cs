@@ -72,8 +72,8 @@ internal sealed partial class GameSession2
 		message.Write(GetLocalTeamId());
 		foreach (var entry in GameSession.Profile.fvk)
 		{
-			if (!(loadout = entry).gkl) continue;
-			message.Write(loadout.gkm);
+			if (!(loadout = entry).HasCustomWeapon) continue;
+			message.Write(loadout.CustomWeaponId);
 		}
 		SendMessage(message, NetDeliveryMethod.ReliableOrdered, 7);
 	}
@@ -86,8 +86,8 @@ internal sealed partial class GameSession2
 		message.Write(GetLocalTeamId());
 		foreach (var entry in GameSession.Profile.fvk)
 		{
-			if (!(loadout = entry).gkt) continue;
-			message.Write(loadout.gku);
+			if (!(loadout = entry).HasCustomSkin) continue;
+			message.Write(loadout.CustomSkinId);
 		}
 		SendMessage(message, NetDeliveryMethod.ReliableOrdered, 7);
 	}
@@ -95,7 +95,7 @@ internal sealed partial class GameSession2
 	void JoinMatch()
 	{
 		IsJoining = true;
-		IsWireframe = GameState.Session.hnk != GameMode.Spleef && GameState.Session.hnk != GameMode.Race;
+		IsWireframe = GameState.Session.Mode != GameMode.Spleef && GameState.Session.Mode != GameMode.Race;
 		ResetRound(true, false);
 		AuthenticationService.QueueStatus(GuncraftDataService.UserInfo.GameStatus.InGame,
 			new IPEndPoint(Config.Address, Config.Port) + ResourceStrings.ResolveString(474071252) + Config.ServerName);
@@ -231,8 +231,8 @@ internal sealed partial class GameSession2
 			var statistics = GetLocalPlayer().esi();
 			statistics.game_id = GameContext.Session.GameId;
 			statistics.time_played = (float)FrameTimer.Elapsed.TotalMinutes;
-			statistics.game_type = (byte)GameState.Session.hnk;
-			if (GameState.Session.hnk == GameMode.Onslaught)
+			statistics.game_type = (byte)GameState.Session.Mode;
+			if (GameState.Session.Mode == GameMode.Onslaught)
 			{
 				statistics.onslaught_players = CountLivingPlayers();
 			}
@@ -240,7 +240,7 @@ internal sealed partial class GameSession2
 			{
 				statistics.wins = 1;
 			}
-			if (GameState.Session.hnk == GameMode.SiegeMode && Aim != null)
+			if (GameState.Session.Mode == GameMode.SiegeMode && Aim != null)
 			{
 				if (GetLocalPlayer().Team == Team.XYZ_Red)
 				{
@@ -368,7 +368,7 @@ internal sealed partial class GameSession2
 					GameContext.GetGame().SetLoading(false);
 				}
 			}
-			if (GameState.Session.hnk == GameMode.LavaSurvival && !IsCollisionEnabled)
+			if (GameState.Session.Mode == GameMode.LavaSurvival && !IsCollisionEnabled)
 			{
 				if (!Config.IsHost)
 				{
@@ -376,7 +376,7 @@ internal sealed partial class GameSession2
 				}
 				GetLocalPlayer().Batcher.PlayHitWallSound(new Vector3(GetLocalPlayer().Position.X, GameState.Volume, GetLocalPlayer().GetPosition().Z));
 			}
-			if (GameState.Session.hnk == GameMode.SiegeMode && !IsPaused && Aim != null && GameState.CurrentStage == GetLocalTeamId())
+			if (GameState.Session.Mode == GameMode.SiegeMode && !IsPaused && Aim != null && GameState.CurrentStage == GetLocalTeamId())
 			{
 				Aim.UpdateOccupancy();
 			}
@@ -494,7 +494,7 @@ internal sealed partial class GameSession2
 		IsCollisionEnabled = false;
 		EnableBlur = false;
 		IsFrozen = false;
-		Friction = GameState.Session.hmk * 60;
+		Friction = GameState.Session.PrepTimeMinutes * 60;
 		MatchSecondsLeft = 10f;
 		elapsedMilliseconds = 0f;
 		foreach (var player in Players.Values)
@@ -509,6 +509,6 @@ internal sealed partial class GameSession2
 		ProjectileManager.ClearShotHistory();
 		IsPlayingIntro = false;
 		Camera2.ClearQueue();
-		if (GameState.Session.hnk == GameMode.Race) GameState.Session.hmi = true;
+		if (GameState.Session.Mode == GameMode.Race) GameState.Session.IsHideMode = true;
 	}
 }

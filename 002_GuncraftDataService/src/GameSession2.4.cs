@@ -64,44 +64,44 @@ internal sealed partial class GameSession2 {
             }
             else {
                 if ((player == GetLocalPlayer()) 
-                            && (player.CurrentClass.Primary == WeaponKind.AK1337) 
+                            && (player.CurrentClass.PrimaryWeapon == WeaponKind.AK1337) 
                             && ((GameSession.UserInfo == null) 
                             || (GameSession.UserInfo.ak1337_unlock == false))) {
                     player.PrimaryWeapon = new WeaponInstance(WeaponKind.Rifle, player);
                 }
                 else if ((player == GetLocalPlayer()) 
-                            && (player.CurrentClass.Primary == WeaponKind.RCP9000) 
+                            && (player.CurrentClass.PrimaryWeapon == WeaponKind.RCP9000) 
                             && ((GameSession.UserInfo == null) 
                             || (GameSession.UserInfo.rcp9000_unlock == false))) {
                     player.PrimaryWeapon = new WeaponInstance(WeaponKind.Smg, player);
                 }
                 else {
-                    player.PrimaryWeapon = new WeaponInstance(player.CurrentClass.Primary, player);
+                    player.PrimaryWeapon = new WeaponInstance(player.CurrentClass.PrimaryWeapon, player);
                 }
                 if ((player == GetLocalPlayer()) 
-                            && (player.CurrentClass.Secondary == WeaponKind.Revolver) 
+                            && (player.CurrentClass.SecondaryWeapon == WeaponKind.Revolver) 
                             && ((GameSession.UserInfo == null) 
                             || (GameSession.UserInfo.revolver_unlock == false))) {
                     player.SecondaryWeapon = new WeaponInstance(WeaponKind.Pistol, player);
                 }
                 else {
-                    player.SecondaryWeapon = new WeaponInstance(player.CurrentClass.Secondary, player);
+                    player.SecondaryWeapon = new WeaponInstance(player.CurrentClass.SecondaryWeapon, player);
                 }
                 if (GameState.Session.Mode == GameMode.Spleef) {
                     player.MeleeWeapon = new WeaponInstance(WeaponKind.PickAxe, player);
                 }
                 else if ((player == GetLocalPlayer()) 
-                            && (player.CurrentClass.Melee == WeaponKind.BeamSaber) 
+                            && (player.CurrentClass.MeleeWeapon == WeaponKind.BeamSaber) 
                             && ((GameSession.UserInfo == null) 
                             || (GameSession.UserInfo.beamsaber_unlock == false))) {
                     player.MeleeWeapon = new WeaponInstance(WeaponKind.Sword, player);
                 }
                 else if ((player == GetLocalPlayer()) 
-                            && (player.CurrentClass.Melee == WeaponKind.Hatchet)) {
+                            && (player.CurrentClass.MeleeWeapon == WeaponKind.Hatchet)) {
                     player.MeleeWeapon = new WeaponInstance(WeaponKind.PickAxe, player);
                 }
                 else {
-                    player.MeleeWeapon = new WeaponInstance(player.CurrentClass.Melee, player);
+                    player.MeleeWeapon = new WeaponInstance(player.CurrentClass.MeleeWeapon, player);
                 }
                 player.GetWeapons().Current = player.PrimaryWeapon;
                 player.HasLoadout = true;
@@ -111,8 +111,8 @@ internal sealed partial class GameSession2 {
                 if (GameState2.GrenadeDefinitions[player.CurrentClass.Grenades[1]].Weapon != WeaponKind.None) {
                     player.GrenadeSlots[1] = new WeaponInstance(player.CurrentClass.Grenades[1], player);
                 }
-                player.FireRate = GameState2.ClassDefinitions[(int)player.CurrentClass.Kind];
-                player.ReloadRate = GameState2.TradeDefinitions[(int)player.CurrentClass.Trade];
+                player.FireRate = GameState2.ClassDefinitions[(int)player.CurrentClass.Gear];
+                player.ReloadRate = GameState2.TradeDefinitions[(int)player.CurrentClass.PlayerClass];
             }
             player.GetWeapons().InitializeSlots();
             if (isRespawn == false) {
@@ -440,7 +440,7 @@ internal sealed partial class GameSession2 {
                 }
                 if ((player.IsEliminated == false) 
                             && (player.IsPaused == false)) {
-                    if ((GameState.Session.IsTeamBased() == false) 
+                    if ((GameState.Session.IsEnabledForMode() == false) 
                                 || (player.Team != GetLocalPlayer().Team)) {
                         if (player.Team != Team.XYZ_Spectator) {
                             Microsoft.Xna.Framework.Vector3 offset = (player.Position - Camera.GetPosition());
@@ -564,8 +564,8 @@ internal sealed partial class GameSession2 {
         if (GetLocalPlayer().CurrentClass.HasCustomSkin) {
             message.Write(GetLocalPlayer().CurrentClass.CustomSkinId);
         }
-        else if (GameSession.IsPreorderOwner || (GetLocalPlayer().CurrentClass.Acquisition != AcquisitionMethod.CraftyTron)) {
-            message.Write((byte)GetLocalPlayer().CurrentClass.Acquisition);
+        else if (GameSession.IsPreorderOwner || (GetLocalPlayer().CurrentClass.Skin != AcquisitionMethod.CraftyTron)) {
+            message.Write((byte)GetLocalPlayer().CurrentClass.Skin);
         }
         else {
             message.Write((byte)0);

@@ -83,7 +83,7 @@ internal sealed partial class GameSession2
 				GridPoint nearestPlayer = GridPoint.Zero;
 				bool isCrowded = false;
 				foreach (PlayerCharacter playerInfo in this.Players.Values) {
-					if (player != playerInfo && (!GameState.Session.IsTeamMode() || player.Team != playerInfo.Team)) {
+					if (player != playerInfo && (!GameState.Session.IsEnabledForMode() || player.Team != playerInfo.Team)) {
 						float distance = Vector3.DistanceSquared(candidate.ToVector3(), playerInfo.Position);
 						if (distance < nearestDistance) {
 							nearestDistance = distance;
@@ -257,7 +257,7 @@ internal sealed partial class GameSession2
 			this.GetRadar().GetFeed().AddMessage(string.Format(ResourceStrings2.SuicideMessage(), victimName), player.Team, null);
 			return;
 		}
-		if (!GameState.Session.IsTeamMode() || player.Team != killer.Team) {
+		if (!GameState.Session.IsEnabledForMode() || player.Team != killer.Team) {
 			if (GameState.Session.Mode != GameMode.Spleef) {
 				player.UpdateSpawn();
 				player.AddScore(50u, true);

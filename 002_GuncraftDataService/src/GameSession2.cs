@@ -333,7 +333,7 @@ sealed partial class GameSession2
         if (!Config.IsHost)
             SetLocalTeamId(255);
 
-        if (GameState.IsPaused || GameState.Session.hnk == GameMode.Spleef)
+        if (GameState.IsPaused || GameState.Session.Mode == GameMode.Spleef)
             GetLocalPlayer().ejh = true;
 
         GetLocalPlayer().emk = GameSession.IsPreorderOwner;
@@ -734,41 +734,18 @@ sealed partial class GameSession2
     internal List<SceneObject> SceneObjects { get { return Projectiles; } }
     internal EntityMap Vehicles { get { return Camera2; } }
     internal List<GridPoint> ChangedBlocks { get { return BlockPositions; } }
-    internal uint WorldWidth { get { return MaxPlayers; } }
-    internal uint WorldDepth { get { return MaxTeamSize; } }
-    internal int ijr() { return CountLivingPlayers(); }
     internal void ili(PlayerCharacter player, GridPoint location, int spaceRadius, int oxygenRadius) { ClearSpawnArea(player, location, spaceRadius, oxygenRadius); }
     internal void ill(string reason) { Disconnect(reason); }
-    internal void ilz() { SendStatusUpdate(); }
-    internal Dictionary<byte, Tuple<int, int>> iie { get { return ChunkOffsets; } }
-    internal Dictionary<byte, Tuple<int, int>> iif { get { return ChunkSizes; } }
-    internal bool igw { get { return IsDead; } set { IsDead = value; } }
-    internal ColorChoice igx { get { return Loadout; } set { Loadout = value; } }
     internal ColorChoice ColorChoice { get { return Loadout; } set { Loadout = value; } }
-    internal uint igy { get { return MaxPlayers; } set { MaxPlayers = value; } }
-    internal uint igz { get { return MaxTeamSize; } set { MaxTeamSize = value; } }
-    internal bool iha { get { return IsRespawning; } set { IsRespawning = value; } }
-    internal bool ihq { get { return IsChatOpen; } set { IsChatOpen = value; } }
-    internal bool ihr { get { return HasPendingRespawn; } set { HasPendingRespawn = value; } }
-    internal PlayerCharacter LocalCharacter { get { return GetLocalPlayer(); } }
     internal uint MapId { get { return ServerIndex; } set { ServerIndex = value; } }
     internal List<SceneObject> iel { get { return Projectiles; } }
     internal bool iev { get { return IsPaused; } set { IsPaused = value; } }
     internal float iez { get { return RespawnTimer; } set { RespawnTimer = value; } }
     internal float ifd { get { return Friction; } set { Friction = value; } }
-    internal bool IsNetworked { get { return IsDead; } set { IsDead = value; } }
 
-    // Lobby state GameLobbyScreen keeps (map vote, start request).
-    internal bool IsMapVoting;
-    internal bool IsVoteRunning;
-    internal int VoteCount;
-    internal bool HasVoted;
+    // Lobby state GameLobbyScreen keeps (start request).
     internal bool IsStarting;
 
-    // Editor state (ShowSaveDialog tests HasPendingRespawn, IsChatOpen in the same order the pause menu tests model, map editing).
-    internal bool IsModelEditing { get { return HasPendingRespawn; } set { HasPendingRespawn = value; } }
-    internal bool IsMapEditing { get { return IsChatOpen; } set { IsChatOpen = value; } }
-    internal string PendingSessionName;
     internal bool HasUnsavedChanges;
     internal bool IsCountingDown;
     internal float Countdown;
@@ -778,13 +755,12 @@ sealed partial class GameSession2
     internal bool ShowScoreboard;
     internal int ScoreboardValue;
     internal bool ShowPortrait;
-    internal bool TrackBlockStats;
     internal bool FreeCamEnabled;
     internal bool HasMapBounds;
     internal bool IsReplay;
     internal bool igq;
-    // No screen in the tree is named for these; they do nothing yet.
-    internal void StartLocalMatch() { }
-    internal void OpenExclusiveContent() { }
+    // The host's pause-menu Options and the editor's exclusive content (behind the preorder check): no member or screen
+    // found for them; they do nothing yet.
     internal void OpenOptions() { }
+    internal void OpenExclusiveContent() { }
 }

@@ -134,10 +134,10 @@ internal static partial class GameSettingsLoader
             ClassLoadout loadout = loadouts[index];
             loadout.Name = reader.ReadLine();
             if (version >= 14)
-                loadout.HasCustomPrimary = bool.Parse(reader.ReadLine());
-            if (loadout.HasCustomPrimary)
+                loadout.HasCustomWeapon = bool.Parse(reader.ReadLine());
+            if (loadout.HasCustomWeapon)
             {
-                loadout.CustomPrimaryId = uint.Parse(reader.ReadLine(), culture);
+                loadout.CustomWeaponId = uint.Parse(reader.ReadLine(), culture);
                 loadout.PrimaryWeapon = WeaponKind.XYZ_AssaultRifle;
             }
             else
@@ -148,21 +148,21 @@ internal static partial class GameSettingsLoader
             loadout.MeleeWeapon = (WeaponKind)int.Parse(reader.ReadLine(), culture);
             loadout.Grenades[0] = (GrenadeKind)int.Parse(reader.ReadLine(), culture);
             loadout.Grenades[1] = (GrenadeKind)int.Parse(reader.ReadLine(), culture);
-            loadout.Kind = (ClassKind)int.Parse(reader.ReadLine(), culture);
-            loadout.DataSource = (ItemDataSource)int.Parse(reader.ReadLine(), culture);
+            loadout.Gear = (ClassKind)int.Parse(reader.ReadLine(), culture);
+            loadout.PlayerClass = (ItemDataSource)int.Parse(reader.ReadLine(), culture);
             if (version > 1)
             {
                 if (version >= 16)
                 {
-                    loadout.HasCustomAcquisition = bool.Parse(reader.ReadLine());
-                    if (loadout.HasCustomAcquisition)
-                        loadout.CustomAcquisitionId = uint.Parse(reader.ReadLine(), culture);
+                    loadout.HasCustomSkin = bool.Parse(reader.ReadLine());
+                    if (loadout.HasCustomSkin)
+                        loadout.CustomSkinId = uint.Parse(reader.ReadLine(), culture);
                     else
-                        loadout.Acquisition = (AcquisitionMethod)int.Parse(reader.ReadLine(), culture);
+                        loadout.Skin = (AcquisitionMethod)int.Parse(reader.ReadLine(), culture);
                 }
                 else
                 {
-                    loadout.Acquisition = (AcquisitionMethod)int.Parse(reader.ReadLine(), culture);
+                    loadout.Skin = (AcquisitionMethod)int.Parse(reader.ReadLine(), culture);
                 }
             }
 
@@ -198,9 +198,9 @@ internal static partial class GameSettingsLoader
                 GameState2.Log.Write(ResourceStrings.ResolveString(474074790) + loadout.MeleeWeapon);
                 GameState2.Log.Write(ResourceStrings.ResolveString(474074803) + loadout.Grenades[0]);
                 GameState2.Log.Write(ResourceStrings.ResolveString(474074696) + loadout.Grenades[1]);
-                GameState2.Log.Write(ResourceStrings.ResolveString(474074725) + loadout.Kind);
-                GameState2.Log.Write(ResourceStrings.ResolveString(474074738) + loadout.DataSource);
-                GameState2.Log.Write(ResourceStrings.ResolveString(474074645) + loadout.Acquisition);
+                GameState2.Log.Write(ResourceStrings.ResolveString(474074725) + loadout.Gear);
+                GameState2.Log.Write(ResourceStrings.ResolveString(474074738) + loadout.PlayerClass);
+                GameState2.Log.Write(ResourceStrings.ResolveString(474074645) + loadout.Skin);
                 GameState2.Log.Write(ResourceStrings.ResolveString(474074650) + loadout.Equipment[0]);
                 GameState2.Log.Write(ResourceStrings.ResolveString(474074678) + loadout.Equipment[1]);
                 GameState2.Log.Write(ResourceStrings.ResolveString(474073538) + loadout.Equipment[2]);
@@ -321,11 +321,11 @@ internal static partial class GameSettingsLoader
             return LoadResult.Invalid;
         if ((byte)loadout.Grenades[1] > 7 || GameState2.GrenadeDefinitions[loadout.Grenades[1]].category != GrenadeSlot.Tactical)
             return LoadResult.Invalid;
-        if ((int)loadout.Kind < 0 || (int)loadout.Kind >= 5)
+        if ((int)loadout.Gear < 0 || (int)loadout.Gear >= 5)
             return LoadResult.Invalid;
-        if ((int)loadout.DataSource < 0 || (int)loadout.DataSource >= 4)
+        if ((int)loadout.PlayerClass < 0 || (int)loadout.PlayerClass >= 4)
             return LoadResult.Invalid;
-        if ((byte)loadout.Acquisition >= 7)
+        if ((byte)loadout.Skin >= 7)
             return LoadResult.Invalid;
 
         Entity[] equipment = loadout.Equipment;

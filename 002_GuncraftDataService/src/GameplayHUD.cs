@@ -190,9 +190,9 @@ internal sealed partial class StatusPanel
         {
             // No primeiro quadro, mostrar a skin da classe (se houver).
             case PanelPhase.Portrait:
-                if (this.Loadout.UsesSkin)
+                if (this.Loadout.HasCustomWeapon)
                 {
-                    WeaponModel2 skinModel = GameState2.SkinPackages.Find(this.Loadout.SkinName);
+                    WeaponModel2 skinModel = GameState2.SkinPackages.Find(this.Loadout.CustomWeaponId);
                     if (skinModel != null)
                     {
                         header_skinTexture = skinModel.GetPreviewTexture();
@@ -207,7 +207,7 @@ internal sealed partial class StatusPanel
                     break;
                 }
                 header_skinTexture = SpriteHelper.secondaryTexture;
-                header_skinSourceRect = SpriteAtlas.HeaderIcons[(int)this.Loadout.Kind];
+                header_skinSourceRect = SpriteAtlas.HeaderIcons[(int)this.Loadout.Gear];
                 break;
             default:
                 header_skinTexture = SpriteHelper.secondaryTexture;
@@ -268,9 +268,9 @@ internal sealed partial class StatusPanel
             SpriteAtlas.HeaderIcons[(int)this.Loadout.RoleType],
             Color.White);
         // 3 ícones
-        Rectangle? properties = SpriteAtlas.PerkIcons[(int)this.Loadout.Attachments[0].ItemType];
-        Rectangle? properties2 = SpriteAtlas.PerkIcons[(int)this.Loadout.Attachments[1].ItemType];
-        Rectangle? properties3 = SpriteAtlas.PerkIcons[(int)this.Loadout.Attachments[2].ItemType];
+        Rectangle? properties = SpriteAtlas.PerkIcons[(int)this.Loadout.Equipment[0].ItemType];
+        Rectangle? properties2 = SpriteAtlas.PerkIcons[(int)this.Loadout.Equipment[1].ItemType];
+        Rectangle? properties3 = SpriteAtlas.PerkIcons[(int)this.Loadout.Equipment[2].ItemType];
         spriteBatch.Draw(
             SpriteHelper.secondaryTexture,
             new Vector2(

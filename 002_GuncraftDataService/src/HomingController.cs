@@ -75,7 +75,7 @@ sealed class HomingController : ModeRule
 			PlayerCharacter player = mutanFantasma as PlayerCharacter;
 			if (player != null) { 
 				if (!player.IsActive || player.PlayerId == gob.PlayerId || 
-				(GameState.Session.hnn() && player.Team == gob.Team) || 
+				(GameState.Session.IsEnabledForMode() && player.Team == gob.Team) || 
 				player.Team == Team.XYZ_Spectator || player.IsEliminated) 
 					continue; 
 
@@ -89,7 +89,7 @@ sealed class HomingController : ModeRule
 				{
 					if (vehicle.GetDriver() == gob) 
 						continue; 
-					if (GameState.Session.hnn() && vehicle.GetDriver().Team == gob.Team) 
+					if (GameState.Session.IsEnabledForMode() && vehicle.GetDriver().Team == gob.Team) 
 						continue; 
 				}
 			} 

@@ -40,7 +40,7 @@ internal sealed class HomingMissile : Unit
                     this.GetBehaviour().TryClampPosition(this.Position, this.Velocity, out clampedPosition)
                 ) ||
                 (
-                    GameState.Session.CurrentMode == GameMode.LavaSurvival &&
+                    GameState.Session.Mode == GameMode.LavaSurvival &&
                     ModeRule.IsBelowLavaLevel(this)
                 )
             )
@@ -138,9 +138,9 @@ internal sealed class HomingMissile : Unit
     /// <returns></returns>
     protected internal static bool IsTargetableBy(Vehicle vehicle, byte owner)
     {
-        if (GameState.Session.CurrentMode != GameMode.Onslaught && vehicle != null &&
+        if (GameState.Session.Mode != GameMode.Onslaught && vehicle != null &&
             (vehicle is Crate || vehicle is HoverDroneVehicle || vehicle is RotatingTurret || vehicle is AttackBike || vehicle is Door || vehicle is TankUnit))
-            return vehicle.GetDriver() == null || (vehicle.GetDriver() != GameContext.Session.Players[owner] && (!GameState.Session.IsTeamGame() || !(vehicle.GetDriver().Team == GameContext.Session.Players[owner].Team)));
+            return vehicle.GetDriver() == null || (vehicle.GetDriver() != GameContext.Session.Players[owner] && (!GameState.Session.IsEnabledForMode() || !(vehicle.GetDriver().Team == GameContext.Session.Players[owner].Team)));
         return false;
     }
 
@@ -152,9 +152,9 @@ internal sealed class HomingMissile : Unit
     /// <returns></returns>
     protected internal static bool IsEnemyOf(JetpackController2 unit, byte owner)
     {
-        if (GameState.Session.CurrentMode != GameMode.Onslaught && unit != null && unit.SpawnOwnerId != owner)
+        if (GameState.Session.Mode != GameMode.Onslaught && unit != null && unit.SpawnOwnerId != owner)
         {
-            return !GameState.Session.IsTeamGame() || !(unit.GetMode() == GameContext.Session.Players[owner].Team);
+            return !GameState.Session.IsEnabledForMode() || !(unit.GetMode() == GameContext.Session.Players[owner].Team);
         }
         return false;
     }

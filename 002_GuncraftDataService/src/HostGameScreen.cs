@@ -82,9 +82,7 @@ internal sealed class HostGameScreen : MenuScreen3
 
         try
         {
-            this.GetScreenManager().AddScreen(new HostScreen(options, true), this.GetControllingPlayer());
-            GameState.Session.Mode = GameMode.FreeBuild;
-            GameContext.Session.ResetSessionFlags();
+            this.GetScreenManager().AddScreen(new RoundTimerHud(options), this.GetControllingPlayer());
             this.GetScreenManager().RemoveScreen(this);
         }
         catch (SocketException ex)

@@ -20,6 +20,8 @@ internal sealed class HostScreen : Screen
     internal HostScreen(GameOptions menu, bool ser)
     {
 
+        GameState.IsPaused = false;
+
         GameSession.IsPrerelease = false;
 
         GameContext.GetGame().SetLoading(true);
@@ -350,7 +352,7 @@ internal sealed class HostScreen : Screen
         {
 
 
-            if (GameState.Session.hml && GameContext.Session.GameId != -1L)
+            if (GameState.Session.IsRanked && GameContext.Session.GameId != -1L)
             {
                 if (GameContext.Session.GetLocalPlayer().Team != Team.XYZ_Spectator)
                 {

@@ -23,8 +23,8 @@ internal sealed partial class HudRenderer
             textToDraw = GameContext.Session.GetCurrentMatch().TimeRemaining;
         }
 
-        if ((GameContext.Session.ifa && !GameState.IsPaused) || (GameState.Session.hmh || GameContext.Session.ifc)) {
-            if (GameState.Session.hmh || GameContext.Session.ifc) {
+        if ((GameContext.Session.ifa && !GameState.IsPaused) || (GameState.Session.IsTimed || GameContext.Session.ifc)) {
+            if (GameState.Session.IsTimed || GameContext.Session.ifc) {
                 Vector2 info = this.Font.MeasureString(ResourceStrings.ResolveString(474077870));
                 this.TooltipBounds.Width = 125;
                 this.TooltipBounds.Height = (int)info.Y + 20;
@@ -166,13 +166,13 @@ internal sealed partial class HudRenderer
                 this.ToolbarBounds.Top + 1, propertiesSize.X, propertiesSize.Y);
 
             if (WorldManager.ActiveBlockTypes[GameContext.Session.iiy().GetBuildTool().SelectedIndex()] == BlockType.XYZ_GunHandle ||
-                WorldManager.ActiveBlockTypes[GameContext.Session.iiy().GetBuildTool().SelectedIndex()] == BlockType.XYZ_MuzzleFlash || GameState.Session.hnk == GameMode.SiegeMode) {
+                WorldManager.ActiveBlockTypes[GameContext.Session.iiy().GetBuildTool().SelectedIndex()] == BlockType.XYZ_MuzzleFlash || GameState.Session.Mode == GameMode.SiegeMode) {
                 BlockType blockType = WorldManager.ActiveBlockTypes[GameContext.Session.iiy().GetBuildTool().SelectedIndex()];
                 Rectangle drawPosition = new Rectangle(640 - propertiesSize.X, ToolbarBounds.Top, propertiesSize.X, propertiesSize.Y);
                 this.DrawBlockIcon(blockType, spritebatch, drawPosition, Color.White);
                 spritebatch.Draw(SpriteHelper.secondaryTexture, new Vector2(drawPosition.Left - 11, drawPosition.Top - 12), SpriteAtlas.jme, GetLocalPlayer().GetNameColor());
             }
-            else if (GameState.Session.hnk != GameMode.SiegeMode) {
+            else if (GameState.Session.Mode != GameMode.SiegeMode) {
                 for (int i = 0; i < WorldManager.ActiveBlockTypes.Length; i++) {
                     spritebatch.Draw(SpriteHelper.secondaryTexture, new Vector2(255 + i * SpriteAtlas.jmg.Width, this.ToolbarBounds.Y - 3), SpriteAtlas.jmg, GetLocalPlayer().GetNameColor());
                 }
@@ -206,7 +206,7 @@ internal sealed partial class HudRenderer
             Vector2 textMeasurement = Font.MeasureString(puschart);
             Vector2 textPosition;
 
-            if (GameState.Session.hnk == GameMode.SiegeMode || GameContext.Session.ihq) {
+            if (GameState.Session.Mode == GameMode.SiegeMode || GameContext.Session.IsChatOpen) {
                 textPosition = new Vector2((1280.0f - textMeasurement.X) / 2.0f, gridPosition.Top - textMeasurement.Y * 1.5f - 5);
             }
             else {
@@ -386,7 +386,7 @@ internal sealed partial class HudRenderer
         }
 
         if (GameState.IsPaused && GetLocalPlayer().ejn) {
-            if (GameContext.Session.ihq) {
+            if (GameContext.Session.IsChatOpen) {
                 this.Inventory.HandleInput();
 
                 this.Lobby.LayoutItems(0.0f, RoundOption.XYZ_Everything);
@@ -438,7 +438,7 @@ internal sealed partial class HudRenderer
             return;
         }
 
-        if (!(sender.IsDeadState || sender.Team == Team.XYZ_Spectator) || GameState.Session.hnk == GameMode.MeteorSurvival) {
+        if (!(sender.IsDeadState || sender.Team == Team.XYZ_Spectator) || GameState.Session.Mode == GameMode.MeteorSurvival) {
             sender.GetWeapons().DrawCrosshair(spriteBatch);
         }
     }

@@ -39,7 +39,7 @@ internal sealed partial class HudRenderer
         var roundTimerShown = false;
         foreach (var screen in GameContext.GetGame().GetScreenManager().GetScreensSnapshot())
         {
-            if (screen is HostScreen)
+            if (screen is RoundTimerHud)
             {
                 roundTimerShown = true;
                 break;
@@ -339,7 +339,7 @@ internal sealed partial class HudRenderer
                 continue;
             }
 
-            var lapCount = GameContext.Session.GetMatchSettings().LapCount;
+            var lapCount = GameContext.Session.GetCurrentMatch().LapLimit;
             if (player.LapTimes.Count > lapCount || (player != GameContext.Session.GetLocalPlayer() && player.LapTimes.Count == lapCount && player.LapTimes[player.LapTimes.Count - 1].Count == WorldManager.Checkpoints.Count))
             {
                 var finalLap = player.LapTimes[lapCount - 1];

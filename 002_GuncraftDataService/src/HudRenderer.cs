@@ -295,7 +295,7 @@ internal sealed partial class HudRenderer
                 DrawHealthIcon(ks);
             }
             ks.End();
-            if (GameState.Session.ShowRadar)
+            if (GameState.Session.ShowHealth)
             {
                 if (GameState.Session.Mode == GameMode.Race)
                 {

@@ -23,7 +23,7 @@ internal sealed class LoadoutScreen : MenuScreen2
             bool equipped = false;
             for (int i = 0; i < this.slots.Length; i++)
             {
-                if (!this.slots[i].Enabled && campaign.Loadout.Equipped[i].ItemType == entity.ItemType)
+                if (!this.slots[i].Enabled && campaign.Loadout.Equipment[i].ItemType == entity.ItemType)
                 {
                     this.slots[i] = new TextToggle(true, this.gundatas.Count.ToString());
                     equipped = true;
@@ -136,52 +136,52 @@ internal sealed class LoadoutScreen : MenuScreen2
         LoadoutScreen2 campaign = base.Campaign;
         if (!this.slots[0].Enabled)
         {
-            campaign.Loadout.Equipped[0] = GameSession.Equipments[(byte) 0];
+            campaign.Loadout.Equipment[0] = GameSession.Equipments[(byte) 0];
         }
         else
         {
-            campaign.Loadout.Equipped[0] = this.gundatas[int.Parse(this.slots[0].Label)];
+            campaign.Loadout.Equipment[0] = this.gundatas[int.Parse(this.slots[0].Label)];
         }
         if (!this.slots[1].Enabled)
         {
-            campaign.Loadout.Equipped[1] = GameSession.Equipments[(byte) 0];
+            campaign.Loadout.Equipment[1] = GameSession.Equipments[(byte) 0];
         }
         else
         {
-            campaign.Loadout.Equipped[1] = this.gundatas[int.Parse(this.slots[1].Label)];
+            campaign.Loadout.Equipment[1] = this.gundatas[int.Parse(this.slots[1].Label)];
         }
         if (!this.slots[2].Enabled)
         {
-            campaign.Loadout.Equipped[2] = GameSession.Equipments[(byte) 0];
+            campaign.Loadout.Equipment[2] = GameSession.Equipments[(byte) 0];
         }
         else
         {
-            campaign.Loadout.Equipped[2] = this.gundatas[int.Parse(this.slots[2].Label)];
+            campaign.Loadout.Equipment[2] = this.gundatas[int.Parse(this.slots[2].Label)];
         }
         List<Entity> list = new List<Entity>();
-        list.Add(campaign.Loadout.Equipped[0]);
-        list.Add(campaign.Loadout.Equipped[1]);
-        list.Add(campaign.Loadout.Equipped[2]);
+        list.Add(campaign.Loadout.Equipment[0]);
+        list.Add(campaign.Loadout.Equipment[1]);
+        list.Add(campaign.Loadout.Equipment[2]);
         list.Sort((first, second) => first.slotId.CompareTo(second.slotId));
-        campaign.Loadout.Equipped[0] = list[0];
-        campaign.Loadout.Equipped[1] = list[1];
-        campaign.Loadout.Equipped[2] = list[2];
-        if (campaign.Loadout.Equipped[0].ItemType == VehicleKind.None)
+        campaign.Loadout.Equipment[0] = list[0];
+        campaign.Loadout.Equipment[1] = list[1];
+        campaign.Loadout.Equipment[2] = list[2];
+        if (campaign.Loadout.Equipment[0].ItemType == VehicleKind.None)
         {
-            campaign.Loadout.Equipped[0] = campaign.Loadout.Equipped[1];
-            campaign.Loadout.Equipped[1] = campaign.Loadout.Equipped[2];
-            campaign.Loadout.Equipped[2] = GameSession.Equipments[(byte) 0];
-            if (campaign.Loadout.Equipped[0].ItemType == VehicleKind.None)
+            campaign.Loadout.Equipment[0] = campaign.Loadout.Equipment[1];
+            campaign.Loadout.Equipment[1] = campaign.Loadout.Equipment[2];
+            campaign.Loadout.Equipment[2] = GameSession.Equipments[(byte) 0];
+            if (campaign.Loadout.Equipment[0].ItemType == VehicleKind.None)
             {
-                campaign.Loadout.Equipped[0] = campaign.Loadout.Equipped[1];
-                campaign.Loadout.Equipped[1] = campaign.Loadout.Equipped[2];
-                campaign.Loadout.Equipped[2] = GameSession.Equipments[(byte) 0];
+                campaign.Loadout.Equipment[0] = campaign.Loadout.Equipment[1];
+                campaign.Loadout.Equipment[1] = campaign.Loadout.Equipment[2];
+                campaign.Loadout.Equipment[2] = GameSession.Equipments[(byte) 0];
             }
         }
-        if (campaign.Loadout.Equipped[1].ItemType == VehicleKind.None)
+        if (campaign.Loadout.Equipment[1].ItemType == VehicleKind.None)
         {
-            campaign.Loadout.Equipped[1] = campaign.Loadout.Equipped[2];
-            campaign.Loadout.Equipped[2] = GameSession.Equipments[(byte) 0];
+            campaign.Loadout.Equipment[1] = campaign.Loadout.Equipment[2];
+            campaign.Loadout.Equipment[2] = GameSession.Equipments[(byte) 0];
         }
         campaign.RefreshEquipmentSummary();
         base.HandleBack(playerIndex);

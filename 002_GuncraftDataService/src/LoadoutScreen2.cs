@@ -36,13 +36,13 @@ internal sealed class LoadoutScreen2 : MenuScreen3
         this.Loadout = GameSession.Profile.Loadouts[index];
         this.InfoPanel = new StatusPanel(this.Loadout, new Microsoft.Xna.Framework.Vector2(50f, 210f));
         GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474074840) + this.Loadout.Name);
-        GameState2.Log.BufferInfo(string.Concat((object)ResourceStrings.ResolveString(474074870), (object)this.Loadout.Primary));
-        GameState2.Log.BufferInfo(string.Concat((object)ResourceStrings.ResolveString(474074765), (object)this.Loadout.Secondary));
-        GameState2.Log.BufferInfo(string.Concat((object)ResourceStrings.ResolveString(474074790), (object)this.Loadout.Melee));
+        GameState2.Log.BufferInfo(string.Concat((object)ResourceStrings.ResolveString(474074870), (object)this.Loadout.PrimaryWeapon));
+        GameState2.Log.BufferInfo(string.Concat((object)ResourceStrings.ResolveString(474074765), (object)this.Loadout.SecondaryWeapon));
+        GameState2.Log.BufferInfo(string.Concat((object)ResourceStrings.ResolveString(474074790), (object)this.Loadout.MeleeWeapon));
         GameState2.Log.BufferInfo(string.Concat((object)ResourceStrings.ResolveString(474074803), (object)this.Loadout.Grenades[0]));
         GameState2.Log.BufferInfo(string.Concat((object)ResourceStrings.ResolveString(474074696), (object)this.Loadout.Grenades[1]));
-        GameState2.Log.BufferInfo(string.Concat((object)ResourceStrings.ResolveString(474074725), (object)this.Loadout.Class));
-        GameState2.Log.BufferInfo(string.Concat((object)ResourceStrings.ResolveString(474074738), (object)this.Loadout.Trade));
+        GameState2.Log.BufferInfo(string.Concat((object)ResourceStrings.ResolveString(474074725), (object)this.Loadout.Gear));
+        GameState2.Log.BufferInfo(string.Concat((object)ResourceStrings.ResolveString(474074738), (object)this.Loadout.PlayerClass));
         GameState2.Log.BufferInfo(string.Concat((object)ResourceStrings.ResolveString(474074645), (object)this.Loadout.Skin));
         GameState2.Log.BufferInfo(string.Concat((object)ResourceStrings.ResolveString(474074650), (object)this.Loadout.Equipment[0]));
         GameState2.Log.BufferInfo(string.Concat((object)ResourceStrings.ResolveString(474074678), (object)this.Loadout.Equipment[1]));
@@ -318,21 +318,21 @@ internal sealed class LoadoutScreen2 : MenuScreen3
             default:
                 break;
             case HudLayout.Primary:
-                this.Loadout.UsesCustomPrimary = choice.IsCustom;
+                this.Loadout.HasCustomWeapon = choice.IsCustom;
                 if (choice.IsCustom)
                 {
-                    this.Loadout.CustomPrimaryId = choice.Id;
+                    this.Loadout.CustomWeaponId = choice.Id;
                 }
                 else
                 {
-                    this.Loadout.Primary = (WeaponKind)(byte)choice.Id;
+                    this.Loadout.PrimaryWeapon = (WeaponKind)(byte)choice.Id;
                 }
                 break;
             case HudLayout.Secondary:
-                this.Loadout.Secondary = (WeaponKind)(byte)choice.Id;
+                this.Loadout.SecondaryWeapon = (WeaponKind)(byte)choice.Id;
                 break;
             case HudLayout.Melee:
-                this.Loadout.Melee = (WeaponKind)(byte)choice.Id;
+                this.Loadout.MeleeWeapon = (WeaponKind)(byte)choice.Id;
                 break;
             case HudLayout.Lethal:
                 this.Loadout.Grenades[0] = (GrenadeKind)(byte)choice.Id;
@@ -341,20 +341,20 @@ internal sealed class LoadoutScreen2 : MenuScreen3
                 this.Loadout.Grenades[1] = (GrenadeKind)(byte)choice.Id;
                 break;
             case HudLayout.Class:
-                this.Loadout.Class = (ClassKind)(int)choice.Id;
+                this.Loadout.Gear = (ClassKind)(int)choice.Id;
                 break;
             case HudLayout.Trade:
-                this.Loadout.Trade = (ItemDataSource)(int)choice.Id;
+                this.Loadout.PlayerClass = (ItemDataSource)(int)choice.Id;
                 break;
             case HudLayout.Skin:
                 if (choice.IsCustom)
                 {
-                    this.Loadout.UsesCustomSkin = true;
+                    this.Loadout.HasCustomSkin = true;
                     this.Loadout.CustomSkinId = choice.Id;
                 }
                 else
                 {
-                    this.Loadout.UsesCustomSkin = false;
+                    this.Loadout.HasCustomSkin = false;
                     this.Loadout.Skin = (AcquisitionMethod)(byte)choice.Id;
                 }
                 break;
@@ -367,7 +367,7 @@ internal sealed class LoadoutScreen2 : MenuScreen3
     {
         int width = this.MeasureLabelWidth();
         this.nameField.Text = this.Loadout.Name;
-        if (this.Loadout.UsesCustomSkin)
+        if (this.Loadout.HasCustomSkin)
         {
             TextureAsset textureAsset = GameState2.CosmeticPackages.Find(this.Loadout.CustomSkinId);
             if (textureAsset != null)
@@ -393,39 +393,39 @@ internal sealed class LoadoutScreen2 : MenuScreen3
                 label.Text = label.Text + ResourceStrings.ResolveString(474071193) + ResourceStrings2.PreorderOnlyLabel() + ResourceStrings.ResolveString(474071202);
             }
         }
-        if (this.Loadout.UsesCustomPrimary)
+        if (this.Loadout.HasCustomWeapon)
         {
-            WeaponModel2 weaponModel = GameState2.SkinPackages.Find(this.Loadout.CustomPrimaryId);
+            WeaponModel2 weaponModel = GameState2.SkinPackages.Find(this.Loadout.CustomWeaponId);
             if (weaponModel != null)
             {
-                this.primaryItem.Text = GameState2.SkinPackages.Find(this.Loadout.CustomPrimaryId).Profile.Name;
+                this.primaryItem.Text = GameState2.SkinPackages.Find(this.Loadout.CustomWeaponId).Profile.Name;
             }
             else
             {
-                this.Loadout.UsesCustomPrimary = false;
-                this.Loadout.Primary = WeaponKind.XYZ_AssaultRifle;
-                this.primaryItem.Text = GameState2.WeaponDefinitions[this.Loadout.Primary].Name;
+                this.Loadout.HasCustomWeapon = false;
+                this.Loadout.PrimaryWeapon = WeaponKind.XYZ_AssaultRifle;
+                this.primaryItem.Text = GameState2.WeaponDefinitions[this.Loadout.PrimaryWeapon].Name;
             }
         }
         else
         {
-            this.primaryItem.Text = GameState2.WeaponDefinitions[this.Loadout.Primary].Name;
-            if ((GameState2.WeaponDefinitions[this.Loadout.Primary].Kind == WeaponKind.XYZ_AK1337 && (GameSession.UserInfo == null || !GameSession.UserInfo.ak1337_unlock)) || (GameState2.WeaponDefinitions[this.Loadout.Primary].Kind == WeaponKind.XYZ_RCP9000 && (GameSession.UserInfo == null || !GameSession.UserInfo.rcp9000_unlock)))
+            this.primaryItem.Text = GameState2.WeaponDefinitions[this.Loadout.PrimaryWeapon].Name;
+            if ((GameState2.WeaponDefinitions[this.Loadout.PrimaryWeapon].Kind == WeaponKind.XYZ_AK1337 && (GameSession.UserInfo == null || !GameSession.UserInfo.ak1337_unlock)) || (GameState2.WeaponDefinitions[this.Loadout.PrimaryWeapon].Kind == WeaponKind.XYZ_RCP9000 && (GameSession.UserInfo == null || !GameSession.UserInfo.rcp9000_unlock)))
             {
                 ShadowedLabel label2 = this.primaryItem;
                 label2.Text = label2.Text + ResourceStrings.ResolveString(474071193) + ResourceStrings2.LockedLabel() + ResourceStrings.ResolveString(474071202);
             }
         }
         this.primaryItem.Offset2 = width;
-        this.secondaryItem.Text = GameState2.WeaponDefinitions[this.Loadout.Secondary].Name;
-        if (GameState2.WeaponDefinitions[this.Loadout.Secondary].Kind == WeaponKind.XYZ_Revolver && (GameSession.UserInfo == null || !GameSession.UserInfo.revolver_unlock))
+        this.secondaryItem.Text = GameState2.WeaponDefinitions[this.Loadout.SecondaryWeapon].Name;
+        if (GameState2.WeaponDefinitions[this.Loadout.SecondaryWeapon].Kind == WeaponKind.XYZ_Revolver && (GameSession.UserInfo == null || !GameSession.UserInfo.revolver_unlock))
         {
             ShadowedLabel label3 = this.secondaryItem;
             label3.Text = label3.Text + ResourceStrings.ResolveString(474071193) + ResourceStrings2.LockedLabel() + ResourceStrings.ResolveString(474071202);
         }
         this.secondaryItem.Offset2 = width;
-        this.meleeItem.Text = GameState2.WeaponDefinitions[this.Loadout.Melee].Name;
-        if (GameState2.WeaponDefinitions[this.Loadout.Melee].Kind == WeaponKind.XYZ_BeamSaber && (GameSession.UserInfo == null || !GameSession.UserInfo.beamsaber_unlock))
+        this.meleeItem.Text = GameState2.WeaponDefinitions[this.Loadout.MeleeWeapon].Name;
+        if (GameState2.WeaponDefinitions[this.Loadout.MeleeWeapon].Kind == WeaponKind.XYZ_BeamSaber && (GameSession.UserInfo == null || !GameSession.UserInfo.beamsaber_unlock))
         {
             ShadowedLabel label4 = this.meleeItem;
             label4.Text = label4.Text + ResourceStrings.ResolveString(474071193) + ResourceStrings2.LockedLabel() + ResourceStrings.ResolveString(474071202);
@@ -435,9 +435,9 @@ internal sealed class LoadoutScreen2 : MenuScreen3
         this.lethalItem.Offset2 = width;
         this.tacticalItem.Text = GameState2.GrenadeDefinitions[this.Loadout.Grenades[1]].text;
         this.tacticalItem.Offset2 = width;
-        this.classItem.Text = GameState2.ClassDefinitions[(int)this.Loadout.Class].DisplayName;
+        this.classItem.Text = GameState2.ClassDefinitions[(int)this.Loadout.Gear].DisplayName;
         this.classItem.Offset2 = width;
-        this.tradeItem.Text = GameState2.TradeDefinitions[(int)this.Loadout.Trade].DisplayName;
+        this.tradeItem.Text = GameState2.TradeDefinitions[(int)this.Loadout.PlayerClass].DisplayName;
         this.tradeItem.Offset2 = width;
         this.RefreshEquipmentSummary();
         this.equipmentItem.Offset2 = width;
@@ -470,7 +470,7 @@ internal sealed class LoadoutScreen2 : MenuScreen3
         {
             if (this.IsActive())
             {
-                this.DrawPreviewModel(gameTime, this.Loadout.Skin, this.Loadout.UsesCustomSkin ? GameState2.CosmeticPackages.Find(this.Loadout.CustomSkinId) : null);
+                this.DrawPreviewModel(gameTime, this.Loadout.Skin, this.Loadout.HasCustomSkin ? GameState2.CosmeticPackages.Find(this.Loadout.CustomSkinId) : null);
                 this.DrawInfoPanel(spriteBatch);
             }
         }

@@ -58,11 +58,11 @@ internal sealed class MainMenuScreen3 : CaptionPanel
 		}
 		if (GameState.IsPaused && GameContext.Session.IsConnected)
 		{
-			if (!string.IsNullOrEmpty(GameContext.Session.PendingSessionName))
+			if (!string.IsNullOrEmpty(GameContext.Session.MapName))
 			{
 				AddItem(ResourceStrings2.JoinSessionText(), new EventHandler<ClickEventArgs>(OnJoinBySession));
 			}
-			else if (GameContext.Session.IsModelEditing)
+			else if (GameContext.Session.HasPendingRespawn)
 			{
 				AddItem(ResourceStrings2.LeaveModelEditorText(), new EventHandler<ClickEventArgs>(OnHostGameRequested));
 				if (GameContext.Session.IsKeyboardEnabled)
@@ -71,7 +71,7 @@ internal sealed class MainMenuScreen3 : CaptionPanel
 					AddItem(ResourceStrings2.NewText(), (sender, e) =>
 					{
 						WorldManager.GunHandlePositions.Clear();
-						GameContext.Session.IsModelEditing = true;
+						GameContext.Session.HasPendingRespawn = true;
 						GameContext.Session.GetLocalPlayer().IsCrouching = false;
 						GameContext.Session.GetLocalPlayer().IsSprinting = false;
 						GameContext.Session.GetLocalPlayer().ResetState();
@@ -83,7 +83,7 @@ internal sealed class MainMenuScreen3 : CaptionPanel
 					AddItem(ResourceStrings2.ResourceText050(), new EventHandler<ClickEventArgs>(OnStartMatch));
 				}
 			}
-			else if (GameContext.Session.IsMapEditing)
+			else if (GameContext.Session.IsChatOpen)
 			{
 				AddItem(ResourceStrings2.LeaveMapEditorText(), new EventHandler<ClickEventArgs>(OnHostGameRequested));
 				if (GameContext.Session.IsKeyboardEnabled)
@@ -138,7 +138,7 @@ internal sealed class MainMenuScreen3 : CaptionPanel
 		}
 		message += ResourceStrings2.ExitConfirmText();
 		EventBridge confirmDialog = new EventBridge(message, ResourceStrings2.YesText(), ResourceStrings2.NoText());
-		if (GameState.IsPaused && GameContext.Session.HasUnsavedChanges && string.IsNullOrEmpty(GameContext.Session.PendingSessionName))
+		if (GameState.IsPaused && GameContext.Session.HasUnsavedChanges && string.IsNullOrEmpty(GameContext.Session.MapName))
 		{
 			confirmDialog.AddTriggered((confirmSender, confirmArgs) =>
 			{
@@ -177,17 +177,17 @@ internal sealed class MainMenuScreen3 : CaptionPanel
 
 	internal void StartGame(PlayerIndex playerIndex)
 	{
-		if (GameContext.Session.PendingSessionName != null && GameState2.SkinPackages.Find(0u) != null)
+		if (GameContext.Session.MapName != null && GameState2.SkinPackages.Find(0u) != null)
 		{
 			GameState2.SkinPackages.Remove(0u);
-			GameContext.Session.PendingSessionName = null;
+			GameContext.Session.MapName = null;
 		}
 		GameState2.Log.Info(ResourceStrings.ResolveString(474043090));
 		GameContext.Session.Disconnect(ResourceStrings.ResolveString(474083941));
 		bool roundTimerShown = false;
 		foreach (Screen screen in GetScreenManager().GetScreensSnapshot())
 		{
-			if (screen is HostScreen)
+			if (screen is RoundTimerHud)
 			{
 				roundTimerShown = true;
 			}
@@ -224,7 +224,7 @@ internal sealed class MainMenuScreen3 : CaptionPanel
 			IsPanelVisible = true;
 		}
 		base.Draw3(gameTime);
-		if (GameContext.Session.IsMapEditing)
+		if (GameContext.Session.IsChatOpen)
 		{
 			spriteBatch.Begin();
 			SpriteHelper.DrawOutlinedString(spriteBatch, HighlightFont, GameContext.WithSuffix(ResourceStrings2.BlockCountText()) + WorldManager.SolidBlockCount, new Vector2(Menu.ListPosition.X, (float)(540 - HighlightFont.LineSpacing)), Color.White, Color.Black);
@@ -264,12 +264,12 @@ internal sealed class MainMenuScreen3 : CaptionPanel
 
 	internal void OnSpectate(object sender, ClickEventArgs e)
 	{
-		if (GameContext.Session.IsModelEditing)
+		if (GameContext.Session.HasPendingRespawn)
 		{
-			GameContext.Session.IsModelEditing = false;
+			GameContext.Session.HasPendingRespawn = false;
 			WorldManager.DefaultBlockTypes.CopyTo(WorldManager.ActiveBlockTypes, 0);
 		}
-		GameContext.Session.IsMapEditing = true;
+		GameContext.Session.IsChatOpen = true;
 		ResetGameState();
 		OnBackRequested(sender, e);
 	}
@@ -278,7 +278,7 @@ internal sealed class MainMenuScreen3 : CaptionPanel
 	{
 		if (WorldManager.GunHandlePositions.ContainsKey(BlockType.XYZ_GunHandle) && WorldManager.GunHandlePositions.ContainsKey(BlockType.XYZ_MuzzleFlash))
 		{
-			GameContext.Session.StartLocalMatch();
+			GameContext.Session.CreateWorldMesh();
 			GetScreenManager().AddScreen(new DebugOverlay(), GetControllingPlayer());
 			if (GameContext.Session.Preferences.Mode == ModelKind.Skin)
 			{
@@ -297,13 +297,13 @@ internal sealed class MainMenuScreen3 : CaptionPanel
 	internal void OnJoinBySession(object sender, ClickEventArgs e)
 	{
 		ProjectileManager.SyncProjectileStates();
-		GameContext.Session.IsModelEditing = true;
+		GameContext.Session.HasPendingRespawn = true;
 		GameContext.Session.GetLocalPlayer().IsCrouching = false;
 		GameContext.Session.GetLocalPlayer().IsSprinting = false;
 		GameContext.Session.GetLocalPlayer().ResetState();
 		ResetGameState();
-		string sessionName = GameContext.Session.PendingSessionName;
-		GameContext.Session.PendingSessionName = null;
+		string sessionName = GameContext.Session.MapName;
+		GameContext.Session.MapName = null;
 		WorldManager.World.LoadSchematic(sessionName, new GridPoint((uint)(1000 * Chunk.ChunkSize.X + Chunk.ChunkSize.X / 2), 0u, (uint)(1000 * Chunk.ChunkSize.Z + Chunk.ChunkSize.Z / 2)));
 		if (GameContext.Session.GetLocalPlayer().GetMode() == 0)
 		{

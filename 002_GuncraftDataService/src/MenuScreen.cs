@@ -16,7 +16,7 @@ sealed class MenuScreen : CaptionPanel
     private readonly ColorSlider backgroundColorSlider;
 
     internal MenuScreen(bool startGameOnClose, bool allowConfirm)
-        : base(GameContext.Session.IsModelEditing ? ResourceStrings2.JoinGameTitle() : GameContext.Session.IsMapEditing ? ResourceStrings2.HostGameTitle() : ResourceStrings2.NewMapTitle())
+        : base(GameContext.Session.HasPendingRespawn ? ResourceStrings2.JoinGameTitle() : GameContext.Session.IsChatOpen ? ResourceStrings2.HostGameTitle() : ResourceStrings2.NewMapTitle())
     {
         this.startGameOnClose = startGameOnClose;
 
@@ -29,11 +29,11 @@ sealed class MenuScreen : CaptionPanel
         this.mapNameField.MaxLength = 16;
         this.mapNameField.TextWidth = this.mapNameField.MaxLength * 14;
 
-        if (GameContext.Session.IsModelEditing)
+        if (GameContext.Session.HasPendingRespawn)
         {
             this.mapNameField.SetText(ResourceStrings2.JoinHint());
         }
-        else if (GameContext.Session.IsMapEditing)
+        else if (GameContext.Session.IsChatOpen)
         {
             this.mapNameField.SetText(ResourceStrings2.HostHint());
         }
@@ -46,7 +46,7 @@ sealed class MenuScreen : CaptionPanel
         this.mapNameField.HasOutline = true;
         this.mapNameField.BeginEdit();
 
-        if (!GameContext.Session.IsModelEditing && !GameContext.Session.IsMapEditing)
+        if (!GameContext.Session.HasPendingRespawn && !GameContext.Session.IsChatOpen)
         {
             this.settingsItem = new MenuItem(ResourceStrings2.EditSettingsLabel(), null);
             this.settingsItem.AddSelected(this.OnSettingsSelected);
@@ -137,7 +137,7 @@ sealed class MenuScreen : CaptionPanel
         }
 
         if (WorldManager.Checkpoints.Count <= 0 && WorldManager.SpawnPoints[BlockType.XYZ_Spleef].Count > 0
-            && WorldManager.Checkpoints.Count > 0 && !GameContext.Session.IsModelEditing)
+            && WorldManager.Checkpoints.Count > 0 && !GameContext.Session.HasPendingRespawn)
         {
             if (WorldManager.TrebuchetState != SpawnStatus.Valid
                 || !WorldManager.FlagPositions.ContainsKey(BlockType.XYZ_RedFlag) || !WorldManager.FlagPositions.ContainsKey(BlockType.XYZ_BlueFlag))

@@ -21,10 +21,10 @@ internal class MenuScreen2 : MenuScreen3 {
     internal MenuScreen2(string title, LoadoutScreen2 campaign)
         : base(title) {
         Campaign = campaign;
-        if (Campaign.Loadout.gkt && GameSession.ApprovedSkinHashes.Contains(Campaign.Loadout.gku))
-            Mission = GameState2.CosmeticPackages.Find(Campaign.Loadout.gku);
+        if (Campaign.Loadout.HasCustomSkin && GameSession.ApprovedSkinHashes.Contains(Campaign.Loadout.CustomSkinId))
+            Mission = GameState2.CosmeticPackages.Find(Campaign.Loadout.CustomSkinId);
         else
-            Config = Campaign.Loadout.gks;
+            Config = Campaign.Loadout.Skin;
         PrimaryList = Menu;
         Menu.ShowItemFrames = false;
         ItemSpacing = 0;

@@ -45,7 +45,7 @@ internal sealed class MessageFeed {
         Vector2 pos = startPos;
         foreach (FeedEntry message in messages) {
             pos.Y -= (int)(messageHeight + 5);
-            if (GameState.Session.IsTeamGame()) {
+            if (GameState.Session.IsEnabledForMode()) {
                 int multStart = message.Text.IndexOf(ResourceStrings.ResolveString(474042636), StringComparison.CurrentCultureIgnoreCase);
                 int end = message.Text.IndexOf(ResourceStrings.ResolveString(474042641), StringComparison.CurrentCultureIgnoreCase);
 
@@ -95,7 +95,7 @@ internal sealed class MessageFeed {
         if (messages.Count >= 3) {
             messages.RemoveAt(0);
         }
-        if (GameState.Session.IsTeamGame() && team1 != null) {
+        if (GameState.Session.IsEnabledForMode() && team1 != null) {
             message = ResourceStrings.ResolveString(474077232) + CategoryLabels.Labels[(byte)team1.Value] + ResourceStrings.ResolveString(474079204) + message;
         }
         messages.Add(new FeedEntry { Text = message, PrimaryTeam = team1, SecondaryTeam = team2 });

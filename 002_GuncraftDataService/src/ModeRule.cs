@@ -19,7 +19,7 @@ internal abstract class ModeRule
     internal virtual bool TryClampPosition(Vector3 position, Vector3 direction, out Vector3 clamped)
     {
         clamped = position;
-        if ((GameState.Session.CurrentGameMode != GameMode.SiegeMode && GameState.Session.CurrentGameMode != GameMode.CaptureTheFlag) || !GameContext.Session.EnableBlur)
+        if ((GameState.Session.Mode != GameMode.SiegeMode && GameState.Session.Mode != GameMode.CaptureTheFlag) || !GameContext.Session.EnableBlur)
         {
             return false;
         }
@@ -55,7 +55,7 @@ internal abstract class ModeRule
 
     internal static bool IsBelowLavaLevel(SceneObject sceneObject)
     {
-        if (GameState.Session.CurrentGameMode != GameMode.LavaSurvival)
+        if (GameState.Session.Mode != GameMode.LavaSurvival)
         {
             return false;
         }

@@ -370,8 +370,8 @@ internal sealed partial class ModelEditorScreen : MenuScreen3
 		camera.SetPosition(Microsoft.Xna.Framework.Vector3.Left * 2f);
 		camera.RefreshAll();
 		ClassLoadout loadout = new ClassLoadout(ResourceStrings.ResolveString(474049640));
-		loadout.UsesPrimarySkin = true;
-		loadout.PrimarySkinId = 0u;
+		loadout.HasCustomWeapon = true;
+		loadout.CustomWeaponId = 0u;
 		weaponView = new WeaponViewModel(loadout, camera, Animation.XYZ_Idle);
 	}
 

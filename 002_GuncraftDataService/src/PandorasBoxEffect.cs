@@ -49,7 +49,7 @@ internal sealed class PandorasBoxEffect : Entity
             do
             {
                 SetCorrectGun();
-            } while (player.WeaponSlots[0].Item.ItemType == NeedThisFK || player.WeaponSlots[1].Item.ItemType == NeedThisFK || player.WeaponSlots[2].Item.ItemType == NeedThisFK || (GameState.Session.hmt && !Entity.IsDeployable(NeedThisFK)));
+            } while (player.WeaponSlots[0].Item.ItemType == NeedThisFK || player.WeaponSlots[1].Item.ItemType == NeedThisFK || player.WeaponSlots[2].Item.ItemType == NeedThisFK || (GameState.Session.FriendlyFire && !Entity.IsDeployable(NeedThisFK)));
 
             oilAnd = true;
         }

@@ -84,7 +84,7 @@ internal abstract class PhysicsBody : ModeRule
     internal virtual void ApplyGravity(float elapsedSeconds)
     {
         float inverseElapsed = 1f / elapsedSeconds;
-        ExtraVelocity.Y = ExtraVelocity.Y + GravityAcceleration * GameState.Session.ElapsedSeconds;
+        ExtraVelocity.Y = ExtraVelocity.Y + GravityAcceleration * GameState.Session.GravityScale;
         Owner2.Velocity = Owner2.Velocity + ExtraVelocity * elapsedSeconds;
 
         // Find the lowest and highest points of the hitboxes

@@ -123,7 +123,7 @@ internal sealed partial class PlayerCharacter
 
     /// <summary>
     /// The per-frame update of a player in play. The local player runs its movement behaviour, its
-    /// weapons and its death check, and sends its state; a remote player moves towards the state last received.
+    /// weapons, in the editor (free build) its build tool (binding 0 places), and its death check, and sends its state; a remote player moves towards the state last received.
     /// </summary>
     internal void UpdateMovement(GameTime gameTime)
     {
@@ -149,6 +149,15 @@ internal sealed partial class PlayerCharacter
         }
         this.weapons.UpdateWeaponState(gameTime);
         this.UpdateTargetBlock(false);
+        if (inputActive && GameState.IsPaused)
+        {
+            GameScreen.UpdateSelection(gameTime);
+            this.ability.HandleButtons(gameTime);
+            if (InputBindings.IsBinding0Down())
+            {
+                this.ability.IsActive();
+            }
+        }
         if (this.RemainingLife <= 0 && !this.IsDeadState && !this.IsSpectating())
         {
             this.Die();

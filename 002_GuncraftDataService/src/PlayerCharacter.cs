@@ -253,9 +253,9 @@ internal sealed partial class PlayerCharacter : SceneObject
         this.MeleeWeapon = new WeaponInstance(loadout.MeleeWeapon, this);
         for (int i = 0; i < this.GrenadeSlots.Length; i++)
         {
-            bool hasGrenade = loadout.Consumables != null && i < loadout.Consumables.Length
-                && GameState2.GrenadeDefinitions[loadout.Consumables[i]].Weapon != WeaponKind.None;
-            this.GrenadeSlots[i] = hasGrenade ? new WeaponInstance(loadout.Consumables[i], this) : null;
+            bool hasGrenade = loadout.Grenades != null && i < loadout.Grenades.Length
+                && GameState2.GrenadeDefinitions[loadout.Grenades[i]].Weapon != WeaponKind.None;
+            this.GrenadeSlots[i] = hasGrenade ? new WeaponInstance(loadout.Grenades[i], this) : null;
         }
         for (int i = 0; i < this.WeaponSlots.Length; i++)
         {
@@ -420,9 +420,12 @@ internal sealed partial class PlayerCharacter : SceneObject
         }
     }
 
-    internal void eqq(bool spawned)
+    /// <summary>
+    /// RoundScreen calls it with false on the round's first class pick. What it sets is not known; not IsSpawned, which the
+    /// pause menu reads as "in the match" while the player stays spawned after the pick.
+    /// </summary>
+    internal void eqq(bool value)
     {
-        this.IsSpawned = spawned;
     }
 
     /// <summary>True while the player looks through a scope.</summary>

@@ -193,9 +193,9 @@ internal sealed class PlayerHud : MenuScreen2
 
         if (Menu == SecondaryList)
         {
-            if (layout == HudLayout.Primary && Campaign.Loadout.UsesPrimarySkin)
+            if (layout == HudLayout.Primary && Campaign.Loadout.HasCustomWeapon)
             {
-                WeaponModel2 skin = GameState2.SkinPackages.Find(Campaign.Loadout.PrimarySkinId);
+                WeaponModel2 skin = GameState2.SkinPackages.Find(Campaign.Loadout.CustomWeaponId);
                 if (skin != null)
                 {
                     definition = skin.Profile;
@@ -299,7 +299,7 @@ internal sealed class PlayerHud : MenuScreen2
         WeaponKind weapon = WeaponKind.Max;
         if (Menu == SecondaryList)
         {
-            if (layout == HudLayout.Primary && !Campaign.Loadout.UsesPrimarySkin)
+            if (layout == HudLayout.Primary && !Campaign.Loadout.HasCustomWeapon)
             {
                 weapon = Campaign.Loadout.PrimaryWeapon;
             }
@@ -358,7 +358,7 @@ internal sealed class PlayerHud : MenuScreen2
         }
         else
         {
-            classKind = Campaign.Loadout.Class;
+            classKind = Campaign.Loadout.Gear;
         }
 
         ModifierSet modifiers = GameState2.ClassDefinitions[(int)classKind];
@@ -385,7 +385,7 @@ internal sealed class PlayerHud : MenuScreen2
         }
         else
         {
-            perk = Campaign.Loadout.Trade;
+            perk = Campaign.Loadout.PlayerClass;
         }
 
         WeaponPartSet parts = GameState2.TradeDefinitions[(int)perk];

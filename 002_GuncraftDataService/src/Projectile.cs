@@ -49,7 +49,7 @@ class Projectile
 		{ 
 			Lifetime -= gameTime.ElapsedGameTime.TotalSeconds; 
 
-			if (Lifetime < 0 || (GameState.Session.hnk == GameMode.LavaSurvival && Position.Y < GameState.Volume)) 
+			if (Lifetime < 0 || (GameState.Session.Mode == GameMode.LavaSurvival && Position.Y < GameState.Volume)) 
 			{ 
 				Detonate(isServer, gameTime); 
 				return false; 
@@ -143,16 +143,16 @@ class Projectile
 				if (player.CurrentTeam == Team.XYZ_Spectator || IsInSpawnSafeZone(position, player.Position) || !players.ContainsKey((byte)ownerSlot))
 					continue;
 
-				if (GameState.Session.hnn() && player.CurrentTeam == owner.CurrentTeam && player.PlayerId != ownerSlot)
+				if (GameState.Session.IsEnabledForMode() && player.CurrentTeam == owner.CurrentTeam && player.PlayerId != ownerSlot)
 					continue;
 
-				if (GameState.Session.hnk == GameMode.Race && player.Loadout == owner.Loadout && player.PlayerId != ownerSlot && (int)player.Loadout != 0)
+				if (GameState.Session.Mode == GameMode.Race && player.Loadout == owner.Loadout && player.PlayerId != ownerSlot && (int)player.Loadout != 0)
 					continue;
 
-				if (GameState.Session.hnk == GameMode.Onslaught && !GameState2.IsHostileThreat(item.Kind) && player.PlayerId != ownerSlot)
+				if (GameState.Session.Mode == GameMode.Onslaught && !GameState2.IsHostileThreat(item.Kind) && player.PlayerId != ownerSlot)
 					continue;
 
-				if (GameState.Session.hnk == GameMode.Race && monsters.ContainsKey(player.SequenceNumber) && monsters[player.SequenceNumber].Kind == CreatureKind.XYZ_HoverDrone)
+				if (GameState.Session.Mode == GameMode.Race && monsters.ContainsKey(player.SequenceNumber) && monsters[player.SequenceNumber].Kind == CreatureKind.XYZ_HoverDrone)
 					continue;
 
 				Hitbox[] hitboxes = player.QueryNearby(time);
@@ -181,14 +181,14 @@ class Projectile
 						RemotePlayer rider = players[monster.Seat];
 						RemotePlayer shooter = players[(byte)ownerSlot];
 
-						if (GameState.Session.hnn() && rider.CurrentTeam == shooter.CurrentTeam)
+						if (GameState.Session.IsEnabledForMode() && rider.CurrentTeam == shooter.CurrentTeam)
 							continue;
 
-						if (GameState.Session.hnk == GameMode.Race && rider.Loadout == shooter.Loadout && (int)rider.Loadout != 0)
+						if (GameState.Session.Mode == GameMode.Race && rider.Loadout == shooter.Loadout && (int)rider.Loadout != 0)
 							continue;
 					}
 
-					if (monster.Seat != 255 && GameState.Session.hnk == GameMode.Onslaught && !GameState2.IsHostileThreat(item.Kind))
+					if (monster.Seat != 255 && GameState.Session.Mode == GameMode.Onslaught && !GameState2.IsHostileThreat(item.Kind))
 						continue;
 
 					if (GameState2.IsHostileThreat(item.Kind) && monster != null && IsAiEnemy(monster.Kind))
@@ -251,7 +251,7 @@ class Projectile
 
 	static float GetLavaProbability()
 	{
-		float t = (float)GameState.CurrentInput.roundManager.FreeBuildTimer.Elapsed.TotalSeconds / (GameState.Session.hmd[11] * 60); 
+		float t = (float)GameState.CurrentInput.roundManager.FreeBuildTimer.Elapsed.TotalSeconds / (GameState.Session.TimeLimits[11] * 60); 
 
 		float obsidianProbability = 0.8f; 
 
@@ -268,12 +268,12 @@ class Projectile
 	{
 		float obsidianProbability = 0.4f; 
 
-		return obsidianProbability * (float)GameState.CurrentInput.roundManager.FreeBuildTimer.Elapsed.TotalSeconds / (GameState.Session.hmd[11] * 60); 
+		return obsidianProbability * (float)GameState.CurrentInput.roundManager.FreeBuildTimer.Elapsed.TotalSeconds / (GameState.Session.TimeLimits[11] * 60); 
 	}
 
 	internal static bool IsInSpawnSafeZone(Vector3 position, Vector3 direction)
 	{
-		if (GameState.Session.hnk == GameMode.SiegeMode || GameState.Session.hnk == GameMode.CaptureTheFlag)
+		if (GameState.Session.Mode == GameMode.SiegeMode || GameState.Session.Mode == GameMode.CaptureTheFlag)
 		{
 			if (GameContext.Session.ifc) 
 			{ 
@@ -353,7 +353,7 @@ class Projectile
 
 	internal static bool CanReachTarget(Vector3 position, float radius, Vector3 at, WeaponKind type)
 	{
-		if (!GameState.Session.hmj)
+		if (!GameState.Session.DestructionEnabled)
 			return false; 
 
 		BlockState block = WorldManager.GetBlockAt(position); 
@@ -361,7 +361,7 @@ class Projectile
 		if (TileTable.Tiles[(int)block.Type].kcn || block.IsOpen()) 
 			return false; 
 
-		float explodeRadius = TileTable.Tiles[(int)block.Type].kbr * GameState.Session.hmx; 
+		float explodeRadius = TileTable.Tiles[(int)block.Type].kbr * GameState.Session.BlockStrengthModifier; 
 		float distance = Vector3.DistanceSquared(at, position); 
 
 		if (radius * (1f / distance) >= explodeRadius) 

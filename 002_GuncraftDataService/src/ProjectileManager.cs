@@ -607,7 +607,7 @@ internal static class ProjectileManager {
             var block = current.Target;
             if ((isServer && GameState.CurrentInput.roundManager.IsEnding)
                 || (!isServer && GameContext.Session.EnableBlur)) {
-                if (GameState.Session.hnk != GameMode.Onslaught) {
+                if (GameState.Session.Mode != GameMode.Onslaught) {
                     if (WorldManager.BoundaryAxes == WorldManager.AxisFlags.Z && cell.Z == WorldManager.TeamAnchor.Z) {
                         distance = Vector3.Distance(
                             cell.ToVector3(),
@@ -651,7 +651,7 @@ internal static class ProjectileManager {
                     }
                 }
 
-                if (!GameState.Session.hmj || block.IsOpen()) {
+                if (!GameState.Session.DestructionEnabled || block.IsOpen()) {
                     for (int i = 0; i < 3; i++) {
                         var jitter = RandomExtensions.NextVector3(
                             GameState2.RandomSource,
@@ -707,7 +707,7 @@ internal static class ProjectileManager {
 
                     if (blockDamage[ownerSlot][slot] == null || blockDamage[ownerSlot][slot].Target != cell) {
                         blockDamage[ownerSlot][slot] = new BlockDamage(
-                            TileTable.Tiles[(int)(byte)block.Type].kbr * GameState.Session.hmx,
+                            TileTable.Tiles[(int)(byte)block.Type].kbr * GameState.Session.BlockStrengthModifier,
                             cell);
                     }
 
@@ -910,7 +910,7 @@ internal static class ProjectileManager {
             }
 
             if (!GameState2.IsHostileThreat(item.Kind)) {
-                if (GameState.Session.hnk == GameMode.Onslaught) {
+                if (GameState.Session.Mode == GameMode.Onslaught) {
                     return false;
                 }
 
@@ -918,11 +918,11 @@ internal static class ProjectileManager {
                     return false;
                 }
 
-                if (GameState.Session.hnn() && shooterPlayer.Team == targetPlayer.Team) {
+                if (GameState.Session.IsEnabledForMode() && shooterPlayer.Team == targetPlayer.Team) {
                     return false;
                 }
 
-                if (GameState.Session.hnk == GameMode.Race && targetPlayer.TeamIndex != 0
+                if (GameState.Session.Mode == GameMode.Race && targetPlayer.TeamIndex != 0
                     && (shooterPlayer.TeamIndex == targetPlayer.TeamIndex
                         || targetPlayer.Vehicle is HoverDroneVehicle)) {
                     return false;
@@ -943,7 +943,7 @@ internal static class ProjectileManager {
             }
 
             if (!GameState2.IsHostileThreat(item.Kind)) {
-                if (GameState.Session.hnk == GameMode.Onslaught) {
+                if (GameState.Session.Mode == GameMode.Onslaught) {
                     return false;
                 }
 
@@ -951,11 +951,11 @@ internal static class ProjectileManager {
                     return false;
                 }
 
-                if (GameState.Session.hnn() && shooterRemote.CurrentTeam == targetRemote.CurrentTeam) {
+                if (GameState.Session.IsEnabledForMode() && shooterRemote.CurrentTeam == targetRemote.CurrentTeam) {
                     return false;
                 }
 
-                if (GameState.Session.hnk == GameMode.Race && targetRemote.Loadout != 0
+                if (GameState.Session.Mode == GameMode.Race && targetRemote.Loadout != 0
                     && (shooterRemote.Loadout == targetRemote.Loadout
                         || (GameState.CurrentInput.roundManager.Ticker.ContainsKey(targetRemote.SequenceNumber)
                             && GameState.CurrentInput.roundManager.Ticker[targetRemote.SequenceNumber].Kind == CreatureKind.XYZ_HoverDrone))) {
@@ -966,19 +966,19 @@ internal static class ProjectileManager {
 
         MonsterActor monster = candidate as MonsterActor;
         if (monster != null) {
-            if (!GameState2.IsHostileThreat(item.Kind) || GameState.Session.hnk != GameMode.Onslaught) {
+            if (!GameState2.IsHostileThreat(item.Kind) || GameState.Session.Mode != GameMode.Onslaught) {
                 if (shooterRemote.PlayerId == monster.Seat || monster.WaitingSeats.Contains(shooterRemote.PlayerId)
-                    || (GameState.CurrentInput.roundManager.players.ContainsKey(monster.Seat) && GameState.Session.hnn()
+                    || (GameState.CurrentInput.roundManager.players.ContainsKey(monster.Seat) && GameState.Session.IsEnabledForMode()
                         && shooterRemote.CurrentTeam
                         == GameState.CurrentInput.roundManager.players[monster.Seat].CurrentTeam)
                     || (GameState.CurrentInput.roundManager.players.ContainsKey(monster.Seat)
-                        && GameState.Session.hnk
+                        && GameState.Session.Mode
                         == GameMode.Race && GameState.CurrentInput.roundManager.players[monster.Seat].Loadout == shooterRemote.Loadout
                         && shooterRemote.Loadout != 0)
                     || (GameState.CurrentInput.roundManager.players.ContainsKey(monster.Seat)
-                        && GameState.Session.hnk
+                        && GameState.Session.Mode
                         == GameMode.Onslaught)
-                    || (GameState.Session.hnk == GameMode.HideAndACeek
+                    || (GameState.Session.Mode == GameMode.HideAndACeek
                         && monster.Kind == CreatureKind.XYZ_AC1337)) {
                     return false;
                 }
@@ -987,15 +987,15 @@ internal static class ProjectileManager {
 
         Vehicle vehicle = candidate as Vehicle;
         if (vehicle != null) {
-            if (!GameState2.IsHostileThreat(item.Kind) || GameState.Session.hnk != GameMode.Onslaught) {
+            if (!GameState2.IsHostileThreat(item.Kind) || GameState.Session.Mode != GameMode.Onslaught) {
                 if (shooterPlayer == vehicle.GetDriver() || vehicle.IsPassenger(shooterPlayer)
                     || (vehicle.GetDriver() != null
-                        && GameState.Session.hnn()
+                        && GameState.Session.IsEnabledForMode()
                         && shooterPlayer.Team == vehicle.GetDriver().Team)
-                    || (vehicle.GetDriver() != null && GameState.Session.hnk == GameMode.Race
+                    || (vehicle.GetDriver() != null && GameState.Session.Mode == GameMode.Race
                         && vehicle.GetDriver().TeamIndex == shooterPlayer.TeamIndex && shooterPlayer.TeamIndex != 0)
-                    || (vehicle.GetDriver() != null && GameState.Session.hnk == GameMode.Onslaught)
-                    || (GameState.Session.hnk == GameMode.HideAndACeek && vehicle is RotatingTurret)) {
+                    || (vehicle.GetDriver() != null && GameState.Session.Mode == GameMode.Onslaught)
+                    || (GameState.Session.Mode == GameMode.HideAndACeek && vehicle is RotatingTurret)) {
                     return false;
                 }
             }
@@ -1243,9 +1243,9 @@ internal static class ProjectileManager {
                             && projectile.Definition.Kind
                             != WeaponKind.XYZ_SuperMeteor))
                     && (GameState2.IsHostileThreat(projectile.Definition.Kind) || (shooter != candidate
-                            && (!GameState.Session.hnn()
+                            && (!GameState.Session.IsEnabledForMode()
                                 || shooter.CurrentTeam != candidate.CurrentTeam)
-                            && (GameState.Session.hnk != GameMode.Race || candidate.Loadout != shooter.Loadout || candidate.Loadout == 0))) && IntersectsHitboxes(projectile, candidate, ray, gameTime, ref hitbox)) {
+                            && (GameState.Session.Mode != GameMode.Race || candidate.Loadout != shooter.Loadout || candidate.Loadout == 0))) && IntersectsHitboxes(projectile, candidate, ray, gameTime, ref hitbox)) {
                     hit = candidate;
                     break;
                 }
@@ -1254,15 +1254,15 @@ internal static class ProjectileManager {
             foreach (var monster in GameState.CurrentInput.roundManager.Ticker.Values) {
                 if (!GameState2.IsHostileThreat(projectile.Definition.Kind)) {
                     if (shooter.PlayerId == monster.Seat || monster.WaitingSeats.Contains(shooter.PlayerId)
-                        || (monster.Seat != 255 && GameState.Session.hnn()
+                        || (monster.Seat != 255 && GameState.Session.IsEnabledForMode()
                             && shooter.CurrentTeam
                             == GameState.CurrentInput.roundManager.players[monster.Seat].CurrentTeam)
-                        || (monster.Seat != 255 && GameState.Session.hnk
+                        || (monster.Seat != 255 && GameState.Session.Mode
                             == GameMode.Race
                             && GameState.CurrentInput.roundManager.players[monster.Seat].Loadout == shooter.Loadout
                             && shooter.Loadout != 0)
-                        || (monster.Seat != 255 && GameState.Session.hnk == GameMode.Onslaught)
-                        || (GameState.Session.hnk == GameMode.HideAndACeek
+                        || (monster.Seat != 255 && GameState.Session.Mode == GameMode.Onslaught)
+                        || (GameState.Session.Mode == GameMode.HideAndACeek
                             && monster.Kind == CreatureKind.XYZ_AC1337)) {
                         continue;
                     }
@@ -1399,9 +1399,9 @@ internal static class ProjectileManager {
                             && projectile.Definition.Kind
                             != WeaponKind.XYZ_SuperMeteor))
                     && (GameState2.IsHostileThreat(projectile.Definition.Kind) || (shooter != candidate
-                            && (!GameState.Session.hnn()
+                            && (!GameState.Session.IsEnabledForMode()
                                 || shooter.Team != candidate.Team)
-                            && (GameState.Session.hnk != GameMode.Race || candidate.TeamIndex != shooter.TeamIndex || candidate.TeamIndex == 0))) && IntersectsHitboxes(projectile, candidate, ray, gameTime, ref hitbox)) {
+                            && (GameState.Session.Mode != GameMode.Race || candidate.TeamIndex != shooter.TeamIndex || candidate.TeamIndex == 0))) && IntersectsHitboxes(projectile, candidate, ray, gameTime, ref hitbox)) {
                     hit = candidate;
                     break;
                 }
@@ -1412,11 +1412,11 @@ internal static class ProjectileManager {
                 if (!GameState2.IsHostileThreat(projectile.Definition.Kind)) {
                     if (vehicle != null && (shooter == vehicle.GetDriver() || vehicle.IsPassenger(shooter)
                             || (vehicle.GetDriver() != null
-                                && GameState.Session.hnn()
+                                && GameState.Session.IsEnabledForMode()
                                 && shooter.Team == vehicle.GetDriver().Team)
-                            || (GameState.Session.hnk == GameMode.Race && vehicle.GetDriver() != null
-                                && vehicle.GetDriver().TeamIndex == shooter.TeamIndex && shooter.TeamIndex != 0) || (vehicle.GetDriver() != null && GameState.Session.hnk == GameMode.Onslaught)
-                            || (GameState.Session.hnk == GameMode.HideAndACeek
+                            || (GameState.Session.Mode == GameMode.Race && vehicle.GetDriver() != null
+                                && vehicle.GetDriver().TeamIndex == shooter.TeamIndex && shooter.TeamIndex != 0) || (vehicle.GetDriver() != null && GameState.Session.Mode == GameMode.Onslaught)
+                            || (GameState.Session.Mode == GameMode.HideAndACeek
                                 && unit.Kind == CreatureKind.XYZ_AC1337))) {
                         continue;
                     }
@@ -1812,7 +1812,7 @@ internal static class ProjectileManager {
                     projectile.Count = 0;
                 }
 
-                if (!block.IsOpen() && GameState.Session.hmj) {
+                if (!block.IsOpen() && GameState.Session.DestructionEnabled) {
                     if (isServer) {
                         GameState.CurrentInput.RecordBlockChange(BlockState.Empty, new GridPoint(cell));
                     }
@@ -1926,7 +1926,7 @@ internal static class ProjectileManager {
                             }
 
                             if (projectile.IsEnabled) {
-                                projectile.Direction += new Vector3(0f, -9.8f * (float)gameTime.ElapsedGameTime.TotalSeconds * GameState.Session.hmm, 0f);
+                                projectile.Direction += new Vector3(0f, -9.8f * (float)gameTime.ElapsedGameTime.TotalSeconds * GameState.Session.GravityScale, 0f);
                             }
 
                             UpdateClientProjectile(projectile, gameTime);
@@ -1982,7 +1982,7 @@ internal static class ProjectileManager {
                         }
 
                         if (projectile.IsEnabled) {
-                            projectile.Direction += new Vector3(0f, -9.8f * (float)gameTime.ElapsedGameTime.TotalSeconds * GameState.Session.hmm, 0f);
+                            projectile.Direction += new Vector3(0f, -9.8f * (float)gameTime.ElapsedGameTime.TotalSeconds * GameState.Session.GravityScale, 0f);
                         }
 
                         UpdateServerProjectile(projectile, gameTime);

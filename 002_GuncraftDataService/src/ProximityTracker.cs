@@ -59,7 +59,7 @@ internal sealed class ProximityTracker : Unit
     base.ApplyNetworkUpdate(incomingMessage, first, loadingMode);
     if (!first)
       return;
-    if (GameState.Session.IsTeamGame())
+    if (GameState.Session.IsEnabledForMode())
     {
       foreach (PlayerCharacter characterController in GameContext.Session.Players.Values)
       {

@@ -137,7 +137,7 @@ internal sealed class RadarRenderer
 			{
 				continue;
 			}
-			if (!value.IsEliminated && value != localPlayer && (!value.ehz && value.eiq && value.elf < 2000 && value.Team != Team.XYZ_Spectator || GameState.Session.hnn() && value.Team == localPlayer.Team || localPlayer.Team == Team.XYZ_Spectator))
+			if (!value.IsEliminated && value != localPlayer && (!value.ehz && value.eiq && value.elf < 2000 && value.Team != Team.XYZ_Spectator || GameState.Session.IsEnabledForMode() && value.Team == localPlayer.Team || localPlayer.Team == Team.XYZ_Spectator))
 			{
 				float single = value.Position.Y - cameraPosition.Y;
 				Microsoft.Xna.Framework.Rectangle rectangle;

@@ -364,7 +364,7 @@ sealed class RemotePlayer : UnitBase {
         outgoing.Write(Score);
         outgoing.Write(Kills);
         outgoing.Write(Deaths);
-        if (GameState.Session.hnk == GameMode.Onslaught || GameState.Session.hnk == GameMode.Spleef || GameState.Session.hnk == GameMode.MeteorSurvival) {
+        if (GameState.Session.Mode == GameMode.Onslaught || GameState.Session.Mode == GameMode.Spleef || GameState.Session.Mode == GameMode.MeteorSurvival) {
             outgoing.Write(ObjectiveCount);
         }
     }
@@ -397,7 +397,7 @@ sealed class RemotePlayer : UnitBase {
         outgoing.Write(Position.Y);
         outgoing.Write(Position.Z);
         host.SendTo(MessageType.Respawn, outgoing, Connection, NetDeliveryMethod.ReliableOrdered, 20);
-        RespawnTime = now + GameState.Session.hmu;
+        RespawnTime = now + GameState.Session.InvincibilityTime;
     }
     internal int TargetIndex = -1;
     internal float Health;

@@ -8,18 +8,18 @@ internal sealed class RoundScreen : CaptionPanel
     /// <summary>Initializes a new instance of the <see cref="RoundScreen" /> class.</summary>
     internal RoundScreen() : base(ResourceStrings2.buc())
       {
-      if (GameState.Session.hna.Count>0)
+      if (GameState.Session.ClassOverrides.Count>0)
          {
-         foreach (ClassLoadout loadout in GameState.Session.hna)
+         foreach (ClassLoadout loadout in GameState.Session.ClassOverrides)
             {
-            this.AddItem(loadout.gkj, new EventHandler<ClickEventArgs>(this.OnLoadoutSelected));
+            this.AddItem(loadout.Name, new EventHandler<ClickEventArgs>(this.OnLoadoutSelected));
             }
          }
       else
          {
          foreach (ClassLoadout loadout in GameSession.Profile.fvk)
             {
-            this.AddItem(loadout.gkj, new EventHandler<ClickEventArgs>(this.OnLoadoutSelected));
+            this.AddItem(loadout.Name, new EventHandler<ClickEventArgs>(this.OnLoadoutSelected));
             }
          }
       this.AddItem(ResourceStrings2.cru(), new EventHandler<ClickEventArgs>(this.OnRoundEnded));
@@ -45,7 +45,7 @@ internal sealed class RoundScreen : CaptionPanel
       {
       if (!GameContext.Session.ifa&&!GameContext.Session.iiy().ejh)
          {
-         if (GameState.Session.hnk==GameMode.LavaSurvival||GameState.Session.hnk==GameMode.Race||GameState.Session.hnk==GameMode.MeteorSurvival)
+         if (GameState.Session.Mode==GameMode.LavaSurvival||GameState.Session.Mode==GameMode.Race||GameState.Session.Mode==GameMode.MeteorSurvival)
             {
             float elapsed=GameContext.Session.ija().TimeRemaining;
             TimeSpan roundLength=TimeSpan.FromMinutes(GameContext.Session.ija().DurationMinutes);
@@ -55,7 +55,7 @@ internal sealed class RoundScreen : CaptionPanel
                return;
                }
             }
-         if (GameState.Session.hnk==GameMode.HideAndACeek&&!GameContext.Session.ifc)
+         if (GameState.Session.Mode==GameMode.HideAndACeek&&!GameContext.Session.ifc)
             {
             this.OnSpectateSelected(sender, e);
             return;
@@ -124,33 +124,33 @@ internal sealed class RoundScreen : CaptionPanel
       {
       this.DrawShadowedString(spriteBatch, ResourceStrings2.crg()+ResourceStrings.ResolveString(474071618), new Vector2(600f, 196f), Color.OrangeRed);
       string text;
-      if (GameSession.Profile.fvk[this.Menu.selectedIndex].gkl)
+      if (GameSession.Profile.fvk[this.Menu.selectedIndex].HasCustomWeapon)
          {
-         text=GameState2.SkinPackages.alp(GameSession.Profile.fvk[this.Menu.selectedIndex].gkm).Name;
+         text=GameState2.SkinPackages.alp(GameSession.Profile.fvk[this.Menu.selectedIndex].CustomWeaponId).Name;
          }
       else
          {
-         text=GameState2.WeaponDefinitions[GameSession.Profile.fvk[this.Menu.selectedIndex].gkk].Name;
+         text=GameState2.WeaponDefinitions[GameSession.Profile.fvk[this.Menu.selectedIndex].PrimaryWeapon].Name;
          }
       this.DrawShadowedString(spriteBatch, text, new Vector2(835f, 196f), Color.White);
       this.DrawShadowedString(spriteBatch, ResourceStrings2.cve()+ResourceStrings.ResolveString(474071618), new Vector2(600f, 228f), Color.OrangeRed);
-      text=GameState2.WeaponDefinitions[GameSession.Profile.fvk[this.Menu.selectedIndex].gkn].Name;
+      text=GameState2.WeaponDefinitions[GameSession.Profile.fvk[this.Menu.selectedIndex].SecondaryWeapon].Name;
       this.DrawShadowedString(spriteBatch, text, new Vector2(835f, 228f), Color.White);
       this.DrawShadowedString(spriteBatch, ResourceStrings2.ckn()+ResourceStrings.ResolveString(474071618), new Vector2(600f, 260f), Color.OrangeRed);
-      text=GameState2.WeaponDefinitions[GameSession.Profile.fvk[this.Menu.selectedIndex].gko].Name;
+      text=GameState2.WeaponDefinitions[GameSession.Profile.fvk[this.Menu.selectedIndex].MeleeWeapon].Name;
       this.DrawShadowedString(spriteBatch, text, new Vector2(835f, 260f), Color.White);
       this.DrawShadowedString(spriteBatch, ResourceStrings2.bvi()+ResourceStrings.ResolveString(474071618), new Vector2(600f, 292f), Color.OrangeRed);
-      this.DrawShadowedString(spriteBatch, GameState2.GrenadeDefinitions[GameSession.Profile.fvk[this.Menu.selectedIndex].gkp[0]].text, new Vector2(835f, 292f), Color.White);
+      this.DrawShadowedString(spriteBatch, GameState2.GrenadeDefinitions[GameSession.Profile.fvk[this.Menu.selectedIndex].Grenades[0]].text, new Vector2(835f, 292f), Color.White);
       this.DrawShadowedString(spriteBatch, ResourceStrings2.bvj()+ResourceStrings.ResolveString(474071618), new Vector2(600f, 324f), Color.OrangeRed);
-      this.DrawShadowedString(spriteBatch, GameState2.GrenadeDefinitions[GameSession.Profile.fvk[this.Menu.selectedIndex].gkp[1]].text, new Vector2(835f, 324f), Color.White);
+      this.DrawShadowedString(spriteBatch, GameState2.GrenadeDefinitions[GameSession.Profile.fvk[this.Menu.selectedIndex].Grenades[1]].text, new Vector2(835f, 324f), Color.White);
       this.DrawShadowedString(spriteBatch, ResourceStrings2.buz()+ResourceStrings.ResolveString(474071618), new Vector2(600f, 356f), Color.OrangeRed);
-      this.DrawShadowedString(spriteBatch, GameState2.ClassDefinitions[(int)GameSession.Profile.fvk[this.Menu.selectedIndex].gkq].DisplayName, new Vector2(835f, 356f), Color.White);
+      this.DrawShadowedString(spriteBatch, GameState2.ClassDefinitions[(int)GameSession.Profile.fvk[this.Menu.selectedIndex].Gear].DisplayName, new Vector2(835f, 356f), Color.White);
       this.DrawShadowedString(spriteBatch, ResourceStrings2.bvh()+ResourceStrings.ResolveString(474071618), new Vector2(600f, 388f), Color.OrangeRed);
-      this.DrawShadowedString(spriteBatch, GameState2.TradeDefinitions[(int)GameSession.Profile.fvk[this.Menu.selectedIndex].gkr].DisplayName, new Vector2(835f, 388f), Color.White);
+      this.DrawShadowedString(spriteBatch, GameState2.TradeDefinitions[(int)GameSession.Profile.fvk[this.Menu.selectedIndex].PlayerClass].DisplayName, new Vector2(835f, 388f), Color.White);
       this.DrawShadowedString(spriteBatch, ResourceStrings2.cox(), new Vector2(600f, 420f), Color.OrangeRed);
-      for (int index=GameSession.Profile.fvk[this.Menu.selectedIndex].gkv.Length-1; index>=0; index--)
+      for (int index=GameSession.Profile.fvk[this.Menu.selectedIndex].Equipment.Length-1; index>=0; index--)
          {
-         this.DrawShadowedString(spriteBatch, index+1+ResourceStrings.ResolveString(474073590)+GameSession.Profile.fvk[this.Menu.selectedIndex].gkv[index].localizedName, new Vector2(835f, (float)(196+(GameSession.Profile.fvk[this.Menu.selectedIndex].gkv.Length-1-index+7)*32)), Color.White);
+         this.DrawShadowedString(spriteBatch, index+1+ResourceStrings.ResolveString(474073590)+GameSession.Profile.fvk[this.Menu.selectedIndex].Equipment[index].localizedName, new Vector2(835f, (float)(196+(GameSession.Profile.fvk[this.Menu.selectedIndex].Equipment.Length-1-index+7)*32)), Color.White);
          }
       }
 

@@ -44,18 +44,18 @@ internal sealed class RoundTimer
     internal void Restart()
     {
         Mode = Settings.Mode;
-        LapLimit = Settings.Quotas[(int)Mode];
+        LapLimit = Settings.ScoreLimits[(int)Mode];
         isLocked = Settings.TeamLocked[(int)Mode];
         isTeamMode = Settings.TeamModes[(int)Mode];
         isRanked = Settings.RankedModes[(int)Mode];
-        isSpectating = Settings.AllowSpectating && !GameState.IsPaused;
+        isSpectating = Settings.IsTimed && !GameState.IsPaused;
         isTimed = Settings.IsTimed;
-        DurationMinutes = Settings.Limits[(int)Mode];
+        DurationMinutes = Settings.TimeLimits[(int)Mode];
         duration = Settings.Duration;
         capacity = 16;
         rounds = Settings.RoundCounts[(int)Mode];
         IsPaused = Settings.IsPaused;
-        UsesStock = Settings.EnabledModes[(int)Mode];
+        UsesStock = Settings.IsLocked[(int)Mode];
         GameSession.IsPrerelease = IsPaused;
     }
 

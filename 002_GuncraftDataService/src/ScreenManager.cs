@@ -109,7 +109,8 @@ sealed class ScreenManager : DrawableGameComponent
       {
         if (GameContext.Session.GetLocalPlayer() != null)
         {
-          GameContext.Session.GetLocalPlayer().IsInMenu = !(this.screensToUpdate[this.screensToUpdate.Count - 1] is HostScreen);
+          GameContext.Session.GetLocalPlayer().IsInMenu = !(this.screensToUpdate[this.screensToUpdate.Count - 1] is HostScreen)
+            && !(this.screensToUpdate[this.screensToUpdate.Count - 1] is RoundTimerHud);
         }
       }
 

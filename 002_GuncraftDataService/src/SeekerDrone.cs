@@ -134,7 +134,7 @@ internal sealed class SeekerDrone : AimingCharacter
             {
                 return false;
             }
-            return !GameState.Session.IsTeamGame() || target.GetMode() != GameContext.Session.Players[SpawnOwnerId].Team;
+            return !GameState.Session.IsEnabledForMode() || target.GetMode() != GameContext.Session.Players[SpawnOwnerId].Team;
         }
         return false;
     }

@@ -81,7 +81,7 @@ internal sealed class SettingsMenu : MenuScreen3
 		{
 			WorldManager.Seed = seed;
 		}
-		GameContext.Session.IsNetworked = false;
+		GameContext.Session.IsDead = false;
 		GameContext.Session.ServerIndex = 0u;
 		GameState.Session.IsRanked = false;
 		GameContext.Session.IsPaused = false;

@@ -123,7 +123,7 @@ internal sealed class WeaponController {
                     weapon.Rows += missing;
                     weapon.Capacity = 0;
                     this.owner.Resources -= (uint)cost;
-                    if (GameState.Session.hnk == GameMode.SiegeMode) {
+                    if (GameState.Session.Mode == GameMode.SiegeMode) {
                         this.owner.esg(-(int)cost);
                     }
                 } else {
@@ -161,7 +161,7 @@ internal sealed class WeaponController {
             if ((float)this.owner.Resources >= refillCost || !string.IsNullOrEmpty(GameContext.Session.MapName)) {
                 weapon.Rows = weapon.Data.Model.RowCount;
                 this.owner.Resources -= (uint)refillCost;
-                if (GameState.Session.hnk == GameMode.SiegeMode) {
+                if (GameState.Session.Mode == GameMode.SiegeMode) {
                     this.owner.esg(-(int)refillCost);
                 }
                 if (weapon.Data.IsNetworked) {
@@ -173,7 +173,7 @@ internal sealed class WeaponController {
             }
             else if (this.owner.Resources > 0) {
                 weapon.Rows += (int)((float)weapon.Data.Model.RowCount * (float)this.owner.Resources / this.RepairRate);
-                if (GameState.Session.hnk == GameMode.SiegeMode) {
+                if (GameState.Session.Mode == GameMode.SiegeMode) {
                     this.owner.esg(-(int)this.owner.Resources);
                 }
                 this.owner.Resources = 0;
@@ -236,7 +236,7 @@ internal sealed class WeaponController {
                         }
                     }
                     else {
-                        if (GameState.Session.hnk != GameMode.Race || this.owner.Vehicle == null) {
+                        if (GameState.Session.Mode != GameMode.Race || this.owner.Vehicle == null) {
                             this.owner.IsThrowingGrenade = true;
                         }
                         float throwPitch;
@@ -254,7 +254,7 @@ internal sealed class WeaponController {
                     shotDirection = direction;
                     shotDirection = GameState2.OffsetOnSphere(shotDirection, RandomSpread(), RandomSpread());
                 }
-                bool isProjectile = Faction.Heavy == weapon.Data.Icon && (modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.ExplosiveAmmo) || GameState.Session.hmt);
+                bool isProjectile = Faction.Heavy == weapon.Data.Icon && (modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.ExplosiveAmmo) || GameState.Session.FriendlyFire);
                 float damage;
                 if (this.owner.Vehicle is Catapult) {
                     damage = ((Catapult)this.owner.Vehicle).GetLaunchPower() * weapon.Data.Stats.knm();
@@ -441,10 +441,10 @@ internal sealed class WeaponController {
     private void DrawSpreadLines(Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch) {
         if ((!GameSession.IsUpdateAvailable && !GameSession.IsRegistering)) {
             int spread;
-            if ((object)this.owner == (object)GameContext.Session.GetLocalPlayer() && !this.owner.IsSprinting && !this.owner.eib && (int)this.owner.GetMode() == 0 && InputBindings.IsBinding17Pressed() && GameState2.GrenadeDefinitions[GameContext.Session.GetLocalPlayer().CurrentClass.gkp[this.owner.eje]].isVisible && (this.owner.GrenadeSlots[this.owner.eje].Rows > 0 || GameSession.IsPrerelease)) {
+            if ((object)this.owner == (object)GameContext.Session.GetLocalPlayer() && !this.owner.IsSprinting && !this.owner.eib && (int)this.owner.GetMode() == 0 && InputBindings.IsBinding17Pressed() && GameState2.GrenadeDefinitions[GameContext.Session.GetLocalPlayer().CurrentClass.Grenades[this.owner.eje]].isVisible && (this.owner.GrenadeSlots[this.owner.eje].Rows > 0 || GameSession.IsPrerelease)) {
                 spread = (int)(25f + 95f * (this.owner.elg - (int)this.owner.elg));
             }
-            else if ((object)this.owner == (object)GameContext.Session.GetLocalPlayer() && !this.owner.IsSprinting && !this.owner.eib && (int)this.owner.GetMode() == 0 && InputBindings.IsBinding18Pressed() && GameState2.GrenadeDefinitions[GameContext.Session.GetLocalPlayer().CurrentClass.gkp[(this.owner.eje + 1) % 2]].isVisible && (this.owner.GrenadeSlots[(this.owner.eje + 1) % 2].Rows > 0 || GameSession.IsPrerelease)) {
+            else if ((object)this.owner == (object)GameContext.Session.GetLocalPlayer() && !this.owner.IsSprinting && !this.owner.eib && (int)this.owner.GetMode() == 0 && InputBindings.IsBinding18Pressed() && GameState2.GrenadeDefinitions[GameContext.Session.GetLocalPlayer().CurrentClass.Grenades[(this.owner.eje + 1) % 2]].isVisible && (this.owner.GrenadeSlots[(this.owner.eje + 1) % 2].Rows > 0 || GameSession.IsPrerelease)) {
                 spread = (int)(25f + 95f * (this.owner.elh - (int)this.owner.elh));
             }
             else {
@@ -507,7 +507,7 @@ internal sealed class WeaponController {
         }
     }
     internal void InitializeSlots() {
-        if (GameState.Session.hnk != GameMode.Race) {
+        if (GameState.Session.Mode != GameMode.Race) {
             this.owner.PrimaryWeapon.Initialize();
             this.owner.SecondaryWeapon.Initialize();
             this.owner.MeleeWeapon.Initialize();
@@ -522,7 +522,7 @@ internal sealed class WeaponController {
     }
 
     public void EquipSlot(WeaponInstance weapon) {
-        if (GameState.Session.hnk == GameMode.Race && this.Current.Data.Kind != WeaponKind.HookShot) {
+        if (GameState.Session.Mode == GameMode.Race && this.Current.Data.Kind != WeaponKind.HookShot) {
             if (this.owner.PrimaryWeapon == this.Current) {
                 this.owner.PrimaryWeapon = this.Current = new WeaponInstance(WeaponKind.RaceItem, this.owner);
             }

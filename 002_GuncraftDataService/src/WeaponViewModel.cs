@@ -208,74 +208,74 @@ internal sealed class WeaponViewModel
             GameState2.Log.iec(ResourceStrings.ResolveString(474038608));
         }
 
-        if (this.loadout.gkl && GameState2.SkinPackages.alp(this.loadout.gkm) != null)
+        if (this.loadout.HasCustomWeapon && GameState2.SkinPackages.alp(this.loadout.CustomWeaponId) != null)
         {
-            this.mainWeaponPart = GameState2.SkinPackages.alp(this.loadout.gkm);
+            this.mainWeaponPart = GameState2.SkinPackages.alp(this.loadout.CustomWeaponId);
 
             this.mainWeaponModel = null;
         }
-        else if (GameState2.WeaponDefinitions[this.loadout.gkk].Effects.ize != null)
+        else if (GameState2.WeaponDefinitions[this.loadout.PrimaryWeapon].Effects.ize != null)
         {
-            this.mainWeaponPart = GameSession.ItemDefinitions[GameState2.WeaponDefinitions[this.loadout.gkk].Effects.ize];
+            this.mainWeaponPart = GameSession.ItemDefinitions[GameState2.WeaponDefinitions[this.loadout.PrimaryWeapon].Effects.ize];
 
             this.mainWeaponModel = null;
         }
         else
         {
-            if (this.loadout.gkk == WeaponKind.XYZ_AK1337 && (GameSession.UserInfo == null || !GameSession.UserInfo.ak1337_unlock)) {
+            if (this.loadout.PrimaryWeapon == WeaponKind.XYZ_AK1337 && (GameSession.UserInfo == null || !GameSession.UserInfo.ak1337_unlock)) {
                 this.mainWeaponModel = this.weaponModels[1];
-            } else if (this.loadout.gkk == WeaponKind.XYZ_RCP9000 && (GameSession.UserInfo == null || !GameSession.UserInfo.rcp9000_unlock)) {
+            } else if (this.loadout.PrimaryWeapon == WeaponKind.XYZ_RCP9000 && (GameSession.UserInfo == null || !GameSession.UserInfo.rcp9000_unlock)) {
                 this.mainWeaponModel = this.weaponModels[4];
             } else {
-                this.mainWeaponModel = this.weaponModels[(int)((byte)this.loadout.gkk)];
+                this.mainWeaponModel = this.weaponModels[(int)((byte)this.loadout.PrimaryWeapon)];
             }
 
             this.mainWeaponPart = null;
         }
 
 
-        if (GameState2.WeaponDefinitions[this.loadout.gkn].Effects.ize != null)
+        if (GameState2.WeaponDefinitions[this.loadout.SecondaryWeapon].Effects.ize != null)
         {
-            this.sideWeaponPart = GameSession.ItemDefinitions[GameState2.WeaponDefinitions[this.loadout.gkn].Effects.ize];
+            this.sideWeaponPart = GameSession.ItemDefinitions[GameState2.WeaponDefinitions[this.loadout.SecondaryWeapon].Effects.ize];
 
             this.sideWeaponModel = null;
         }
         else
         {
-            if (this.loadout.gkn == WeaponKind.XYZ_Revolver && (GameSession.UserInfo == null || !GameSession.UserInfo.revolver_unlock)) {
+            if (this.loadout.SecondaryWeapon == WeaponKind.XYZ_Revolver && (GameSession.UserInfo == null || !GameSession.UserInfo.revolver_unlock)) {
                 this.sideWeaponModel = this.weaponModels[2];
             } else {
-                this.sideWeaponModel = this.weaponModels[(int)((byte)this.loadout.gkn)];
+                this.sideWeaponModel = this.weaponModels[(int)((byte)this.loadout.SecondaryWeapon)];
             }
 
             this.sideWeaponPart = null;
         }
 
 
-        if (GameState2.WeaponDefinitions[this.loadout.gko].Effects.ize != null)
+        if (GameState2.WeaponDefinitions[this.loadout.MeleeWeapon].Effects.ize != null)
         {
-            this.tertiaryWeaponPart = GameSession.ItemDefinitions[GameState2.WeaponDefinitions[this.loadout.gko].Effects.ize];
+            this.tertiaryWeaponPart = GameSession.ItemDefinitions[GameState2.WeaponDefinitions[this.loadout.MeleeWeapon].Effects.ize];
 
             this.tertiaryWeaponModel = null;
         }
         else
         {
-            if (this.loadout.gko == WeaponKind.XYZ_BeamSaber && (GameSession.UserInfo == null || !GameSession.UserInfo.beamsaber_unlock)) {
+            if (this.loadout.MeleeWeapon == WeaponKind.XYZ_BeamSaber && (GameSession.UserInfo == null || !GameSession.UserInfo.beamsaber_unlock)) {
                 this.tertiaryWeaponModel = this.weaponModels[9];
             } else {
-                this.tertiaryWeaponModel = this.weaponModels[(int)((byte)this.loadout.gko)];
+                this.tertiaryWeaponModel = this.weaponModels[(int)((byte)this.loadout.MeleeWeapon)];
             }
 
             this.tertiaryWeaponPart = null;
         }
 
-        if (this.loadout.gkl && GameState2.SkinPackages.alp(this.loadout.gkm) != null)
+        if (this.loadout.HasCustomWeapon && GameState2.SkinPackages.alp(this.loadout.CustomWeaponId) != null)
         {
-            this.SwitchSecondaryModel(GameState2.SkinPackages.alp(this.loadout.gkm).Profile.Sound);
+            this.SwitchSecondaryModel(GameState2.SkinPackages.alp(this.loadout.CustomWeaponId).Profile.Sound);
         }
         else
         {
-            switch (this.loadout.gkk)
+            switch (this.loadout.PrimaryWeapon)
             {
                 case WeaponKind.XYZ_Pistol:
                 case WeaponKind.XYZ_SubmachineGun:
@@ -290,11 +290,11 @@ internal sealed class WeaponViewModel
             }
         }
 
-        if (this.loadout.gkp == null) {
+        if (this.loadout.Grenades == null) {
             GameState2.Log.iec(ResourceStrings.ResolveString(474038530));
         }
 
-        switch (this.loadout.gkp[0])
+        switch (this.loadout.Grenades[0])
         {
             case GrenadeKind.XYZ_BouncingBetty:
                 this.grenadeModel = this.weaponModels[14];
@@ -310,7 +310,7 @@ internal sealed class WeaponViewModel
                 break;
         }
 
-        switch (this.loadout.gkp[1])
+        switch (this.loadout.Grenades[1])
         {
             case GrenadeKind.XYZ_GlueGrenade:
                 this.utilityModel = this.weaponModels[18];
@@ -581,7 +581,7 @@ internal sealed class WeaponViewModel
 
             matrix2 = Matrix.CreateTranslation(0.35f, -0.075f, -0.175f);
 
-            if (this.loadout.gko == WeaponKind.XYZ_Drill)
+            if (this.loadout.MeleeWeapon == WeaponKind.XYZ_Drill)
             {
                 matrix = Matrix.CreateRotationX(MathHelper.ToRadians(180f)) * Matrix.CreateRotationY(MathHelper.ToRadians(90f));
 
@@ -612,7 +612,7 @@ internal sealed class WeaponViewModel
 
             matrix2 = Matrix.Identity;
 
-            switch (this.loadout.gkn)
+            switch (this.loadout.SecondaryWeapon)
             {
                 case WeaponKind.XYZ_BlockBuster:
                     matrix2 = Matrix.CreateTranslation(0.4f, -0.2f, 0.5f);

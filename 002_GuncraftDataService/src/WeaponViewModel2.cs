@@ -136,15 +136,15 @@ internal sealed class WeaponViewModel2 : WeaponModel
 		TextureAsset lPackage;
 
 		if (mCharacter.Team == Team.XYZ_Blue
-			&& (GameState.Session.BlueTeamMirroredSkins ? GameState.Session.BlueTeamMirroredSkinId != 0 : GameState.Session.LocalPlayerSkinBlueTeam != AcquisitionMethod.Max))
+			&& (GameState.Session.IsFinished ? GameState.Session.Score != 0 : GameState.Session.Tier != AcquisitionMethod.Max))
 		{
-			if (GameState.Session.BlueTeamMirroredSkins && (lPackage = GameState2.CosmeticPackages.Find(GameState.Session.BlueTeamMirroredSkinId)) != null)
+			if (GameState.Session.IsFinished && (lPackage = GameState2.CosmeticPackages.Find(GameState.Session.Score)) != null)
 			{
 				DiffuseTexture = lPackage.Texture;
 			}
-			else if (GameState.Session.LocalPlayerSkinBlueTeam != AcquisitionMethod.Max)
+			else if (GameState.Session.Tier != AcquisitionMethod.Max)
 			{
-				DiffuseTexture = PlayerCharacter.BlockTextures[(byte)GameState.Session.LocalPlayerSkinBlueTeam];
+				DiffuseTexture = PlayerCharacter.BlockTextures[(byte)GameState.Session.Tier];
 			}
 			else
 			{
@@ -152,15 +152,15 @@ internal sealed class WeaponViewModel2 : WeaponModel
 			}
 		}
 		else if (mCharacter.Team == Team.XYZ_Red
-			&& (GameState.Session.RedTeamMirroredSkins ? GameState.Session.RedTeamMirroredSkinId != 0 : GameState.Session.LocalPlayerSkinRedTeam != AcquisitionMethod.Max))
+			&& (GameState.Session.HasSeed ? GameState.Session.ElapsedTicks != 0 : GameState.Session.SecondaryRank != AcquisitionMethod.Max))
 		{
-			if (GameState.Session.RedTeamMirroredSkins && (lPackage = GameState2.CosmeticPackages.Find(GameState.Session.RedTeamMirroredSkinId)) != null)
+			if (GameState.Session.HasSeed && (lPackage = GameState2.CosmeticPackages.Find(GameState.Session.ElapsedTicks)) != null)
 			{
 				DiffuseTexture = lPackage.Texture;
 			}
-			else if (GameState.Session.LocalPlayerSkinRedTeam != AcquisitionMethod.Max)
+			else if (GameState.Session.SecondaryRank != AcquisitionMethod.Max)
 			{
-				DiffuseTexture = PlayerCharacter.BlockTextures[(byte)GameState.Session.LocalPlayerSkinRedTeam];
+				DiffuseTexture = PlayerCharacter.BlockTextures[(byte)GameState.Session.SecondaryRank];
 			}
 			else
 			{
@@ -168,24 +168,24 @@ internal sealed class WeaponViewModel2 : WeaponModel
 			}
 		}
 		else if (mCharacter.Team == Team.XYZ_Solo
-			&& (GameState.Session.NeutralMirroredSkins ? GameState.Session.NeutralMirroredSkinId != 0 : GameState.Session.LocalPlayerSkinNeutral != AcquisitionMethod.Max))
+			&& (GameState.Session.IsPaused ? GameState.Session.Seed != 0 : GameState.Session.Rank != AcquisitionMethod.Max))
 		{
-			if (GameState.Session.NeutralMirroredSkins && (lPackage = GameState2.CosmeticPackages.Find(GameState.Session.NeutralMirroredSkinId)) != null)
+			if (GameState.Session.IsPaused && (lPackage = GameState2.CosmeticPackages.Find(GameState.Session.Seed)) != null)
 			{
 				DiffuseTexture = lPackage.Texture;
 			}
-			else if (GameState.Session.LocalPlayerSkinNeutral != AcquisitionMethod.Max)
+			else if (GameState.Session.Rank != AcquisitionMethod.Max)
 			{
-				DiffuseTexture = PlayerCharacter.BlockTextures[(byte)GameState.Session.LocalPlayerSkinNeutral];
+				DiffuseTexture = PlayerCharacter.BlockTextures[(byte)GameState.Session.Rank];
 			}
 			else
 			{
 				DiffuseTexture = PlayerCharacter.BlockTextures[0];
 			}
 		}
-		else if (mCharacter.CurrentClass.UsesPackage)
+		else if (mCharacter.CurrentClass.HasCustomSkin)
 		{
-			lPackage = GameState2.CosmeticPackages.Find(mCharacter.CurrentClass.PackageId);
+			lPackage = GameState2.CosmeticPackages.Find(mCharacter.CurrentClass.CustomSkinId);
 			if (lPackage != null)
 			{
 				DiffuseTexture = lPackage.Texture;

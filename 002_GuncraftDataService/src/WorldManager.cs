@@ -560,7 +560,7 @@ internal static partial class WorldManager
 							Checkpoints.Add(Tuple.Create<GridPoint, CheckpointData>(position, data));
 						}
 					}
-					if (GameContext.Session.TrackBlockStats && y > 0u)
+					if (GameContext.Session.IsChatOpen && y > 0u)
 					{
 						if (!TileTable.Tiles[(int)previous.Type].IsAir)
 						{
@@ -1105,7 +1105,7 @@ internal static partial class WorldManager
 		}
 		else
 		{
-			alpha = GameState.Session.ElapsedSeconds >= 30 * GameState.Session.BuildMinutes ? 1f : GameState.Session.ElapsedSeconds / (30 * GameState.Session.BuildMinutes);
+			alpha = GameState.Session.ElapsedSeconds >= 30 * GameState.Session.PrepTimeMinutes ? 1f : GameState.Session.ElapsedSeconds / (30 * GameState.Session.PrepTimeMinutes);
 		}
 		if ((BoundaryAxes & AxisFlags.SplitX) != 0)
 		{
@@ -1525,7 +1525,7 @@ internal static partial class WorldManager
 		{
 			MeteorBlocks.Clear();
 		}
-		if (GameState.Session.BuildMinutes > 0)
+		if (GameState.Session.PrepTimeMinutes > 0)
 		{
 			if (GameState.Session.Mode == GameMode.SiegeMode || GameState.Session.Mode == GameMode.CaptureTheFlag)
 			{

@@ -576,7 +576,7 @@ internal sealed class PlayerMover : PhysicsBody
         }
         if (InputBindings.IsBinding10Pressed())
         {
-            if (GameState.Session.Mode == GameMode.Race && GameState.Session.IsRaceStarted && GameContext.Session.GetLocalPlayer().RemainingLife > 5)
+            if (GameState.Session.Mode == GameMode.Race && GameState.Session.IsStarted && GameContext.Session.GetLocalPlayer().RemainingLife > 5)
             {
                 List<PlayerCharacter> racers = new List<PlayerCharacter>();
                 foreach (PlayerCharacter racer in GameContext.Session.Players.Values)

@@ -131,7 +131,7 @@ internal partial class ExplosionHelper
 
 	internal static bool IsTargetInSight(Vector3 target, float power, Vector3 origin, WeaponKind kind)
 	{
-		if (!GlobalState.DefaultInput.destroyableBlocks)
+		if (!GlobalState.DefaultInput.IsEnabled)
 		{
 			return false;
 		}
@@ -140,7 +140,7 @@ internal partial class ExplosionHelper
 		{
 			return false;
 		}
-		float item = BlockTable.pc[(byte)state.BlockType].pd * GlobalState.DefaultInput.BlockStrengthModifier;
+		float item = BlockTable.pc[(byte)state.BlockType].pd * GlobalState.DefaultInput.Difficulty;
 		float single = Vector3.DistanceSquared(origin, target);
 		if (power * (1f / single) >= item)
 		{

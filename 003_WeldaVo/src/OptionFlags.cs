@@ -51,9 +51,9 @@ internal sealed partial class OptionFlags
     internal bool InsetLeftRight { get { return Bloom; } }
     internal bool noCollsion { get { return !ShowGrid; } }
     internal bool IsPassable { get { return !ShowGrid; } }
-    internal bool kcn { get { return !ShowGrid; } }
+    internal bool kcn { get { return Subtitles; } }
     internal bool kbs { get { return ShowGrid; } }
-    internal bool kbu { get { return ShowBorders; } }
-    internal bool kbt { get { return ShowLabels; } }
+    internal bool kbt { get { return ShowBorders; } }
+    internal bool kbu { get { return ShowLabels; } }
     internal bool IsHidden { get { return Subtitles; } }
 }

@@ -333,7 +333,7 @@ internal static partial class ProjectileSystem
                 {
                     projectile.Index = 0;
                 }
-                if (!block.IsVisible() && GlobalState.DefaultInput.destroyableBlocks)
+                if (!block.IsVisible() && GlobalState.DefaultInput.IsEnabled)
                 {
                     if (isServer)
                     {

@@ -175,7 +175,7 @@ internal static partial class ProjectileSystem
                 continue;
             }
 
-            if (!GlobalState.DefaultInput.destroyableBlocks || blockState.IsVisible())
+            if (!GlobalState.DefaultInput.IsEnabled || blockState.IsVisible())
             {
                 hitDistance = Vector3.Distance(block.asVector3(),
                                                shotByGunRay.Position);
@@ -212,7 +212,7 @@ internal static partial class ProjectileSystem
                 }
                 if (stuckSlots[id][num6] == null || stuckSlots[id][num6].blockPos != block)
                 {
-                    stuckSlots[id][num6] = new StuckSlot((long)BlockTable.pc[(byte)blockState.BlockType].pd * GlobalState.DefaultInput.BlockStrengthModifier,
+                    stuckSlots[id][num6] = new StuckSlot((long)BlockTable.pc[(byte)blockState.BlockType].pd * GlobalState.DefaultInput.Difficulty,
                                                          block);
                 }
                 float num7 = gun.Rules.Spread;

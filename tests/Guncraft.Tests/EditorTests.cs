@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
+using System.Windows.Forms;
 using Lidgren.Network;
 using Microsoft.Xna.Framework;
 using Xunit;
@@ -46,7 +48,7 @@ public class EditorTests
             Pick(advert, ResourceStrings2.ResourceText057());
             client.WaitFor(() => TopScreen() == host);
         }
-        Assert.False(client.Do(() => GameContext.GetGame().GetScreenManager().GetScreensSnapshot().Any(s => s is StatsPanel || s is TextureEditorScreen || s is HostScreen)));
+        Assert.False(client.Do(() => GameContext.GetGame().GetScreenManager().GetScreensSnapshot().Any(s => s is StatsPanel || s is TextureEditorScreen || s is RoundTimerHud)));
     }
 
     // Main menu -> Host game -> flat world: the editor session (GameState.IsPaused) on the client's own host.
@@ -54,10 +56,7 @@ public class EditorTests
     {
         HostGameScreen host = OpenHostGameMenu();
         client.Do(() => host.Menu.Items[0].Select(PlayerIndex.One));
-        // The flat world's chunks come with a round start (host -> LoadWorld); here they are generated from the editor's
-        // generator as HostGameScreen.ResetWorld does for the other editor entries.
         client.WaitFor(() => GameState.IsPaused && ((GameSession2)GameContext.Session).IsConnected, 60);
-        client.Do(() => GameContext.Session.Hud.Reset());
     }
 
     void StopHost()
@@ -67,24 +66,44 @@ public class EditorTests
         SpinWait.SpinUntil(() => server.Server.Status == NetPeerStatus.NotRunning, 20000);
     }
 
-    // Pause menu -> Exit -> yes: the session ends (the editor mode with it) and the main menu returns.
+    // Escape -> pause menu -> Exit -> yes: the session ends (the editor mode with it) and the main menu returns.
     void LeaveEditor()
     {
-        Pick(client.Do(() => OpenPauseMenu()), ResourceStrings2.ExitText());
+        Pick(OpenPauseMenu(), ResourceStrings2.ExitText());
         Pick(client.Top<EventBridge>(), ResourceStrings2.YesText());
         client.WaitFor(() => TopScreen() is MainMenuScreen2 && !GameState.IsPaused);
         StopHost();
     }
 
-    static MainMenuScreen3 OpenPauseMenu()
+    MainMenuScreen3 OpenPauseMenu()
     {
-        MainMenuScreen3 pause = new MainMenuScreen3();
-        GameContext.GetGame().GetScreenManager().AddScreen(pause, PlayerIndex.One);
-        return pause;
+        Key(Keys.Escape, () => TopScreen() is MainMenuScreen3);
+        return client.Top<MainMenuScreen3>();
     }
 
-    // World editor: build a block, name the map and save it (the save dialog stops at its hidden filter; its OK branch,
-    // SaveMap, writes the file), leave, and load the file (LoadMap, the open dialog's OK branch) in a new editor session.
+    // The game window's key and mouse events, as the user's keyboard and mouse give them. The tools read presses in the draw
+    // pass, which a late frame can skip, so a press that changed nothing is given again.
+    void Press(string down, string up, object args, Func<bool> until)
+    {
+        Form form = (Form)Control.FromHandle(client.Game.Window.Handle);
+        for (int i = 0; i < 60 && !client.Do(until); i++)
+        {
+            client.Do(() => typeof(Control).GetMethod(down, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new[] { args }));
+            SpinWait.SpinUntil(() => client.Do(until), 300);
+            client.Do(() => typeof(Control).GetMethod(up, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new[] { args }));
+            Thread.Sleep(100);
+        }
+        Assert.True(client.Do(until));
+    }
+
+    void Key(Keys key, Func<bool> until)
+    {
+        Press("OnKeyDown", "OnKeyUp", new System.Windows.Forms.KeyEventArgs(key), until);
+    }
+
+    // World editor: fly (H), aim at the ground and build a block with the block tool (left button), name the map and save
+    // it (the save dialog stops at its hidden filter; its OK branch, SaveMap, writes the file), leave, and load the file
+    // (LoadMap, the open dialog's OK branch) in a new editor session, whose flat world is new again.
     [Fact]
     public void AWorldBuiltInTheEditorIsNamedSavedAndLoadedInANewSession()
     {
@@ -92,22 +111,25 @@ public class EditorTests
         try
         {
             StartWorldEditor();
-            // Place a block on the ground as the block tool does (GameScreen.PlaceBlock -> WorldManager.PlaceBlockAt, which also
-            // sends Build to the host). The tool itself needs the class rules a round start gives, and its input has no caller.
-            var built = client.Do(() => WorldManager.ActiveBlockTypes[0]);
+            PlayerCharacter player = client.Do(() => GameContext.Session.GetLocalPlayer());
+            Key(Keys.H, () => player.IsRespawning);
+            // Hover over the middle of the world, looking straight down (state the job needs: a user flies there).
             GridPoint cell = client.Do(() =>
             {
-                Chunk chunk = WorldManager.World.Values.First();
-                GridPoint target = new GridPoint(chunk.Origin.X + 8u, chunk.GetTopSolidY(8, 8) + 1u, chunk.Origin.Z + 8u);
-                var block = WorldManager.GetBlockAtPosition(target);
-                block.Type = built;
-                WorldManager.PlaceBlockAt(target, block, BlockFace.One, BlastFlags.None, true);
-                return target;
+                Chunk chunk = WorldManager.GetChunkAt(new Vector3(1000f * Chunk.ChunkSize.X, 0f, 1000f * Chunk.ChunkSize.Z));
+                GridPoint ground = new GridPoint(chunk.Origin.X + 8u, chunk.GetTopSolidY(8, 8), chunk.Origin.Z + 8u);
+                player.SetPosition(ground.ToVector3() + new Vector3(0.5f, 4f, 0.5f));
+                GameContext.Session.Camera.SetPitch(-MathHelper.PiOver2);
+                return new GridPoint(ground.X, ground.Y + 1u, ground.Z);
             });
-            client.WaitFor(() => WorldManager.GetBlockAtPosition(cell).Type == built);
+            client.WaitFor(() => player.SecondaryTarget.HasValue && player.SecondaryTarget.Value.Model == cell);
+            var built = client.Do(() => player.GetBuildTool().SelectedBlockType());
+            // The left button (binding 0) places the tool's block where the player looks; the cursor stays centred, as mouse look keeps it.
+            var centre = client.Do(() => GameContext.GetViewport().Bounds.Center);
+            Press("OnMouseDown", "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, centre.X, centre.Y, 0), () => WorldManager.GetBlockAtPosition(cell).Type == built);
 
             // Pause menu: "save world" and the map-name screen's confirm both open the save dialog, which stops at its filter.
-            MainMenuScreen3 pause = client.Do(() => OpenPauseMenu());
+            MainMenuScreen3 pause = OpenPauseMenu();
             Assert.IsType<ArgumentException>(Assert.Throws<Exception>(() => Pick(pause, ResourceStrings2.SaveWorldText())).InnerException);
             Pick(pause, ResourceStrings2.LeaveEditorText());
             MenuScreen naming = client.Top<MenuScreen>();
@@ -116,6 +138,7 @@ public class EditorTests
             Assert.Equal("Fortress", client.Do(() => WorldManager.MapName));
             client.Do(() => WorldManager.World.SaveMap(GameContext.Session.GetLocalPlayer(), path));
 
+            Key(Keys.Escape, () => TopScreen() is RoundTimerHud);
             LeaveEditor();
 
             StartWorldEditor();
@@ -133,4 +156,68 @@ public class EditorTests
         }
     }
 
+    // Prefab editor (Host game -> second item: the session's prefab mode, IsChatOpen): build a block, select it with the cell
+    // above (PageDown: the box reaches one down), copy it (Ctrl+C), paste it elsewhere (Ctrl+V), save the box as a prefab
+    // (Ctrl+S): the save dialog stops at its hidden filter, so no prefab is written, registered or loaded back.
+    [Fact]
+    public void APrefabRegionIsCopiedPastedAndSavedUpToTheSaveDialog()
+    {
+        HostGameScreen host = OpenHostGameMenu();
+        client.Do(() => host.Menu.Items[1].Select(PlayerIndex.One));
+        Form form = (Form)Control.FromHandle(client.Game.Window.Handle);
+        Action<Keys, bool> hold = (key, down) => client.Do(() => typeof(Control).GetMethod(down ? "OnKeyDown" : "OnKeyUp",
+            BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { new System.Windows.Forms.KeyEventArgs(key) }));
+        try
+        {
+            client.WaitFor(() => GameState.IsPaused && GameContext.Session.IsConnected, 60);
+            Assert.True(client.Do(() => GameContext.Session.IsChatOpen));
+            PlayerCharacter player = client.Do(() => GameContext.Session.GetLocalPlayer());
+            BlockBuildTool tool = client.Do(() => player.GetBuildTool());
+            Key(Keys.H, () => player.IsRespawning);
+            // Hover over a column of the middle chunk, looking straight down; returns the cell above its ground.
+            Func<uint, GridPoint> aim = x =>
+            {
+                GridPoint cell = client.Do(() =>
+                {
+                    Chunk chunk = WorldManager.GetChunkAt(new Vector3(1000f * Chunk.ChunkSize.X, 0f, 1000f * Chunk.ChunkSize.Z));
+                    GridPoint ground = new GridPoint(chunk.Origin.X + x, chunk.GetTopSolidY((byte)x, 8), chunk.Origin.Z + 8u);
+                    player.SetPosition(ground.ToVector3() + new Vector3(0.5f, 4f, 0.5f));
+                    GameContext.Session.Camera.SetPitch(-MathHelper.PiOver2);
+                    return new GridPoint(ground.X, ground.Y + 1u, ground.Z);
+                });
+                client.WaitFor(() => player.SecondaryTarget.HasValue && player.SecondaryTarget.Value.Model.X == cell.X && player.SecondaryTarget.Value.Model.Z == cell.Z);
+                return cell;
+            };
+            GridPoint a = aim(4);
+            var built = client.Do(() => tool.SelectedBlockType());
+            var centre = client.Do(() => GameContext.GetViewport().Bounds.Center);
+            Press("OnMouseDown", "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, centre.X, centre.Y, 0), () => WorldManager.GetBlockAtPosition(a).Type == built);
+            Key(Keys.PageDown, () => tool.GetExtents().Y == -1);
+            var clipboard = (System.Collections.IList)typeof(BlockBuildTool).GetField("clipboard", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tool);
+            hold(Keys.ControlKey, true);
+            Key(Keys.C, () => clipboard.Count == 2);
+            GridPoint b = aim(12), ground = new GridPoint(b.X, b.Y - 1u, b.Z);
+            Assert.NotEqual(built, client.Do(() => WorldManager.GetBlockAtPosition(ground).Type));
+            Key(Keys.V, () => WorldManager.GetBlockAtPosition(ground).Type == built);
+            Assert.Equal(built, client.Do(() => WorldManager.GetBlockAtPosition(a).Type));
+
+            // Ctrl+S in one game-loop step (the frame's input read, then the tool's handler): in the draw pass the dialog's
+            // exception would end the game loop.
+            Exception save = Assert.Throws<Exception>(() => client.Do(() =>
+            {
+                hold(Keys.S, true);
+                InputBindings.State.Update(new GameTime());
+                try { tool.HandleButtons(new GameTime()); }
+                finally { hold(Keys.S, false); InputBindings.State.Update(new GameTime()); }
+            }));
+            Assert.Equal(typeof(FileDialog), save.InnerException.TargetSite.DeclaringType);
+            hold(Keys.ControlKey, false);
+            LeaveEditor();
+        }
+        finally
+        {
+            hold(Keys.ControlKey, false);
+            StopHost();
+        }
+    }
 }

@@ -26,14 +26,14 @@ public class HostTests
         {
             Assert.Equal(NetPeerStatus.Running, server.Server.Status);
             Assert.Equal(20501, server.Server.Port);
-            // The session connects from HostScreen's updates; the host admits it and the session adds its local player.
+            // The session connects from the editor screen's (RoundTimerHud) updates; the host admits it and the session adds its local player.
             client.WaitFor(() =>
             {
                 PlayerCharacter local = ((GameSession2)GameContext.Session).GetLocalPlayer();
                 return local != null && ((GameSession2)GameContext.Session).Players.ContainsKey(local.PlayerId)
                     && server.roundManager.players.ContainsKey(local.PlayerId);
             }, 60);
-            Assert.NotNull(client.Top<HostScreen>());
+            Assert.NotNull(client.Top<RoundTimerHud>());
         }
         finally
         {
@@ -68,6 +68,7 @@ public class HostTests
             client.WaitFor(() => GameContext.Session.GetLocalPlayer().IsSpawned && WorldManager.World.Count > 0 && client.Top<RoundScreen>() != null, 120);
             client.Do(() => client.Top<RoundScreen>().Menu.Items[0].Select(PlayerIndex.One));
             client.WaitFor(() => server.roundManager.players[GameContext.Session.iiw()].ChooseInitialClass && GameContext.Session.GetLocalPlayer().HasChosenClass);
+            Assert.True(client.Do(() => GameContext.Session.GetLocalPlayer().IsSpawned)); // the pause menu keeps the match's entries
         }
         finally
         {

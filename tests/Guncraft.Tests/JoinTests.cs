@@ -162,6 +162,32 @@ public class JoinTests : IDisposable
         finally { BrowseTests.Stop(server); client.Do(() => client.Game.Components.Remove(guard)); }
     }
 
+    // A second client finds the hosted game as GameSession2's constructor does (DiscoverKnownPeer); the host answers in the
+    // dedicated server's layout, whose last field is the standalone flag: false for a client-hosted game, in a team mode too
+    // (the joining session keeps it as IsTeamBased, which swaps the lobby's ready button for the map vote).
+    [Fact]
+    public void TheHostAnswersDiscoveryInTheDedicatedServersLayout()
+    {
+        client.Show(() => new MainMenuScreen2());
+        LanBrowserScreen lan = client.Show(() => new LanBrowserScreen());
+        client.Do(() => { ((TextInputField)lan.Menu.Items[0]).Text = "Host"; lan.Menu.Items[2].Select(PlayerIndex.One); });
+        client.WaitFor(() => Top() is HostScreen && GameContext.Session.IsDiscovering, 60);
+        HostTests.Click(client, 100, 438); // the mode dropdown: team deathmatch, its second entry
+        HostTests.Click(client, 100, 430 + 2 * 32 + 8);
+        client.WaitFor(() => GameState.Session.Mode == GameMode.TeamDeathMatch);
+        var config = new NetPeerConfiguration(ResourceStrings.ResolveString(474073142));
+        config.EnableMessageType(NetIncomingMessageType.DiscoveryResponse);
+        other = new NetClient(config);
+        other.Start();
+        other.DiscoverKnownPeer("127.0.0.1", Port);
+        NetIncomingMessage answer = Next(other, m => m.MessageType == NetIncomingMessageType.DiscoveryResponse);
+        answer.ReadString();
+        Assert.Equal(string.Empty, answer.ReadString());
+        Assert.Equal(client.Do(() => GameState2.GetShortVersion()), answer.ReadString());
+        Assert.Equal(0, answer.ReadByte());
+        Assert.False(answer.ReadBoolean());
+    }
+
     [Fact]
     public void TheLobbyTakesTeamReadyAndTheHostsModeMapKickAndStart()
     {
@@ -177,7 +203,7 @@ public class JoinTests : IDisposable
         // mode: the host picks lava survival (fourth entry of the mode dropdown at 48,430, opening downwards)
         HostTests.Click(client, 100, 438);
         HostTests.Click(client, 100, 430 + 4 * 32 + 8);
-        client.WaitFor(() => GameState.Session.hnk == GameMode.LavaSurvival);
+        client.WaitFor(() => GameState.Session.Mode == GameMode.LavaSurvival);
         while (Data(other, MessageType.GameSettings).ReadByte() != (byte)GameMode.LavaSurvival) { }
         // map: the map preview opens the map list; its first tile is the custom game, whose menu starts a generated world
         HostTests.Click(client, 640, 150);

@@ -46,11 +46,6 @@ namespace WeldaVo.Guncraft
         internal uint RespawnDelay;
         internal GameMode Mode;
         internal List<PlayerLoadout> Spawns;
-        /// <summary>
-        /// Whether weapons may break blocks. No slot of the settings message is known to carry it,
-        /// so it keeps this value.
-        /// </summary>
-        internal bool destroyableBlocks = true;
 
         static GameSettings2()
         {
@@ -227,9 +222,8 @@ namespace WeldaVo.Guncraft
         internal bool infiniteResources { get { return this.IsTeamBased; } set { this.IsTeamBased = value; } }
         internal bool RankedMatch { get { return this.AllowDrops; } set { this.AllowDrops = value; } }
         internal int PlayerLives { get { return this.RoundCount; } set { this.RoundCount = value; } }
-        // The client scales gravity by the float in the DamageMultiplier slot, and the GravityScale
-        // slot is the one left for block strength.
-        internal float BlockStrengthModifier { get { return this.GravityScale; } set { this.GravityScale = value; } }
+        internal float BlockStrengthModifier { get { return this.Difficulty; } }
+        internal bool destroyableBlocks { get { return this.IsEnabled; } }
         internal float InvincibilityTime { get { return this.SpawnProtection; } set { this.SpawnProtection = value; } }
         internal float GravityModifier { get { return this.DamageMultiplier; } set { this.DamageMultiplier = value; } }
         internal bool SoloSkinIsCustom { get { return this.AutoBalance; } set { this.AutoBalance = value; } }

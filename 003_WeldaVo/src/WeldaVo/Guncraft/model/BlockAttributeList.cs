@@ -3,7 +3,7 @@
  * block type, read through the names copy B uses. Strength is the block's hardness
  * (SampleCount), IsSolidBlock blocks movement (ShowGrid), NeedsSolidBelow marks blocks that fall
  * away when the block under them goes (Particles: long grass, flowers, snow), ProjectilesCollide
- * stops moving projectiles (ShowBorders), IsShootable stops ray-cast shots (ShowLabels) and IsNone
+ * stops moving projectiles (ShowLabels), IsShootable stops ray-cast shots (ShowBorders) and IsNone
  * marks the empty block types (Subtitles: None, LitNone).
  */
 
@@ -26,12 +26,12 @@ partial class OptionFlags
 
     internal bool ProjectilesCollide
     {
-        get { return this.ShowBorders; }
+        get { return this.ShowLabels; }
     }
 
     internal bool IsShootable
     {
-        get { return this.ShowLabels; }
+        get { return this.ShowBorders; }
     }
 
     internal bool IsNone
