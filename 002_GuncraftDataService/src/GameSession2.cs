@@ -746,7 +746,6 @@ sealed partial class GameSession2
     // Lobby state GameLobbyScreen keeps (start request).
     internal bool IsStarting;
 
-    internal bool HasUnsavedChanges;
     internal bool IsCountingDown;
     internal float Countdown;
     internal bool UseFlatLighting;

@@ -138,7 +138,7 @@ internal sealed class MainMenuScreen3 : CaptionPanel
 		}
 		message += ResourceStrings2.ExitConfirmText();
 		EventBridge confirmDialog = new EventBridge(message, ResourceStrings2.YesText(), ResourceStrings2.NoText());
-		if (GameState.IsPaused && GameContext.Session.HasUnsavedChanges && string.IsNullOrEmpty(GameContext.Session.MapName))
+		if (GameState.IsPaused && GameContext.Session.IsPlayingIntro && string.IsNullOrEmpty(GameContext.Session.MapName))
 		{
 			confirmDialog.AddTriggered((confirmSender, confirmArgs) =>
 			{

@@ -576,7 +576,7 @@ internal static partial class WorldManager
 				}
 			}
 			chunk.SetBlockNow(localX, localY, localZ, new BlockState(block.Type) { flags = block.flags });
-			GameContext.Session.IsScoreVisible = true;
+			GameContext.Session.IsPlayingIntro = true;
 			if (!TileTable.Tiles[(int)block.Type].IsSolid && TileTable.Tiles[(int)GetBlock(x, y + 1u, z).Type].NeedsSupport)
 			{
 				SetBlockAt(x, y + 1u, z, BlockState.Empty);

@@ -67,10 +67,18 @@ public class EditorTests
     }
 
     // Escape -> pause menu -> Exit -> yes: the session ends (the editor mode with it) and the main menu returns.
-    void LeaveEditor()
+    // With unsaved changes to an unnamed world the save-changes prompt asks first; No leaves without saving.
+    void LeaveEditor(bool unsaved = false)
     {
         Pick(OpenPauseMenu(), ResourceStrings2.ExitText());
-        Pick(client.Top<EventBridge>(), ResourceStrings2.YesText());
+        EventBridge confirm = client.Top<EventBridge>();
+        Pick(confirm, ResourceStrings2.YesText());
+        if (unsaved)
+        {
+            EventBridge prompt = client.Top<EventBridge>();
+            Assert.NotSame(confirm, prompt);
+            Pick(prompt, ResourceStrings2.NoText());
+        }
         client.WaitFor(() => TopScreen() is MainMenuScreen2 && !GameState.IsPaused);
         StopHost();
     }
@@ -212,7 +220,7 @@ public class EditorTests
             }));
             Assert.Equal(typeof(FileDialog), save.InnerException.TargetSite.DeclaringType);
             hold(Keys.ControlKey, false);
-            LeaveEditor();
+            LeaveEditor(true);
         }
         finally
         {
