@@ -85,7 +85,7 @@ internal sealed class BlockBuildTool : GameScreen
             }
         }
 
-        if (!WorldManager.IsPositionLoaded(target.X, target.Y, target.Z) || GameContext.Session.ChangedBlocks.Contains(target))
+        if (!WorldManager.IsPositionLoaded(target.X, target.Y, target.Z) || GameContext.Session.BlockPositions.Contains(target))
         {
             return false;
         }

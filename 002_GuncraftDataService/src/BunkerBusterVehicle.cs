@@ -13,7 +13,7 @@ internal sealed class BunkerBusterVehicle : Vehicle {
 
         RemainingLife = 20;
 
-        if (GameContext.Session.GetLocalPlayerId() == theID) {
+        if (GameContext.Session.GetLocalTeamId() == theID) {
             SetBehaviour(new PlayerMotionBehaviour(this, GameContext.Session.Players[theID]));
         }
 
@@ -32,7 +32,7 @@ internal sealed class BunkerBusterVehicle : Vehicle {
             return;
         }
 
-        if (OwnerId == GameContext.Session.GetLocalPlayerId()) {
+        if (OwnerId == GameContext.Session.GetLocalTeamId()) {
             BlockState block = WorldManager.GetBlockAt(Position);
             Vector3 clampedPosition;
 
@@ -60,7 +60,7 @@ internal sealed class BunkerBusterVehicle : Vehicle {
             }
 
             bool hitObject = false;
-            foreach (SceneObject sceneObject in GameContext.Session.SceneObjects) {
+            foreach (SceneObject sceneObject in GameContext.Session.Projectiles) {
                 foreach (Hitbox hitbox in sceneObject.Primitives) {
                     Matrix matrix = sceneObject.GetWorldMatrix();
                     BoundingSphere boundingSphere = hitbox.Sphere.Transform(matrix);
@@ -147,7 +147,7 @@ internal sealed class BunkerBusterVehicle : Vehicle {
 
     protected internal override void SpawnDamageEffects(GameTime gameTime) {
 
-        if (SpawnOwnerId == GameContext.Session.GetLocalPlayerId()) {
+        if (SpawnOwnerId == GameContext.Session.GetLocalTeamId()) {
             if (GetDriver() != null) {
                 PlayerCharacter.NotifyVehicleExit(ObjectId, GetDriver().PlayerId);
                 Dismount(GetDriver());
@@ -172,7 +172,7 @@ internal sealed class BunkerBusterVehicle : Vehicle {
 
     internal override void ApplyNetworkUpdate(NetIncomingMessage inc, bool shouldMove, byte netState) {
         base.ApplyNetworkUpdate(inc, shouldMove, netState);
-        if (shouldMove && SpawnOwnerId == GameContext.Session.GetLocalPlayerId()) {
+        if (shouldMove && SpawnOwnerId == GameContext.Session.GetLocalTeamId()) {
             sentTraceAngle = GameContext.Session.GetLocalPlayer().Scale;
 
             GameContext.Session.GetLocalPlayer().RequestVehicleEntry(ObjectId, false);

@@ -98,11 +98,11 @@ internal sealed class CannonTurret : Vehicle
 
     internal void SendOwnerState()
     {
-        if (OwnerId == GameContext.Session.GetLocalPlayerId())
+        if (OwnerId == GameContext.Session.GetLocalTeamId())
         {
-            NetOutgoingMessage message = GameContext.Session.CreateMessage();
+            NetOutgoingMessage message = GameContext.Session.CreateOutgoingMessage();
             message.Write((byte)42);
-            message.Write(GameContext.Session.GetLocalPlayerId());
+            message.Write(GameContext.Session.GetLocalTeamId());
             message.Write(ObjectId);
             GameContext.Session.SendMessage(message, NetDeliveryMethod.ReliableOrdered, 30);
         }

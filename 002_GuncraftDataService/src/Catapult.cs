@@ -107,7 +107,7 @@ internal sealed class Catapult : Vehicle
 			if (this.launchTimer > 0.1f)
 			{
 				this.launchPending = false;
-				if (OwnerId == GameContext.Session.GetLocalPlayerId())
+				if (OwnerId == GameContext.Session.GetLocalTeamId())
 				{
 					Vector3 origin = this.GetBonePosition(ResourceStrings.ResolveString(474073507));
 					Vector3 direction = GameContext.Session.Camera.GetForward();
@@ -179,11 +179,11 @@ internal sealed class Catapult : Vehicle
 
 	internal void SendCatapultSync()
 	{
-		if (OwnerId == GameContext.Session.GetLocalPlayerId())
+		if (OwnerId == GameContext.Session.GetLocalTeamId())
 		{
-			NetOutgoingMessage message = GameContext.Session.CreateMessage();
+			NetOutgoingMessage message = GameContext.Session.CreateOutgoingMessage();
 			message.Write((byte)42);
-			message.Write(GameContext.Session.GetLocalPlayerId());
+			message.Write(GameContext.Session.GetLocalTeamId());
 			message.Write(this.ObjectId);
 			GameContext.Session.SendMessage(message, NetDeliveryMethod.ReliableOrdered, 30);
 		}

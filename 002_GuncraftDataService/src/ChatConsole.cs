@@ -119,7 +119,7 @@ internal sealed class ChatConsole
                     {
                         AddMessage(ResourceStrings.ResolveString(474072606) + ResourceStrings2.TooManyChatMessages() +
                                    ResourceStrings.ResolveString(474072615),
-                                   GameContext.Session.GetLocalPlayerId(), r_gameTime);
+                                   GameContext.Session.GetLocalTeamId(), r_gameTime);
                         m_willBeSent = string.Empty;
                     }
                     WasSubmitted = true;
@@ -369,7 +369,7 @@ internal sealed class ChatConsole
         }
 
         // Check if this is a command that we need to execute here in the chat section.
-        NetOutgoingMessage om = GameContext.Session.CreateMessage();
+        NetOutgoingMessage om = GameContext.Session.CreateOutgoingMessage();
         if (TryHandleCommand(m_willBeSent, om))
         {
             // This is a command and it was taken care of. Do not send out the message.
@@ -385,7 +385,7 @@ internal sealed class ChatConsole
 
         // That the client wants to send something out from chat
         om.Write((byte)2);
-        om.Write(GameContext.Session.GetLocalPlayerId());
+        om.Write(GameContext.Session.GetLocalTeamId());
         om.Write(sendString);
         om.Write(IsTeamChat); // Also send out if it's a team message
         GameContext.Session.SendMessage(om, NetDeliveryMethod.ReliableOrdered, 13);
@@ -486,7 +486,7 @@ internal sealed class ChatConsole
         {
             // This is a valid command that was sent by someone.
             chatNetMessage.Write((byte)51);
-            chatNetMessage.Write(GameContext.Session.GetLocalPlayerId());
+            chatNetMessage.Write(GameContext.Session.GetLocalTeamId());
             chatNetMessage.Write((byte)commandToSend.Value);
             chatNetMessage.Write(commandString);
             GameContext.Session.SendMessage(chatNetMessage, NetDeliveryMethod.ReliableOrdered, 13);
@@ -1159,7 +1159,7 @@ internal sealed class ChatConsole
         {
             Monitor.Enter(m_lock, ref lockTaken);
             if (GameContext.Session != null &&
-                !GameContext.Session.Settings.IsLocal &&
+                !GameContext.Session.Config.IsLocal &&
                 GameContext.Session.Players.ContainsKey(senderId) &&
                 GameSession.HasCachedClanTag(GameContext.Session.Players[senderId].Profile.Name))
             {

@@ -126,7 +126,7 @@ internal sealed class Chunk
 
     internal static void Resize(byte verticalBlockWhole)
     {
-        ((ChunkRenderer)GameContext.Session.Renderer).StopWorker();
+        ((ChunkRenderer)GameContext.Session.Hud).StopWorker();
         ChunkSize = new BlockOffset(ChunkSize.X, verticalBlockWhole, ChunkSize.Z);
         MaxLocal = new BlockOffset((byte)(ChunkSize.X - 1), (byte)(ChunkSize.Y - 1), (byte)(ChunkSize.Z - 1));
         XStride = ChunkSize.Z * ChunkSize.Y;
@@ -143,7 +143,7 @@ internal sealed class Chunk
             }
             System.GC.Collect();
         }
-        ((ChunkRenderer)GameContext.Session.Renderer).StartWorker();
+        ((ChunkRenderer)GameContext.Session.Hud).StartWorker();
     }
 
     private void UpdateBounds()

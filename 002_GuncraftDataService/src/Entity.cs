@@ -63,14 +63,14 @@ internal abstract class Entity
 
 	internal virtual void SendPickupRequest(PlayerCharacter player, bool refill)
 	{
-		bool flag = player == GameContext.Session.iiy();
+		bool flag = player == GameContext.Session.GetLocalPlayer();
 		if (flag)
 		{
-			NetOutgoingMessage netOutgoingMessage = GameContext.Session.ilj();
+			NetOutgoingMessage netOutgoingMessage = GameContext.Session.CreateOutgoingMessage();
 			netOutgoingMessage.Write((byte)20);
-			netOutgoingMessage.Write(GameContext.Session.iiw());
+			netOutgoingMessage.Write(GameContext.Session.GetLocalTeamId());
 			netOutgoingMessage.Write((byte)this.ItemType);
-			GameContext.Session.ilk(netOutgoingMessage, NetDeliveryMethod.ReliableOrdered, 0);
+			GameContext.Session.SendMessage(netOutgoingMessage, NetDeliveryMethod.ReliableOrdered, 0);
 			for (int i = 0; i < 3; i++)
 			{
 				bool flag2 = player.WeaponSlots[i].Item.ItemType == this.ItemType;
@@ -98,14 +98,14 @@ internal abstract class Entity
 
 	internal virtual void SendDropRequest(PlayerCharacter player)
 	{
-		bool flag = player == GameContext.Session.iiy();
+		bool flag = player == GameContext.Session.GetLocalPlayer();
 		if (flag)
 		{
-			NetOutgoingMessage netOutgoingMessage = GameContext.Session.ilj();
+			NetOutgoingMessage netOutgoingMessage = GameContext.Session.CreateOutgoingMessage();
 			netOutgoingMessage.Write((byte)21);
-			netOutgoingMessage.Write(GameContext.Session.iiw());
+			netOutgoingMessage.Write(GameContext.Session.GetLocalTeamId());
 			netOutgoingMessage.Write((byte)this.ItemType);
-			GameContext.Session.ilk(netOutgoingMessage, NetDeliveryMethod.ReliableOrdered, 0);
+			GameContext.Session.SendMessage(netOutgoingMessage, NetDeliveryMethod.ReliableOrdered, 0);
 			for (int i = 0; i < 3; i++)
 			{
 				bool flag2 = player.WeaponSlots[i].Item.ItemType == this.ItemType;
@@ -124,7 +124,7 @@ internal abstract class Entity
 
 	internal void ClearSlot(PlayerCharacter player)
 	{
-		bool flag = player == GameContext.Session.iiy();
+		bool flag = player == GameContext.Session.GetLocalPlayer();
 		if (flag)
 		{
 			for (int i = 0; i < player.WeaponSlots.Length; i++)

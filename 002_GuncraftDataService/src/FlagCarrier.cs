@@ -76,7 +76,7 @@ sealed class FlagCarrier : Unit
         if (GetPickupCooldown() > 0f)
             SetLongFlagDropTime(GetPickupCooldown() - (float)Time.ElapsedGameTime.TotalSeconds);
 
-        if (OwnerId == GameContext.Session.GetLocalPlayerId() && !IsProxy)
+        if (OwnerId == GameContext.Session.GetLocalTeamId() && !IsProxy)
         {
             if (GetFlagDropTime() > 0f)
             {
@@ -218,7 +218,7 @@ sealed class FlagCarrier : Unit
         {
             ((PlayerController)Player.GetBehaviour()).SetBaseSpeed(6f);
 
-            NetOutgoingMessage Msg = GameContext.Session.CreateMessage();
+            NetOutgoingMessage Msg = GameContext.Session.CreateOutgoingMessage();
             Msg.Write((byte)40);
             Msg.Write(OwnerId);
             Msg.Write((byte)0);
@@ -260,7 +260,7 @@ sealed class FlagCarrier : Unit
 
     internal void DropFlag()
     {
-        if (OwnerId == GameContext.Session.GetLocalPlayerId())
+        if (OwnerId == GameContext.Session.GetLocalTeamId())
         {
             PlayerCharacter.NotifyVehicleExit(ObjectId, carrier.PlayerId);
 
@@ -270,7 +270,7 @@ sealed class FlagCarrier : Unit
                 Velocity.Y = Math.Abs(Velocity.Y);
                 SetFlagDropTime(30f);
 
-                if (OwnerId == GameContext.Session.GetLocalPlayerId())
+                if (OwnerId == GameContext.Session.GetLocalTeamId())
                     SetLongFlagDropTime(0.5f);
             }
 
@@ -336,7 +336,7 @@ sealed class FlagCarrier : Unit
 
         if (!Silent && !IsPaused())
         {
-            NetOutgoingMessage Msg = GameContext.Session.CreateMessage();
+            NetOutgoingMessage Msg = GameContext.Session.CreateOutgoingMessage();
             Msg.Write((byte)40);
             Msg.Write(OwnerId);
             Msg.Write((byte)2);
@@ -349,12 +349,12 @@ sealed class FlagCarrier : Unit
 
     private void CaptureFlag()
     {
-        NetOutgoingMessage Msg = GameContext.Session.CreateMessage();
+        NetOutgoingMessage Msg = GameContext.Session.CreateOutgoingMessage();
         Msg.Write((byte)38);
         Msg.Write(carrier.PlayerId);
         GameContext.Session.SendMessage(Msg, NetDeliveryMethod.ReliableOrdered, 12);
 
-        Msg = GameContext.Session.CreateMessage();
+        Msg = GameContext.Session.CreateOutgoingMessage();
         Msg.Write((byte)40);
         Msg.Write(carrier.PlayerId);
         Msg.Write((byte)1);
@@ -366,9 +366,9 @@ sealed class FlagCarrier : Unit
 
     internal static HudRenderer.HudPanel? GetStatusMessage( FlagEvent Event, short ID )
     {
-        if (GameContext.Session.Objects.ContainsKey(ID))
+        if (GameContext.Session.Camera2.ContainsKey(ID))
         {
-            FlagCarrier Flag = GameContext.Session.Objects[ID] as FlagCarrier;
+            FlagCarrier Flag = GameContext.Session.Camera2[ID] as FlagCarrier;
             if (Flag == null)
                 return null;
 

@@ -61,7 +61,7 @@ internal sealed class EntityRenderer: Entity
 
 	internal override void SendPickupRequest(PlayerCharacter player, bool refill)
 	{
-		if(player == GameContext.Session.iiy())
+		if(player == GameContext.Session.GetLocalPlayer())
 		{
 			VehicleSelector.SendSpawnMessage(CreatureKind.Vehicle, player.Yaw, (float)(System.Math.PI / 2d), 0, 0, player.GetPosition(), player, 0, 0, player.Team, false);
 			if(GameContext.Session.GetCurrentMatch().UsesStock && refill)

@@ -665,7 +665,7 @@ internal sealed partial class GameHost2
             {
                 MonsterActor item = new MonsterActor(index, message, this);
                 item.IsMarked = message.ReadBoolean();
-                if (roundManager.State == MatchPhase.Playing || isLocalOnly)
+                if (roundManager.State == MatchPhase.Playing || ForceSync)
                 {
                     roundManager.Ticker.Register(item);
                 }

@@ -57,7 +57,7 @@ internal sealed partial class GameLobbyScreen
         raceLoadouts = new LoadoutData[] { LoadoutData.None, LoadoutData.Racing, LoadoutData.Spectator };
         focus = ControlFocus.ReadyButton;
         RebuildTeamDropdown();
-        if (GameContext.Session.iej.IsHost)
+        if (GameContext.Session.Config.IsHost)
         {
             modeOptions = GameSession.IsPreorderOwner
                 ? new GameMode[] { GameMode.DeathMatch, GameMode.TeamDeathMatch, GameMode.CaptureTheFlag, GameMode.LavaSurvival, GameMode.SiegeMode, GameMode.Onslaught, GameMode.Spleef, GameMode.MeteorSurvival, GameMode.FreeBuild }
@@ -102,7 +102,7 @@ internal sealed partial class GameLobbyScreen
         }
         float num2 = font.MeasureString(ResourceStrings2.btn()).X;
         settingsButton = new ClickableRegion(settingsPanel.X + 11, (int)((float)settingsPanel.Bottom - lineHeight - 12f), (int)(num2 + 8f), (int)lineHeight);
-        mapNameButton = new ClickableRegion(mapPreview.Bounds.X, mapPreview.Bounds.Bottom + 8, (int)(font.MeasureString(GameContext.Session.ies).X + 8f), (int)lineHeight);
+        mapNameButton = new ClickableRegion(mapPreview.Bounds.X, mapPreview.Bounds.Bottom + 8, (int)(font.MeasureString(GameContext.Session.LocalPlayerName).X + 8f), (int)lineHeight);
         LayoutButtons();
     }
 
@@ -119,7 +119,7 @@ internal sealed partial class GameLobbyScreen
             RebuildTeamDropdown();
         }
         players.Clear();
-        players.AddRange(GameContext.Session.iek.Values);
+        players.AddRange(GameContext.Session.Players.Values);
         if (GameState.Session.IsEnabledForMode())
         {
             players.Sort(playerComparer);
@@ -138,17 +138,17 @@ internal sealed partial class GameLobbyScreen
                     case ControlFocus.MapButton:
                     case ControlFocus.ReadyButton:
                     case ControlFocus.MapOrderToggle:
-                        if (!GameState.Session.RandomizedTeams && !GameContext.Session.iiy().IsLocked)
+                        if (!GameState.Session.RandomizedTeams && !GameContext.Session.GetLocalPlayer().IsLocked)
                         {
                             focus = ControlFocus.TeamDropdown;
                         }
-                        else if (GameContext.Session.iej.IsHost)
+                        else if (GameContext.Session.Config.IsHost)
                         {
                             focus = ControlFocus.GameModeDropdown;
                         }
                         break;
                     case ControlFocus.TeamDropdown:
-                        if (GameContext.Session.iej.IsHost)
+                        if (GameContext.Session.Config.IsHost)
                         {
                             focus = ControlFocus.GameModeDropdown;
                         }
@@ -158,7 +158,7 @@ internal sealed partial class GameLobbyScreen
                         }
                         break;
                     case ControlFocus.SettingsButton:
-                        if (GameContext.Session.iej.IsHost)
+                        if (GameContext.Session.Config.IsHost)
                         {
                             focus = ControlFocus.MapButton;
                         }
@@ -179,17 +179,17 @@ internal sealed partial class GameLobbyScreen
                     case ControlFocus.MapButton:
                     case ControlFocus.ReadyButton:
                     case ControlFocus.MapOrderToggle:
-                        if (GameContext.Session.iej.IsHost)
+                        if (GameContext.Session.Config.IsHost)
                         {
                             focus = ControlFocus.SettingsButton;
                         }
-                        else if (!(GameState.Session.RandomizedTeams || GameContext.Session.iiy().IsLocked))
+                        else if (!(GameState.Session.RandomizedTeams || GameContext.Session.GetLocalPlayer().IsLocked))
                         {
                             focus = ControlFocus.TeamDropdown;
                         }
                         break;
                     case ControlFocus.TeamDropdown:
-                        if (GameContext.Session.iej.IsHost && !GameContext.Session.iej.IsLocal)
+                        if (GameContext.Session.Config.IsHost && !GameContext.Session.Config.IsLocal)
                         {
                             focus = ControlFocus.MapOrderToggle;
                         }
@@ -214,9 +214,9 @@ internal sealed partial class GameLobbyScreen
                         focus = ControlFocus.ReadyButton;
                         break;
                     case ControlFocus.MapButton:
-                        if (GameContext.Session.iej.IsHost)
+                        if (GameContext.Session.Config.IsHost)
                         {
-                            if (!GameContext.Session.iej.IsLocal)
+                            if (!GameContext.Session.Config.IsLocal)
                             {
                                 focus = ControlFocus.MapOrderToggle;
                             }
@@ -227,7 +227,7 @@ internal sealed partial class GameLobbyScreen
                         }
                         break;
                     case ControlFocus.ReadyButton:
-                        if (GameContext.Session.iej.IsHost)
+                        if (GameContext.Session.Config.IsHost)
                         {
                             focus = ControlFocus.MapButton;
                         }
@@ -242,9 +242,9 @@ internal sealed partial class GameLobbyScreen
                         focus = ControlFocus.ReadyButton;
                         break;
                     case ControlFocus.ReadyButton:
-                        if (GameContext.Session.iej.IsHost)
+                        if (GameContext.Session.Config.IsHost)
                         {
-                            if (!GameContext.Session.iej.IsLocal)
+                            if (!GameContext.Session.Config.IsLocal)
                             {
                                 focus = ControlFocus.MapOrderToggle;
                             }
@@ -255,7 +255,7 @@ internal sealed partial class GameLobbyScreen
                         }
                         break;
                     case ControlFocus.MapOrderToggle:
-                        if (GameContext.Session.iej.IsHost)
+                        if (GameContext.Session.Config.IsHost)
                         {
                             focus = ControlFocus.MapButton;
                         }
@@ -291,8 +291,8 @@ internal sealed partial class GameLobbyScreen
                 }
             }
         }
-        teamDropdown.SelectedValue = ((GameState.Session.Mode == GameMode.Race) ? CategoryLabels.fym[(int)GameContext.Session.iiy().TeamIndex] : CategoryLabels.fyl[(int)GameContext.Session.iiy().Team]);
-        if (GameContext.Session.iiy().IsLocked)
+        teamDropdown.SelectedValue = ((GameState.Session.Mode == GameMode.Race) ? CategoryLabels.fym[(int)GameContext.Session.GetLocalPlayer().TeamIndex] : CategoryLabels.fyl[(int)GameContext.Session.GetLocalPlayer().Team]);
+        if (GameContext.Session.GetLocalPlayer().IsLocked)
         {
             teamDropdown.Close();
         }
@@ -323,7 +323,7 @@ internal sealed partial class GameLobbyScreen
                 return;
             }
         }
-        if (GameContext.Session.iej.IsHost && !GameContext.Session.IsStarting)
+        if (GameContext.Session.Config.IsHost && !GameContext.Session.IsStarting)
         {
             modeDropdown.Update();
             int? num2 = modeDropdown.GetClickedIndex();
@@ -352,7 +352,7 @@ internal sealed partial class GameLobbyScreen
             {
                 ToggleReady();
             }
-            if (GameContext.Session.iej.IsHost && !GameContext.Session.IsStarting)
+            if (GameContext.Session.Config.IsHost && !GameContext.Session.IsStarting)
             {
                 mapPreview.HandleClick();
                 mapNameButton.HandleClick();
@@ -370,7 +370,7 @@ internal sealed partial class GameLobbyScreen
                     settingsButton.Toggled = false;
                     GameContext.GetGame().GetScreenManager().AddScreen(new GameModeMenuScreen(this), PlayerIndex.One);
                 }
-                if (!GameContext.Session.iej.IsLocal)
+                if (!GameContext.Session.Config.IsLocal)
                 {
                     mapOrderToggle.HandleClick();
                     if (mapOrderToggle.Toggled)
@@ -386,16 +386,16 @@ internal sealed partial class GameLobbyScreen
                 voteButton.HandleClick();
                 if (voteButton.Toggled)
                 {
-                    NetOutgoingMessage netOutgoingMessage = GameContext.Session.ilj();
+                    NetOutgoingMessage netOutgoingMessage = GameContext.Session.CreateOutgoingMessage();
                     netOutgoingMessage.Write((byte)55);
-                    netOutgoingMessage.Write(GameContext.Session.iiw());
-                    GameContext.Session.ilk(netOutgoingMessage, NetDeliveryMethod.ReliableOrdered, 31);
+                    netOutgoingMessage.Write(GameContext.Session.GetLocalTeamId());
+                    GameContext.Session.SendMessage(netOutgoingMessage, NetDeliveryMethod.ReliableOrdered, 31);
                     voteButton.Toggled = false;
                     GameContext.Session.IsScopeActive = true;
                 }
             }
         }
-        if (GameContext.Session.iiy().IsAdmin || GameContext.Session.iej.IsHost)
+        if (GameContext.Session.GetLocalPlayer().IsAdmin || GameContext.Session.Config.IsHost)
         {
             for (int i = 0; i < kickButtons.Count; i++)
             {
@@ -410,7 +410,7 @@ internal sealed partial class GameLobbyScreen
                 }
             }
         }
-        if (GameContext.Session.iej.IsHost && GameState.Session.IsEnabledForMode())
+        if (GameContext.Session.Config.IsHost && GameState.Session.IsEnabledForMode())
         {
             for (int i = 0; i < lockButtons.Count; i++)
             {
@@ -438,7 +438,7 @@ internal sealed partial class GameLobbyScreen
 
     internal void RefitNameButton()
     {
-        float num = font.MeasureString(GameContext.Session.ies).X;
+        float num = font.MeasureString(GameContext.Session.LocalPlayerName).X;
         if ((int)num != mapNameButton.Bounds.Width - 8)
         {
             mapNameButton = new ClickableRegion(mapPreview.Bounds.X, mapNameButton.Bounds.Y, (int)(num + 8f), (int)lineHeight);
@@ -457,7 +457,7 @@ internal sealed partial class GameLobbyScreen
                 array[i] = CategoryLabels.fym[(int)raceLoadouts[i]];
             }
             teamMode = TeamMode.Race;
-            text = CategoryLabels.fym[(int)GameContext.Session.iiy().TeamIndex];
+            text = CategoryLabels.fym[(int)GameContext.Session.GetLocalPlayer().TeamIndex];
         }
         else if (GameState.Session.IsEnabledForMode())
         {
@@ -467,7 +467,7 @@ internal sealed partial class GameLobbyScreen
                 array[j] = CategoryLabels.fyl[(int)teamOptions[j]];
             }
             teamMode = TeamMode.Teams;
-            text = CategoryLabels.fyl[(int)GameContext.Session.iiy().Team];
+            text = CategoryLabels.fyl[(int)GameContext.Session.GetLocalPlayer().Team];
         }
         else
         {
@@ -477,7 +477,7 @@ internal sealed partial class GameLobbyScreen
                 array[k] = CategoryLabels.fyl[(int)soloTeams[k]];
             }
             teamMode = TeamMode.FreeForAll;
-            text = CategoryLabels.fyl[(int)GameContext.Session.iiy().Team];
+            text = CategoryLabels.fyl[(int)GameContext.Session.GetLocalPlayer().Team];
         }
         if (teamDropdown == null)
         {
@@ -529,7 +529,7 @@ internal sealed partial class GameLobbyScreen
     void ToggleReady()
     {
         readyButton.Toggled = false;
-        if (GameContext.Session.iej.IsHost)
+        if (GameContext.Session.Config.IsHost)
         {
             if (GameContext.Session.CountLivingPlayers() > GameState.Session.MaxPlayers)
             {
@@ -542,33 +542,33 @@ internal sealed partial class GameLobbyScreen
                 return;
             }
         }
-        if (!GameContext.Session.iiy().IsInvulnerable || !GameContext.Session.IsStarting)
+        if (!GameContext.Session.GetLocalPlayer().IsInvulnerable || !GameContext.Session.IsStarting)
         {
-            PlayerCharacter localPlayer = GameContext.Session.iiy();
-            bool flag = !GameContext.Session.iiy().IsInvulnerable;
+            PlayerCharacter localPlayer = GameContext.Session.GetLocalPlayer();
+            bool flag = !GameContext.Session.GetLocalPlayer().IsInvulnerable;
             localPlayer.IsInvulnerable = flag;
             SendReadyState(flag);
         }
-        if (GameContext.Session.iej.IsHost && !GameContext.Session.IsStarting)
+        if (GameContext.Session.Config.IsHost && !GameContext.Session.IsStarting)
         {
             GameContext.HideMouse();
-            GameContext.Session.iet = -1L;
-            if (!GameContext.Session.iej.IsLocal)
+            GameContext.Session.GameId = -1L;
+            if (!GameContext.Session.Config.IsLocal)
             {
                 try
                 {
                     using (GameStatsClient gameStatsClient = new GameStatsClient(@"http://203.0.113.10:9090", GameState2.GetClientDataPath()))
                     {
-                        GameContext.Session.iet = gameStatsClient.GetGameID(GameState2.ClientId);
+                        GameContext.Session.GameId = gameStatsClient.GetGameID(GameState2.ClientId);
                     }
                 }
                 catch (Exception)
                 {
                 }
             }
-            foreach (PlayerCharacter other in GameContext.Session.iek.Values)
+            foreach (PlayerCharacter other in GameContext.Session.Players.Values)
             {
-                if (other.IsInvulnerable || other == GameContext.Session.iiy() || other.IsEliminated || other.IsPaused)
+                if (other.IsInvulnerable || other == GameContext.Session.GetLocalPlayer() || other.IsEliminated || other.IsPaused)
                 {
                     continue;
                 }
@@ -581,60 +581,60 @@ internal sealed partial class GameLobbyScreen
 
     void SendLockState(int playerId, bool locked)
     {
-        NetOutgoingMessage netOutgoingMessage = GameContext.Session.ilj();
+        NetOutgoingMessage netOutgoingMessage = GameContext.Session.CreateOutgoingMessage();
         netOutgoingMessage.Write((byte)29);
         netOutgoingMessage.Write((byte)playerId);
         netOutgoingMessage.Write(locked);
-        GameContext.Session.ilk(netOutgoingMessage, NetDeliveryMethod.ReliableOrdered, 8);
+        GameContext.Session.SendMessage(netOutgoingMessage, NetDeliveryMethod.ReliableOrdered, 8);
     }
 
     void SendKickPlayer(int playerId)
     {
-        NetOutgoingMessage netOutgoingMessage = GameContext.Session.ilj();
+        NetOutgoingMessage netOutgoingMessage = GameContext.Session.CreateOutgoingMessage();
         netOutgoingMessage.Write((byte)30);
-        netOutgoingMessage.Write(GameContext.Session.iiw());
+        netOutgoingMessage.Write(GameContext.Session.GetLocalTeamId());
         netOutgoingMessage.Write((byte)playerId);
-        GameContext.Session.ilk(netOutgoingMessage, NetDeliveryMethod.ReliableOrdered, 9);
+        GameContext.Session.SendMessage(netOutgoingMessage, NetDeliveryMethod.ReliableOrdered, 9);
     }
 
     void SendReadyState(bool ready)
     {
-        NetOutgoingMessage netOutgoingMessage = GameContext.Session.ilj();
+        NetOutgoingMessage netOutgoingMessage = GameContext.Session.CreateOutgoingMessage();
         netOutgoingMessage.Write((byte)14);
-        netOutgoingMessage.Write(GameContext.Session.iiw());
+        netOutgoingMessage.Write(GameContext.Session.GetLocalTeamId());
         netOutgoingMessage.Write(ready);
-        GameContext.Session.ilk(netOutgoingMessage, NetDeliveryMethod.ReliableOrdered, 5);
+        GameContext.Session.SendMessage(netOutgoingMessage, NetDeliveryMethod.ReliableOrdered, 5);
     }
 
     void SendTeamChoice(Team team, LoadoutData loadout)
     {
-        NetOutgoingMessage netOutgoingMessage = GameContext.Session.ilj();
+        NetOutgoingMessage netOutgoingMessage = GameContext.Session.CreateOutgoingMessage();
         netOutgoingMessage.Write((byte)16);
-        netOutgoingMessage.Write(GameContext.Session.iiw());
+        netOutgoingMessage.Write(GameContext.Session.GetLocalTeamId());
         netOutgoingMessage.Write((byte)team);
         netOutgoingMessage.Write((byte)loadout);
         netOutgoingMessage.Write(true);
-        GameContext.Session.ilk(netOutgoingMessage, NetDeliveryMethod.ReliableSequenced, 31);
+        GameContext.Session.SendMessage(netOutgoingMessage, NetDeliveryMethod.ReliableSequenced, 31);
     }
 
     void SendForceStart()
     {
-        NetOutgoingMessage netOutgoingMessage = GameContext.Session.ilj();
+        NetOutgoingMessage netOutgoingMessage = GameContext.Session.CreateOutgoingMessage();
         netOutgoingMessage.Write((byte)58);
-        netOutgoingMessage.Write(GameContext.Session.iiw());
-        netOutgoingMessage.Write(GameContext.Session.iet);
+        netOutgoingMessage.Write(GameContext.Session.GetLocalTeamId());
+        netOutgoingMessage.Write(GameContext.Session.GameId);
         netOutgoingMessage.Write(GameContext.Session.ServerIndex);
-        GameContext.Session.ilk(netOutgoingMessage, NetDeliveryMethod.ReliableOrdered, 15);
+        GameContext.Session.SendMessage(netOutgoingMessage, NetDeliveryMethod.ReliableOrdered, 15);
     }
 
     void SendStartGame()
     {
-        NetOutgoingMessage netOutgoingMessage = GameContext.Session.ilj();
+        NetOutgoingMessage netOutgoingMessage = GameContext.Session.CreateOutgoingMessage();
         netOutgoingMessage.Write((byte)37);
-        netOutgoingMessage.Write(GameContext.Session.iiw());
-        netOutgoingMessage.Write(GameContext.Session.iet);
+        netOutgoingMessage.Write(GameContext.Session.GetLocalTeamId());
+        netOutgoingMessage.Write(GameContext.Session.GameId);
         netOutgoingMessage.Write(GameContext.Session.ServerIndex);
-        GameContext.Session.ilk(netOutgoingMessage, NetDeliveryMethod.ReliableOrdered, 15);
+        GameContext.Session.SendMessage(netOutgoingMessage, NetDeliveryMethod.ReliableOrdered, 15);
     }
 
     internal void Draw(SpriteBatch spriteBatch, GameTime gameTime)
@@ -647,13 +647,13 @@ internal sealed partial class GameLobbyScreen
         spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied, SamplerState.PointClamp, null, null);
         spriteBatch.Draw(SpriteHelper.atlasTexture, new Rectangle(19, 0, 4, 720), HudSourceRects.IconSmallStrip, Color.Lime);
         SpriteHelper.DrawSelectionFrame(spriteBatch, new Rectangle(51, 30, 1177, 20), true, true);
-        spriteBatch.DrawString(font, GameContext.Session.iej.ServerName, new Vector2(60f, 30f), Color.White);
+        spriteBatch.DrawString(font, GameContext.Session.Config.ServerName, new Vector2(60f, 30f), Color.White);
         SpriteHelper.DrawRightAlignedString(spriteBatch, font, CategoryLabels.fyk[(int)GameState.Session.Mode], new Vector2(1220f, 30f), Color.White, null);//game mode
         DrawPlayerSlots(spriteBatch);
         DrawMapPanel(spriteBatch);
         DrawMapControls(spriteBatch);
         DrawSettingsPanel(spriteBatch);
-        if (!GameContext.Session.iiy().IsLocked)
+        if (!GameContext.Session.GetLocalPlayer().IsLocked)
         {
             if (!GameState.Session.RandomizedTeams)
             {
@@ -672,13 +672,13 @@ internal sealed partial class GameLobbyScreen
     {
         if (!GameContext.Session.IsTeamBased)
         {
-            SpriteHelper.DrawShadowedRect(spriteBatch, readyButton.Bounds, (GameContext.Session.iiy().IsInvulnerable || ((readyButton.IsHovered() && inputEnabled && teamDropdown.IsCollapsed()) || (InputBindings.ActivePlayer != InputMode.Lost && focus == ControlFocus.ReadyButton))) ? Color.DarkGreen : Color.Black, Color.White);//ready button
-            if (GameContext.Session.iej.IsHost)
+            SpriteHelper.DrawShadowedRect(spriteBatch, readyButton.Bounds, (GameContext.Session.GetLocalPlayer().IsInvulnerable || ((readyButton.IsHovered() && inputEnabled && teamDropdown.IsCollapsed()) || (InputBindings.ActivePlayer != InputMode.Lost && focus == ControlFocus.ReadyButton))) ? Color.DarkGreen : Color.Black, Color.White);//ready button
+            if (GameContext.Session.Config.IsHost)
             {
                 bool flag = true;
-                foreach (PlayerCharacter player in GameContext.Session.iek.Values)
+                foreach (PlayerCharacter player in GameContext.Session.Players.Values)
                 {
-                    if (player.IsEliminated || player.IsPaused || player == GameContext.Session.iiy() || player.IsInvulnerable)
+                    if (player.IsEliminated || player.IsPaused || player == GameContext.Session.GetLocalPlayer() || player.IsInvulnerable)
                     {
                         continue;
                     }
@@ -734,9 +734,9 @@ internal sealed partial class GameLobbyScreen
                     vector = new Vector2(1240f, (float)((num / 2 * slotSize.Y) + 57));
                     flag = true;
                 }
-                if (player != GameContext.Session.iiy() && !player.IsAdmin)
+                if (player != GameContext.Session.GetLocalPlayer() && !player.IsAdmin)
                 {
-                    if (GameContext.Session.iej.IsHost || GameContext.Session.iiy().IsAdmin)
+                    if (GameContext.Session.Config.IsHost || GameContext.Session.GetLocalPlayer().IsAdmin)
                     {
                         DrawKickButton(spriteBatch, vector, flag, i);
                     }
@@ -745,7 +745,7 @@ internal sealed partial class GameLobbyScreen
                 {
                     DrawReadyMark(spriteBatch, player.IsInvulnerable, vector, flag);
                 }
-                string text = GameContext.Session.iej.IsLocal ? player.Profile.fvh : GameSession.FormatPlayerName(player.Profile.fvh, true);
+                string text = GameContext.Session.Config.IsLocal ? player.Profile.fvh : GameSession.FormatPlayerName(player.Profile.fvh, true);
                 if (flag)
                 {
                     SpriteHelper.DrawRightAlignedString(spriteBatch, font, text, vector + new Vector2((float)(-2 * HudSourceRects.ButtonCellAlt.Width), 0f), ChatLayout.ixl(player.Profile.fvh), Color.Black);
@@ -828,9 +828,9 @@ internal sealed partial class GameLobbyScreen
                 vector2 = new Vector2(40f, (float)((slotSize.Y * (8 - leftExtra)) + 57));
                 flag2 = false;
             }
-            if (player != GameContext.Session.iiy() && !player.IsAdmin)
+            if (player != GameContext.Session.GetLocalPlayer() && !player.IsAdmin)
             {
-                if (GameContext.Session.iej.IsHost || GameContext.Session.iiy().IsAdmin)
+                if (GameContext.Session.Config.IsHost || GameContext.Session.GetLocalPlayer().IsAdmin)
                 {
                     DrawKickButton(spriteBatch, vector2, flag2, j);
                 }
@@ -840,7 +840,7 @@ internal sealed partial class GameLobbyScreen
                 DrawReadyMark(spriteBatch, player.IsInvulnerable, vector2, flag2);
             }
             DrawLockButton(spriteBatch, player.IsLocked, vector2, flag2, j);
-            string text2 = GameContext.Session.iej.IsLocal ? player.Profile.fvh : GameSession.FormatPlayerName(player.Profile.fvh, true);
+            string text2 = GameContext.Session.Config.IsLocal ? player.Profile.fvh : GameSession.FormatPlayerName(player.Profile.fvh, true);
             if (flag2)
             {
                 SpriteHelper.DrawRightAlignedString(spriteBatch, font, text2, vector2 + new Vector2((float)(-2 * HudSourceRects.ButtonCellAlt.Width), 0f), ChatLayout.ixl(player.Profile.fvh), Color.Black);
@@ -941,13 +941,13 @@ internal sealed partial class GameLobbyScreen
 
     void DrawMapControls(SpriteBatch spriteBatch)
     {
-        if (GameContext.Session.iej.IsHost)
+        if (GameContext.Session.Config.IsHost)
         {
             SpriteHelper.DrawShadowedRect(spriteBatch, mapNameButton.Bounds, (mapNameButton.IsHovered() && inputEnabled && teamDropdown.IsCollapsed()) || (InputBindings.ActivePlayer != InputMode.Lost && focus == ControlFocus.MapButton) ? Color.DarkGreen : Color.Black, Color.White);
         }
-        SpriteHelper.DrawCenteredString(spriteBatch, font, GameContext.Session.ies, new Vector2((float)mapNameButton.Bounds.Center.X, (float)mapNameButton.Bounds.Center.Y), Color.White, null);
+        SpriteHelper.DrawCenteredString(spriteBatch, font, GameContext.Session.LocalPlayerName, new Vector2((float)mapNameButton.Bounds.Center.X, (float)mapNameButton.Bounds.Center.Y), Color.White, null);
         int num = 0;
-        foreach (PlayerCharacter player in GameContext.Session.iek.Values)
+        foreach (PlayerCharacter player in GameContext.Session.Players.Values)
         {
             if (player.IsEliminated)
             {
@@ -959,9 +959,9 @@ internal sealed partial class GameLobbyScreen
             }
         }
         spriteBatch.DrawString(font, GameContext.WithSuffix(ResourceStrings2.cpn()) + num + "/" + GameState.Session.MaxPlayers, new Vector2((float)mapPreview.Bounds.Left, (float)mapPreview.Bounds.Bottom + 12 + lineHeight), Color.White);//player counter
-        if (!GameContext.Session.iej.IsLocal && GameState.Session.Mode != GameMode.Onslaught)
+        if (!GameContext.Session.Config.IsLocal && GameState.Session.Mode != GameMode.Onslaught)
         {
-            if ((GameContext.Session.iej.IsHost && mapOrderToggle.IsHovered() && teamDropdown.IsCollapsed() && modeDropdown.IsCollapsed()) || (InputBindings.ActivePlayer != InputMode.Lost && focus == ControlFocus.MapOrderToggle))
+            if ((GameContext.Session.Config.IsHost && mapOrderToggle.IsHovered() && teamDropdown.IsCollapsed() && modeDropdown.IsCollapsed()) || (InputBindings.ActivePlayer != InputMode.Lost && focus == ControlFocus.MapOrderToggle))
             {
                 SpriteHelper.FillRect(spriteBatch, mapOrderToggle.Bounds, Color.Gray * 0.5f);
             }
@@ -1025,7 +1025,7 @@ internal sealed partial class GameLobbyScreen
         SpriteHelper.DrawArrow(spriteBatch, new Rectangle((int)vector.X + 3, (int)vector.Y, 0, (int)lineHeight));
         vector.Y += lineHeight;
         vector2.Y += lineHeight;
-        if (GameContext.Session.iej.IsHost)
+        if (GameContext.Session.Config.IsHost)
         {
             SpriteHelper.DrawSelectionFrame(spriteBatch, settingsButton.Bounds, (settingsButton.IsHovered() && inputEnabled && teamDropdown.IsCollapsed()) || (InputBindings.ActivePlayer != InputMode.Lost && focus == ControlFocus.SettingsButton), true);
             SpriteHelper.DrawCenteredString(spriteBatch, font, ResourceStrings2.btn(), new Vector2((float)settingsButton.Bounds.Center.X, (float)settingsButton.Bounds.Center.Y), Color.White, null);
@@ -1095,7 +1095,7 @@ internal sealed partial class GameLobbyScreen
             }
             spriteBatch.Draw(SpriteHelper.atlasTexture, vector, new Rectangle?(HudSourceRects.ButtonCellDisabled), Color.GreenYellow);
         }
-        if (GameContext.Session.iej.IsHost)
+        if (GameContext.Session.Config.IsHost)
         {
             lockButtons[index].SetPosition(vector);
         }
@@ -1145,11 +1145,11 @@ internal sealed partial class GameLobbyScreen
         GameContext.Session.ServerIndex = num;
         if (GameState2.ModPackages.alp(num) != null)
         {
-            GameContext.Session.ies = GameState2.ModPackages.alp(num).Name;
+            GameContext.Session.LocalPlayerName = GameState2.ModPackages.alp(num).Name;
         }
         else
         {
-            GameContext.Session.ies = string.Empty;
+            GameContext.Session.LocalPlayerName = string.Empty;
         }
         GameContext.Session.SendStatusUpdate();
         RefitNameButton();

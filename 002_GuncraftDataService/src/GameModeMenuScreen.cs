@@ -367,18 +367,18 @@ sealed class GameModeMenuScreen : MenuScreen3 {
 	internal void ApplyMode() {
 		UInt32 spawnHash = GameSession.ResolveSpawnHash(settings.Mode);
 		GameContext.Session.ServerIndex = spawnHash;
-		GameContext.Session.ies = GameState2.ModPackages.alp(spawnHash) != null ? GameState2.ModPackages.alp(spawnHash).Name : String.Empty;
+		GameContext.Session.LocalPlayerName = GameState2.ModPackages.alp(spawnHash) != null ? GameState2.ModPackages.alp(spawnHash).Name : String.Empty;
 		GameContext.Session.SendStatusUpdate();
 
 		lobbyScreen.RefitNameButton();
 	}
 
 	internal static void SendSettings() {
-		NetOutgoingMessage message = GameContext.Session.ilj();
+		NetOutgoingMessage message = GameContext.Session.CreateOutgoingMessage();
 
 		message.Write((Byte)6);
 
-		message.Write(GameContext.Session.iiw());
+		message.Write(GameContext.Session.GetLocalTeamId());
 
 		message.Write((Byte)GameState.Session.Mode);
 
@@ -446,7 +446,7 @@ sealed class GameModeMenuScreen : MenuScreen3 {
 		else
 			message.Write((Byte)GameState.Session.Tier);
 
-		GameContext.Session.ilk(message, NetDeliveryMethod.ReliableSequenced, 29);
+		GameContext.Session.SendMessage(message, NetDeliveryMethod.ReliableSequenced, 29);
 	}
 
 	internal override void HandleInput(InputSnapshot input) {

@@ -105,7 +105,7 @@ internal abstract partial class GameScreen {
     /// checked separately, so both can fire in one frame.
     /// </summary>
     internal virtual void HandleButtons(GameTime gameTime) {
-        if (InputBindings.IsBinding46Down() || GameContext.Session.GetPlayer().ActionRequested) {
+        if (InputBindings.IsBinding46Down() || GameContext.Session.GetLocalPlayer().ActionRequested) {
             OnButtonPressed(InputBindings.Bindings[46].Button);
         }
         if (InputBindings.IsBinding47Down()) {
@@ -130,15 +130,15 @@ internal abstract partial class GameScreen {
     /// checkpoint is not found.
     /// </summary>
     internal static void UpdateSelection(GameTime gt) {
-        if (GameState.IsPaused && !GameContext.Session.GetPlayer().IsInMenu && !GameContext.Session.GetPlayer().IsChatOpen) {
-            if (GameContext.Session.GetPlayer().TargetBlock.HasValue
-                && GameContext.Session.GetPlayer().TargetBlock.Value.Target.Type == BlockType.XYZ_Checkpoint) {
+        if (GameState.IsPaused && !GameContext.Session.GetLocalPlayer().IsInMenu && !GameContext.Session.GetLocalPlayer().IsChatOpen) {
+            if (GameContext.Session.GetLocalPlayer().TargetBlock.HasValue
+                && GameContext.Session.GetLocalPlayer().TargetBlock.Value.Target.Type == BlockType.XYZ_Checkpoint) {
                 
                 // Searches linearly for the checkpoint whose position equals the targeted block;
                 // if none matches, the method returns early.
                 int cp_index = 0;
                 for (; cp_index < WorldManager.Checkpoints.Count; cp_index++) {
-                    if (WorldManager.Checkpoints[cp_index].Item1 == GameContext.Session.GetPlayer().TargetBlock.Value.Model)
+                    if (WorldManager.Checkpoints[cp_index].Item1 == GameContext.Session.GetLocalPlayer().TargetBlock.Value.Model)
                         break;
                 }
                 if (cp_index >= WorldManager.Checkpoints.Count)
@@ -364,11 +364,11 @@ internal abstract partial class GameScreen {
         newBlock.SetOrientation(orientation);
 
         // The open and powered flags are only set for tiles that are not static.
-        if (GameContext.Session.GetPlayer().PlaceOpen) {
+        if (GameContext.Session.GetLocalPlayer().PlaceOpen) {
             if (!TileTable.Tiles[(byte)type].IsStatic)
                 newBlock.SetOpen(true);
         }
-        if (GameContext.Session.GetPlayer().PlacePowered && !TileTable.Tiles[(byte)type].IsStatic)
+        if (GameContext.Session.GetLocalPlayer().PlacePowered && !TileTable.Tiles[(byte)type].IsStatic)
             newBlock.SetPowered(true);
         
         BlastFlags dir = GameContext.Session.Camera.GetHeading();

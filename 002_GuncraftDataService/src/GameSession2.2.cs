@@ -286,6 +286,7 @@ sealed partial class GameSession2
                                     FrameTimer.Start();
                                 }
                                 IsCollisionEnabled = false;
+                                GameState.Session.IsStarted = true;
                                 EnableBlur = false;
                                 IsFrozen = false;
                                 break;
@@ -1112,8 +1113,8 @@ sealed partial class GameSession2
                         {
                             GameMode mode = (GameMode)message.ReadByte();
                             GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474082924) + mode);
-                            SetCameraMode(message.ReadInt32());
-                            SetLastSyncTick(message.ReadInt32());
+                            SetRedScore(message.ReadInt32());
+                            SetBlueScore(message.ReadInt32());
                             byte count = message.ReadByte();
                             GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474082821) + count);
                             for (int i = 0; i < count; i++)

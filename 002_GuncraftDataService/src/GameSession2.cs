@@ -153,12 +153,12 @@ sealed partial class GameSession2
     HudRenderer radar;
     internal HudRenderer GetRadar() { return radar; }
     void SetRadar(HudRenderer value) { radar = value; }
-    int cameraMode;
-    internal int GetCameraMode() { return cameraMode; }
-    void SetCameraMode(int value) { cameraMode = value; }
-    int lastSyncTick;
-    internal int GetLastSyncTick() { return lastSyncTick; }
-    void SetLastSyncTick(int value) { lastSyncTick = value; }
+    int redScore;
+    internal int GetRedScore() { return redScore; }
+    void SetRedScore(int value) { redScore = value; }
+    int blueScore;
+    internal int GetBlueScore() { return blueScore; }
+    void SetBlueScore(int value) { blueScore = value; }
     int ping;
     internal int GetPing() { return ping; }
     void SetPing(int value) { ping = value; }
@@ -269,8 +269,8 @@ sealed partial class GameSession2
 
         SetTickCounter(0);
         SetPing(0);
-        SetLastSyncTick(0);
-        SetCameraMode(0);
+        SetBlueScore(0);
+        SetRedScore(0);
 
         GameState.CurrentStage = 255;
 
@@ -694,54 +694,8 @@ sealed partial class GameSession2
         Client.Connect(endPoint, message);
     }
 
-    // The names other classes use for the members above (obfuscated i.. names and others).
-    internal PlayerCharacter iiy() { return GetLocalPlayer(); }
-    internal byte iiw() { return GetLocalTeamId(); }
-    internal byte GetLocalPlayerId() { return GetLocalTeamId(); }
-    internal byte GetPlayerId() { return GetLocalTeamId(); }
-    internal RoundTimer ija() { return GetCurrentMatch(); }
-    internal RoundTimer GetMatch() { return GetCurrentMatch(); }
-    internal Dictionary<byte, PlayerCharacter> iek { get { return Players; } }
-    internal Dictionary<byte, PlayerCharacter> players { get { return Players; } }
-    internal CameraRig2 iei { get { return Camera; } }
-    internal CameraRig2 _RenderOwnershipData { get { return Camera; } }
-    internal CameraRig2 CameraRotation { get { return Camera; } set { Camera = value; } }
-    internal EntityMap iem { get { return Camera2; } }
-    internal EntityMap Objects { get { return Camera2; } }
-    internal EntityMap Units { get { return Camera2; } }
-    internal ItemStyle ihb { get { return Onslaught; } }
-    internal TrebuchetSpawnZones igo { get { return Aim; } }
-    internal int iji() { return GetCameraMode(); }
-    internal int GetRedScore() { return GetCameraMode(); }
-    internal int ijk() { return GetLastSyncTick(); }
-    internal int GetBlueScore() { return GetLastSyncTick(); }
-    internal NetOutgoingMessage ilj() { return CreateOutgoingMessage(); }
-    internal NetOutgoingMessage CreateMessage() { return CreateOutgoingMessage(); }
-    internal void ilk(NetOutgoingMessage message, NetDeliveryMethod method, int channel) { SendMessage(message, method, channel); }
-    internal GameOptions iej { get { return Config; } }
-    internal GameOptions Settings { get { return Config; } }
-    internal GameOptions Mode { get { return Config; } }
-    internal GameOptions GetServerInfo() { return Config; }
-    internal GameHost Renderer { get { return Hud; } }
-    internal GameSettings2 GetMatchSettings() { return GameState.Session; }
+    // Whether the connection to the server is up.
     internal bool IsConnected { get { return Connection != null && Connection.Status == NetConnectionStatus.Connected; } }
-    internal PlayerCharacter GetPlayer() { return GetLocalPlayer(); }
-    internal uint ier { get { return ServerIndex; } set { ServerIndex = value; } }
-    internal string ies { get { return LocalPlayerName; } set { LocalPlayerName = value; } }
-    internal long iet { get { return GameId; } set { GameId = value; } }
-    internal bool ifa { get { return IsCollisionEnabled; } set { IsCollisionEnabled = value; } }
-    internal bool ifc { get { return EnableBlur; } set { EnableBlur = value; } }
-    internal List<SceneObject> SceneObjects { get { return Projectiles; } }
-    internal EntityMap Vehicles { get { return Camera2; } }
-    internal List<GridPoint> ChangedBlocks { get { return BlockPositions; } }
-    internal void ili(PlayerCharacter player, GridPoint location, int spaceRadius, int oxygenRadius) { ClearSpawnArea(player, location, spaceRadius, oxygenRadius); }
-    internal void ill(string reason) { Disconnect(reason); }
-    internal ColorChoice ColorChoice { get { return Loadout; } set { Loadout = value; } }
-    internal uint MapId { get { return ServerIndex; } set { ServerIndex = value; } }
-    internal List<SceneObject> iel { get { return Projectiles; } }
-    internal bool iev { get { return IsPaused; } set { IsPaused = value; } }
-    internal float iez { get { return RespawnTimer; } set { RespawnTimer = value; } }
-    internal float ifd { get { return Friction; } set { Friction = value; } }
 
     // Lobby state GameLobbyScreen keeps (start request).
     internal bool IsStarting;
@@ -758,8 +712,13 @@ sealed partial class GameSession2
     internal bool HasMapBounds;
     internal bool IsReplay;
     internal bool igq;
-    // The host's pause-menu Options and the editor's exclusive content (behind the preorder check): no member or screen
-    // found for them; they do nothing yet.
-    internal void OpenOptions() { }
+    // The host's pause-menu Options: the lobby's game settings (GameModeMenuScreen) over the running game.
+    internal void OpenOptions()
+    {
+        foreach (Screen screen in GameContext.GetGame().GetScreenManager().GetScreensSnapshot())
+            if (screen is HostScreen)
+                GameContext.GetGame().GetScreenManager().AddScreen(new GameModeMenuScreen(((HostScreen)screen).lobby), PlayerIndex.One);
+    }
+    // The editor's exclusive content (behind the preorder check): no member or screen found for it; it does nothing yet.
     internal void OpenExclusiveContent() { }
 }

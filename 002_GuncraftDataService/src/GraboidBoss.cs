@@ -21,7 +21,7 @@ sealed class GraboidBoss : SegmentedWorm
 
         int walkers = 0;
 
-        foreach (Unit unit in GameContext.Session.iem.Values)
+        foreach (Unit unit in GameContext.Session.Camera2.Values)
         {
             if (unit is PathWalker && unit.OwnerId == OwnerId)
             {

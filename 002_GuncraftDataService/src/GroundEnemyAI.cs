@@ -62,7 +62,7 @@ sealed class GroundEnemyAI : PathWalker
 		
 		CheckBoundingHit(gameTime);
 		
-		if (OwnerId == GameContext.Session.GetLocalPlayerId())
+		if (OwnerId == GameContext.Session.GetLocalTeamId())
 		{
 			Chunk chunk = WorldManager.GetChunkAt(Position);
 			if (chunk == null || WorldManager.DistanceOutsideBounds(Position) >= Chunk.ChunkSize.X)
@@ -222,7 +222,7 @@ sealed class GroundEnemyAI : PathWalker
 	protected internal void CheckBoundingHit(GameTime gameTime)
 	{
 		BoundingSphere ownSphere = Primitives[0].Sphere.Transform(GetWorldMatrix());
-		foreach (SceneObject obj in GameContext.Session.SceneObjects)
+		foreach (SceneObject obj in GameContext.Session.Projectiles)
 		{
 			if (obj is Unit && obj is PathWalker)
 				continue;
@@ -834,7 +834,7 @@ sealed class GroundEnemyAI : PathWalker
 		Byte w1 = message.ReadByte();
 		Single w2 = GameState2.ByteToAngle(message.ReadByte());
 
-		if (isNew || OwnerId != GameContext.Session.GetLocalPlayerId())
+		if (isNew || OwnerId != GameContext.Session.GetLocalTeamId())
 		{
 			Position = EndPosition = StartPosition;
 			Rotation = previousRotation = networkRotation;

@@ -9,7 +9,7 @@ sealed class HomingController : ModeRule
 
 	internal override void Update(GameTime gameTime, bool z)
 	{
-		if (GameContext.Session.iiw() != missile.OwnerId) 
+		if (GameContext.Session.GetLocalTeamId() != missile.OwnerId) 
 			return; 
 
 		if (missile.Target != null) 
@@ -62,12 +62,12 @@ sealed class HomingController : ModeRule
 
 		if (TileTable.Tiles[(int)currentBlock.Type].kbu) return true;
 
-		PlayerCharacter gob = GameContext.Session.iek[missile.OwnerId];
+		PlayerCharacter gob = GameContext.Session.Players[missile.OwnerId];
 
 		BoundingSphere projectileBall = new BoundingSphere(Microsoft.Xna.Framework.Vector3.Zero, 0.25f).Transform(missile.GetWorldMatrix());
 		BoundingSphere boundingBall;
 
-		foreach (SceneObject mutanFantasma in GameContext.Session.iel)
+		foreach (SceneObject mutanFantasma in GameContext.Session.Projectiles)
 		{ 
 			if (mutanFantasma is SeekerDrone)
 				continue; 

@@ -15,7 +15,7 @@ internal sealed class HostScreen : Screen
     internal readonly ChatConsole cursor;
     private bool GameHasBegun = false;
     private readonly bool Server;
-    private readonly GameLobbyScreen lobby;
+    internal readonly GameLobbyScreen lobby;
 
     internal HostScreen(GameOptions menu, bool ser)
     {

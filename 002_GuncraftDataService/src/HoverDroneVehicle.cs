@@ -98,7 +98,7 @@ internal sealed class HoverDroneVehicle : Vehicle {
     }
 
     protected internal override void SpawnDamageEffects(GameTime gameTime) {
-        if (SpawnOwnerId == GameContext.Session.GetLocalPlayerId()) {
+        if (SpawnOwnerId == GameContext.Session.GetLocalTeamId()) {
             if (GetDriver() != null && GameState.Session.Mode != GameMode.Race) {
                 PlayerCharacter.NotifyVehicleExit(ObjectId, GetDriver().PlayerId);
                 Dismount(GetDriver());
@@ -123,7 +123,7 @@ internal sealed class HoverDroneVehicle : Vehicle {
 
     internal override void ApplyNetworkUpdate(NetIncomingMessage inc, bool shouldMove, byte netState) {
         base.ApplyNetworkUpdate(inc, shouldMove, netState);
-        if (shouldMove && SpawnOwnerId == GameContext.Session.GetLocalPlayerId()) {
+        if (shouldMove && SpawnOwnerId == GameContext.Session.GetLocalTeamId()) {
             GameContext.Session.GetLocalPlayer().RequestVehicleEntry(ObjectId, false);
             foreach (Occupant slot in GameContext.Session.GetLocalPlayer().WeaponSlots) {
                 if (slot != null) {

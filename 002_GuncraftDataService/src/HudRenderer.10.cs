@@ -8,11 +8,11 @@ internal sealed partial class HudRenderer
     private void DrawRoundTimer(SpriteBatch spritebatch) {
         float textToDraw = 0.0f;
 
-        if (GameContext.Session.ifa) {
-            textToDraw = GameContext.Session.iez;
+        if (GameContext.Session.IsCollisionEnabled) {
+            textToDraw = GameContext.Session.RespawnTimer;
         }
-        else if (GameContext.Session.ifc) {
-            textToDraw = GameContext.Session.ifd;
+        else if (GameContext.Session.EnableBlur) {
+            textToDraw = GameContext.Session.Friction;
         }
         else if (GameContext.Session.IsFrozen) {
             SpriteHelper.DrawTime(spritebatch, this.Font, (int)GameContext.Session.Fov, new Vector2(664f, 328f), Color.LightGreen, Color.DarkGreen);
@@ -23,8 +23,8 @@ internal sealed partial class HudRenderer
             textToDraw = GameContext.Session.GetCurrentMatch().TimeRemaining;
         }
 
-        if ((GameContext.Session.ifa && !GameState.IsPaused) || (GameState.Session.IsTimed || GameContext.Session.ifc)) {
-            if (GameState.Session.IsTimed || GameContext.Session.ifc) {
+        if ((GameContext.Session.IsCollisionEnabled && !GameState.IsPaused) || (GameState.Session.IsTimed || GameContext.Session.EnableBlur)) {
+            if (GameState.Session.IsTimed || GameContext.Session.EnableBlur) {
                 Vector2 info = this.Font.MeasureString(ResourceStrings.ResolveString(474077870));
                 this.TooltipBounds.Width = 125;
                 this.TooltipBounds.Height = (int)info.Y + 20;
@@ -33,7 +33,7 @@ internal sealed partial class HudRenderer
                 spritebatch.Draw(SpriteHelper.secondaryTexture, new Rectangle(this.TooltipBounds.Left - 3, this.TooltipBounds.Top + 3, SpriteAtlas.jmb.Width, SpriteAtlas.jmb.Height), SpriteAtlas.jmb, GetLocalPlayer().GetNameColor());
             }
 
-            if (GameContext.Session.ifa) {
+            if (GameContext.Session.IsCollisionEnabled) {
                 SpriteHelper.DrawTime(spritebatch, this.Font, (int)textToDraw, new Vector2(664f, 328f), Color.LightGreen, Color.DarkGreen);
 
                 return;
@@ -165,9 +165,9 @@ internal sealed partial class HudRenderer
             Rectangle gridPosition = new Rectangle(this.ToolbarBounds.Left + 2 + huddieReferece.SelectedIndex() * SpriteAtlas.jmg.Width,
                 this.ToolbarBounds.Top + 1, propertiesSize.X, propertiesSize.Y);
 
-            if (WorldManager.ActiveBlockTypes[GameContext.Session.iiy().GetBuildTool().SelectedIndex()] == BlockType.XYZ_GunHandle ||
-                WorldManager.ActiveBlockTypes[GameContext.Session.iiy().GetBuildTool().SelectedIndex()] == BlockType.XYZ_MuzzleFlash || GameState.Session.Mode == GameMode.SiegeMode) {
-                BlockType blockType = WorldManager.ActiveBlockTypes[GameContext.Session.iiy().GetBuildTool().SelectedIndex()];
+            if (WorldManager.ActiveBlockTypes[GameContext.Session.GetLocalPlayer().GetBuildTool().SelectedIndex()] == BlockType.XYZ_GunHandle ||
+                WorldManager.ActiveBlockTypes[GameContext.Session.GetLocalPlayer().GetBuildTool().SelectedIndex()] == BlockType.XYZ_MuzzleFlash || GameState.Session.Mode == GameMode.SiegeMode) {
+                BlockType blockType = WorldManager.ActiveBlockTypes[GameContext.Session.GetLocalPlayer().GetBuildTool().SelectedIndex()];
                 Rectangle drawPosition = new Rectangle(640 - propertiesSize.X, ToolbarBounds.Top, propertiesSize.X, propertiesSize.Y);
                 this.DrawBlockIcon(blockType, spritebatch, drawPosition, Color.White);
                 spritebatch.Draw(SpriteHelper.secondaryTexture, new Vector2(drawPosition.Left - 11, drawPosition.Top - 12), SpriteAtlas.jme, GetLocalPlayer().GetNameColor());
@@ -197,7 +197,7 @@ internal sealed partial class HudRenderer
 
             string puschart = huddieReferece.SelectedBlockType() != BlockType.XYZ_SolidColorGC
                ? CategoryLabels.fyj[(byte)WorldManager.ActiveBlockTypes[huddieReferece.SelectedIndex()]]
-               : $"{GameContext.Session.Palette[GameContext.Session.iiy().GetBuildTool().SelectedIndex()]}";
+               : $"{GameContext.Session.Palette[GameContext.Session.GetLocalPlayer().GetBuildTool().SelectedIndex()]}";
 
             if (!GameState.IsPaused) {
                 puschart += ResourceStrings.ResolveString(474061144) + maxXp + ResourceStrings.ResolveString(474071202);
@@ -213,11 +213,11 @@ internal sealed partial class HudRenderer
                 textPosition = new Vector2(gridPosition.Left + (gridPosition.Width - textMeasurement.X) / 2, gridPosition.Top - textMeasurement.Y * 1.5f - 5);
             }
 
-            if (GameContext.Session.iiy().ejo) {
+            if (GameContext.Session.GetLocalPlayer().ejo) {
                 SpriteHelper.DrawCenteredString(spritebatch, Font, ResourceStrings2.cgk(), new Vector2(640, textPosition.Y - 24f), Color.LightGreen, Color.DarkGreen);
             }
 
-            if (GameContext.Session.iiy().ejp) {
+            if (GameContext.Session.GetLocalPlayer().ejp) {
                 SpriteHelper.DrawCenteredString(spritebatch, Font, ResourceStrings2.ctz(), new Vector2(640, textPosition.Y - 48f), Color.LightBlue, Color.DarkBlue);
             }
 
@@ -272,7 +272,7 @@ internal sealed partial class HudRenderer
 
     private void DrawHealthIcon(SpriteBatch spritebatch) {
         spritebatch.Draw(SpriteHelper.secondaryTexture, new Vector2(this.StatusBounds.Right + 32, this.StatusBounds.Bottom - 32 - SpriteAtlas.jni.Height),
-            SpriteAtlas.jni, GameContext.Session.iiy().GetNameColor());
+            SpriteAtlas.jni, GameContext.Session.GetLocalPlayer().GetNameColor());
     }
 
     internal void DrawStarfield(SpriteBatch spritebatch) {
@@ -302,7 +302,7 @@ internal sealed partial class HudRenderer
 
 
     internal void DrawRoundProgress(SpriteBatch spritebatch) {
-        Catapult weapon = GameContext.Session.iiy().Vehicle as Catapult;
+        Catapult weapon = GameContext.Session.GetLocalPlayer().Vehicle as Catapult;
 
         if (weapon == null) {
             return;
@@ -341,7 +341,7 @@ internal sealed partial class HudRenderer
     }
 
     internal void DrawScoreMessage(SpriteBatch spritebatch) {
-        CannonTurret turret = GameContext.Session.iiy().Vehicle as CannonTurret;
+        CannonTurret turret = GameContext.Session.GetLocalPlayer().Vehicle as CannonTurret;
 
         if (turret == null) {
             return;
@@ -365,7 +365,7 @@ internal sealed partial class HudRenderer
 
     internal void DrawProgressBar(SpriteBatch spritebatch) {
 
-        HoverDroneVehicle casted = GameContext.Session.iiy().Vehicle as HoverDroneVehicle;
+        HoverDroneVehicle casted = GameContext.Session.GetLocalPlayer().Vehicle as HoverDroneVehicle;
 
         if (casted == null) {
             return;
@@ -426,7 +426,7 @@ internal sealed partial class HudRenderer
             }
         }
 
-        if (!GameContext.Session.iev) {
+        if (!GameContext.Session.IsPaused) {
             this.GetFeed().Update(comarcaPalanciana);
         }
     }

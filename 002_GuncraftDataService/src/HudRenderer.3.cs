@@ -20,11 +20,11 @@ internal sealed partial class HudRenderer
             barWidth=healthFraction*SpriteAtlas.TankHullSource.Width;
             rotation=((TankUnit)GameContext.Session.GetLocalPlayer().Vehicle).yaw;
         }
-        else if (GameContext.Session.players.ContainsKey(GameContext.Session.GetLocalPlayer().GetSpectatedId()) && !GameContext.Session.players[GameContext.Session.GetLocalPlayer().GetSpectatedId()].IsDestroyed() && GameContext.Session.players[GameContext.Session.GetLocalPlayer().GetSpectatedId()].Vehicle is TankUnit)
+        else if (GameContext.Session.Players.ContainsKey(GameContext.Session.GetLocalPlayer().GetSpectatedId()) && !GameContext.Session.Players[GameContext.Session.GetLocalPlayer().GetSpectatedId()].IsDestroyed() && GameContext.Session.Players[GameContext.Session.GetLocalPlayer().GetSpectatedId()].Vehicle is TankUnit)
         {
             gaugeColor=Color.LawnGreen;
             barWidth=(float)SpriteAtlas.TankHullSource.Width;
-            rotation=((TankUnit)GameContext.Session.players[GameContext.Session.GetLocalPlayer().GetSpectatedId()].Vehicle).yaw;
+            rotation=((TankUnit)GameContext.Session.Players[GameContext.Session.GetLocalPlayer().GetSpectatedId()].Vehicle).yaw;
         }
         else
         {

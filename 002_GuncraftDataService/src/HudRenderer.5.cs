@@ -43,9 +43,9 @@ internal sealed partial class HudRenderer
 				SpriteAtlas.SlotFrame,
 				GetLocalPlayer().GetNameColor());
 
-			for (int index = 0; index < GameContext.Session.GetPlayer().WeaponSlots.Length; ++index)
+			for (int index = 0; index < GameContext.Session.GetLocalPlayer().WeaponSlots.Length; ++index)
 			{
-				var slot = GameContext.Session.GetPlayer().WeaponSlots[index];
+				var slot = GameContext.Session.GetLocalPlayer().WeaponSlots[index];
 
 				if (slot != null)
 				{
@@ -114,11 +114,11 @@ internal sealed partial class HudRenderer
 
 					if (slot.IsActive && slot.Item is JetpackItem)
 					{
-						bouncePad = GameContext.Session.GetPlayer().GetBehaviour() as BouncePad;
+						bouncePad = GameContext.Session.GetLocalPlayer().GetBehaviour() as BouncePad;
 
 						if (null != bouncePad)
 						{
-							int indicatorHeight = (int)(availableSize / GameContext.Session.GetPlayer().WeaponSlots.Length * bouncePad.GetJumpCharge() / 100f) - 5;
+							int indicatorHeight = (int)(availableSize / GameContext.Session.GetLocalPlayer().WeaponSlots.Length * bouncePad.GetJumpCharge() / 100f) - 5;
 							Rectangle indicatorRect = new Rectangle(
 								(int)(menuPoints[index].X - 20f),
 								(int)menuPoints[index].Y + (availableSize / 3 - 5) - indicatorHeight,
@@ -190,8 +190,8 @@ internal sealed partial class HudRenderer
 		if ((!(GetLocalPlayer().Vehicle is HoverDroneVehicle) && !(GetLocalPlayer().Vehicle is RotatingTurret)) || GameState.Session.Mode == GameMode.Race)
 		{
 			int cycles;
-			int initialLife = GameContext.Session.GetPlayer().InitialLife;
-			int remainingLife = GameContext.Session.GetPlayer().RemainingLife;
+			int initialLife = GameContext.Session.GetLocalPlayer().InitialLife;
+			int remainingLife = GameContext.Session.GetLocalPlayer().RemainingLife;
 
 			if (remainingLife < initialLife)
 			{
@@ -547,7 +547,7 @@ internal sealed partial class HudRenderer
 				SpriteAtlas.BorderCorner.Width,
 				SpriteAtlas.BorderCorner.Height),
 			SpriteAtlas.BorderCorner,
-			Color.White * GameContext.Session.GetPlayer().HitCooldowns[0],
+			Color.White * GameContext.Session.GetLocalPlayer().HitCooldowns[0],
 			0,
 			cornerOrigin,
 			SpriteEffects.FlipVertically,
@@ -560,7 +560,7 @@ internal sealed partial class HudRenderer
 				SpriteAtlas.BorderEdge.Width,
 				SpriteAtlas.BorderEdge.Height),
 			SpriteAtlas.BorderEdge,
-			Color.White * GameContext.Session.GetPlayer().HitCooldowns[1],
+			Color.White * GameContext.Session.GetLocalPlayer().HitCooldowns[1],
 			0,
 			edgeOrigin,
 			SpriteEffects.FlipHorizontally | SpriteEffects.FlipVertically,
@@ -573,7 +573,7 @@ internal sealed partial class HudRenderer
 				SpriteAtlas.BorderCorner.Width,
 				SpriteAtlas.BorderCorner.Height),
 			SpriteAtlas.BorderCorner,
-			Color.White * GameContext.Session.GetPlayer().HitCooldowns[2],
+			Color.White * GameContext.Session.GetLocalPlayer().HitCooldowns[2],
 			MathHelper.PiOver2 * -1,
 			cornerOrigin,
 			SpriteEffects.None,
@@ -586,7 +586,7 @@ internal sealed partial class HudRenderer
 				SpriteAtlas.BorderEdge.Width,
 				SpriteAtlas.BorderEdge.Height),
 			SpriteAtlas.BorderEdge,
-			Color.White * GameContext.Session.GetPlayer().HitCooldowns[3],
+			Color.White * GameContext.Session.GetLocalPlayer().HitCooldowns[3],
 			0,
 			edgeOrigin,
 			SpriteEffects.FlipHorizontally,
@@ -599,7 +599,7 @@ internal sealed partial class HudRenderer
 				SpriteAtlas.BorderCorner.Width,
 				SpriteAtlas.BorderCorner.Height),
 			SpriteAtlas.BorderCorner,
-			Color.White * GameContext.Session.GetPlayer().HitCooldowns[4],
+			Color.White * GameContext.Session.GetLocalPlayer().HitCooldowns[4],
 			0,
 			cornerOrigin,
 			SpriteEffects.None,
@@ -612,7 +612,7 @@ internal sealed partial class HudRenderer
 				SpriteAtlas.BorderEdge.Width,
 				SpriteAtlas.BorderEdge.Height),
 			SpriteAtlas.BorderEdge,
-			Color.White * GameContext.Session.GetPlayer().HitCooldowns[5],
+			Color.White * GameContext.Session.GetLocalPlayer().HitCooldowns[5],
 			0,
 			edgeOrigin,
 			SpriteEffects.None,
@@ -625,7 +625,7 @@ internal sealed partial class HudRenderer
 				SpriteAtlas.BorderCorner.Width,
 				SpriteAtlas.BorderCorner.Height),
 			SpriteAtlas.BorderCorner,
-			Color.White * GameContext.Session.GetPlayer().HitCooldowns[6],
+			Color.White * GameContext.Session.GetLocalPlayer().HitCooldowns[6],
 			MathHelper.PiOver2,
 			cornerOrigin,
 			SpriteEffects.None,
@@ -638,7 +638,7 @@ internal sealed partial class HudRenderer
 				SpriteAtlas.BorderEdge.Width,
 				SpriteAtlas.BorderEdge.Height),
 			SpriteAtlas.BorderEdge,
-			Color.White * GameContext.Session.GetPlayer().HitCooldowns[7],
+			Color.White * GameContext.Session.GetLocalPlayer().HitCooldowns[7],
 			0,
 			edgeOrigin,
 			SpriteEffects.FlipVertically,
@@ -677,15 +677,15 @@ internal sealed partial class HudRenderer
 		this.leftPanelArea.Y = ammoPanelRect.Bottom + 15 - 3;
 
 		if (!GameState2.IsMeleeTool(GetViewedEntity().Data.Kind) ||
-			GameContext.Session.GetPlayer().PresetTimer > 0f)
+			GameContext.Session.GetLocalPlayer().PresetTimer > 0f)
 		{
 			Texture2D usedTexture = null;
 			Rectangle? usedRectangle = null;
 
-			if (GameContext.Session.GetPlayer().PresetTimer > 0f)
+			if (GameContext.Session.GetLocalPlayer().PresetTimer > 0f)
 			{
 				usedTexture = SpriteHelper.secondaryTexture;
-				usedRectangle = SpriteAtlas.WeaponIcons[(byte)PlayerCharacter.PresetWeapons[GameContext.Session.GetPlayer().PresetIndex]];
+				usedRectangle = SpriteAtlas.WeaponIcons[(byte)PlayerCharacter.PresetWeapons[GameContext.Session.GetLocalPlayer().PresetIndex]];
 			}
 			else
 			{
@@ -914,7 +914,7 @@ internal sealed partial class HudRenderer
 
 	private void DrawReserveIcon(SpriteBatch spriteBatch)
 	{
-		if (GameContext.Session.GetPlayer().IsCarrying && GameContext.Session.GetPlayer().Vehicle == null)
+		if (GameContext.Session.GetLocalPlayer().IsCarrying && GameContext.Session.GetLocalPlayer().Vehicle == null)
 		{
 			spriteBatch.Draw(
 				SpriteHelper.secondaryTexture,

@@ -17,12 +17,12 @@ internal sealed partial class HudRenderer
                 return;
             case GameMode.DeathMatch:
                 leftPlayers.Clear();
-                foreach (var player in GameContext.Session.iek.Values)
+                foreach (var player in GameContext.Session.Players.Values)
                 {
                     leftPlayers.Add(player);
                 }
 
-                if (GameContext.Session.iek.Count > 0)
+                if (GameContext.Session.Players.Count > 0)
                 {
                     SortPlayers(GameMode.DeathMatch, leftPlayers);
                     fadeTimer = (barBounds.Width - 5) * GetLocalPlayer().GetKills() / (float)GameContext.Session.GetCurrentMatch().LapLimit;
@@ -35,7 +35,7 @@ internal sealed partial class HudRenderer
                                new Vector2(barBounds.Right - 15 - Font.MeasureString(GetLocalPlayer().GetKills().ToString()).X, barBounds.Top - 64),
                                Color.Yellow, Color.Black);
                         spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 70), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
-                        if (GameContext.Session.iek.Count > 1)
+                        if (GameContext.Session.Players.Count > 1)
                         {
                             pulseTimer = (barBounds.Width - 5) * leftPlayers[1].GetKills() / (float)GameContext.Session.GetCurrentMatch().LapLimit;
                             SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 32, barBounds.Width - 5, 24),
@@ -70,26 +70,26 @@ internal sealed partial class HudRenderer
                 break;
             case GameMode.TeamDeathMatch:
             case GameMode.CaptureTheFlag:
-                if (GameContext.Session.iek.Count > 0)
+                if (GameContext.Session.Players.Count > 0)
                 {
-                    var redWidth = (barBounds.Width - 5) * (float)GameContext.Session.iji() / GameContext.Session.GetCurrentMatch().LapLimit;
-                    var blueWidth = (barBounds.Width - 5) * (float)GameContext.Session.ijk() / GameContext.Session.GetCurrentMatch().LapLimit;
-                    if (GameContext.Session.iji() < GameContext.Session.ijk())
+                    var redWidth = (barBounds.Width - 5) * (float)GameContext.Session.GetRedScore() / GameContext.Session.GetCurrentMatch().LapLimit;
+                    var blueWidth = (barBounds.Width - 5) * (float)GameContext.Session.GetBlueScore() / GameContext.Session.GetCurrentMatch().LapLimit;
+                    if (GameContext.Session.GetRedScore() < GameContext.Session.GetBlueScore())
                     {
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 20, barBounds.Width - 5, 24),
                                   Color.White * 0.1f);
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 20, (int)redWidth, 24), Color.Red);
-                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GameContext.Session.iji().ToString(),
+                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GameContext.Session.GetRedScore().ToString(),
                                new Vector2(
-                                   barBounds.Right - 15 - Font.MeasureString(GameContext.Session.iji().ToString()).X, barBounds.Top - 20),
+                                   barBounds.Right - 15 - Font.MeasureString(GameContext.Session.GetRedScore().ToString()).X, barBounds.Top - 20),
                                Color.LightSalmon, Color.Black);
                         spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 26), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, barBounds.Width - 5, 24),
                                   Color.White * 0.1f);
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, (int)blueWidth, 24), Color.Blue);
-                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GameContext.Session.ijk().ToString(),
+                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GameContext.Session.GetBlueScore().ToString(),
                                new Vector2(
-                                   barBounds.Right - 15 - Font.MeasureString(GameContext.Session.ijk().ToString()).X, barBounds.Top - 64),
+                                   barBounds.Right - 15 - Font.MeasureString(GameContext.Session.GetBlueScore().ToString()).X, barBounds.Top - 64),
                                Color.LightBlue, Color.Black);
                         spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 70), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
                     }
@@ -98,17 +98,17 @@ internal sealed partial class HudRenderer
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 20, barBounds.Width - 5, 24),
                                   Color.White * 0.1f);
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 20, (int)blueWidth, 24), Color.Blue);
-                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GameContext.Session.ijk().ToString(),
+                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GameContext.Session.GetBlueScore().ToString(),
                                new Vector2(
-                                   barBounds.Right - 15 - Font.MeasureString(GameContext.Session.ijk().ToString()).X, barBounds.Top - 20),
+                                   barBounds.Right - 15 - Font.MeasureString(GameContext.Session.GetBlueScore().ToString()).X, barBounds.Top - 20),
                                Color.LightBlue, Color.Black);
                         spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 26), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, barBounds.Width - 5, 24),
                                   Color.White * 0.1f);
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, (int)redWidth, 24), Color.Red);
-                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GameContext.Session.iji().ToString(),
+                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GameContext.Session.GetRedScore().ToString(),
                                new Vector2(
-                                   barBounds.Right - 15 - Font.MeasureString(GameContext.Session.iji().ToString()).X, barBounds.Top - 64),
+                                   barBounds.Right - 15 - Font.MeasureString(GameContext.Session.GetRedScore().ToString()).X, barBounds.Top - 64),
                                Color.LightSalmon, Color.Black);
                         spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 70), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
                     }
@@ -116,26 +116,26 @@ internal sealed partial class HudRenderer
 
                 break;
             case GameMode.SiegeMode:
-                if (GameContext.Session.iek.Count > 0 && GameContext.Session.igo != null)
+                if (GameContext.Session.Players.Count > 0 && GameContext.Session.Aim != null)
                 {
-                    var redSiegeWidth = (barBounds.Width - 5) * (float)GameContext.Session.igo.RedSlot / GameState2.ConfigFileNames.Length;
-                    var blueSiegeWidth = (barBounds.Width - 5) * (float)GameContext.Session.igo.BlueSlot / GameState2.ConfigFileNames.Length;
-                    if (GameContext.Session.igo.RedSlot < GameContext.Session.igo.BlueSlot)
+                    var redSiegeWidth = (barBounds.Width - 5) * (float)GameContext.Session.Aim.RedSlot / GameState2.ConfigFileNames.Length;
+                    var blueSiegeWidth = (barBounds.Width - 5) * (float)GameContext.Session.Aim.BlueSlot / GameState2.ConfigFileNames.Length;
+                    if (GameContext.Session.Aim.RedSlot < GameContext.Session.Aim.BlueSlot)
                     {
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 20, barBounds.Width - 5, 24),
                                   Color.White * 0.1f);
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 20, (int)redSiegeWidth, 24), Color.Red);
-                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GameContext.Session.igo.RedSlot.ToString(),
+                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GameContext.Session.Aim.RedSlot.ToString(),
                                new Vector2(
-                                   barBounds.Right - 15 - Font.MeasureString(GameContext.Session.iji().ToString()).X, barBounds.Top - 20),
+                                   barBounds.Right - 15 - Font.MeasureString(GameContext.Session.GetRedScore().ToString()).X, barBounds.Top - 20),
                                Color.LightSalmon, Color.Black);
                         spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 26), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, barBounds.Width - 5, 24),
                                   Color.White * 0.1f);
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, (int)blueSiegeWidth, 24), Color.Blue);
-                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GameContext.Session.igo.BlueSlot.ToString(),
+                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GameContext.Session.Aim.BlueSlot.ToString(),
                                new Vector2(
-                                   barBounds.Right - 15 - Font.MeasureString(GameContext.Session.ijk().ToString()).X, barBounds.Top - 64),
+                                   barBounds.Right - 15 - Font.MeasureString(GameContext.Session.GetBlueScore().ToString()).X, barBounds.Top - 64),
                                Color.LightBlue, Color.Black);
                         spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 70), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
                     }
@@ -144,17 +144,17 @@ internal sealed partial class HudRenderer
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 20, barBounds.Width - 5, 24),
                                   Color.White * 0.1f);
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 20, (int)blueSiegeWidth, 24), Color.Blue);
-                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GameContext.Session.igo.BlueSlot.ToString(),
+                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GameContext.Session.Aim.BlueSlot.ToString(),
                                new Vector2(
-                                   barBounds.Right - 15 - Font.MeasureString(GameContext.Session.ijk().ToString()).X, barBounds.Top - 20),
+                                   barBounds.Right - 15 - Font.MeasureString(GameContext.Session.GetBlueScore().ToString()).X, barBounds.Top - 20),
                                Color.LightBlue, Color.Black);
                         spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 26), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, barBounds.Width - 5, 24),
                                   Color.White * 0.1f);
                         SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 64, (int)redSiegeWidth, 24), Color.Red);
-                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GameContext.Session.igo.RedSlot.ToString(),
+                        SpriteHelper.DrawOutlinedString(spriteBatch, Font, GameContext.Session.Aim.RedSlot.ToString(),
                                new Vector2(
-                                   barBounds.Right - 15 - Font.MeasureString(GameContext.Session.iji().ToString()).X, barBounds.Top - 64),
+                                   barBounds.Right - 15 - Font.MeasureString(GameContext.Session.GetRedScore().ToString()).X, barBounds.Top - 64),
                                Color.LightSalmon, Color.Black);
                         spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 70), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
                     }
@@ -164,12 +164,12 @@ internal sealed partial class HudRenderer
             case GameMode.Onslaught:
             case GameMode.MeteorSurvival:
                 leftPlayers.Clear();
-                foreach (var player in GameContext.Session.iek.Values)
+                foreach (var player in GameContext.Session.Players.Values)
                 {
                     leftPlayers.Add(player);
                 }
 
-                if (GameContext.Session.iek.Count > 0)
+                if (GameContext.Session.Players.Count > 0)
                 {
                     SortPlayers(GameMode.Spleef, leftPlayers);
                     fadeTimer = (barBounds.Width - 5) * (float)GetLocalPlayer().GetScore() / leftPlayers[0].GetScore();
@@ -182,7 +182,7 @@ internal sealed partial class HudRenderer
                                new Vector2(barBounds.Right - 15 - Font.MeasureString(GetLocalPlayer().GetScore().ToString()).X,
                                            barBounds.Top - 64), Color.Yellow, Color.Black);
                         spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 70), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
-                        if (GameContext.Session.iek.Count > 1)
+                        if (GameContext.Session.Players.Count > 1)
                         {
                             pulseTimer = (barBounds.Width - 5) * (float)leftPlayers[1].GetScore() / GetLocalPlayer().GetScore();
                             SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 32, barBounds.Width - 5, 24),
@@ -218,12 +218,12 @@ internal sealed partial class HudRenderer
                 break;
             case GameMode.Spleef:
                 leftPlayers.Clear();
-                foreach (var player in GameContext.Session.iek.Values)
+                foreach (var player in GameContext.Session.Players.Values)
                 {
                     leftPlayers.Add(player);
                 }
 
-                if (GameContext.Session.iek.Count > 0)
+                if (GameContext.Session.Players.Count > 0)
                 {
                     SortPlayers(GameMode.Spleef, leftPlayers);
                     fadeTimer = (barBounds.Width - 5) * GetLocalPlayer().GetScore() / (float)GameContext.Session.GetCurrentMatch().LapLimit;
@@ -236,7 +236,7 @@ internal sealed partial class HudRenderer
                                new Vector2(barBounds.Right - 15 - Font.MeasureString(GetLocalPlayer().GetKills().ToString()).X,
                                            barBounds.Top - 64), Color.Yellow, Color.Black);
                         spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 70), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
-                        if (GameContext.Session.iek.Count > 1)
+                        if (GameContext.Session.Players.Count > 1)
                         {
                             pulseTimer = (barBounds.Width - 5) * leftPlayers[1].GetScore() / (float)GameContext.Session.GetCurrentMatch().LapLimit;
                             SpriteHelper.FillRect(spriteBatch, new Rectangle(barBounds.Left - 3, barBounds.Top - 32, barBounds.Width - 5, 24),
@@ -272,7 +272,7 @@ internal sealed partial class HudRenderer
                 break;
             case GameMode.Race:
                 leftPlayers.Clear();
-                foreach (var player in GameContext.Session.iek.Values)
+                foreach (var player in GameContext.Session.Players.Values)
                 {
                     if (!player.IsEliminated && !player.IsPaused && player.Team != Team.XYZ_Spectator)
                     {
@@ -369,7 +369,7 @@ internal sealed partial class HudRenderer
                 var labelIndex = 0;
                 for (var i = 0; i < leftPlayers.Count; i++)
                 {
-                    if (leftPlayers[i] == GameContext.Session.iiy())
+                    if (leftPlayers[i] == GameContext.Session.GetLocalPlayer())
                     {
                         SpriteHelper.DrawOutlinedString(spriteBatch, Font, labelNames[labelIndex], new Vector2(barBounds.Left, barBounds.Bottom - 30), Color.White,
                                Color.Black);

@@ -7,7 +7,7 @@ internal sealed partial class HudRenderer
     private void DrawScoreboard2(SpriteBatch sb)
     {
         int teamHeaderRows;
-        if (GameContext.Session.GetMatchSettings().Mode != GameMode.TeamDeathMatch && GameContext.Session.GetMatchSettings().Mode != GameMode.CaptureTheFlag && GameContext.Session.GetMatchSettings().Mode != GameMode.CaptureAndHold && GameContext.Session.GetMatchSettings().Mode != GameMode.SiegeMode)
+        if (GameState.Session.Mode != GameMode.TeamDeathMatch && GameState.Session.Mode != GameMode.CaptureTheFlag && GameState.Session.Mode != GameMode.CaptureAndHold && GameState.Session.Mode != GameMode.SiegeMode)
         {
             teamHeaderRows = 0;
         }
@@ -47,7 +47,7 @@ internal sealed partial class HudRenderer
         }
         if (!roundTimerShown)
         {
-            SpriteHelper.DrawOutlinedString(sb, Font, GameContext.Session.Settings.ServerName, new Vector2(killFeedArea.Left + 100, killFeedArea.Top + 4), Color.White, Color.Black);
+            SpriteHelper.DrawOutlinedString(sb, Font, GameContext.Session.Config.ServerName, new Vector2(killFeedArea.Left + 100, killFeedArea.Top + 4), Color.White, Color.Black);
         }
 
         var integerFormat = ResourceStrings.ResolveString(474061246);
@@ -79,7 +79,7 @@ internal sealed partial class HudRenderer
                 for (var row = 0; row < leftPlayers.Count; row++)
                 {
                     var player = leftPlayers[row];
-                    var name = GameContext.Session.Settings.IsLocal ? player.Profile.Name : GameSession.FormatPlayerName(player.Profile.Name, true);
+                    var name = GameContext.Session.Config.IsLocal ? player.Profile.Name : GameSession.FormatPlayerName(player.Profile.Name, true);
                     rowY = killFeedArea.Top + (row + 2 + teamHeaderRows) * 24 + 8;
                     SignalBarsRenderer.DrawSignalBars(sb, player.PlayerId, new Vector2(killFeedArea.Left + 80, rowY + 5f));
                     if (player == GameContext.Session.GetLocalPlayer())
@@ -176,7 +176,7 @@ internal sealed partial class HudRenderer
                         player = rightPlayers[row - blueCount];
                         rank = row - blueCount + 1;
                     }
-                    var name = GameContext.Session.Settings.IsLocal ? player.Profile.Name : GameSession.FormatPlayerName(player.Profile.Name, true);
+                    var name = GameContext.Session.Config.IsLocal ? player.Profile.Name : GameSession.FormatPlayerName(player.Profile.Name, true);
                     SignalBarsRenderer.DrawSignalBars(sb, player.PlayerId, new Vector2(killFeedArea.Left + 80, rowY + 5f));
                     if (player == GameContext.Session.GetLocalPlayer())
                     {
@@ -194,7 +194,7 @@ internal sealed partial class HudRenderer
                 {
                     if (player.IsEliminated || player.IsPaused || player.Team == Team.XYZ_Spectator) { continue; }
 
-                    var name = GameContext.Session.Settings.IsLocal ? player.Profile.Name : GameSession.FormatPlayerName(player.Profile.Name, true);
+                    var name = GameContext.Session.Config.IsLocal ? player.Profile.Name : GameSession.FormatPlayerName(player.Profile.Name, true);
                     rowY = killFeedArea.Top + (listed + 2 + teamHeaderRows) * 24 + 8;
                     SignalBarsRenderer.DrawSignalBars(sb, player.PlayerId, new Vector2(killFeedArea.Left + 80, rowY + 5f));
                     if (player == GameContext.Session.GetLocalPlayer())
@@ -226,7 +226,7 @@ internal sealed partial class HudRenderer
                 for (var row = 0; row < leftPlayers.Count; row++)
                 {
                     var player = leftPlayers[row];
-                    var name = GameContext.Session.Settings.IsLocal ? player.Profile.Name : GameSession.FormatPlayerName(player.Profile.Name, true);
+                    var name = GameContext.Session.Config.IsLocal ? player.Profile.Name : GameSession.FormatPlayerName(player.Profile.Name, true);
                     var rowColor = (player.GetDeaths() == 0 ? Color.White : Color.Gray);
                     rowY = killFeedArea.Top + (row + 2 + teamHeaderRows) * 24 + 8;
                     SignalBarsRenderer.DrawSignalBars(sb, player.PlayerId, new Vector2(killFeedArea.Left + 80, rowY + 5f));
@@ -257,7 +257,7 @@ internal sealed partial class HudRenderer
                 for (var row = 0; row < leftPlayers.Count; row++)
                 {
                     var player = leftPlayers[row];
-                    var name = GameContext.Session.Settings.IsLocal ? player.Profile.Name : GameSession.FormatPlayerName(player.Profile.Name, true);
+                    var name = GameContext.Session.Config.IsLocal ? player.Profile.Name : GameSession.FormatPlayerName(player.Profile.Name, true);
                     var rowColor = (player.GetDeaths() == 0 ? Color.White : Color.Gray);
                     rowY = killFeedArea.Top + (row + 2 + teamHeaderRows) * 24 + 8;
                     SignalBarsRenderer.DrawSignalBars(sb, player.PlayerId, new Vector2(killFeedArea.Left + 80, rowY + 5f));
@@ -281,7 +281,7 @@ internal sealed partial class HudRenderer
                     leftPlayers.Add(player);
                 }
 
-                SortPlayers(GameContext.Session.GetMatchSettings().Mode, leftPlayers);
+                SortPlayers(GameState.Session.Mode, leftPlayers);
 
                 rowY = killFeedArea.Top + (teamHeaderRows + 1) * 24 + 8;
                 SpriteHelper.DrawOutlinedString(sb, Font, ResourceStrings2.NameHeader(), new Vector2(killFeedArea.Left + 100, rowY), Color.White, Color.Black);
@@ -289,7 +289,7 @@ internal sealed partial class HudRenderer
                 for (var row = 0; row < leftPlayers.Count; row++)
                 {
                     var player = leftPlayers[row];
-                    var name = GameContext.Session.Settings.IsLocal ? player.Profile.Name : GameSession.FormatPlayerName(player.Profile.Name, true);
+                    var name = GameContext.Session.Config.IsLocal ? player.Profile.Name : GameSession.FormatPlayerName(player.Profile.Name, true);
                     rowY = killFeedArea.Top + (row + 2 + teamHeaderRows) * 24 + 8;
                     SignalBarsRenderer.DrawSignalBars(sb, player.PlayerId, new Vector2(killFeedArea.Left + 80, rowY + 5f));
                     if (player == GameContext.Session.GetLocalPlayer())
@@ -326,7 +326,7 @@ internal sealed partial class HudRenderer
         for (var row = 0; row < leftPlayers.Count; row++)
         {
             var player = leftPlayers[row];
-            var name = GameContext.Session.Settings.IsLocal ? player.Profile.Name : GameSession.FormatPlayerName(player.Profile.Name, true);
+            var name = GameContext.Session.Config.IsLocal ? player.Profile.Name : GameSession.FormatPlayerName(player.Profile.Name, true);
             rowY = killFeedArea.Top + (row + 2 + teamHeaderRows) * 24 + 8;
             SignalBarsRenderer.DrawSignalBars(sb, player.PlayerId, new Vector2(killFeedArea.Left + 80, rowY + 5f));
             if (player == GameContext.Session.GetLocalPlayer())

@@ -159,7 +159,7 @@ internal sealed class PlayerPhysics : ModeRule
         {
             this.soldier.Position -= vector;
         }
-        foreach (Unit unit in GameContext.Session.Units.Values)
+        foreach (Unit unit in GameContext.Session.Camera2.Values)
         {
             if (unit is Crate || unit is Door || unit is TankUnit)
             {

@@ -32,9 +32,9 @@ sealed class JetpackController : ModeRule
 
         if (driver != null)
         {
-            unit.Yaw = Microsoft.Xna.Framework.MathHelper.WrapAngle(GameContext.Session.iei.GetYaw());
-            unit.Scale = -GameContext.Session.iei.GetPitch();
-            unit.Alpha = GameContext.Session.iei.GetRoll();
+            unit.Yaw = Microsoft.Xna.Framework.MathHelper.WrapAngle(GameContext.Session.Camera.GetYaw());
+            unit.Scale = -GameContext.Session.Camera.GetPitch();
+            unit.Alpha = GameContext.Session.Camera.GetRoll();
             driver.Position = unit.Position + new Microsoft.Xna.Framework.Vector3(0f, 2f, 0f);
             driver.Yaw = unit.Yaw;
             driver.Scale = unit.Scale;

@@ -54,7 +54,7 @@ sealed class JetpackController2 : Unit
         }
         else
         {
-            if (OwnerId == GameContext.Session.GetLocalPlayerId())
+            if (OwnerId == GameContext.Session.GetLocalTeamId())
             {
                 Boolean fireFlying = false;
 
@@ -71,9 +71,9 @@ sealed class JetpackController2 : Unit
                 }
                 if (fireFlying && InputBindings.IsBinding12Pressed() && !InputBindings.IsBinding14Pressed() && GetFuel() > 0 && GameContext.Session.GetLocalPlayer().Vehicle == null)
                 {
-                    NetOutgoingMessage om = GameContext.Session.CreateMessage();
+                    NetOutgoingMessage om = GameContext.Session.CreateOutgoingMessage();
                     om.Write((byte)42);
-                    om.Write(GameContext.Session.GetLocalPlayerId());
+                    om.Write(GameContext.Session.GetLocalTeamId());
                     om.Write(ObjectId);
 
                     GameContext.Session.SendMessage(om, NetDeliveryMethod.UnreliableSequenced, 30);
@@ -103,7 +103,7 @@ sealed class JetpackController2 : Unit
             {
                 if (GameContext.Session.Players[SpawnOwnerId].IsEliminated || GameContext.Session.Players[SpawnOwnerId].IsDeadState)
                 {
-                    if (GameState.CurrentStage == GameContext.Session.GetLocalPlayerId())
+                    if (GameState.CurrentStage == GameContext.Session.GetLocalTeamId())
                     {
                         RemainingLife = 0;
                         Deactivate(gameTime);
@@ -159,7 +159,7 @@ sealed class JetpackController2 : Unit
 
     internal override void OnUpdate(GameTime gameTime)
     {
-        if (OwnerId == GameContext.Session.GetLocalPlayerId() || GameContext.Session.Players[OwnerId].Vehicle != null)
+        if (OwnerId == GameContext.Session.GetLocalTeamId() || GameContext.Session.Players[OwnerId].Vehicle != null)
         {
             return;
         }
@@ -203,7 +203,7 @@ sealed class JetpackController2 : Unit
     internal override void ApplyNetworkUpdate(NetIncomingMessage inc, Boolean correction, byte replayNumber)
     {
         base.ApplyNetworkUpdate(inc, correction, replayNumber);
-        if (correction && OwnerId == GameContext.Session.GetLocalPlayerId())
+        if (correction && OwnerId == GameContext.Session.GetLocalTeamId())
         {
             Position = GameContext.Session.GetLocalPlayer().Position;
             foreach (Occupant it in GameContext.Session.GetLocalPlayer().WeaponSlots)

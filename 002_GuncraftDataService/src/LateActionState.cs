@@ -33,13 +33,13 @@ internal sealed class LateActionState : Entity
          Turret turret = new Turret(player.PlayerId, 0, true);
          turret.SetMode(player.Team);
          player.EquipItem(turret, 0);
-         if (GameContext.Session.GetMatch().UsesStock && notify)
+         if (GameContext.Session.GetCurrentMatch().UsesStock && notify)
             player.ConsumeStock(maxStock);
       }
       else
       {
          player.EquipItem(null, 0);
-         if (GameContext.Session.GetMatch().UsesStock && notify)
+         if (GameContext.Session.GetCurrentMatch().UsesStock && notify)
             player.RestoreStock(maxStock, false);
       }
    }

@@ -89,7 +89,7 @@ internal sealed class LogUploader
 
 	private static void OnUploadCompleted(object sender, System.Net.UploadFileCompletedEventArgs args)
 	{
-		if (GameContext.Session != null && GameContext.Session.iej.IsHost && !LogUploader.retried)
+		if (GameContext.Session != null && GameContext.Session.Config.IsHost && !LogUploader.retried)
 		{
 			try
 			{

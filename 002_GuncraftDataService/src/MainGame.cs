@@ -230,7 +230,7 @@ internal sealed class MainGame : Game
 		if (GameContext.Session != null)
 		{
 			GameState2.Log.BufferInfo("Pausing streaming service");
-			GameContext.Session.ill("\u0007lobby_pause");
+			GameContext.Session.Disconnect("\u0007lobby_pause");
 		}
 	}
 	protected override void LoadContent()
@@ -576,7 +576,7 @@ internal sealed class MainGame : Game
 						{
 							if (GameContext.Session != null)
 							{
-								GameContext.Session.ill(ResourceStrings.ResolveString(474086403));
+								GameContext.Session.Disconnect(ResourceStrings.ResolveString(474086403));
 							}
 							failedIds2.Add(model.jbj);
 						}

@@ -45,7 +45,7 @@ internal sealed class MannedTurret : Vehicle
 
     protected internal override void UpdateSpatialIndex(GameTime gameTime)
     {
-        if (OwnerId == GameContext.Session.GetLocalPlayerId() && GetAttachments().Count > 0)
+        if (OwnerId == GameContext.Session.GetLocalTeamId() && GetAttachments().Count > 0)
         {
             GetAttachments()[0].Update(gameTime);
         }

@@ -324,10 +324,10 @@ internal sealed class MapSelectScreen : MenuScreen3
             }
             GameContext.Session.IsDead = false;
             GameContext.Session.Loadout = ColorChoice.None;
-            GameContext.Session.MapId = GameState2.ModPackages.MapIds[(int)position];
+            GameContext.Session.ServerIndex = GameState2.ModPackages.MapIds[(int)position];
             GameContext.Session.SendStatusUpdate();
             this.owner2.RefitNameButton();
-            if (GameState.Session.BotCount > 0 && GameState.Session.Mode != GameMode.Onslaught && GameState.Session.Mode != GameMode.HideAndACeek && !GameState2.ModPackages.GetMap(GameContext.Session.MapId).SupportsBots)
+            if (GameState.Session.BotCount > 0 && GameState.Session.Mode != GameMode.Onslaught && GameState.Session.Mode != GameMode.HideAndACeek && !GameState2.ModPackages.GetMap(GameContext.Session.ServerIndex).SupportsBots)
             {
                 GameState.Session.BotCount = 0;
                 GameModeMenuScreen.SendSettings();

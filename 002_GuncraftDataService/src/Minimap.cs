@@ -50,19 +50,19 @@ internal sealed class Minimap {
         Rectangle oldScissor = spriteBatch.GraphicsDevice.ScissorRectangle;
         Vector3 center;
         if (Texture.Width < viewSize.X && Texture.Height < viewSize.Y)
-            center = GameContext.Session.iei.GetPosition();
+            center = GameContext.Session.Camera.GetPosition();
         else if (Texture.Width < viewSize.X)
-            center = new Vector3(GameContext.Session.iei.GetPosition().X, 0f,
-                MathHelper.Clamp(GameContext.Session.iei.GetPosition().Z,
+            center = new Vector3(GameContext.Session.Camera.GetPosition().X, 0f,
+                MathHelper.Clamp(GameContext.Session.Camera.GetPosition().Z,
                 WorldManager.WorldBounds.Min.Z + viewSize.Y / 2f, WorldManager.WorldBounds.Max.Z - viewSize.Y / 2f));
         else if (Texture.Height < viewSize.Y)
-            center = new Vector3(MathHelper.Clamp(GameContext.Session.iei.GetPosition().X,
+            center = new Vector3(MathHelper.Clamp(GameContext.Session.Camera.GetPosition().X,
                 WorldManager.WorldBounds.Min.X + viewSize.X / 2f, WorldManager.WorldBounds.Max.X - viewSize.X / 2f), 0f,
-                GameContext.Session.iei.GetPosition().Z);
+                GameContext.Session.Camera.GetPosition().Z);
         else
-            center = new Vector3(MathHelper.Clamp(GameContext.Session.iei.GetPosition().X,
+            center = new Vector3(MathHelper.Clamp(GameContext.Session.Camera.GetPosition().X,
                 WorldManager.WorldBounds.Min.X + viewSize.X / 2f, WorldManager.WorldBounds.Max.X - viewSize.X / 2f), 0f,
-                MathHelper.Clamp(GameContext.Session.iei.GetPosition().Z, WorldManager.WorldBounds.Min.Z + viewSize.Y / 2f,
+                MathHelper.Clamp(GameContext.Session.Camera.GetPosition().Z, WorldManager.WorldBounds.Min.Z + viewSize.Y / 2f,
                 WorldManager.WorldBounds.Max.Z - viewSize.Y / 2f));
 
         RasterizerState rasterizer = new RasterizerState();
@@ -74,11 +74,11 @@ internal sealed class Minimap {
         spriteBatch.Draw(Texture, new Vector2(WorldManager.WorldBounds.Min.X, WorldManager.WorldBounds.Min.Z),
             Color.White);
 
-        foreach (PlayerCharacter player in GameContext.Session.iek.Values) {
+        foreach (PlayerCharacter player in GameContext.Session.Players.Values) {
             if (player.IsEliminated) {
                 continue;
             }
-            if (player.Team != Team.XYZ_Spectator && player != GameContext.Session.iiy()) {
+            if (player.Team != Team.XYZ_Spectator && player != GameContext.Session.GetLocalPlayer()) {
                 spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(player.Position.X, player.Position.Z),
                     SpriteAtlas.jlv, Color.Black, 0f, new Vector2(SpriteAtlas.jlv.Width / 2,
                     SpriteAtlas.jlv.Height / 2), 1.25f, SpriteEffects.None, 0f);
@@ -87,11 +87,11 @@ internal sealed class Minimap {
                     SpriteAtlas.jlv.Height / 2), 1f, SpriteEffects.None, 0f);
             }
         }
-        spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(GameContext.Session.iiy().Position.X, GameContext.Session.iiy().Position.Z), SpriteAtlas.jlv,
+        spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(GameContext.Session.GetLocalPlayer().Position.X, GameContext.Session.GetLocalPlayer().Position.Z), SpriteAtlas.jlv,
             Color.Black, 0f, new Vector2(SpriteAtlas.jlv.Width / 2, SpriteAtlas.jlv.Height /
             2), 1.5f, SpriteEffects.None, 0f);
-        spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(GameContext.Session.iiy().Position.X, GameContext.Session.iiy().Position.Z), SpriteAtlas.jlv,
-            GameContext.Session.iiy().GetRaceColor(), 0f, new Vector2(SpriteAtlas.jlv.Width / 2,
+        spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(GameContext.Session.GetLocalPlayer().Position.X, GameContext.Session.GetLocalPlayer().Position.Z), SpriteAtlas.jlv,
+            GameContext.Session.GetLocalPlayer().GetRaceColor(), 0f, new Vector2(SpriteAtlas.jlv.Width / 2,
             SpriteAtlas.jlv.Height / 2), 1.25f, SpriteEffects.None, 0f);
         spriteBatch.End();
         spriteBatch.GraphicsDevice.ScissorRectangle = oldScissor;

@@ -26,7 +26,7 @@ internal abstract class PhysicsBody : ModeRule
     internal override void Update(GameTime gameTime, bool move)
     {
         // Only the owning client simulates the body
-        if (Owner2.OwnerId == GameContext.Session.GetLocalPlayerId())
+        if (Owner2.OwnerId == GameContext.Session.GetLocalTeamId())
         {
             if (GameState.IsPaused && (Owner == null || Owner.IsInMenu) || Owner2.GetDriver() == null)
             {
@@ -170,7 +170,7 @@ internal abstract class PhysicsBody : ModeRule
     {
         Vector3 upper = point;
         Vector3 lower = point + new Vector3(0f, -0.45f, 0f);
-        foreach (SceneObject sceneObject in GameContext.Session.SceneObjects)
+        foreach (SceneObject sceneObject in GameContext.Session.Projectiles)
         {
             if (sceneObject != Owner2 && !(sceneObject is FlagCarrier))
             {

@@ -95,7 +95,6 @@ internal sealed partial class PlayerCharacter : SceneObject
     internal double elf;
     private bool allowSprint = true;
     private bool isJammed;
-    private bool inMatch;
     private bool cameraAttached = true;
     private PlayerMode mode;
     private byte spectatedId = 255;
@@ -436,7 +435,7 @@ internal sealed partial class PlayerCharacter : SceneObject
 
     internal void SetInMatch(bool value)
     {
-        this.inMatch = value;
+        this.IsSpawned = value;
     }
 
     internal void SetCameraAttached(bool value)

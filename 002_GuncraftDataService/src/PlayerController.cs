@@ -351,7 +351,7 @@ internal class PlayerController : ModeRule
     {
         Vector3 middle = (position + new Vector3(0f, -0.7f, 0f));
         Vector3 bottom = (position + new Vector3(0f, -1.4f, 0f));
-        foreach (SceneObject sceneObject in (GameContext.Session).Objects.Values)
+        foreach (SceneObject sceneObject in (GameContext.Session).Camera2.Values)
         {
             if ((sceneObject != (Owner)) && (!(sceneObject is FlagCarrier)))
             {

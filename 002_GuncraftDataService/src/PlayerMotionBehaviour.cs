@@ -23,7 +23,7 @@ internal sealed class PlayerMotionBehaviour : ModeRule
         this.vehicle.Velocity.Y = this.vehicle.Velocity.Y + (this.gravity * (float)gameTime.ElapsedGameTime.TotalSeconds);
         this.vehicle.Position += (this.vehicle.Velocity * (float)gameTime.ElapsedGameTime.TotalSeconds);
 
-        if (this.vehicle.GetDriver() == GameContext.Session.iiy() &&
+        if (this.vehicle.GetDriver() == GameContext.Session.GetLocalPlayer() &&
             allowInput)
         {
             // Horizontal

@@ -38,7 +38,7 @@ internal sealed class PlayerMotor : ModeRule
 
     internal override void Update(GameTime gameTime, bool receivePlayerInput)
     {
-      if (tank.OwnerId == GameContext.Session.GetLocalPlayerId())
+      if (tank.OwnerId == GameContext.Session.GetLocalTeamId())
       {
         if (isTracing)
         {

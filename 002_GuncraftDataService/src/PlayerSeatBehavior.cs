@@ -11,7 +11,7 @@ sealed class PlayerSeatBehavior : Entity
 
     internal override void SendPickupRequest(PlayerCharacter player, bool award)
     {
-        if (GameContext.Session.iiy() == player)
+        if (GameContext.Session.GetLocalPlayer() == player)
         {
             if (!(player.RangedAbility.GetCurrentVehicle() is SeekerDrone))
             {

@@ -275,7 +275,7 @@ class Projectile
 	{
 		if (GameState.Session.Mode == GameMode.SiegeMode || GameState.Session.Mode == GameMode.CaptureTheFlag)
 		{
-			if (GameContext.Session.ifc) 
+			if (GameContext.Session.EnableBlur) 
 			{ 
 				if (WorldManager.BoundaryAxes == WorldManager.AxisFlags.YZ_Iron) 
 				{ 
@@ -327,7 +327,7 @@ class Projectile
 
 	internal static void SendExplosionToServer(int explodedByNetID, Vector3 explodePosition, byte radius, ItemDefinition item, ushort baseDamage, ushort pushback, ushort criticalDamage, ushort id)
 	{
-		NetOutgoingMessage message = GameContext.Session.ilj(); 
+		NetOutgoingMessage message = GameContext.Session.CreateOutgoingMessage(); 
 
 		message.Write((byte)MessageType.Explode); 
 		message.Write(( byte ) explodedByNetID); 
@@ -348,7 +348,7 @@ class Projectile
 		message.WriteTime(false); 
 		message.Write(id); 
 
-		GameContext.Session.ilk(message, NetDeliveryMethod.ReliableOrdered, 19); 
+		GameContext.Session.SendMessage(message, NetDeliveryMethod.ReliableOrdered, 19); 
 	}
 
 	internal static bool CanReachTarget(Vector3 position, float radius, Vector3 at, WeaponKind type)
@@ -374,7 +374,7 @@ class Projectile
 	{
 		if (Definition.Kind == WeaponKind.XYZ_HookShot)
 		{
-			Vector3 anchor = GameContext.Session.iek[OwnerSlot].GetPosition() + new Vector3(0f, 1f, 0f);
+			Vector3 anchor = GameContext.Session.Players[OwnerSlot].GetPosition() + new Vector3(0f, 1f, 0f);
 			Vector3 forward = Position - anchor;
 
 			if (forward.X == 0f && forward.Z == 0f && forward.Y != 0f)

@@ -38,7 +38,7 @@ internal sealed class RadarRenderer
 	internal void UpdateBlips(Microsoft.Xna.Framework.GameTime gameTime)
 	{
 		PlayerCharacter player = null;
-		foreach (PlayerCharacter current in GameContext.Session.iek.Values)
+		foreach (PlayerCharacter current in GameContext.Session.Players.Values)
 		{
 			player = current;
 			if (player == null)
@@ -58,7 +58,7 @@ internal sealed class RadarRenderer
 					}
 				}
 			}
-			if (player != GameContext.Session.iiy())
+			if (player != GameContext.Session.GetLocalPlayer())
 			{
 				if (player.Position != player.EndPosition)
 				{
@@ -70,7 +70,7 @@ internal sealed class RadarRenderer
 					player.elf = player.elf + gameTime.ElapsedGameTime.TotalMilliseconds;
 				}
 			}
-			if (player != GameContext.Session.iiy())
+			if (player != GameContext.Session.GetLocalPlayer())
 			{
 				continue;
 			}
@@ -112,7 +112,7 @@ internal sealed class RadarRenderer
 		this.spriteBatch.Begin();
 		this.spriteBatch.Draw(SpriteHelper.secondaryTexture, this.bounds, new Microsoft.Xna.Framework.Rectangle?(SpriteAtlas.jlp), Microsoft.Xna.Framework.Color.White * 0.75f);
 		this.spriteBatch.End();
-		PlayerCharacter localPlayer = GameContext.Session.iiy();
+		PlayerCharacter localPlayer = GameContext.Session.GetLocalPlayer();
 		if (localPlayer.eoz() && localPlayer.Team != Team.XYZ_Spectator)
 		{
 			this.spriteBatch.Begin();
@@ -120,18 +120,18 @@ internal sealed class RadarRenderer
 			this.spriteBatch.End();
 			return;
 		}
-		Microsoft.Xna.Framework.Vector3 cameraPosition = GameContext.Session.iei.GetPosition();
+		Microsoft.Xna.Framework.Vector3 cameraPosition = GameContext.Session.Camera.GetPosition();
 		if (localPlayer.Vehicle is TankUnit)
 		{
-			rotation = GameContext.Session.iei.GetYaw() + localPlayer.Vehicle.Yaw;
+			rotation = GameContext.Session.Camera.GetYaw() + localPlayer.Vehicle.Yaw;
 		}
 		else
 		{
-			rotation = GameContext.Session.iei.GetYaw();
+			rotation = GameContext.Session.Camera.GetYaw();
 		}
 		this.spriteBatch.Begin(Microsoft.Xna.Framework.Graphics.SpriteSortMode.Deferred, null, null, null, RadarRenderer.scissorRasterizerState, null, Microsoft.Xna.Framework.Matrix.CreateTranslation(-cameraPosition.X, -cameraPosition.Z, 0f) * Microsoft.Xna.Framework.Matrix.CreateRotationZ(rotation) * this.scaleMatrix * Microsoft.Xna.Framework.Matrix.CreateTranslation(this.center.X, this.center.Y, 0f));
 		this.spriteBatch.GraphicsDevice.ScissorRectangle = this.innerBounds;
-		foreach (PlayerCharacter value in GameContext.Session.iek.Values)
+		foreach (PlayerCharacter value in GameContext.Session.Players.Values)
 		{
 			if (value.Vehicle != null)
 			{
@@ -175,7 +175,7 @@ internal sealed class RadarRenderer
 			Microsoft.Xna.Framework.Vector2 origin1 = (single1 > 5f ? new Microsoft.Xna.Framework.Vector2(5f, 10f) : new Microsoft.Xna.Framework.Vector2(5f, 5f));
 			this.spriteBatch.Draw(SpriteHelper.secondaryTexture, new Microsoft.Xna.Framework.Vector2(value.Position.X, value.Position.Z), new Microsoft.Xna.Framework.Rectangle?(rectangle1), value.GetNameColor() * value.elb, -rotation, origin1, 0.6666667f, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0f);
 		}
-		foreach (Unit unit in GameContext.Session.iem.Values)
+		foreach (Unit unit in GameContext.Session.Camera2.Values)
 		{
 			if (unit is FlagCarrier)
 			{

@@ -112,7 +112,7 @@ internal sealed class RotatingTurret : Vehicle
 			return;
 		}
 
-        if (GameContext.Session.GetLocalPlayerId() == OwnerId)
+        if (GameContext.Session.GetLocalTeamId() == OwnerId)
         {
             foreach (WeaponInstance ac1337 in GetAttachments())
             {
@@ -248,7 +248,7 @@ internal sealed class RotatingTurret : Vehicle
 	{
 		base.ApplyNetworkUpdate(msg, isFromClient, senderUid);
 
-		if (isFromClient && SpawnOwnerId == GameContext.Session.GetLocalPlayerId())
+		if (isFromClient && SpawnOwnerId == GameContext.Session.GetLocalTeamId())
 		{
 			GameContext.Session.GetLocalPlayer().RequestVehicleEntry(ObjectId, false);
 
@@ -265,7 +265,7 @@ internal sealed class RotatingTurret : Vehicle
 
 	protected internal override void SpawnDamageEffects(GameTime gameTime)
 	{
-		if (SpawnOwnerId == GameContext.Session.GetLocalPlayerId())
+		if (SpawnOwnerId == GameContext.Session.GetLocalTeamId())
 		{
 			if (GetDriver() != null)
 			{

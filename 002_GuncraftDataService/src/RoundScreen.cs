@@ -23,7 +23,7 @@ internal sealed class RoundScreen : CaptionPanel
             }
          }
       this.AddItem(ResourceStrings2.cru(), new EventHandler<ClickEventArgs>(this.OnRoundEnded));
-      if (GameContext.Session.iiy().ejh)
+      if (GameContext.Session.GetLocalPlayer().ejh)
          {
          this.AddItem(ResourceStrings2.ResourceText057(), new EventHandler<ClickEventArgs>(this.OnMainMenuSelected));
          }
@@ -43,43 +43,43 @@ internal sealed class RoundScreen : CaptionPanel
 
     private void OnLoadoutSelected(Object sender, ClickEventArgs e)
       {
-      if (!GameContext.Session.ifa&&!GameContext.Session.iiy().ejh)
+      if (!GameContext.Session.IsCollisionEnabled&&!GameContext.Session.GetLocalPlayer().ejh)
          {
          if (GameState.Session.Mode==GameMode.LavaSurvival||GameState.Session.Mode==GameMode.Race||GameState.Session.Mode==GameMode.MeteorSurvival)
             {
-            float elapsed=GameContext.Session.ija().TimeRemaining;
-            TimeSpan roundLength=TimeSpan.FromMinutes(GameContext.Session.ija().DurationMinutes);
+            float elapsed=GameContext.Session.GetCurrentMatch().TimeRemaining;
+            TimeSpan roundLength=TimeSpan.FromMinutes(GameContext.Session.GetCurrentMatch().DurationMinutes);
             if (elapsed<(float)(roundLength.TotalSeconds-60.0))
                {
                this.OnSpectateSelected(sender, e);
                return;
                }
             }
-         if (GameState.Session.Mode==GameMode.HideAndACeek&&!GameContext.Session.ifc)
+         if (GameState.Session.Mode==GameMode.HideAndACeek&&!GameContext.Session.EnableBlur)
             {
             this.OnSpectateSelected(sender, e);
             return;
             }
          }
-      GameContext.Session.iiy().ClassIndex=this.Menu.selectedIndex;
+      GameContext.Session.GetLocalPlayer().ClassIndex=this.Menu.selectedIndex;
       this.EnterSpectatorMode();
       this.ReturnToMenu();
       }
 
     private void OnSpectateSelected(Object sender, ClickEventArgs e)
       {
-      GameContext.Session.iiy().ClassIndex=0;
-      if (!GameContext.Session.iiy().ejh)
+      GameContext.Session.GetLocalPlayer().ClassIndex=0;
+      if (!GameContext.Session.GetLocalPlayer().ejh)
          {
-         GameContext.Session.iiy().Team=Team.XYZ_Spectator;
+         GameContext.Session.GetLocalPlayer().Team=Team.XYZ_Spectator;
          }
-      NetOutgoingMessage message=GameContext.Session.ilj();
+      NetOutgoingMessage message=GameContext.Session.CreateOutgoingMessage();
       message.Write((byte)16);
-      message.Write(GameContext.Session.iiw());
+      message.Write(GameContext.Session.GetLocalTeamId());
       message.Write((byte)3);
-      message.Write((byte)GameContext.Session.iiy().TeamIndex);
+      message.Write((byte)GameContext.Session.GetLocalPlayer().TeamIndex);
       message.Write(true);
-      GameContext.Session.ilk(message, NetDeliveryMethod.ReliableSequenced, 31);
+      GameContext.Session.SendMessage(message, NetDeliveryMethod.ReliableSequenced, 31);
       this.EnterSpectatorMode();
       this.ReturnToMenu();
       }
@@ -92,17 +92,17 @@ internal sealed class RoundScreen : CaptionPanel
 
     internal void EnterSpectatorMode()
       {
-      if (!GameContext.Session.iiy().ejh)
+      if (!GameContext.Session.GetLocalPlayer().ejh)
          {
-         GameContext.Session.iiy().eqq(false);
-         GameContext.Session.iiy().ejh=true;
+         GameContext.Session.GetLocalPlayer().eqq(false);
+         GameContext.Session.GetLocalPlayer().ejh=true;
          GameContext.Session.SendPlayerState();
          }
       }
 
     protected override void HandleBack(PlayerIndex index)
       {
-      if (GameContext.Session.iiy().ejh)
+      if (GameContext.Session.GetLocalPlayer().ejh)
          {
          base.HandleBack(index);
          this.GetScreenManager().AddScreen(new MainMenuScreen3(), this.GetControllingPlayer());
@@ -112,7 +112,7 @@ internal sealed class RoundScreen : CaptionPanel
     internal override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
       {
       base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
-      if (GameContext.Session.iiy().Team==Team.XYZ_Spectator)
+      if (GameContext.Session.GetLocalPlayer().Team==Team.XYZ_Spectator)
          {
          this.OnSpectateSelected(this, new ClickEventArgs(PlayerIndex.One));
          }
@@ -181,7 +181,7 @@ internal sealed class RoundScreen : CaptionPanel
 
     internal void OnRoundEnded(Object sender, ClickEventArgs e)
       {
-      GameContext.Session.iiy().ClassIndex=-1;
+      GameContext.Session.GetLocalPlayer().ClassIndex=-1;
       this.EnterSpectatorMode();
       this.ReturnToMenu();
       }

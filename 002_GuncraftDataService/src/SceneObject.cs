@@ -197,10 +197,10 @@ internal abstract class SceneObject
     private bool IsLocallyOwned()
     {
         PlayerCharacter player = this as PlayerCharacter;
-        if (player != null) return player.PlayerId == GameContext.Session.iiw();
+        if (player != null) return player.PlayerId == GameContext.Session.GetLocalTeamId();
 
         Unit unit = this as Unit;
-        if (unit != null) return unit.OwnerId == GameContext.Session.iiw();
+        if (unit != null) return unit.OwnerId == GameContext.Session.GetLocalTeamId();
 
         return false;
     }
@@ -359,19 +359,19 @@ internal abstract class SceneObject
     protected void DrawOutlineBillboard(float scale, float width, float height, Color color, Vector3 offset)
     {
         if (!GameSession.IsUpdateAvailable &&
-            GameContext.Session.iei.Frustum.Intersects(this.Bounds.Transform(this.GetWorldMatrix())))
+            GameContext.Session.Camera.Frustum.Intersects(this.Bounds.Transform(this.GetWorldMatrix())))
         {
             Vector3 center = this.Position + offset;
             billboardEffect.World = Matrix.CreateConstrainedBillboard(
                 center,
-                center - GameContext.Session.iei.GetForward(),
+                center - GameContext.Session.Camera.GetForward(),
                 Vector3.Down,
                 null,
                 null);
-            billboardEffect.View = GameContext.Session.iei.GetView();
-            billboardEffect.Projection = GameContext.Session.iei.GetProjection();
+            billboardEffect.View = GameContext.Session.Camera.GetView();
+            billboardEffect.Projection = GameContext.Session.Camera.GetProjection();
 
-            DepthStencilState dss = GameContext.Session.iiy().eir
+            DepthStencilState dss = GameContext.Session.GetLocalPlayer().eir
                 ? DepthStencilState.None
                 : DepthStencilState.DepthRead;
 
@@ -429,9 +429,9 @@ internal abstract class SceneObject
             ModelEffect.Parameters[ResourceStrings.ResolveString(474067612)].SetValue(
                 Matrix.Transpose(Matrix.Invert(world)));
             ModelEffect.Parameters[ResourceStrings.ResolveString(474067632)].SetValue(
-                world * GameContext.Session.iei.GetView() * GameContext.Session.iei.GetProjection());
+                world * GameContext.Session.Camera.GetView() * GameContext.Session.Camera.GetProjection());
             ModelEffect.Parameters[ResourceStrings.ResolveString(474067532)].SetValue(
-                GameContext.Session.iei.GetPosition());
+                GameContext.Session.Camera.GetPosition());
 
             if (texture != null)
             {

@@ -13,7 +13,7 @@ internal abstract class SegmentedWorm : PathWalker
     internal abstract void Initialize();
     internal SegmentedWorm(byte slot, short id, bool remote, CreatureKind kind) : base(slot, id, remote, kind)
     {
-        SetBehaviour(new UnitController(this, GameContext.Session.iiy()));
+        SetBehaviour(new UnitController(this, GameContext.Session.GetLocalPlayer()));
         InitialLife = (RemainingLife = 200);
         AddSlot(ResourceStrings.ResolveString(474070531), WeldaVo.GunCraft.SkinnedAnimation.Loop.No);
         AddSlot(ResourceStrings.ResolveString(474070563), WeldaVo.GunCraft.SkinnedAnimation.Loop.No);
@@ -84,7 +84,7 @@ internal abstract class SegmentedWorm : PathWalker
             OverlayPrimitives.Add(new Hitbox(HitboxKind.Body, new BoundingSphere(current.Position - Position, segmentRadius), 1f));
         }
         UpdateBounds();
-        foreach (PlayerCharacter player in GameContext.Session.iek.Values)
+        foreach (PlayerCharacter player in GameContext.Session.Players.Values)
         {
             bool flag = false;
             Hitbox hitHitbox = null;
@@ -115,7 +115,7 @@ internal abstract class SegmentedWorm : PathWalker
     internal override void OnUpdate(GameTime gameTime)
     {
         Matrix matrix = GetWorldMatrix();
-        if (!GameContext.Session.iei.Frustum.Intersects(Bounds.Transform(matrix)))
+        if (!GameContext.Session.Camera.Frustum.Intersects(Bounds.Transform(matrix)))
         {
             return;
         }
@@ -159,7 +159,7 @@ internal abstract class SegmentedWorm : PathWalker
     }
     internal override void ReportCell()
     {
-        GameContext.Session.iiy().Batcher.PlayRicochetSound(Position);
+        GameContext.Session.GetLocalPlayer().Batcher.PlayRicochetSound(Position);
     }
     internal struct WormSegment
     {

@@ -16,18 +16,18 @@ internal sealed class SpectateRule : Entity
         if (assets.RangedAbility.GetCurrentVehicle() is Catapult)
         {
             assets.EquipItem(null, 0);
-            if (GameContext.Session.GetServerInfo().IsHost && notify)
+            if (GameContext.Session.Config.IsHost && notify)
             {
                 assets.RestoreStock(this.maxStock, false);
             }
             return;
         }
 
-        if (GameContext.Session.GetServerInfo().IsHost && assets.Resources < this.maxStock && !GameSession.IsPrerelease)
+        if (GameContext.Session.Config.IsHost && assets.Resources < this.maxStock && !GameSession.IsPrerelease)
             return;
 
         assets.EquipItem(new Catapult(assets.PlayerId, 0, true), 0);
-        if (GameContext.Session.GetServerInfo().IsHost && notify)
+        if (GameContext.Session.Config.IsHost && notify)
         {
             assets.ConsumeStock(this.maxStock);
         }

@@ -89,9 +89,9 @@ internal sealed class TankUnit : Vehicle
     {
         if (player == GameContext.Session.GetLocalPlayer())
         {
-            GameContext.Session.CameraRotation = this.GetController().GetRotation();
-            GameContext.Session.CameraRotation.SetYaw(this.yaw);
-            GameContext.Session.CameraRotation.SetPitch(this.pitch);
+            GameContext.Session.Camera = this.GetController().GetRotation();
+            GameContext.Session.Camera.SetYaw(this.yaw);
+            GameContext.Session.Camera.SetPitch(this.pitch);
         }
         base.Board(player, asGunner);
         if (player == GameContext.Session.GetLocalPlayer())
@@ -122,12 +122,12 @@ internal sealed class TankUnit : Vehicle
         {
             player.Batcher.Resume();
             player.Batcher.Reset();
-            GameContext.Session.CameraRotation = player.Camera.GetRotation();
+            GameContext.Session.Camera = player.Camera.GetRotation();
         }
         base.Dismount(player);
         if (player == GameContext.Session.GetLocalPlayer())
         {
-            GameContext.Session.CameraRotation.SetPosition(GameContext.Session.GetLocalPlayer().Position);
+            GameContext.Session.Camera.SetPosition(GameContext.Session.GetLocalPlayer().Position);
         }
         if (this.GetState() == 2)
         {
@@ -177,7 +177,7 @@ internal sealed class TankUnit : Vehicle
             this.pitch = 0f;
             this.turretPitch = 0f;
         }
-        else if (this.OwnerId == GameContext.Session.GetLocalPlayerId())
+        else if (this.OwnerId == GameContext.Session.GetLocalTeamId())
         {
             if ((this.lastCachedTerrainPos - this.Position).LengthSquared() > 2f)
             {
@@ -217,7 +217,7 @@ internal sealed class TankUnit : Vehicle
             this.GetDriver().Position = this.Position;
         }
 
-        if (this.OwnerId == GameContext.Session.GetLocalPlayerId())
+        if (this.OwnerId == GameContext.Session.GetLocalTeamId())
         {
             this.SmoothTurretRotation(dTime);
         }

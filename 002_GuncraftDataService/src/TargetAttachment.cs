@@ -22,11 +22,11 @@ sealed class TargetAttachment : SpinningModel
                 {
                     PlayerCharacter player;
                     RemotePlayer bot;
-                    if (!GameContext.Session.Mode.IsLocal && GameContext.Session.Players.TryGetValue((byte)attachment.Value.targetId, out player) && !player.IsEliminated && !WeaponModel.IsDeathState(player.Animator.GetMotionState()))
+                    if (!GameContext.Session.Config.IsLocal && GameContext.Session.Players.TryGetValue((byte)attachment.Value.targetId, out player) && !player.IsEliminated && !WeaponModel.IsDeathState(player.Animator.GetMotionState()))
                     {
                         Position = Vector3.Transform(attachment.Value.offset, player.GetWorldMatrix());
                     }
-                    else if (GameContext.Session.Mode.IsLocal && GameState.CurrentInput.roundManager.players.TryGetValue((byte)attachment.Value.targetId, out bot) && bot.StillConnected && !bot.RespawnPending)
+                    else if (GameContext.Session.Config.IsLocal && GameState.CurrentInput.roundManager.players.TryGetValue((byte)attachment.Value.targetId, out bot) && bot.StillConnected && !bot.RespawnPending)
                     {
                         Position = Vector3.Transform(attachment.Value.offset, bot.GetWorldMatrix());
                     }
@@ -42,11 +42,11 @@ sealed class TargetAttachment : SpinningModel
                 {
                     MonsterActor monster;
                     Unit unit;
-                    if (!GameContext.Session.Mode.IsLocal && GameContext.Session.Units.TryGetValue(attachment.Value.targetId, out unit))
+                    if (!GameContext.Session.Config.IsLocal && GameContext.Session.Camera2.TryGetValue(attachment.Value.targetId, out unit))
                     {
                         Position = Vector3.Transform(attachment.Value.offset, unit.GetWorldMatrix());
                     }
-                    else if (GameContext.Session.Mode.IsLocal && GameState.CurrentInput.roundManager.Ticker.TryGetValue(attachment.Value.targetId, out monster))
+                    else if (GameContext.Session.Config.IsLocal && GameState.CurrentInput.roundManager.Ticker.TryGetValue(attachment.Value.targetId, out monster))
                     {
                         Position = Vector3.Transform(attachment.Value.offset, monster.GetWorldMatrix());
                     }
@@ -74,9 +74,9 @@ sealed class TargetAttachment : SpinningModel
                 {
                     yaw = GameContext.Session.Players[(byte)attachment.Value.targetId].Yaw - attachment.Value.yawOffset;
                 }
-                else if (!attachment.Value.isEntity && GameContext.Session.Units.ContainsKey(attachment.Value.targetId))
+                else if (!attachment.Value.isEntity && GameContext.Session.Camera2.ContainsKey(attachment.Value.targetId))
                 {
-                    yaw = GameContext.Session.Units[attachment.Value.targetId].Yaw - attachment.Value.yawOffset;
+                    yaw = GameContext.Session.Camera2[attachment.Value.targetId].Yaw - attachment.Value.yawOffset;
                 }
                 else
                 {

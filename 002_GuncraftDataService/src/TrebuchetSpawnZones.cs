@@ -238,9 +238,9 @@ internal sealed class TrebuchetSpawnZones
 
     private void SendSlotState(Team trebColor, byte trebID, bool progress)
     {
-      NetOutgoingMessage outmsg = GameContext.Session.CreateMessage();
+      NetOutgoingMessage outmsg = GameContext.Session.CreateOutgoingMessage();
       outmsg.Write((byte)52);
-      outmsg.Write(GameContext.Session.GetLocalPlayerId());
+      outmsg.Write(GameContext.Session.GetLocalTeamId());
       outmsg.Write((byte)trebColor);
       outmsg.Write(progress);
 
@@ -249,7 +249,7 @@ internal sealed class TrebuchetSpawnZones
 
     internal void DeployTeam(Team trebColor, byte trebID, bool progress)
     {
-      if (GameState.CurrentStage == GameContext.Session.GetLocalPlayerId())
+      if (GameState.CurrentStage == GameContext.Session.GetLocalTeamId())
       {
         BlastFlags side = (trebColor == Team.XYZ_Red) ? redRotation : blueRotation;
         foreach (BlockFace current in structures[(int)trebID].blocks.Keys)

@@ -18,7 +18,7 @@ internal sealed class Turret : AimingCharacter
 		this.AddSlot(ResourceStrings.ResolveString(474067800), WeldaVo.GunCraft.SkinnedAnimation.Loop.Repeat);
 		this.InitialLife = this.RemainingLife = 400;
 
-		if (ownerId == GameContext.Session.GetLocalPlayerId())
+		if (ownerId == GameContext.Session.GetLocalTeamId())
 		{
 			this.Attachment = new WeaponInstance(WeaponKind.Mg42, GameContext.Session.Players[ownerId]);
 		}
@@ -45,14 +45,14 @@ internal sealed class Turret : AimingCharacter
 	protected internal override void UpdateSpatialIndex(GameTime gameTime)
 	{
 		this.sweepTime += (float)gameTime.ElapsedGameTime.TotalSeconds;
-		if (this.OwnerId == GameContext.Session.GetLocalPlayerId() && this.OwnerId != this.SpawnOwnerId)
+		if (this.OwnerId == GameContext.Session.GetLocalTeamId() && this.OwnerId != this.SpawnOwnerId)
 		{
 			this.RemainingLife = 0;
 			base.UpdateSpatialIndex(gameTime);
 			return;
 		}
 
-		if (this.OwnerId != GameContext.Session.GetLocalPlayerId())
+		if (this.OwnerId != GameContext.Session.GetLocalTeamId())
 		{
 			base.UpdateSpatialIndex(gameTime);
 			return;

@@ -21,7 +21,7 @@ internal sealed class TurretSlot : Entity
     /// </summary>
     internal override void SendPickupRequest(PlayerCharacter player, bool flag)
     {
-        foreach (Unit unit in GameContext.Session.Vehicles.Values)
+        foreach (Unit unit in GameContext.Session.Camera2.Values)
         {
             if (unit is RotatingTurret)
             {

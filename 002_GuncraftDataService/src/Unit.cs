@@ -99,11 +99,11 @@ internal abstract class Unit : SceneObject
             }
             Animator.Update(gameTime.ElapsedGameTime, true, Matrix.Identity, null);
         }
-        if (OwnerId == GameContext.Session.iiw() && !IsProxy) {
+        if (OwnerId == GameContext.Session.GetLocalTeamId() && !IsProxy) {
             if (GetBehaviour() == null) {
                 GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474070795));
             }
-            if (!GameContext.Session.iiy().eic && !GameContext.Session.iiy().eid && !GameContext.Session.ifa && GameContext.GetGame().IsActive) {
+            if (!GameContext.Session.GetLocalPlayer().eic && !GameContext.Session.GetLocalPlayer().eid && !GameContext.Session.IsCollisionEnabled && GameContext.GetGame().IsActive) {
                 GetBehaviour().Update(gameTime, true);
             } else {
                 GetBehaviour().Update(gameTime, false);
@@ -117,7 +117,7 @@ internal abstract class Unit : SceneObject
         if (IsActive) {
             UpdateLifetime(gameTime);
         }
-        if (!IsProxy && OwnerId == GameContext.Session.iiw() && nextSendTime <= (float)gameTime.TotalGameTime.TotalSeconds) {
+        if (!IsProxy && OwnerId == GameContext.Session.GetLocalTeamId() && nextSendTime <= (float)gameTime.TotalGameTime.TotalSeconds) {
             ushort packedX;
             ushort packedY;
             ushort packedZ;
@@ -156,7 +156,7 @@ internal abstract class Unit : SceneObject
 
     internal override void OnUpdate(GameTime gameTime) {
         Matrix world = GetWorldMatrix();
-        if (!GameContext.Session.iei.Frustum.Intersects(Bounds.Transform(world))) {
+        if (!GameContext.Session.Camera.Frustum.Intersects(Bounds.Transform(world))) {
             return;
         }
         GameContext.GetDevice().SamplerStates[0] = SamplerState.PointClamp;
@@ -188,10 +188,10 @@ internal abstract class Unit : SceneObject
 
     internal virtual void ApplyNetworkUpdate(NetIncomingMessage message, bool isInitial, byte ownerId) {
         OwnerId = ownerId;
-        if (!GameContext.Session.iek.ContainsKey(OwnerId)) {
+        if (!GameContext.Session.Players.ContainsKey(OwnerId)) {
             GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474070833) + GameContext.GetGame().IsLoading());
         }
-        if (!GameContext.GetGame().IsLoading() && GameContext.Session.iek.ContainsKey(OwnerId) && GameContext.Session.iek[OwnerId].ehx && !GameContext.Session.ifa) {
+        if (!GameContext.GetGame().IsLoading() && GameContext.Session.Players.ContainsKey(OwnerId) && GameContext.Session.Players[OwnerId].ehx && !GameContext.Session.IsCollisionEnabled) {
             OwnerId = GameState.CurrentStage;
         }
         HalfSingle half = new HalfSingle() { PackedValue = message.ReadUInt16() };
@@ -206,7 +206,7 @@ internal abstract class Unit : SceneObject
         var newAlpha = GameState2.ByteToAngle(message.ReadByte());
         var newState = (byte)message.ReadByte();
         var newMode = (Team)message.ReadByte();
-        if (isInitial || OwnerId != GameContext.Session.iiw()) {
+        if (isInitial || OwnerId != GameContext.Session.GetLocalTeamId()) {
             var previousPosition = StartPosition;
             Position = (EndPosition = previousPosition);
             var previousYaw = MathHelper.WrapAngle(StartYaw);
@@ -260,8 +260,8 @@ internal abstract class Unit : SceneObject
             case CreatureKind.XYZ_Cannon: return new CannonTurret(creatorId, objectId, false);
             case CreatureKind.XYZ_HoverDrone: {
                 HoverDroneVehicle hoverDrone = new HoverDroneVehicle(creatorId, objectId, false);
-                if (creatorId == GameContext.Session.iiw()) {
-                    foreach (var vehicle in GameContext.Session.iiy().WeaponSlots) {
+                if (creatorId == GameContext.Session.GetLocalTeamId()) {
+                    foreach (var vehicle in GameContext.Session.GetLocalPlayer().WeaponSlots) {
                         if (vehicle == null) { continue; }
                         if (vehicle.Item == null) { continue; }
                         if (vehicle.Item.ItemType != VehicleKind.XYZ_HoverDrone) { continue; }
@@ -278,14 +278,14 @@ internal abstract class Unit : SceneObject
             case CreatureKind.XYZ_BunkerBuster: return new BunkerBusterVehicle(creatorId, objectId, false);
             case CreatureKind.XYZ_ArmorPack: return new ProximityTracker(creatorId, objectId, false);
             case CreatureKind.XYZ_AC1337: return new RotatingTurret(creatorId, objectId, false);
-            case CreatureKind.XYZ_AerialAIEnemy: return new AerialEnemy(creatorId, objectId, GameContext.Session.ihb == null ? 1f : GameContext.Session.ihb.DamageMultiplier, false);
-            case CreatureKind.XYZ_GroundAIEnemy: return new GroundEnemyAI(creatorId, objectId, GameContext.Session.ihb == null ? 1f : GameContext.Session.ihb.DamageMultiplier, false);
-            case CreatureKind.XYZ_BossAIEnemy: return new BossEnemy(creatorId, objectId, GameContext.Session.ihb == null ? 1f : GameContext.Session.ihb.DamageMultiplier, false);
+            case CreatureKind.XYZ_AerialAIEnemy: return new AerialEnemy(creatorId, objectId, GameContext.Session.Onslaught == null ? 1f : GameContext.Session.Onslaught.DamageMultiplier, false);
+            case CreatureKind.XYZ_GroundAIEnemy: return new GroundEnemyAI(creatorId, objectId, GameContext.Session.Onslaught == null ? 1f : GameContext.Session.Onslaught.DamageMultiplier, false);
+            case CreatureKind.XYZ_BossAIEnemy: return new BossEnemy(creatorId, objectId, GameContext.Session.Onslaught == null ? 1f : GameContext.Session.Onslaught.DamageMultiplier, false);
             case CreatureKind.XYZ_SoldierAIEnemy:
             case CreatureKind.XYZ_RifleSoldierAIEnemy:
             case CreatureKind.XYZ_BazookaSoldierAIEnemy:
             case CreatureKind.XYZ_SniperSoldierAIEnemy:
-                return new EnemySoldierAI(kind, creatorId, objectId, GameContext.Session.ihb == null ? 1f : GameContext.Session.ihb.DamageMultiplier, false);
+                return new EnemySoldierAI(kind, creatorId, objectId, GameContext.Session.Onslaught == null ? 1f : GameContext.Session.Onslaught.DamageMultiplier, false);
 
             case CreatureKind.XYZ_PassengerBike: return new WeaponMount(creatorId, objectId, false);
             case CreatureKind.XYZ_AttackBike: return new AttackBike(creatorId, objectId, false);
@@ -311,11 +311,11 @@ internal abstract class Unit : SceneObject
 
     internal override void Deactivate(GameTime gameTime) {
         base.Deactivate(gameTime);
-        NetOutgoingMessage message = GameContext.Session.ilj();
+        NetOutgoingMessage message = GameContext.Session.CreateOutgoingMessage();
         message.Write((byte)27);
         message.Write(OwnerId);
         message.Write(ObjectId);
-        GameContext.Session.ilk(message, NetDeliveryMethod.ReliableOrdered, 30);
+        GameContext.Session.SendMessage(message, NetDeliveryMethod.ReliableOrdered, 30);
     }
 
     #region ATTACHMENTS
@@ -432,7 +432,7 @@ internal abstract class Unit : SceneObject
     }
 
     internal override Hitbox[] QueryNearby(float range) {
-        if (OwnerId != GameContext.Session.iiw()) {
+        if (OwnerId != GameContext.Session.GetLocalTeamId()) {
             Hitbox[] hitboxes = new Hitbox[Primitives.Count];
             Matrix world = GetWorldMatrix();
             for (int i = 0; i < Primitives.Count; i++) {

@@ -75,7 +75,7 @@ sealed class UnitController : ModeRule
                 worm.Velocity = direction * 24f;
                 if (worm.Position.Y > 1f)
                 {
-                    Projectile.Explode(worm.segments[0].Position, GameContext.Session.GetLocalPlayerId(), 2, GameState2.WeaponDefinitions[WeaponKind.XYZ_WormBurst], 40, 20, 50, 0, 0, (float)NetTime.Now, false, true, gameTime);
+                    Projectile.Explode(worm.segments[0].Position, GameContext.Session.GetLocalTeamId(), 2, GameState2.WeaponDefinitions[WeaponKind.XYZ_WormBurst], 40, 20, 50, 0, 0, (float)NetTime.Now, false, true, gameTime);
                 }
                 GameContext.Session.GetLocalPlayer().Batcher.PlayProjectileSound(worm);
             }

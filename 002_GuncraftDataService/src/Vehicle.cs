@@ -137,7 +137,7 @@ internal abstract class Vehicle : Unit
          player.SetCameraAttached(false);
          if (GetController() == null)
             GameState2.Log.Error(ResourceStrings.ResolveString(474070011));
-         GetController().SetRotation(GameContext.Session.CameraRotation);
+         GetController().SetRotation(GameContext.Session.Camera);
          if (!asPassenger)
          {
             if (GetBehaviour() == null)
@@ -217,7 +217,7 @@ internal abstract class Vehicle : Unit
             localPlayer.SetSpectating(true);
             localPlayer.Deaths++;
             PlayerCharacter killer = Particles.Count > 0 ? Particles[Particles.Count - 1].Source : null;
-            NetOutgoingMessage message = GameContext.Session.CreateMessage();
+            NetOutgoingMessage message = GameContext.Session.CreateOutgoingMessage();
             message.Write((byte)46);
             message.Write(localPlayer.PlayerId);
             message.Write(killer != null ? killer.PlayerId : (byte)255);
@@ -231,7 +231,7 @@ internal abstract class Vehicle : Unit
 
    protected internal override void UpdateSpatialIndex(GameTime gameTime)
    {
-      if (OwnerId == GameContext.Session.GetLocalPlayerId())
+      if (OwnerId == GameContext.Session.GetLocalTeamId())
       {
          if ((GameState.Session.Mode != GameMode.Race || GetDriver() == null) && IsTimerRunning() && !WorldManager.IsPositionLoaded((uint)Position.X, (uint)Position.Y, (uint)Position.Z))
          {

@@ -35,7 +35,7 @@ internal sealed class VehicleSelector : GameScreen
         }
 
         GridPoint target = player.SecondaryTarget.Value.Model;
-        GameContext.Session.iiy().Batcher.PlayLandSound(target.ToVector3());
+        GameContext.Session.GetLocalPlayer().Batcher.PlayLandSound(target.ToVector3());
 
         if (GameState.IsPaused)
         {
@@ -57,9 +57,9 @@ internal sealed class VehicleSelector : GameScreen
                 break;
             case CreatureKind.AISAMSite:
                 slotKind = VehicleKind.XYZ_AiSamSite;
-                foreach (Unit unit in GameContext.Session.iem.Values)
+                foreach (Unit unit in GameContext.Session.Camera2.Values)
                 {
-                    if (unit is SeekerDrone && unit.OwnerId == GameContext.Session.iiw())
+                    if (unit is SeekerDrone && unit.OwnerId == GameContext.Session.GetLocalTeamId())
                     {
                         unit.RemainingLife = 0;
                     }
@@ -67,9 +67,9 @@ internal sealed class VehicleSelector : GameScreen
                 break;
             case CreatureKind.AITurret:
                 slotKind = VehicleKind.XYZ_AiStationaryTurret;
-                foreach (Unit unit in GameContext.Session.iem.Values)
+                foreach (Unit unit in GameContext.Session.Camera2.Values)
                 {
-                    if (unit is Turret && unit.OwnerId == GameContext.Session.iiw())
+                    if (unit is Turret && unit.OwnerId == GameContext.Session.GetLocalTeamId())
                     {
                         unit.RemainingLife = 0;
                     }
@@ -115,9 +115,9 @@ internal sealed class VehicleSelector : GameScreen
         byte alphaByte = GameState2.AngleToByte(alpha);
         GridPoint cell = new GridPoint((uint)position.X, (uint)position.Y, (uint)position.Z);
 
-        GameContext.Session.ili(player, cell, seatCount, passengerCount);
+        GameContext.Session.ClearSpawnArea(player, cell, seatCount, passengerCount);
 
-        NetOutgoingMessage message = GameContext.Session.ilj();
+        NetOutgoingMessage message = GameContext.Session.CreateOutgoingMessage();
         message.Write((byte)26);
         message.Write(player.PlayerId);
         message.Write((byte)kind);
@@ -130,7 +130,7 @@ internal sealed class VehicleSelector : GameScreen
         message.Write(state);
         message.Write((byte)team);
         message.Write(extraFlag);
-        GameContext.Session.ilk(message, NetDeliveryMethod.ReliableOrdered, 1);
+        GameContext.Session.SendMessage(message, NetDeliveryMethod.ReliableOrdered, 1);
     }
 
     internal void AssignVehicle(Unit vehicle, byte animationState)
@@ -237,25 +237,25 @@ internal sealed class VehicleSelector : GameScreen
         switch (vehicleKinds[selectedIndex])
         {
             case CreatureKind.MannedTurret:
-                AssignVehicle(new MannedTurret(GameContext.Session.iiw(), 0, true), 0);
+                AssignVehicle(new MannedTurret(GameContext.Session.GetLocalTeamId(), 0, true), 0);
                 break;
             case CreatureKind.Helicopter:
-                AssignVehicle(new Crate(GameContext.Session.iiw(), 0, true), 0);
+                AssignVehicle(new Crate(GameContext.Session.GetLocalTeamId(), 0, true), 0);
                 break;
             case CreatureKind.Catapult:
-                AssignVehicle(new Catapult(GameContext.Session.iiw(), 0, true), 0);
+                AssignVehicle(new Catapult(GameContext.Session.GetLocalTeamId(), 0, true), 0);
                 break;
             case CreatureKind.Cannon:
-                AssignVehicle(new CannonTurret(GameContext.Session.iiw(), 0, true), 0);
+                AssignVehicle(new CannonTurret(GameContext.Session.GetLocalTeamId(), 0, true), 0);
                 break;
             case CreatureKind.AttackBike:
-                AssignVehicle(new AttackBike(GameContext.Session.iiw(), 0, true), 0);
+                AssignVehicle(new AttackBike(GameContext.Session.GetLocalTeamId(), 0, true), 0);
                 break;
             case CreatureKind.Tank:
-                AssignVehicle(new TankUnit(GameContext.Session.iiw(), 0, true), 0);
+                AssignVehicle(new TankUnit(GameContext.Session.GetLocalTeamId(), 0, true), 0);
                 break;
             case CreatureKind.PassengerBike:
-                AssignVehicle(new WeaponMount(GameContext.Session.iiw(), 0, true), 0);
+                AssignVehicle(new WeaponMount(GameContext.Session.GetLocalTeamId(), 0, true), 0);
                 break;
         }
     }

@@ -239,7 +239,7 @@ internal sealed class WeaponSoundPlayer
 
     internal void PlayDryFire()
     {
-        GraphicsSettings.fec(WeaponSoundPlayer.dryFireSound, GameContext.Session.iiy(), this.owner, false, 0.5f, false);
+        GraphicsSettings.fec(WeaponSoundPlayer.dryFireSound, GameContext.Session.GetLocalPlayer(), this.owner, false, 0.5f, false);
     }
 
     internal void StopDryFire()
@@ -250,7 +250,7 @@ internal sealed class WeaponSoundPlayer
     internal void BeginFragUse()
     {
         this.SendSoundEvent(NetEvent.BX_MiniGun, true);
-        GraphicsSettings.fec(WeaponSoundPlayer.fragUseSound, GameContext.Session.iiy(), this.owner, true, 0.5f, false);
+        GraphicsSettings.fec(WeaponSoundPlayer.fragUseSound, GameContext.Session.GetLocalPlayer(), this.owner, true, 0.5f, false);
     }
 
     public void EndFragUse()
@@ -261,21 +261,21 @@ internal sealed class WeaponSoundPlayer
 
     private void SendSoundEvent(NetEvent netEvent, bool started)
     {
-        if (this.owner == GameContext.Session.iiy())
+        if (this.owner == GameContext.Session.GetLocalPlayer())
         {
-            NetOutgoingMessage message = GameContext.Session.ilj();
+            NetOutgoingMessage message = GameContext.Session.CreateOutgoingMessage();
             message.Write((byte)59);
-            message.Write(GameContext.Session.iiw());
+            message.Write(GameContext.Session.GetLocalTeamId());
             message.Write((byte)netEvent);
             message.Write(started);
-            GameContext.Session.ilk(message, NetDeliveryMethod.ReliableOrdered, 21);
+            GameContext.Session.SendMessage(message, NetDeliveryMethod.ReliableOrdered, 21);
         }
     }
 
     internal void BeginStickyUse()
     {
         this.SendSoundEvent(NetEvent.BX_MiniGun28mm, true);
-        GraphicsSettings.fec(WeaponSoundPlayer.stickyUseSound, GameContext.Session.iiy(), this.owner, true, 0.5f, false);
+        GraphicsSettings.fec(WeaponSoundPlayer.stickyUseSound, GameContext.Session.GetLocalPlayer(), this.owner, true, 0.5f, false);
     }
 
     public void EndStickyUse()
@@ -287,7 +287,7 @@ internal sealed class WeaponSoundPlayer
     internal void BeginKickUse()
     {
         this.SendSoundEvent(NetEvent.BX_Blowtorch, true);
-        GraphicsSettings.fec(WeaponSoundPlayer.kickUseSound, GameContext.Session.iiy(), this.owner, true, 0.5f, false);
+        GraphicsSettings.fec(WeaponSoundPlayer.kickUseSound, GameContext.Session.GetLocalPlayer(), this.owner, true, 0.5f, false);
     }
 
     public void EndKickUse()
@@ -299,7 +299,7 @@ internal sealed class WeaponSoundPlayer
     public void BeginBombUse()
     {
         this.SendSoundEvent(NetEvent.BX_IronCannon, true);
-        GraphicsSettings.fec(WeaponSoundPlayer.bombUseSound, GameContext.Session.iiy(), this.owner, true, 0.5f, false);
+        GraphicsSettings.fec(WeaponSoundPlayer.bombUseSound, GameContext.Session.GetLocalPlayer(), this.owner, true, 0.5f, false);
     }
 
     public void EndBombUse()
@@ -311,7 +311,7 @@ internal sealed class WeaponSoundPlayer
     public void BeginMeleeUse()
     {
         this.SendSoundEvent(NetEvent.BX_Incinerator, true);
-        GraphicsSettings.fec(WeaponSoundPlayer.meleeUseSound, GameContext.Session.iiy(), this.owner, true, 0.5f, false);
+        GraphicsSettings.fec(WeaponSoundPlayer.meleeUseSound, GameContext.Session.GetLocalPlayer(), this.owner, true, 0.5f, false);
     }
 
     public void EndMeleeUse()
@@ -322,12 +322,12 @@ internal sealed class WeaponSoundPlayer
 
     internal void PlayThrowSound(BunkerBusterVehicle vehicle)
     {
-        if (GameContext.Session.iiy() == vehicle.GetDriver())
+        if (GameContext.Session.GetLocalPlayer() == vehicle.GetDriver())
         {
             GraphicsSettings.fec(WeaponSoundPlayer.throwSound, vehicle, vehicle, false, 0.5f, false);
             return;
         }
-        GraphicsSettings.fec(WeaponSoundPlayer.throwSound, GameContext.Session.iiy(), vehicle, false, 0.5f, false);
+        GraphicsSettings.fec(WeaponSoundPlayer.throwSound, GameContext.Session.GetLocalPlayer(), vehicle, false, 0.5f, false);
     }
 
     internal void StopThrowSound(BunkerBusterVehicle vehicle)
@@ -337,62 +337,62 @@ internal sealed class WeaponSoundPlayer
 
     internal void PlayLaunchSound(Vector3 position)
     {
-        GraphicsSettings.fed(WeaponSoundPlayer.launchSound, GameContext.Session.iiy(), position, false, 0.5f, true);
+        GraphicsSettings.fed(WeaponSoundPlayer.launchSound, GameContext.Session.GetLocalPlayer(), position, false, 0.5f, true);
     }
 
     internal void PlayToggleSound(bool enabled)
     {
-        GraphicsSettings.fed((!enabled) ? WeaponSoundPlayer.toggleOffSound : WeaponSoundPlayer.toggleOnSound, GameContext.Session.iiy(), this.owner.Position, false, 0.5f, true);
+        GraphicsSettings.fed((!enabled) ? WeaponSoundPlayer.toggleOffSound : WeaponSoundPlayer.toggleOnSound, GameContext.Session.GetLocalPlayer(), this.owner.Position, false, 0.5f, true);
     }
 
     internal void PlayAmbience()
     {
-        GraphicsSettings.fed(WeaponSoundPlayer.ambienceSound, GameContext.Session.iiy(), this.owner.Position, false, 0.5f, true);
+        GraphicsSettings.fed(WeaponSoundPlayer.ambienceSound, GameContext.Session.GetLocalPlayer(), this.owner.Position, false, 0.5f, true);
     }
 
     internal void PlayRandomSound()
     {
         int num = this.NextRandom(0, WeaponSoundPlayer.randomSounds.Length);
-        GraphicsSettings.fed(WeaponSoundPlayer.randomSounds[num], GameContext.Session.iiy(), this.owner.Position, false, 0.5f, true);
+        GraphicsSettings.fed(WeaponSoundPlayer.randomSounds[num], GameContext.Session.GetLocalPlayer(), this.owner.Position, false, 0.5f, true);
     }
 
     internal void PlayChargeSound()
     {
-        GraphicsSettings.fed(WeaponSoundPlayer.chargeSound, GameContext.Session.iiy(), this.owner.Position, false, 0.5f, true);
+        GraphicsSettings.fed(WeaponSoundPlayer.chargeSound, GameContext.Session.GetLocalPlayer(), this.owner.Position, false, 0.5f, true);
     }
 
     internal void PlayNextCycleSound()
     {
         if (WeaponSoundPlayer.cycleSounds != null)
         {
-            GraphicsSettings.fed(WeaponSoundPlayer.cycleSounds[this.cycleIndex], GameContext.Session.iiy(), this.owner.Position, false, 0.25f, true);
+            GraphicsSettings.fed(WeaponSoundPlayer.cycleSounds[this.cycleIndex], GameContext.Session.GetLocalPlayer(), this.owner.Position, false, 0.25f, true);
             this.cycleIndex = (this.cycleIndex + 1) % WeaponSoundPlayer.cycleSounds.Length;
         }
     }
 
     internal void PlayStartSound()
     {
-        GraphicsSettings.fed(WeaponSoundPlayer.startSound, GameContext.Session.iiy(), GameContext.Session.iiy().Position, false, 0.5f, true);
+        GraphicsSettings.fed(WeaponSoundPlayer.startSound, GameContext.Session.GetLocalPlayer(), GameContext.Session.GetLocalPlayer().Position, false, 0.5f, true);
     }
 
     internal void PlayLandSound(Vector3 position)
     {
-        GraphicsSettings.fed(WeaponSoundPlayer.landSound, GameContext.Session.iiy(), position, false, 0.5f, true);
+        GraphicsSettings.fed(WeaponSoundPlayer.landSound, GameContext.Session.GetLocalPlayer(), position, false, 0.5f, true);
     }
 
     internal void PlaySlideSound(Vector3 position)
     {
-        GraphicsSettings.fed(WeaponSoundPlayer.slideSound, GameContext.Session.iiy(), position, false, 0.5f, true);
+        GraphicsSettings.fed(WeaponSoundPlayer.slideSound, GameContext.Session.GetLocalPlayer(), position, false, 0.5f, true);
     }
 
     internal void PlayClimbSound(Vector3 position)
     {
-        GraphicsSettings.fed(WeaponSoundPlayer.climbSound, GameContext.Session.iiy(), position, false, 0.5f, true);
+        GraphicsSettings.fed(WeaponSoundPlayer.climbSound, GameContext.Session.GetLocalPlayer(), position, false, 0.5f, true);
     }
 
     internal void PlaySwingSound(Vector3 position)
     {
-        GraphicsSettings.fed(WeaponSoundPlayer.swingSound, GameContext.Session.iiy(), position, false, 0.5f, true);
+        GraphicsSettings.fed(WeaponSoundPlayer.swingSound, GameContext.Session.GetLocalPlayer(), position, false, 0.5f, true);
     }
 
     internal void StopAllSounds()
@@ -449,12 +449,12 @@ internal sealed class WeaponSoundPlayer
         int axw = GameState2.WeaponDefinitions[weapon].SpawnInfo.Offset;
         if (array[0] != null && array[1] != null)
         {
-            GraphicsSettings.feb(array[0], array[1], GameContext.Session.iiy(), this.owner.GetPositions()[0], axw);
+            GraphicsSettings.feb(array[0], array[1], GameContext.Session.GetLocalPlayer(), this.owner.GetPositions()[0], axw);
             return;
         }
         if (array[0] != null)
         {
-            GraphicsSettings.fed(array[0], GameContext.Session.iiy(), this.owner.GetPositions()[0], false, 0.5f, true);
+            GraphicsSettings.fed(array[0], GameContext.Session.GetLocalPlayer(), this.owner.GetPositions()[0], false, 0.5f, true);
         }
     }
 
@@ -472,7 +472,7 @@ internal sealed class WeaponSoundPlayer
         {
             GameState2.Log.iec(ResourceStrings.ResolveString(474068950));
         }
-        if (GameContext.Session.iiy() == null)
+        if (GameContext.Session.GetLocalPlayer() == null)
         {
             GameState2.Log.iec(ResourceStrings.ResolveString(474068979));
         }
@@ -495,7 +495,7 @@ internal sealed class WeaponSoundPlayer
                     GameState2.Log.iec(ResourceStrings.ResolveString(474068900) + weapon);
                     return;
                 }
-                GraphicsSettings.fed(WeaponSoundPlayer.lightEquipSound, GameContext.Session.iiy(), list[0], false, 0.5f, true);
+                GraphicsSettings.fed(WeaponSoundPlayer.lightEquipSound, GameContext.Session.GetLocalPlayer(), list[0], false, 0.5f, true);
                 break;
             }
         default:
@@ -510,7 +510,7 @@ internal sealed class WeaponSoundPlayer
                     GameState2.Log.iec(ResourceStrings.ResolveString(474068814) + weapon);
                     return;
                 }
-                GraphicsSettings.fed(WeaponSoundPlayer.heavyEquipSound, GameContext.Session.iiy(), list[0], false, 0.5f, true);
+                GraphicsSettings.fed(WeaponSoundPlayer.heavyEquipSound, GameContext.Session.GetLocalPlayer(), list[0], false, 0.5f, true);
                 break;
             }
         }
@@ -521,7 +521,7 @@ internal sealed class WeaponSoundPlayer
         SoundEffect sfx = WeaponSoundPlayer.GetWeaponSound(weapon);
         if (sfx != null)
         {
-            GraphicsSettings.fed(sfx, GameContext.Session.iiy(), (!position.HasValue) ? this.owner.Position : position.Value, false, 0.5f, true);
+            GraphicsSettings.fed(sfx, GameContext.Session.GetLocalPlayer(), (!position.HasValue) ? this.owner.Position : position.Value, false, 0.5f, true);
         }
     }
 
@@ -531,7 +531,7 @@ internal sealed class WeaponSoundPlayer
         if (sfx != null)
         {
             this.SendSoundEvent((NetEvent)weapon, true);
-            GraphicsSettings.fec(sfx, GameContext.Session.iiy(), target, true, 0.5f, true);
+            GraphicsSettings.fec(sfx, GameContext.Session.GetLocalPlayer(), target, true, 0.5f, true);
         }
     }
 
@@ -600,7 +600,7 @@ internal sealed class WeaponSoundPlayer
 
     internal void PlayHitWallSound(Vector3 position)
     {
-        GraphicsSettings.fed(WeaponSoundPlayer.hitWallSound, GameContext.Session.iiy(), position, true, 1f, false);
+        GraphicsSettings.fed(WeaponSoundPlayer.hitWallSound, GameContext.Session.GetLocalPlayer(), position, true, 1f, false);
     }
 
     internal void StopHitWallSound(Vector3 position)
@@ -615,12 +615,12 @@ internal sealed class WeaponSoundPlayer
 
     internal void PlayReloadSound(Vector3 position)
     {
-        GraphicsSettings.fed(WeaponSoundPlayer.reloadSound, GameContext.Session.iiy(), position, false, 0.5f, true);
+        GraphicsSettings.fed(WeaponSoundPlayer.reloadSound, GameContext.Session.GetLocalPlayer(), position, false, 0.5f, true);
     }
 
     internal void PlayProjectileSound(SegmentedWorm worm)
     {
-        GraphicsSettings.fec(WeaponSoundPlayer.projectileSound, GameContext.Session.iiy(), worm, true, 0.5f, false);
+        GraphicsSettings.fec(WeaponSoundPlayer.projectileSound, GameContext.Session.GetLocalPlayer(), worm, true, 0.5f, false);
     }
 
     internal void StopProjectileSound(SegmentedWorm worm)
@@ -630,12 +630,12 @@ internal sealed class WeaponSoundPlayer
 
     internal void PlayRicochetSound(Vector3 position)
     {
-        GraphicsSettings.fed(WeaponSoundPlayer.ricochetSounds[GameState2.RandomSource.Next(WeaponSoundPlayer.ricochetSounds.Length)], GameContext.Session.iiy(), position, false, 0.5f, true);
+        GraphicsSettings.fed(WeaponSoundPlayer.ricochetSounds[GameState2.RandomSource.Next(WeaponSoundPlayer.ricochetSounds.Length)], GameContext.Session.GetLocalPlayer(), position, false, 0.5f, true);
     }
 
     internal void PlayDebrisSound(Vector3 position)
     {
-        GraphicsSettings.fed(WeaponSoundPlayer.debrisSounds[GameState2.RandomSource.Next(WeaponSoundPlayer.debrisSounds.Length)], GameContext.Session.iiy(), position, false, 0.5f, true);
+        GraphicsSettings.fed(WeaponSoundPlayer.debrisSounds[GameState2.RandomSource.Next(WeaponSoundPlayer.debrisSounds.Length)], GameContext.Session.GetLocalPlayer(), position, false, 0.5f, true);
     }
 
     internal void DispatchItemEvent(NetEvent netEvent, bool started)
@@ -715,7 +715,7 @@ internal sealed class WeaponSoundPlayer
 
     internal void PlayDropSound()
     {
-        GraphicsSettings.fec(WeaponSoundPlayer.dropSound, GameContext.Session.iiy(), this.owner, true, 0.3f, false);
+        GraphicsSettings.fec(WeaponSoundPlayer.dropSound, GameContext.Session.GetLocalPlayer(), this.owner, true, 0.3f, false);
     }
 
     internal void StopDropSound()

@@ -380,8 +380,8 @@ internal sealed class WeaponViewModel2 : WeaponModel
 
 					SharedEffect.Parameters[ResourceStrings.ResolveString(474067592)].SetValue(lWorldMatrix);
 					SharedEffect.Parameters[ResourceStrings.ResolveString(474067612)].SetValue(Matrix.Transpose(Matrix.Invert(lWorldMatrix)));
-					SharedEffect.Parameters[ResourceStrings.ResolveString(474067632)].SetValue(lWorldMatrix * GameContext.Session._RenderOwnershipData.GetView() * GameContext.Session._RenderOwnershipData.GetProjection());
-					SharedEffect.Parameters[ResourceStrings.ResolveString(474067532)].SetValue(GameContext.Session._RenderOwnershipData.GetPosition());
+					SharedEffect.Parameters[ResourceStrings.ResolveString(474067632)].SetValue(lWorldMatrix * GameContext.Session.Camera.GetView() * GameContext.Session.Camera.GetProjection());
+					SharedEffect.Parameters[ResourceStrings.ResolveString(474067532)].SetValue(GameContext.Session.Camera.GetPosition());
 
 					SharedEffect.CurrentTechnique.Passes[0].Apply();
 
@@ -461,8 +461,8 @@ internal sealed class WeaponViewModel2 : WeaponModel
 
 					SharedEffect.Parameters[ResourceStrings.ResolveString(474067592)].SetValue(lWorldMatrix);
 					SharedEffect.Parameters[ResourceStrings.ResolveString(474067612)].SetValue(Matrix.Transpose(Matrix.Invert(lWorldMatrix)));
-					SharedEffect.Parameters[ResourceStrings.ResolveString(474067632)].SetValue(lWorldMatrix * GameContext.Session._RenderOwnershipData.GetView() * GameContext.Session._RenderOwnershipData.GetProjection());
-					SharedEffect.Parameters[ResourceStrings.ResolveString(474067532)].SetValue(GameContext.Session._RenderOwnershipData.GetPosition());
+					SharedEffect.Parameters[ResourceStrings.ResolveString(474067632)].SetValue(lWorldMatrix * GameContext.Session.Camera.GetView() * GameContext.Session.Camera.GetProjection());
+					SharedEffect.Parameters[ResourceStrings.ResolveString(474067532)].SetValue(GameContext.Session.Camera.GetPosition());
 
 					SharedEffect.CurrentTechnique.Passes[0].Apply();
 
@@ -491,8 +491,8 @@ internal sealed class WeaponViewModel2 : WeaponModel
 					SharedEffect.Parameters[ResourceStrings.ResolveString(474067588)].SetValue(lSkinTransforms);
 					SharedEffect.Parameters[ResourceStrings.ResolveString(474067592)].SetValue(lWorldMatrix);
 					SharedEffect.Parameters[ResourceStrings.ResolveString(474067612)].SetValue(Matrix.Transpose(Matrix.Invert(lWorldMatrix)));
-					SharedEffect.Parameters[ResourceStrings.ResolveString(474067632)].SetValue(lWorldMatrix * GameContext.Session._RenderOwnershipData.GetView() * GameContext.Session._RenderOwnershipData.GetProjection());
-					SharedEffect.Parameters[ResourceStrings.ResolveString(474067532)].SetValue(GameContext.Session._RenderOwnershipData.GetPosition());
+					SharedEffect.Parameters[ResourceStrings.ResolveString(474067632)].SetValue(lWorldMatrix * GameContext.Session.Camera.GetView() * GameContext.Session.Camera.GetProjection());
+					SharedEffect.Parameters[ResourceStrings.ResolveString(474067532)].SetValue(GameContext.Session.Camera.GetPosition());
 					SharedEffect.Parameters[ResourceStrings.ResolveString(474067580)].SetValue(pColor.ToVector3() * Color.Gray.ToVector3());
 					SharedEffect.Parameters[ResourceStrings.ResolveString(474067464)].SetValue(Vector4.One);
 					SharedEffect.Parameters[ResourceStrings.ResolveString(474067564)].SetValue(Vector4.One);
@@ -545,22 +545,22 @@ internal sealed class WeaponViewModel2 : WeaponModel
 		}
 		else if (GetWeaponType() == WeaponKind.None)
 		{
-			lOffset = GameContext.Session._RenderOwnershipData.GetPosition();
+			lOffset = GameContext.Session.Camera.GetPosition();
 		}
 		else
 		{
 			lOffset = AttachOffsets[(int)GetWeaponType()];
 		}
 
-		var lAnchor = new Vector3(GameContext.Session._RenderOwnershipData.GetPosition().X + lOffset.X,
-								  GameContext.Session._RenderOwnershipData.GetPosition().Y + lOffset.Y,
-								  GameContext.Session._RenderOwnershipData.GetPosition().Z);
+		var lAnchor = new Vector3(GameContext.Session.Camera.GetPosition().X + lOffset.X,
+								  GameContext.Session.Camera.GetPosition().Y + lOffset.Y,
+								  GameContext.Session.Camera.GetPosition().Z);
 
 		return (lPerBoneWorldTransforms
 				* Matrix.CreateTranslation(-(lAnchor - mCharacter.GetPosition()))
-				* Matrix.CreateRotationX(GameContext.Session._RenderOwnershipData.GetPitch())
-				* Matrix.CreateRotationY(GameContext.Session._RenderOwnershipData.GetYaw())
-				* Matrix.CreateTranslation(GameContext.Session._RenderOwnershipData.GetPosition() - mCharacter.GetPosition())
+				* Matrix.CreateRotationX(GameContext.Session.Camera.GetPitch())
+				* Matrix.CreateRotationY(GameContext.Session.Camera.GetYaw())
+				* Matrix.CreateTranslation(GameContext.Session.Camera.GetPosition() - mCharacter.GetPosition())
 				* Matrix.CreateTranslation(mCharacter.GetPosition()));
 	}
 

@@ -323,9 +323,9 @@ internal static partial class WorldManager
 				{
 					if (message == null)
 					{
-						message = GameContext.Session.CreateMessage();
+						message = GameContext.Session.CreateOutgoingMessage();
 						message.Write((byte)0);
-						message.Write(GameContext.Session.GetPlayerId());
+						message.Write(GameContext.Session.GetLocalTeamId());
 					}
 					byte count = (byte)Math.Min(Math.Min(255, handle.Items.Count - sent), (GameContext.Session.Client.Configuration.MaximumTransmissionUnit - 7 - message.LengthBytes) / 4);
 					message.Write(handle.CellX);
@@ -398,9 +398,9 @@ internal static partial class WorldManager
 		if (recordChange)
 		{
 			GridPoint position = new GridPoint(x, y, z);
-			if (!GameContext.Session.ChangedBlocks.Contains(position))
+			if (!GameContext.Session.BlockPositions.Contains(position))
 			{
-				GameContext.Session.ChangedBlocks.Add(position);
+				GameContext.Session.BlockPositions.Add(position);
 				BlockState previous = GetBlockAtPosition(position);
 				if (TileTable.Tiles[(int)block.Type].IsAir && !TileTable.Tiles[(int)previous.Type].IsAir)
 				{

@@ -717,7 +717,7 @@ internal sealed class PlayerMover : PhysicsBody
         Microsoft.Xna.Framework.Matrix otherWorld;
         Microsoft.Xna.Framework.BoundingSphere sphere;
         Microsoft.Xna.Framework.BoundingSphere otherSphere;
-        foreach (Unit unit in GameContext.Session.Units.Values)
+        foreach (Unit unit in GameContext.Session.Camera2.Values)
         {
             if (object.ReferenceEquals(unit, this.Owner2) || unit is FlagCarrier)
             {

@@ -67,7 +67,7 @@ public class HostTests
             Click(client, 640, 358);
             client.WaitFor(() => GameContext.Session.GetLocalPlayer().IsSpawned && WorldManager.World.Count > 0 && client.Top<RoundScreen>() != null, 120);
             client.Do(() => client.Top<RoundScreen>().Menu.Items[0].Select(PlayerIndex.One));
-            client.WaitFor(() => server.roundManager.players[GameContext.Session.iiw()].ChooseInitialClass && GameContext.Session.GetLocalPlayer().HasChosenClass);
+            client.WaitFor(() => server.roundManager.players[GameContext.Session.GetLocalTeamId()].ChooseInitialClass && GameContext.Session.GetLocalPlayer().HasChosenClass);
             Assert.True(client.Do(() => GameContext.Session.GetLocalPlayer().IsSpawned)); // the pause menu keeps the match's entries
         }
         finally

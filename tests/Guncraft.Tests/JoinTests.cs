@@ -89,7 +89,7 @@ public class JoinTests : IDisposable
     public void ASecondClientJoinsByAddressAndEachSeesTheOtherAndTheirChat()
     {
         byte index = HostAndJoin();
-        byte host = client.Do(() => GameContext.Session.iiw());
+        byte host = client.Do(() => GameContext.Session.GetLocalTeamId());
         Assert.Equal("Other", client.Do(() => GameContext.Session.Players[index].Profile.Name));
         // the second client is told of the host's player
         NetIncomingMessage join;
@@ -196,7 +196,7 @@ public class JoinTests : IDisposable
         // team: open the team dropdown (at 640,388) and pick its second entry (spectator), which opens upwards
         HostTests.Click(client, 700, 396);
         HostTests.Click(client, 700, 388 - 64 + 8);
-        client.WaitFor(() => GameContext.Session.iiy().Team == WeldaVo.Guncraft.model.Team.XYZ_Spectator);
+        client.WaitFor(() => GameContext.Session.GetLocalPlayer().Team == WeldaVo.Guncraft.model.Team.XYZ_Spectator);
         // ready: the second client readies up and the host's lobby shows it
         Send(other, MessageType.Ready, index, m => m.Write(true));
         client.WaitFor(() => GameContext.Session.Players[index].IsInvulnerable);

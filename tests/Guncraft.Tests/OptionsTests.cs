@@ -1,0 +1,57 @@
+using System.Linq;
+using System.Threading;
+using Lidgren.Network;
+using Microsoft.Xna.Framework;
+using Xunit;
+
+// The host's pause menu (MainMenuScreen3) in a running LAN game: its Options item opens the lobby's game settings
+// (GameModeMenuScreen) over the game.
+[Collection("client")]
+public class OptionsTests
+{
+    readonly ClientHarness client;
+    public OptionsTests(ClientHarness client) { this.client = client; }
+
+    [Fact]
+    public void TheHostsOptionsOpenTheGameSettingsOverTheRound()
+    {
+        MainMenuScreen2 menu = client.Show(() => new MainMenuScreen2());
+        client.Do(() => menu.Menu.Items.First(i => i.GetText() == ResourceStrings2.OptionsButtonText().ToUpper(GameSession.GetCulture())).Select(PlayerIndex.One));
+        client.Do(() => client.Top<OptionsMenu>().Menu.Items[0].Select(PlayerIndex.One));
+        LanBrowserScreen lan = client.Top<LanBrowserScreen>();
+        client.Do(() => { ((TextInputField)lan.Menu.Items[0]).Text = "Host"; lan.Menu.Items[2].Select(PlayerIndex.One); });
+        client.WaitFor(() => client.Top<HostScreen>() != null, 60);
+        GameHost2 server = client.Do(() => GameState.CurrentInput);
+        try
+        {
+            client.WaitFor(() => GameContext.Session.IsDiscovering && GameContext.Session.Players.Count == 1, 60);
+            HostTests.Click(client, 640, 150);
+            client.WaitFor(() => client.Top<MapSelectScreen>() != null);
+            HostTests.Click(client, 100, 100);
+            client.WaitFor(() => client.Top<SettingsMenu>() != null);
+            client.Do(() => client.Top<SettingsMenu>().Menu.Items[4].Select(PlayerIndex.One));
+            client.WaitFor(() => client.Top<HostScreen>() != null);
+            HostTests.Click(client, 640, 358);
+            client.WaitFor(() => GameContext.Session.GetLocalPlayer().IsSpawned && client.Top<RoundScreen>() != null, 120);
+            client.Do(() => client.Top<RoundScreen>().Menu.Items[0].Select(PlayerIndex.One));
+            client.WaitFor(() => client.Top<HostScreen>() != null);
+
+            MenuTests.PressKey(client, System.Windows.Forms.Keys.Escape, () => client.Top<MainMenuScreen3>() != null);
+            MainMenuScreen3 pause = client.Top<MainMenuScreen3>();
+            client.Do(() => pause.Menu.Items.First(i => i.GetText() == ResourceStrings2.OptionsText()).Select(PlayerIndex.One));
+            GameModeMenuScreen options = client.Top<GameModeMenuScreen>();
+            Assert.NotNull(options);
+            Assert.False(client.Do(() => GameContext.GetGame().GetScreenManager().GetScreensSnapshot().Contains(pause)));
+            Assert.True(client.Do(() => GameContext.Session.IsActive)); // over the running round, not the lobby
+
+            // Its Back item closes it and the round shows again.
+            client.Do(() => options.Menu.Items.Last().Select(PlayerIndex.One));
+            client.WaitFor(() => client.Top<HostScreen>() != null);
+        }
+        finally
+        {
+            client.Show(() => new MainMenuScreen2()); // leaving the session stops the host
+            SpinWait.SpinUntil(() => server.Server.Status == NetPeerStatus.NotRunning, 20000);
+        }
+    }
+}
