@@ -197,7 +197,6 @@ internal sealed class GameSettings2
 	internal bool[] TeamSpawnModes { get { return IsLimited; } }
 	internal bool[] TeamLocked { get { return IsLimited; } }
 	internal int[] RoundCounts { get { return RespawnDelays; } }
-	internal float ElapsedSeconds { get { return GravityScale; } set { GravityScale = value; } }
 	internal bool MeleeOnly { get { return FriendlyFire; } set { FriendlyFire = value; } }
 	internal float MoveSpeedScale { get { return SpeedScale; } set { SpeedScale = value; } }
 

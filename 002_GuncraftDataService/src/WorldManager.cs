@@ -1105,7 +1105,7 @@ internal static partial class WorldManager
 		}
 		else
 		{
-			alpha = GameState.Session.ElapsedSeconds >= 30 * GameState.Session.PrepTimeMinutes ? 1f : GameState.Session.ElapsedSeconds / (30 * GameState.Session.PrepTimeMinutes);
+			alpha = GameContext.Session.Friction >= 30 * GameState.Session.PrepTimeMinutes ? 1f : GameContext.Session.Friction / (30 * GameState.Session.PrepTimeMinutes);
 		}
 		if ((BoundaryAxes & AxisFlags.SplitX) != 0)
 		{
