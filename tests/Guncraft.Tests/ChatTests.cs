@@ -45,13 +45,7 @@ public class ChatTests
     [Fact]
     public void InAHostedGameTheChatAndAnAdminCommandRunThroughTheHost()
     {
-        MainMenuScreen2 menu = client.Show(() => new MainMenuScreen2());
-        client.Do(() => menu.Menu.Items.First(i => i.GetText() == ResourceStrings2.OptionsButtonText().ToUpper(GameSession.GetCulture())).Select(Microsoft.Xna.Framework.PlayerIndex.One));
-        client.Do(() => client.Top<OptionsMenu>().Menu.Items[0].Select(Microsoft.Xna.Framework.PlayerIndex.One));
-        LanBrowserScreen lan = client.Top<LanBrowserScreen>();
-        client.Do(() => { ((TextInputField)lan.Menu.Items[0]).Text = "Host"; lan.Menu.Items[2].Select(Microsoft.Xna.Framework.PlayerIndex.One); });
-        client.WaitFor(() => client.Top<HostScreen>() != null, 60);
-        GameHost2 server = client.Do(() => GameState.CurrentInput);
+        GameHost2 server = HostTests.HostLanGame(client);
         try
         {
             // the console is open and laid out in the game's lobby (its lines wrap to its width)

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Lidgren.Network;
 using Microsoft.Xna.Framework;
@@ -225,6 +226,56 @@ public class EditorTests
         finally
         {
             hold(Keys.ControlKey, false);
+            StopHost();
+        }
+    }
+
+    // Items in an editor session: the host runs no round there, yet keeps the items its clients add (spawners of a loaded
+    // map, vehicles), as the dedicated server does in single player.
+    [Fact]
+    public void AnItemAddedInTheEditorIsKeptByTheHost()
+    {
+        try
+        {
+            StartWorldEditor();
+            GameHost2 server = client.Do(() => GameState.CurrentInput);
+            client.WaitFor(() => server.roundManager.players.ContainsKey(GameContext.Session.GetLocalPlayer().PlayerId), 60);
+            Assert.NotEqual(MatchPhase.Playing, client.Do(() => server.roundManager.State));
+            client.Do(() =>
+            {
+                PlayerCharacter player = GameContext.Session.GetLocalPlayer();
+                VehicleSelector.SendSpawnMessage(CreatureKind.Vehicle, 0f, 0f, 0f, 0, player.GetPosition(), player, 0, 0, player.Team, false);
+            });
+            client.WaitFor(() => server.roundManager.Ticker.Count == 1, 30);
+        }
+        finally
+        {
+            client.Show(() => new MainMenuScreen2()); // leaving the session stops the host
+            StopHost();
+        }
+    }
+
+    // The world editor's exclusive-content item sits behind the preorder check: without a login the code's own message box
+    // (hidden text and caption) shows instead.
+    [Fact]
+    public void TheWorldEditorsExclusiveContentStopsAtThePreorderGate()
+    {
+        try
+        {
+            StartWorldEditor();
+            MainMenuScreen3 pause = OpenPauseMenu();
+            Assert.False(client.Do(() => GameSession.IsPreorderOwner));
+            // The message box is modal on the game thread: pick the item from a task and close the box as its user would.
+            Task picked = Task.Run(() => Pick(pause, ResourceStrings2.ExclusiveContentText()));
+            Form box = null;
+            Assert.True(SpinWait.SpinUntil(() => (box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == ResourceStrings.ResolveString(474042920))) != null, 30000));
+            box.BeginInvoke(new Action(box.Close));
+            Assert.True(picked.Wait(30000));
+            Assert.Same(pause, client.Top<MainMenuScreen3>());
+            LeaveEditor();
+        }
+        finally
+        {
             StopHost();
         }
     }

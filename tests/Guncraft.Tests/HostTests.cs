@@ -48,22 +48,11 @@ public class HostTests
     [Fact]
     public void HostingALanGameStartsTheRoundAndTheHostSpawnsInGeneratedTerrain()
     {
-        MainMenuScreen2 menu = client.Show(() => new MainMenuScreen2());
-        client.Do(() => System.Linq.Enumerable.First(menu.Menu.Items, i => i.GetText() == ResourceStrings2.OptionsButtonText().ToUpper(GameSession.GetCulture())).Select(PlayerIndex.One));
-        client.Do(() => client.Top<OptionsMenu>().Menu.Items[0].Select(PlayerIndex.One));
-        LanBrowserScreen lan = client.Top<LanBrowserScreen>();
-        client.Do(() => { ((TextInputField)lan.Menu.Items[0]).Text = "Host"; lan.Menu.Items[2].Select(PlayerIndex.One); });
-        client.WaitFor(() => client.Top<HostScreen>() != null, 60);
-        GameHost2 server = client.Do(() => GameState.CurrentInput);
+        GameHost2 server = HostLanGame(client);
         try
         {
             client.WaitFor(() => GameContext.Session.IsDiscovering && GameContext.Session.Players.Count == 1, 60);
-            Click(client, 640, 150);
-            client.WaitFor(() => client.Top<MapSelectScreen>() != null);
-            Click(client, 100, 100);
-            client.WaitFor(() => client.Top<SettingsMenu>() != null);
-            client.Do(() => client.Top<SettingsMenu>().Menu.Items[4].Select(PlayerIndex.One));
-            client.WaitFor(() => client.Top<HostScreen>() != null);
+            PickCustomGame(client);
             Click(client, 640, 358);
             client.WaitFor(() => GameContext.Session.GetLocalPlayer().IsSpawned && WorldManager.World.Count > 0 && client.Top<RoundScreen>() != null, 120);
             client.Do(() => client.Top<RoundScreen>().Menu.Items[0].Select(PlayerIndex.One));
@@ -75,6 +64,30 @@ public class HostTests
             client.Show(() => new MainMenuScreen2()); // leaving the session stops the host
             SpinWait.SpinUntil(() => server.Server.Status == NetPeerStatus.NotRunning, 20000);
         }
+    }
+
+    // Main menu -> multiplayer -> LAN -> Host: the client's host starts and its lobby opens; returns the host.
+    internal static GameHost2 HostLanGame(ClientHarness client)
+    {
+        MainMenuScreen2 menu = client.Show(() => new MainMenuScreen2());
+        client.Do(() => System.Linq.Enumerable.First(menu.Menu.Items, i => i.GetText() == ResourceStrings2.OptionsButtonText().ToUpper(GameSession.GetCulture())).Select(PlayerIndex.One));
+        client.Do(() => client.Top<OptionsMenu>().Menu.Items[0].Select(PlayerIndex.One));
+        LanBrowserScreen lan = client.Top<LanBrowserScreen>();
+        client.Do(() => { ((TextInputField)lan.Menu.Items[0]).Text = "Host"; lan.Menu.Items[2].Select(PlayerIndex.One); });
+        client.WaitFor(() => client.Top<HostScreen>() != null, 60);
+        return client.Do(() => GameState.CurrentInput);
+    }
+
+    // In the lobby the host picks the custom game: the map preview opens the map list, whose first tile is the custom game,
+    // whose menu starts a generated world.
+    internal static void PickCustomGame(ClientHarness client)
+    {
+        Click(client, 640, 150);
+        client.WaitFor(() => client.Top<MapSelectScreen>() != null);
+        Click(client, 100, 100);
+        client.WaitFor(() => client.Top<SettingsMenu>() != null);
+        client.Do(() => client.Top<SettingsMenu>().Menu.Items[4].Select(PlayerIndex.One));
+        client.WaitFor(() => client.Top<HostScreen>() != null);
     }
 
     // A left click at a point of the 1280x720 screen, through the window's mouse events.

@@ -100,12 +100,7 @@ public class JoinTests : IDisposable
         // the round: the second client is ready; the host picks the custom game (map preview, first tile, start) and readies
         Send(other, MessageType.Ready, index, m => m.Write(true));
         client.WaitFor(() => GameContext.Session.Players[index].IsInvulnerable);
-        HostTests.Click(client, 640, 150);
-        client.WaitFor(() => Top() is MapSelectScreen);
-        HostTests.Click(client, 100, 100);
-        client.WaitFor(() => Top() is SettingsMenu);
-        client.Do(() => ((SettingsMenu)Top()).Menu.Items[4].Select(PlayerIndex.One));
-        client.WaitFor(() => Top() is HostScreen);
+        HostTests.PickCustomGame(client);
         HostTests.Click(client, 640, 358);
         Data(other, MessageType.DataSyncStart);
         Send(other, MessageType.DataSyncEnd, index, m => { });
@@ -205,14 +200,9 @@ public class JoinTests : IDisposable
         HostTests.Click(client, 100, 430 + 4 * 32 + 8);
         client.WaitFor(() => GameState.Session.Mode == GameMode.LavaSurvival);
         while (Data(other, MessageType.GameSettings).ReadByte() != (byte)GameMode.LavaSurvival) { }
-        // map: the map preview opens the map list; its first tile is the custom game, whose menu starts a generated world
-        HostTests.Click(client, 640, 150);
-        client.WaitFor(() => Top() is MapSelectScreen);
-        HostTests.Click(client, 100, 100);
-        client.WaitFor(() => Top() is SettingsMenu);
-        client.Do(() => ((SettingsMenu)Top()).Menu.Items[4].Select(PlayerIndex.One));
+        // map: the custom game, a generated world
+        HostTests.PickCustomGame(client);
         Assert.Equal((byte)1, Data(other, MessageType.RandomTerrain).ReadByte());
-        client.WaitFor(() => Top() is HostScreen);
         // start: the second client is no longer ready, so the host's ready button forces the start (a countdown)
         Send(other, MessageType.Ready, index, m => m.Write(false));
         client.WaitFor(() => !GameContext.Session.Players[index].IsInvulnerable);

@@ -15,22 +15,11 @@ public class OptionsTests
     [Fact]
     public void TheHostsOptionsOpenTheGameSettingsOverTheRound()
     {
-        MainMenuScreen2 menu = client.Show(() => new MainMenuScreen2());
-        client.Do(() => menu.Menu.Items.First(i => i.GetText() == ResourceStrings2.OptionsButtonText().ToUpper(GameSession.GetCulture())).Select(PlayerIndex.One));
-        client.Do(() => client.Top<OptionsMenu>().Menu.Items[0].Select(PlayerIndex.One));
-        LanBrowserScreen lan = client.Top<LanBrowserScreen>();
-        client.Do(() => { ((TextInputField)lan.Menu.Items[0]).Text = "Host"; lan.Menu.Items[2].Select(PlayerIndex.One); });
-        client.WaitFor(() => client.Top<HostScreen>() != null, 60);
-        GameHost2 server = client.Do(() => GameState.CurrentInput);
+        GameHost2 server = HostTests.HostLanGame(client);
         try
         {
             client.WaitFor(() => GameContext.Session.IsDiscovering && GameContext.Session.Players.Count == 1, 60);
-            HostTests.Click(client, 640, 150);
-            client.WaitFor(() => client.Top<MapSelectScreen>() != null);
-            HostTests.Click(client, 100, 100);
-            client.WaitFor(() => client.Top<SettingsMenu>() != null);
-            client.Do(() => client.Top<SettingsMenu>().Menu.Items[4].Select(PlayerIndex.One));
-            client.WaitFor(() => client.Top<HostScreen>() != null);
+            HostTests.PickCustomGame(client);
             HostTests.Click(client, 640, 358);
             client.WaitFor(() => GameContext.Session.GetLocalPlayer().IsSpawned && client.Top<RoundScreen>() != null, 120);
             client.Do(() => client.Top<RoundScreen>().Menu.Items[0].Select(PlayerIndex.One));
