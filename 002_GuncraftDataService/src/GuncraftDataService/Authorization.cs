@@ -288,10 +288,6 @@ namespace GuncraftDataService {
 [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
 public class RegistrationClient : System.ServiceModel.ClientBase<IRegistration>, IRegistration {
     
-    public RegistrationClient(string endpointConfigurationName, string remoteAddress) : 
-            base(endpointConfigurationName, remoteAddress) {
-    }
-    
     public string SubmitRegistration(GuncraftDataService.RegistrationInfo Registration) {
         return base.Channel.SubmitRegistration(Registration);
     }
@@ -300,10 +296,6 @@ public class RegistrationClient : System.ServiceModel.ClientBase<IRegistration>,
 [System.Diagnostics.DebuggerStepThroughAttribute()]
 [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
 public class UpdatesClient : System.ServiceModel.ClientBase<global::IUpdates>, global::IUpdates {
-    
-    public UpdatesClient(string endpointConfigurationName, string remoteAddress) : 
-            base(endpointConfigurationName, remoteAddress) {
-    }
     
     public GuncraftDataService.Status GetVersionNumber() {
         return base.Channel.GetVersionNumber();
@@ -325,10 +317,6 @@ public class UpdatesClient : System.ServiceModel.ClientBase<global::IUpdates>, g
 [System.Diagnostics.DebuggerStepThroughAttribute()]
 [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
 public class UserAuthenticationClient : System.ServiceModel.ClientBase<global::IUserAuthentication>, global::IUserAuthentication {
-    
-    public UserAuthenticationClient(string endpointConfigurationName, string remoteAddress) : 
-            base(endpointConfigurationName, remoteAddress) {
-    }
     
     public string Authenticate(GuncraftDataService.UserInfo UserInformation, bool isServer, GuncraftDataService.UserInfo.Client client_type) {
         return base.Channel.Authenticate(UserInformation, isServer, client_type);

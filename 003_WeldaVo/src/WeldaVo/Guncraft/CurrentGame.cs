@@ -11,6 +11,9 @@ namespace WeldaVo.Guncraft
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Audio;
 
+    using WeldaVo.Guncraft.model.Block;
+    using WeldaVo.Guncraft.model.Physics;
+    using WeldaVo.Guncraft.model.Physics.Bones;
     using WeldaVo.Guncraft.model;
     using WeldaVo.Guncraft.model.Items;
     #endregion
@@ -29,6 +32,6 @@ namespace WeldaVo.Guncraft
         /// Starts null, so code that reads it before a Server is assigned must handle null.
         /// </summary>
         internal static Server Server = null;
-        internal static GameSettings2 Gmmi = new GameSettings2();
+        internal static GameModeManagerInfo Gmmi = new GameModeManagerInfo();
     }
 }

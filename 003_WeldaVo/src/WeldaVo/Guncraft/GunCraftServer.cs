@@ -5,7 +5,7 @@
  * GenerateExplode. On the server, GenerateExplode removes blocks in a cube around the truncated
  * impact point and turns shell blocks around meteor impacts into lava or obsidian. It then applies
  * distance falloff damage to players and game items, drops spent C4 and BouncingBetty entries, and
- * broadcasts one XYZ_Explode message. Every block change is queued with AddToBuildCommands and also
+ * broadcasts one REQEXPLODE message. Every block change is queued with AddToBuildCommands and also
  * written to World straight away.
  */
 using System;
@@ -14,7 +14,7 @@ using WeldaVo.Guncraft.Managers;
 using WeldaVo.Guncraft.model.Items;
 using WeldaVo.Guncraft.Networking;
 using WeldaVo.Guncraft.Networking.PC;
-using WeldaVo.Guncraft.GuncraftResources;
+using GuncraftResources;
 using Lidgren.Network;
 using Microsoft.Xna.Framework;
 using Color = Microsoft.Xna.Framework.Color;
@@ -542,7 +542,7 @@ namespace WeldaVo.Guncraft.model.weapons {
 								if(!ExplosionCrossesSiegeBarrier(position, sp.Position)) {
 									if(CurrentGame.Server.Game.Players.ContainsKey((byte)controllingPlayerIndex)) {
 										if(!CurrentGame.Gmmi.CurrentGameModeHasTeams() || sp.Team != owner.Team || sp.Index == controllingPlayerIndex) {
-											if(CurrentGame.Gmmi.CurrentGameMode != GameTypes.Race || sp.RaceTeam != owner.RaceTeam || sp.Index == controllingPlayerIndex || sp.RaceTeam == RaceTeam.XYZ_None) {
+											if(CurrentGame.Gmmi.CurrentGameMode != GameTypes.Race || sp.RaceTeam != owner.RaceTeam || sp.Index == controllingPlayerIndex || sp.RaceTeam == Team.XYZ_Spectator) {
 												if(CurrentGame.Gmmi.CurrentGameMode != GameTypes.Onslaught || GunCraftShared.IsAIWeapon(weaponInfo.Id) || sp.Index == controllingPlayerIndex) {
 													if ((CurrentGame.Gmmi.CurrentGameMode != GameTypes.Race) || (!CurrentGame.Server.Game.GameItems.ContainsKey(sp.OccupiedItem)) || (CurrentGame.Server.Game.GameItems[sp.OccupiedItem].ItemType != ItemType.XYZ_HoverDrone)){
 														Zone[] zones = sp.GetBestZones(explodeTime);
@@ -588,7 +588,7 @@ namespace WeldaVo.Guncraft.model.weapons {
 					foreach(ServerGameItem sgi in CurrentGame.Server.Game.GameItems.Values) {
 						if(!ExplosionCrossesSiegeBarrier(position, sgi.Position)) {
 							if(!CurrentGame.Server.Game.Players.ContainsKey((byte)controllingPlayerIndex) || !CurrentGame.Server.Game.Players.ContainsKey(sgi.CurrentOccupyingIndex) || ((!CurrentGame.Gmmi.CurrentGameModeHasTeams() || CurrentGame.Server.Game.Players[sgi.CurrentOccupyingIndex].Team != CurrentGame.Server.Game.Players[(byte)controllingPlayerIndex].Team)
-								&& (CurrentGame.Gmmi.CurrentGameMode != GameTypes.Race || CurrentGame.Server.Game.Players[sgi.CurrentOccupyingIndex].RaceTeam != CurrentGame.Server.Game.Players[(byte)controllingPlayerIndex].RaceTeam || CurrentGame.Server.Game.Players[sgi.CurrentOccupyingIndex].RaceTeam == RaceTeam.XYZ_None))){
+								&& (CurrentGame.Gmmi.CurrentGameMode != GameTypes.Race || CurrentGame.Server.Game.Players[sgi.CurrentOccupyingIndex].RaceTeam != CurrentGame.Server.Game.Players[(byte)controllingPlayerIndex].RaceTeam || CurrentGame.Server.Game.Players[sgi.CurrentOccupyingIndex].RaceTeam == Team.XYZ_Spectator))){
 								if(sgi.CurrentOccupyingIndex == 255 || CurrentGame.Gmmi.CurrentGameMode != GameTypes.Onslaught || GunCraftShared.IsAIWeapon(weaponInfo.Id)) {
 									if(!GunCraftShared.IsAIWeapon(weaponInfo.Id) || sgi == null || (sgi.ItemType != ItemType.XYZ_GroundAIEnemy && sgi.ItemType != ItemType.XYZ_AerialAIEnemy &&
 									      sgi.ItemType != ItemType.XYZ_BazookaSoldierAIEnemy &&
@@ -678,14 +678,14 @@ namespace WeldaVo.Guncraft.model.weapons {
 		}
 
 		/// <summary>
-		/// Builds one XYZ_Explode packet and sends it to every connection reliably and in order on
+		/// Builds one REQEXPLODE packet and sends it to every connection reliably and in order on
 		/// channel 19. Positions are sent as shorts relative to World.Center. The weapon is
 		/// identified either by CustomHash or by a one-byte Id, chosen by the IsCustom flag written
 		/// just before it.
 		/// </summary>
 		internal static void SendServerExplodeMessage(int playerIndex, Vector3 position, byte missileExplosionRadius, WeaponInfo info, ushort payload, ushort blockPayload, ushort vehiclePayload, float explodeTime, ushort myIndex, ushort remoteIndex) {
 			NetOutgoingMessage om = CurrentGame.Server.server.CreateMessage();
-			om.Write((byte)PacketTypes.XYZ_Explode);
+			om.Write((byte)PacketTypes.REQEXPLODE);
 			om.Write((byte)playerIndex);
 			om.Write((short)(position.X - World.Center.X));
 			om.Write((short)(position.Y - World.Center.Y));
@@ -703,7 +703,7 @@ namespace WeldaVo.Guncraft.model.weapons {
 			om.Write(vehiclePayload);
 			om.Write(explodeTime);
 			om.Write(remoteIndex);
-			CurrentGame.Server.SendMessage(PacketTypes.XYZ_Explode, om, CurrentGame.Server.server.Connections, NetDeliveryMethod.ReliableOrdered, 19);
+			CurrentGame.Server.SendMessage(PacketTypes.REQEXPLODE, om, CurrentGame.Server.server.Connections, NetDeliveryMethod.ReliableOrdered, 19);
 		}
 
 		/// <summary>

@@ -4,15 +4,23 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using BitFactory.Logging;
+using WeldaVo.Guncraft.Events;
+using WeldaVo.Guncraft.Input;
+using WeldaVo.Guncraft.Localization;
 using WeldaVo.Guncraft.Managers;
 using WeldaVo.Guncraft.Networking;
-using WeldaVo.Guncraft.GuncraftResources;
+using WeldaVo.Guncraft.Objects;
+using WeldaVo.Guncraft.View;
+using GuncraftResources;
 using Ionic.Zip;
 using Lidgren.Network;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
+using WeldaVo.Guncraft.Utils;
 using WeldaVo.Guncraft.model;
 using System.Windows.Forms;
+using WeldaVo.Guncraft.Weapons;
+using WeldaVo.Guncraft.Modifiers;
 
 namespace WeldaVo.Guncraft
 {
@@ -22,9 +30,9 @@ namespace WeldaVo.Guncraft
         {
             _serverFetchRequests[0].Status = DataRequestStatus.XYZ_WaitingForTransfer;
             NetOutgoingMessage message = server.CreateMessage();
-            message.Write((byte)PacketTypes.XYZ_DataSyncRequest);
+            message.Write((byte)PacketTypes.FILEREQUEST);
             message.Write(_serverFetchRequests[0].Id);
-            SendMessage(PacketTypes.XYZ_DataSyncRequest, message, Game.Players[Game.HostIndex].Connection,
+            SendMessage(PacketTypes.FILEREQUEST, message, Game.Players[Game.HostIndex].Connection,
                         NetDeliveryMethod.ReliableOrdered, 10);
         }
 
@@ -157,7 +165,7 @@ namespace WeldaVo.Guncraft
             else
             {
                 #region Random Team Split
-                NetRandom nr = NetRandom.Instance;
+                NetRandom nr = new NetRandom();
 
                 int redTeamCount = 0;
                 int blueTeamCount = 0;
@@ -270,9 +278,9 @@ namespace WeldaVo.Guncraft
         internal void StillOnline(bool IsOnline)
         {
             NetOutgoingMessage message = server.CreateMessage();
-            message.Write((byte)MasterServerMessageType.REPORTSTATUS);
-            message.Write(new IPEndPoint(Nsi.Address, Nsi.Port));
-            message.Write(Nsi.MapName);
+            message.Write((byte)PacketTypes.REPORTSTATUS);
+            message.Write(new IPEndPoint(Nsi.ipAddress, Nsi.Port));
+            message.Write(Nsi.UserName);
             message.Write(Name);
             message.Write(IsOnline);
             message.Write(GunCraftShared.ShortVersion);
@@ -291,9 +299,9 @@ namespace WeldaVo.Guncraft
             if (IsLan == false)
             {
                 NetOutgoingMessage message = server.CreateMessage();
-                message.Write((byte)MasterServerMessageType.SET_GAMEINFO);
-                message.Write(new IPEndPoint(Nsi.Address, Nsi.Port));
-                message.Write(Nsi.MapName);
+                message.Write((byte)PacketTypes.SET_GAMEINFO);
+                message.Write(new IPEndPoint(Nsi.ipAddress, Nsi.Port));
+                message.Write(Nsi.UserName);
                 message.Write(Name);
 
                 if (!StringHelper.IsNullOrWhiteSpace(password))
@@ -358,7 +366,7 @@ namespace WeldaVo.Guncraft
         private void SendClientRetry(NetConnection connection)
         {
             NetOutgoingMessage message = server.CreateMessage();
-            message.Write((byte)PacketTypes.XYZ_Retry);
+            message.Write((byte)PacketTypes.CLIENTRETRY);
             message.Write(Name);
             server.SendUnconnectedMessage(message, connection.RemoteEndPoint);
         }
@@ -380,8 +388,8 @@ namespace WeldaVo.Guncraft
                     connection.Deny(GuncraftStrings.BannedFromServer);
                 else if (!inMainMenu && CurrentGame.Gmmi.CurrentGameMode == GameTypes.Onslaught)
                     connection.Deny("OnslaughtWarning");
-                else if (Nsi.IsPasswordProtected || string.IsNullOrEmpty(Nsi.GameVersion) || _clientWhiteList.Contains(connection.RemoteEndPoint) ||
-                    (userName == Nsi.MapName && connection.RemoteEndPoint.Address.Equals(Nsi.Address)))
+                else if (Nsi.IsLan || string.IsNullOrEmpty(Nsi.Password) || _clientWhiteList.Contains(connection.RemoteEndPoint) ||
+                    (userName == Nsi.UserName && connection.RemoteEndPoint.Address.Equals(Nsi.ipAddress)))
                     connection.Approve();
                 else
                     connection.Deny(GuncraftStrings.IncorrectPassword);

@@ -15,11 +15,13 @@ using Microsoft.Xna.Framework;
 using WeldaVo.Guncraft.Networking;
 using WeldaVo.Guncraft.Networking.PC;
 using WeldaVo.Guncraft.model;
+using WeldaVo.Guncraft.model.File;
 using WeldaVo.Guncraft.model.Items;
 using WeldaVo.Guncraft.model.weapons;
 using WeldaVo.Guncraft.model.Perks;
 using WeldaVo.Guncraft.GuncraftResources;
 using WeldaVo.Guncraft.Managers;
+using WeldaVo.Guncraft.System;
 using Lidgren.Network;
 using Microsoft.Xna.Framework.Graphics.PackedVector;
 
@@ -47,7 +49,7 @@ namespace WeldaVo.Guncraft
 
                             NetOutgoingMessage response = server.CreateMessage();
                             response.Write(Name);
-                            if (String.IsNullOrEmpty(Nsi.GameVersion))
+                            if (String.IsNullOrEmpty(Nsi.Password))
                             {
                                 response.Write("");
                             }
@@ -398,17 +400,17 @@ namespace WeldaVo.Guncraft
                                 Log("RemoteEndPoint: " + message.SenderEndPoint);
                                 Log("Message Length: " + message.LengthBits);
 
-                                if (Nsi.GameVersion != "")
+                                if (Nsi.Password != "")
                                 {
                                     String password = message.ReadString();
 
                                     NetOutgoingMessage response = server.CreateMessage();
 
-                                    if (password == Nsi.GameVersion)
+                                    if (password == Nsi.Password)
                                     {
                                         response.Write(true);
                                         // Whitelist the endpoint
-                                        if (!Nsi.IsPasswordProtected)
+                                        if (!Nsi.IsLan)
                                         {
                                             _clientWhiteList.Add(message.SenderEndPoint);
                                         }
@@ -580,7 +582,7 @@ namespace WeldaVo.Guncraft
 
                                         if (!_buildCommands.ContainsKey(chunkId))
                                         {
-                                            _buildCommands.Add(chunkId, new ChunkBuffer(chunkPositionX, chunkPositionZ));
+                                            _buildCommands.Add(chunkId, new ChunkBuildCommands(chunkPositionX, chunkPositionZ));
                                         }
 
                                         for (int i = 0; i < totalCount; i++)
@@ -592,7 +594,7 @@ namespace WeldaVo.Guncraft
 
                                             if (blockType < 255)
                                             {
-                                                _buildCommands[chunkId].Items.Add(new ByteQuintet(position, sectionY, 0, blockType, attr));
+                                                _buildCommands[chunkId].BuildCommands.Add(new BuildCommand(position, sectionY, 0, blockType, attr));
 
                                                 // If the block was respawnable, add it to respawnable
                                                 Vector3uint loc = new Vector3uint((uint)((position >> 4) + (chunkPositionX * Chunk.Size.X)), sectionY, (uint)((position & 0xF) + (chunkPositionZ * Chunk.Size.Z)));
@@ -988,7 +990,7 @@ namespace WeldaVo.Guncraft
 
                                     if (data.IsCustom)
                                     {
-                                        var customWeapon = GunCraftShared.CustomGuns.Get(data.CustomWeapon);
+                                        var customWeapon = GunCraftShared.CustomGuns.GetContent(data.CustomWeapon);
                                         if (customWeapon != null)
                                         {
                                             wpn = customWeapon.Info;
@@ -1034,7 +1036,7 @@ namespace WeldaVo.Guncraft
 
                                     if (CurrentGame.Gmmi.CurrentGameMode == GameTypes.Race)
                                     {
-                                        var gameMap = GunCraftShared.Maps.Get(MapId);
+                                        var gameMap = GunCraftShared.Maps.GetContent(MapId);
 
                                         if (gameMap != null && gameMap.VehiclesOnly && !gameMap.HoverDrones &&
                                             CurrentGame.Gmmi.infiniteResources && newRaceTeam != RaceTeam.XYZ_None &&
@@ -1127,7 +1129,7 @@ namespace WeldaVo.Guncraft
                                         }
                                         cheater.DataIsSyncd = true;
 
-                                        if (!Nsi.IsPasswordProtected)
+                                        if (!Nsi.IsLan)
                                         {
                                             GunCraftShared.LogThis("ServerClockSync", Game.Players[index].Name + ": ClockSync delta=" +
                                                                    (clientFireTime - Lidgren.Network.NetTime.Now));
@@ -1215,7 +1217,7 @@ namespace WeldaVo.Guncraft
 
                                         if (info.isCustom)
                                         {
-                                            var customWeapon = GunCraftShared.CustomGuns.Get(info.customWeapon);
+                                            var customWeapon = GunCraftShared.CustomGuns.GetContent(info.customWeapon);
                                             if (customWeapon != null)
                                             {
                                                 wpn = customWeapon.Info;
@@ -1793,7 +1795,7 @@ namespace WeldaVo.Guncraft
 
                                 case PacketTypes.XYZ_PlayerSpawned:
                                     //Check whether in Race, as other modes might override with vehicle based spawning (such as Vehicle Onslaught)
-                                    var gameMap2 = GunCraftShared.Maps.Get(MapId);
+                                    var gameMap2 = GunCraftShared.Maps.GetContent(MapId);
                                     if (CurrentGame.Gmmi.CurrentGameMode == GameTypes.Race && gameMap2.VehiclesOnly)
                                     {
                                         //Check to see if the player is on a team
@@ -1926,7 +1928,7 @@ namespace WeldaVo.Guncraft
                                         }
                                         NetOutgoingMessage response = server.CreateMessage();
                                         response.Write(message);
-                                        SendMessage(PacketTypes.XYZ_CustomGunList, response,
+                                        SendMessage(PacketTypes.XYZ_CustomGunListReply, response,
                                                       server.Connections, NetDeliveryMethod.ReliableOrdered, 7);
 
                                         BackgroundWorker bw = new BackgroundWorker();
@@ -1981,7 +1983,7 @@ namespace WeldaVo.Guncraft
 
                                             NetOutgoingMessage response = server.CreateMessage();
                                             response.Write(message);
-                                            SendMessage(PacketTypes.XYZ_CustomSkinList, response,
+                                            SendMessage(PacketTypes.XYZ_CustomSkinListReply, response,
                                                           server.Connections, NetDeliveryMethod.ReliableOrdered, 7);
                                         }
                                     }

@@ -19,8 +19,8 @@ using Lidgren.Network;
 using Microsoft.Xna.Framework;
 using WeldaVo.Guncraft.GuncraftResources;
 using WeldaVo.Guncraft.Managers;
-using WeldaVo.Guncraft.Networking;
 using WeldaVo.Guncraft.Networking.PC;
+using WeldaVo.Guncraft.Persistency;
 using WeldaVo.Guncraft.model;
 using WeldaVo.Guncraft.model.Items;
 using WeldaVo.Guncraft.model.weapons;
@@ -122,7 +122,7 @@ namespace WeldaVo.Guncraft
         /// streamed, and _currentRequest is the send request it serves, marked complete when the
         /// stream reports it is done.
         /// </summary>
-        private FileTransferSender _streamingClient;
+        private StreamingClient _streamingClient;
         private DataRequest _currentRequest;
         /// <summary>
         /// Send requests are content players need from this server. Fetch requests are content this
@@ -137,7 +137,7 @@ namespace WeldaVo.Guncraft
         private readonly Dictionary<uint, string> _serverContentCache = new Dictionary<uint, string>();
         private bool _sendResources;
 
-        internal ServerInfo Nsi;
+        internal NetworkSessionInfo Nsi;
         internal bool ScoreChanged;
         private readonly Stopwatch _scoreStopwatch = new Stopwatch();
         internal float NextScoreSend;
@@ -161,7 +161,7 @@ namespace WeldaVo.Guncraft
         private readonly List<HitInfo> hitInfoList = new List<HitInfo>();
         private readonly List<FireInfo> projectileInfo = new List<FireInfo>();
         private readonly List<DeathStruct> DeathList = new List<DeathStruct>();
-        private readonly Dictionary<uint, ChunkBuffer> _buildCommands = new Dictionary<uint, ChunkBuffer>();
+        private readonly Dictionary<uint, ChunkBuildCommands> _buildCommands = new Dictionary<uint, ChunkBuildCommands>();
         private readonly List<KillInfo> killInfoList = new List<KillInfo>();
         private readonly List<Tuple<byte, byte>> freezerPlayerIndex = new List<Tuple<byte, byte>>();
         private readonly List<byte> readyPlayerIndex = new List<byte>();
@@ -186,7 +186,7 @@ namespace WeldaVo.Guncraft
 
         uint _map;
         private readonly List<RaceEnterStruct> RaceVehiclesEnter = new List<RaceEnterStruct>();
-        private readonly List<GameSettings2> gList = new List<GameSettings2>();
+        private readonly List<GameModeManagerInfo> gList = new List<GameModeManagerInfo>();
         private readonly List<string> serverLog = new List<string>();
         private readonly List<byte> perkActivationPlayer = new List<byte>();
         private readonly List<byte> perkDeactivationPlayer = new List<byte>();
@@ -224,7 +224,7 @@ namespace WeldaVo.Guncraft
 #region CONSTRUCTORS ///////////////////////////////////////////////////////////////////////////
 
         // ReSharper disable RedundantStringFormatCall
-        internal Server(ServerInfo networkSessionInfo, bool standalone)
+        internal Server(NetworkSessionInfo networkSessionInfo, bool standalone)
         {
             Nsi = networkSessionInfo;
             IsStandalone = standalone;
@@ -240,7 +240,7 @@ namespace WeldaVo.Guncraft
             HostLogger.LogStatus("-------------------------------------------");
             HostLogger.LogStatus("----------STARTING UP SERVER---------------");
             HostLogger.LogStatus("-------------------------------------------");
-            if (!networkSessionInfo.IsPasswordProtected)
+            if (!networkSessionInfo.IsLan)
             {
                 // Fixed master-server port. For LAN sessions this endpoint is never resolved.
                 masterServerEndpoint = NetUtility.Resolve(NetworkHelper.MasterServerAddress, 28960);
@@ -254,7 +254,7 @@ namespace WeldaVo.Guncraft
             config.EnableMessageType(NetIncomingMessageType.NatIntroductionSuccess);
             config.EnableMessageType(NetIncomingMessageType.ConnectionLatencyUpdated);
             config.EnableMessageType(NetIncomingMessageType.UnconnectedData);            
-            password = networkSessionInfo.GameVersion;
+            password = networkSessionInfo.Password;
             config.Port = networkSessionInfo.Port;
             config.EnableUPnP = true;
             config.MaximumConnections = _totalMeteors;
@@ -267,7 +267,7 @@ namespace WeldaVo.Guncraft
                 config.ConnectionTimeout = 30 * 60;//LongTimeOut 30-mintues
             }
 
-            Log("GunCraft Server [" + networkSessionInfo.HostName + " : " + networkSessionInfo.Port + "] is active!");
+            Log("GunCraft Server [" + networkSessionInfo.ServerName + " : " + networkSessionInfo.Port + "] is active!");
 
             _tempDir = Path.Combine(Path.GetTempPath(), "GunCraftServerCache");
             // CreateDirectory does nothing if the folder already exists, so a restarted server
@@ -279,17 +279,17 @@ namespace WeldaVo.Guncraft
 
             if (GunCraftShared.Maps == null)
                 GunCraftShared.Logger.LogInfo("GunCraftShared.Maps == null");
-            else if (GunCraftShared.Maps.Keys == null)
+            else if (GunCraftShared.Maps.KeyList == null)
             {
                 GunCraftShared.Logger.LogInfo("GunCraftShared.Maps.KeyList == null");
-                GunCraftShared.Logger.LogInfo("GunCraftShared.Maps.Count == " + GunCraftShared.Maps.GetCount());
+                GunCraftShared.Logger.LogInfo("GunCraftShared.Maps.Count == " + GunCraftShared.Maps.ContentCount());
             }
 
             // The cache starts from the maps already known locally. Dictionary.Add throws on a
-            // duplicate key, so each key must appear once in Keys.
-            foreach (uint key in GunCraftShared.Maps.Keys)
+            // duplicate key, so each key must appear once in KeyList.
+            foreach (uint key in GunCraftShared.Maps.KeyList)
             {
-                _serverContentCache.Add(key, GunCraftShared.Maps.Get(key).Filename);
+                _serverContentCache.Add(key, GunCraftShared.Maps.GetContent(key).Filename);
             }
 
             server = new NetServer(config);
@@ -299,7 +299,7 @@ namespace WeldaVo.Guncraft
 
             Game = new ServerGame(server, this);
 
-            if (!networkSessionInfo.IsPasswordProtected)
+            if (!networkSessionInfo.IsLan)
             {
                 // router UPnP support/Hamachi
                 server.UPnP.ForwardPort(config.Port, "Guncraft Server");
@@ -310,18 +310,18 @@ namespace WeldaVo.Guncraft
                 // session info, user name, server name, short version and game id.
                 // MasterServerRemove later identifies the session by the same user name.
                 message.Write((byte)MasterServerMessageType.XYZ_Register);
-                message.Write(new IPEndPoint(Nsi.Address, Nsi.Port));
+                message.Write(new IPEndPoint(Nsi.ipAddress, Nsi.Port));
 
-                message.Write(Nsi.MapName);
-                message.Write(networkSessionInfo.HostName);
+                message.Write(Nsi.UserName);
+                message.Write(networkSessionInfo.ServerName);
                 message.Write(GunCraftShared.ShortVersion);
                 message.Write(Game.GameId);
                 Log("Sending registration to master server");
                 server.SendUnconnectedMessage(message, masterServerEndpoint);
             }
 
-            IsLan = networkSessionInfo.IsPasswordProtected;
-            Name = networkSessionInfo.HostName;
+            IsLan = networkSessionInfo.IsLan;
+            Name = networkSessionInfo.ServerName;
 
 
             LocalServerGameState = LocalServerState.XYZ_Running;
@@ -332,9 +332,9 @@ namespace WeldaVo.Guncraft
 
             // The default map is the first key Maps returns. With no maps at all, the hash is 0
             // and the name is empty.
-            if (GunCraftShared.Maps.GetCount() > 0)
+            if (GunCraftShared.Maps.ContentCount() > 0)
             {
-                Map m = GunCraftShared.Maps.Get(GunCraftShared.Maps.GetKeys()[0]);
+                Map m = GunCraftShared.Maps.GetContent(GunCraftShared.Maps.GetKeys()[0]);
                 _map = m.Hash;
                 MapName = m.Name;
             }
@@ -754,10 +754,10 @@ namespace WeldaVo.Guncraft
 
                                         // Send Kick Message
                                         NetOutgoingMessage om = server.CreateMessage();
-                                        om.Write((byte)PacketTypes.XYZ_Kicked);
+                                        om.Write((byte)PacketTypes.XYZ_ServerKickPlayer);
                                         om.Write(p.Index); //byte
                                         om.Write("HostForcedStart"); //string
-                                        SendMessage(PacketTypes.XYZ_Kicked, om, server.Connections, NetDeliveryMethod.ReliableOrdered, 4);
+                                        SendMessage(PacketTypes.XYZ_ServerKickPlayer, om, server.Connections, NetDeliveryMethod.ReliableOrdered, 4);
                                     }
                                 }
                                 HostRequestsStart(Game.GameId, _hostIndex, _map);
@@ -779,13 +779,13 @@ namespace WeldaVo.Guncraft
                 {
                     GunCraftShared.RefreshContent();
                     _serverContentCache.Clear();
-                    foreach (uint key in GunCraftShared.Maps.Keys)
+                    foreach (uint key in GunCraftShared.Maps.KeyList)
                     {
-                        if(GunCraftShared.Maps.Get(key)==null)
+                        if(GunCraftShared.Maps.GetContent(key)==null)
                         {
                             HostLogger.LogInfo("Maps list doesn't contain key "+key);
                         }
-                        _serverContentCache.Add(key, GunCraftShared.Maps.Get(key).Filename);
+                        _serverContentCache.Add(key, GunCraftShared.Maps.GetContent(key).Filename);
                     }
                     GunCraftShared.ServerContentNeedsToBeRefreshed = false;
                 }
@@ -838,7 +838,7 @@ namespace WeldaVo.Guncraft
             // registered with.
             NetOutgoingMessage message = server.CreateMessage();
             message.Write((byte)MasterServerMessageType.XYZ_ServerRemove);
-            message.Write(Nsi.MapName);
+            message.Write(Nsi.UserName);
 
             server.SendUnconnectedMessage(message, masterServerEndpoint);
         }
@@ -910,7 +910,7 @@ namespace WeldaVo.Guncraft
                         if (_serverContentCache.ContainsKey(request.Id) && _streamingClient == null)
                         {
                             request.Status = DataRequestStatus.XYZ_Sending;
-                            _streamingClient = new FileTransferSender(Game.Players[request.PlayerIndex].Connection, _serverContentCache[request.Id]);
+                            _streamingClient = new StreamingClient(Game.Players[request.PlayerIndex].Connection, _serverContentCache[request.Id]);
                             _currentRequest = request;
                         }
                         break;
@@ -921,7 +921,7 @@ namespace WeldaVo.Guncraft
                             if (_streamingClient == null)
                             {
                                 request.Status = DataRequestStatus.XYZ_Sending;
-                                _streamingClient = new FileTransferSender(Game.Players[request.PlayerIndex].Connection, _serverContentCache[request.Id]);
+                                _streamingClient = new StreamingClient(Game.Players[request.PlayerIndex].Connection, _serverContentCache[request.Id]);
                                 _currentRequest = request;
                             }
                         }
@@ -954,7 +954,7 @@ namespace WeldaVo.Guncraft
                 // Heartbeat returning true ends the transfer. The request is marked complete and
                 // the slot freed, and the loop above removes the completed request on a later
                 // pass.
-                if (_streamingClient.SendNextChunk(255))
+                if (_streamingClient.Heartbeat(255))
                 {
                     _currentRequest.Status = DataRequestStatus.XYZ_Complete;
                     _streamingClient = null;

@@ -298,13 +298,13 @@ namespace WeldaVo.Guncraft
             // that order. It goes reliable and ordered to every connection.
             var message = _netServer.CreateMessage();
 
-            message.Write((byte)PacketTypes.XYZ_Resources);
+            message.Write((byte)PacketTypes.XYZ_ResourcesChange);
             message.Write((byte)CurrentGame.Gmmi.CurrentGameMode);
 
             message.Write((int)(this.BlueResources));
             message.Write((int)(this.RedResources));
 
-            _server.SendMessage(PacketTypes.XYZ_Resources, message, _netServer.Connections, NetDeliveryMethod.ReliableOrdered, 18);
+            _server.SendMessage(PacketTypes.XYZ_ResourcesChange, message, _netServer.Connections, NetDeliveryMethod.ReliableOrdered, 18);
         }
 
         /// <summary>
@@ -340,13 +340,13 @@ namespace WeldaVo.Guncraft
             {
                 NetOutgoingMessage message = _netServer.CreateMessage();
 
-                message.Write((byte)PacketTypes.XYZ_ControllingPlayerIndex);
+                message.Write((byte)PacketTypes.ControllingPlayerIndex);
                 message.Write(CurrentGame.ControllingPlayerIndex);
 
                 if (connection == null)
-                    _server.SendMessage(PacketTypes.XYZ_ControllingPlayerIndex, message, _netServer.Connections, NetDeliveryMethod.ReliableOrdered, 15);
+                    _server.SendMessage(PacketTypes.ControllingPlayerIndex, message, _netServer.Connections, NetDeliveryMethod.ReliableOrdered, 15);
                 else
-                    _server.SendMessage(PacketTypes.XYZ_ControllingPlayerIndex, message, connection, NetDeliveryMethod.ReliableOrdered, 15);
+                    _server.SendMessage(PacketTypes.ControllingPlayerIndex, message, connection, NetDeliveryMethod.ReliableOrdered, 15);
             }
         }
 
@@ -370,13 +370,13 @@ namespace WeldaVo.Guncraft
         {
             NetOutgoingMessage om = _netServer.CreateMessage();
 
-            om.Write((byte)PacketTypes.XYZ_Ping);
+            om.Write((byte)PacketTypes.AverageRoundtrip);
             om.Write(player.Index);
             // Lidgren reports the average round trip in seconds, so multiplying by 1000 writes
             // milliseconds as a float; 0.085 becomes 85.
             om.Write(player.Connection.AverageRoundtripTime * 1000);
 
-            _server.SendMessage(PacketTypes.XYZ_Ping, om, _netServer.Connections, NetDeliveryMethod.ReliableOrdered, 7);
+            _server.SendMessage(PacketTypes.AverageRoundtrip, om, _netServer.Connections, NetDeliveryMethod.ReliableOrdered, 7);
         }
 
         /// <summary>
@@ -388,7 +388,7 @@ namespace WeldaVo.Guncraft
             // player's score block in dictionary order.
             NetOutgoingMessage om = _netServer.CreateMessage();
 
-            om.Write((byte)PacketTypes.XYZ_Score);
+            om.Write((byte)PacketTypes.Score);
             om.Write((byte)CurrentGame.Gmmi.CurrentGameMode);
 
             om.Write(RedScore);
@@ -402,7 +402,7 @@ namespace WeldaVo.Guncraft
             {
                 player.WriteScores(om);
             }
-            _server.SendMessage(PacketTypes.XYZ_Score, om, _netServer.Connections, NetDeliveryMethod.ReliableOrdered, 6);
+            _server.SendMessage(PacketTypes.Score, om, _netServer.Connections, NetDeliveryMethod.ReliableOrdered, 6);
 
             // In Onslaught a player's Resources is a pending amount. It is sent only to that
             // player's connection and then zeroed, so each amount is delivered once. Players with
@@ -415,11 +415,11 @@ namespace WeldaVo.Guncraft
                     {
                         NetOutgoingMessage om3 = _netServer.CreateMessage();
 
-                        om3.Write((byte)PacketTypes.XYZ_Resources);
+                        om3.Write((byte)PacketTypes.XYZ_ResourcesChange);
                         om3.Write((byte)CurrentGame.Gmmi.CurrentGameMode);
                         om3.Write(player.Resources);
 
-                        _server.SendMessage(PacketTypes.XYZ_Resources, om3, player.Connection, NetDeliveryMethod.ReliableOrdered, 12);
+                        _server.SendMessage(PacketTypes.XYZ_ResourcesChange, om3, player.Connection, NetDeliveryMethod.ReliableOrdered, 12);
                         player.Resources = 0;
                     }
                 }
@@ -524,7 +524,7 @@ namespace WeldaVo.Guncraft
                             // find max kills
                             foreach (ServerPlayer player in Players.Values)
                             {
-                                maxKills = Math.Max(maxKills, (uint)player.Kills);
+                                maxKills = Math.Max(maxKills, player.Kills);
                             }
 
                             // count how many have max kills
@@ -701,7 +701,7 @@ namespace WeldaVo.Guncraft
                             setting.game_length = (float)this._server.GameLengthStopwatch.Elapsed.TotalMinutes;
                             setting.game_type = (GuncraftDataService.GameSettings.GameType)CurrentGame.Gmmi.CurrentGameMode;
                             // A map id with no content gives an empty map name instead of failing.
-                            Map map = GunCraftShared.Maps.Get(_server.MapId);
+                            Map map = GunCraftShared.Maps.GetContent(_server.MapId);
                             if (map != null) setting.map_name = map.Name;
                             else setting.map_name = "";
                             setting.submit_date = DateTime.UtcNow;
@@ -726,7 +726,7 @@ namespace WeldaVo.Guncraft
                         // Spleef. A tie changes no ranks, but the rank upload and
                         // SendRanksToPlayers below still run.
                         if (CurrentGame.Gmmi.RankedMatch
-                            && !this._server.Nsi.IsPasswordProtected
+                            && !this._server.Nsi.IsLan
                             && CurrentGame.Gmmi.CurrentGameMode != GameTypes.Onslaught
                             && CurrentGame.Gmmi.CurrentGameMode != GameTypes.Spleef)
                         {
@@ -961,7 +961,7 @@ namespace WeldaVo.Guncraft
                     // Packet layout: type, reason byte, game minutes as a float, sendStats, then
                     // the winner's index only for XYZ_IndividualWin. Readers must check the reason
                     // before reading that last field.
-                    om.Write((byte)PacketTypes.XYZ_GameOver);
+                    om.Write((byte)PacketTypes.GameOver);
                     om.Write((byte)reason);
                     om.Write((float)GameTime.Elapsed.TotalMinutes);
                     om.Write(sendStats);
@@ -970,7 +970,7 @@ namespace WeldaVo.Guncraft
                         om.Write(winningPlayer.Index);
                     }
 
-                    _server.SendMessage(PacketTypes.XYZ_GameOver, om, _netServer.Connections, NetDeliveryMethod.ReliableOrdered, 6);
+                    _server.SendMessage(PacketTypes.GameOver, om, _netServer.Connections, NetDeliveryMethod.ReliableOrdered, 6);
                 }
 
                 // STEP 3: reset teams and set players not ready for client state change
@@ -1073,7 +1073,7 @@ namespace WeldaVo.Guncraft
         /// <summary>
         /// tell clients how many kills a player has
         /// </summary>
-        internal void Score(ServerPlayer scoringPlayer, ServerPlayer killedPlayer, ServerPlayer assistedPlayer = null)
+        internal void Score(ServerPlayer scoringPlayer, ServerPlayer killedPlayer, ServerPlayer assistedPlayer)
         {
             // A non-null killedPlayer always gains a death. The scorer gains a kill unless the
             // kill was a suicide or, in team modes, a kill of a teammate.
@@ -1237,7 +1237,7 @@ namespace WeldaVo.Guncraft
             // elapsed milliseconds as a double, sent to everyone on sequence channel 15.
             NetOutgoingMessage om = _netServer.CreateMessage();
 
-            om.Write((byte)PacketTypes.XYZ_Clock);
+            om.Write((byte)PacketTypes.Clock);
             om.Write((byte)ClockType.StartUp);
             om.Write(StartupClock.Elapsed.TotalMilliseconds);
 
@@ -1248,7 +1248,7 @@ namespace WeldaVo.Guncraft
         {
             NetOutgoingMessage om = _netServer.CreateMessage();
 
-            om.Write((byte)PacketTypes.XYZ_Clock);
+            om.Write((byte)PacketTypes.Clock);
             om.Write((byte)ClockType.Game);
             om.Write(GameClock.Elapsed.TotalMilliseconds);
 
@@ -1259,7 +1259,7 @@ namespace WeldaVo.Guncraft
         {
             NetOutgoingMessage om = _netServer.CreateMessage();
 
-            om.Write((byte)PacketTypes.XYZ_Clock);
+            om.Write((byte)PacketTypes.Clock);
             om.Write((byte)ClockType.BuildPhase);
             om.Write(this.BuildPhaseClock.Elapsed.TotalMilliseconds);
 
@@ -1270,7 +1270,7 @@ namespace WeldaVo.Guncraft
         {
             NetOutgoingMessage om = _netServer.CreateMessage();
 
-            om.Write((byte)PacketTypes.XYZ_Clock);
+            om.Write((byte)PacketTypes.Clock);
             om.Write((byte)ClockType.SpleefPreRound);
             om.Write(this.SpleefPreRoundClock.Elapsed.TotalMilliseconds);
 
@@ -1283,7 +1283,7 @@ namespace WeldaVo.Guncraft
             // connection on sequence channel 21.
             var message = _netServer.CreateMessage();
 
-            message.Write((byte)PacketTypes.XYZ_Sound);
+            message.Write((byte)PacketTypes.XYZ_SoundMessage);
             message.Write(playerIndex);
             message.Write(sound);
             message.Write(start);
@@ -1296,7 +1296,7 @@ namespace WeldaVo.Guncraft
             // The wave reward is written as a uint and broadcast on sequence channel 12.
             var om = _netServer.CreateMessage();
 
-            om.Write((byte)PacketTypes.XYZ_NextWave);
+            om.Write((byte)PacketTypes.NextWaveMessage);
             om.Write(reward);
 
             _netServer.SendToAll(om, null, NetDeliveryMethod.ReliableOrdered, 12);
@@ -1347,9 +1347,9 @@ namespace WeldaVo.Guncraft
             // tell client to start pre-round
             NetOutgoingMessage message = this._server.server.CreateMessage();
             // The prepare packet carries only its type byte.
-            message.Write((byte)PacketTypes.XYZ_StartSpleefRound);
+            message.Write((byte)PacketTypes.XYZ_SpleefPrepareRound);
 
-            this._server.SendMessage(PacketTypes.XYZ_StartSpleefRound, message, this._server.server.Connections, NetDeliveryMethod.ReliableOrdered, 20);
+            this._server.SendMessage(PacketTypes.XYZ_SpleefPrepareRound, message, this._server.server.Connections, NetDeliveryMethod.ReliableOrdered, 20);
 
             // start server side pre-round
             this.InSpleefPreRound = true;

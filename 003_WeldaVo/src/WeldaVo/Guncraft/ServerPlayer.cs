@@ -416,13 +416,13 @@ namespace WeldaVo.Guncraft
             // three position floats. It goes straight to Connection as reliable and ordered on
             // sequence 0x14, without passing through Send.
             var msg = _server.server.CreateMessage();
-            msg.Write((byte)PacketTypes.XYZ_Respawn);
+            msg.Write((byte)PacketTypes.XYZ_TDM_Respawn);
             msg.Write((byte)Team);
             msg.Write(LivesRemaining);
             msg.Write(Position.X);
             msg.Write(Position.Y);
             msg.Write(Position.Z);
-            _server.SendMessage(PacketTypes.XYZ_Respawn, msg, Connection, NetDeliveryMethod.ReliableOrdered, 0x14);
+            _server.SendMessage(PacketTypes.XYZ_TDM_Respawn, msg, Connection, NetDeliveryMethod.ReliableOrdered, 0x14);
             // InvincibleUntil is an absolute time on the caller's clock. A currentTime of 100 and
             // an invincibility time of 3 give 103. It is set after the message is built and sent,
             // so the packet does not carry it.

@@ -60,7 +60,7 @@ namespace WeldaVo.Guncraft.model
         {
             using (var filestream = File.Open(Filename, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
-                using (var decompression = new GZipStream(filestream, CompressionMode.Decompress, CompressionLevel.Default, false))
+                using (var decompression = new GZipStream(filestream, CompressionMode.Decompress, CompressionLevel.Default, false, false))
                 {
                     var container = new BinaryReader(decompression);
                     // Skips the version number; the name follows it in every format.
@@ -78,7 +78,7 @@ namespace WeldaVo.Guncraft.model
             CalculateHash();
             using (var filestream = File.Open(Filename, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
-                using (var decompression = new GZipStream(filestream, CompressionMode.Decompress, CompressionLevel.Default, false))
+                using (var decompression = new GZipStream(filestream, CompressionMode.Decompress, CompressionLevel.Default, false, true))
                 {
                     var container = new BinaryReader(decompression);
                     int fileVersion = container.ReadInt32();

@@ -201,7 +201,7 @@ namespace WeldaVo.Guncraft.model
             // counts from bosses to mini graboids, each cast to a byte so counts above 255 wrap;
             // the client must read in this order.
             NetOutgoingMessage msg = _server.server.CreateMessage();
-            msg.Write((byte)PacketTypes.XYZ_SpawnEnemy);
+            msg.Write((byte)PacketTypes.OnslaughtSendWave);
             msg.Write(WaveNum);
             msg.Write(SubWaveNum);
             msg.Write((byte)Waves[WaveNum].Subwaves.Count);
@@ -222,7 +222,7 @@ namespace WeldaVo.Guncraft.model
             msg.Write((byte)Waves[WaveNum].Subwaves[SubWaveNum].MinMiniGraboids);
             msg.Write((byte)Waves[WaveNum].Subwaves[SubWaveNum].MaxMiniGraboids);
             // Sent ReliableOrdered to every connection.
-            _server.SendMessage<PacketTypes>(PacketTypes.XYZ_SpawnEnemy, msg, _server.server.Connections, NetDeliveryMethod.ReliableOrdered, 12);
+            _server.SendMessage<PacketTypes>(PacketTypes.OnslaughtSendWave, msg, _server.server.Connections, NetDeliveryMethod.ReliableOrdered, 12);
         }
 
         internal void Reset()

@@ -1,5 +1,5 @@
 /*
- * Keeps the server's whole world as static state: a ChunkCache of full-height chunk columns
+ * Keeps the server's whole world as static state: a ChunkManager of full-height chunk columns
  * indexed by x and z, plus tables of spawns, flags, capture cells, trebuchets and timed respawns
  * that the game modes read. Start resets every table. LoadMap then builds an empty, generated or
  * stored map. HideAndFindSpecialBlocks or SearchForSpecialBlocks scan every block to fill the
@@ -15,9 +15,11 @@ using System.Linq;
 using System.Reflection;
 using WeldaVo.Guncraft.Managers;
 using WeldaVo.Guncraft.model.terrain;
+using WeldaVo.Guncraft.model.types;
 using WeldaVo.Guncraft.Networking.PC;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics.PackedVector;
+using BitFace2.GeometricPrimitives;
 using Ionic.Zip;
 using System.Diagnostics;
 using WeldaVo.Guncraft.model.terrain.biome;
@@ -76,9 +78,9 @@ namespace WeldaVo.Guncraft.model
 		/// </summary>
 		internal static List<SafeZoneInfo> SafeZones = new List<SafeZoneInfo>();
 
-		private static readonly Dictionary<uint, ChunkBuffer> _clientBuildCommands = new Dictionary<uint, ChunkBuffer>(250);
+		private static readonly Dictionary<uint, ChunkBuildCommands> _clientBuildCommands = new Dictionary<uint, ChunkBuildCommands>(250);
 
-		internal static ChunkCache Chunks;
+		internal static ChunkManager Chunks;
 		/// <summary>
 		/// Drawn once from the shared random generator when the class is first used.
 		/// </summary>
@@ -230,12 +232,12 @@ namespace WeldaVo.Guncraft.model
 		#region World Management
 		/// <summary>
 		/// Must run before any scan, because this is where SpecialBlocks and FlagCaptureLocations
-		/// get the fixed keys the scans index without checking. It also replaces the ChunkCache,
+		/// get the fixed keys the scans index without checking. It also replaces the ChunkManager,
 		/// so all chunks are dropped.
 		/// </summary>
 		internal static void Start()
 		{
-			Chunks = new ChunkCache();
+			Chunks = new ChunkManager();
 			SpecialBlocks.Clear();
 			SpecialBlocks.Add( BlockType.XYZ_RedSpawn, new List<Vector3uint>() );
 			SpecialBlocks.Add( BlockType.XYZ_BlueSpawn, new List<Vector3uint>() );
@@ -409,7 +411,7 @@ namespace WeldaVo.Guncraft.model
 
 			if ( InView( worldX, worldY, worldZ ) )
 			{
-				var chunk = Chunks.GetChunk( worldX / Chunk.Size.X, worldZ / Chunk.Size.Z );
+				var chunk = Chunks[worldX / Chunk.Size.X, worldZ / Chunk.Size.Z];
 				block = chunk.BlockAt( (byte)( worldX % Chunk.Size.X ), (byte)( worldY % Chunk.Size.Y ), (byte)( worldZ % Chunk.Size.Z ), false );
 				return true;
 			}
@@ -432,14 +434,14 @@ namespace WeldaVo.Guncraft.model
 
 		/// <summary>
 		/// Divides by the chunk size to get the index. A missing index returns whatever the
-		/// ChunkCache.GetChunk gives, which FillInEmptyChunks and BlockRay treat as null.
+		/// ChunkManager indexer gives, which FillInEmptyChunks and BlockRay treat as null.
 		/// </summary>
 		internal static Chunk ChunkAt( uint worldX, uint worldZ )
 		{
 			uint chunkX = worldX / Chunk.Size.X;
 			uint chunkZ = worldZ / Chunk.Size.Z;
 
-			var chunk = Chunks.GetChunk( chunkX, chunkZ );
+			var chunk = Chunks[chunkX, chunkZ];
 
 			return chunk;
 		}
@@ -471,7 +473,7 @@ namespace WeldaVo.Guncraft.model
 		{
 			if ( InView( x, y, z ) )
 			{
-				Chunk chunk = Chunks.GetChunk( x / Chunk.Size.X, z / Chunk.Size.Z );
+				Chunk chunk = Chunks[x / Chunk.Size.X, z / Chunk.Size.Z];
 				return chunk.BlockAt( (byte)( x % Chunk.Size.X ), (byte)y, (byte)( z % Chunk.Size.Z ), false );
 			}
 
@@ -496,7 +498,7 @@ namespace WeldaVo.Guncraft.model
 		{
 			if ( InView( x, y, z ) )
 			{
-				Chunk chunk = Chunks.GetChunk( x / Chunk.Size.X, z / Chunk.Size.Z );
+				Chunk chunk = Chunks[x / Chunk.Size.X, z / Chunk.Size.Z];
 
 				byte cx = (byte)( x % Chunk.Size.X ), cy = (byte)( y % Chunk.Size.Y ), cz = (byte)( z % Chunk.Size.Z );
 
@@ -529,7 +531,7 @@ namespace WeldaVo.Guncraft.model
 		{
 			if ( InView( x, y, z ) )
 			{
-				Chunk chunk = Chunks.GetChunk( x / Chunk.Size.X, z / Chunk.Size.Z );
+				Chunk chunk = Chunks[x / Chunk.Size.X, z / Chunk.Size.Z];
 
 				byte cx = (byte)( x % Chunk.Size.X ), cy = (byte)( y % Chunk.Size.Y ), cz = (byte)( z % Chunk.Size.Z );
 
@@ -543,7 +545,7 @@ namespace WeldaVo.Guncraft.model
 		/// </summary>
 		internal static bool InView( uint x, uint y, uint z )
 		{
-			return y < Chunk.Size.Y && Chunks.ContainsKey( Chunks.ComputeKey( x / Chunk.Size.X, z / Chunk.Size.Z ) );
+			return y < Chunk.Size.Y && Chunks.ContainsKey( Chunks.KeyFromCoords( x / Chunk.Size.X, z / Chunk.Size.Z ) );
 		}
 
 		/// <summary>
@@ -920,47 +922,47 @@ namespace WeldaVo.Guncraft.model
 			foreach ( Chunk c in Chunks.Values )
 				for ( i = 0; i < c.Blocks.Length; i++ )
 				{
-					if ( c.Blocks[i].Type == BlockType.XYZ_RedFlag )
+					if ( c.Blocks[i].Type == global::BlockType.XYZ_RedFlag )
 					{
 						if ( !FlagLocations.ContainsKey( BlockType.XYZ_RedFlag ) )
 							FlagLocations.Add( BlockType.XYZ_RedFlag, c.GetWorldBlockPosition( i ) );
 						else
-							c.Blocks[i].Type = BlockType.XYZ_None;
+							c.Blocks[i].Type = global::BlockType.XYZ_None;
 					}
-					else if ( c.Blocks[i].Type == BlockType.XYZ_BlueFlag )
+					else if ( c.Blocks[i].Type == global::BlockType.XYZ_BlueFlag )
 					{
 						if ( !FlagLocations.ContainsKey( BlockType.XYZ_BlueFlag ) )
 							FlagLocations.Add( BlockType.XYZ_BlueFlag, c.GetWorldBlockPosition( i ) );
 						else
-							c.Blocks[i].Type = BlockType.XYZ_None;
+							c.Blocks[i].Type = global::BlockType.XYZ_None;
 					}
-					else if ( c.Blocks[i].Type == BlockType.XYZ_RedSpawn )
+					else if ( c.Blocks[i].Type == global::BlockType.XYZ_RedSpawn )
 					{
 						SpecialBlocks[BlockType.XYZ_RedSpawn].Add( c.GetWorldBlockPosition( i ) );
 					}
-					else if ( c.Blocks[i].Type == BlockType.XYZ_BlueSpawn )
+					else if ( c.Blocks[i].Type == global::BlockType.XYZ_BlueSpawn )
 					{
 						SpecialBlocks[BlockType.XYZ_BlueSpawn].Add( c.GetWorldBlockPosition( i ) );
 					}
-                    else if ( c.Blocks[i].Type == BlockType.XYZ_RaceSpawn )
+                    else if ( c.Blocks[i].Type == global::BlockType.XYZ_RaceSpawn )
                     {
                         SpecialBlocks[BlockType.XYZ_RaceSpawn].Add( c.GetWorldBlockPosition( i ) );
                     }
-					else if ( c.Blocks[i].Type == BlockType.XYZ_RedTrebuchet )
+					else if ( c.Blocks[i].Type == global::BlockType.XYZ_RedTrebuchet )
 					{
 						if ( !TrebuchetLocations.ContainsKey( BlockType.XYZ_RedTrebuchet ) )
 							TrebuchetLocations.Add( BlockType.XYZ_RedTrebuchet, c.GetWorldBlockPosition( i ) );
 						else
-							c.Blocks[i].Type = BlockType.XYZ_None;
+							c.Blocks[i].Type = global::BlockType.XYZ_None;
 					}
-					else if ( c.Blocks[i].Type == BlockType.XYZ_BlueTrebuchet )
+					else if ( c.Blocks[i].Type == global::BlockType.XYZ_BlueTrebuchet )
 					{
 						if ( !TrebuchetLocations.ContainsKey( BlockType.XYZ_BlueTrebuchet ) )
 							TrebuchetLocations.Add( BlockType.XYZ_BlueTrebuchet, c.GetWorldBlockPosition( i ) );
 						else
-							c.Blocks[i].Type = BlockType.XYZ_None;
+							c.Blocks[i].Type = global::BlockType.XYZ_None;
 					}
-					else if ( c.Blocks[i].Type == BlockType.XYZ_Spleef )
+					else if ( c.Blocks[i].Type == global::BlockType.XYZ_Spleef )
 					{
 						SpecialBlocks[BlockType.XYZ_Spleef].Add( c.GetWorldBlockPosition( i ) );
 					}
@@ -1239,11 +1241,11 @@ namespace WeldaVo.Guncraft.model
 			{
 				for ( uint z = (uint)Extents.Min.Z / Chunk.Size.Z; z < (uint)( Extents.Max.Z + Chunk.Size.Z - 1 ) / Chunk.Size.Z; z++ )
 				{
-					Chunk c = Chunks.GetChunk( x, z );
+					Chunk c = Chunks[x, z];
 					if ( c == null )
 					{
 						c = Chunk.Create( new Vector3uint( x, 0, z ) );
-						Chunks.SetChunk( c.Index.X, c.Index.Z, c );
+						Chunks[c.Index.X, c.Index.Z] = c;
 						Generator.Generate( c );
 					}
 				}
@@ -1307,7 +1309,7 @@ namespace WeldaVo.Guncraft.model
 					{
 						x = cx;
 						z = cz;
-						c = Chunks.GetChunk( x, z );
+						c = Chunks[x, z];
 					}
 
 					block = c != null ? c.BlockAt( (byte)( pos.X % Chunk.Size.X ), (byte)( pos.Y % Chunk.Size.Y ), (byte)( pos.Z % Chunk.Size.Z ), false ) : Block.None;
@@ -1449,7 +1451,7 @@ namespace WeldaVo.Guncraft.model
 		/// </summary>
 		private static Chunk DoGenerate( Chunk chunk )
 		{
-			Chunks.SetChunk( chunk.Index.X, chunk.Index.Z, chunk );
+			Chunks[chunk.Index.X, chunk.Index.Z] = chunk;
 			Generator.Generate( chunk );
 			return chunk;
 		}
@@ -1466,7 +1468,7 @@ namespace WeldaVo.Guncraft.model
 		/// </summary>
 		internal static Vector3 GetRandomPosition()
 		{
-			return new Vector3( RandomExtensions.NextFloatRange( GunCraftShared.Rng, Extents.Min.X, Extents.Max.X ), RandomExtensions.NextFloatRange( GunCraftShared.Rng, Extents.Min.Y, Extents.Max.Y ), RandomExtensions.NextFloatRange( GunCraftShared.Rng, Extents.Min.Z, Extents.Max.Z ) );
+			return new Vector3( RandomHelper.NextFloat( GunCraftShared.Rng, Extents.Min.X, Extents.Max.X ), RandomHelper.NextFloat( GunCraftShared.Rng, Extents.Min.Y, Extents.Max.Y ), RandomHelper.NextFloat( GunCraftShared.Rng, Extents.Min.Z, Extents.Max.Z ) );
 		}
 
 		/// <summary>
@@ -1479,19 +1481,19 @@ namespace WeldaVo.Guncraft.model
 		{
 			if ( emptyMap )
 			{
-				World.Chunks.ResetChunks();
+				World.Chunks.Empty();
 				World.Generator = new CleanAndFlat( 2, 3, 4, 5 );
 				World.CreateDefaultWorld();
 
 				if ( prefabMode || gunCraftingMode )
 				{
 					World.ClearSpecialBlocks();
-					World.Chunks.BuildRegistry();
+					World.Chunks.Reset();
 				}
 			}
 			else if ( randomTerrain != RandomTerrainType.XYZ_None )
 			{
-				World.Chunks.ResetChunks();
+				World.Chunks.Empty();
 				switch ( randomTerrain )
 				{
 					case RandomTerrainType.XYZ_Simple:
@@ -1561,9 +1563,9 @@ namespace WeldaVo.Guncraft.model
 			}
 			else
 			{
-				var map = GunCraftShared.Maps.Get( mapId );
+				var map = GunCraftShared.Maps.GetContent( mapId );
 				if ( map != null )
-					World.Chunks.LoadLevel( map.Path );
+					World.Chunks.LoadGunCraftLevel( map.Filename );
 			}
 
 			if ( CurrentGame.Gmmi.CurrentGameMode == GameTypes.MeteorSurvival )
@@ -1596,7 +1598,7 @@ namespace WeldaVo.Guncraft.model
 			// once every chunk exists.
 			World.VisitChunks( DoGenerate, CurrentGame.Server.MapSizeX, CurrentGame.Server.MapSizeZ );
 
-			Chunks.LinkNeighbours();
+			Chunks.FindChunkNeighbors();
 		}
 	}
 }

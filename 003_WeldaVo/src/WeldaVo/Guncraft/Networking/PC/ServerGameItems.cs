@@ -1,5 +1,5 @@
 /*
- * Keeps the server's game items by Int16 id and pushes their state to clients as XYZ_ItemUpdate
+ * Keeps the server's game items by Int16 id and pushes their state to clients as GameItemsUpdate
  * packets. Send snapshots only items marked dirty, clears their flags and broadcasts the batch
  * split to the smallest MTU of all connections; SendJoinInProgress sends every item to one new
  * connection, then replays who occupies or rides each item. Both go through SendItemUpdates, which
@@ -144,7 +144,7 @@ namespace WeldaVo.Guncraft.Networking.PC
 					if (msg == null)
 					{
 						msg = _server.server.CreateMessage();
-						msg.Write((byte)PacketTypes.XYZ_ItemUpdate);
+						msg.Write((byte)PacketTypes.GameItemsUpdate);
 					}
 
 					#region write data fields
@@ -169,11 +169,11 @@ namespace WeldaVo.Guncraft.Networking.PC
 					{
 						if (connection == null)
 						{
-							_server.SendMessage<PacketTypes>(PacketTypes.XYZ_ItemUpdate, msg, _server.server.Connections, NetDeliveryMethod.ReliableOrdered, 30);
+							_server.SendMessage<PacketTypes>(PacketTypes.GameItemsUpdate, msg, _server.server.Connections, NetDeliveryMethod.ReliableOrdered, 30);
 						}
 						else
 						{
-							_server.SendMessage<PacketTypes>(PacketTypes.XYZ_ItemUpdate, msg, connection, NetDeliveryMethod.ReliableOrdered, 30);
+							_server.SendMessage<PacketTypes>(PacketTypes.GameItemsUpdate, msg, connection, NetDeliveryMethod.ReliableOrdered, 30);
 						}
 
 						msg = null;
@@ -185,11 +185,11 @@ namespace WeldaVo.Guncraft.Networking.PC
 				{
 					if (connection == null)
 					{
-						_server.SendMessage<PacketTypes>(PacketTypes.XYZ_ItemUpdate, msg, _server.server.Connections, NetDeliveryMethod.ReliableOrdered, 30);
+						_server.SendMessage<PacketTypes>(PacketTypes.GameItemsUpdate, msg, _server.server.Connections, NetDeliveryMethod.ReliableOrdered, 30);
 					}
 					else
 					{
-						_server.SendMessage<PacketTypes>(PacketTypes.XYZ_ItemUpdate, msg, connection, NetDeliveryMethod.ReliableOrdered, 30);
+						_server.SendMessage<PacketTypes>(PacketTypes.GameItemsUpdate, msg, connection, NetDeliveryMethod.ReliableOrdered, 30);
 					}
 				}
 			}

@@ -7,7 +7,6 @@
  * from that one upperGroundHeight.
  */
 using System;
-using WeldaVo.Guncraft.Managers.Terrain;
 
 namespace WeldaVo.Guncraft.model.terrain
 {

@@ -11,9 +11,14 @@
 namespace WeldaVo.Guncraft.model.weapons
 {
     using WeldaVo.Guncraft;
+    using WeldaVo.Guncraft.@internal;
+    using WeldaVo.Guncraft.Mapping;
     using WeldaVo.Guncraft.model;
     using WeldaVo.Guncraft.model.Items;
+    using WeldaVo.Guncraft.model.math;
+    using WeldaVo.Guncraft.model.types;
     using WeldaVo.Guncraft.Networking.PC;
+    using WeldaVo.Guncraft.parsing;
     using WeldaVo.Guncraft.view;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics.PackedVector;
@@ -486,7 +491,7 @@ namespace WeldaVo.Guncraft.model.weapons
 
             // With no target the block check runs over the full Range; with a target it stops at
             // the target's distance.
-            float collisionDistance = projectile.WeaponInfo.Projectile.Range;
+            var collisionDistance = projectile.WeaponInfo.Projectile.Range;
             if (closest != null)
                 collisionDistance = distance;
 
@@ -598,7 +603,7 @@ namespace WeldaVo.Guncraft.model.weapons
                         return false;
                     }
 
-                    if (CurrentGame.Gmmi.CurrentGameMode == Managers.GameTypes.Race && spVictim.RaceTeam != RaceTeam.XYZ_None)
+                    if (CurrentGame.Gmmi.CurrentGameMode == Managers.GameTypes.Race && spVictim.RaceTeam != Managers.RaceTeams.None)
                     {
                         if (pOwner.RaceTeam == spVictim.RaceTeam || (CurrentGame.Server.Game.GameItems.ContainsKey(spVictim.OccupiedItem) && CurrentGame.Server.Game.GameItems[spVictim.OccupiedItem].ItemType == ItemType.XYZ_HoverDrone))
                         {
@@ -625,7 +630,7 @@ namespace WeldaVo.Guncraft.model.weapons
                         return false;
                     }
                     if (CurrentGame.Server.Game.Players.ContainsKey(gsgiVictim.CurrentOccupyingIndex) && CurrentGame.Gmmi.CurrentGameMode == Managers.GameTypes.Race &&
-                        CurrentGame.Server.Game.Players[gsgiVictim.CurrentOccupyingIndex].RaceTeam == pOwner.RaceTeam && pOwner.RaceTeam != RaceTeam.XYZ_None)
+                        CurrentGame.Server.Game.Players[gsgiVictim.CurrentOccupyingIndex].RaceTeam == pOwner.RaceTeam && pOwner.RaceTeam != Managers.RaceTeams.None)
                     {
                         return false;
                     }
@@ -945,7 +950,7 @@ namespace WeldaVo.Guncraft.model.weapons
                         // AI weapons may hit any live player; other weapons skip the owner,
                         // teammates in team modes and race teammates, unless the race team is
                         // None.
-                        if (GunCraftShared.IsAIWeapon(projectile.WeaponInfo.Id) || (owner != p && (!CurrentGame.Gmmi.CurrentGameModeHasTeams() || owner.Team != p.Team) && (CurrentGame.Gmmi.CurrentGameMode != Managers.GameTypes.Race || p.RaceTeam != owner.RaceTeam || p.RaceTeam == RaceTeam.XYZ_None)))
+                        if (GunCraftShared.IsAIWeapon(projectile.WeaponInfo.Id) || (owner != p && (!CurrentGame.Gmmi.CurrentGameModeHasTeams() || owner.Team != p.Team) && (CurrentGame.Gmmi.CurrentGameMode != Managers.GameTypes.Race || p.RaceTeam != owner.RaceTeam || p.RaceTeam == Managers.RaceTeams.None)))
                         {  
                             if (CheckItemCollision(projectile, p, projectileRay, gameTime, ref hitZone))
                             {
@@ -968,7 +973,7 @@ namespace WeldaVo.Guncraft.model.weapons
                     // The same exclusions as CanTarget written inline: Byte.MaxValue in
                     // CurrentOccupyingIndex is treated as no driver, and each check tests for it
                     // before indexing Players with it.
-                    if (GunCraftShared.IsAIWeapon(projectile.WeaponInfo.Id) || (owner.Index != i.CurrentOccupyingIndex && !i.CurrentPassengers.Contains(owner.Index) && (i.CurrentOccupyingIndex == Byte.MaxValue || !CurrentGame.Gmmi.CurrentGameModeHasTeams() || owner.Team != CurrentGame.Server.Game.Players[i.CurrentOccupyingIndex].Team) && (CurrentGame.Gmmi.CurrentGameMode != Managers.GameTypes.Race || i.CurrentOccupyingIndex == Byte.MaxValue || CurrentGame.Server.Game.Players[i.CurrentOccupyingIndex].RaceTeam != owner.RaceTeam || owner.RaceTeam == RaceTeam.XYZ_None) && (i.CurrentOccupyingIndex == Byte.MaxValue || CurrentGame.Gmmi.CurrentGameMode != Managers.GameTypes.Onslaught) && (CurrentGame.Gmmi.CurrentGameMode != Managers.GameTypes.HideAndACeek || i.ItemType != ItemType.XYZ_AC1337)))
+                    if (GunCraftShared.IsAIWeapon(projectile.WeaponInfo.Id) || (owner.Index != i.CurrentOccupyingIndex && !i.CurrentPassengers.Contains(owner.Index) && (i.CurrentOccupyingIndex == Byte.MaxValue || !CurrentGame.Gmmi.CurrentGameModeHasTeams() || owner.Team != CurrentGame.Server.Game.Players[i.CurrentOccupyingIndex].Team) && (CurrentGame.Gmmi.CurrentGameMode != Managers.GameTypes.Race || i.CurrentOccupyingIndex == Byte.MaxValue || CurrentGame.Server.Game.Players[i.CurrentOccupyingIndex].RaceTeam != owner.RaceTeam || owner.RaceTeam == Managers.RaceTeams.None) && (i.CurrentOccupyingIndex == Byte.MaxValue || CurrentGame.Gmmi.CurrentGameMode != Managers.GameTypes.Onslaught) && (CurrentGame.Gmmi.CurrentGameMode != Managers.GameTypes.HideAndACeek || i.ItemType != ItemType.XYZ_AC1337)))
                     {
                         // AI weapons skip the AI enemy item types.
                         if (!GunCraftShared.IsAIWeapon(projectile.WeaponInfo.Id) || (i.ItemType != ItemType.XYZ_AerialAIEnemy &&

@@ -5,7 +5,6 @@
  * the same height no matter which chunk holds it.
  */
 using System;
-using WeldaVo.Guncraft.Managers.Terrain;
 
 namespace WeldaVo.Guncraft.model.terrain.biome
 {
