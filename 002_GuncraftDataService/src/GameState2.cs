@@ -1361,7 +1361,7 @@ internal static partial class GameState2
 
     // Signs the account out of the user service, as the server's LogoutUser does at the same
     // places (crash, shutdown).
-    internal static void LogSystemInfo()
+    internal static void LogoutUser()
     {
         AuthenticationService.Stop();
         if (!string.IsNullOrEmpty(ClientId))
@@ -1384,15 +1384,10 @@ internal static partial class GameState2
         }
     }
 
-    internal static void jqh()
-    {
-        LogSystemInfo();
-    }
-
     internal static void OnUnhandledException(object sender, UnhandledExceptionEventArgs ee)
     {
         FlushPlayTime(ResourceStrings.ResolveString(474059333));
-        LogSystemInfo();
+        LogoutUser();
         LogLoadedModules();
         Log.BufferFatal(ee.ExceptionObject);
         SEHException ex = ee.ExceptionObject as SEHException;

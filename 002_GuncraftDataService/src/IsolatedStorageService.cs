@@ -29,7 +29,7 @@ public sealed class IsolatedStorageService : NetworkService, IFileService
         this.pendingLock = new object();
     }
 
-    public bool IsAvailable()
+    public bool __ne2a154ac3b1956cafdb153eb()
     {
         return true;
     }
@@ -191,11 +191,6 @@ public sealed class IsolatedStorageService : NetworkService, IFileService
     public void WriteFile(Stream source, string folder, string fileName)
     {
         this.WriteFile(folder, fileName, delegate (Stream stream) { source.CopyTo(stream); });
-    }
-
-    bool IFileService.__ne2a154ac3b1956cafdb153eb()
-    {
-        return this.IsAvailable();
     }
 
     void IFileService.__n63a70de8a7946f487bd40e0d(string folder, string fileName, LoadCallback callback)

@@ -197,7 +197,7 @@ internal sealed class MainGame : Game
 		Thread.Sleep(3000);
 		if (!AuthenticationService.CheckIn(GameState2.ClientId))
 		{
-			GameState2.LogSystemInfo();
+			GameState2.LogoutUser();
 			GameSession.IsPreorderOwner = false;
 			GameSession.UserInfo = null;
 			DebugOverlay item = new DebugOverlay();
@@ -226,7 +226,7 @@ internal sealed class MainGame : Game
 	{
 		GameState2.FlushPlayTime("-----DEACTIVATED------");
 		GameState2.Log.BufferStatus("Set simulation running in lobby");
-		GameState2.LogSystemInfo();
+		GameState2.LogoutUser();
 		if (GameContext.Session != null)
 		{
 			GameState2.Log.BufferInfo("Pausing streaming service");

@@ -65,19 +65,25 @@ public abstract class SaveHost : IGameComponent, NetworkService
         }
     }
 
-    bool IFileService.__ne2a154ac3b1956cafdb153eb()
+    public bool __ne2a154ac3b1956cafdb153eb()
     {
         return this.device != null && this.device.IsConnected;
     }
 
-    void IFileService.__n63a70de8a7946f487bd40e0d(string folder, string fileName, LoadCallback callback)
+    public void __n63a70de8a7946f487bd40e0d(string folder, string fileName, LoadCallback callback)
     {
-        this.Write(folder, fileName, callback);
+        using (StorageContainer container = this.OpenContainer(folder))
+        {
+            using (Stream stream = container.CreateFile(fileName))
+            {
+                callback(stream);
+            }
+        }
     }
 
     public void WriteFile(Stream source, string folder, string fileName)
     {
-        this.Write(folder, fileName, delegate (Stream stream) { source.CopyTo(stream); });
+        this.__n63a70de8a7946f487bd40e0d(folder, fileName, delegate (Stream stream) { source.CopyTo(stream); });
     }
 
     public void ReadFile(string folder, string fileName, LoadCallback callback)
@@ -107,17 +113,6 @@ public abstract class SaveHost : IGameComponent, NetworkService
         using (StorageContainer container = this.OpenContainer(folder))
         {
             return container.FileExists(fileName);
-        }
-    }
-
-    private void Write(string folder, string fileName, LoadCallback callback)
-    {
-        using (StorageContainer container = this.OpenContainer(folder))
-        {
-            using (Stream stream = container.CreateFile(fileName))
-            {
-                callback(stream);
-            }
         }
     }
 

@@ -18,7 +18,7 @@ public interface NetworkService : IFileService
 /// </summary>
 public interface IFileService
 {
-    // Whether the device is ready (IsAvailable).
+    // Whether the device is ready.
     bool __ne2a154ac3b1956cafdb153eb();
     // Saves a file synchronously: the callback writes its contents (WriteFile).
     void __n63a70de8a7946f487bd40e0d(string folder, string fileName, LoadCallback callback);

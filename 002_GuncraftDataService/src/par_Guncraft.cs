@@ -273,7 +273,7 @@ internal sealed class MainMenuScreen : MenuScreen3
     {
         this.Menu.ListPosition.Y = 100f;
         this.ScrollUpFactor = 1;
-        GameState2.LogSystemInfo();
+        GameState2.LogoutUser();
         if (GameSession.ChatSession != null)
         {
             GameSession.ChatSession.Quit(ResourceStrings.ResolveString(474043599));

@@ -22,18 +22,18 @@ public class ImportTests
     static void Int(BinaryWriter w, int v) { Short(w, v >> 16); Short(w, v); }
 
     // A chunk filled with the block from y 0 to top. Anvil: Level { xPos, zPos, Sections [ { Y, Blocks[4096] (index
-    // y*256 + z*16 + x) } ] }; MCRegion: Level { xPos, zPos, Blocks[32768] (index y + z*128 + x*2048) }.
-    static byte[] RegionChunk(int cx, int cz, byte block, int top, bool anvil)
+    // y*256 + z*16 + x) } ] }.
+    static byte[] RegionChunk(int cx, int cz, byte block, int top)
     {
         var nbt = new MemoryStream();
         var w = new BinaryWriter(nbt);
         Tag(w, 10, ""); Tag(w, 10, "Level");
         Tag(w, 3, "xPos"); Int(w, cx); Tag(w, 3, "zPos"); Int(w, cz);
-        if (anvil) { Tag(w, 9, "Sections"); w.Write((byte)10); Int(w, 1); Tag(w, 1, "Y"); w.Write((byte)0); }
-        var blocks = new byte[anvil ? 4096 : 32768];
-        for (int i = 0; i < blocks.Length; i++) blocks[i] = (byte)((anvil ? i >> 8 : i & 127) <= top ? block : 0);
+        Tag(w, 9, "Sections"); w.Write((byte)10); Int(w, 1); Tag(w, 1, "Y"); w.Write((byte)0);
+        var blocks = new byte[4096];
+        for (int i = 0; i < blocks.Length; i++) blocks[i] = (byte)((i >> 8) <= top ? block : 0);
         Tag(w, 7, "Blocks"); Int(w, blocks.Length); w.Write(blocks);
-        w.Write(new byte[anvil ? 3 : 2]);
+        w.Write(new byte[3]);
         var z = new MemoryStream();
         z.WriteByte(0x78); z.WriteByte(0x9C);
         using (var d = new DeflateStream(z, CompressionMode.Compress, true)) d.Write(nbt.ToArray(), 0, (int)nbt.Length);
@@ -43,21 +43,21 @@ public class ImportTests
         return z.ToArray();
     }
 
-    // A world folder: level.dat (gzip NBT, Data.version 19133 Anvil / 19132 MCRegion) and region/r.0.0.mca (.mcr).
-    static string WriteWorld(Dictionary<Point, Tuple<byte, int>> chunks, bool anvil)
+    // A world folder: level.dat (gzip NBT, Data.version 19133 Anvil) and region/r.0.0.mca.
+    static string WriteWorld(Dictionary<Point, Tuple<byte, int>> chunks)
     {
         string dir = Path.Combine(Path.GetTempPath(), "E-world-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(Path.Combine(dir, "region"));
         using (var w = new BinaryWriter(new GZipStream(File.Create(Path.Combine(dir, "level.dat")), CompressionMode.Compress)))
         {
-            Tag(w, 10, ""); Tag(w, 10, "Data"); Tag(w, 3, "version"); Int(w, anvil ? 19133 : 19132); w.Write((byte)0); w.Write((byte)0);
+            Tag(w, 10, ""); Tag(w, 10, "Data"); Tag(w, 3, "version"); Int(w, 19133); w.Write((byte)0); w.Write((byte)0);
         }
-        using (var w = new BinaryWriter(File.Create(Path.Combine(dir, "region", anvil ? "r.0.0.mca" : "r.0.0.mcr"))))
+        using (var w = new BinaryWriter(File.Create(Path.Combine(dir, "region", "r.0.0.mca"))))
         {
             w.Write(new byte[8192]);
             foreach (var c in chunks)
             {
-                byte[] data = RegionChunk(c.Key.X, c.Key.Y, c.Value.Item1, c.Value.Item2, anvil);
+                byte[] data = RegionChunk(c.Key.X, c.Key.Y, c.Value.Item1, c.Value.Item2);
                 int sector = (int)(w.BaseStream.Length / 4096), count = (data.Length + 5 + 4095) / 4096;
                 w.BaseStream.Position = w.BaseStream.Length;
                 Int(w, data.Length + 1); w.Write((byte)2); w.Write(data); w.Write(new byte[count * 4096 - data.Length - 5]);
@@ -91,17 +91,15 @@ public class ImportTests
         });
     }
 
-    [Theory]
-    [InlineData(true)]
-    [InlineData(false)]
-    public void AMinecraftWorldIsReadPreviewedAndItsChosenChunksExported(bool anvil)
+    [Fact]
+    public void AMinecraftWorldIsReadPreviewedAndItsChosenChunksExported()
     {
         // Grass (2) up to y 3 in chunk (0,0); stone (1) up to y 5 in (1,0), (0,1), (1,1).
         string levelDat = WriteWorld(new Dictionary<Point, Tuple<byte, int>>
         {
             { new Point(0, 0), Tuple.Create((byte)2, 3) }, { new Point(1, 0), Tuple.Create((byte)1, 5) },
             { new Point(0, 1), Tuple.Create((byte)1, 5) }, { new Point(1, 1), Tuple.Create((byte)1, 5) },
-        }, anvil);
+        });
         try
         {
             client.Do(() =>

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -10,16 +9,6 @@ public class KeyTests
 {
     readonly ClientHarness client;
     public KeyTests(ClientHarness client) { this.client = client; }
-
-    void PressKey(Keys key, Func<bool> until)
-    {
-        Form form = (Form)Control.FromHandle(client.Game.Window.Handle);
-        MethodInfo down = typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance);
-        MethodInfo up = typeof(Control).GetMethod("OnKeyUp", BindingFlags.NonPublic | BindingFlags.Instance);
-        client.Do(() => down.Invoke(form, new object[] { new System.Windows.Forms.KeyEventArgs(key) }));
-        client.WaitFor(until, 30);
-        client.Do(() => up.Invoke(form, new object[] { new System.Windows.Forms.KeyEventArgs(key) }));
-    }
 
     [Fact]
     public void PrintScreenSavesAScreenshotInTheDocumentsFolder()
@@ -32,7 +21,7 @@ public class KeyTests
         FileInfo file = null;
         try
         {
-            PressKey(Keys.PrintScreen, () => (file = shot()) != null);
+            MenuTests.PressKey(client, Keys.PrintScreen, () => (file = shot()) != null);
             Assert.Equal(0xFF, File.ReadAllBytes(file.FullName)[0]);     // a JPEG (SOI marker)
         }
         finally
@@ -51,11 +40,11 @@ public class KeyTests
         System.Drawing.Size size = client.Do(() => form.ClientSize);
         Assert.False(client.Do(() => client.Game.IsFullscreen()));
 
-        PressKey(Keys.F12, () => client.Game.IsFullscreen());
+        MenuTests.PressKey(client, Keys.F12, () => client.Game.IsFullscreen());
         Assert.Equal(FormBorderStyle.None, client.Do(() => form.FormBorderStyle));
         Assert.Equal(System.Windows.Forms.Screen.PrimaryScreen.Bounds.Size, client.Do(() => form.ClientSize));
 
-        PressKey(Keys.F12, () => !client.Game.IsFullscreen());
+        MenuTests.PressKey(client, Keys.F12, () => !client.Game.IsFullscreen());
         Assert.Equal(border, client.Do(() => form.FormBorderStyle));
         Assert.Equal(FormWindowState.Normal, client.Do(() => form.WindowState));
         Assert.Equal(size, client.Do(() => form.ClientSize));

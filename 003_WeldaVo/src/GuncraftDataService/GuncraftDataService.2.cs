@@ -115,9 +115,6 @@ namespace GuncraftDataService {
             
             [System.Runtime.Serialization.EnumMemberAttribute()]
             Clan = 2,
-            
-            // The client's leaderboard screen calls Clan so (LeaderboardScreen.cs:34); not a member of the data contract.
-            Crew = Clan,
         }
     }
     
