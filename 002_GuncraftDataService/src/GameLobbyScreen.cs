@@ -557,7 +557,7 @@ internal sealed partial class GameLobbyScreen
             {
                 try
                 {
-                    using (GameStatsClient gameStatsClient = new GameStatsClient(@"http://203.0.113.10:9090", GameState2.GetClientDataPath()))
+                    using (GameStatsClient gameStatsClient = new GameStatsClient(System.Configuration.ConfigurationManager.AppSettings["StatsAddress"], GameState2.GetClientDataPath()))
                     {
                         GameContext.Session.GameId = gameStatsClient.GetGameID(GameState2.ClientId);
                     }

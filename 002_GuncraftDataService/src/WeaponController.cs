@@ -616,6 +616,14 @@ internal sealed class WeaponController {
         internal bool HasAlternateId;
         internal uint AlternateId;
     }
-    // FlagCarrier calls it on pickup; no holster logic is in the tree.
-    internal void HolsterAll() { }
+    // Flag pickup (FlagCarrier.PickUpFlag): the carrier leaves the scope, puts its weapons away and holds the weapon the flag
+    // made for it (FlagCarry: no equip sound, no weapon model while carrying; the flag updates it); the flag's return
+    // (RefreshLoadout -> PlayerCharacter.ResetWeapon) takes the primary or secondary weapon back.
+    internal void HolsterAll() {
+        if (this.IsZoomed) {
+            this.ExitZoom();
+        }
+        this.Current = this.owner.Objective.renderer;
+        this.owner.Animator.SetWeaponType(this.Current.Data.Kind);
+    }
 }
