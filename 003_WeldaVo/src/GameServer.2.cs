@@ -42,7 +42,7 @@ internal sealed partial class GameServer
         if (Match.warmupTimer != null && Match.warmupTimer.Elapsed.TotalMilliseconds >= Match.reconnectSeconds * 1000 && Match.isWarmup)
         {
           Match.freeBuildTimer.Reset();
-          if (mode == GameMode.Onslaught || mode == GameMode.HideAndACeek || GlobalState.DefaultInput.PrepPhaseLength > 0 && (mode == GameMode.SiegeMode || mode == GameMode.CaptureTheFlag))
+          if (mode == GameMode.Onslaught || mode == GameMode.HideAndACeek || GlobalState.DefaultInput.StartingKitIndex > 0 && (mode == GameMode.SiegeMode || mode == GameMode.CaptureTheFlag))
           {
             Match.isIntermission = true;
             Match.isWarmup = false;
@@ -63,7 +63,7 @@ internal sealed partial class GameServer
                   Match.alivePlayerIds.Add(p.PlayerId);
               }
             }
-            else if (GlobalState.DefaultInput.timedMatch)
+            else if (GlobalState.DefaultInput.HasRoundTimer)
               Match.freeBuildTimer.Start();
           }
           Match.SendTimerTick();
@@ -72,10 +72,10 @@ internal sealed partial class GameServer
           Match.matchTimer.Reset();
           Match.matchTimer.Start();
         }
-        else if (Match.isIntermission && Match.overtimeTimer != null && Match.overtimeTimer.Elapsed.TotalMinutes >= GlobalState.DefaultInput.PrepPhaseLength)
+        else if (Match.isIntermission && Match.overtimeTimer != null && Match.overtimeTimer.Elapsed.TotalMinutes >= GlobalState.DefaultInput.StartingKitIndex)
         {
           Match.freeBuildTimer.Reset();
-          if (GlobalState.DefaultInput.timedMatch || mode == GameMode.Onslaught)
+          if (GlobalState.DefaultInput.HasRoundTimer || mode == GameMode.Onslaught)
             Match.freeBuildTimer.Start();
           Match.isIntermission = false;
           Match.SendTimerTick();
@@ -90,14 +90,14 @@ internal sealed partial class GameServer
           Match.freeBuildTimer.Start();
           Match.SendTimerTick();
         }
-        if ((GlobalState.DefaultInput.timedMatch || Match.isIntermission) && Match.warmupTimer.IsRunning && Match.warmupTimer.Elapsed.TotalMilliseconds > Match.secondaryTime)
+        if ((GlobalState.DefaultInput.HasRoundTimer || Match.isIntermission) && Match.warmupTimer.IsRunning && Match.warmupTimer.Elapsed.TotalMilliseconds > Match.secondaryTime)
         {
           Match.SendTimerTick();
           Match.secondaryTime += Match.intermissionMs;
         }
-        if (GlobalState.DefaultInput.timedMatch && Match.freeBuildTimer.IsRunning)
+        if (GlobalState.DefaultInput.HasRoundTimer && Match.freeBuildTimer.IsRunning)
         {
-          if (Match.freeBuildTimer.Elapsed.TotalMilliseconds < GlobalState.DefaultInput.matchLength[(byte) mode] * 60 * 1000)
+          if (Match.freeBuildTimer.Elapsed.TotalMilliseconds < GlobalState.DefaultInput.RespawnLimits[(byte) mode] * 60 * 1000)
           {
             if (Match.freeBuildTimer.Elapsed.TotalMilliseconds > Match.phaseTime)
             {
@@ -142,7 +142,7 @@ internal sealed partial class GameServer
           {
             foreach (NetworkPlayer p in Match.players.Values)
             {
-              if (p.IsDirty && (p.IsReady && (GlobalState.DefaultInput.PlayerLives == 0 || p.TeamIndex > 0) || ForceBroadcast) && ye.Elapsed.TotalSeconds >= p.Velocity)
+              if (p.IsDirty && (p.IsReady && (GlobalState.DefaultInput.RoundCount == 0 || p.TeamIndex > 0) || ForceBroadcast) && ye.Elapsed.TotalSeconds >= p.Velocity)
                 p.SendPosition((float) ye.Elapsed.TotalSeconds);
             }
           }
@@ -155,7 +155,7 @@ internal sealed partial class GameServer
               Match.EndRound(true);
             }
             if (mode == GameMode.LavaSurvival)
-              GlobalState.Volume = AppState.ComputeCurveValue((float) Match.freeBuildTimer.Elapsed.TotalMinutes / GlobalState.DefaultInput.matchLength[(byte) mode]);
+              GlobalState.Volume = AppState.ComputeCurveValue((float) Match.freeBuildTimer.Elapsed.TotalMinutes / GlobalState.DefaultInput.RespawnLimits[(byte) mode]);
           }
           if (mode == GameMode.Spleef && !Match.isWarmup && !Match.isCountingDown)
           {
@@ -176,7 +176,7 @@ internal sealed partial class GameServer
               {
                 Match.players[Match.alivePlayerIds[0]].BonusPoints++;
                 IsTimerPending = true;
-                if (Match.players[Match.alivePlayerIds[0]].BonusPoints >= GlobalState.DefaultInput.scores2win[(byte) mode])
+                if (Match.players[Match.alivePlayerIds[0]].BonusPoints >= GlobalState.DefaultInput.KillLimits[(byte) mode])
                   Match.EndRound(true);
               }
               wo.Clear();
@@ -373,13 +373,13 @@ internal sealed partial class GameServer
                 AddLastManStandingPoints();
               Match.EndRound(true);
             }
-            if (GlobalState.DefaultInput.PlayerLives > 0 && !SidesLeft(p => p.TeamIndex > 0 && p.CurrentClass != TeamSide.XYZ_Spectator))
+            if (GlobalState.DefaultInput.RoundCount > 0 && !SidesLeft(p => p.TeamIndex > 0 && p.CurrentClass != TeamSide.XYZ_Spectator))
               Match.EndRound(true);
             SendRoundInfo(null);
             playersLeft = true;
             yv.Remove(message.SenderConnection.RemoteEndPoint);
             SendServerAdvertisement();
-            if (GlobalState.DefaultInput.RankedMatch && !SidesLeft(p => true))
+            if (GlobalState.DefaultInput.AllowDrops && !SidesLeft(p => true))
               Match.EndRound(true);
             if (Server.ConnectionsCount == 0)
             {
@@ -602,21 +602,21 @@ internal sealed partial class GameServer
       {
         ApplyGameSettings((GameMode) message.ReadByte(), message.ReadInt32(), message.ReadBoolean(), message.ReadInt32(), message.ReadInt32(), message.ReadInt32(), message.ReadBoolean(), message.ReadBoolean(), message.ReadBoolean(), message.ReadBoolean(), message.ReadInt32(), message.ReadBoolean(), message.ReadBoolean(), message.ReadBoolean(), message.ReadBoolean(), message.ReadBoolean(), message.ReadBoolean(), message.ReadBoolean(), message.ReadBoolean(), message.ReadBoolean(), message.ReadBoolean(), message.ReadInt32(), message.ReadFloat(), message.ReadFloat(), message.ReadBoolean(), message.ReadInt32(), message.ReadFloat(), message.ReadBoolean());
         GameSettings2 settings = GlobalState.DefaultInput;
-        settings.SoloSkinIsCustom = message.ReadBoolean();
-        if (settings.SoloSkinIsCustom)
-          settings.CustomSolo = message.ReadUInt32();
+        settings.AutoBalance = message.ReadBoolean();
+        if (settings.AutoBalance)
+          settings.TimeLimitTicks = message.ReadUInt32();
         else
-          settings.SoloSkin = (SkinId) message.ReadByte();
-        settings.RedSkinIsCustom = message.ReadBoolean();
-        if (settings.RedSkinIsCustom)
-          settings.CustomRed = message.ReadUInt32();
+          settings.PrimaryWeapon = (SkinId) message.ReadByte();
+        settings.ShowScoreboard = message.ReadBoolean();
+        if (settings.ShowScoreboard)
+          settings.ScoreLimit = message.ReadUInt32();
         else
-          settings.RedSkin = (SkinId) message.ReadByte();
-        settings.BlueSkinIsCustom = message.ReadBoolean();
-        if (settings.BlueSkinIsCustom)
-          settings.CustomBlue = message.ReadUInt32();
+          settings.SecondaryWeapon = (SkinId) message.ReadByte();
+        settings.IsLocked = message.ReadBoolean();
+        if (settings.IsLocked)
+          settings.RespawnDelay = message.ReadUInt32();
         else
-          settings.BlueSkin = (SkinId) message.ReadByte();
+          settings.MeleeWeapon = (SkinId) message.ReadByte();
         SendExtraSettings(null);
         break;
       }
@@ -746,12 +746,12 @@ internal sealed partial class GameServer
         Equipment newRaceTeam = (Equipment) message.ReadByte();
         bool forceJoin = message.ReadBoolean();
         GameSettings2 settings = GlobalState.DefaultInput;
-        if (settings.CurrentGameModeHasTeams() && newTeam == (byte) TeamSide.XYZ_Solo || !settings.CurrentGameModeHasTeams() && (newTeam == (byte) TeamSide.XYZ_Red || newTeam == (byte) TeamSide.XYZ_Blue) || player.IsDead || settings.randomizedTeams && settings.CurrentGameModeHasTeams() && player.CurrentClass != TeamSide.XYZ_Spectator)
+        if (settings.IsModeEnabled() && newTeam == (byte) TeamSide.XYZ_Solo || !settings.IsModeEnabled() && (newTeam == (byte) TeamSide.XYZ_Red || newTeam == (byte) TeamSide.XYZ_Blue) || player.IsDead || settings.RespawnEnabled && settings.IsModeEnabled() && player.CurrentClass != TeamSide.XYZ_Spectator)
           break;
         if (mode() == GameMode.Race)
         {
           MapInfo2 map = AppState.TempArchives.Get(MapId);
-          if (map != null && map.VehiclesOnly && !map.HoverDrones && settings.infiniteResources && newRaceTeam != Equipment.XYZ_None && newRaceTeam != Equipment.XYZ_Spectator && newTeam != (byte) TeamSide.XYZ_Spectator)
+          if (map != null && map.VehiclesOnly && !map.HoverDrones && settings.IsTeamBased && newRaceTeam != Equipment.XYZ_None && newRaceTeam != Equipment.XYZ_Spectator && newTeam != (byte) TeamSide.XYZ_Spectator)
           {
             int count = 0;
             foreach (NetworkPlayer p in Match.players.Values)
@@ -764,7 +764,7 @@ internal sealed partial class GameServer
             newTeam = newRaceTeam == Equipment.XYZ_Spectator ? (byte) TeamSide.XYZ_Spectator : (byte) TeamSide.XYZ_Solo;
           }
         }
-        else if (settings.CurrentGameModeHasTeams() && newTeam != (byte) TeamSide.XYZ_Spectator)
+        else if (settings.IsModeEnabled() && newTeam != (byte) TeamSide.XYZ_Spectator)
         {
           int count = 0;
           foreach (NetworkPlayer p in Match.players.Values)
@@ -1265,11 +1265,11 @@ internal sealed partial class GameServer
       player.SendPosition((float) ye.Elapsed.TotalSeconds);
     else
     {
-      player.Velocity = (float) ye.Elapsed.TotalSeconds + settings.timeToRespawn[(byte) mode()] / 1000.0f;
+      player.Velocity = (float) ye.Elapsed.TotalSeconds + settings.TimeLimits[(byte) mode()] / 1000.0f;
       player.IsDirty = true;
     }
     if (mode() == GameMode.Onslaught)
-      settings.timeToRespawn[6] += 1000;
+      settings.TimeLimits[6] += 1000;
     Match.alivePlayerIds.Remove(index);
     if ((mode() == GameMode.LavaSurvival || mode() == GameMode.HideAndACeek || mode() == GameMode.MeteorSurvival) && !Match.isIntermission && !Match.eliminatedIds.Contains(index))
       Match.eliminatedIds.Add(index);
@@ -1283,7 +1283,7 @@ internal sealed partial class GameServer
   // With lives, the game is over when one side (or one player) is left.
   private void CheckLives(NetworkPlayer player)
   {
-    if (GlobalState.DefaultInput.PlayerLives <= 0 || --player.TeamIndex != 0)
+    if (GlobalState.DefaultInput.RoundCount <= 0 || --player.TeamIndex != 0)
       return;
     if (!SidesLeft(p => p.TeamIndex > 0 && p.CurrentClass != TeamSide.XYZ_Spectator))
       Match.EndRound(true);
@@ -1304,7 +1304,7 @@ internal sealed partial class GameServer
       else if (p.CurrentClass == TeamSide.XYZ_Blue)
         aliveBlue++;
     }
-    return GlobalState.DefaultInput.CurrentGameModeHasTeams() ? aliveBlue > 0 && aliveRed > 0 : alive > 1;
+    return GlobalState.DefaultInput.IsModeEnabled() ? aliveBlue > 0 && aliveRed > 0 : alive > 1;
   }
 
   // Meteor survival: every player never killed gets the last-man-standing bonus.

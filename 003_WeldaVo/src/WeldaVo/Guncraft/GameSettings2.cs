@@ -1,7 +1,6 @@
 namespace WeldaVo.Guncraft
 {
     using WeldaVo.Guncraft.model;
-    using WeldaVo.Guncraft.Managers;
     using System.Collections.Generic;
 
     internal sealed class GameSettings2
@@ -209,36 +208,7 @@ namespace WeldaVo.Guncraft
             return this.EnabledByMode[(int) this.Mode];
         }
 
-        // Copy B reads these settings as CurrentGame.Gmmi under its own names; each name below
-        // stands for the field that takes the same place in the settings message.
-        internal GameTypes CurrentGameMode { get { return (GameTypes) this.Mode; } set { this.Mode = (GameMode) value; } }
-        internal int playerLimit { get { return this.MaxPlayers; } set { this.MaxPlayers = value; } }
-        internal bool timedMatch { get { return this.HasRoundTimer; } set { this.HasRoundTimer = value; } }
-        internal int[] matchLength { get { return this.RespawnLimits; } }
-        internal int[] scores2win { get { return this.KillLimits; } }
-        internal int[] timeToRespawn { get { return this.TimeLimits; } }
-        internal int PrepPhaseLength { get { return this.StartingKitIndex; } set { this.StartingKitIndex = value; } }
-        internal bool randomizedTeams { get { return this.RespawnEnabled; } set { this.RespawnEnabled = value; } }
-        internal bool infiniteResources { get { return this.IsTeamBased; } set { this.IsTeamBased = value; } }
-        internal bool RankedMatch { get { return this.AllowDrops; } set { this.AllowDrops = value; } }
-        internal int PlayerLives { get { return this.RoundCount; } set { this.RoundCount = value; } }
-        internal float BlockStrengthModifier { get { return this.Difficulty; } }
-        internal bool destroyableBlocks { get { return this.IsEnabled; } }
-        internal float InvincibilityTime { get { return this.SpawnProtection; } set { this.SpawnProtection = value; } }
+        // Copy B's name for the gravity setting (read by ProjectileSystem).
         internal float GravityModifier { get { return this.DamageMultiplier; } set { this.DamageMultiplier = value; } }
-        internal bool SoloSkinIsCustom { get { return this.AutoBalance; } set { this.AutoBalance = value; } }
-        internal SkinId SoloSkin { get { return this.PrimaryWeapon; } set { this.PrimaryWeapon = value; } }
-        internal uint CustomSolo { get { return this.TimeLimitTicks; } set { this.TimeLimitTicks = value; } }
-        internal bool RedSkinIsCustom { get { return this.ShowScoreboard; } set { this.ShowScoreboard = value; } }
-        internal SkinId RedSkin { get { return this.SecondaryWeapon; } set { this.SecondaryWeapon = value; } }
-        internal uint CustomRed { get { return this.ScoreLimit; } set { this.ScoreLimit = value; } }
-        internal bool BlueSkinIsCustom { get { return this.IsLocked; } set { this.IsLocked = value; } }
-        internal SkinId BlueSkin { get { return this.MeleeWeapon; } set { this.MeleeWeapon = value; } }
-        internal uint CustomBlue { get { return this.RespawnDelay; } set { this.RespawnDelay = value; } }
-
-        internal bool CurrentGameModeHasTeams()
-        {
-            return this.IsModeEnabled();
-        }
     }
 }
