@@ -1029,6 +1029,7 @@ internal sealed partial class GameServer
         wi.Add(wh[0].Id, Path.Combine(downloadDirectory, wh[0].Id.ToString()));
       downloadStream.Close();
       downloadStream.Dispose();
+      AppState.TempArchives.AddFile(Path.Combine(downloadDirectory, wh[0].Id.ToString()));
     }
   }
 

@@ -118,24 +118,36 @@ public sealed partial class HostGameTests
         Assert.Equal(me, kicked.ReadByte());
     }
 
-    // A player hosts from the game (HostRequestsStart) on a map the server lacks; another player asks for it:
-    // the server fetches it from the host and streams it on.
+    // A player hosts from the game (Map, HostRequestsStart) on a map only it has; another player asks for it:
+    // the server fetches it from the host, streams it on, and the match is played on it.
     [Fact]
-    public void MapTheServerLacksIsFetchedFromTheHost()
+    public void MapOnlyTheHostHasIsFetchedStreamedAndPlayed()
     {
-        const uint hostMap = 0xC0FFEE;
-        byte[] content = { 1, 2, 3, 4, 5 };
+        string file = WriteStoredMap(BlockType.XYZ_Sand);
+        byte[] content = File.ReadAllBytes(file);
+        Map hostMap = new Map { Path = file };
+        hostMap.ComputeHash();
+        File.Delete(file);
         Host(string.Empty, GameMode.DeathMatch, 16);
         client = StartClient();
         second = StartClient();
         byte host = Join(client, "Host");
         byte other = Join(second, "Other");
-        Send(client, MessageType.HostRequestsStart, host, m => { m.Write(-1L); m.Write(hostMap); });
-        Send(second, MessageType.DataSyncRequest, other, m => m.Write(hostMap));
+        foreach (NetClient peer in new[] { client, second })
+        {
+            byte me = peer == client ? host : other;
+            Send(peer, MessageType.DataSyncEnd, me, m => { }); // the lobby's custom gun exchange
+            Data(peer, MessageType.CustomGunList);
+            Send(peer, MessageType.CustomGunList, me, m => { });
+        }
+        Send(client, MessageType.Map, host, m => { m.Write(hostMap.Hash); m.Write("World"); });
+        Send(client, MessageType.HostRequestsStart, host, m => { m.Write(-1L); m.Write(hostMap.Hash); });
+        Data(second, MessageType.DataSyncStart);
+        Send(second, MessageType.DataSyncRequest, other, m => m.Write(hostMap.Hash));
 
         NetIncomingMessage request = Data(client, MessageType.DataSyncRequest);
         request.ReadByte();
-        Assert.Equal(hostMap, request.ReadUInt32());
+        Assert.Equal(hostMap.Hash, request.ReadUInt32());
         Send(client, MessageType.DataSyncSend, host, m => m.Write((ulong) content.Length));
         Send(client, MessageType.DataSyncSend, host, m => m.Write(content));
 
@@ -145,6 +157,24 @@ public sealed partial class HostGameTests
         NetIncomingMessage chunk = Data(second, MessageType.DataSyncSend);
         chunk.ReadByte();
         Assert.Equal(content, chunk.ReadBytes(chunk.LengthBytes - 1));
+
+        Send(client, MessageType.DataSyncEnd, host, m => { });
+        Send(second, MessageType.DataSyncEnd, other, m => { });
+        NetIncomingMessage spawn = null;
+        bool started = false;
+        while (spawn == null || !started) // the players' spawns, then StartGame (other channels: either may come first)
+        {
+            NetIncomingMessage m = Next(second, x => x.MessageType == NetIncomingMessageType.Data && (x.PeekByte() == (byte) MessageType.Respawn || x.PeekByte() == (byte) MessageType.StartGame), "spawn and start");
+            started |= m.PeekByte() == (byte) MessageType.StartGame;
+            spawn = m.PeekByte() == (byte) MessageType.Respawn ? m : spawn;
+        }
+        spawn.ReadBytes(2);
+        spawn.ReadInt32();
+        Assert.InRange(spawn.ReadSingle(), 0f, Chunk.Size.X);
+        spawn.ReadSingle();
+        Assert.InRange(spawn.ReadSingle(), 0f, Chunk.Size.Z);
+        lock (server.SyncRoot)
+            Assert.All(ChunkQueries.Chunks.Values.Single().Blocks, b => Assert.Equal(BlockType.XYZ_Sand, b.BlockType));
     }
 
     // On random terrain the server places each team's objective near opposite corners.
