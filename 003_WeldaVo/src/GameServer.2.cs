@@ -14,6 +14,9 @@ internal sealed partial class GameServer
   private byte hostIndex = byte.MaxValue; // _hostIndex
   private float raceEndTime = -1f; // _raceEndTime
   private readonly List<byte> joinOrder = new List<byte>(); // _playerJoinOrder
+  // Admins promoted (true) or demoted by chat command. The window redraws its admin list through a synchronous
+  // Invoke while its timer waits on SyncRoot, so the list changes after the pass has left the lock.
+  private readonly List<KeyValuePair<string, bool>> adminChanges = new List<KeyValuePair<string, bool>>();
 
   internal void Run(object data) // Update
   {
@@ -248,6 +251,14 @@ internal sealed partial class GameServer
           DisconnectPlayer(i);
         zl.Clear();
       }
+      foreach (KeyValuePair<string, bool> change in adminChanges)
+      {
+        if (change.Value)
+          AddAdmin(change.Key);
+        else
+          RemoveAdmin(change.Key);
+      }
+      adminChanges.Clear();
       delta = TimeSpan.FromSeconds(ye.Elapsed.TotalSeconds - previous);
     }
     if (!IsLocalOnly)
@@ -1398,7 +1409,7 @@ internal sealed partial class GameServer
       case AdminCommands.XYZ_Promote:
         if (IsAdmin(hostName) && !IsAdmin(name))
         {
-          AddAdmin(name);
+          adminChanges.Add(new KeyValuePair<string, bool>(name, true));
           zn(byte.MaxValue, string.Format(GuncraftStrings.PromoteToAdmin, name), false);
         }
         break;
@@ -1440,7 +1451,7 @@ internal sealed partial class GameServer
       case AdminCommands.XYZ_Demote:
         if (IsAdmin(hostName) && AppState.ApprovedNames.Contains(name))
         {
-          RemoveAdmin(name);
+          adminChanges.Add(new KeyValuePair<string, bool>(name, false));
           zn(byte.MaxValue, string.Format(GuncraftStrings.HasBeenDemoted, name), false);
         }
         break;

@@ -1,6 +1,10 @@
 using System;
+using System.Collections.ObjectModel;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Threading;
+using System.Windows.Forms;
 using Lidgren.Network;
 using WeldaVo.Guncraft;
 using WeldaVo.Guncraft.GuncraftResources;
@@ -237,6 +241,71 @@ public sealed partial class HostGameTests : IDisposable
         map = Data(client, MessageType.Map);
         map.ReadByte();
         Assert.Equal(MapHash + 1, map.ReadUInt32());
+    }
+
+    // Host Game in the window (its own thread, as Program.Main runs it); an admin promotes and demotes a player by
+    // chat command while the window's timer ticks: the server keeps answering and the window's admin list follows.
+    [Fact]
+    public void AdminCommandsFromChatNeverHangTheServerOrTheWindow()
+    {
+        string map = WindowTests.WriteMap();
+        ObservableCollection<string> approved = AppState.ApprovedNames, flagged = AppState.FlaggedNames;
+        AppState.ApprovedNames = new ObservableCollection<string>(); // a fresh program's lists: earlier windows stay subscribed to these
+        AppState.FlaggedNames = new ObservableCollection<string>();
+        try
+        {
+            AppState.StartWatchers();
+            LobbyForm form = null;
+            ManualResetEvent hosted = new ManualResetEvent(false);
+            Thread window = new Thread(() =>
+            {
+                form = new LobbyForm();
+                form.Shown += (s, e) =>
+                {
+                    WindowTests.Field<CheckBox>(form, "local_game_choice").Checked = true;
+                    WindowTests.Field<Button>(form, "host_game_button").PerformClick();
+                    hosted.Set();
+                };
+                Application.Run(form);
+            }) { IsBackground = true };
+            window.SetApartmentState(ApartmentState.STA);
+            window.Start();
+            Assert.True(hosted.WaitOne(20000));
+            server = WindowTests.Field<GameServer>(form, "server_obj");
+            while (AppState.ApprovedNames.Remove("OTHER")) { } // left in the saved admin list by a run that hung
+            AppState.ApprovedNames.Add("ADMIN");
+            client = StartClient();
+            byte me = Join(client, "Admin");
+            MethodInfo tick = typeof(LobbyForm).GetMethod("serverCheckTimerTick", BindingFlags.NonPublic | BindingFlags.Instance);
+            for (int i = 0; i < 10; i++)
+            {
+                foreach (AdminCommands command in new[] { AdminCommands.XYZ_Promote, AdminCommands.XYZ_Demote })
+                {
+                    Send(client, MessageType.AdminCommand, me, m => { m.Write((byte) command); m.Write("Other"); });
+                    form.BeginInvoke(new Action(() => tick.Invoke(form, new object[] { null, EventArgs.Empty }))); // the timer ticks meanwhile
+                    NetIncomingMessage chat = Data(client, MessageType.Chat);
+                    chat.ReadBytes(2);
+                    Assert.Equal(string.Format(command == AdminCommands.XYZ_Promote ? GuncraftStrings.PromoteToAdmin : GuncraftStrings.HasBeenDemoted, "OTHER"), chat.ReadString());
+                }
+            }
+            Send(client, MessageType.AdminCommand, me, m => { m.Write((byte) AdminCommands.XYZ_ListAdmins); m.Write(string.Empty); });
+            NetIncomingMessage list = Data(client, MessageType.Chat);
+            list.ReadBytes(2);
+            Assert.DoesNotContain("OTHER", list.ReadString());
+            IAsyncResult shown = form.BeginInvoke(new Func<object[]>(() => WindowTests.Field<ListBox>(form, "allowed_profile").Items.Cast<object>().ToArray()));
+            Assert.True(shown.AsyncWaitHandle.WaitOne(5000));
+            object[] admins = (object[]) form.EndInvoke(shown);
+            Assert.Contains("ADMIN", admins);
+            Assert.DoesNotContain("OTHER", admins);
+            AppState.ApprovedNames.Remove("ADMIN");
+            form.BeginInvoke(new Action(form.Close));
+        }
+        finally
+        {
+            File.Delete(map);
+            AppState.ApprovedNames = approved;
+            AppState.FlaggedNames = flagged;
+        }
     }
 
     [Fact]

@@ -8,7 +8,7 @@ using Xunit;
 // The server window as Program.Main opens it: the archives are loaded, then LobbyForm shows the modes, the maps and the saved settings.
 public sealed class WindowTests
 {
-    private static T Field<T>(LobbyForm form, string name)
+    internal static T Field<T>(LobbyForm form, string name)
     {
         return (T) typeof(LobbyForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
     }
