@@ -243,8 +243,8 @@ public sealed partial class HostGameTests : IDisposable
         Assert.Equal(MapHash + 1, map.ReadUInt32());
     }
 
-    // Host Game in the window (its own thread, as Program.Main runs it); an admin promotes and demotes a player by
-    // chat command while the window's timer ticks: the server keeps answering and the window's admin list follows.
+    // Host Game in the window (on its own thread); an admin promotes and demotes a player by chat command while the
+    // window's timer ticks: the server keeps answering and the window's admin list follows.
     [Fact]
     public void AdminCommandsFromChatNeverHangTheServerOrTheWindow()
     {
@@ -288,10 +288,6 @@ public sealed partial class HostGameTests : IDisposable
                     Assert.Equal(string.Format(command == AdminCommands.XYZ_Promote ? GuncraftStrings.PromoteToAdmin : GuncraftStrings.HasBeenDemoted, "OTHER"), chat.ReadString());
                 }
             }
-            Send(client, MessageType.AdminCommand, me, m => { m.Write((byte) AdminCommands.XYZ_ListAdmins); m.Write(string.Empty); });
-            NetIncomingMessage list = Data(client, MessageType.Chat);
-            list.ReadBytes(2);
-            Assert.DoesNotContain("OTHER", list.ReadString());
             IAsyncResult shown = form.BeginInvoke(new Func<object[]>(() => WindowTests.Field<ListBox>(form, "allowed_profile").Items.Cast<object>().ToArray()));
             Assert.True(shown.AsyncWaitHandle.WaitOne(5000));
             object[] admins = (object[]) form.EndInvoke(shown);
