@@ -14,6 +14,9 @@ internal sealed partial class GameServer
   private byte hostIndex = byte.MaxValue; // _hostIndex
   private float raceEndTime = -1f; // _raceEndTime
   private readonly List<byte> joinOrder = new List<byte>(); // _playerJoinOrder
+  // Admins promoted (true) or demoted by chat command. The window redraws its admin list through a synchronous
+  // Invoke while its timer waits on SyncRoot, so the list changes after the pass has left the lock.
+  private readonly List<KeyValuePair<string, bool>> adminChanges = new List<KeyValuePair<string, bool>>();
 
   internal void Run(object data) // Update
   {
@@ -42,7 +45,7 @@ internal sealed partial class GameServer
         if (Match.warmupTimer != null && Match.warmupTimer.Elapsed.TotalMilliseconds >= Match.reconnectSeconds * 1000 && Match.isWarmup)
         {
           Match.freeBuildTimer.Reset();
-          if (mode == GameMode.Onslaught || mode == GameMode.HideAndACeek || GlobalState.DefaultInput.PrepPhaseLength > 0 && (mode == GameMode.SiegeMode || mode == GameMode.CaptureTheFlag))
+          if (mode == GameMode.Onslaught || mode == GameMode.HideAndACeek || GlobalState.DefaultInput.StartingKitIndex > 0 && (mode == GameMode.SiegeMode || mode == GameMode.CaptureTheFlag))
           {
             Match.isIntermission = true;
             Match.isWarmup = false;
@@ -63,7 +66,7 @@ internal sealed partial class GameServer
                   Match.alivePlayerIds.Add(p.PlayerId);
               }
             }
-            else if (GlobalState.DefaultInput.timedMatch)
+            else if (GlobalState.DefaultInput.HasRoundTimer)
               Match.freeBuildTimer.Start();
           }
           Match.SendTimerTick();
@@ -72,10 +75,10 @@ internal sealed partial class GameServer
           Match.matchTimer.Reset();
           Match.matchTimer.Start();
         }
-        else if (Match.isIntermission && Match.overtimeTimer != null && Match.overtimeTimer.Elapsed.TotalMinutes >= GlobalState.DefaultInput.PrepPhaseLength)
+        else if (Match.isIntermission && Match.overtimeTimer != null && Match.overtimeTimer.Elapsed.TotalMinutes >= GlobalState.DefaultInput.StartingKitIndex)
         {
           Match.freeBuildTimer.Reset();
-          if (GlobalState.DefaultInput.timedMatch || mode == GameMode.Onslaught)
+          if (GlobalState.DefaultInput.HasRoundTimer || mode == GameMode.Onslaught)
             Match.freeBuildTimer.Start();
           Match.isIntermission = false;
           Match.SendTimerTick();
@@ -90,14 +93,14 @@ internal sealed partial class GameServer
           Match.freeBuildTimer.Start();
           Match.SendTimerTick();
         }
-        if ((GlobalState.DefaultInput.timedMatch || Match.isIntermission) && Match.warmupTimer.IsRunning && Match.warmupTimer.Elapsed.TotalMilliseconds > Match.secondaryTime)
+        if ((GlobalState.DefaultInput.HasRoundTimer || Match.isIntermission) && Match.warmupTimer.IsRunning && Match.warmupTimer.Elapsed.TotalMilliseconds > Match.secondaryTime)
         {
           Match.SendTimerTick();
           Match.secondaryTime += Match.intermissionMs;
         }
-        if (GlobalState.DefaultInput.timedMatch && Match.freeBuildTimer.IsRunning)
+        if (GlobalState.DefaultInput.HasRoundTimer && Match.freeBuildTimer.IsRunning)
         {
-          if (Match.freeBuildTimer.Elapsed.TotalMilliseconds < GlobalState.DefaultInput.matchLength[(byte) mode] * 60 * 1000)
+          if (Match.freeBuildTimer.Elapsed.TotalMilliseconds < GlobalState.DefaultInput.RespawnLimits[(byte) mode] * 60 * 1000)
           {
             if (Match.freeBuildTimer.Elapsed.TotalMilliseconds > Match.phaseTime)
             {
@@ -142,7 +145,7 @@ internal sealed partial class GameServer
           {
             foreach (NetworkPlayer p in Match.players.Values)
             {
-              if (p.IsDirty && (p.IsReady && (GlobalState.DefaultInput.PlayerLives == 0 || p.TeamIndex > 0) || ForceBroadcast) && ye.Elapsed.TotalSeconds >= p.Velocity)
+              if (p.IsDirty && (p.IsReady && (GlobalState.DefaultInput.RoundCount == 0 || p.TeamIndex > 0) || ForceBroadcast) && ye.Elapsed.TotalSeconds >= p.Velocity)
                 p.SendPosition((float) ye.Elapsed.TotalSeconds);
             }
           }
@@ -155,7 +158,7 @@ internal sealed partial class GameServer
               Match.EndRound(true);
             }
             if (mode == GameMode.LavaSurvival)
-              GlobalState.Volume = AppState.ComputeCurveValue((float) Match.freeBuildTimer.Elapsed.TotalMinutes / GlobalState.DefaultInput.matchLength[(byte) mode]);
+              GlobalState.Volume = AppState.ComputeCurveValue((float) Match.freeBuildTimer.Elapsed.TotalMinutes / GlobalState.DefaultInput.RespawnLimits[(byte) mode]);
           }
           if (mode == GameMode.Spleef && !Match.isWarmup && !Match.isCountingDown)
           {
@@ -176,7 +179,7 @@ internal sealed partial class GameServer
               {
                 Match.players[Match.alivePlayerIds[0]].BonusPoints++;
                 IsTimerPending = true;
-                if (Match.players[Match.alivePlayerIds[0]].BonusPoints >= GlobalState.DefaultInput.scores2win[(byte) mode])
+                if (Match.players[Match.alivePlayerIds[0]].BonusPoints >= GlobalState.DefaultInput.KillLimits[(byte) mode])
                   Match.EndRound(true);
               }
               wo.Clear();
@@ -248,6 +251,14 @@ internal sealed partial class GameServer
           DisconnectPlayer(i);
         zl.Clear();
       }
+      foreach (KeyValuePair<string, bool> change in adminChanges)
+      {
+        if (change.Value)
+          AddAdmin(change.Key);
+        else
+          RemoveAdmin(change.Key);
+      }
+      adminChanges.Clear();
       delta = TimeSpan.FromSeconds(ye.Elapsed.TotalSeconds - previous);
     }
     if (!IsLocalOnly)
@@ -373,13 +384,13 @@ internal sealed partial class GameServer
                 AddLastManStandingPoints();
               Match.EndRound(true);
             }
-            if (GlobalState.DefaultInput.PlayerLives > 0 && !SidesLeft(p => p.TeamIndex > 0 && p.CurrentClass != TeamSide.XYZ_Spectator))
+            if (GlobalState.DefaultInput.RoundCount > 0 && !SidesLeft(p => p.TeamIndex > 0 && p.CurrentClass != TeamSide.XYZ_Spectator))
               Match.EndRound(true);
             SendRoundInfo(null);
             playersLeft = true;
             yv.Remove(message.SenderConnection.RemoteEndPoint);
             SendServerAdvertisement();
-            if (GlobalState.DefaultInput.RankedMatch && !SidesLeft(p => true))
+            if (GlobalState.DefaultInput.AllowDrops && !SidesLeft(p => true))
               Match.EndRound(true);
             if (Server.ConnectionsCount == 0)
             {
@@ -602,21 +613,21 @@ internal sealed partial class GameServer
       {
         ApplyGameSettings((GameMode) message.ReadByte(), message.ReadInt32(), message.ReadBoolean(), message.ReadInt32(), message.ReadInt32(), message.ReadInt32(), message.ReadBoolean(), message.ReadBoolean(), message.ReadBoolean(), message.ReadBoolean(), message.ReadInt32(), message.ReadBoolean(), message.ReadBoolean(), message.ReadBoolean(), message.ReadBoolean(), message.ReadBoolean(), message.ReadBoolean(), message.ReadBoolean(), message.ReadBoolean(), message.ReadBoolean(), message.ReadBoolean(), message.ReadInt32(), message.ReadFloat(), message.ReadFloat(), message.ReadBoolean(), message.ReadInt32(), message.ReadFloat(), message.ReadBoolean());
         GameSettings2 settings = GlobalState.DefaultInput;
-        settings.SoloSkinIsCustom = message.ReadBoolean();
-        if (settings.SoloSkinIsCustom)
-          settings.CustomSolo = message.ReadUInt32();
+        settings.AutoBalance = message.ReadBoolean();
+        if (settings.AutoBalance)
+          settings.TimeLimitTicks = message.ReadUInt32();
         else
-          settings.SoloSkin = (SkinId) message.ReadByte();
-        settings.RedSkinIsCustom = message.ReadBoolean();
-        if (settings.RedSkinIsCustom)
-          settings.CustomRed = message.ReadUInt32();
+          settings.PrimaryWeapon = (SkinId) message.ReadByte();
+        settings.ShowScoreboard = message.ReadBoolean();
+        if (settings.ShowScoreboard)
+          settings.ScoreLimit = message.ReadUInt32();
         else
-          settings.RedSkin = (SkinId) message.ReadByte();
-        settings.BlueSkinIsCustom = message.ReadBoolean();
-        if (settings.BlueSkinIsCustom)
-          settings.CustomBlue = message.ReadUInt32();
+          settings.SecondaryWeapon = (SkinId) message.ReadByte();
+        settings.IsLocked = message.ReadBoolean();
+        if (settings.IsLocked)
+          settings.RespawnDelay = message.ReadUInt32();
         else
-          settings.BlueSkin = (SkinId) message.ReadByte();
+          settings.MeleeWeapon = (SkinId) message.ReadByte();
         SendExtraSettings(null);
         break;
       }
@@ -746,12 +757,12 @@ internal sealed partial class GameServer
         Equipment newRaceTeam = (Equipment) message.ReadByte();
         bool forceJoin = message.ReadBoolean();
         GameSettings2 settings = GlobalState.DefaultInput;
-        if (settings.CurrentGameModeHasTeams() && newTeam == (byte) TeamSide.XYZ_Solo || !settings.CurrentGameModeHasTeams() && (newTeam == (byte) TeamSide.XYZ_Red || newTeam == (byte) TeamSide.XYZ_Blue) || player.IsDead || settings.randomizedTeams && settings.CurrentGameModeHasTeams() && player.CurrentClass != TeamSide.XYZ_Spectator)
+        if (settings.IsModeEnabled() && newTeam == (byte) TeamSide.XYZ_Solo || !settings.IsModeEnabled() && (newTeam == (byte) TeamSide.XYZ_Red || newTeam == (byte) TeamSide.XYZ_Blue) || player.IsDead || settings.RespawnEnabled && settings.IsModeEnabled() && player.CurrentClass != TeamSide.XYZ_Spectator)
           break;
         if (mode() == GameMode.Race)
         {
           MapInfo2 map = AppState.TempArchives.Get(MapId);
-          if (map != null && map.VehiclesOnly && !map.HoverDrones && settings.infiniteResources && newRaceTeam != Equipment.XYZ_None && newRaceTeam != Equipment.XYZ_Spectator && newTeam != (byte) TeamSide.XYZ_Spectator)
+          if (map != null && map.VehiclesOnly && !map.HoverDrones && settings.IsTeamBased && newRaceTeam != Equipment.XYZ_None && newRaceTeam != Equipment.XYZ_Spectator && newTeam != (byte) TeamSide.XYZ_Spectator)
           {
             int count = 0;
             foreach (NetworkPlayer p in Match.players.Values)
@@ -764,7 +775,7 @@ internal sealed partial class GameServer
             newTeam = newRaceTeam == Equipment.XYZ_Spectator ? (byte) TeamSide.XYZ_Spectator : (byte) TeamSide.XYZ_Solo;
           }
         }
-        else if (settings.CurrentGameModeHasTeams() && newTeam != (byte) TeamSide.XYZ_Spectator)
+        else if (settings.IsModeEnabled() && newTeam != (byte) TeamSide.XYZ_Spectator)
         {
           int count = 0;
           foreach (NetworkPlayer p in Match.players.Values)
@@ -1265,11 +1276,11 @@ internal sealed partial class GameServer
       player.SendPosition((float) ye.Elapsed.TotalSeconds);
     else
     {
-      player.Velocity = (float) ye.Elapsed.TotalSeconds + settings.timeToRespawn[(byte) mode()] / 1000.0f;
+      player.Velocity = (float) ye.Elapsed.TotalSeconds + settings.TimeLimits[(byte) mode()] / 1000.0f;
       player.IsDirty = true;
     }
     if (mode() == GameMode.Onslaught)
-      settings.timeToRespawn[6] += 1000;
+      settings.TimeLimits[6] += 1000;
     Match.alivePlayerIds.Remove(index);
     if ((mode() == GameMode.LavaSurvival || mode() == GameMode.HideAndACeek || mode() == GameMode.MeteorSurvival) && !Match.isIntermission && !Match.eliminatedIds.Contains(index))
       Match.eliminatedIds.Add(index);
@@ -1283,7 +1294,7 @@ internal sealed partial class GameServer
   // With lives, the game is over when one side (or one player) is left.
   private void CheckLives(NetworkPlayer player)
   {
-    if (GlobalState.DefaultInput.PlayerLives <= 0 || --player.TeamIndex != 0)
+    if (GlobalState.DefaultInput.RoundCount <= 0 || --player.TeamIndex != 0)
       return;
     if (!SidesLeft(p => p.TeamIndex > 0 && p.CurrentClass != TeamSide.XYZ_Spectator))
       Match.EndRound(true);
@@ -1304,7 +1315,7 @@ internal sealed partial class GameServer
       else if (p.CurrentClass == TeamSide.XYZ_Blue)
         aliveBlue++;
     }
-    return GlobalState.DefaultInput.CurrentGameModeHasTeams() ? aliveBlue > 0 && aliveRed > 0 : alive > 1;
+    return GlobalState.DefaultInput.IsModeEnabled() ? aliveBlue > 0 && aliveRed > 0 : alive > 1;
   }
 
   // Meteor survival: every player never killed gets the last-man-standing bonus.
@@ -1398,7 +1409,7 @@ internal sealed partial class GameServer
       case AdminCommands.XYZ_Promote:
         if (IsAdmin(hostName) && !IsAdmin(name))
         {
-          AddAdmin(name);
+          adminChanges.Add(new KeyValuePair<string, bool>(name, true));
           zn(byte.MaxValue, string.Format(GuncraftStrings.PromoteToAdmin, name), false);
         }
         break;
@@ -1440,7 +1451,7 @@ internal sealed partial class GameServer
       case AdminCommands.XYZ_Demote:
         if (IsAdmin(hostName) && AppState.ApprovedNames.Contains(name))
         {
-          RemoveAdmin(name);
+          adminChanges.Add(new KeyValuePair<string, bool>(name, false));
           zn(byte.MaxValue, string.Format(GuncraftStrings.HasBeenDemoted, name), false);
         }
         break;
