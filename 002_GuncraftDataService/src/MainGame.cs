@@ -75,8 +75,8 @@ internal sealed class MainGame : Game
 		base.Content.RootDirectory = "Content";
 		GameContext.Install(this, this.Graphics);
 		this.screenManager = new ScreenManager(this);
-		base.Components.Add(this.screenManager);
 		base.Components.Add(new InputManager(this));
+		base.Components.Add(this.screenManager);
 		GameContext.Network = new MusicPlayer(this);
 		base.Components.Add(GameContext.Network);
 		base.Components.Add(new VibrationManager(this));

@@ -79,14 +79,17 @@ public class HostTests
     }
 
     // In the lobby the host picks the custom game: the map preview opens the map list, whose first tile is the custom game,
-    // whose menu starts a generated world.
+    // whose menu starts a generated world (Start, reached with Up past Back, then Enter; Down would pass the two size fields, which
+    // a visit leaves at their minimum, a one-chunk world).
     internal static void PickCustomGame(ClientHarness client)
     {
         Click(client, 640, 150);
         client.WaitFor(() => client.Top<MapSelectScreen>() != null);
         Click(client, 100, 100);
         client.WaitFor(() => client.Top<SettingsMenu>() != null);
-        client.Do(() => client.Top<SettingsMenu>().Menu.Items[4].Select(PlayerIndex.One));
+        SettingsMenu custom = client.Top<SettingsMenu>();
+        foreach (int item in new[] { 5, 4 }) MenuTests.PressKey(client, Keys.Up, () => custom.Menu.selectedIndex == item);
+        MenuTests.PressKey(client, Keys.Enter, () => client.Top<SettingsMenu>() == null);
         client.WaitFor(() => client.Top<HostScreen>() != null);
     }
 

@@ -42,6 +42,26 @@ public class KeyTests
         }
     }
 
+    // In a hosted LAN lobby the Enter of the custom game's Start (HostTests.PickCustomGame) does not press the lobby's Ready
+    // too, which would start the round (the host is the only player).
+    [Fact]
+    public void TheEnterOfTheCustomGamesStartDoesNotPressReady()
+    {
+        GameHost2 server = HostTests.HostLanGame(client);
+        try
+        {
+            client.WaitFor(() => GameContext.Session.IsDiscovering && GameContext.Session.Players.Count == 1, 60);
+            HostTests.PickCustomGame(client);
+            System.Threading.Thread.Sleep(1000);
+            Assert.Equal(MatchPhase.Lobby, client.Do(() => server.roundManager.State));
+        }
+        finally
+        {
+            client.Show(() => new MainMenuScreen2()); // leaving the session stops the host
+            System.Threading.SpinWait.SpinUntil(() => server.Server.Status == Lidgren.Network.NetPeerStatus.NotRunning, 20000);
+        }
+    }
+
     [Fact]
     public void F12TogglesTheBorderlessFullscreenWindowAndBack()
     {

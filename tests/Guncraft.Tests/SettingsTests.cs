@@ -79,6 +79,23 @@ public class SettingsTests
         Assert.True(client.Do(() => { var w = GameSession.Profile.Loadouts.Single().PrimaryWeapon; return w.Equals(Named(w, "SniperRifle")); }));
     }
 
+    // Enter on a binding of the controls page waits for a key; the key pressed next (not that Enter) becomes the binding.
+    [Fact]
+    public void RebindingAKeySavesTheKeyPressed()
+    {
+        SettingsScreen settings = client.Show(() => new SettingsScreen());
+        InputBindings.ControlBinding kept = client.Do(() => InputBindings.Bindings[6]);    // the first item of the page: forward
+        try
+        {
+            MenuTests.PressKey(client, System.Windows.Forms.Keys.Enter, () => MenuTests.TopScreen() is PagedMenuScreen);   // Controls
+            KeyBindingMenuItem first = (KeyBindingMenuItem)client.Do(() => ((PagedMenuScreen)MenuTests.TopScreen()).Menu.Items[0]);
+            MenuTests.PressKey(client, System.Windows.Forms.Keys.Enter, () => first.isWaitingForInput);
+            MenuTests.PressKey(client, System.Windows.Forms.Keys.K, () => !first.isWaitingForInput);
+            Assert.Equal(Microsoft.Xna.Framework.Input.Keys.K, client.Do(() => InputBindings.Bindings[6].Key));
+        }
+        finally { client.Do(() => InputBindings.Bindings[6] = kept); }
+    }
+
     // WeaponKind is named in both the client and the server assembly; the test reads the client's through a value.
     static T Named<T>(T kind, string name)
     {
