@@ -150,7 +150,7 @@ internal sealed class ChatConsole
                         }
                         IsFading = true;
 
-                        GameContext.Session.GetLocalPlayer().eic = false;
+                        GameContext.Session.GetLocalPlayer().IsChatOpen = false;
                     }
                 }
             }

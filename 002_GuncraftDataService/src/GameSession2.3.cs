@@ -302,7 +302,7 @@ internal sealed partial class GameSession2
 
 	internal void UpdateMatch(GameTime gameTime, Screen screen)
 	{
-		if (IsActive && GameContext.GetGame().IsActive && !GetLocalPlayer().eid && !GetLocalPlayer().eic)
+		if (IsActive && GameContext.GetGame().IsActive && !GetLocalPlayer().eid && !GetLocalPlayer().IsChatOpen)
 		{
 			HandleInput(screen.GetScreenManager());
 		}

@@ -534,17 +534,17 @@ sealed partial class GameSession2
                     }
                 }
 
-                if (!GameContext.Session.GetLocalPlayer().eic && InputBindings.IsBinding54DownUnshifted())
+                if (!GameContext.Session.GetLocalPlayer().IsChatOpen && InputBindings.IsBinding54DownUnshifted())
                     WorldManager.World.ExpandBorders(true, false);
-                if (!GameContext.Session.GetLocalPlayer().eic && InputBindings.IsBinding55DownUnshifted())
+                if (!GameContext.Session.GetLocalPlayer().IsChatOpen && InputBindings.IsBinding55DownUnshifted())
                     WorldManager.World.ExpandBorders(false, true);
 
-                if (!GameContext.Session.GetLocalPlayer().eic && InputBindings.IsBinding56Down())
+                if (!GameContext.Session.GetLocalPlayer().IsChatOpen && InputBindings.IsBinding56Down())
                     WorldManager.World.UnloadEdgeChunks(true, false);
-                if (!GameContext.Session.GetLocalPlayer().eic && InputBindings.IsBinding57Down())
+                if (!GameContext.Session.GetLocalPlayer().IsChatOpen && InputBindings.IsBinding57Down())
                     WorldManager.World.UnloadEdgeChunks(false, true);
 
-                if ((!GameContext.Session.GetLocalPlayer().eic) && (previousKeyboardState.IsKeyUp(Keys.U) && currentState.IsKeyDown(Keys.U)) && (!HasPendingRespawn))
+                if ((!GameContext.Session.GetLocalPlayer().IsChatOpen) && (previousKeyboardState.IsKeyUp(Keys.U) && currentState.IsKeyDown(Keys.U)) && (!HasPendingRespawn))
                 {
                     if (Chunk.ChunkSize.Y == 0x80)
                         Chunk.Resize(0xFF);
@@ -614,6 +614,17 @@ sealed partial class GameSession2
                 }
             }
         }
+
+        #region Chat
+        // The chat key opens the round's chat console (the team chat key for the team); Enter in the console sends and closes it.
+        if (GameContext.SoundPlayer != null && (InputBindings.IsBinding31Down() || InputBindings.IsBinding32Down()))
+        {
+            GameContext.SoundPlayer.IsTeamChat = InputBindings.IsBinding32Down();
+            GameContext.SoundPlayer.SetOpen(true);
+            GameContext.SoundPlayer.IsFading = false;
+            GetLocalPlayer().IsChatOpen = true;
+        }
+        #endregion
 
         // ---- End of input check. ------------
         previousKeyboardState = currentState;

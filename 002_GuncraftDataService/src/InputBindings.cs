@@ -634,7 +634,7 @@ internal static class InputBindings
             IsSuspended ) ||
             ( GameContext.Session != null &&
             GameContext.Session.GetLocalPlayer() != null &&
-            GameContext.Session.GetLocalPlayer().eic ) )
+            GameContext.Session.GetLocalPlayer().IsChatOpen ) )
         {   foreach( Keys key in State.CurrentKeyboard.GetPressedKeys() )
             {   if( !PressedKeys.Contains( key ) )
                 {   PressedKeys.Add( key ); }

@@ -134,7 +134,7 @@ internal sealed partial class PlayerCharacter
             return;
         }
 
-        bool inputActive = this.InputEnabled && !this.eic && !this.eid && GameContext.GetGame().IsActive;
+        bool inputActive = this.InputEnabled && !this.IsChatOpen && !this.eid && GameContext.GetGame().IsActive;
         if (this.Camera != null && this.cameraAttached)
         {
             this.Camera.UpdateRotation(gameTime, inputActive);

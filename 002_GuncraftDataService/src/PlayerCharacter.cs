@@ -84,7 +84,6 @@ internal sealed partial class PlayerCharacter : SceneObject
     internal double ElapsedMilliseconds;
     internal float IdleTime;
     internal float ReachDistance = 15f;
-    internal bool eic;
     internal bool eid;
     internal bool eiq;
     internal bool ehx;

@@ -65,6 +65,31 @@ public class ChatTests
         }
     }
 
+    // In a running round of a hosted LAN game with a second client (JoinTests' steps), the chat key opens the console and the
+    // line typed reaches the second client through the host.
+    [Fact]
+    public void ALineTypedInARunningRoundReachesTheOtherClient()
+    {
+        Lidgren.Network.NetClient other = null;
+        try
+        {
+            byte index = JoinTests.HostAndJoin(client, out other);
+            JoinTests.StartRound(client, other, index);
+            client.WaitFor(() => client.Top<HostScreen>() != null && GameContext.Session.GetLocalPlayer().HasChosenClass, 30);
+            ChatConsole console = client.Do(() => GameContext.SoundPlayer);
+            MenuTests.PressKey(client, System.Windows.Forms.Keys.T, () => console.IsOpen());
+            Say(console, "hello round");
+            Lidgren.Network.NetIncomingMessage chat;
+            do { chat = JoinTests.Data(other, MessageType.Chat); chat.ReadByte(); } while (!chat.ReadString().EndsWith("hello round"));
+            Assert.False(client.Do(() => console.IsOpen()));
+        }
+        finally
+        {
+            if (other != null) other.Shutdown("bye");
+            client.Show(() => new MainMenuScreen2());
+        }
+    }
+
     // Types a line through the window's character messages and sends it with Enter.
     void Say(ChatConsole console, string line)
     {

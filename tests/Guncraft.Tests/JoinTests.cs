@@ -24,7 +24,7 @@ public class JoinTests : IDisposable
         client.Show(() => new MainMenuScreen2());
     }
 
-    static NetClient Peer()
+    internal static NetClient Peer()
     {
         var config = new NetPeerConfiguration(ResourceStrings.ResolveString(474073142)); // the client's app id
         config.EnableMessageType(NetIncomingMessageType.UnconnectedData);
@@ -42,14 +42,14 @@ public class JoinTests : IDisposable
         throw new TimeoutException("no such message");
     }
 
-    static NetIncomingMessage Data(NetClient peer, MessageType kind)
+    internal static NetIncomingMessage Data(NetClient peer, MessageType kind)
     {
         NetIncomingMessage m = Next(peer, x => x.MessageType == NetIncomingMessageType.Data && x.PeekByte() == (byte)kind);
         m.ReadByte();
         return m;
     }
 
-    static void Send(NetClient peer, MessageType kind, byte index, Action<NetOutgoingMessage> write)
+    internal static void Send(NetClient peer, MessageType kind, byte index, Action<NetOutgoingMessage> write)
     {
         NetOutgoingMessage m = peer.CreateMessage();
         m.Write((byte)kind);
@@ -59,7 +59,7 @@ public class JoinTests : IDisposable
     }
 
     // Hosts "Host" through the LAN screen, then the second client joins by address; returns its player index.
-    byte HostAndJoin()
+    internal static byte HostAndJoin(ClientHarness client, out NetClient other)
     {
         client.Show(() => new MainMenuScreen2()); // the main menu leaves editor mode, as on the way to the LAN list
         LanBrowserScreen lan = client.Show(() => new LanBrowserScreen());
@@ -76,6 +76,22 @@ public class JoinTests : IDisposable
         return index;
     }
 
+    // The round: the second client is ready; the host picks the custom game (map preview, first tile, start), readies and
+    // takes the first class.
+    internal static void StartRound(ClientHarness client, NetClient other, byte index)
+    {
+        Send(other, MessageType.Ready, index, m => m.Write(true));
+        client.WaitFor(() => GameContext.Session.Players[index].IsInvulnerable);
+        HostTests.PickCustomGame(client);
+        HostTests.Click(client, 640, 358);
+        Data(other, MessageType.DataSyncStart);
+        Send(other, MessageType.DataSyncEnd, index, m => { });
+        Send(other, MessageType.CustomGunList, index, m => { });
+        Data(other, MessageType.StartGame);
+        client.WaitFor(() => Top() is RoundScreen, 60);
+        client.Do(() => ((RoundScreen)Top()).Menu.Items[0].Select(PlayerIndex.One));
+    }
+
     static Screen Top()
     {
         Screen[] screens = GameContext.GetGame().GetScreenManager().GetScreensSnapshot();
@@ -88,7 +104,7 @@ public class JoinTests : IDisposable
     [Fact]
     public void ASecondClientJoinsByAddressAndEachSeesTheOtherAndTheirChat()
     {
-        byte index = HostAndJoin();
+        byte index = HostAndJoin(client, out other);
         byte host = client.Do(() => GameContext.Session.GetLocalTeamId());
         Assert.Equal("Other", client.Do(() => GameContext.Session.Players[index].Profile.Name));
         // the second client is told of the host's player
@@ -97,17 +113,7 @@ public class JoinTests : IDisposable
         // chat from the second client reaches the host's player, and the other way round
         Send(other, MessageType.Chat, index, m => { m.Write("Other: hello"); m.Write(false); });
         Assert.Equal(index, Data(other, MessageType.Chat).ReadByte());
-        // the round: the second client is ready; the host picks the custom game (map preview, first tile, start) and readies
-        Send(other, MessageType.Ready, index, m => m.Write(true));
-        client.WaitFor(() => GameContext.Session.Players[index].IsInvulnerable);
-        HostTests.PickCustomGame(client);
-        HostTests.Click(client, 640, 358);
-        Data(other, MessageType.DataSyncStart);
-        Send(other, MessageType.DataSyncEnd, index, m => { });
-        Send(other, MessageType.CustomGunList, index, m => { });
-        Data(other, MessageType.StartGame);
-        client.WaitFor(() => Top() is RoundScreen, 60);
-        client.Do(() => ((RoundScreen)Top()).Menu.Items[0].Select(PlayerIndex.One));
+        StartRound(client, other, index);
         // moves: the host's player is seen by the second client, the second client's by the host
         NetIncomingMessage state;
         do state = Data(other, MessageType.PlayerState); while (state.PeekByte() != host);
@@ -186,7 +192,7 @@ public class JoinTests : IDisposable
     [Fact]
     public void TheLobbyTakesTeamReadyAndTheHostsModeMapKickAndStart()
     {
-        byte index = HostAndJoin();
+        byte index = HostAndJoin(client, out other);
         client.WaitFor(() => Top() is HostScreen);
         // team: open the team dropdown (at 640,388) and pick its second entry (spectator), which opens upwards
         HostTests.Click(client, 700, 396);
