@@ -266,7 +266,7 @@ internal sealed partial class GameLobbyScreen
                         break;
                 }
             }
-            else if (InputBindings.IsButton4096Held())
+            else if (InputBindings.IsButton4096Held() && GameContext.SoundPlayer.GetInputText().Length == 0)   // an Enter that sends a chat line presses nothing
             {
                 switch (focus)
                 {

@@ -260,6 +260,7 @@ internal sealed class HostScreen : Screen
         {
             GameContext.Session.GetLocalPlayer().Batcher.StopAllSounds();
             GameContext.Session.GetLocalPlayer().eid = flag;
+            GameContext.Session.GetLocalPlayer().IsChatOpen = false;   // Esc closes the chat console, as its Enter does
 
             this.cursor.SetOpen(false);
             this.cursor.IsFading = true;

@@ -41,7 +41,8 @@ public class ChatTests
     }
 
     // The in-game chat of a hosted LAN game (hosted as HostTests does): a line goes to the host and back to the console; an
-    // admin's slash command (here the admin list) goes to the host as an AdminCommand and its answer shows there too.
+    // admin's slash command (here the admin list) goes to the host as an AdminCommand and its answer shows there too. The Enter
+    // that sends a line does not press the lobby's Ready (with the custom game picked, that would start the round).
     [Fact]
     public void InAHostedGameTheChatAndAnAdminCommandRunThroughTheHost()
     {
@@ -52,11 +53,13 @@ public class ChatTests
             client.WaitFor(() => ((GameSession2)GameContext.Session).GetLocalPlayer() != null && GameContext.SoundPlayer != null
                 && GameContext.SoundPlayer.IsOpen() && GameContext.SoundPlayer.GetSize().X > 0, 60);
             ChatConsole console = client.Do(() => GameContext.SoundPlayer);
+            HostTests.PickCustomGame(client);
             Say(console, "hello");
             client.WaitFor(() => Lines(console).Any(line => line.EndsWith("hello")), 30);
             Say(console, "/" + ResourceStrings.ResolveString(474071468));    // the admin list: the host's player is on it
             string name = client.Do(() => GameSession.Profile.Name.ToUpperInvariant());
             client.WaitFor(() => Lines(console).Any(line => line.Contains(": ") && line.Substring(line.IndexOf(": ") + 2).Split(',').Select(n => n.Trim()).Contains(name)), 30);
+            Assert.Equal(MatchPhase.Lobby, client.Do(() => server.roundManager.State));
         }
         finally
         {
@@ -66,7 +69,7 @@ public class ChatTests
     }
 
     // In a running round of a hosted LAN game with a second client (JoinTests' steps), the chat key opens the console and the
-    // line typed reaches the second client through the host.
+    // line typed reaches the second client through the host. Esc closes an open console (and pauses); the key opens it again.
     [Fact]
     public void ALineTypedInARunningRoundReachesTheOtherClient()
     {
@@ -77,6 +80,9 @@ public class ChatTests
             JoinTests.StartRound(client, other, index);
             client.WaitFor(() => client.Top<HostScreen>() != null && GameContext.Session.GetLocalPlayer().HasChosenClass, 30);
             ChatConsole console = client.Do(() => GameContext.SoundPlayer);
+            MenuTests.PressKey(client, System.Windows.Forms.Keys.T, () => console.IsOpen());
+            MenuTests.PressKey(client, System.Windows.Forms.Keys.Escape, () => MenuTests.TopScreen() is MainMenuScreen3);
+            MenuTests.PressKey(client, System.Windows.Forms.Keys.Escape, () => MenuTests.TopScreen() is HostScreen);
             MenuTests.PressKey(client, System.Windows.Forms.Keys.T, () => console.IsOpen());
             Say(console, "hello round");
             Lidgren.Network.NetIncomingMessage chat;
