@@ -81,9 +81,9 @@ public class SettingsTests
 
     // Enter on a binding of the controls page waits for a key; the key pressed next (not that Enter) becomes the binding.
     [Fact]
-    public void RebindingAKeySavesTheKeyPressed()
+    public void RebindingAKeyTakesTheKeyPressed()
     {
-        SettingsScreen settings = client.Show(() => new SettingsScreen());
+        client.Show(() => new SettingsScreen());
         InputBindings.ControlBinding kept = client.Do(() => InputBindings.Bindings[6]);    // the first item of the page: forward
         try
         {
