@@ -78,7 +78,7 @@ public class ChatTests
         {
             byte index = JoinTests.HostAndJoin(client, out other);
             JoinTests.StartRound(client, other, index);
-            client.WaitFor(() => client.Top<HostScreen>() != null && GameContext.Session.GetLocalPlayer().HasChosenClass, 30);
+            client.WaitFor(() => client.Top<HostScreen>() != null);
             ChatConsole console = client.Do(() => GameContext.SoundPlayer);
             MenuTests.PressKey(client, System.Windows.Forms.Keys.T, () => console.IsOpen());
             MenuTests.PressKey(client, System.Windows.Forms.Keys.Escape, () => MenuTests.TopScreen() is MainMenuScreen3);

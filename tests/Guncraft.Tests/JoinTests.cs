@@ -76,8 +76,8 @@ public class JoinTests : IDisposable
         return index;
     }
 
-    // The round: the second client is ready; the host picks the custom game (map preview, first tile, start), readies and
-    // takes the first class.
+    // The round: the second client is ready; the host picks the custom game (map preview, first tile, start) and readies,
+    // the second client takes the world and the host picks its class and is in play.
     internal static void StartRound(ClientHarness client, NetClient other, byte index)
     {
         Send(other, MessageType.Ready, index, m => m.Write(true));
@@ -90,6 +90,7 @@ public class JoinTests : IDisposable
         Data(other, MessageType.StartGame);
         client.WaitFor(() => Top() is RoundScreen, 60);
         client.Do(() => ((RoundScreen)Top()).Menu.Items[0].Select(PlayerIndex.One));
+        client.WaitFor(() => !GameContext.Session.GetLocalPlayer().IsEliminated);
     }
 
     static Screen Top()
