@@ -20,6 +20,7 @@ internal class MenuScreen2 : MenuScreen3 {
 
     internal MenuScreen2(string title, LoadoutScreen2 campaign)
         : base(title) {
+        Title = title;
         Campaign = campaign;
         if (Campaign.Loadout.HasCustomSkin && GameSession.ApprovedSkinHashes.Contains(Campaign.Loadout.CustomSkinId))
             Mission = GameState2.CosmeticPackages.Find(Campaign.Loadout.CustomSkinId);

@@ -10,8 +10,21 @@ public class SettingsTests
     readonly ClientHarness client;
     public SettingsTests(ClientHarness client) { this.client = client; }
 
+    // The save file as it is now (null: none), for Restore.
+    internal static byte[] SavedFile(ClientHarness client)
+    {
+        return client.Do(() =>
+        {
+            SaveHost host = (SaveHost)GameSession.Server;
+            MemoryStream copy = null;
+            if (host.FileExists(GameSession.SaveChannel, GameSession.SaveHandlerName))
+                host.ReadFile(GameSession.SaveChannel, GameSession.SaveHandlerName, s => s.CopyTo(copy = new MemoryStream()));
+            return copy == null ? null : copy.ToArray();
+        });
+    }
+
     // The save file and the loadouts in memory as they were, so no later start reads what this test left.
-    void Restore(byte[] saved, ClassLoadout[] loadouts)
+    internal static void Restore(ClientHarness client, byte[] saved, ClassLoadout[] loadouts)
     {
         client.Do(() =>
         {
@@ -26,17 +39,10 @@ public class SettingsTests
     [Fact]
     public void ChangedSettingsAndBindingsAreSavedAndReadBackAtTheNextStart()
     {
-        byte[] saved = client.Do(() =>
-        {
-            SaveHost host = (SaveHost)GameSession.Server;
-            MemoryStream copy = null;
-            if (host.FileExists(GameSession.SaveChannel, GameSession.SaveHandlerName))
-                host.ReadFile(GameSession.SaveChannel, GameSession.SaveHandlerName, s => s.CopyTo(copy = new MemoryStream()));
-            return copy == null ? null : copy.ToArray();
-        });
+        byte[] saved = SavedFile(client);
         ClassLoadout[] loadouts = client.Do(() => GameSession.Profile.Loadouts.ToArray());
         try { SaveAndReadBack(); }
-        finally { Restore(saved, loadouts); }
+        finally { Restore(client, saved, loadouts); }
     }
 
     void SaveAndReadBack()

@@ -1,0 +1,149 @@
+using System;
+using System.Linq;
+using System.Threading;
+using Lidgren.Network;
+using Microsoft.Xna.Framework;
+using Xunit;
+
+// The main menu's Extras (the loadout editor and the content-package menu, both saved with the profile) and the
+// pause menu's Shop.
+[Collection("client")]
+public class ExtrasTests
+{
+    readonly ClientHarness client;
+    public ExtrasTests(ClientHarness client) { this.client = client; }
+
+    // Main menu -> Extras -> the item at the given index; returns the screen it opens.
+    T OpenFromExtras<T>(int item) where T : class
+    {
+        MainMenuScreen2 menu = client.Show(() => new MainMenuScreen2());
+        client.Do(() => menu.Menu.Items.First(i => i.GetText() == ResourceStrings2.ExtrasButtonText().ToUpper(GameSession.GetCulture())).Select(PlayerIndex.One));
+        client.Do(() => client.Top<ExtrasScreen>().Menu.Items[item].Select(PlayerIndex.One));
+        return client.Top<T>();
+    }
+
+    // The next start: the profile read again by the start's own load of the saved data.
+    void NextStart()
+    {
+        client.Do(() =>
+        {
+            GameSession.Profile.Loadouts.Clear();
+            Array.Clear(GameSession.ChecksumTable, 0, GameSession.ChecksumTable.Length);
+            GameSettingsLoader.Initialize(null, GameContext.GetGame().GetScreenManager());
+        });
+    }
+
+    void Saved(Action job)
+    {
+        byte[] saved = SettingsTests.SavedFile(client);
+        ClassLoadout[] loadouts = client.Do(() => GameSession.Profile.Loadouts.ToArray());
+        uint[] packages = client.Do(() => (uint[])GameSession.ChecksumTable.Clone());
+        try { job(); }
+        finally
+        {
+            SettingsTests.Restore(client, saved, loadouts);
+            client.Do(() => packages.CopyTo(GameSession.ChecksumTable, 0));
+        }
+    }
+
+    [Fact]
+    public void ANewLoadoutIsEditedSavedAndReadBackAtTheNextStart()
+    {
+        Saved(() =>
+        {
+            LoadoutListScreen list = OpenFromExtras<LoadoutListScreen>(0);
+            int count = client.Do(() => GameSession.Profile.Loadouts.Count);
+            Assert.Equal(count + 2, client.Do(() => list.Menu.Items.Count));       // the loadouts, New, Back
+            client.Do(() => list.Menu.Items[count].Select(PlayerIndex.One));       // New
+            LoadoutScreen2 editor = client.Top<LoadoutScreen2>();
+            client.Do(() => editor.Menu.Items[4].Select(PlayerIndex.One));         // the melee picker
+            PlayerHud picker = client.Top<PlayerHud>();
+            // Another melee weapon; not the shovel, whose part model (GameSession.ItemDefinitions) nothing registers.
+            int other = client.Do(() => picker.Menu.Items.FindIndex(i => GameState2.WeaponDefinitions.Values.Any(d =>
+                d.Name == i.GetText() && d.Effects.ize == null && d.Name != GameState2.WeaponDefinitions[editor.Loadout.MeleeWeapon].Name)));
+            client.Do(() => picker.OnItemSelected(other, PlayerIndex.One));
+            var melee = client.Do(() => editor.Loadout.MeleeWeapon);
+            Assert.NotEqual(client.Do(() => new ClassLoadout("x").MeleeWeapon), melee);
+            client.Do(() => ((TextInputField)editor.Menu.Items[0]).Text = "Melee");
+            client.Do(() => editor.Menu.Items[editor.Menu.Items.Count - 2].Select(PlayerIndex.One));    // Save
+            client.WaitFor(() => client.Top<LoadoutListScreen>() == list);
+            Assert.Equal("Melee", client.Do(() => list.Menu.Items[count].GetText()));
+
+            NextStart();
+            Assert.Equal(count + 1, client.Do(() => GameSession.Profile.Loadouts.Count));
+            Assert.Equal("Melee", client.Do(() => GameSession.Profile.Loadouts[count].Name));
+            Assert.Equal(melee, client.Do(() => GameSession.Profile.Loadouts[count].MeleeWeapon));
+        });
+    }
+
+    [Fact]
+    public void AfterADeleteEachItemOpensItsOwnLoadout()
+    {
+        Saved(() =>
+        {
+            client.Do(() =>
+            {
+                GameSession.Profile.Loadouts.Clear();
+                GameSession.Profile.Loadouts.Add(new ClassLoadout("First"));
+                GameSession.Profile.Loadouts.Add(new ClassLoadout("Second"));
+            });
+            LoadoutListScreen list = OpenFromExtras<LoadoutListScreen>(0);
+            client.Do(() => list.Menu.Items[0].Select(PlayerIndex.One));
+            LoadoutScreen2 editor = client.Top<LoadoutScreen2>();
+            client.Do(() => editor.Menu.Items[10].Select(PlayerIndex.One));        // Delete
+            client.WaitFor(() => client.Top<LoadoutListScreen>() == list);
+            client.Do(() => list.Menu.Items[0].Select(PlayerIndex.One));
+            Assert.Equal("Second", client.Do(() => client.Top<LoadoutScreen2>().Loadout.Name));
+        });
+    }
+
+    [Fact]
+    public void APackageChoiceIsSavedAndReadBackAtTheNextStart()
+    {
+        Saved(() =>
+        {
+            // A content package as a start finds one (its folder and file pattern are hidden strings).
+            client.Do(() => GameState2.ContentPackages.Put(7u, new Structure { Id = 7u, Name = "Tower" }));
+            try
+            {
+                LoadoutMenu packages = OpenFromExtras<LoadoutMenu>(1);
+                IconLabel tower = client.Do(() => packages.Menu.Items.OfType<IdentifiedLabel>().Single(l => l.levelId == 7u));
+                Assert.False(client.Do(() => tower.ShowIcon));
+                MenuTests.PressKey(client, System.Windows.Forms.Keys.Enter, () => tower.ShowIcon);   // the first item is chosen
+                client.Do(() => packages.Menu.Items[packages.Menu.Items.Count - 2].Select(PlayerIndex.One));    // Confirm
+
+                NextStart();
+                Assert.Equal(7u, client.Do(() => GameSession.ChecksumTable[0]));
+            }
+            finally { client.Do(() => GameState2.ContentPackages.Remove(7u)); }
+        });
+    }
+
+    [Fact]
+    public void TheShopOpensFromThePauseMenuAndGoesBackToIt()
+    {
+        GameHost2 server = HostTests.HostLanGame(client);
+        try
+        {
+            client.WaitFor(() => GameContext.Session.IsDiscovering && GameContext.Session.Players.Count == 1, 60);
+            HostTests.PickCustomGame(client);
+            HostTests.Click(client, 640, 358);
+            client.WaitFor(() => GameContext.Session.GetLocalPlayer().IsSpawned && client.Top<RoundScreen>() != null, 120);
+            client.Do(() => client.Top<RoundScreen>().Menu.Items[0].Select(PlayerIndex.One));
+            client.WaitFor(() => client.Top<HostScreen>() != null);
+
+            MenuTests.PressKey(client, System.Windows.Forms.Keys.Escape, () => client.Top<MainMenuScreen3>() != null);
+            MainMenuScreen3 pause = client.Top<MainMenuScreen3>();
+            client.Do(() => pause.Menu.Items.First(i => i.GetText() == ResourceStrings2.ShopText()).Select(PlayerIndex.One));
+            ShopScreen shop = client.Top<ShopScreen>();
+            Assert.NotNull(shop);
+            client.Do(() => shop.Menu.Items.Single().Select(PlayerIndex.One));
+            client.WaitFor(() => client.Top<MainMenuScreen3>() != null);
+        }
+        finally
+        {
+            client.Show(() => new MainMenuScreen2()); // leaving the session stops the host
+            SpinWait.SpinUntil(() => server.Server.Status == NetPeerStatus.NotRunning, 20000);
+        }
+    }
+}
