@@ -4,6 +4,8 @@ using Microsoft.Xna.Framework;
 /// Source rectangles of the HUD sprite sheet (SpriteHelper.secondaryTexture). The sheet itself is
 /// content that is not in the tree, so each sprite gets its own cell of a fixed grid: the single
 /// sprites 64 x 64 cells in rows of 16 from the top, the icon sets 256 cells of 32 x 32 each below them.
+/// The crack tiles fill 32 x 32 of their cells: HudRenderer.UpdateTierEffects centres the worst cracks at least
+/// 10 cells from each edge of the 1280 x 720 grid, which a 64-pixel cell (12 rows) cannot hold.
 /// </summary>
 internal static class SpriteAtlas
 {
@@ -15,9 +17,9 @@ internal static class SpriteAtlas
 	internal static readonly Rectangle CheckpointIcon = new Rectangle(320, 0, 64, 64);
 	internal static readonly Rectangle ColorBar = new Rectangle(384, 0, 64, 64);
 	internal static readonly Rectangle ColorPin = new Rectangle(448, 0, 64, 64);
-	internal static readonly Rectangle CrackTile = new Rectangle(512, 0, 64, 64);
-	internal static readonly Rectangle CrackTileHeavy = new Rectangle(576, 0, 64, 64);
-	internal static readonly Rectangle CrackTileMedium = new Rectangle(640, 0, 64, 64);
+	internal static readonly Rectangle CrackTile = new Rectangle(512, 0, 32, 32);
+	internal static readonly Rectangle CrackTileHeavy = new Rectangle(576, 0, 32, 32);
+	internal static readonly Rectangle CrackTileMedium = new Rectangle(640, 0, 32, 32);
 	internal static readonly Rectangle Crosshair = new Rectangle(704, 0, 64, 64);
 	internal static readonly Rectangle FlagMarker = new Rectangle(768, 0, 64, 64);
 	internal static readonly Rectangle GaugeBar = new Rectangle(832, 0, 64, 64);
