@@ -123,7 +123,7 @@ internal sealed partial class PlayerCharacter
 
     /// <summary>
     /// The per-frame update of a player in play. The local player runs its movement behaviour, its
-    /// weapons, in the editor (free build) its build tool (binding 0 places), and its death check, and sends its state; a remote player moves towards the state last received.
+    /// weapons (out of free build binding 13 fires the held one from the camera), in the editor (free build) its build tool (binding 0 places), and its death check, and sends its state; a remote player moves towards the state last received.
     /// </summary>
     internal void UpdateMovement(GameTime gameTime)
     {
@@ -148,6 +148,7 @@ internal sealed partial class PlayerCharacter
             this.IsSprinting = false;
         }
         this.weapons.UpdateWeaponState(gameTime);
+        this.weapons.Current.Update(gameTime);
         this.UpdateTargetBlock(false);
         if (inputActive && GameState.IsPaused)
         {
@@ -157,6 +158,10 @@ internal sealed partial class PlayerCharacter
             {
                 this.ability.IsActive();
             }
+        }
+        else if (inputActive && this.Vehicle == null && InputBindings.IsBinding13Active(this.weapons.Current.Data.Model.AutoFire))
+        {
+            this.weapons.TryFire(this.weapons.Current, GameContext.Session.Camera.GetPosition(), GameContext.Session.Camera.GetForward(), 0f, gameTime, this.GetPositions());
         }
         if (this.RemainingLife <= 0 && !this.IsDeadState && !this.IsSpectating())
         {

@@ -524,9 +524,13 @@ internal sealed partial class PlayerCharacter : SceneObject
         this.Die();
     }
 
+    /// <summary>
+    /// The feet: Position is the eye, 1.5 above them (a spawn is set 1.5 above its block, the camera sits at Position,
+    /// the host's player model stands 1.5 below it).
+    /// </summary>
     internal Vector3 GetPosition()
     {
-        return this.Position;
+        return this.Position - new Vector3(0f, 1.5f, 0f);
     }
 
     internal void SetPosition(Vector3 position)
@@ -543,12 +547,12 @@ internal sealed partial class PlayerCharacter : SceneObject
     }
 
     /// <summary>
-    /// The head above the feet (Position), at the height of the head hit sphere of a standing or a
+    /// The head above the feet (GetPosition), at the height of the head hit sphere of a standing or a
     /// crouching player (the host's hit sphere table).
     /// </summary>
     internal Vector3 GetHeadPosition()
     {
-        return this.Position + new Vector3(0f, this.IsCrouching ? 1.566937f : 1.810218f, 0f);
+        return this.GetPosition() + new Vector3(0f, this.IsCrouching ? 1.566937f : 1.810218f, 0f);
     }
 
     /// <summary>
@@ -582,7 +586,7 @@ internal sealed partial class PlayerCharacter : SceneObject
 
     protected internal override Matrix GetWorldMatrix()
     {
-        return Matrix.CreateRotationY(this.Yaw) * Matrix.CreateTranslation(this.Position);
+        return Matrix.CreateRotationY(this.Yaw) * Matrix.CreateTranslation(this.GetPosition());
     }
 
     internal void UpdateModel()
