@@ -76,6 +76,23 @@ public class JoinTests : IDisposable
         return index;
     }
 
+    // The round: the second client is ready; the host picks the custom game (map preview, first tile, start) and readies,
+    // the second client takes the world and the host picks its class and is in play.
+    void StartRound(byte index)
+    {
+        Send(other, MessageType.Ready, index, m => m.Write(true));
+        client.WaitFor(() => GameContext.Session.Players[index].IsInvulnerable);
+        HostTests.PickCustomGame(client);
+        HostTests.Click(client, 640, 358);
+        Data(other, MessageType.DataSyncStart);
+        Send(other, MessageType.DataSyncEnd, index, m => { });
+        Send(other, MessageType.CustomGunList, index, m => { });
+        Data(other, MessageType.StartGame);
+        client.WaitFor(() => Top() is RoundScreen, 60);
+        client.Do(() => ((RoundScreen)Top()).Menu.Items[0].Select(PlayerIndex.One));
+        client.WaitFor(() => !GameContext.Session.GetLocalPlayer().IsEliminated);
+    }
+
     static Screen Top()
     {
         Screen[] screens = GameContext.GetGame().GetScreenManager().GetScreensSnapshot();
@@ -97,17 +114,7 @@ public class JoinTests : IDisposable
         // chat from the second client reaches the host's player, and the other way round
         Send(other, MessageType.Chat, index, m => { m.Write("Other: hello"); m.Write(false); });
         Assert.Equal(index, Data(other, MessageType.Chat).ReadByte());
-        // the round: the second client is ready; the host picks the custom game (map preview, first tile, start) and readies
-        Send(other, MessageType.Ready, index, m => m.Write(true));
-        client.WaitFor(() => GameContext.Session.Players[index].IsInvulnerable);
-        HostTests.PickCustomGame(client);
-        HostTests.Click(client, 640, 358);
-        Data(other, MessageType.DataSyncStart);
-        Send(other, MessageType.DataSyncEnd, index, m => { });
-        Send(other, MessageType.CustomGunList, index, m => { });
-        Data(other, MessageType.StartGame);
-        client.WaitFor(() => Top() is RoundScreen, 60);
-        client.Do(() => ((RoundScreen)Top()).Menu.Items[0].Select(PlayerIndex.One));
+        StartRound(index);
         // moves: the host's player is seen by the second client, the second client's by the host
         NetIncomingMessage state;
         do state = Data(other, MessageType.PlayerState); while (state.PeekByte() != host);
@@ -132,6 +139,62 @@ public class JoinTests : IDisposable
         Data(other, MessageType.DataSyncStart);
         Send(other, MessageType.DataSyncEnd, index, m => { });
         Data(other, MessageType.StartGame);
+    }
+
+    // Holding W walks the host's player (its X/Z change) and the second client sees it move.
+    [Fact]
+    public void HoldingForwardWalksTheHostsPlayerAndTheSecondClientSeesIt()
+    {
+        byte index = HostAndJoin();
+        byte host = client.Do(() => GameContext.Session.GetLocalTeamId());
+        StartRound(index);
+        Vector3 start = client.Do(() => GameContext.Session.GetLocalPlayer().Position);
+        Func<float, float, bool> away = (x, z) => new Vector2(x - start.X, z - start.Z).Length() > 1f;
+        MenuTests.PressKey(client, Keys.W, () => away(GameContext.Session.GetLocalPlayer().Position.X, GameContext.Session.GetLocalPlayer().Position.Z));
+        for (NetIncomingMessage state; ; )
+        {
+            do state = Data(other, MessageType.PlayerState); while (state.ReadByte() != host || !state.ReadBoolean()); // the host's entry with its position
+            Vector3 seen = new Vector3(Half(state), Half(state), Half(state)) + client.Do(() => WorldManager.WorldCenter);
+            if (away(seen.X, seen.Z)) break;
+        }
+    }
+
+    static float Half(NetIncomingMessage m) { return new Microsoft.Xna.Framework.Graphics.PackedVector.HalfSingle { PackedValue = m.ReadUInt16() }.ToSingle(); }
+
+    // A left click fires the held weapon: its magazine goes down and the host relays the Fire to the second client.
+    [Fact]
+    public void TheMouseButtonFiresTheHeldWeaponThroughTheHost()
+    {
+        byte index = HostAndJoin();
+        byte host = client.Do(() => GameContext.Session.GetLocalTeamId());
+        StartRound(index);
+        int rows = client.Do(() => GameContext.Session.GetLocalPlayer().GetWeapons().Current.Rows);
+        HostTests.Click(client, 640, 360);
+        NetIncomingMessage fire;
+        do fire = Data(other, MessageType.Fire); while (fire.ReadByte() != host);
+        Assert.True(client.Do(() => GameContext.Session.GetLocalPlayer().GetWeapons().Current.Rows) < rows);
+    }
+
+    // In free build a left click below the centre looks down and places the block tool's block where the player looks;
+    // the host sends it to the second client.
+    [Fact]
+    public void InFreeBuildTheMousePlacesABlockTheSecondClientReceives()
+    {
+        byte index = HostAndJoin();
+        HostTests.Click(client, 100, 438); // the mode dropdown: free build, its eighth entry
+        HostTests.Click(client, 100, 430 + 8 * 32 + 8);
+        client.WaitFor(() => GameState.Session.Mode == GameMode.FreeBuild);
+        StartRound(index);
+        client.WaitFor(() => GameContext.Session.GetLocalPlayer().Velocity == Vector3.Zero && TileTable.Tiles[(byte)WorldManager.GetBlockAt(GameContext.Session.GetLocalPlayer().GetPosition()).Type].IsSolid); // stands on the ground
+        HostTests.Click(client, 640, 600);
+        NetIncomingMessage build = Data(other, MessageType.Build);
+        build.ReadByte();
+        short cellX = build.ReadInt16(), cellZ = build.ReadInt16();
+        build.ReadByte();
+        byte position = build.ReadByte(), y = build.ReadByte(), type = build.ReadByte();
+        Vector3 placed = new Vector3((position >> 4) + cellX * Chunk.ChunkSize.X, y, (position & 0xF) + cellZ * Chunk.ChunkSize.Z);
+        Assert.Equal(client.Do(() => (byte)((BlockBuildTool)GameContext.Session.GetLocalPlayer().GetAbility()).SelectedBlockType()), type);
+        Assert.InRange(client.Do(() => Vector3.Distance(GameContext.Session.Camera.GetPosition(), placed)), 0f, client.Do(() => GameContext.Session.GetLocalPlayer().ReachDistance));
     }
 
     // The dedicated server takes the password, but the two programs build their version strings with different hidden
