@@ -10,11 +10,14 @@ public class SettingsTests
     readonly ClientHarness client;
     public SettingsTests(ClientHarness client) { this.client = client; }
 
-    // The save file and the loadouts in memory as they were, so no later start reads what this test left.
-    void Restore(byte[] saved, ClassLoadout[] loadouts)
+    // The save file, the loadouts, the bindings and the toggled setting in memory as they were, so no later start or round
+    // reads what this test left.
+    void Restore(byte[] saved, ClassLoadout[] loadouts, bool hints)
     {
         client.Do(() =>
         {
+            InputBindings.InitBindings();
+            GameSession.ShowHints = hints;
             SaveHost host = (SaveHost)GameSession.Server;
             if (saved == null) host.DeleteFile(GameSession.SaveChannel, GameSession.SaveHandlerName);
             else host.WriteFile(new MemoryStream(saved), GameSession.SaveChannel, GameSession.SaveHandlerName);
@@ -35,8 +38,9 @@ public class SettingsTests
             return copy == null ? null : copy.ToArray();
         });
         ClassLoadout[] loadouts = client.Do(() => GameSession.Profile.Loadouts.ToArray());
+        bool hints = client.Do(() => GameSession.ShowHints);
         try { SaveAndReadBack(); }
-        finally { Restore(saved, loadouts); }
+        finally { Restore(saved, loadouts, hints); }
     }
 
     void SaveAndReadBack()
