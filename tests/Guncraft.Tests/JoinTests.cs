@@ -141,6 +141,62 @@ public class JoinTests : IDisposable
         Data(other, MessageType.StartGame);
     }
 
+    // Holding W walks the host's player (its X/Z change) and the second client sees it move.
+    [Fact]
+    public void HoldingForwardWalksTheHostsPlayerAndTheSecondClientSeesIt()
+    {
+        byte index = HostAndJoin(client, out other);
+        byte host = client.Do(() => GameContext.Session.GetLocalTeamId());
+        StartRound(client, other, index);
+        Vector3 start = client.Do(() => GameContext.Session.GetLocalPlayer().Position);
+        Func<float, float, bool> away = (x, z) => new Vector2(x - start.X, z - start.Z).Length() > 1f;
+        MenuTests.PressKey(client, Keys.W, () => away(GameContext.Session.GetLocalPlayer().Position.X, GameContext.Session.GetLocalPlayer().Position.Z));
+        for (NetIncomingMessage state; ; )
+        {
+            do state = Data(other, MessageType.PlayerState); while (state.ReadByte() != host || !state.ReadBoolean()); // the host's entry with its position
+            Vector3 seen = new Vector3(Half(state), Half(state), Half(state)) + client.Do(() => WorldManager.WorldCenter);
+            if (away(seen.X, seen.Z)) break;
+        }
+    }
+
+    static float Half(NetIncomingMessage m) { return new Microsoft.Xna.Framework.Graphics.PackedVector.HalfSingle { PackedValue = m.ReadUInt16() }.ToSingle(); }
+
+    // A left click fires the held weapon: its magazine goes down and the host relays the Fire to the second client.
+    [Fact]
+    public void TheMouseButtonFiresTheHeldWeaponThroughTheHost()
+    {
+        byte index = HostAndJoin(client, out other);
+        byte host = client.Do(() => GameContext.Session.GetLocalTeamId());
+        StartRound(client, other, index);
+        int rows = client.Do(() => GameContext.Session.GetLocalPlayer().GetWeapons().Current.Rows);
+        HostTests.Click(client, 640, 360);
+        NetIncomingMessage fire;
+        do fire = Data(other, MessageType.Fire); while (fire.ReadByte() != host);
+        Assert.True(client.Do(() => GameContext.Session.GetLocalPlayer().GetWeapons().Current.Rows) < rows);
+    }
+
+    // In free build a left click below the centre looks down and places the block tool's block where the player looks;
+    // the host sends it to the second client.
+    [Fact]
+    public void InFreeBuildTheMousePlacesABlockTheSecondClientReceives()
+    {
+        byte index = HostAndJoin(client, out other);
+        HostTests.Click(client, 100, 438); // the mode dropdown: free build, its eighth entry
+        HostTests.Click(client, 100, 430 + 8 * 32 + 8);
+        client.WaitFor(() => GameState.Session.Mode == GameMode.FreeBuild);
+        StartRound(client, other, index);
+        client.WaitFor(() => GameContext.Session.GetLocalPlayer().Velocity == Vector3.Zero && TileTable.Tiles[(byte)WorldManager.GetBlockAt(GameContext.Session.GetLocalPlayer().GetPosition()).Type].IsSolid); // stands on the ground
+        HostTests.Click(client, 640, 600);
+        NetIncomingMessage build = Data(other, MessageType.Build);
+        build.ReadByte();
+        short cellX = build.ReadInt16(), cellZ = build.ReadInt16();
+        build.ReadByte();
+        byte position = build.ReadByte(), y = build.ReadByte(), type = build.ReadByte();
+        Vector3 placed = new Vector3((position >> 4) + cellX * Chunk.ChunkSize.X, y, (position & 0xF) + cellZ * Chunk.ChunkSize.Z);
+        Assert.Equal(client.Do(() => (byte)((BlockBuildTool)GameContext.Session.GetLocalPlayer().GetAbility()).SelectedBlockType()), type);
+        Assert.InRange(client.Do(() => Vector3.Distance(GameContext.Session.Camera.GetPosition(), placed)), 0f, client.Do(() => GameContext.Session.GetLocalPlayer().ReachDistance));
+    }
+
     // The dedicated server takes the password, but the two programs build their version strings with different hidden
     // separators, so the client's version check turns the join away (state 6) before it connects and returns to the LAN
     // list, whose read of the server's answer then stops at the same hidden string (see BrowseTests). (The app ids differ

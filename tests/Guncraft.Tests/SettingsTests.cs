@@ -23,11 +23,12 @@ public class SettingsTests
         });
     }
 
-    // The save file and the loadouts in memory as they were, so no later start reads what this test left.
+    // The save file, the loadouts and the bindings in memory as they were, so no later start or round reads what this test left.
     internal static void Restore(ClientHarness client, byte[] saved, ClassLoadout[] loadouts)
     {
         client.Do(() =>
         {
+            InputBindings.InitBindings();
             SaveHost host = (SaveHost)GameSession.Server;
             if (saved == null) host.DeleteFile(GameSession.SaveChannel, GameSession.SaveHandlerName);
             else host.WriteFile(new MemoryStream(saved), GameSession.SaveChannel, GameSession.SaveHandlerName);
@@ -41,8 +42,13 @@ public class SettingsTests
     {
         byte[] saved = SavedFile(client);
         ClassLoadout[] loadouts = client.Do(() => GameSession.Profile.Loadouts.ToArray());
+        bool hints = client.Do(() => GameSession.ShowHints);
         try { SaveAndReadBack(); }
-        finally { Restore(client, saved, loadouts); }
+        finally
+        {
+            Restore(client, saved, loadouts);
+            client.Do(() => GameSession.ShowHints = hints);   // the mouse look-inversion flag the test toggles
+        }
     }
 
     void SaveAndReadBack()
