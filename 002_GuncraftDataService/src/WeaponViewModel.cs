@@ -262,6 +262,8 @@ internal sealed class WeaponViewModel
         {
             if (this.loadout.MeleeWeapon == WeaponKind.XYZ_BeamSaber && (GameSession.UserInfo == null || !GameSession.UserInfo.beamsaber_unlock)) {
                 this.tertiaryWeaponModel = this.weaponModels[9];
+            } else if (this.loadout.MeleeWeapon == WeaponKind.Hatchet) {
+                this.tertiaryWeaponModel = this.weaponModels[3];
             } else {
                 this.tertiaryWeaponModel = this.weaponModels[(int)((byte)this.loadout.MeleeWeapon)];
             }

@@ -58,9 +58,9 @@ public class ExtrasTests
             LoadoutScreen2 editor = client.Top<LoadoutScreen2>();
             client.Do(() => editor.Menu.Items[4].Select(PlayerIndex.One));         // the melee picker
             PlayerHud picker = client.Top<PlayerHud>();
-            // Another melee weapon; not the shovel, whose part model (GameSession.ItemDefinitions) nothing registers.
-            int other = client.Do(() => picker.Menu.Items.FindIndex(i => GameState2.WeaponDefinitions.Values.Any(d =>
-                d.Name == i.GetText() && d.Effects.ize == null && d.Name != GameState2.WeaponDefinitions[editor.Loadout.MeleeWeapon].Name)));
+            // The hatchet (kind 47), whose preview holds the pickaxe's view model; not the shovel, whose part model
+            // (GameSession.ItemDefinitions) nothing registers.
+            int other = client.Do(() => picker.Menu.Items.FindIndex(i => i.GetText() == GameState2.WeaponDefinitions.Values.Single(d => (int)d.Kind == 47).Name));
             client.Do(() => picker.OnItemSelected(other, PlayerIndex.One));
             var melee = client.Do(() => editor.Loadout.MeleeWeapon);
             Assert.NotEqual(client.Do(() => new ClassLoadout("x").MeleeWeapon), melee);
