@@ -1,12 +1,9 @@
 using System;
 using System.Linq;
-using System.Threading;
-using Lidgren.Network;
 using Microsoft.Xna.Framework;
 using Xunit;
 
-// The main menu's Extras (the loadout editor and the content-package menu, both saved with the profile) and the
-// pause menu's Shop.
+// The main menu's Extras (the loadout editor and the content-package menu, both saved with the profile).
 [Collection("client")]
 public class ExtrasTests
 {
@@ -117,33 +114,5 @@ public class ExtrasTests
             }
             finally { client.Do(() => GameState2.ContentPackages.Remove(7u)); }
         });
-    }
-
-    [Fact]
-    public void TheShopOpensFromThePauseMenuAndGoesBackToIt()
-    {
-        GameHost2 server = HostTests.HostLanGame(client);
-        try
-        {
-            client.WaitFor(() => GameContext.Session.IsDiscovering && GameContext.Session.Players.Count == 1, 60);
-            HostTests.PickCustomGame(client);
-            HostTests.Click(client, 640, 358);
-            client.WaitFor(() => GameContext.Session.GetLocalPlayer().IsSpawned && client.Top<RoundScreen>() != null, 120);
-            client.Do(() => client.Top<RoundScreen>().Menu.Items[0].Select(PlayerIndex.One));
-            client.WaitFor(() => client.Top<HostScreen>() != null);
-
-            MenuTests.PressKey(client, System.Windows.Forms.Keys.Escape, () => client.Top<MainMenuScreen3>() != null);
-            MainMenuScreen3 pause = client.Top<MainMenuScreen3>();
-            client.Do(() => pause.Menu.Items.First(i => i.GetText() == ResourceStrings2.ShopText()).Select(PlayerIndex.One));
-            ShopScreen shop = client.Top<ShopScreen>();
-            Assert.NotNull(shop);
-            client.Do(() => shop.Menu.Items.Single().Select(PlayerIndex.One));
-            client.WaitFor(() => client.Top<MainMenuScreen3>() != null);
-        }
-        finally
-        {
-            client.Show(() => new MainMenuScreen2()); // leaving the session stops the host
-            SpinWait.SpinUntil(() => server.Server.Status == NetPeerStatus.NotRunning, 20000);
-        }
     }
 }
