@@ -169,10 +169,14 @@ public class JoinTests : IDisposable
         byte host = client.Do(() => GameContext.Session.GetLocalTeamId());
         StartRound(client, other, index);
         int rows = client.Do(() => GameContext.Session.GetLocalPlayer().GetWeapons().Current.Rows);
-        HostTests.Click(client, 640, 360);
+        // a click that comes while the weapon just drawn cools down fires nothing, so the button is clicked until it fires
+        for (DateTime end = DateTime.UtcNow.AddSeconds(20); client.Do(() => GameContext.Session.GetLocalPlayer().GetWeapons().Current.Rows) >= rows; )
+        {
+            Assert.True(DateTime.UtcNow < end, "the click fired nothing");
+            HostTests.Click(client, 640, 360);
+        }
         NetIncomingMessage fire;
         do fire = Data(other, MessageType.Fire); while (fire.ReadByte() != host);
-        Assert.True(client.Do(() => GameContext.Session.GetLocalPlayer().GetWeapons().Current.Rows) < rows);
     }
 
     // In free build a left click below the centre looks down and places the block tool's block where the player looks;
