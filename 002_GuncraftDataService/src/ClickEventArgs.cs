@@ -11,8 +11,4 @@ internal class ClickEventArgs : EventArgs {
     internal PlayerIndex GetPlayerIndex() {
         return playerIndex;
     }
-
-    internal PlayerIndex hxx() {
-        return GetPlayerIndex();
-    }
 }

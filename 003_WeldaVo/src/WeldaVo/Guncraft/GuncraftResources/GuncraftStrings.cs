@@ -42,12 +42,6 @@ namespace WeldaVo.Guncraft.GuncraftResources {
             }
         }
 
-        internal static string BannedFromServer {
-            get {
-                return ResourceManager.GetString("BannedFromServer", resourceCulture);
-            }
-        }
-
         internal static string Bans {
             get {
                 return ResourceManager.GetString("Bans", resourceCulture);
@@ -78,12 +72,6 @@ namespace WeldaVo.Guncraft.GuncraftResources {
             }
         }
 
-        internal static string IncorrectPassword {
-            get {
-                return ResourceManager.GetString("IncorrectPassword", resourceCulture);
-            }
-        }
-
         internal static string NewMap {
             get {
                 return ResourceManager.GetString("NewMap", resourceCulture);
@@ -96,21 +84,9 @@ namespace WeldaVo.Guncraft.GuncraftResources {
             }
         }
 
-        internal static string ServerFull {
-            get {
-                return ResourceManager.GetString("ServerFull", resourceCulture);
-            }
-        }
-
         internal static string VotedToKick {
             get {
                 return ResourceManager.GetString("VotedToKick", resourceCulture);
-            }
-        }
-
-        internal static string Wave {
-            get {
-                return ResourceManager.GetString("Wave", resourceCulture);
             }
         }
     }

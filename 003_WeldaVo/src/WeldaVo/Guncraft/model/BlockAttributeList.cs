@@ -1,7 +1,6 @@
 /*
- * Copy B's view of the block attribute table: Attributes[(int)type] is TileTable's entry for the
- * block type, read through the names copy B uses. Strength is the block's hardness
- * (SampleCount), IsSolidBlock blocks movement (ShowGrid), NeedsSolidBelow marks blocks that fall
+ * Copy B's names for a block attribute table entry (TileTable's entry for a block type).
+ * Strength is the block's hardness (SampleCount), IsSolidBlock blocks movement (ShowGrid), NeedsSolidBelow marks blocks that fall
  * away when the block under them goes (Particles: long grass, flowers, snow), ProjectilesCollide
  * stops moving projectiles (ShowLabels), IsShootable stops ray-cast shots (ShowBorders) and IsNone
  * marks the empty block types (Subtitles: None, LitNone).
@@ -37,16 +36,5 @@ partial class OptionFlags
     internal bool IsNone
     {
         get { return this.Subtitles; }
-    }
-}
-
-namespace WeldaVo.Guncraft.model
-{
-    internal static class BlockAttributeList
-    {
-        internal static OptionFlags[] Attributes
-        {
-            get { return TileTable.Tiles; }
-        }
     }
 }

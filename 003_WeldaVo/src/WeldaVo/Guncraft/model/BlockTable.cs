@@ -1,5 +1,5 @@
 /*
- * Copy A's view of the block attribute table (see BlockAttributeList): pc, Blocks and Entries
+ * Copy A's view of the block attribute table (copy B's names in BlockAttributeList.cs): pc, Blocks and Entries
  * are all TileTable's entries, indexed by block type. pd/Hardness is the strength, pe/IsRayCastable
  * IsSolidBlock, pf IsShootable, pg/IsSolid ProjectilesCollide, ph marks the transparent blocks
  * (ShowHud) that bound a chunk's lowest interesting layer, py NeedsSolidBelow, pz IsNone; Cost, the
