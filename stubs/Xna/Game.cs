@@ -63,7 +63,6 @@ namespace Microsoft.Xna.Framework
         }
 
         public IntPtr Handle { get { return Form.Handle; } }
-        public string Title { get { return Form.Text; } set { Form.Text = value; } }
     }
 
     public class Game : IDisposable
@@ -141,14 +140,12 @@ namespace Microsoft.Xna.Framework
                     return;
                 }
                 if (accumulated > TimeSpan.FromMilliseconds(500)) accumulated = TimeSpan.FromMilliseconds(500);
-                int steps = 0;
                 time = null;
                 while (accumulated >= TargetElapsedTime && !exitRequested)
                 {
                     accumulated -= TargetElapsedTime;
                     totalTime += TargetElapsedTime;
-                    steps++;
-                    time = new GameTime(totalTime, TargetElapsedTime, steps > 1);
+                    time = new GameTime(totalTime, TargetElapsedTime);
                     Update(time);
                 }
                 if (time == null) return;

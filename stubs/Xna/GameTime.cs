@@ -11,13 +11,8 @@ namespace Microsoft.Xna.Framework
             TotalGameTime = totalGameTime;
             ElapsedGameTime = elapsedGameTime;
         }
-        public GameTime(TimeSpan totalGameTime, TimeSpan elapsedGameTime, bool isRunningSlowly) : this(totalGameTime, elapsedGameTime)
-        {
-            IsRunningSlowly = isRunningSlowly;
-        }
 
         public TimeSpan TotalGameTime { get; set; }
         public TimeSpan ElapsedGameTime { get; set; }
-        public bool IsRunningSlowly { get; set; }
     }
 }

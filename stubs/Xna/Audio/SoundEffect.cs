@@ -21,7 +21,6 @@ namespace Microsoft.Xna.Framework.Audio
         internal SoundEffect() { }
 
         public string Name { get; set; }
-        public TimeSpan Duration { get { return TimeSpan.Zero; } }
         public bool IsDisposed { get; private set; }
 
         // Nothing is heard; the sound counts as played.
@@ -42,7 +41,6 @@ namespace Microsoft.Xna.Framework.Audio
         }
 
         public float Volume { get; set; }
-        public float Pitch { get; set; }
         public bool IsLooped { get; set; }
         public bool IsDisposed { get; private set; }
         public SoundState State { get; private set; }

@@ -15,13 +15,11 @@ namespace Microsoft.Xna.Framework.Graphics
             Offset = offset;
             VertexElementFormat = elementFormat;
             VertexElementUsage = elementUsage;
-            UsageIndex = usageIndex;
         }
 
         public int Offset { get; set; }
         public VertexElementFormat VertexElementFormat { get; set; }
         public VertexElementUsage VertexElementUsage { get; set; }
-        public int UsageIndex { get; set; }
 
         internal int Size
         {

@@ -197,12 +197,5 @@ namespace Microsoft.Xna.Framework.Graphics
         }
 
         public void SetBoneTransforms(Matrix[] boneTransforms) { Array.Copy(boneTransforms, bones, boneTransforms.Length); }
-
-        public Matrix[] GetBoneTransforms(int count)
-        {
-            Matrix[] result = new Matrix[count];
-            Array.Copy(bones, result, count);
-            return result;
-        }
     }
 }

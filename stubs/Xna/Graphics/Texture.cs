@@ -30,7 +30,6 @@ namespace Microsoft.Xna.Framework.Graphics
     public abstract class Texture : GraphicsResource
     {
         public SurfaceFormat Format { get; protected set; }
-        public int LevelCount { get; protected set; }
     }
 
     // Pixels are 4 bytes each (SurfaceFormat.Color: R, G, B, A); every mip level is kept.
@@ -50,7 +49,6 @@ namespace Microsoft.Xna.Framework.Graphics
             int count = 1;
             if (mipMap)
                 for (int size = Math.Max(width, height); size > 1; size >>= 1) count++;
-            LevelCount = count;
             levels = new byte[count][];
             for (int i = 0; i < count; i++)
                 levels[i] = new byte[LevelWidth(i) * LevelHeight(i) * PixelSize];

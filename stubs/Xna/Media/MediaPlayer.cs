@@ -15,7 +15,6 @@ namespace Microsoft.Xna.Framework.Media
         internal Song() { }
 
         public string Name { get; internal set; }
-        public TimeSpan Duration { get { return TimeSpan.Zero; } }
         public void Dispose() { }
     }
 
