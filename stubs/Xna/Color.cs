@@ -93,7 +93,6 @@ namespace Microsoft.Xna.Framework
         public static Color LightSalmon { get { return Rgb(0xFFA07A); } }
         public static Color LightSkyBlue { get { return Rgb(0x87CEFA); } }
         public static Color Lime { get { return Rgb(0x00FF00); } }
-        public static Color Magenta { get { return Rgb(0xFF00FF); } }
         public static Color NavajoWhite { get { return Rgb(0xFFDEAD); } }
         public static Color Navy { get { return Rgb(0x000080); } }
         public static Color Orange { get { return Rgb(0xFFA500); } }
@@ -103,7 +102,6 @@ namespace Microsoft.Xna.Framework
         public static Color Purple { get { return Rgb(0x800080); } }
         public static Color Red { get { return Rgb(0xFF0000); } }
         public static Color SaddleBrown { get { return Rgb(0x8B4513); } }
-        public static Color SandyBrown { get { return Rgb(0xF4A460); } }
         public static Color White { get { return Rgb(0xFFFFFF); } }
         public static Color WhiteSmoke { get { return Rgb(0xF5F5F5); } }
         public static Color Yellow { get { return Rgb(0xFFFF00); } }

@@ -25,9 +25,7 @@ namespace Microsoft.Xna.Framework
         public Vector3 Right { get { return new Vector3(M11, M12, M13); } set { M11 = value.X; M12 = value.Y; M13 = value.Z; } }
         public Vector3 Left { get { return -Right; } set { Right = -value; } }
         public Vector3 Up { get { return new Vector3(M21, M22, M23); } set { M21 = value.X; M22 = value.Y; M23 = value.Z; } }
-        public Vector3 Down { get { return -Up; } set { Up = -value; } }
         public Vector3 Backward { get { return new Vector3(M31, M32, M33); } set { M31 = value.X; M32 = value.Y; M33 = value.Z; } }
-        public Vector3 Forward { get { return -Backward; } set { Backward = -value; } }
         public Vector3 Translation { get { return new Vector3(M41, M42, M43); } set { M41 = value.X; M42 = value.Y; M43 = value.Z; } }
 
         public static Matrix CreateTranslation(float x, float y, float z)

@@ -39,7 +39,6 @@ namespace Microsoft.Xna.Framework
         public int Bottom { get { return Y + Height; } }
         public Point Center { get { return new Point(X + Width / 2, Y + Height / 2); } }
         public Point Location { get { return new Point(X, Y); } set { X = value.X; Y = value.Y; } }
-        public bool IsEmpty { get { return X == 0 && Y == 0 && Width == 0 && Height == 0; } }
 
         public bool Contains(int x, int y) { return X <= x && x < X + Width && Y <= y && y < Y + Height; }
         public bool Contains(Point p) { return Contains(p.X, p.Y); }

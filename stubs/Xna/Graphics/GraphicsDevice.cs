@@ -8,7 +8,6 @@ namespace Microsoft.Xna.Framework.Graphics
     {
         public GraphicsDevice GraphicsDevice { get; internal set; }
         public string Name { get; set; }
-        public object Tag { get; set; }
         public bool IsDisposed { get; private set; }
 
         public void Dispose()
@@ -23,7 +22,6 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public int Width { get; private set; }
         public int Height { get; private set; }
-        public SurfaceFormat Format { get { return SurfaceFormat.Color; } }
     }
 
     public sealed class GraphicsAdapter
