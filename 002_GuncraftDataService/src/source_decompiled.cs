@@ -199,7 +199,6 @@ sealed class ProjectileSettings
 	// The names other classes use for the members above (obfuscated, in declaration order).
 	internal int kmz { get { return this.Level; } }
 	internal float kna { get { return this.weight; } }
-	internal WeaponKind knc { get { return this.Kind; } set { this.Kind = value; } }
 	internal int knd { get { return this.cost; } }
 	internal float kne { get { return this.delay; } }
 	internal int knf { get { return this.charges; } }
