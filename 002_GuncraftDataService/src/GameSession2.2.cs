@@ -592,10 +592,10 @@ sealed partial class GameSession2
                                     uint z = (packed & 15u) + (uint)(chunkZ * Chunk.ChunkSize.Z);
                                     GridPoint point = new GridPoint(x, (uint)height, z);
                                     BlockState state = new BlockState((WeldaVo.Guncraft.model.BlockType)blockType) { flags = blockFlags };
-                                    if (TileTable.Tiles[(byte)state.Type].IsNone)
+                                    if (TileTable.Tiles[(byte)state.Type].Subtitles)
                                     {
                                         BlockState previous = WorldManager.GetBlock(x, height, z);
-                                        if (!TileTable.Tiles[(byte)previous.Type].IsNone && !silent)
+                                        if (!TileTable.Tiles[(byte)previous.Type].Subtitles && !silent)
                                         {
                                             Effects.Emit(ParticleSpawner.Obtain(new GridPoint(x, (uint)height, z), previous));
                                         }
@@ -1071,7 +1071,7 @@ sealed partial class GameSession2
                                     foreach (GridPoint point in section)
                                     {
                                         BlockState block = WorldManager.GetBlockAtPosition(point);
-                                        if (!TileTable.Tiles[(byte)block.Type].IsNone)
+                                        if (!TileTable.Tiles[(byte)block.Type].Subtitles)
                                         {
                                             Effects.Emit(ParticleSpawner.Obtain(point, block));
                                         }

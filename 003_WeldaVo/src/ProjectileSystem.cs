@@ -879,7 +879,8 @@ internal static partial class ProjectileSystem
                     }
                     if (projectile.IsFriendly)
                     {
-                        projectile.Velocity += new Vector3(0, -9.8f * (float)gameTime.ElapsedGameTime.TotalSeconds * GlobalState.DefaultInput.GravityModifier, 0);
+                        // The setting copy B calls GravityModifier.
+                        projectile.Velocity += new Vector3(0, -9.8f * (float)gameTime.ElapsedGameTime.TotalSeconds * GlobalState.DefaultInput.DamageMultiplier, 0);
                     }
                     Detonate(projectile, gameTime);
                 }

@@ -207,8 +207,5 @@ namespace WeldaVo.Guncraft
         {
             return this.EnabledByMode[(int) this.Mode];
         }
-
-        // Copy B's name for the gravity setting (read by ProjectileSystem).
-        internal float GravityModifier { get { return this.DamageMultiplier; } set { this.DamageMultiplier = value; } }
     }
 }

@@ -1,9 +1,11 @@
 /*
- * Copy A's view of the block attribute table (copy B's names in BlockAttributeList.cs): pc, Blocks and Entries
- * are all TileTable's entries, indexed by block type. pd/Hardness is the strength, pe/IsRayCastable
- * IsSolidBlock, pf IsShootable, pg/IsSolid ProjectilesCollide, ph marks the transparent blocks
- * (ShowHud) that bound a chunk's lowest interesting layer, py NeedsSolidBelow, pz IsNone; Cost, the
- * prefab cost of a block, is its strength.
+ * Copy A's view of the block attribute table: pc, Blocks and Entries are all TileTable's entries,
+ * indexed by block type. pd/Hardness is the strength (SampleCount), pe/IsRayCastable blocks
+ * movement (ShowGrid), pf stops ray-cast shots (ShowBorders), pg/IsSolid stops moving projectiles
+ * (ShowLabels), ph marks the transparent blocks (ShowHud) that bound a chunk's lowest interesting
+ * layer, py marks blocks that fall away when the block under them goes (Particles: long grass,
+ * flowers, snow), pz the empty block types (Subtitles: None, LitNone); Cost, the prefab cost of a
+ * block, is its strength.
  */
 static class BlockTable
 {
@@ -27,22 +29,22 @@ partial class OptionFlags
 {
     internal float pd
     {
-        get { return this.Strength; }
+        get { return this.SampleCount; }
     }
 
     internal bool pe
     {
-        get { return this.IsSolidBlock; }
+        get { return this.ShowGrid; }
     }
 
     internal bool pf
     {
-        get { return this.IsShootable; }
+        get { return this.ShowBorders; }
     }
 
     internal bool pg
     {
-        get { return this.ProjectilesCollide; }
+        get { return this.ShowLabels; }
     }
 
     internal bool ph
@@ -52,27 +54,27 @@ partial class OptionFlags
 
     internal bool py
     {
-        get { return this.NeedsSolidBelow; }
+        get { return this.Particles; }
     }
 
     internal bool pz
     {
-        get { return this.IsNone; }
+        get { return this.Subtitles; }
     }
 
     internal float Hardness
     {
-        get { return this.Strength; }
+        get { return this.SampleCount; }
     }
 
     internal bool IsRayCastable
     {
-        get { return this.IsSolidBlock; }
+        get { return this.ShowGrid; }
     }
 
     internal bool IsSolid
     {
-        get { return this.ProjectilesCollide; }
+        get { return this.ShowLabels; }
     }
 
     internal uint Cost
