@@ -37,7 +37,7 @@ internal sealed class ClassLoadout
     // Other names callers use for the fields above; each reads the field it names.
     internal WeaponKind WeaponType { get { return this.PrimaryWeapon; } set { this.PrimaryWeapon = value; } }
     internal GrenadeKind[] StatTypes { get { return this.Grenades; } }
-    // GameplayHUD draws Grenades, then these three, then Equipment: the fields in between, in order.
+    // PlayerHud draws Grenades, then these three, then Equipment: the fields in between, in order.
     internal ClassKind PrimaryStatLevel { get { return this.Gear; } set { this.Gear = value; } }
     internal ItemDataSource SecondaryStatLevel { get { return this.PlayerClass; } set { this.PlayerClass = value; } }
     internal AcquisitionMethod RoleType { get { return this.Skin; } set { this.Skin = value; } }

@@ -1,7 +1,7 @@
 /*
  * Where a match stands on the in-process host (GameRoundManager.State): in the lobby, waiting for
- * every player's map data, or playing. The same states as the server's ServerGameState
- * (InLobby, WaitingForData, MatchStarted); a finished round goes back to Lobby. Not sent on the wire.
+ * every player's map data, or playing, as the server's ServerGameState; a finished round goes back
+ * to Lobby. Not sent on the wire.
  */
 internal enum MatchPhase
 {
