@@ -114,6 +114,15 @@ internal sealed partial class GameSession2 {
                 player.FireRate = GameState2.ClassDefinitions[(int)player.CurrentClass.Gear];
                 player.ReloadRate = GameState2.TradeDefinitions[(int)player.CurrentClass.PlayerClass];
             }
+            if (player == GetLocalPlayer()) {
+                // the host's hits on blocks scale with the class (RemotePlayer.Body), told by PlayerClass
+                Lidgren.Network.NetOutgoingMessage classMessage = CreateOutgoingMessage();
+                classMessage.Write((byte)MessageType.PlayerClass);
+                classMessage.Write(GetLocalTeamId());
+                classMessage.Write((byte)player.FireRate.Owner);
+                classMessage.Write((byte)player.ReloadRate.Source);
+                SendMessage(classMessage, Lidgren.Network.NetDeliveryMethod.ReliableOrdered, 0);
+            }
             player.GetWeapons().InitializeSlots();
             if (isRespawn == false) {
                 if (GameState.Session.Mode == GameMode.Spleef) {
