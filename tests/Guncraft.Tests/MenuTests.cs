@@ -31,6 +31,8 @@ public class MenuTests
         client.Do(() => down.Invoke(form, new object[] { new System.Windows.Forms.KeyEventArgs(key) }));
         try { client.WaitFor(until); }
         finally { client.Do(() => up.Invoke(form, new object[] { new System.Windows.Forms.KeyEventArgs(key) })); }
+        // until the game has read the release, so a next press of the key is not in the same frame (a hold, no new press)
+        client.WaitFor(() => GameContext.GetGame().GetScreenManager().inputState.KeyboardStates[0].IsKeyUp((Microsoft.Xna.Framework.Input.Keys)(int)key));
     }
 
     [Fact]
