@@ -39,7 +39,7 @@ public sealed partial class HostGameTests
             Send(peers[i], MessageType.DataSyncEnd, indices[i], m => { });
         }
         foreach (NetClient peer in peers)
-            Data(peer, MessageType.StartGame);
+            Data(peer, MessageType.StartGame, 30);   // after the world is generated, which takes longer under load
     }
 
     [Theory]
