@@ -122,7 +122,8 @@ internal sealed partial class PlayerCharacter
     }
 
     /// <summary>
-    /// The per-frame update of a player in play. The local player runs its movement behaviour, its
+    /// The per-frame update of a player in play. The local player runs its movement behaviour (without input while dead: the
+    /// behaviour's ground contact clears the dead state on input, which holds until the Respawn), its
     /// weapons (out of free build binding 13 fires the held one from the camera), in the editor (free build) its build tool (binding 0 places), and its death check, and sends its state; a remote player moves towards the state last received.
     /// </summary>
     internal void UpdateMovement(GameTime gameTime)
@@ -134,7 +135,7 @@ internal sealed partial class PlayerCharacter
             return;
         }
 
-        bool inputActive = this.InputEnabled && !this.IsChatOpen && !this.eid && GameContext.GetGame().IsActive;
+        bool inputActive = this.InputEnabled && !this.IsChatOpen && !this.eid && GameContext.GetGame().IsActive && !this.IsDeadState;
         if (this.Camera != null && this.cameraAttached)
         {
             this.Camera.UpdateRotation(gameTime, inputActive);

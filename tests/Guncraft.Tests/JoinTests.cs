@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Threading;
@@ -157,6 +158,38 @@ public class JoinTests : IDisposable
             Vector3 seen = new Vector3(Half(state), Half(state), Half(state)) + client.Do(() => WorldManager.WorldCenter);
             if (away(seen.X, seen.Z)) break;
         }
+    }
+
+    // The host's player walks off the world's edge (the key towards the nearest edge) and falls out of the world: it dies
+    // once (one Death, relayed by the host), stays dead, and after the mode's respawn delay the host's Respawn puts it back
+    // in play; so again for a second death. A second client's death is respawned too (it picked its class first).
+    [Fact]
+    public void APlayerWhoFallsOutOfTheWorldDiesOnceAndRespawnsAfterTheDelay()
+    {
+        byte index = HostAndJoin(client, out other);
+        byte host = client.Do(() => GameContext.Session.GetLocalTeamId());
+        StartRound(client, other, index);
+        for (int life = 0; life < 2; life++)
+        {
+            Keys key = client.Do(() =>
+            {
+                Vector3 p = GameContext.Session.GetLocalPlayer().Position, min = WorldManager.WorldBounds.Min, max = WorldManager.WorldBounds.Max;
+                float[] edges = { p.Z - min.Z, max.Z - p.Z, p.X - min.X, max.X - p.X }; // forward, back, left, right at yaw 0
+                return new[] { Keys.W, Keys.S, Keys.A, Keys.D }[Array.IndexOf(edges, edges.Min())];
+            });
+            MenuTests.PressKey(client, key, () => GameContext.Session.GetLocalPlayer().IsDeadState);
+            DateTime died = DateTime.UtcNow;
+            client.WaitFor(() => !GameContext.Session.GetLocalPlayer().IsDeadState && GameContext.Session.GetLocalPlayer().Position.Y > 0f);
+            Assert.InRange((DateTime.UtcNow - died).TotalSeconds, 4.5, 20); // deathmatch: 5 s
+            int deaths = 0;
+            for (NetIncomingMessage m; (m = other.ReadMessage()) != null; )
+                if (m.MessageType == NetIncomingMessageType.Data && m.ReadByte() == (byte)MessageType.Death && m.ReadByte() == host) deaths++;
+            Assert.Equal(1, deaths);
+        }
+        Send(other, MessageType.ChooseInitialClass, index, m => { m.Write(false); m.Write((byte)0); });
+        Send(other, MessageType.Death, index, m => m.Write((byte)DeathCause.Died));
+        Assert.Equal(index, Data(other, MessageType.Death).ReadByte());
+        Data(other, MessageType.Respawn);
     }
 
     static float Half(NetIncomingMessage m) { return new Microsoft.Xna.Framework.Graphics.PackedVector.HalfSingle { PackedValue = m.ReadUInt16() }.ToSingle(); }
