@@ -34,6 +34,7 @@ internal sealed class MapInfo : AssetBase
                 BinaryReader reader = new BinaryReader(gzip);
                 int version = reader.ReadInt32();
                 this.Name = version >= 4 ? reader.ReadString() : Path.GetFileNameWithoutExtension(this.FilePath);
+                gzip.CopyTo(Stream.Null); // DotNetZip checks the trailer's CRC on close: read to the end first.
             }
         }
     }
@@ -66,6 +67,7 @@ internal sealed class MapInfo : AssetBase
                     this.IsRaceMap = reader.ReadBoolean();
                 else if (version >= 14)
                     this.IsRaceMap = reader.ReadInt32() > 0;
+                gzip.CopyTo(Stream.Null); // DotNetZip checks the trailer's CRC on close: read to the end first.
             }
         }
     }

@@ -197,6 +197,7 @@ internal sealed class Structure : AssetBase
                     {
                         this.jbl = System.IO.Path.GetFileNameWithoutExtension(this.jbk);
                     }
+                    gzipStream.CopyTo(Stream.Null); // DotNetZip checks the trailer's CRC on close: read to the end first.
                     binaryReader.Close();
                     gzipStream.Close();
                 }

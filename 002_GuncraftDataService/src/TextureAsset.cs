@@ -52,6 +52,7 @@ sealed class TextureAsset : AssetBase {
         {
             binaryReader.ReadInt32();
             this.Name = binaryReader.ReadString();
+            gzipStream.CopyTo(Stream.Null); // DotNetZip checks the trailer's CRC on close: read to the end first.
             binaryReader.Close();
             gzipStream.Close();
         }

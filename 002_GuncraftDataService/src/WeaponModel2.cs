@@ -82,6 +82,7 @@ internal sealed class WeaponModel2 : AssetBase
         {
           binaryReader.ReadInt32();
           this.Name = binaryReader.ReadString();
+          source.CopyTo(Stream.Null); // DotNetZip checks the trailer's CRC on close: read to the end first.
           binaryReader.Close();
           ((Stream) source).Close();
         }

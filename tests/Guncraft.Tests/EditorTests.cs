@@ -53,7 +53,7 @@ public class EditorTests
     }
 
     // Main menu -> Host game -> flat world: the editor session (GameState.IsPaused) on the client's own host.
-    void StartWorldEditor()
+    internal void StartWorldEditor()
     {
         HostGameScreen host = OpenHostGameMenu();
         client.Do(() => host.Menu.Items[0].Select(PlayerIndex.One));
@@ -69,7 +69,7 @@ public class EditorTests
 
     // Escape -> pause menu -> Exit -> yes: the session ends (the editor mode with it) and the main menu returns.
     // With unsaved changes to an unnamed world the save-changes prompt asks first; No leaves without saving.
-    void LeaveEditor(bool unsaved = false)
+    internal void LeaveEditor(bool unsaved = false)
     {
         Pick(OpenPauseMenu(), ResourceStrings2.ExitText());
         EventBridge confirm = client.Top<EventBridge>();

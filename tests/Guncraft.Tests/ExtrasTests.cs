@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using Ionic.Zlib;
 using Microsoft.Xna.Framework;
 using Xunit;
 
@@ -94,25 +97,45 @@ public class ExtrasTests
         });
     }
 
+    // A structure package in the content-package folder (<documents folder>/<content folder>/<pattern>, hidden names as the
+    // code has them), written as the prefab editor's save writes one, is found by the start's content scan (whose header
+    // reads close a partly read gzip stream), listed by the content-package menu, ticked, and read back at the next start.
     [Fact]
-    public void APackageChoiceIsSavedAndReadBackAtTheNextStart()
+    public void APackageInTheContentFolderIsListedTickedAndReadBackAtTheNextStart()
     {
+        string path = Path.Combine(client.Do(() => GameState2.GetDocumentsDirectory()), ResourceStrings.ResolveString(474059512), ResourceStrings.ResolveString(474059406));
         Saved(() =>
         {
-            // A content package as a start finds one (its folder and file pattern are hidden strings).
-            client.Do(() => GameState2.ContentPackages.Put(7u, new Structure { Id = 7u, Name = "Tower" }));
             try
             {
+                using (FileStream file = File.Open(path, FileMode.Create, FileAccess.Write, FileShare.Read))
+                using (GZipStream zip = new GZipStream(file, CompressionMode.Compress, CompressionLevel.Default, true))
+                {
+                    BinaryWriter writer = new BinaryWriter(zip);
+                    writer.Write(3);
+                    writer.Write("Tower");
+                    var rock = default(TargetPair).Target;
+                    rock.Type += 5;   // a rock (block kind 5)
+                    ChunkMap.WriteEntities(new List<TargetPair> { new TargetPair(new GridPoint(0u, 0u, 0u), rock) }, writer);
+                }
+                client.Do(() => GameState2.InitializeContent());   // the start's scan of the content folders
+                uint id = client.Do(() => GameState2.ContentPackages.GetAll().Single(s => s.FilePath == path && s.Name == "Tower").Id);
                 LoadoutMenu packages = OpenFromExtras<LoadoutMenu>(1);
-                IconLabel tower = client.Do(() => packages.Menu.Items.OfType<IdentifiedLabel>().Single(l => l.levelId == 7u));
+                IconLabel tower = client.Do(() => packages.Menu.Items.OfType<IdentifiedLabel>().Single(l => l.levelId == id));
                 Assert.False(client.Do(() => tower.ShowIcon));
                 MenuTests.PressKey(client, System.Windows.Forms.Keys.Enter, () => tower.ShowIcon);   // the first item is chosen
                 client.Do(() => packages.Menu.Items[packages.Menu.Items.Count - 2].Select(PlayerIndex.One));    // Confirm
 
                 NextStart();
-                Assert.Equal(7u, client.Do(() => GameSession.ChecksumTable[0]));
+                client.Do(() => GameState2.InitializeContent());
+                Assert.Equal(id, client.Do(() => GameSession.ChecksumTable[0]));
+                Assert.Equal(1, client.Do(() => GameState2.ContentPackages.Find(id).GetBlockCount()));
             }
-            finally { client.Do(() => GameState2.ContentPackages.Remove(7u)); }
+            finally
+            {
+                File.Delete(path);
+                client.Do(() => GameState2.InitializeContent());
+            }
         });
     }
 }

@@ -1,0 +1,50 @@
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Lidgren.Network;
+using Xunit;
+
+// The maps folder: <documents folder>/<maps folder>/<map pattern> (hidden names, as the code has them).
+[Collection("client")]
+public class MapFolderTests
+{
+    readonly ClientHarness client;
+    public MapFolderTests(ClientHarness client) { this.client = client; }
+
+    // A map the world editor saves (SaveMap) in the maps folder is found by the start's content scan (whose header reads
+    // close a partly read gzip stream), listed in a hosted game's map menu (its second tab) and played.
+    [Fact]
+    public void AMapInTheMapsFolderIsListedInTheHostsMapMenuAndPlayed()
+    {
+        string path = Path.Combine(client.Do(() => GameState2.GetDocumentsDirectory()), ResourceStrings.ResolveString(474085249), ResourceStrings.ResolveString(474059646));
+        var editor = new EditorTests(client);
+        GameHost2 server = null;
+        try
+        {
+            editor.StartWorldEditor();
+            client.Do(() => { WorldManager.MapName = "Fortress"; WorldManager.World.SaveMap(GameContext.Session.GetLocalPlayer(), path); });
+            editor.LeaveEditor();
+            client.Do(() => GameState2.InitializeContent());   // the next start's scan of the content folders
+            uint id = client.Do(() => GameState2.ModPackages.GetMaps().Single(m => m.FilePath == path && m.Name == "Fortress").Id);
+
+            server = HostTests.HostLanGame(client);
+            client.WaitFor(() => GameContext.Session.IsDiscovering && GameContext.Session.Players.Count == 1, 60);
+            HostTests.Click(client, 640, 150);     // the map preview opens the map menu
+            client.WaitFor(() => client.Top<MapSelectScreen>() != null);
+            HostTests.Click(client, 940, 26);      // its second tab
+            HostTests.Click(client, 100, 100);     // the first tile
+            client.WaitFor(() => client.Top<HostScreen>() != null);
+            Assert.Equal(id, client.Do(() => GameContext.Session.ServerIndex));
+            HostTests.Click(client, 640, 358);     // ready: the round starts on the map
+            client.WaitFor(() => GameContext.Session.GetLocalPlayer().IsSpawned && client.Top<RoundScreen>() != null, 120);
+            Assert.Equal("Fortress", client.Do(() => WorldManager.MapName));
+        }
+        finally
+        {
+            client.Show(() => new MainMenuScreen2()); // leaving the session stops the host
+            if (server != null) SpinWait.SpinUntil(() => server.Server.Status == NetPeerStatus.NotRunning, 20000);
+            File.Delete(path);
+            client.Do(() => GameState2.InitializeContent());
+        }
+    }
+}
