@@ -202,7 +202,6 @@ internal sealed class GameSettings2
 
 	// Not in the settings message: set on the client alone.
 	internal bool IsStarted;
-	internal bool IsRoundActive;
 
 	internal bool PowerUpsEnabled = true;
 	internal bool ShowBlockSlots = true;

@@ -33,7 +33,7 @@ internal sealed class MainMenuScreen3 : CaptionPanel
 				{
 					if (!GameState.IsPaused && !GameContext.Session.GetLocalPlayer().IsDeadState)
 					{
-						if (!GameState.Session.IsRoundActive || GameContext.Session.GetLocalPlayer().Team == Team.XYZ_Spectator)
+						if (!GameContext.Session.FrameTimer.IsRunning || GameContext.Session.GetLocalPlayer().Team == Team.XYZ_Spectator)
 						{
 							AddItem(ResourceStrings2.ShopText(), new EventHandler<ClickEventArgs>(OnOpenShop));
 						}

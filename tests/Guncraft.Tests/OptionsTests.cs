@@ -65,4 +65,20 @@ public class OptionsTests
             client.WaitFor(() => client.Top<MainMenuScreen3>() != null);
         });
     }
+
+    // The Shop is offered in the round's countdown (the host's pause menu opens in it) and no more once the round runs.
+    [Fact]
+    public void TheShopIsOfferedBeforeTheRoundRunsAndNotWhileItRuns()
+    {
+        InThePauseMenu(pause =>
+        {
+            System.Func<bool> shop = () => client.Do(() => client.Top<MainMenuScreen3>().Menu.Items.Any(i => i.GetText() == ResourceStrings2.ShopText()));
+            Assert.True(client.Do(() => GameContext.Session.IsCollisionEnabled)); // the countdown
+            Assert.True(shop());
+            client.WaitFor(() => !GameContext.Session.IsCollisionEnabled, 60); // the countdown ends: the round runs
+            MenuTests.PressKey(client, System.Windows.Forms.Keys.Escape, () => client.Top<MainMenuScreen3>() == null);
+            MenuTests.PressKey(client, System.Windows.Forms.Keys.Escape, () => client.Top<MainMenuScreen3>() != null);
+            Assert.False(shop());
+        });
+    }
 }
