@@ -279,6 +279,13 @@ internal sealed class MainGame : Game
 		MainGame.decorationTexture = GameContext.GetContent().Load<Texture2D>(ResourceStrings.ResolveString(474086777));
 		this.BuildModeDecorations();
 		TextLogPanel.LoadFont();
+		foreach (ItemDefinition weapon in GameState2.WeaponDefinitions.Values)
+		{
+			if (weapon.Effects.ize != null && !GameSession.ItemDefinitions.ContainsKey(weapon.Effects.ize))
+			{
+				GameSession.ItemDefinitions.Add(weapon.Effects.ize, new WeaponModel2());
+			}
+		}
 		if (this.IsLoading())
 		{
 			GameSession.IsClanSyncing = GameSession.IsFriendSyncing = true;

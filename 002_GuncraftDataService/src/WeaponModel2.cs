@@ -91,6 +91,9 @@ internal sealed class WeaponModel2 : AssetBase
 
   internal override void LoadModel()
   {
+    // A part model the weapon table names has no art in the tree (no file): it stays blank, without buffers.
+    if (this.FilePath == null)
+      return;
     this.PrepareLoad();
     using (FileStream fileStream = File.Open(this.FilePath, FileMode.Open, FileAccess.Read, FileShare.Read))
     {

@@ -55,8 +55,7 @@ public class ExtrasTests
             LoadoutScreen2 editor = client.Top<LoadoutScreen2>();
             client.Do(() => editor.Menu.Items[4].Select(PlayerIndex.One));         // the melee picker
             PlayerHud picker = client.Top<PlayerHud>();
-            // The hatchet (kind 47), whose preview holds the pickaxe's view model; not the shovel, whose part model
-            // (GameSession.ItemDefinitions) nothing registers.
+            // The hatchet (kind 47), whose preview holds the pickaxe's view model.
             int other = client.Do(() => picker.Menu.Items.FindIndex(i => i.GetText() == GameState2.WeaponDefinitions.Values.Single(d => (int)d.Kind == 47).Name));
             client.Do(() => picker.OnItemSelected(other, PlayerIndex.One));
             var melee = client.Do(() => editor.Loadout.MeleeWeapon);
@@ -70,6 +69,46 @@ public class ExtrasTests
             Assert.Equal(count + 1, client.Do(() => GameSession.Profile.Loadouts.Count));
             Assert.Equal("Melee", client.Do(() => GameSession.Profile.Loadouts[count].Name));
             Assert.Equal(melee, client.Do(() => GameSession.Profile.Loadouts[count].MeleeWeapon));
+        });
+    }
+
+    // The shovel's preview draws its part model (GameSession.ItemDefinitions, by its item key; blank, no art). Picked and
+    // saved, its loadout is chosen in a hosted LAN round, where it is the local player's melee weapon.
+    [Fact]
+    public void TheShovelIsPickedSavedAndIsTheMeleeWeaponOfAHostedRound()
+    {
+        Saved(() =>
+        {
+            LoadoutListScreen list = OpenFromExtras<LoadoutListScreen>(0);
+            int count = client.Do(() => GameSession.Profile.Loadouts.Count);
+            client.Do(() => list.Menu.Items[count].Select(PlayerIndex.One));       // New
+            LoadoutScreen2 editor = client.Top<LoadoutScreen2>();
+            client.Do(() => editor.Menu.Items[4].Select(PlayerIndex.One));         // the melee picker
+            PlayerHud picker = client.Top<PlayerHud>();
+            var shovel = client.Do(() => GameState2.WeaponDefinitions.Values.Single(d => d.Effects.ize != null).Kind);   // the one part model
+            client.Do(() => picker.OnItemSelected(picker.Menu.Items.FindIndex(i => i.GetText() == GameState2.WeaponDefinitions[shovel].Name), PlayerIndex.One));
+            Assert.Equal(shovel, client.Do(() => editor.Loadout.MeleeWeapon));
+            Assert.NotNull(client.Do(() => editor.Preview.tertiaryWeaponPart));
+            client.Do(() => editor.Menu.Items[editor.Menu.Items.Count - 2].Select(PlayerIndex.One));    // Save
+            client.WaitFor(() => client.Top<LoadoutListScreen>() == list);
+
+            GameHost2 server = HostTests.HostLanGame(client);
+            try
+            {
+                client.WaitFor(() => GameContext.Session.IsDiscovering && GameContext.Session.Players.Count == 1, 60);
+                HostTests.PickCustomGame(client);
+                HostTests.Click(client, 640, 358);
+                client.WaitFor(() => GameContext.Session.GetLocalPlayer().IsSpawned && client.Top<RoundScreen>() != null, 120);
+                client.Do(() => client.Top<RoundScreen>().Menu.Items[count].Select(PlayerIndex.One));    // the saved loadout
+                client.WaitFor(() => GameContext.Session.GetLocalPlayer().HasChosenClass);
+                Assert.Equal(shovel, client.Do(() => GameContext.Session.GetLocalPlayer().MeleeWeapon.Data.Kind));
+                Assert.True(client.Do(() => GameContext.Session.GetLocalPlayer().IsSpawned));
+            }
+            finally
+            {
+                client.Show(() => new MainMenuScreen2()); // leaving the session stops the host
+                System.Threading.SpinWait.SpinUntil(() => server.Server.Status == Lidgren.Network.NetPeerStatus.NotRunning, 20000);
+            }
         });
     }
 
