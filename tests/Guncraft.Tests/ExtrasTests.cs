@@ -98,11 +98,7 @@ public class ExtrasTests
             GameHost2 server = HostTests.HostLanGame(client);
             try
             {
-                client.WaitFor(() => GameContext.Session.IsDiscovering && GameContext.Session.Players.Count == 1, 60);
-                HostTests.PickCustomGame(client);
-                HostTests.Click(client, 640, 358);
-                client.WaitFor(() => GameContext.Session.GetLocalPlayer().IsSpawned && client.Top<RoundScreen>() != null, 120);
-                client.Do(() => client.Top<RoundScreen>().Menu.Items[count].Select(PlayerIndex.One));    // the saved loadout
+                HostTests.StartRound(client, count);    // the saved loadout
                 client.WaitFor(() => GameContext.Session.GetLocalPlayer().HasChosenClass);
                 Assert.Equal(shovel, client.Do(() => GameContext.Session.GetLocalPlayer().MeleeWeapon.Data.Kind));
                 Assert.True(client.Do(() => GameContext.Session.GetLocalPlayer().IsSpawned));

@@ -78,6 +78,16 @@ public class HostTests
         return client.Do(() => GameState.CurrentInput);
     }
 
+    // In the host's lobby: the custom game, ready; once the local player is spawned, the round screen's loadout item is picked.
+    internal static void StartRound(ClientHarness client, int loadout)
+    {
+        client.WaitFor(() => GameContext.Session.IsDiscovering && GameContext.Session.Players.Count == 1, 60);
+        PickCustomGame(client);
+        Click(client, 640, 358);
+        client.WaitFor(() => GameContext.Session.GetLocalPlayer().IsSpawned && client.Top<RoundScreen>() != null, 120);
+        client.Do(() => client.Top<RoundScreen>().Menu.Items[loadout].Select(PlayerIndex.One));
+    }
+
     // In the lobby the host picks the custom game: the map preview opens the map list, whose first tile is the custom game,
     // whose menu starts a generated world (Start, reached with Up past Back, then Enter; Down would pass the two size fields, which
     // a visit leaves at their minimum, a one-chunk world).

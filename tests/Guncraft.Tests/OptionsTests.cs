@@ -18,11 +18,7 @@ public class OptionsTests
         GameHost2 server = HostTests.HostLanGame(client);
         try
         {
-            client.WaitFor(() => GameContext.Session.IsDiscovering && GameContext.Session.Players.Count == 1, 60);
-            HostTests.PickCustomGame(client);
-            HostTests.Click(client, 640, 358);
-            client.WaitFor(() => GameContext.Session.GetLocalPlayer().IsSpawned && client.Top<RoundScreen>() != null, 120);
-            client.Do(() => client.Top<RoundScreen>().Menu.Items[0].Select(PlayerIndex.One));
+            HostTests.StartRound(client, 0);
             client.WaitFor(() => client.Top<HostScreen>() != null);
 
             MenuTests.PressKey(client, System.Windows.Forms.Keys.Escape, () => client.Top<MainMenuScreen3>() != null);
