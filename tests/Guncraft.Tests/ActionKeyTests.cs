@@ -1,0 +1,44 @@
+using System;
+using System.Reflection;
+using System.Windows.Forms;
+using Lidgren.Network;
+using Microsoft.Xna.Framework;
+using Xunit;
+
+// The round's action keys (reload, aim, weapon switch, melee, grenades, scoreboard), pressed as a player presses them
+// in a hosted LAN round with the tests' second client joined (JoinTests).
+[Collection("client")]
+public class ActionKeyTests : IDisposable
+{
+    readonly ClientHarness client;
+    NetClient other;
+    byte index, host;
+    public ActionKeyTests(ClientHarness client) { this.client = client; }
+
+    public void Dispose()
+    {
+        if (other != null) other.Shutdown("bye");
+        client.Show(() => new MainMenuScreen2());
+    }
+
+    // Hosts, lets the second client join and starts the round with the host's player in play.
+    void StartRound()
+    {
+        index = JoinTests.HostAndJoin(client, out other);
+        host = client.Do(() => GameContext.Session.GetLocalTeamId());
+        JoinTests.StartRound(client, other, index);
+    }
+
+    // Holds a mouse button (over the window's centre) until the condition holds, then releases it and waits until the game
+    // has read the release, as MenuTests.PressKey does for a key.
+    void HoldButton(MouseButtons button, Func<bool> until)
+    {
+        Form form = client.Do(() => (Form)Control.FromHandle(client.Game.Window.Handle));
+        MethodInfo down = typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance);
+        MethodInfo up = typeof(Control).GetMethod("OnMouseUp", BindingFlags.NonPublic | BindingFlags.Instance);
+        client.Do(() => down.Invoke(form, new object[] { new MouseEventArgs(button, 1, 640, 360, 0) }));
+        try { client.WaitFor(until); }
+        finally { client.Do(() => up.Invoke(form, new object[] { new MouseEventArgs(button, 1, 640, 360, 0) })); }
+        client.WaitFor(() => !InputBindings.State.IsMouseButtonDown(button == MouseButtons.Right ? MouseButton.XYZ_Right : button == MouseButtons.Middle ? MouseButton.XYZ_Middle : MouseButton.XYZ_Left));
+    }
+}
