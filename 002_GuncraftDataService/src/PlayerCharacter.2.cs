@@ -124,7 +124,7 @@ internal sealed partial class PlayerCharacter
     /// <summary>
     /// The per-frame update of a player in play. The local player runs its movement behaviour (without input while dead: the
     /// behaviour's ground contact clears the dead state on input, which holds until the Respawn), its
-    /// weapons (out of free build binding 13 fires the held one from the camera), in the editor (free build) its build tool (binding 0 places), and its death check, and sends its state; a remote player moves towards the state last received.
+    /// weapons (out of free build binding 13 fires the held one from the camera), in the editor (free build) its build tool (binding 0 places), the scoreboard while binding 48 is held, and its death check, and sends its state; a remote player moves towards the state last received.
     /// </summary>
     internal void UpdateMovement(GameTime gameTime)
     {
@@ -164,6 +164,7 @@ internal sealed partial class PlayerCharacter
         {
             this.weapons.TryFire(this.weapons.Current, GameContext.Session.Camera.GetPosition(), GameContext.Session.Camera.GetForward(), 0f, gameTime, this.GetPositions());
         }
+        this.IsScoreboardRequested = InputBindings.IsBinding48Pressed();
         if (this.RemainingLife <= 0 && !this.IsDeadState && !this.IsSpectating())
         {
             this.Die();

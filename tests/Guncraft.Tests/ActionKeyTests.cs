@@ -29,6 +29,17 @@ public class ActionKeyTests : IDisposable
         JoinTests.StartRound(client, other, index);
     }
 
+    // Tab (binding 48) held in a deathmatch round shows the scoreboard (HudRenderer draws DrawScoreboard2 while the local
+    // player requests it); released, the scoreboard goes.
+    [Fact]
+    public void TabHeldShowsTheScoreboard()
+    {
+        StartRound();
+        Assert.Equal(GameMode.DeathMatch, client.Do(() => GameState.Session.Mode));
+        MenuTests.PressKey(client, Keys.Tab, () => GameContext.Session.GetLocalPlayer().IsScoreboardRequested);
+        Assert.False(client.Do(() => GameContext.Session.GetLocalPlayer().IsScoreboardRequested));
+    }
+
     // Holds a mouse button (over the window's centre) until the condition holds, then releases it and waits until the game
     // has read the release, as MenuTests.PressKey does for a key.
     void HoldButton(MouseButtons button, Func<bool> until)
