@@ -124,7 +124,7 @@ internal sealed partial class PlayerCharacter
     /// <summary>
     /// The per-frame update of a player in play. The local player runs its movement behaviour (without input while dead: the
     /// behaviour's ground contact clears the dead state on input, which holds until the Respawn), its
-    /// weapons (out of free build binding 13 fires the held one from the camera), in the editor (free build) its build tool (binding 0 places), and its death check, and sends its state; a remote player moves towards the state last received.
+    /// weapons (out of free build binding 13 fires the held one from the camera, binding 14 held aims), in the editor (free build) its build tool (binding 0 places), and its death check, and sends its state; a remote player moves towards the state last received.
     /// </summary>
     internal void UpdateMovement(GameTime gameTime)
     {
@@ -163,6 +163,14 @@ internal sealed partial class PlayerCharacter
         else if (inputActive && this.Vehicle == null && InputBindings.IsBinding13Active(this.weapons.Current.Data.Model.AutoFire))
         {
             this.weapons.TryFire(this.weapons.Current, GameContext.Session.Camera.GetPosition(), GameContext.Session.Camera.GetForward(), 0f, gameTime, this.GetPositions());
+        }
+        if (inputActive && this.Vehicle == null && InputBindings.IsBinding14Active(false) && this.weapons.Current.Data.Rules.SupportsAim && this.GetMode() == PlayerMode.Default)
+        {
+            this.weapons.EnterZoom();
+        }
+        else if (InputBindings.IsBinding14Released() && this.weapons.IsZoomed)
+        {
+            this.weapons.ExitZoom();
         }
         if (this.RemainingLife <= 0 && !this.IsDeadState && !this.IsSpectating())
         {
@@ -348,7 +356,7 @@ internal sealed partial class PlayerCharacter
     /// </summary>
     private void SendFlags()
     {
-        bool[] flags = new bool[] { this.IsDeadState, this.IsCrouching, this.isSpectating, this.IsZoomed, this.IsDisarmed, this.IsInvisible, this.IsMuted };
+        bool[] flags = new bool[] { this.IsDeadState, this.IsCrouching, this.isSpectating, this.eot(), this.IsDisarmed, this.IsInvisible, this.IsMuted };
         int bits = 0;
         for (int i = 0; i < flags.Length; i++)
         {

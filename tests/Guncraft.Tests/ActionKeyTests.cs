@@ -29,6 +29,27 @@ public class ActionKeyTests : IDisposable
         JoinTests.StartRound(client, other, index);
     }
 
+    // The right button held aims: the host's player zooms and the second client receives its Flags with the zoom flag set;
+    // the release ends the aim and a Flags with the flag cleared follows.
+    [Fact]
+    public void TheRightButtonHeldAimsAndTheSecondClientReceivesTheZoomFlag()
+    {
+        StartRound();
+        bool zoomed = false;
+        HoldButton(MouseButtons.Right, () =>
+        {
+            for (NetIncomingMessage m; (m = other.ReadMessage()) != null; )
+                if (m.MessageType == NetIncomingMessageType.Data && m.ReadByte() == (byte)MessageType.Flags && m.ReadByte() == host) zoomed = Zoom(m);
+            return zoomed && GameContext.Session.GetLocalPlayer().GetWeapons().IsZoomed;
+        });
+        Assert.False(client.Do(() => GameContext.Session.GetLocalPlayer().GetWeapons().IsZoomed));
+        NetIncomingMessage flags;
+        do flags = JoinTests.Data(other, MessageType.Flags); while (flags.ReadByte() != host || Zoom(flags));
+    }
+
+    // The zoom flag of a Flags message: the fourth of its flags (dead, crouching, spectating, zoomed, ...).
+    static bool Zoom(NetIncomingMessage flags) { flags.ReadBoolean(); flags.ReadBoolean(); flags.ReadBoolean(); return flags.ReadBoolean(); }
+
     // Holds a mouse button (over the window's centre) until the condition holds, then releases it and waits until the game
     // has read the release, as MenuTests.PressKey does for a key.
     void HoldButton(MouseButtons button, Func<bool> until)
