@@ -124,7 +124,7 @@ internal sealed partial class PlayerCharacter
     /// <summary>
     /// The per-frame update of a player in play. The local player runs its movement behaviour (without input while dead: the
     /// behaviour's ground contact clears the dead state on input, which holds until the Respawn), its
-    /// weapons (out of free build binding 13 fires the held one from the camera), in the editor (free build) its build tool (binding 0 places), and its death check, and sends its state; a remote player moves towards the state last received.
+    /// weapons (out of free build binding 13 fires the held one from the camera, binding 23 switches between the primary and secondary weapon and binding 16 takes the melee weapon), in the editor (free build) its build tool (binding 0 places), and its death check, and sends its state; a remote player moves towards the state last received.
     /// </summary>
     internal void UpdateMovement(GameTime gameTime)
     {
@@ -163,6 +163,17 @@ internal sealed partial class PlayerCharacter
         else if (inputActive && this.Vehicle == null && InputBindings.IsBinding13Active(this.weapons.Current.Data.Model.AutoFire))
         {
             this.weapons.TryFire(this.weapons.Current, GameContext.Session.Camera.GetPosition(), GameContext.Session.Camera.GetForward(), 0f, gameTime, this.GetPositions());
+        }
+        else if (inputActive && this.Vehicle == null && InputBindings.IsBinding23Down())
+        {
+            this.IsPrimarySelected = !this.IsPrimarySelected;
+            this.HasSwitchedWeapon = !this.IsPrimarySelected;
+            this.weapons.EquipSlot(this.IsPrimarySelected ? this.PrimaryWeapon : this.SecondaryWeapon);
+            this.ResetWeapon();
+        }
+        else if (inputActive && this.Vehicle == null && InputBindings.IsBinding16Down())
+        {
+            this.SwitchToKnife(true);
         }
         if (this.RemainingLife <= 0 && !this.IsDeadState && !this.IsSpectating())
         {

@@ -29,6 +29,41 @@ public class ActionKeyTests : IDisposable
         JoinTests.StartRound(client, other, index);
     }
 
+    // Q takes out the secondary weapon and Q again the primary, F the loadout's melee weapon; the left button fires the
+    // secondary and swings the melee weapon, and the second client gets the host's shots with each weapon's id. (The class
+    // has the pistol for its secondary: the default, the block buster, fires a rocket whose model the projectile drawing
+    // looks up and ProjectileManager.LoadModels does not load, which ends the program.)
+    [Fact]
+    public void QSwitchesToTheSecondaryWeaponAndFToTheMeleeWeaponWhoseShotsTheSecondClientGets()
+    {
+        index = JoinTests.HostAndJoin(client, out other);
+        host = client.Do(() => GameContext.Session.GetLocalTeamId());
+        PlayerCharacter player = client.Do(() => GameContext.Session.GetLocalPlayer());
+        client.Do(() => player.CurrentClass.SecondaryWeapon = SettingsTests.Named(player.CurrentClass.SecondaryWeapon, "Pistol"));
+        JoinTests.StartRound(client, other, index);
+        Func<bool> fired = () => player.Statistics.WeaponStatsByType.ContainsKey(player.GetWeapons().Current.Data.Kind); // a shot counted
+        MenuTests.PressKey(client, Keys.Q, () => player.GetWeapons().Current == player.SecondaryWeapon);
+        HoldButton(MouseButtons.Left, fired);
+        byte secondary = client.Do(() => (byte)player.SecondaryWeapon.Data.Kind), weapon;
+        Assert.Equal(secondary, FiredWeapon());
+        MenuTests.PressKey(client, Keys.Q, () => player.GetWeapons().Current == player.PrimaryWeapon);
+        MenuTests.PressKey(client, Keys.F, () => player.GetWeapons().Current == player.MeleeWeapon);
+        HoldButton(MouseButtons.Left, fired);
+        do weapon = FiredWeapon(); while (weapon == secondary);
+        Assert.Equal(client.Do(() => (byte)player.MeleeWeapon.Data.Kind), weapon);
+    }
+
+    // The weapon id of the next shot of the host's player that the second client gets (the host's Fire).
+    byte FiredWeapon()
+    {
+        NetIncomingMessage fire;
+        do fire = JoinTests.Data(other, MessageType.Fire); while (fire.ReadByte() != host);
+        fire.ReadBoolean();
+        for (int i = 0; i < 6; i++) fire.ReadFloat();
+        Assert.False(fire.ReadBoolean());
+        return fire.ReadByte();
+    }
+
     // Holds a mouse button (over the window's centre) until the condition holds, then releases it and waits until the game
     // has read the release, as MenuTests.PressKey does for a key.
     void HoldButton(MouseButtons button, Func<bool> until)
