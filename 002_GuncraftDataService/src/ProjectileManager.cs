@@ -391,6 +391,13 @@ internal static class ProjectileManager {
         boneTransforms.Add(WeaponKind.XYZ_AC1337Bot, new Matrix[projectileModels[WeaponKind.XYZ_AC1337Bot].Bones.Count]);
         projectileModels[WeaponKind.XYZ_AC1337Bot].CopyAbsoluteBoneTransformsTo(
             boneTransforms[WeaponKind.XYZ_AC1337Bot]);
+        // The weapons whose projectile is drawn as a model that none of the above is (the block buster's rocket): a blank model.
+        foreach (ItemDefinition weapon in GameState2.WeaponDefinitions.Values) {
+            if (!weapon.Model.isVisible && !weapon.Effects.izc && !projectileModels.ContainsKey(weapon.Kind)) {
+                projectileModels.Add(weapon.Kind, new Model(GameContext.GetDevice(), new List<ModelBone>(), new List<ModelMesh>()));
+                boneTransforms.Add(weapon.Kind, new Matrix[0]);
+            }
+        }
 
         sphereVertexBuffer = new VertexBuffer(
             GameContext.GetDevice(),

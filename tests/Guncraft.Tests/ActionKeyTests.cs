@@ -62,17 +62,13 @@ public class ActionKeyTests : IDisposable
     static bool Zoom(NetIncomingMessage flags) { flags.ReadBoolean(); flags.ReadBoolean(); flags.ReadBoolean(); return flags.ReadBoolean(); }
 
     // Q takes out the secondary weapon and Q again the primary, F the loadout's melee weapon; the left button fires the
-    // secondary and swings the melee weapon, and the second client gets the host's shots with each weapon's id. (The class
-    // has the pistol for its secondary: the default, the block buster, fires a rocket whose model the projectile drawing
-    // looks up and ProjectileManager.LoadModels does not load, which ends the program.)
+    // secondary (the default class's block buster, whose rocket is drawn) and swings the melee weapon, and the second
+    // client gets the host's shots with each weapon's id.
     [Fact]
     public void QSwitchesToTheSecondaryWeaponAndFToTheMeleeWeaponWhoseShotsTheSecondClientGets()
     {
-        index = JoinTests.HostAndJoin(client, out other);
-        host = client.Do(() => GameContext.Session.GetLocalTeamId());
+        StartRound();
         PlayerCharacter player = client.Do(() => GameContext.Session.GetLocalPlayer());
-        client.Do(() => player.CurrentClass.SecondaryWeapon = SettingsTests.Named(player.CurrentClass.SecondaryWeapon, "Pistol"));
-        JoinTests.StartRound(client, other, index);
         Func<bool> fired = () => player.Statistics.WeaponStatsByType.ContainsKey(player.GetWeapons().Current.Data.Kind); // a shot counted
         MenuTests.PressKey(client, Keys.Q, () => player.GetWeapons().Current == player.SecondaryWeapon);
         HoldButton(MouseButtons.Left, fired);

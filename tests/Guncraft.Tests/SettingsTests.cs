@@ -109,7 +109,7 @@ public class SettingsTests
     }
 
     // WeaponKind is named in both the client and the server assembly; the test reads the client's through a value.
-    internal static T Named<T>(T kind, string name)
+    static T Named<T>(T kind, string name)
     {
         return (T)System.Enum.Parse(typeof(T), name);
     }

@@ -101,6 +101,8 @@ namespace Microsoft.Xna.Framework.Graphics
 
         internal Model() : this(new List<ModelBone>(), new List<ModelMesh>()) { }
 
+        public Model(GraphicsDevice graphicsDevice, List<ModelBone> bones, List<ModelMesh> meshes) : this(bones, meshes) { }
+
         internal Model(List<ModelBone> bones, List<ModelMesh> meshes)
         {
             for (int i = 0; i < bones.Count; i++) bones[i].Index = i;
