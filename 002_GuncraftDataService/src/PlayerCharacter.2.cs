@@ -124,7 +124,8 @@ internal sealed partial class PlayerCharacter
     /// <summary>
     /// The per-frame update of a player in play. The local player runs its movement behaviour (without input while dead: the
     /// behaviour's ground contact clears the dead state on input, which holds until the Respawn), its
-    /// weapons (out of free build binding 13 fires the held one from the camera), in the editor (free build) its build tool (binding 0 places), and its death check, and sends its state; a remote player moves towards the state last received.
+    /// weapons (out of free build binding 13 fires the held one from the camera; binding 17 or 18 held runs the clock of the lethal or
+    /// tactical grenade slot, elg or elh, and its release throws that slot's grenade with the time held, which TryFire takes off the fuse), in the editor (free build) its build tool (binding 0 places), and its death check, and sends its state; a remote player moves towards the state last received.
     /// </summary>
     internal void UpdateMovement(GameTime gameTime)
     {
@@ -150,6 +151,8 @@ internal sealed partial class PlayerCharacter
         }
         this.weapons.UpdateWeaponState(gameTime);
         this.weapons.Current.Update(gameTime);
+        this.GrenadeSlots[0].Update(gameTime);
+        this.GrenadeSlots[1].Update(gameTime);
         this.UpdateTargetBlock(false);
         if (inputActive && GameState.IsPaused)
         {
@@ -164,6 +167,14 @@ internal sealed partial class PlayerCharacter
         {
             this.weapons.TryFire(this.weapons.Current, GameContext.Session.Camera.GetPosition(), GameContext.Session.Camera.GetForward(), 0f, gameTime, this.GetPositions());
         }
+        else if (inputActive && this.Vehicle == null && (InputBindings.IsBinding17Released() || InputBindings.IsBinding18Released()))
+        {
+            bool lethal = InputBindings.IsBinding17Released();
+            this.weapons.TryFire(this.GrenadeSlots[lethal ? this.eje : (this.eje + 1) % 2], GameContext.Session.Camera.GetPosition(), GameContext.Session.Camera.GetForward(), lethal ? this.elg : this.elh, gameTime, this.GetPositions());
+        }
+        float held = (float)gameTime.ElapsedGameTime.TotalSeconds;
+        this.elg = InputBindings.IsBinding17Pressed() ? this.elg + held : 0f;
+        this.elh = InputBindings.IsBinding18Pressed() ? this.elh + held : 0f;
         if (this.RemainingLife <= 0 && !this.IsDeadState && !this.IsSpectating())
         {
             this.Die();

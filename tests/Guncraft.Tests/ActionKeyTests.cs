@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Lidgren.Network;
 using Microsoft.Xna.Framework;
@@ -27,6 +28,35 @@ public class ActionKeyTests : IDisposable
         index = JoinTests.HostAndJoin(client, out other);
         host = client.Do(() => GameContext.Session.GetLocalTeamId());
         JoinTests.StartRound(client, other, index);
+    }
+
+    // G held runs the lethal grenade's clock (the throw preview's elg); its release throws the grenade with the time held:
+    // the slot's count drops and the second client gets the host's Fire with it. Each press throws one until none is left,
+    // then a press throws nothing.
+    [Fact]
+    public void TheGrenadeKeyThrowsTheLethalGrenadeOnRelease()
+    {
+        StartRound();
+        WeaponInstance slot = client.Do(() => GameContext.Session.GetLocalPlayer().GrenadeSlots[GameContext.Session.GetLocalPlayer().eje]);
+        for (int rows = client.Do(() => slot.Rows); rows > 0; rows--)
+        {
+            MenuTests.PressKey(client, Keys.G, () => GameContext.Session.GetLocalPlayer().elg > 0.3f);
+            client.WaitFor(() => slot.Rows == rows - 1);
+            NetIncomingMessage fire;
+            do fire = JoinTests.Data(other, MessageType.Fire); while (fire.ReadByte() != host);
+            fire.ReadBoolean();
+            for (int i = 0; i < 6; i++) fire.ReadFloat();
+            Assert.False(fire.ReadBoolean());
+            Assert.Equal(client.Do(() => (byte)slot.Data.Kind), fire.ReadByte()); // the frag grenade of the first class
+            fire.ReadBoolean();
+            fire.ReadFloat();
+            Assert.InRange(fire.ReadFloat(), 0.3f, 2.5f); // the time held, taken off the grenade's fuse
+        }
+        MenuTests.PressKey(client, Keys.G, () => GameContext.Session.GetLocalPlayer().elg > 0.3f);
+        Thread.Sleep(1000);
+        for (NetIncomingMessage m; (m = other.ReadMessage()) != null; )
+            Assert.False(m.MessageType == NetIncomingMessageType.Data && m.ReadByte() == (byte)MessageType.Fire && m.ReadByte() == host);
+        Assert.Equal(0, client.Do(() => slot.Rows));
     }
 
     // Holds a mouse button (over the window's centre) until the condition holds, then releases it and waits until the game
