@@ -167,7 +167,7 @@ internal sealed partial class PlayerCharacter
         {
             this.weapons.TryFire(this.weapons.Current, GameContext.Session.Camera.GetPosition(), GameContext.Session.Camera.GetForward(), 0f, gameTime, this.GetPositions());
         }
-        else if (inputActive && this.Vehicle == null && (InputBindings.IsBinding17Released() || InputBindings.IsBinding18Released()))
+        else if (inputActive && (InputBindings.IsBinding17Released() || InputBindings.IsBinding18Released()))
         {
             bool lethal = InputBindings.IsBinding17Released();
             this.weapons.TryFire(this.GrenadeSlots[lethal ? this.eje : (this.eje + 1) % 2], GameContext.Session.Camera.GetPosition(), GameContext.Session.Camera.GetForward(), lethal ? this.elg : this.elh, gameTime, this.GetPositions());
