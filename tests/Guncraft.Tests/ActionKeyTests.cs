@@ -74,23 +74,24 @@ public class ActionKeyTests : IDisposable
         MenuTests.PressKey(client, Keys.Q, () => player.GetWeapons().Current == player.SecondaryWeapon);
         HoldButton(MouseButtons.Left, fired);
         byte secondary = client.Do(() => (byte)player.SecondaryWeapon.Data.Kind), weapon;
-        Assert.Equal(secondary, FiredWeapon());
+        Assert.Equal(secondary, FiredWeapon(out _));
         MenuTests.PressKey(client, Keys.Q, () => player.GetWeapons().Current == player.PrimaryWeapon);
         MenuTests.PressKey(client, Keys.F, () => player.GetWeapons().Current == player.MeleeWeapon);
         HoldButton(MouseButtons.Left, fired);
-        do weapon = FiredWeapon(); while (weapon == secondary);
+        do weapon = FiredWeapon(out _); while (weapon == secondary);
         Assert.Equal(client.Do(() => (byte)player.MeleeWeapon.Data.Kind), weapon);
     }
 
-    // The weapon id of the next shot of the host's player that the second client gets (the host's Fire).
-    byte FiredWeapon()
+    // The weapon id of the next shot of the host's player that the second client gets (the host's Fire, read up to it).
+    byte FiredWeapon(out NetIncomingMessage fire)
     {
-        NetIncomingMessage fire;
         do fire = JoinTests.Data(other, MessageType.Fire); while (fire.ReadByte() != host);
         fire.ReadBoolean();
         for (int i = 0; i < 6; i++) fire.ReadFloat();
         Assert.False(fire.ReadBoolean());
         return fire.ReadByte();
+    }
+
     // G held runs the lethal grenade's clock (the throw preview's elg); its release throws the grenade with the time held:
     // the slot's count drops and the second client gets the host's Fire with it. Each press throws one until none is left,
     // then a press throws nothing.
@@ -104,11 +105,7 @@ public class ActionKeyTests : IDisposable
             MenuTests.PressKey(client, Keys.G, () => GameContext.Session.GetLocalPlayer().elg > 0.3f);
             client.WaitFor(() => slot.Rows == rows - 1);
             NetIncomingMessage fire;
-            do fire = JoinTests.Data(other, MessageType.Fire); while (fire.ReadByte() != host);
-            fire.ReadBoolean();
-            for (int i = 0; i < 6; i++) fire.ReadFloat();
-            Assert.False(fire.ReadBoolean());
-            Assert.Equal(client.Do(() => (byte)slot.Data.Kind), fire.ReadByte()); // the frag grenade of the first class
+            Assert.Equal(client.Do(() => (byte)slot.Data.Kind), FiredWeapon(out fire)); // the frag grenade of the first class
             fire.ReadBoolean();
             fire.ReadFloat();
             Assert.InRange(fire.ReadFloat(), 0.3f, 2.5f); // the time held, taken off the grenade's fuse
