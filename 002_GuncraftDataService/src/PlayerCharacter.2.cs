@@ -150,6 +150,11 @@ internal sealed partial class PlayerCharacter
         }
         this.weapons.UpdateWeaponState(gameTime);
         this.weapons.Current.Update(gameTime);
+        if (this.eib && this.weapons.Current.ReloadTime >= this.weapons.Current.Data.SpawnInfo.Offset)
+        {
+            this.eib = false;
+            this.Animator.SetMotionState(Animation.Idle);
+        }
         this.UpdateTargetBlock(false);
         if (inputActive && GameState.IsPaused)
         {
@@ -163,6 +168,15 @@ internal sealed partial class PlayerCharacter
         else if (inputActive && this.Vehicle == null && InputBindings.IsBinding13Active(this.weapons.Current.Data.Model.AutoFire))
         {
             this.weapons.TryFire(this.weapons.Current, GameContext.Session.Camera.GetPosition(), GameContext.Session.Camera.GetForward(), 0f, gameTime, this.GetPositions());
+        }
+        else if (inputActive && this.Vehicle == null && InputBindings.IsBinding15Released())
+        {
+            this.weapons.Reload();
+            if (this.eib)
+            {
+                this.weapons.Current.ReloadTime = 0f;
+                this.Animator.SetMotionState(this.IsCrouching ? Animation.XYZ_CrouchReload : Animation.XYZ_Reload);
+            }
         }
         if (this.RemainingLife <= 0 && !this.IsDeadState && !this.IsSpectating())
         {

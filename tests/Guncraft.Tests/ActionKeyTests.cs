@@ -29,6 +29,27 @@ public class ActionKeyTests : IDisposable
         JoinTests.StartRound(client, other, index);
     }
 
+    // R reloads the held weapon fired empty: the magazine is refilled from the reserve, the reload state ends and the weapon
+    // fires again through the host; with the magazine full R changes nothing.
+    [Fact]
+    public void RReloadsTheEmptiedMagazineFromTheReserve()
+    {
+        StartRound();
+        WeaponInstance weapon = client.Do(() => GameContext.Session.GetLocalPlayer().CurrentWeapon);
+        int reserve = client.Do(() => weapon.Capacity);
+        HoldButton(MouseButtons.Left, () => weapon.Rows == 0);
+        Func<bool> read = () => InputBindings.State.CurrentKeyboard.IsKeyDown(Microsoft.Xna.Framework.Input.Keys.R);
+        MenuTests.PressKey(client, Keys.R, read);
+        client.WaitFor(() => weapon.Rows == weapon.Data.Model.RowCount && weapon.Capacity == reserve - weapon.Rows && !GameContext.Session.GetLocalPlayer().IsReloading());
+        MenuTests.PressKey(client, Keys.R, read);
+        Assert.Equal(new[] { weapon.Data.Model.RowCount, reserve - weapon.Data.Model.RowCount }, client.Do(() => new[] { weapon.Rows, weapon.Capacity }));
+        System.Threading.Thread.Sleep(1000); // the first magazine's shots have reached the second client
+        while (other.ReadMessage() != null) { }
+        HoldButton(MouseButtons.Left, () => weapon.Rows < weapon.Data.Model.RowCount);
+        NetIncomingMessage fire;
+        do fire = JoinTests.Data(other, MessageType.Fire); while (fire.ReadByte() != host);
+    }
+
     // Holds a mouse button (over the window's centre) until the condition holds, then releases it and waits until the game
     // has read the release, as MenuTests.PressKey does for a key.
     void HoldButton(MouseButtons button, Func<bool> until)
