@@ -153,6 +153,11 @@ internal sealed partial class PlayerCharacter
         this.weapons.Current.Update(gameTime);
         this.GrenadeSlots[0].Update(gameTime);
         this.GrenadeSlots[1].Update(gameTime);
+        if (this.eib && this.weapons.Current.ReloadTime >= this.weapons.Current.Data.SpawnInfo.Offset)
+        {
+            this.eib = false;
+            this.Animator.SetMotionState(Animation.Idle);
+        }
         this.UpdateTargetBlock(false);
         if (inputActive && GameState.IsPaused)
         {
@@ -166,6 +171,15 @@ internal sealed partial class PlayerCharacter
         else if (inputActive && this.Vehicle == null && InputBindings.IsBinding13Active(this.weapons.Current.Data.Model.AutoFire))
         {
             this.weapons.TryFire(this.weapons.Current, GameContext.Session.Camera.GetPosition(), GameContext.Session.Camera.GetForward(), 0f, gameTime, this.GetPositions());
+        }
+        else if (inputActive && this.Vehicle == null && InputBindings.IsBinding15Released())
+        {
+            this.weapons.Reload();
+            if (this.eib)
+            {
+                this.weapons.Current.ReloadTime = 0f;
+                this.Animator.SetMotionState(this.IsCrouching ? Animation.XYZ_CrouchReload : Animation.XYZ_Reload);
+            }
         }
         else if (inputActive && this.Vehicle == null && InputBindings.IsBinding23Down())
         {
