@@ -38,7 +38,7 @@ public class ActionKeyTests : IDisposable
         StartRound();
         Assert.Equal(GameMode.DeathMatch, client.Do(() => GameState.Session.Mode));
         MenuTests.PressKey(client, Keys.Tab, () => GameContext.Session.GetLocalPlayer().IsScoreboardRequested);
-        Assert.False(client.Do(() => GameContext.Session.GetLocalPlayer().IsScoreboardRequested));
+        client.WaitFor(() => !GameContext.Session.GetLocalPlayer().IsScoreboardRequested); // cleared by the draw after the update that read the release
     }
 
     // The right button held aims: the host's player zooms and the second client receives its Flags with the zoom flag set;
@@ -54,7 +54,7 @@ public class ActionKeyTests : IDisposable
                 if (m.MessageType == NetIncomingMessageType.Data && m.ReadByte() == (byte)MessageType.Flags && m.ReadByte() == host) zoomed = Zoom(m);
             return zoomed && GameContext.Session.GetLocalPlayer().GetWeapons().IsZoomed;
         });
-        Assert.False(client.Do(() => GameContext.Session.GetLocalPlayer().GetWeapons().IsZoomed));
+        client.WaitFor(() => !GameContext.Session.GetLocalPlayer().GetWeapons().IsZoomed); // ended by the draw after the update that read the release
         NetIncomingMessage flags;
         do flags = JoinTests.Data(other, MessageType.Flags); while (flags.ReadByte() != host || Zoom(flags));
     }
@@ -130,8 +130,8 @@ public class ActionKeyTests : IDisposable
         MenuTests.PressKey(client, Keys.R, read);
         client.WaitFor(() => weapon.Rows == weapon.Data.Model.RowCount && weapon.Capacity == reserve - weapon.Rows && !GameContext.Session.GetLocalPlayer().IsReloading());
         MenuTests.PressKey(client, Keys.R, read);
+        Thread.Sleep(1000); // the first magazine's shots have reached the second client, and the draw has read the release
         Assert.Equal(new[] { weapon.Data.Model.RowCount, reserve - weapon.Data.Model.RowCount }, client.Do(() => new[] { weapon.Rows, weapon.Capacity }));
-        Thread.Sleep(1000); // the first magazine's shots have reached the second client
         while (other.ReadMessage() != null) { }
         HoldButton(MouseButtons.Left, () => weapon.Rows < weapon.Data.Model.RowCount);
         FiredWeapon(out _);

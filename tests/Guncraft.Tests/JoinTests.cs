@@ -223,7 +223,13 @@ public class JoinTests : IDisposable
         client.WaitFor(() => GameState.Session.Mode == GameMode.FreeBuild);
         StartRound(client, other, index);
         client.WaitFor(() => GameContext.Session.GetLocalPlayer().Velocity == Vector3.Zero && TileTable.Tiles[(byte)WorldManager.GetBlockAt(GameContext.Session.GetLocalPlayer().GetPosition()).Type].IsSolid); // stands on the ground
-        HostTests.Click(client, 640, 600);
+        // the draw places the block on a new press; after a slow frame two updates run before one draw, and a press the first
+        // of them read is no longer new to the draw, so the button is clicked until a block is built
+        for (DateTime end = DateTime.UtcNow.AddSeconds(20); client.Do(() => GameContext.Session.GetLocalPlayer().Statistics.BlocksBuilt) == 0; )
+        {
+            Assert.True(DateTime.UtcNow < end, "the click placed nothing");
+            HostTests.Click(client, 640, 600);
+        }
         NetIncomingMessage build = Data(other, MessageType.Build);
         build.ReadByte();
         short cellX = build.ReadInt16(), cellZ = build.ReadInt16();
