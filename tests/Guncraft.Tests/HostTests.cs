@@ -98,6 +98,9 @@ public class HostTests
         Click(client, 100, 100);
         client.WaitFor(() => client.Top<SettingsMenu>() != null);
         SettingsMenu custom = client.Top<SettingsMenu>();
+        // a fixed world, so the walk to the edge and the click's block don't depend on a random one: in this seed's terrain (heights
+        // 1 to 6) no straight walk to the nearest edge meets a rise of two blocks, which the player does not step up
+        client.Do(() => ((TextInputField)custom.Menu.Items[3]).Text = "30418");
         foreach (int item in new[] { 5, 4 }) MenuTests.PressKey(client, Keys.Up, () => custom.Menu.selectedIndex == item);
         MenuTests.PressKey(client, Keys.Enter, () => client.Top<SettingsMenu>() == null);
         client.WaitFor(() => client.Top<HostScreen>() != null);
