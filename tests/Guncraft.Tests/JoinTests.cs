@@ -177,7 +177,8 @@ public class JoinTests : IDisposable
                 float[] edges = { p.Z - min.Z, max.Z - p.Z, p.X - min.X, max.X - p.X }; // forward, back, left, right at yaw 0
                 return new[] { Keys.W, Keys.S, Keys.A, Keys.D }[Array.IndexOf(edges, edges.Min())];
             });
-            MenuTests.PressKey(client, key, () => GameContext.Session.GetLocalPlayer().IsDeadState);
+            // up to 88 blocks from the edge: about 17 s of game time, which a loaded machine's frames stretch
+            MenuTests.PressKey(client, key, () => GameContext.Session.GetLocalPlayer().IsDeadState, 60);
             DateTime died = DateTime.UtcNow;
             client.WaitFor(() => !GameContext.Session.GetLocalPlayer().IsDeadState && GameContext.Session.GetLocalPlayer().Position.Y > 0f);
             Assert.InRange((DateTime.UtcNow - died).TotalSeconds, 4.5, 20); // deathmatch: 5 s

@@ -23,13 +23,13 @@ public class MenuTests
     }
 
     // A key held on the game window until the condition holds, as the window's key events report it.
-    internal static void PressKey(ClientHarness client, System.Windows.Forms.Keys key, Func<bool> until)
+    internal static void PressKey(ClientHarness client, System.Windows.Forms.Keys key, Func<bool> until, int seconds = 20)
     {
         Form form = (Form)Control.FromHandle(client.Game.Window.Handle);
         MethodInfo down = typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance);
         MethodInfo up = typeof(Control).GetMethod("OnKeyUp", BindingFlags.NonPublic | BindingFlags.Instance);
         client.Do(() => down.Invoke(form, new object[] { new System.Windows.Forms.KeyEventArgs(key) }));
-        try { client.WaitFor(until); }
+        try { client.WaitFor(until, seconds); }
         finally { client.Do(() => up.Invoke(form, new object[] { new System.Windows.Forms.KeyEventArgs(key) })); }
         // until the game has read the release, so a next press of the key is not in the same frame (a hold, no new press)
         client.WaitFor(() => GameContext.GetGame().GetScreenManager().inputState.KeyboardStates[0].IsKeyUp((Microsoft.Xna.Framework.Input.Keys)(int)key));
