@@ -52,6 +52,7 @@ internal abstract class AimControllerBase
 				if (flag4)
 				{
 					this.deltaX /= 4f;
+					this.deltaY /= 4f;
 				}
 				this.CenterMouse();
 				bool flag5 = GameSession.ShowHints;
