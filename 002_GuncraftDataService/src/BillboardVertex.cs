@@ -111,6 +111,6 @@ internal struct BillboardVertex : Microsoft.Xna.Framework.Graphics.IVertexType
 
 	internal static int GetVertexSize ()
 	{
-		return 32;
+		return 36;
 	}
 }
