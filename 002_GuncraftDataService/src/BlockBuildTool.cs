@@ -296,7 +296,7 @@ internal sealed class BlockBuildTool : GameScreen
                         GridPoint EndMat = rotated + shiftOffset + player.SecondaryTarget.Value.Model;
                         if (WorldManager.IsPositionLoaded(EndMat.X, EndMat.Y, EndMat.Z))
                         {
-                            blocks.Add(new TargetPair(new GridPoint((uint)rotated.X, (uint)rotated.Y, (uint)rotated.Z), WorldManager.GetBlockAtPosition(EndMat)));
+                            blocks.Add(new TargetPair(blocks == clipboard ? new GridPoint((uint)X, (uint)Y, (uint)Z) : new GridPoint((uint)rotated.X, (uint)rotated.Y, (uint)rotated.Z), WorldManager.GetBlockAtPosition(EndMat)));
                             if (cut)
                             {
                                 WorldManager.PlaceBlockAt(EndMat, BlockState.Empty, BlockFace.None, BlastFlags.None, false);
