@@ -42,7 +42,7 @@ internal sealed class BorderRenderer : GameScreen {
         uint diagonalX = (uint)(WorldManager.TeamAnchor.X - offsetX.Value);
         uint diagonalZ = (uint)(WorldManager.TeamAnchor.Z - offsetZ.Value);
         block = WorldManager.GetBlock(diagonalX, position.Y, diagonalZ);
-        block.SetOrientation((byte)((block.GetOrientation() + 2) % 4));
+        block.SetOrientation((byte)((block.GetOrientation() + 3) % 4));
         WorldManager.PlaceBlockAt(new GridPoint(diagonalX, position.Y, diagonalZ), block, BlockFace.Normal, BlastFlags.None, false);
     }
 
@@ -81,7 +81,7 @@ internal sealed class BorderRenderer : GameScreen {
         uint diagonalX = (uint)(WorldManager.TeamAnchor.X - offsetX.Value);
         uint diagonalZ = (uint)(WorldManager.TeamAnchor.Z - offsetZ.Value);
         block = WorldManager.GetBlock(diagonalX, position.Y, diagonalZ);
-        block.SetOrientation((byte)((block.GetOrientation() + 2) % 4));
+        block.SetOrientation((byte)((block.GetOrientation() + 1) % 4));
         WorldManager.PlaceBlockAt(new GridPoint(diagonalX, position.Y, diagonalZ), block, BlockFace.Normal, BlastFlags.None, false);
     }
 }
