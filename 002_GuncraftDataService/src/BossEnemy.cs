@@ -189,7 +189,7 @@ internal sealed class BossEnemy : Unit
             if (!player.IsEliminated && !player.IsPaused)
             {
                 hitecNumber++;
-                if(hitecNumber == rnd)
+                if(hitecNumber == rnd + 1)
                 {
                     ignoreHitecPlayer = player;
                 }
