@@ -10,6 +10,7 @@ internal sealed class CameraController : PhysicsBody
     }
 
     private float elapsedTime;
+    private float boostDrainCarry;
     private static float liftSpeed = 15f;
     private static float drainRate = 4f;
     private static float rechargeRate = 2f;
@@ -119,7 +120,10 @@ internal sealed class CameraController : PhysicsBody
 
                     float num = 12.5f + (racers.Count - rank - 1) * (37.5f / racers.Count);
 
-                    var remaining = (int)Math.Max(GameContext.Session.GetLocalPlayer().RemainingLife - num * (float)assets.ElapsedGameTime.TotalSeconds, 5.0f);
+                    this.boostDrainCarry += num * (float)assets.ElapsedGameTime.TotalSeconds;
+                    int drained = (int)this.boostDrainCarry;
+                    this.boostDrainCarry -= drained;
+                    var remaining = Math.Max(GameContext.Session.GetLocalPlayer().RemainingLife - drained, 5);
                     GameContext.Session.GetLocalPlayer().RemainingLife = remaining;
 
                     GameContext.Session.GetLocalPlayer().IsCountingDown = false;
