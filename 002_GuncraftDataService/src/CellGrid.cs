@@ -4,7 +4,7 @@ internal class CellGrid<T0> : Dictionary<ulong, T0>
 {
     internal ulong PackKey(uint x, uint y)
     {
-        return (ulong)x + y * 4294967295ul;
+        return (ulong)x + y * 4294967296ul;
     }
 
     internal virtual T0 GetCell(uint x, uint y)
