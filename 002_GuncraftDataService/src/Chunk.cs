@@ -289,7 +289,8 @@ internal sealed class Chunk
     {
         lock (this.SetBlockPendingInfo)
         {
-            foreach (PendingChange change in this.SetBlockPendingInfo)
+            PendingChange[] changes = this.SetBlockPendingInfo.ToArray();
+            foreach (PendingChange change in changes)
             {
                 if (!change.Block.HasValue)
                 {
@@ -300,7 +301,7 @@ internal sealed class Chunk
                     this.SetBlockNow(change.X, change.Y, change.Z, change.Block.Value);
                 }
             }
-            this.SetBlockPendingInfo.Clear();
+            this.SetBlockPendingInfo.RemoveRange(0, changes.Length);
         }
     }
 
