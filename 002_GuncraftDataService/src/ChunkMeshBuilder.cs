@@ -136,7 +136,7 @@ internal sealed class ChunkMeshBuilder
 				}
 				foreach (Tuple<int, int> batch in this.opaqueBatches)
 				{
-					VertexBuffer vertexBuffer;
+					VertexBuffer vertexBuffer = null;
 					IndexBuffer indexBuffer;
 					try
 					{
@@ -145,6 +145,10 @@ internal sealed class ChunkMeshBuilder
 					}
 					catch (Exception)
 					{
+						if (vertexBuffer != null)
+						{
+							vertexBuffer.Dispose();
+						}
 						GameState2.Log.Error(ResourceStrings.ResolveString(474066976));
 						return false;
 					}
@@ -200,7 +204,7 @@ internal sealed class ChunkMeshBuilder
 				}
 				foreach (Tuple<int, int> batch in this.transparentBatches)
 				{
-					VertexBuffer vertexBuffer;
+					VertexBuffer vertexBuffer = null;
 					IndexBuffer indexBuffer;
 					try
 					{
@@ -209,6 +213,10 @@ internal sealed class ChunkMeshBuilder
 					}
 					catch (Exception)
 					{
+						if (vertexBuffer != null)
+						{
+							vertexBuffer.Dispose();
+						}
 						GameState2.Log.Error(ResourceStrings.ResolveString(474066976));
 						return false;
 					}
@@ -815,7 +823,7 @@ internal sealed class ChunkMeshBuilder
 			}
 			if (block.GetOrientation() == 1)
 			{
-				this.AddVertex(blockType, position, new Vector3(1f - rightInset, height, 1f - backInset), texCoords[0], light1, color1);
+				this.AddVertex(blockType, position, new Vector3(1f - rightInset, height, 1f - frontInset), texCoords[0], light1, color1);
 				this.AddVertex(blockType, position, new Vector3(1f - rightInset, 0f, 0f + backInset), texCoords[5], light0, color0);
 				this.AddVertex(blockType, position, new Vector3(1f - rightInset, 0f, 1f - frontInset), texCoords[2], light3, color3);
 				this.AddTriangleIndices(blockType, 0, 1, 2);
@@ -1082,7 +1090,7 @@ internal sealed class ChunkMeshBuilder
 			FieldInfo field = typeof(List<VertexPositionColor>).GetField(ResourceStrings.ResolveString(474080562), BindingFlags.Instance | BindingFlags.NonPublic);
 			VertexPositionColor[] array = (VertexPositionColor[])field.GetValue(vertices);
 			ushort[] array2 = (ushort[])this.indexItemsField.GetValue(indices);
-			VertexBuffer newVertexBuffer;
+			VertexBuffer newVertexBuffer = null;
 			IndexBuffer newIndexBuffer;
 			try
 			{
@@ -1091,7 +1099,19 @@ internal sealed class ChunkMeshBuilder
 			}
 			catch (Exception)
 			{
+				if (newVertexBuffer != null)
+				{
+					newVertexBuffer.Dispose();
+				}
 				GameState2.Log.Error(ResourceStrings.ResolveString(474066976));
+				if (gunHandle.HasValue)
+				{
+					WorldManager.SetBlock(gunHandle.Value, new BlockState(BlockType.XYZ_GunHandle));
+				}
+				foreach (GridPoint flash in muzzleFlashes)
+				{
+					WorldManager.SetBlock(flash, new BlockState(BlockType.XYZ_MuzzleFlash));
+				}
 				return;
 			}
 			if (vertexBuffer != null)
