@@ -118,6 +118,10 @@ sealed class ChunkRenderer : GameHost
                                 c.State = ChunkState.Done;
                                 c.FlushPending();
                             }
+                            else
+                            {
+                                c.HasLightChanges = false;
+                            }
                         }
                         sw.Stop();
                         GameState2.Log.BufferInfo("GENTIME: " + c.Position + " : " + genTime + " : " + (sw.ElapsedMilliseconds - genTime) + " : " + sw.ElapsedMilliseconds);
