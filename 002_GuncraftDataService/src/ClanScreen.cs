@@ -1080,7 +1080,7 @@ internal sealed class ClanScreen : ChatScreen
             {
                 if (s1 < this.PrimaryMenu.GetFirstVisibleIndex() || s1 >= this.PrimaryMenu.GetLastVisibleIndex())
                 {
-                    this.PrimaryMenu.SetFirstVisibleIndex(System.Math.Max(this.PrimaryMenu.Items.Count - this.PrimaryMenu.VisibleCount, System.Math.Max(0, s1 - this.PrimaryMenu.VisibleCount / 2)));
+                    this.PrimaryMenu.SetFirstVisibleIndex(System.Math.Max(0, System.Math.Min(this.PrimaryMenu.Items.Count - this.PrimaryMenu.VisibleCount, s1 - this.PrimaryMenu.VisibleCount / 2)));
                     this.PrimaryMenu.SetLastVisibleIndex(System.Math.Min(this.PrimaryMenu.Items.Count, this.PrimaryMenu.GetFirstVisibleIndex() + this.PrimaryMenu.VisibleCount));
                 }
                 this.PrimaryMenu.selectedIndex = s1;
