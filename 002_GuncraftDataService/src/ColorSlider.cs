@@ -44,6 +44,7 @@ sealed class ColorSlider
         BarValue = Math.Max(Color.R / 255f,
             Math.Max(Color.G / 255f, Color.B / 255f));
 
+        if (BarValue > 0f)
         TimeColor = new Color(
             Color.R / (255f * BarValue),
             Color.G / (255f * BarValue),
