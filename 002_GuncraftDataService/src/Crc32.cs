@@ -3,7 +3,7 @@ using System;
 internal sealed class Crc32
 {
     private static readonly uint[] table;
-    private uint crc;
+    private uint crc = uint.MaxValue;
     private bool hasData;
     private bool isFinalized;
 
