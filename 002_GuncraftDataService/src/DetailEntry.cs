@@ -26,6 +26,7 @@ sealed class DetailEntry : MenuItem
             visibleName = entry.Name.Substring(0, length);
             if (Font.MeasureString(visibleName).X > 300f)
             {
+                visibleName = entry.Name.Substring(0, length - 1);
                 break;
             }
         }
