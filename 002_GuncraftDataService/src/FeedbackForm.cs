@@ -128,9 +128,13 @@ public sealed class FeedbackForm : Form {
 			webClient = new WebClient();
 			webClient.UseDefaultCredentials = true;
 
-			webClient.UploadFile(uploadUri, filePath);
-
-			File.Delete(filePath);
+			try {
+				webClient.UploadFile(uploadUri, filePath);
+			} catch (WebException) {
+			} finally {
+				webClient.Dispose();
+				File.Delete(filePath);
+			}
 
 			Close();
 		};
