@@ -1,7 +1,7 @@
 using System.IO;
 using Lidgren.Network;
 
-internal sealed class FileTransferSender
+internal sealed class FileTransferSender : System.IDisposable
 {
     private FileStream fileStream;
     private int bytesSent;
@@ -63,5 +63,14 @@ internal sealed class FileTransferSender
             }
         }
         return false;
+    }
+
+    public void Dispose()
+    {
+        if (this.fileStream != null)
+        {
+            this.fileStream.Dispose();
+            this.fileStream = null;
+        }
     }
 }
