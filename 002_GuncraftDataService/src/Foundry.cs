@@ -566,7 +566,7 @@ internal static class LightSolver
 			return;
 		}
 		int index = (int)(position.X % Chunk.ChunkSize.X * (ulong)Chunk.XStride + (ulong)(position.Z % Chunk.ChunkSize.Z * Chunk.ChunkSize.Y) + (ulong)(position.Y % Chunk.ChunkSize.Y));
-		if(chunk.Blocks[index].Red >= color.R || chunk.Blocks[index].Green >= color.G || chunk.Blocks[index].Blue >= color.B || chunk.Blocks[index].Red == 0 && chunk.Blocks[index].Green == 0 && chunk.Blocks[index].Blue == 0 || TileTable.Tiles[(int)(byte)chunk.Blocks[index].Type].ShowScores)
+		if(chunk.Blocks[index].Red >= color.R && chunk.Blocks[index].Green >= color.G && chunk.Blocks[index].Blue >= color.B || chunk.Blocks[index].Red == 0 && chunk.Blocks[index].Green == 0 && chunk.Blocks[index].Blue == 0 || TileTable.Tiles[(int)(byte)chunk.Blocks[index].Type].ShowScores)
 		{
 			return;
 		}
