@@ -183,10 +183,10 @@ internal sealed class FriendsMenu : ChatScreen
 
                             lock (GameSession.FriendsLock)
                             {
-                                if (GameSession.Friends[FriendsList.selectedIndex].friend_status == GuncraftDataService.FriendInfo.FriendStatus.Accepted)
+                                if (fInfo.friend_status == GuncraftDataService.FriendInfo.FriendStatus.Accepted)
                                 {
-                                    if (GameSession.Friends[FriendsList.selectedIndex].online_status == ResourceStrings2.OnlineStatusLobbyText()
-                                        || GameSession.Friends[FriendsList.selectedIndex].online_status == ResourceStrings2.OnlineStatusPlayingText())
+                                    if (fInfo.online_status == ResourceStrings2.OnlineStatusLobbyText()
+                                        || fInfo.online_status == ResourceStrings2.OnlineStatusPlayingText())
                                     {
                                         MenuItem inviteItem = tmpItem.Menu.AddItem(new MenuItem(ResourceStrings2.InviteText(), HighlightFont));
                                         inviteItem.AddSelected(new EventHandler<ClickEventArgs>(delegate(object sender3, ClickEventArgs e3)
@@ -221,7 +221,7 @@ internal sealed class FriendsMenu : ChatScreen
 
                                     RefreshFriends();
 
-                                    int newSelectedIndex = Math.Min(FriendsList.selectedIndex, FriendsList.Items.Count - 1);
+                                    int newSelectedIndex = Math.Max(0, Math.Min(FriendsList.selectedIndex, FriendsList.Items.Count - 1));
                                     FriendsList.selectedIndex = newSelectedIndex;
                                 }
                                 catch (System.ServiceModel.FaultException<GuncraftDataService.DataServiceCustomException> fe)
@@ -248,7 +248,7 @@ internal sealed class FriendsMenu : ChatScreen
                             }));
 
                             tmpItem.BindHandlers();
-                            tmpItem.Menu.ListPosition.Y = FriendsList.Items[FriendsList.selectedIndex].Position.Y - FriendsList.GetFirstVisibleIndex() * FriendsList.Items[Menu.selectedIndex].GetHeight();
+                            tmpItem.Menu.ListPosition.Y = FriendsList.Items[FriendsList.selectedIndex].Position.Y - FriendsList.GetFirstVisibleIndex() * FriendsList.Items[FriendsList.selectedIndex].GetHeight();
                             tmpItem.CenterEntries();
                         }));
                     }
@@ -260,8 +260,8 @@ internal sealed class FriendsMenu : ChatScreen
             StatusText = ResourceStrings2.FriendsLoadErrorText();
         }
 
-        SortMenuListByCurrentType();
         PrimaryMenu = FriendsList;
+        SortMenuListByCurrentType();
     }
 
     /// <summary>
@@ -292,7 +292,7 @@ internal sealed class FriendsMenu : ChatScreen
                         tmpItem.Menu.AddItem(new MenuItem(ResourceStrings2.DeclineText(), HighlightFont)).AddSelected(new EventHandler<ClickEventArgs>(
                             delegate(object sender3, ClickEventArgs e3)
                             {
-                                RespondToFriendRequest(GameSession.FriendRequests[FriendRequestsList.selectedIndex].friendship_id, false);
+                                RespondToFriendRequest(playerRequest.friendship_id, false);
                             }));
 
                         tmpItem.Menu.AddItem(new MenuItem(ResourceStrings2.DeclineAllText(), HighlightFont)).AddSelected(new EventHandler<ClickEventArgs>(OnDeclineAllClicked));
@@ -313,8 +313,8 @@ internal sealed class FriendsMenu : ChatScreen
             StatusText = ResourceStrings2.RequestsLoadErrorText();
         }
 
-        SortMenuListByName();
         PrimaryMenu = FriendRequestsList;
+        SortMenuListByName();
     }
 
     /// <summary>
@@ -355,8 +355,8 @@ internal sealed class FriendsMenu : ChatScreen
             StatusText = ResourceStrings2.BlockedLoadErrorText();
         }
 
-        SortMenuListByName();
         PrimaryMenu = BlockedList;
+        SortMenuListByName();
     }
 
     /// <summary>
@@ -447,7 +447,7 @@ internal sealed class FriendsMenu : ChatScreen
 
     internal void OnAcceptRequestClicked(object sender, ClickEventArgs e)
     {
-        RespondToFriendRequest(GameSession.FriendRequests[FriendRequestsList.selectedIndex].friendship_id, true);
+        RespondToFriendRequest(GameSession.FriendRequests.First(r => r.user_name == FriendRequestsList.Items[FriendRequestsList.selectedIndex].GetText()).friendship_id, true);
     }
 
     /// <summary>
