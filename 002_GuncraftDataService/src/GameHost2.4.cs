@@ -144,6 +144,11 @@ internal sealed partial class GameHost2
 					}
 				}
 			}
+			if (player == null)
+			{
+				msg.SenderConnection.Disconnect(string.Empty);
+				return playerId;
+			}
 			AppendLog(string.Concat(new object[] { player.Connection.RemoteUniqueIdentifier, ResourceStrings.ResolveString(474051060), player.Connection.RemoteEndPoint.Address, ResourceStrings.ResolveString(474052089) }));
 			AppendLog(string.Concat(ResourceStrings.ResolveString(474051024), nextPlayerId));
 			foreach (RemotePlayer value3 in roundManager.players.Values)
