@@ -145,9 +145,10 @@ internal sealed partial class GameHost2
                 }
                 away.Normalize();
                 int step = 3;
+                Vector3 origin = best.ToVector3();
                 do
                 {
-                    best = new GridPoint(best.ToVector3() - away * step);
+                    best = new GridPoint(origin - away * step);
                     step--;
                 } while (!WorldManager.IsPositionLoaded(best.X, best.Y, best.Z) && step >= 0);
             }
