@@ -145,9 +145,12 @@ internal sealed partial class GameHost2
             GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474048529));
             GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474048571) + GameState2.ModPackages.Count());
         }
-        foreach (uint id in GameState2.ModPackages.Ids)
+        else
         {
-            mapNames.Add(id, GameState2.ModPackages.Get(id).FilePath);
+            foreach (uint id in GameState2.ModPackages.Ids)
+            {
+                mapNames.Add(id, GameState2.ModPackages.Get(id).FilePath);
+            }
         }
         Server = new NetServer(networkConfig);
         Server.Start();
@@ -169,7 +172,7 @@ internal sealed partial class GameHost2
         Persistent = options.IsLocal;
         displayName = options.ServerName;
         ThreadPool.QueueUserWorkItem(new WaitCallback(GameLoop));
-        if (GameState2.ModPackages.Count() > 0)
+        if (GameState2.ModPackages != null && GameState2.ModPackages.Count() > 0)
         {
             MapInfo map = GameState2.ModPackages.Get(GameState2.ModPackages.GetIds()[0]);
             defaultMapId = map.Id;
