@@ -381,6 +381,8 @@ internal sealed class GameRoundManager
 						else if (player.SpawnDelayTicks == bestDelay && player.SpawnTimer < bestTime)
 						{
 							bestTime = player.SpawnTimer;
+							winner = player;
+							outcome = GameOutcome.XYZ_IndividualWin;
 						}
 					}
 				}
@@ -433,8 +435,9 @@ internal sealed class GameRoundManager
 						client.SubmitGameSettings(GameState2.ClientId, (GameSettings)e.Argument);
 					}
 				}
-				catch (Exception)
+				catch (Exception ex)
 				{
+					GameState2.Log.Error(ex);
 				}
 			};
 			settingsWorker.WorkerSupportsCancellation = false;
