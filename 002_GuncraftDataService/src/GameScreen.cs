@@ -293,9 +293,8 @@ internal abstract partial class GameScreen {
         // Centers the box on the block in X and Z, lifts it by half its height, then moves it by
         // the offset's components.
         Vector3 position = player.SecondaryTarget.Value.Model.ToVector3() + new Vector3(0.5f, s.Y / 2, 0.5f) + offset.ToVector3();
-        // X and Y are shrunk by 0.05 so the box sits slightly inside the block edges; Z keeps its
-        // full size.
-        Effect.World = Matrix.CreateScale(s.X - 0.05f, s.Y - 0.05f, s.Z) * Matrix.CreateTranslation(position);
+        // X, Y and Z are shrunk by 0.05 so the box sits slightly inside the block edges.
+        Effect.World = Matrix.CreateScale(s.X - 0.05f, s.Y - 0.05f, s.Z - 0.05f) * Matrix.CreateTranslation(position);
         Effect.View = GameContext.Session.Camera.GetView();
         Effect.Projection = GameContext.Session.Camera.GetProjection();
         Effect.Texture = Texture;
