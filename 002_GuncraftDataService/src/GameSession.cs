@@ -236,7 +236,7 @@ internal static class GameSession
     internal static void ResetPlayerClanTags()
     {
     	var arr = new List<string>();
-    	lock (clanTags)
+    	lock (clanTagLock)
     	{
     		foreach (var un in clanTags.Keys)
    				arr.Add(un);
@@ -300,7 +300,8 @@ internal static class GameSession
     
     internal static bool HasCachedClanTag(string username)
 	{
-		return clanTags.ContainsKey(username);
+		lock (clanTagLock)
+			return clanTags.ContainsKey(username);
 	}
 	
 	internal static string FormatPlayerName(string uname, bool overridden)
@@ -620,7 +621,10 @@ internal static class GameSession
 				{
 					GameState2.SkinPackages.alp(ID).LoadModel();
 				}
-				catch { }
+				catch (Exception ex)
+				{
+					GameState2.Log.iec(ex);
+				}
 			}
 
 		foreach (var ID in ApprovedSkinHashes)
@@ -630,7 +634,10 @@ internal static class GameSession
 				{
 					GameState2.CosmeticPackages.alp(ID).LoadModel();
 				}
-				catch { }
+				catch (Exception ex)
+				{
+					GameState2.Log.iec(ex);
+				}
 			}
 		
     	MarkApprovedGuns();
@@ -790,13 +797,13 @@ internal static class GameSession
 	            if (!File.Exists(path))
 	                DownloadImage(imageBaseUrl + t.Item3,
 	                	path);
-	            list.Add(new ImageEntry
-	            {
-	                Texture = Texture2D.FromStream(GameContext.GetDevice(),
-		                File.Open(path,
+	            using (var fs = File.Open(path,
 		                FileMode.Open,
 		                FileAccess.Read,
-		                FileShare.Read)),
+		                FileShare.Read))
+	            list.Add(new ImageEntry
+	            {
+	                Texture = Texture2D.FromStream(GameContext.GetDevice(), fs),
 	                Title = t.Item1,
 	                Caption = t.Item2
 	            });
@@ -811,9 +818,9 @@ internal static class GameSession
 	internal static List<Tuple<string,string,string>> ReadImageFeed(string url)
 	{
 	    var wrequest = WebRequest.Create(url);
-	    WebResponse wresponse = wrequest.GetResponse();
 	    var list = new List<Tuple<string,string,string>>();
 
+	    using (WebResponse wresponse = wrequest.GetResponse())
 	    using (XmlReader reader = XmlReader.Create(wresponse.GetResponseStream()))
 	    {
 	        while(reader.Read())
@@ -856,9 +863,9 @@ internal static class GameSession
 	internal static void DownloadImage(string strURL, string strPath)
 	{
 		var request = WebRequest.Create(strURL);
-		var response = request.GetResponse();
-		var imageImage = System.Drawing.Image.FromStream(response.GetResponseStream());
-		imageImage.Save(strPath);
+		using (var response = request.GetResponse())
+		using (var imageImage = System.Drawing.Image.FromStream(response.GetResponseStream()))
+			imageImage.Save(strPath);
 	}
 	
 	internal static uint ResolveSpawnHash(GameMode slr)
