@@ -28,6 +28,7 @@ internal sealed partial class GameSession2
 			if (!GameState2.DownloadSkinPackage(packages[index]))
 			{
 				SendChunkStatus(chunkId, false);
+				return;
 			}
 		}
 		SendChunkStatus(chunkId, true);
