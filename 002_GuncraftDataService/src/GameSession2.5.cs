@@ -123,9 +123,10 @@ internal sealed partial class GameSession2
 					direction = Vector3.Forward;
 				}
 				direction.Normalize();
+				GridPoint origin = best;
 				int step = 3;
 				do {
-					best = new GridPoint(best.ToVector3() - direction * (float)step);
+					best = new GridPoint(origin.ToVector3() - direction * (float)step);
 					step--;
 				} while (!WorldManager.IsPositionLoaded(best.X, best.Y, best.Z) && step >= 0);
 			}
@@ -372,12 +373,12 @@ internal sealed partial class GameSession2
 			}
 		}
 		this.ChunkOffsets = GameState2.ComputeTeamPayouts(entries);
-		float highestShare = (float)highest / (float)total;
-		float lowestShare = (float)lowest / (float)total;
+		float highestShare = (float)highest / (float)Math.Max(total, 1);
+		float lowestShare = (float)lowest / (float)Math.Max(total, 1);
 		if (GameState2.WeightCurves.ContainsKey(count)) {
 			foreach (PlayerCharacter value2 in this.Players.Values) {
 				if (!value2.IsEliminated && !value2.IsPaused && value2.Score != -1 && value2.Team != Team.XYZ_Spectator) {
-					float share = (float)value2.Score / (float)total;
+					float share = (float)value2.Score / (float)Math.Max(total, 1);
 					float highGap = 3f * (share - highestShare);
 					float lowGap = 3f * (share - lowestShare);
 					this.ChunkSizes.Add(value2.PlayerId, Tuple.Create<int, int>((int)(25 * count * (GameState2.WeightCurves[count][0] - lowGap)), (int)(25 * count * (GameState2.WeightCurves[count][count - 1] - highGap))));
@@ -419,7 +420,7 @@ internal sealed partial class GameSession2
 				}
 				for (byte x = 0; x < Chunk.ChunkSize.X; x = (byte)(x + 1)) {
 					for (byte z = 0; z < Chunk.ChunkSize.Z; z = (byte)(z + 1)) {
-						for (byte height = 1; height < Chunk.ChunkSize.Z; height = (byte)(height + 1)) {
+						for (byte height = 1; height < Chunk.ChunkSize.Y; height = (byte)(height + 1)) {
 							if (!TileTable.Tiles[(int)(byte)chunk.GetLocalBlock(x, height, z, false).Type].IsPassable) {
 								if ((float)(x + chunk.Origin.X) > max.X) {
 									max.X = x + chunk.Origin.X;
