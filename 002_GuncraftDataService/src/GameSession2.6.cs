@@ -37,7 +37,7 @@ internal sealed partial class GameSession2
 		}
 		int num = 16 / (int)interval;
 		int num2 = 16 % (int)interval;
-		bool flag6 = num2 != 0 && (localIndex >= (int)offset || (num2 + (int)offset > 16 && localIndex <= (num2 + (int)offset) % 16));
+		bool flag6 = num2 != 0 && ((localIndex >= (int)offset && localIndex < num2 + (int)offset) || (num2 + (int)offset > (int)interval && localIndex < (num2 + (int)offset) % (int)interval));
 		if (flag6)
 		{
 			num++;
@@ -140,6 +140,8 @@ internal sealed partial class GameSession2
 			if (flag)
 			{
 				GameState2.Log.Error(ResourceStrings.ResolveString(474080649));
+				this.FrameIndex = this.Limit + 1;
+				return;
 			}
 			foreach (KeyValuePair<BlockFace, Structure.BlockEntry> entry in GameState2.ContentPackages.GetStructure(this.SourceId).blocks)
 			{
