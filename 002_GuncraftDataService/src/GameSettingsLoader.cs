@@ -27,6 +27,7 @@ internal static partial class GameSettingsLoader
     private static void OnSelectionCancelled(object sender, PlayerEventArgs e)
     {
         e.SetPlayer(LoadStage.Complete);
+        GameContext.GetGame().Components.Remove((IGameComponent)sender);
         CompleteSelection();
     }
 
@@ -84,6 +85,12 @@ internal static partial class GameSettingsLoader
                 string folder = Environment.GetFolderPath(Environment.SpecialFolder.Personal, Environment.SpecialFolderOption.None);
                 GameState2.ShowMessage(string.Format(ResourceStrings2.GetUnableToSaveMessage(), folder), ResourceStrings.ResolveString(474051499), MessageBoxButtons.OK, MessageBoxIcon.None);
                 Application.Exit();
+            }
+            else
+            {
+                GameState2.Log.Write(ex);
+                ResetToDefaults();
+                hasLoadError = true;
             }
         }
     }

@@ -82,6 +82,8 @@ public class ExtrasTests
     {
         Saved(() =>
         {
+            // the new loadout is the only one, so it is the class of the round's first spawn (a class chosen later waits for a wave)
+            client.Do(() => GameSession.Profile.Loadouts.Clear());
             LoadoutListScreen list = OpenFromExtras<LoadoutListScreen>(0);
             int count = client.Do(() => GameSession.Profile.Loadouts.Count);
             client.Do(() => list.Menu.Items[count].Select(PlayerIndex.One));       // New
