@@ -240,7 +240,7 @@ internal sealed partial class StatusPanel
             SpriteHelper.secondaryTexture,
             new Vector2(
                 Position.X + 25,
-                Position.Y + _mamplUpsAndBars.Bottom - SpriteAtlas.StatIcons[(int)this.Loadout.StatTypes[0]].Height - 5),
+                Position.Y + _mamplUpsAndBars.Bottom - SpriteAtlas.StatIcons[(int)this.Loadout.StatTypes[1]].Height - 5),
             SpriteAtlas.StatIcons[(int)this.Loadout.StatTypes[1]],
             Color.White);
         // Stat silver + upValue
