@@ -105,7 +105,7 @@ internal sealed partial class HudRenderer
 		Color color2 = Color.LawnGreen * ratio;
 		Vector3 vector = color2.ToVector3() + color.ToVector3();
 		Color barColor = new Color(vector.X, vector.Y, vector.Z);
-		float barWidth = ratio * (float)SpriteAtlas.GaugeBar.Width - 20f;
+		float barWidth = System.Math.Max(0f, ratio * (float)SpriteAtlas.GaugeBar.Width - 20f);
 		SpriteHelper.FillRect(spriteBatch, new Rectangle(0, 0, 1280, 2), Color.Green);
 		SpriteHelper.FillRect(spriteBatch, new Rectangle(0, 0, 2, 720), Color.Green);
 		SpriteHelper.FillRect(spriteBatch, new Rectangle(0, 718, 1280, 2), Color.Green);
