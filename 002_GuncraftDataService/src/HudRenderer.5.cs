@@ -169,6 +169,8 @@ internal sealed partial class HudRenderer
 					entryRectangle,
 					cellBounds,
 					Color.White);
+				spriteBatch.End();
+				spriteBatch.Begin();
 				spriteBatch.DrawString(
 					Font,
 					players[entryIndex].Profile.Name,
@@ -176,6 +178,8 @@ internal sealed partial class HudRenderer
 						entryRectangle.Left,
 						entryRectangle.Bottom + textHeight / 2),
 					players[entryIndex].GetNameColor());
+				spriteBatch.End();
+				spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Opaque);
 			}
 
 			entryRectangle.Y += (cellBounds.Height + textHeight) * 2;
@@ -344,6 +348,7 @@ internal sealed partial class HudRenderer
 			if (button.Toggled)
 			{
 				AssignSelectedBlock();
+				button.Toggled = false;
 			}
 
 			buttonIndex++;
@@ -520,7 +525,7 @@ internal sealed partial class HudRenderer
 
 	private int RandomRange(int min, int max)
 	{
-		return random.Next(min - 1, max + 1);
+		return random.Next(min, max + 1);
 	}
 
 	private void DrawBorderTiles(SpriteBatch spriteBatch)
