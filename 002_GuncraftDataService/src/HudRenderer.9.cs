@@ -115,9 +115,8 @@ internal sealed partial class HudRenderer
 
                 rightPlayers.Clear();
                 spectators.Clear();
-                for (byte slot = 0; slot < GameContext.Session.Players.Count; slot++)
+                foreach (var player in GameContext.Session.Players.Values)
                 {
-                    var player = GameContext.Session.Players[slot];
 
                     if (player.IsPaused || player.IsEliminated) { continue; }
 
