@@ -68,7 +68,7 @@ static class UiAtlas
     internal static readonly Rectangle SlotFrame = new Rectangle(0, 0, 18, 18);
     internal static readonly Rectangle SlotFill = new Rectangle(2, 2, 14, 14);
 
-    internal static readonly Rectangle SlotFrameAlt = new Rectangle(17, 0, 18, 18);
+    internal static readonly Rectangle SlotFrameAlt = new Rectangle(18, 0, 18, 18);
     internal static readonly Rectangle SlotFillAlt = new Rectangle(20, 2, 14, 14);
     internal static readonly Rectangle SlotFrameActive = new Rectangle(36, 0, 18, 18);
 
