@@ -56,6 +56,11 @@ internal sealed class InputManager : GameComponent
                     }
                 }
             }
+            else
+            {
+                this.previousGamePadStates[i] = this.GamePadStates[i];
+                GamePadStates[i] = default(GamePadState);
+            }
         }
 
         this.scrollAccumulator = this.scrollAccumulator + this.GetScrollDelta();
