@@ -165,7 +165,7 @@ internal sealed class PlayerPhysics : ModeRule
             {
                 if (((Vehicle)(object)unit).GetDriver() == null)
                 {
-                    break;
+                    continue;
                 }
                 Matrix matrix2 = unit.GetWorldMatrix();
                 foreach (Hitbox hitbox2 in unit.OverlayPrimitives)
