@@ -317,7 +317,11 @@ public sealed class IsolatedStorageService : NetworkService, IFileService
                 error = exception;
             }
             ExistsEventArgs args = new ExistsEventArgs(error, exists, current.State);
-            this.existsChecked(this, args);
+            ExistsHandler handler = this.existsChecked;
+            if (handler != null)
+            {
+                handler(this, args);
+            }
             this.ReleaseState(current);
             this.EndOperation();
         }), operation);
@@ -325,7 +329,7 @@ public sealed class IsolatedStorageService : NetworkService, IFileService
 
     public void BeginListAll(string folder)
     {
-        this.BeginListFolder(folder, null);
+        this.BeginListWithState(folder, null);
     }
 
     public void BeginListWithState(string folder, object state)
@@ -359,7 +363,11 @@ public sealed class IsolatedStorageService : NetworkService, IFileService
                 error = exception;
             }
             ErrorDetails args = new ErrorDetails(error, files, current.State);
-            this.listCompleted(this, args);
+            ListHandler handler = this.listCompleted;
+            if (handler != null)
+            {
+                handler(this, args);
+            }
             this.ReleaseState(current);
             this.EndOperation();
         }), operation);
@@ -378,7 +386,11 @@ public sealed class IsolatedStorageService : NetworkService, IFileService
             error = exception;
         }
         ErrorResult result = new ErrorResult(error, operation.State);
-        this.saveCompleted(this, result);
+        SaveHandler handler = this.saveCompleted;
+        if (handler != null)
+        {
+            handler(this, result);
+        }
         this.ReleaseState(operation);
         this.EndOperation();
     }
@@ -396,7 +408,11 @@ public sealed class IsolatedStorageService : NetworkService, IFileService
             error = exception;
         }
         ErrorResult result = new ErrorResult(error, operation.State);
-        this.loadCompleted(this, result);
+        LoadHandler handler = this.loadCompleted;
+        if (handler != null)
+        {
+            handler(this, result);
+        }
         this.ReleaseState(operation);
         this.EndOperation();
     }
@@ -414,7 +430,11 @@ public sealed class IsolatedStorageService : NetworkService, IFileService
             error = exception;
         }
         ErrorResult result = new ErrorResult(error, operation.State);
-        this.deleteCompleted(this, result);
+        DeleteHandler handler = this.deleteCompleted;
+        if (handler != null)
+        {
+            handler(this, result);
+        }
         this.ReleaseState(operation);
         this.EndOperation();
     }
