@@ -102,7 +102,6 @@ internal sealed class ItemUpdateRegistry : Dictionary<short, MonsterActor>
          }
       foreach (short key in keysToRemove)
          {
-         base[key].SendRemoval();
          this.Unregister(key);
          }
       }
