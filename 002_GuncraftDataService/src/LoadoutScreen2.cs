@@ -210,7 +210,10 @@ internal sealed class LoadoutScreen2 : MenuScreen3
             }
             GameSession.SubscribeToServer();
             this.Loadout = GameSession.Profile.Loadouts[this.loadoutIndex];
+            this.InfoPanel.Loadout = this.Loadout;
             this.RefreshItems();
+            this.preview.loadout = this.Loadout;
+            this.preview.ResolveAttachments();
             this.LayoutItems(this.Menu);
         });
         base.AddItem(ResourceStrings2.SaveLabel(), delegate(object sender, ClickEventArgs e)
@@ -376,6 +379,7 @@ internal sealed class LoadoutScreen2 : MenuScreen3
             }
             else
             {
+                this.Loadout.HasCustomSkin = false;
                 this.Loadout.Skin = AcquisitionMethod.Crafty;
                 this.skinItem.Text = this.Loadout.Skin.ToString();
             }
