@@ -76,7 +76,10 @@ internal sealed class LogUploader
 			};
 			LogUploader.client.UploadProgressChanged += new System.Net.UploadProgressChangedEventHandler(LogUploader.OnUploadProgressChanged);
 			LogUploader.client.UploadFileCompleted += new System.Net.UploadFileCompletedEventHandler(LogUploader.OnUploadCompleted);
-			LogUploader.CompressFile(path, str3);
+			if (!LogUploader.CompressFile(path, str3))
+			{
+				throw new System.IO.IOException();
+			}
 			LogUploader.client.UploadFileAsync(LogUploader.uploadUri, ResourceStrings.ResolveString(474076847), str3);
 		}
 		catch (System.Exception exception)
@@ -89,6 +92,13 @@ internal sealed class LogUploader
 
 	private static void OnUploadCompleted(object sender, System.Net.UploadFileCompletedEventArgs args)
 	{
+		if (args.Error != null)
+		{
+			GameState2.Log.iee(args.Error);
+			System.Windows.Forms.MessageBox.Show(ResourceStrings2.bsy());
+			LogUploader.dialog.Close();
+			return;
+		}
 		if (GameContext.Session != null && GameContext.Session.Config.IsHost && !LogUploader.retried)
 		{
 			try
@@ -103,7 +113,10 @@ internal sealed class LogUploader
 				strArrays[5] = ResourceStrings.ResolveString(474076837);
 				string str3 = System.IO.Path.Combine(directoryName, string.Concat(strArrays));
 				LogUploader.retried = true;
-				LogUploader.CompressFile(path, str3);
+				if (!LogUploader.CompressFile(path, str3))
+				{
+					throw new System.IO.IOException();
+				}
 				LogUploader.client.UploadFileAsync(LogUploader.uploadUri, ResourceStrings.ResolveString(474076847), str3);
 			}
 			catch (System.Exception exception)
