@@ -47,6 +47,7 @@ internal sealed class LoginScreen : MenuScreen3
                 byte[] bytes2 = Encoding.UTF8.GetBytes(password);
 
                 hashBytes = hmacsha.ComputeHash(bytes2);
+                ((IDisposable)hmacsha).Dispose();
                 UserInfo userInfo = new UserInfo
                 {
                     user_name = userName,
