@@ -615,9 +615,9 @@ internal sealed class MainGame : Game
 		if (InputBindings.IsBackspaceOrModifierHeld())
 		{
 			GameContext.GetDevice().SetRenderTarget(null);
-			string filename = string.Format("/screenshot-{0:yyyy-MM-dd_hh-mm-ss}.jpg", DateTime.Now);
+			string filename = string.Format("/screenshot-{0:yyyy-MM-dd_HH-mm-ss}.jpg", DateTime.Now);
 			DirectoryInfo directoryInfo = Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + "/guncraft-shots");
-			using (var stream = File.OpenWrite(directoryInfo.FullName + "/" + filename))
+			using (var stream = File.Create(directoryInfo.FullName + "/" + filename))
 			{
 				this.sceneTarget.SaveAsJpeg(stream, this.sceneTarget.Width, this.sceneTarget.Height);
 			}
@@ -783,7 +783,7 @@ internal sealed class MainGame : Game
 				spriteBatch_.Begin(SpriteSortMode.Deferred, BlendState.Additive, null, null, null);
 				SpriteHelper.DrawBackground(spriteBatch_, (float)stopWatch_.Elapsed.TotalSeconds * 5f);
 				spriteBatch_.End();
-				int tipIndex = (int)(stopWatch_.Elapsed.TotalSeconds * 5.0) % MainGame.tips.Length;
+				int tipIndex = (int)(stopWatch_.Elapsed.TotalSeconds / 5.0) % MainGame.tips.Length;
 				spriteBatch_.Begin(SpriteSortMode.Deferred, null, SamplerState.PointClamp, null, null);
 				if (this.ShowLoadingProgress)
 				{
