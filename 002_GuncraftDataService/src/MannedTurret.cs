@@ -80,8 +80,8 @@ internal sealed class MannedTurret : Vehicle
 
         if (other == GameContext.Session.GetLocalPlayer())
         {
-            GameContext.Session.Camera.SetPitch(Yaw);
-            GameContext.Session.Camera.SetYaw(-Scale);
+            GameContext.Session.Camera.SetYaw(Yaw);
+            GameContext.Session.Camera.SetPitch(-Scale);
         }
     }
 
