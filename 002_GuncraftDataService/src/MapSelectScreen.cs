@@ -157,6 +157,7 @@ internal sealed class MapSelectScreen : MenuScreen3
         }
         if (this.secondaryTab.Toggled || this.tabSwitchPending)
         {
+            this.secondaryTab.Toggled = false;
             if (this.primaryTabActive)
             {
                 this.primaryTabActive = !this.primaryTabActive;
@@ -177,12 +178,16 @@ internal sealed class MapSelectScreen : MenuScreen3
                     }
                 }
                 else
+                {
                     this.selectedIndex = 0;
+                    this.topRow = 0;
+                }
                 this.tabSwitchPending = false;
             }
         }
         if (this.primaryTab.Toggled || this.tabSwitchPending)
         {
+            this.primaryTab.Toggled = false;
             if (!this.primaryTabActive)
             {
                 this.primaryTabActive = !this.primaryTabActive;
@@ -203,7 +208,10 @@ internal sealed class MapSelectScreen : MenuScreen3
                     }
                 }
                 else
+                {
                     this.selectedIndex = 0;
+                    this.topRow = 0;
+                }
                 this.tabSwitchPending = false;
             }
         }
