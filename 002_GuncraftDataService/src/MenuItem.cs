@@ -76,7 +76,7 @@ internal class MenuItem {
         var vector = new Vector2(Position.X + Offset + 1, Position.Y - scrollOffset + 1);
         spriteBatch.DrawString(Font, text, new Vector2(vector.X, vector.Y),
             GetTextColor(true));
-        spriteBatch.DrawString(Font, text, vector, GetTextColor(false));
+        spriteBatch.DrawString(Font, text, new Vector2(vector.X - 1, vector.Y - 1), GetTextColor(false));
     }
 
     internal virtual void DrawBackground(bool isSelected, float scrollOffset)
