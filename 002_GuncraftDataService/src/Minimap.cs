@@ -8,6 +8,7 @@ internal sealed class Minimap {
     private Rectangle drawArea;
 
     private readonly Vector2 viewSize = new Vector2(340f, 250f);
+    private readonly RasterizerState scissorRasterizer = new RasterizerState { ScissorTestEnable = true };
 
     internal Minimap(Vector2 position) {
         this.position = position;
@@ -65,8 +66,7 @@ internal sealed class Minimap {
                 MathHelper.Clamp(GameContext.Session.Camera.GetPosition().Z, WorldManager.WorldBounds.Min.Z + viewSize.Y / 2f,
                 WorldManager.WorldBounds.Max.Z - viewSize.Y / 2f));
 
-        RasterizerState rasterizer = new RasterizerState();
-        rasterizer.ScissorTestEnable = true;
+        RasterizerState rasterizer = scissorRasterizer;
         spriteBatch.Begin(SpriteSortMode.Deferred, null, null, null, rasterizer, null, Matrix.CreateTranslation(-
             center.X, -center.Z, 0f) * Matrix.CreateTranslation(drawArea.X + drawArea.Width /
             2f, drawArea.Y + drawArea.Height / 2f, 0f));
