@@ -135,7 +135,7 @@ internal sealed partial class ModelEditorScreen : MenuScreen3
 		{
 			pelletStat = (ScoreDisplay)Menu.AddItem(new ScoreDisplay(ResourceStrings2.PelletsLabel(), null, false, slotStats));
 		}
-		if (GameContext.Session.Preferences.Mode != ModelKind.CapturePoints || GameContext.Session.Preferences.Mode != ModelKind.AIDom)
+		if (GameContext.Session.Preferences.Mode != ModelKind.CapturePoints && GameContext.Session.Preferences.Mode != ModelKind.AIDom)
 		{
 			tertiaryToggle = (Toggle)Menu.AddItem(new Toggle(ResourceStrings2.ResourceText055(), false, null, 5));
 			tertiaryToggle.AddSelected(new System.EventHandler<ClickEventArgs>(OnTertiaryToggled));
@@ -246,6 +246,11 @@ internal sealed partial class ModelEditorScreen : MenuScreen3
 				{
 					GameState2.Log.LogException(exception);
 					System.Net.HttpWebResponse response = (System.Net.HttpWebResponse)exception.Response;
+					if (response == null)
+					{
+						statusMessage = ResourceStrings2.UploadRejectedText();
+						return;
+					}
 					int statusCode = (int)response.StatusCode;
 					switch (statusCode)
 					{
@@ -342,7 +347,7 @@ internal sealed partial class ModelEditorScreen : MenuScreen3
 				zoomStat.Multiplier = SlotStats[(int)preferences.Mode][PartSlot.SecondaryMode].Multiplier;
 				points -= secondaryToggle.Cost;
 			}
-			if (preferences.AllowVoting)
+			if (preferences.AllowVoting && tertiaryToggle != null)
 			{
 				tertiaryToggle.ShowIcon = true;
 				points -= tertiaryToggle.Cost;
@@ -902,7 +907,7 @@ internal sealed partial class ModelEditorScreen : MenuScreen3
 		}
 		if (zoomStat.GetLevel() > zoomStat.MaxLevel)
 		{
-			points += zoomStat.MaxLevel - zoomStat.GetLevel();
+			points += zoomStat.GetLevel() - zoomStat.MaxLevel;
 			zoomStat.SetLevel(zoomStat.MaxLevel);
 		}
 	}
@@ -934,7 +939,6 @@ internal sealed partial class ModelEditorScreen : MenuScreen3
 			{
 				secondaryToggle.ShowIcon = true;
 				points -= secondaryToggle.Cost;
-				texturePath = string.Empty;
 				zoomStat.MaxLevel = SlotStats[(int)GameContext.Session.Preferences.Mode][PartSlot.SecondaryMode].MaxLevel;
 				zoomStat.BaseValue = SlotStats[(int)GameContext.Session.Preferences.Mode][PartSlot.SecondaryMode].BaseValue;
 				zoomStat.Step = SlotStats[(int)GameContext.Session.Preferences.Mode][PartSlot.SecondaryMode].Step;
@@ -962,7 +966,7 @@ internal sealed partial class ModelEditorScreen : MenuScreen3
 		}
 		if (zoomStat.GetLevel() > zoomStat.MaxLevel)
 		{
-			points += zoomStat.MaxLevel - zoomStat.GetLevel();
+			points += zoomStat.GetLevel() - zoomStat.MaxLevel;
 			zoomStat.SetLevel(zoomStat.MaxLevel);
 		}
 	}
@@ -1028,6 +1032,9 @@ internal sealed partial class ModelEditorScreen : MenuScreen3
 			GameState2.Log.LogException(exception);
 			GameState2.Log.Flush();
 			GameState2.ShowMessage(ResourceStrings2.TestPrepareFailedText(), ResourceStrings.ResolveString(474073142), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.None);
+			GameContext.Session.GetLocalPlayer().InputEnabled = true;
+			GameContext.Session.MapName = null;
+			return;
 		}
 		WeaponModel2 model = new WeaponModel2
 		{
@@ -1174,7 +1181,7 @@ internal sealed partial class ModelEditorScreen : MenuScreen3
 				binaryWriter.Write((reloadStat == null) ? 1000 : ((int)reloadStat.ComputeScore()));
 				binaryWriter.Write((reloadStat == null) ? 1000 : ((int)reloadStat.ComputeScore() / 2));
 				binaryWriter.Write((equipStat == null) ? 1000 : ((int)equipStat.ComputeScore()));
-				binaryWriter.Write((equipStat == null) ? 1000 : ((int)equipStat.ComputeScore() - 20));
+				binaryWriter.Write((equipStat == null) ? 1000 : ((int)equipStat.ComputeScore() / 2));
 				binaryWriter.Write(25);
 				binaryWriter.Write(GameContext.Session.Preferences.Mode != ModelKind.DomBlocks);
 				binaryWriter.Write((damageStat == null) ? 0 : ((int)damageStat.ComputeScore()));
@@ -1266,6 +1273,7 @@ internal sealed partial class ModelEditorScreen : MenuScreen3
 					{
 						statusMessage = ResourceStrings2.TextureTooLargeText();
 					}
+					texture2D.Dispose();
 				}
 			}
 			catch (System.IO.FileNotFoundException)
