@@ -207,6 +207,7 @@ internal sealed class PagedMenuScreen : MenuScreen3
                 this.transitionAmount = 0f;
                 Menu = this.currentState == EventIds.XYZ_Shoot ? this.shootPage : this.currentState == EventIds.XYZ_Build ? this.buildPage : this.menuPage;
                 Menu.ZoomFactor = 0f;
+                UpdateTitle();
             }
         }
     }
