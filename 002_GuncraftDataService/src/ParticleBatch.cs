@@ -130,8 +130,8 @@ internal sealed class ParticleBatch
         textureAdd = new Vector2(((float)rectangle.Width / totalCols) / this.texture.Width, ((float)rectangle.Height / totalCols) / this.texture.Height);
 
         return new Vector2(
-            RandomExtensions.NextFloat(random, (float)rectangle.X / this.texture.Width, ((float)rectangle.Right - textureAdd.X) / this.texture.Width),
-            RandomExtensions.NextFloat(random, (float)rectangle.Y / this.texture.Height, ((float)rectangle.Bottom - textureAdd.Y) / this.texture.Height));
+            RandomExtensions.NextFloat(random, (float)rectangle.X / this.texture.Width, (float)rectangle.Right / this.texture.Width - textureAdd.X),
+            RandomExtensions.NextFloat(random, (float)rectangle.Y / this.texture.Height, (float)rectangle.Bottom / this.texture.Height - textureAdd.Y));
     }
 
     /// <summary>
