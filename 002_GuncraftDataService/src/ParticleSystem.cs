@@ -12,6 +12,7 @@ internal sealed class ParticleSystem {
     }
     internal void Emit(IParticleSource source) {
         if (particleCount > 20000) {
+            source.Dispose();
             return;
         }
         ParticleBatch batch;
