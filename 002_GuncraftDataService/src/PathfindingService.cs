@@ -159,12 +159,15 @@ internal static partial class PathfindingService
 			{
 				request.Value.Agent.UpdatePath();
 				stopwatch.Stop();
-				PathfindingService.totalSeconds += (float)stopwatch.Elapsed.TotalSeconds;
-				PathfindingService.completedCount++;
-				bool flag5 = stopwatch.Elapsed.TotalSeconds > (double)PathfindingService.maxSeconds;
-				if (flag5)
+				lock (PathfindingService.syncLock)
 				{
-					PathfindingService.maxSeconds = (float)stopwatch.Elapsed.TotalSeconds;
+					PathfindingService.totalSeconds += (float)stopwatch.Elapsed.TotalSeconds;
+					PathfindingService.completedCount++;
+					bool flag5 = stopwatch.Elapsed.TotalSeconds > (double)PathfindingService.maxSeconds;
+					if (flag5)
+					{
+						PathfindingService.maxSeconds = (float)stopwatch.Elapsed.TotalSeconds;
+					}
 				}
 				return;
 			}
@@ -185,7 +188,12 @@ internal static partial class PathfindingService
 					}
 				}
 			}
-			PathfindingService.PathNode node = list[PathfindingService.random.Next(list.Count)];
+			int pick;
+			lock (PathfindingService.random)
+			{
+				pick = PathfindingService.random.Next(list.Count);
+			}
+			PathfindingService.PathNode node = list[pick];
 			open.Remove(node.Position);
 			list.Clear();
 			bool flag8 = node.Position.X == request.Value.Target.X && node.Position.Z == request.Value.Target.Z && request.Value.Agent.IsPassable(node);
@@ -193,12 +201,15 @@ internal static partial class PathfindingService
 			{
 				request.Value.Agent.SetPath(PathfindingService.BuildPath(node), WorldManager.GetChunkAt(request.Value.Origin.ToVector3()).ChangeCount);
 				stopwatch.Stop();
-				PathfindingService.totalSeconds += (float)stopwatch.Elapsed.TotalSeconds;
-				PathfindingService.completedCount++;
-				bool flag9 = stopwatch.Elapsed.TotalSeconds > (double)PathfindingService.maxSeconds;
-				if (flag9)
+				lock (PathfindingService.syncLock)
 				{
-					PathfindingService.maxSeconds = (float)stopwatch.Elapsed.TotalSeconds;
+					PathfindingService.totalSeconds += (float)stopwatch.Elapsed.TotalSeconds;
+					PathfindingService.completedCount++;
+					bool flag9 = stopwatch.Elapsed.TotalSeconds > (double)PathfindingService.maxSeconds;
+					if (flag9)
+					{
+						PathfindingService.maxSeconds = (float)stopwatch.Elapsed.TotalSeconds;
+					}
 				}
 				return;
 			}
@@ -221,15 +232,18 @@ internal static partial class PathfindingService
 			PathfindingService.TryAddNeighbor(new PathfindingService.PathNode(node.Position, 0, 1, 1, request.Value.Target, node), request, closed, open);
 			PathfindingService.TryAddNeighbor(new PathfindingService.PathNode(node.Position, 1, 1, 0, request.Value.Target, node), request, closed, open);
 			closed.Add(node.Position, node);
-			bool flag10 = closed.Count > PathfindingService.peakOpen;
-			if (flag10)
+			lock (PathfindingService.syncLock)
 			{
-				PathfindingService.peakOpen = closed.Count;
-			}
-			bool flag11 = open.Count > PathfindingService.peakQueue;
-			if (flag11)
-			{
-				PathfindingService.peakQueue = open.Count;
+				bool flag10 = closed.Count > PathfindingService.peakOpen;
+				if (flag10)
+				{
+					PathfindingService.peakOpen = closed.Count;
+				}
+				bool flag11 = open.Count > PathfindingService.peakQueue;
+				if (flag11)
+				{
+					PathfindingService.peakQueue = open.Count;
+				}
 			}
 		}
 	}
