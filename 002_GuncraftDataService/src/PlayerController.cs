@@ -569,8 +569,11 @@ internal class PlayerController : ModeRule
             moveVelocity = (((Owner).LastTarget).Position - (Owner).Position);
             float speed = (moveVelocity.Length() / 0.1f);
             moveVelocity.Y = 0f;
-            moveVelocity.Normalize();
-            (moveVelocity) *= (speed);
+            if (moveVelocity != Vector3.Zero)
+            {
+                moveVelocity.Normalize();
+                (moveVelocity) *= (speed);
+            }
         }
         else
         {
