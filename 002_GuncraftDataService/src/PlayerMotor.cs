@@ -278,6 +278,7 @@ internal sealed class PlayerMotor : ModeRule
         while (attempt < 4 && !resolved)
         {
           tank.Position -= push;
+          corrected = tank.Position;
           resolved = !ResolveCollisions(out push, elapsed, false);
           attempt++;
         }
@@ -427,9 +428,9 @@ internal sealed class PlayerMotor : ModeRule
         back.Y = FindSurfaceHeight(ref back, WorldManager.GetBlockAt(back), minY);
 
         int newMin = (cornerMin != Vector3.Zero) ? ((int)((cornerMin.Y - tank.boundsCornerMin.Y) * 2f)) : offsetMin;
-        int newMaxX = (cornerMaxX != Vector3.Zero) ? ((int)((cornerMaxX.Y - tank.boundsCornerMaxX.Y) * 2f)) : offsetMin;
-        int newMaxZ = (cornerMaxZ != Vector3.Zero) ? ((int)((cornerMaxZ.Y - tank.boundsCornerMaxZ.Y) * 2f)) : offsetMin;
-        int newMax = (cornerMax != Vector3.Zero) ? ((int)((cornerMax.Y - tank.boundsCornerMax.Y) * 2f)) : offsetMin;
+        int newMaxX = (cornerMaxX != Vector3.Zero) ? ((int)((cornerMaxX.Y - tank.boundsCornerMaxX.Y) * 2f)) : offsetMaxX;
+        int newMaxZ = (cornerMaxZ != Vector3.Zero) ? ((int)((cornerMaxZ.Y - tank.boundsCornerMaxZ.Y) * 2f)) : offsetMaxZ;
+        int newMax = (cornerMax != Vector3.Zero) ? ((int)((cornerMax.Y - tank.boundsCornerMax.Y) * 2f)) : offsetMax;
         int newFront = (front != Vector3.Zero) ? ((int)((front.Y - (tank.boundsCornerMin.Y + tank.boundsCornerMaxX.Y) / 2f) * 2f)) : offsetFront;
         int newBack = (back != Vector3.Zero) ? ((int)((back.Y - (tank.boundsCornerMaxZ.Y + tank.boundsCornerMax.Y) / 2f) * 2f)) : offsetBack;
 
