@@ -622,7 +622,7 @@ internal static class ProjectileManager {
                         return true;
                     }
 
-                    if (cell.X == WorldManager.TeamAnchor.X) {
+                    if (WorldManager.BoundaryAxes == WorldManager.AxisFlags.X && cell.X == WorldManager.TeamAnchor.X) {
                         distance = Vector3.Distance(
                             cell.ToVector3(),
                             start);
@@ -1771,6 +1771,8 @@ internal static class ProjectileManager {
                 } else {
                     MarkForRemoval(projectile);
                 }
+
+                return true;
             }
         }
 
