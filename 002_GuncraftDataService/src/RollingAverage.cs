@@ -34,6 +34,6 @@ internal sealed class RollingAverage {
     }
 
     public float Average() {
-        return count == 0 ? 0.1f : sum / count;
+        return count == 0 ? 0f : sum / count;
     }
 }
