@@ -274,7 +274,7 @@ internal sealed class RotatingTurret : Vehicle
 			}
 
 			foreach (Occupant player in GameContext.Session.GetLocalPlayer().WeaponSlots)
-				if (player.Item.ItemType == VehicleKind.XYZ_AC1337)
+				if (player != null && player.Item.ItemType == VehicleKind.XYZ_AC1337)
 				{
 					player.Item.SendDropRequest(GameContext.Session.GetLocalPlayer());
 					player.IsActive = false;
