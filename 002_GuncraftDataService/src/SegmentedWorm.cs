@@ -124,7 +124,7 @@ internal abstract class SegmentedWorm : PathWalker
         Matrix world = Matrix.CreateScale(segmentRadius) * Matrix.CreateRotationX(0f - Scale) * Matrix.CreateRotationY(Yaw) * matrix;
         DrawModelMeshes(Slots[0], skinTransforms, world, SegmentedWorm.textures[textureIndex], new Vector3(0.5f, 0.5f, 0.5f), Vector4.One);
         matrix *= Matrix.CreateTranslation(segments[0].Position - Position);
-        world = Matrix.CreateRotationX(0f - segments[0].Pitch) * Matrix.CreateRotationY(segments[0].Yaw) * matrix;
+        world = Matrix.CreateScale(segmentRadius) * Matrix.CreateRotationX(0f - segments[0].Pitch) * Matrix.CreateRotationY(segments[0].Yaw) * matrix;
         DrawModelMeshes(Slots[1], skinTransforms, world, SegmentedWorm.textures[textureIndex], new Vector3(0.5f, 0.5f, 0.5f), Vector4.One);
         for (int i = 1; i < segments.Count; i++)
         {
