@@ -231,12 +231,14 @@ internal sealed class SettingsScreen : MenuScreen3
         {
             masterVolume = masterVolumeSlider.Value = GameSession.ToScaleSlider(GameSession.DefaultMasterVolume);
             effectsVolume = effectsVolumeSlider.Value = GameSession.ToScaleSlider(GameSession.DefaultEffectsVolume);
-            hintsToggle.ShowIcon = false;
+            showHints = hintsToggle.ShowIcon = false;
             uiScale = uiScaleSlider.Value = GameSession.DefaultUiScale;
             fullscreenToggle.ShowIcon = false;
-            namesToggle.ShowIcon = false;
+            showNames = namesToggle.ShowIcon = false;
             crosshairToggle.ShowIcon = true;
+            GameSession.ShowCrosshair = true;
             minimapToggle.ShowIcon = true;
+            GameSession.ShowMinimap = true;
             fieldOfView = fovSlider.Value = GameSession.RadiansToFovSlider(GameSession.DefaultFieldOfView);
         });
         gameOptionToggle.AddSelected((sender, e) =>
