@@ -159,7 +159,7 @@ static class SpriteHelper
             List<string> list2 = list;
             int j = 0;
             int k = 0;
-            for (int i = 0; i < (int)num2 && i < list2.Count; i++)
+            for (int i = 0; i < list2.Count; i++)
             {
                 if (list2[i].Length > num)
                 {
