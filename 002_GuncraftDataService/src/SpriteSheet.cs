@@ -33,7 +33,7 @@ internal sealed class SpriteSheet
         int column = frame % this.columns;
         int row = frame / this.columns;
 
-        if (row > this.rows)
+        if (row >= this.rows)
         {
             throw new IndexOutOfRangeException(ResourceStrings.ResolveString(474022163));
         }
