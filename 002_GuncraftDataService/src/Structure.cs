@@ -133,12 +133,20 @@ internal sealed class Structure : AssetBase
                         {
                             this.jbl = System.IO.Path.GetFileNameWithoutExtension(this.jbk);
                         }
+                        bool firstBlock = true;
                         try
                         {
                             for (;;)
                             {
                                 BlockFace position = new BlockFace(binaryReader.ReadInt32(), binaryReader.ReadInt32(), binaryReader.ReadInt32());
                                 this.SetMaxHeight(Math.Max((uint)position.jjg, this.GetMaxHeight()));
+                                if (firstBlock)
+                                {
+                                    this.minX = this.maxX = position.jjf;
+                                    this.minY = this.maxY = position.jjg;
+                                    this.minZ = this.maxZ = position.jjh;
+                                    firstBlock = false;
+                                }
                                 this.minX = Math.Min(position.jjf, this.minX);
                                 this.minY = Math.Min(position.jjg, this.minY);
                                 this.minZ = Math.Min(position.jjh, this.minZ);
