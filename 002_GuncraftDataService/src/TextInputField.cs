@@ -340,9 +340,10 @@ internal sealed class TextInputField : MenuItem
 		if (active || m_isEditing)
 		{
 			// If the string is too long, cut off start and display the end
-			if (Font.MeasureString(Text).X + 10 > textBoxRect.Width)
+			float textW = Font.MeasureString(IsMasked ? new string('*', Text.Length) : Text).X;
+			if (textW + 10 > textBoxRect.Width)
 			{
-				m_scrollTx = Font.MeasureString(Text).X + 10 - textBoxRect.Width;
+				m_scrollTx = textW + 10 - textBoxRect.Width;
 				m_hasScrolled = true;
 			}
 			else
