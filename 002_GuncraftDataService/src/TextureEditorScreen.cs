@@ -70,6 +70,11 @@ internal sealed class TextureEditorScreen : MenuScreen3
 
                 if (txU.Width == TextureSize && txU.Height == TextureSize)
                 {
+                    if (this.textureA != null)
+                    {
+                        this.textureA.Dispose();
+                    }
+
                     this.textureA = txU;
                     this.filenameA = open.FileName;
 
@@ -153,7 +158,7 @@ internal sealed class TextureEditorScreen : MenuScreen3
         }
 
         string tempPath = Path.GetTempPath();
-        string saveFileName = Path.Combine(tempPath, label.Text + ResourceStrings.ResolveString(474050419));
+        string saveFileName = Path.Combine(tempPath, string.Join("_", label.Text.Split(Path.GetInvalidFileNameChars())) + ResourceStrings.ResolveString(474050419));
         try
         {
             WriteArchive(saveFileName);
@@ -194,6 +199,7 @@ internal sealed class TextureEditorScreen : MenuScreen3
                 client.UploadFile(GameState2.GetBaseInstallPath() + ResourceStrings.ResolveString(474050474), signedZipFilenameB);
                 File.Delete(signedZipFilenameB);
                 File.Delete(signedZipFilenameA);
+                this.errMessage = ResourceStrings2.UploadDoneMessage();
             }
             catch (WebException err)
             {
@@ -222,8 +228,6 @@ internal sealed class TextureEditorScreen : MenuScreen3
                 }
             }
         }
-
-        this.errMessage = ResourceStrings2.UploadDoneMessage();
     }
 
     internal void ExportTexture(object sender, ClickEventArgs e)
@@ -247,6 +251,11 @@ internal sealed class TextureEditorScreen : MenuScreen3
 
     private void MakeNewColors()
     {
+        if (this.textureC != null)
+        {
+            this.textureC.Dispose();
+        }
+
         this.textureC = new Texture2D(GameContext.GetDevice(), TextureSize, TextureSize);
 
         Color[] colorsize = new Color[TextureSize * TextureSize];
@@ -286,6 +295,11 @@ internal sealed class TextureEditorScreen : MenuScreen3
                 if (txU.Width == TextureSize && txU.Height == TextureSize)
                 {
                     this.filenameB = open.FileName;
+                    if (this.textureB != null)
+                    {
+                        this.textureB.Dispose();
+                    }
+
                     this.textureB = txU;
 
                     (sender as MenuItem).SetText(GameContext.WithSuffix(ResourceStrings2.MaskTextureLabel()) + Path.GetFileName(this.filenameB));
