@@ -92,7 +92,7 @@ sealed class UnitController : ModeRule
         else
         {
             direction = worm.GetTarget().Position - worm.Position;
-            if (direction.X + direction.Z >= 2f)
+            if (Math.Abs(direction.X) + Math.Abs(direction.Z) >= 2f)
             {
                 direction.Y = -worm.Position.Y + 2f;
             }
