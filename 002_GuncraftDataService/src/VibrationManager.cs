@@ -13,7 +13,7 @@ public sealed class VibrationManager : GameComponent
   /// <summary>
   /// Upper bound that motor power requests are clamped to.
   /// </summary>
-  const float PowerScale = 100;
+  const float PowerScale = 1;
 
   /// <summary>
   /// Singleton.
