@@ -28,9 +28,11 @@ internal sealed class WaveSpawner
 	{
 		_world = w;
 		waves = new List<RenderBatch>();
-		XmlTextReader docReader = new XmlTextReader(GameState2.GetExeDirectory() + ResourceStrings.ResolveString(474038353));
-		docReader.XmlResolver = null;
-		if (!docReader.EOF)	ReadChargen(docReader); // parse all nodes
+		using (XmlTextReader docReader = new XmlTextReader(GameState2.GetExeDirectory() + ResourceStrings.ResolveString(474038353)))
+		{
+			docReader.XmlResolver = null;
+			if (!docReader.EOF)	ReadChargen(docReader); // parse all nodes
+		}
 		statusText = string.Format(ResourceStrings2.WaveLabelFormat(), 1);
 	}
 
