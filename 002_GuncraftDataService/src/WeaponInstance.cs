@@ -77,7 +77,7 @@ sealed class WeaponInstance
         }
         if (Data.Rules.SupportsAim && Owner.GetWeapons().IsZoomed && Ammo > Data.Rules.AimedMaximum)
         {
-            Ammo = Data.Rules.AimedMaximum / 2;
+            Ammo = Data.Rules.AimedMaximum;
         }
     }
 
