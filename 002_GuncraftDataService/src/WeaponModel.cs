@@ -124,7 +124,7 @@ using System.Collections.Generic;
                 modelId = value;
                 PreviousWeaponType = WeaponKind.None;
                 weaponType = WeaponKind.None;
-                WeaponModel2 model = GameState2.SkinPackages.GetPackage(modelId.Value);
+                WeaponModel2 model = modelId.HasValue ? GameState2.SkinPackages.GetPackage(modelId.Value) : null;
                 if (model != null && model.Profile != null)
                     AttachPoint = model.Profile.Sound;
                 RebuildPlayers();
@@ -589,8 +589,7 @@ using System.Collections.Generic;
         {
             if (BasePlayer != null)
             {
-                if (BasePlayer.Direction != Direction.Backward ||
-                    !BasePlayer.IsFinished)
+                if (BasePlayer.Direction != Direction.Backward)
                 {
                     BasePlayer.StartClip(baseClip, Direction.Backward, Loop.PlayOnce);
                 }
