@@ -262,7 +262,11 @@ internal sealed class WeaponModel2 : AssetBase
         GameContext.GetDevice().SetRenderTarget((RenderTarget2D) null);
         using (Stream stream = (Stream) File.OpenWrite(path2))
           ((Texture2D) renderTarget2D).SaveAsPng(stream, ((Texture2D) renderTarget2D).Width, ((Texture2D) renderTarget2D).Height);
+        basicEffect.Dispose();
+        renderTarget2D.Dispose();
       }
+      if (this.GetPreviewTexture() != null)
+        this.GetPreviewTexture().Dispose();
       using (FileStream fileStream = new FileStream(path2, FileMode.Open, FileAccess.Read))
         this.SetPreviewTexture(Texture2D.FromStream((GraphicsDevice) GameContext.GetDevice(), (Stream) fileStream));
       if (this.Kind != ModelKind.XYZ_Melee)
@@ -270,6 +274,7 @@ internal sealed class WeaponModel2 : AssetBase
     }
     catch (Exception ex)
     {
+      GameContext.GetDevice().SetRenderTarget((RenderTarget2D) null);
       GameState2.Log.LogException(ex);
       this.SetPreviewTexture((Texture2D) null);
     }
