@@ -153,7 +153,7 @@ internal sealed class WeaponSelector : GameScreen
 
     internal Structure GetSelectedWeapon()
     {
-        if ((GetSelectedIndex() >= 0) && (weapons.Count != 0))
+        if ((GetSelectedIndex() >= 0) && (GetSelectedIndex() < weapons.Count))
         {
             return weapons[GetSelectedIndex()];
         }
