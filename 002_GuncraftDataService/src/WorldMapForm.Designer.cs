@@ -160,7 +160,7 @@ partial class WorldMapForm
       // 
       this.PosZ.Location = new System.Drawing.Point(162, 503);
       this.PosZ.Maximum = new decimal(new int[] {
-            1000000,
+            100000000,
             0,
             0,
             0});
