@@ -62,6 +62,7 @@ public sealed partial class WorldMapForm : Form
             this.CachedColors = (Color?[,]) null;
             this.LoadWorld(diag.FileName);
         }
+        diag.Dispose();
     }
 
     private void OnResized(object sender, EventArgs e)
@@ -111,7 +112,7 @@ public sealed partial class WorldMapForm : Form
             this.PosX.Value = (Decimal) (x / 5);
             this.PosZ.Value = (Decimal) (y / 5);
             this.MapRegion = new Rectangle(x, y, num1, num2);
-            e.Graphics.DrawRectangle(new Pen(Color.Blue), this.MapRegion);
+            e.Graphics.DrawRectangle(Pens.Blue, this.MapRegion);
         }
         else
         {
@@ -122,7 +123,7 @@ public sealed partial class WorldMapForm : Form
             int x = (this.MapIndexX + 1) * this.worldMap.Width / 3 - 1;
             int y = (this.MapIndexZ + 1) * this.worldMap.Height / 3 - 1;
             this.MapRegion = new Rectangle(x, y, num1, num2);
-            e.Graphics.DrawRectangle(new Pen(Color.Blue), this.MapRegion);
+            e.Graphics.DrawRectangle(Pens.Blue, this.MapRegion);
         }
     }
 
@@ -350,6 +351,8 @@ public sealed partial class WorldMapForm : Form
             this.DrawChunks(floatImage, num1, num2, num1 + blockEndX2 * num3, num2 + blockEndY * num4, num7, num7, 2 * num3, 2 * num4, num8, num9, 0.35f);
             if (!this.Rendered || this.Done)
                 return;
+            if (this.WorldPreview != null)
+                this.WorldPreview.Dispose();
             this.WorldPreview = floatImage;
             this.mapPanel.Invalidate();
             this.worldMap.Invalidate();
@@ -382,6 +385,8 @@ public sealed partial class WorldMapForm : Form
         this.DrawChunks(bitmap, num1, num2, num1 + blockEndX3 * num11, num2 + blockEndZ * num12, num11, num12, 2 * num11, 2 * num12, 1, 1, 0.35f);
         if (!this.Rendered || this.Done)
             return;
+        if (this.WorldPreview != null)
+            this.WorldPreview.Dispose();
         this.WorldPreview = bitmap;
         this.mapPanel.Invalidate();
         this.worldMap.Invalidate();
