@@ -24,7 +24,9 @@ internal static partial class AppState {
                 try {
                     client.Logout(LogUser);
                 } catch (System.Exception ex) {
-                    GameServer.SharedClock.LogError(ex);
+                    if (GameServer.SharedClock != null) {
+                        GameServer.SharedClock.LogError(ex);
+                    }
                 } finally {
                     LogUser = string.Empty;
                 }
@@ -125,8 +127,12 @@ internal static partial class AppState {
                     return false;
                 }
             }
+            string targetFolder = Path.GetFullPath(Path.GetDirectoryName(archivePath)).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             using (Ionic.Zip.ZipFile archive = Ionic.Zip.ZipFile.Read(archivePath)) {
                 foreach (ZipEntry entry in archive) {
+                    if (!Path.GetFullPath(Path.Combine(targetFolder, entry.FileName)).StartsWith(targetFolder, StringComparison.OrdinalIgnoreCase)) {
+                        continue;
+                    }
                     entry.Extract(Path.GetDirectoryName(archivePath), Ionic.Zip.ExtractExistingFileAction.OverwriteSilently);
                     if (Path.GetExtension(entry.FileName) == StringTable.ckg(-916700310)) {
                         ModArchives.Set(packageId, new MapFile {
