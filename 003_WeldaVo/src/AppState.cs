@@ -530,7 +530,7 @@ internal static partial class AppState
 				0.7f,
 				0.3f,
 				-0.2f,
-				-3f,
+				-0.3f,
 				-0.5f
 			}
 		},
@@ -932,6 +932,7 @@ internal static partial class AppState
 					AppState.installPathFound = new bool?(true);
 				}
 			}
+			registryKey2.Close();
 		}
 	}
 
@@ -1300,11 +1301,11 @@ internal static partial class AppState
 		{
 			if (player.Team == TeamSide.XYZ_Red)
 			{
-				rewards.Add(player.PlayerId, System.Tuple.Create<int, int>((int)((float)(players.Count * 25) * ((float)blueTotal / (float)(redTotal + blueTotal)) * redShares[player.Score]), (int)((float)(players.Count * 25) * ((float)redTotal / (float)(redTotal + blueTotal)) * ((float)player.Score / (float)redTotal))));
+				rewards.Add(player.PlayerId, System.Tuple.Create<int, int>((int)((float)(players.Count * 25) * ((redTotal + blueTotal == 0) ? 0f : (float)blueTotal / (float)(redTotal + blueTotal)) * redShares[player.Score]), (int)((float)(players.Count * 25) * ((redTotal + blueTotal == 0) ? 0f : (float)redTotal / (float)(redTotal + blueTotal)) * ((redTotal == 0) ? 0f : (float)player.Score / (float)redTotal))));
 			}
 			else if (player.Team == TeamSide.XYZ_Blue)
 			{
-				rewards.Add(player.PlayerId, System.Tuple.Create<int, int>((int)((float)(players.Count * 25) * ((float)redTotal / (float)(redTotal + blueTotal)) * blueShares[player.Score]), (int)((float)(players.Count * 25) * ((float)blueTotal / (float)(redTotal + blueTotal)) * ((float)player.Score / (float)blueTotal))));
+				rewards.Add(player.PlayerId, System.Tuple.Create<int, int>((int)((float)(players.Count * 25) * ((redTotal + blueTotal == 0) ? 0f : (float)redTotal / (float)(redTotal + blueTotal)) * blueShares[player.Score]), (int)((float)(players.Count * 25) * ((redTotal + blueTotal == 0) ? 0f : (float)blueTotal / (float)(redTotal + blueTotal)) * ((blueTotal == 0) ? 0f : (float)player.Score / (float)blueTotal))));
 			}
 		}
 		return rewards;
@@ -1333,8 +1334,8 @@ internal static partial class AppState
 		ordered.Sort(new AppState.DescendingScoreComparer());
 		for (int index = 0; index < ranking.Count; index++)
 		{
-			topShares.Add((float)ordered[index].Item2 / (float)totalScore);
-			bottomShares.Add((float)ordered[ranking.Count - index - 1].Item2 / (float)totalScore);
+			topShares.Add((totalScore == 0) ? 0f : (float)ordered[index].Item2 / (float)totalScore);
+			bottomShares.Add((totalScore == 0) ? 0f : (float)ordered[ranking.Count - index - 1].Item2 / (float)totalScore);
 		}
 		int previousScore = -1;
 		int runLength = 0;
@@ -1376,14 +1377,14 @@ internal static partial class AppState
 			for (int tie = ordered.Count - runLength; tie < ordered.Count; tie++)
 			{
 				topSum += topShares[tie];
-				bottomSum += bottomShares[ordered.Count - tie - 1];
+				bottomSum += bottomShares[tie];
 			}
 			topSum /= (float)runLength;
 			bottomSum /= (float)runLength;
 			for (int tie = ordered.Count - runLength; tie < ordered.Count; tie++)
 			{
 				topShares[tie] = topSum;
-				bottomShares[ordered.Count - tie - 1] = bottomSum;
+				bottomShares[tie] = bottomSum;
 			}
 		}
 		System.Collections.Generic.List<float> weights = new System.Collections.Generic.List<float>();
