@@ -118,7 +118,7 @@ internal sealed class ForestBiomeGenerator : TerrainGeneratorBase
             for (byte z = 0; z < Chunk.Size.Z; z++)
             {
                 int column = x * Chunk.FlattenOffset + z * Chunk.Size.Y;
-                for (int y = TopHeight + 1; y > 14; y--)
+                for (int y = Chunk.Max.Y - 1; y > 14; y--)
                 {
                     if (map.Blocks[column + y].BlockType == BlockType.XYZ_Grass)
                     {
