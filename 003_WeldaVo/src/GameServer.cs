@@ -609,7 +609,7 @@ internal sealed partial class GameServer
         {
           if (list[index].CurrentClass != TeamSide.XYZ_Spectator && list[index].IsAlive)
           {
-            TeamSide team = num1 > num2 ? TeamSide.XYZ_Red : TeamSide.XYZ_Blue;
+            TeamSide team = num1 > num2 ? TeamSide.XYZ_Blue : TeamSide.XYZ_Red;
             if (team == TeamSide.XYZ_Red)
             {
               if (redSlots <= 0)
@@ -1471,14 +1471,14 @@ internal sealed partial class GameServer
         index += (int) num;
         if (nom.LengthBytes > hm.Peer.Configuration.MaximumTransmissionUnit - 10)
         {
-          SendToConnections((MessageType) 0, nom, Server.Connections, NetDeliveryMethod.ReliableOrdered, 1);
+          SendToConnection((MessageType) 0, nom, hm, NetDeliveryMethod.ReliableOrdered, 1);
           nom = null;
         }
       }
     }
     if (nom == null)
       return;
-    SendToConnections((MessageType) 0, nom, Server.Connections, NetDeliveryMethod.ReliableOrdered, 1);
+    SendToConnection((MessageType) 0, nom, hm, NetDeliveryMethod.ReliableOrdered, 1);
   }
 
   private void TouchPlayer(byte playerId)
