@@ -1230,6 +1230,11 @@ public sealed class LobbyForm : Form
     private void HostServer()
     {
         host_status_label.Text = string.Empty;
+        if (avaliable_game_types.SelectedItems.Count == 0 || worlds_choice.SelectedItems.Count == 0)
+        {
+            host_status_label.Text = StringTable.Get (-916652041);
+            return;
+        }
 
         string sessionk;
         ServerInfo newSettings = new ServerInfo()
@@ -1250,7 +1255,7 @@ public sealed class LobbyForm : Form
             IPHostEntry ipEntry = Dns.GetHostEntry (hostname);
 
             // Get all ip adresses and select ipv4.
-            newSettings.IsLocal = true;
+            newSettings.IsLocal = false;
             foreach (IPAddress ip in ipEntry.AddressList)
             {
                 if (ip.AddressFamily == AddressFamily.InterNetwork)
@@ -1473,7 +1478,10 @@ public sealed class LobbyForm : Form
     {
         if (!StringHelper.IsBlank ( block_account.Text ) && !AppState.ApprovedNames.Contains ( block_account.Text.Trim () ))
         {
-            server_obj.AddAdmin ( block_account.Text.Trim ().ToUpperInvariant () );
+            if (server_obj != null)
+                server_obj.AddAdmin ( block_account.Text.Trim ().ToUpperInvariant () );
+            else if (!AppState.ApprovedNames.Contains ( block_account.Text.Trim ().ToUpperInvariant () ))
+                AppState.ApprovedNames.Add ( block_account.Text.Trim ().ToUpperInvariant () );
         }
     }
 
@@ -1487,7 +1495,10 @@ public sealed class LobbyForm : Form
     {
         if (allowed_profile.SelectedIndex != -1)
         {
-            server_obj.RemoveAdmin ( allowed_profile.SelectedItem.ToString () );
+            if (server_obj != null)
+                server_obj.RemoveAdmin ( allowed_profile.SelectedItem.ToString () );
+            else
+                AppState.ApprovedNames.Remove ( allowed_profile.SelectedItem.ToString () );
         }
     }
 
