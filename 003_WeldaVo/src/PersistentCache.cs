@@ -92,6 +92,10 @@ sealed class PersistentCache<T> where T : FileEntry, new()
                     reader.Close();
                     indexStream.Close();
                 }
+                catch (EndOfStreamException)
+                {
+                    indexChanged = true;
+                }
                 finally
                 {
                     indexStream?.Dispose();
