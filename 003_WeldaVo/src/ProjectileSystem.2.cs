@@ -282,6 +282,7 @@ internal static partial class ProjectileSystem
                 {
                     MarkForRemoval(projectile);
                 }
+                return true;
             }
         }
         BlockState block = ChunkQueries.GetBlockAt(point);
