@@ -24,10 +24,12 @@ internal sealed class ReplayRecorder
 	{
 		this.gameServer = gameServer;
 		Clips = new List<Clip>();
-		XmlTextReader reader = new XmlTextReader(AppState.GetActiveFolder() + @"Stages.xml");
-		reader.XmlResolver = null;
-		if (!reader.EOF)
-			ReadStagesXML(reader);
+		using (XmlTextReader reader = new XmlTextReader(AppState.GetActiveFolder() + @"Stages.xml"))
+		{
+			reader.XmlResolver = null;
+			if (!reader.EOF)
+				ReadStagesXML(reader);
+		}
 
 		Label = String.Format(DenyMessages.GetStageNumberFormat(), (1));
 	}
