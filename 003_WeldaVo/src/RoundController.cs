@@ -423,6 +423,8 @@ internal sealed partial class RoundController
                             if (player.Momentum < fastestOverallRaceTime)
                             {
                                 fastestOverallRaceTime = player.Momentum;
+                                individualWinner = player;
+                                winner = MatchResult.IndividualWin;
                             }
                         }
                     }
@@ -572,7 +574,7 @@ internal sealed partial class RoundController
                                                 case GameMode.Race:
                                                     if (player.IsRolling)
                                                     {
-                                                        playersSortable.Add(Tuple.Create<AppState.PlayerEntry, int>(new AppState.PlayerEntry { PlayerId = player.PlayerId, Team = player.CurrentClass, Score = player.LastAckIndex }, ((int)player.Momentum) * -1000));
+                                                        playersSortable.Add(Tuple.Create<AppState.PlayerEntry, int>(new AppState.PlayerEntry { PlayerId = player.PlayerId, Team = player.CurrentClass, Score = player.LastAckIndex }, (int)(player.Momentum * -1000f)));
                                                     }
                                                     break;
                                                 default:
