@@ -17,9 +17,9 @@ internal sealed class TerrainGenerator : TerrainGeneratorBase
         {
             num = 1;
         }
-        else if (num > 128)
+        else if (num > Chunk.Max.Y)
         {
-            num = 96;
+            num = Chunk.Max.Y;
         }
         int num1 = 0;
         uint num2 = 0;
