@@ -111,6 +111,8 @@ internal sealed class VoxelMap : FileEntry
 			Name = System.IO.Path.GetFileNameWithoutExtension(Path);
 			SetHeight(0U);
 			SetCenter(BlockPosition.Zero);
+			minX = minY = minZ = int.MaxValue;
+			maxX = maxY = maxZ = int.MinValue;
 			using (FileStream fileStream = File.Open(Path, FileMode.Open, FileAccess.Read, FileShare.Read))
 			{
 				using (GZipStream gzipStream = new GZipStream(fileStream, CompressionMode.Decompress, CompressionLevel.Default, false))
@@ -150,6 +152,8 @@ internal sealed class VoxelMap : FileEntry
 					gzipStream.Close();
 				}
 				fileStream.Close();
+				if (Blocks.Count == 0)
+					minX = minY = minZ = maxX = maxY = maxZ = 0;
 				SetSizeX((uint)(maxX - minX + 1));
 				SetSizeY((uint)(maxY - minY + 1));
 				SetSizeZ((uint)(maxZ - minZ + 1));
