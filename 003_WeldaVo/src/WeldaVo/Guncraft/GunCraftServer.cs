@@ -376,10 +376,11 @@ namespace WeldaVo.Guncraft.model.weapons {
 			if(weaponInfo == null) { GunCraftShared.Logger.LogInfo("weaponInfo == null"); }
 			if(CurrentGame.Server == null) { GunCraftShared.Logger.LogInfo("CurrentGame.Server == null"); }
 			if(isServer) {
-				// The owner is read straight from Players by index, because its combat class
+				// The owner is looked up in Players by index, because its combat class
 				// multiplier scales block damage and its team drives the friendly-fire checks
-				// further down.
-				ServerPlayer owner = CurrentGame.Server.Game.Players[(byte)controllingPlayerIndex];
+				// further down. It is null when the owner is no longer in Players.
+				ServerPlayer owner;
+				CurrentGame.Server.Game.Players.TryGetValue((byte)controllingPlayerIndex, out owner);
 				// The loops cover from centre - radius + 1 to centre + radius - 1 on each axis, a
 				// cube 2r - 1 blocks wide. For example, radius 3 at x = 10 visits x = 8 to 12.
 				for(int i = xPosition - explosionRadius + 1; i < xPosition + explosionRadius; i++) {
@@ -388,12 +389,12 @@ namespace WeldaVo.Guncraft.model.weapons {
 							if(!ExplosionCrossesSiegeBarrier(thisPosition, new Vector3(i, j, k))) {
 								// Block damage is scaled by the owner's
 								// ExplosiveBlockDamageMultiplier before the falloff test.
-								if(ShouldBlockBeDestroyed(new Vector3(i, j, k), blockDamage * owner.CombatClass.ExplosiveBlockDamageMultiplier, thisPosition, weaponInfo.Id)) {
+								if(ShouldBlockBeDestroyed(new Vector3(i, j, k), blockDamage * (owner != null ? owner.CombatClass.ExplosiveBlockDamageMultiplier : 1f), thisPosition, weaponInfo.Id)) {
 									CurrentGame.Server.AddToBuildCommands(Block.None, new Vector3uint((uint)i, (uint)j, (uint)k));
 									// Destroyed-block statistics count only for player weapons. In
 									// SiegeMode, blocks that are part of the opposing team's
 									// trebuchet also count toward SiegeBlocksDestroyed.
-									if(GunCraftShared.IsPlayerWeapon(weaponInfo.Id)) {
+									if(owner != null && GunCraftShared.IsPlayerWeapon(weaponInfo.Id)) {
 										owner.BlocksDestroyed++;
 										if(CurrentGame.Gmmi.CurrentGameMode == GameTypes.SiegeMode && CurrentGame.TrebuchetSections != null) {
 											Team victimTeam = owner.Team == Team.XYZ_Red ? Team.XYZ_Blue : Team.XYZ_Red;
