@@ -8,19 +8,19 @@ namespace WeldaVo.Guncraft
     {
         internal ulong ComputeKey(uint x, uint z)
         {
-            return (x + (z * ((ulong) 0xffffffffL)));
+            return (x + (z * ((ulong) 0x100000000L)));
         }
 
         internal virtual TValue GetChunk(uint x, uint z)
         {
             TValue value;
-            base.TryGetValue(x + (z * 0xffffffffUL), out value);
+            base.TryGetValue(x + (z * 0x100000000UL), out value);
             return value;
         }
 
         internal virtual void SetChunk(uint x, uint z, TValue value)
         {
-            base[x + (z * 0xffffffffUL)] = value;
+            base[x + (z * 0x100000000UL)] = value;
         }
 
         internal virtual void RemoveChunkAt(uint x, uint z)
