@@ -323,9 +323,9 @@ namespace WeldaVo.Guncraft.Networking.PC
             PackedOrientation = PackedElevation = PackedRoll = GunCraftShared.ConvertAngleToByte(0);
 
             // Each ushort is the bit pattern of a 16-bit half float, so precision falls as
-            // distance grows. Between 1024 and 2048 the step is 1, so 1500.3 decodes as 1500. This
-            // constructor does not add World.Center.
-            Position = new Vector3(new HalfSingle { PackedValue = XPos }.ToSingle(), new HalfSingle { PackedValue = YPos }.ToSingle(), new HalfSingle { PackedValue = ZPos}.ToSingle());
+            // distance grows. Between 1024 and 2048 the step is 1, so 1500.3 decodes as 1500. As in
+            // UpdateGameItem, World.Center is added back to each decoded offset.
+            Position = new Vector3(new HalfSingle { PackedValue = XPos }.ToSingle() + World.Center.X, new HalfSingle { PackedValue = YPos }.ToSingle() + World.Center.Y, new HalfSingle { PackedValue = ZPos}.ToSingle() + World.Center.Z);
             ModelIndex = 0;
 
             // Uses the same graboid chain rule and table lookup as the message constructor, so
