@@ -122,7 +122,7 @@ namespace WeldaVo.Guncraft.Networking.PC
             { 
                 this[id].SendRemove();
                 // Send to client
-                Remove(id);
+                base.Remove(id);
             }
 	
         }
