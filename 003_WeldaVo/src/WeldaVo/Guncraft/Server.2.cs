@@ -120,7 +120,7 @@ namespace WeldaVo.Guncraft
                         {
                             Team aux = Team.XYZ_Solo;
 
-                            if (redTeamRank > blueTeamRank)
+                            if (redTeamRank < blueTeamRank)
                                 aux = Team.XYZ_Red;
                             else
                                 aux = Team.XYZ_Blue;
