@@ -794,7 +794,7 @@ namespace WeldaVo.Guncraft
                                         ScoreChanged = true;
                                     }
 
-                                    Game.Score((killerPlayerIndex != 255 ? Game.Players[killerPlayerIndex] : null), Game.Players[index]);
+                                    Game.Score((killerPlayerIndex != 255 && Game.Players.ContainsKey(killerPlayerIndex) ? Game.Players[killerPlayerIndex] : null), Game.Players[index]);
 
                                     if (CurrentGame.Gmmi.PlayerLives > 0) //Lives
                                     {
@@ -877,8 +877,8 @@ namespace WeldaVo.Guncraft
                                         customWeapon = customWeaponId
                                     });
 
-                                    Game.Score(Game.Players[killerIndex], Game.Players[index],
-                                               (assistIndex == 255 ? null : Game.Players[assistIndex]));
+                                    Game.Score((Game.Players.ContainsKey(killerIndex) ? Game.Players[killerIndex] : null), Game.Players[index],
+                                               (assistIndex == 255 || !Game.Players.ContainsKey(assistIndex) ? null : Game.Players[assistIndex]));
 
                                     if (CurrentGame.Gmmi.CurrentGameMode == GameTypes.FreeBuild)
                                     {
@@ -1477,7 +1477,7 @@ namespace WeldaVo.Guncraft
                                         HostLogger.LogInfo("Invalid freezerIndex " + freezerIndex);
                                     }
 
-                                    if (freezerIndex != index && freezerIndex != 255)
+                                    if (freezerIndex != index && freezerIndex != 255 && Game.Players.ContainsKey(freezerIndex))
                                     {
                                         Game.Players[freezerIndex].Kills += 1;
                                         freezerPlayerIndex.Add(new Tuple<byte, byte>(index, freezerIndex));
@@ -1796,7 +1796,7 @@ namespace WeldaVo.Guncraft
                                 case PacketTypes.XYZ_PlayerSpawned:
                                     //Check whether in Race, as other modes might override with vehicle based spawning (such as Vehicle Onslaught)
                                     var gameMap2 = GunCraftShared.Maps.GetContent(MapId);
-                                    if (CurrentGame.Gmmi.CurrentGameMode == GameTypes.Race && gameMap2.VehiclesOnly)
+                                    if (CurrentGame.Gmmi.CurrentGameMode == GameTypes.Race && gameMap2 != null && gameMap2.VehiclesOnly)
                                     {
                                         //Check to see if the player is on a team
                                         if (player.RaceTeam != RaceTeam.XYZ_None && !gameMap2.HoverDrones)
