@@ -784,6 +784,7 @@ namespace WeldaVo.Guncraft
                         if(GunCraftShared.Maps.GetContent(key)==null)
                         {
                             HostLogger.LogInfo("Maps list doesn't contain key "+key);
+                            continue;
                         }
                         _serverContentCache.Add(key, GunCraftShared.Maps.GetContent(key).Filename);
                     }
