@@ -433,8 +433,6 @@ namespace WeldaVo.Guncraft
             // and the GameOver packet, and finally resets teams, clocks and items.
             if (this.State != ServerGameState.XYZ_MatchStarted) return;
 
-            this._server.GameLengthStopwatch.Reset();
-
             State = ServerGameState.XYZ_InLobby;
             // Every connection on the cheater list is disconnected with the text "PlayerQuit"
             // before any result is calculated.
@@ -843,7 +841,7 @@ namespace WeldaVo.Guncraft
                                                             results.Add(
                                                               Tuple.Create(
                                                                   new GunCraftShared.RankPlayerStruct() { Index = player.Index, Team = player.Team, Rank = player.PlayerRank },
-                                                                  ((int)player.CheckpointTime) * -1000));
+                                                                  (int)(player.CheckpointTime * -1000)));
                                                         }
                                                     }
                                                     else
@@ -1022,6 +1020,8 @@ namespace WeldaVo.Guncraft
 
             GameClock.Stop();
             GameClock.Reset();
+
+            this._server.GameLengthStopwatch.Reset();
 
             GameItems.Clear();
             ProjectileManager.Reset();
