@@ -72,7 +72,7 @@ namespace WeldaVo.Guncraft.model.Items {
 						zone[i].BoundingSphere.Center = 
 							lookup.TransformedZones[i].BoundingSphere.Center +
 							(zone[i].BoundingSphere.Center - lookup.TransformedZones[i].BoundingSphere.Center)*
-							(float)((prevTime - time)/(prevTime - lookup.Time));
+							(float)((time - lookup.Time)/(prevTime - lookup.Time));
 					}
 				}
 			}
