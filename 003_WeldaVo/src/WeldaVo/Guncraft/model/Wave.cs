@@ -104,11 +104,18 @@ namespace WeldaVo.Guncraft.model
             Waves = new List<OnslaughtModeWave>();
 
             XmlTextReader fi = new XmlTextReader(GunCraftShared.ShippedContentDir + "/" + "OnslaughtWaves.xml");
-            // With no resolver, external resources referenced by the file are not fetched.
-            fi.XmlResolver = null;
-            if (!fi.EOF)
+            try
             {
-                ConstructWaves(fi);
+                // With no resolver, external resources referenced by the file are not fetched.
+                fi.XmlResolver = null;
+                if (!fi.EOF)
+                {
+                    ConstructWaves(fi);
+                }
+            }
+            finally
+            {
+                fi.Close();
             }
 
             // Shows wave 1 before anything has spawned.
@@ -231,6 +238,8 @@ namespace WeldaVo.Guncraft.model
             // clients.
             WaveNum = SubWaveNum = WaveLoops = 0;
             _spawnTime = 0;
+            _waveTimer = 0;
+            _sentNextWave = false;
         }
 
         internal void EndWave()
