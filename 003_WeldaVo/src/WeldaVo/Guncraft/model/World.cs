@@ -1210,9 +1210,9 @@ namespace WeldaVo.Guncraft.model
 			foreach ( Vector3uint spawn in SpecialBlocks[BlockType.XYZ_RedSpawn] )
 			{
 				if ( !onPositiveSide.HasValue )
-					onPositiveSide = ( ( BarrierAxis == SiegeModeBarrierAxis.XYZ_XAxis && spawn.Z > BarrierPosition.Z ) || spawn.X > BarrierPosition.X );
-				else if ( ( onPositiveSide.Value && ( ( BarrierAxis == SiegeModeBarrierAxis.XYZ_XAxis && spawn.Z < BarrierPosition.Z ) || spawn.X < BarrierPosition.X ) ) ||
-						  ( !onPositiveSide.Value && ( ( BarrierAxis == SiegeModeBarrierAxis.XYZ_XAxis && spawn.Z > BarrierPosition.Z ) || spawn.X > BarrierPosition.X ) ) )
+					onPositiveSide = ( ( BarrierAxis == SiegeModeBarrierAxis.XYZ_XAxis && spawn.Z > BarrierPosition.Z ) || ( BarrierAxis != SiegeModeBarrierAxis.XYZ_XAxis && spawn.X > BarrierPosition.X ) );
+				else if ( ( onPositiveSide.Value && ( ( BarrierAxis == SiegeModeBarrierAxis.XYZ_XAxis && spawn.Z < BarrierPosition.Z ) || ( BarrierAxis != SiegeModeBarrierAxis.XYZ_XAxis && spawn.X < BarrierPosition.X ) ) ) ||
+						  ( !onPositiveSide.Value && ( ( BarrierAxis == SiegeModeBarrierAxis.XYZ_XAxis && spawn.Z > BarrierPosition.Z ) || ( BarrierAxis != SiegeModeBarrierAxis.XYZ_XAxis && spawn.X > BarrierPosition.X ) ) ) )
 				{
 					PrepPhaseRequirements = SiegeModeRequirement.XYZ_SpawnsOnOppositeSide;
 					return false;
@@ -1221,8 +1221,8 @@ namespace WeldaVo.Guncraft.model
 
 			foreach ( Vector3uint spawn in SpecialBlocks[BlockType.XYZ_BlueSpawn] )
 			{
-				if ( ( onPositiveSide.Value && ( ( BarrierAxis == SiegeModeBarrierAxis.XYZ_XAxis && spawn.Z > BarrierPosition.Z ) || spawn.X > BarrierPosition.X ) ) ||
-						  ( !onPositiveSide.Value && ( ( BarrierAxis == SiegeModeBarrierAxis.XYZ_XAxis && spawn.Z < BarrierPosition.Z ) || spawn.X < BarrierPosition.X ) ) )
+				if ( ( onPositiveSide.Value && ( ( BarrierAxis == SiegeModeBarrierAxis.XYZ_XAxis && spawn.Z > BarrierPosition.Z ) || ( BarrierAxis != SiegeModeBarrierAxis.XYZ_XAxis && spawn.X > BarrierPosition.X ) ) ) ||
+						  ( !onPositiveSide.Value && ( ( BarrierAxis == SiegeModeBarrierAxis.XYZ_XAxis && spawn.Z < BarrierPosition.Z ) || ( BarrierAxis != SiegeModeBarrierAxis.XYZ_XAxis && spawn.X < BarrierPosition.X ) ) ) )
 				{
 					PrepPhaseRequirements = SiegeModeRequirement.XYZ_SpawnsOnOppositeSide;
 					return false;
@@ -1332,7 +1332,7 @@ namespace WeldaVo.Guncraft.model
 			{
 				state.Started = true;
 
-				if ( state.Cell.Y < 0 )
+				if ( state.Start.Y < 0 )
 				{
 					state.Completed = true;
 					return new Vector3uint();
@@ -1577,6 +1577,7 @@ namespace WeldaVo.Guncraft.model
 				// SiegeMode or CaptureTheFlag.
 				if ( CurrentGame.Gmmi.CurrentGameMode == GameTypes.SiegeMode || CurrentGame.Gmmi.CurrentGameMode == GameTypes.CaptureTheFlag )
 				{
+					World.CalcWorldExtents();
 					World.CreateSiegeBarrier();
 				}
 			}
