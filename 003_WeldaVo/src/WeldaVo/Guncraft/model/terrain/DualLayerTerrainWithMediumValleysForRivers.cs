@@ -3,8 +3,8 @@
  * height, noise-carved grass and dirt between the upper and lower heights, and solid dirt with
  * lava at the bottom below the lower height. Generate then floods empty cells near the bottom with
  * water, turns low ground into sand, and scatters trees and red flowers on grass above the water.
- * The height fields keep the last column's values, and the tree pass starts every column's scan
- * from that one upperGroundHeight.
+ * The height fields keep the last column's values, and the tree pass scans every column from just
+ * below the chunk top.
  */
 using System;
 
@@ -154,7 +154,7 @@ namespace WeldaVo.Guncraft.model.terrain
                 for (byte Z = 0; Z < Chunk.Size.Z; Z++)
                 {
                     int column = X * Chunk.FlattenOffset + Z * Chunk.Size.Y;
-                    for (int Y = upperGroundHeight+1; Y > WATERLEVEL; Y--)
+                    for (int Y = Chunk.Max.Y - 1; Y > WATERLEVEL; Y--)
                     {
                         if (chunk.Blocks[column + Y].Type == BlockType.XYZ_Grass)
                         {
@@ -166,8 +166,7 @@ namespace WeldaVo.Guncraft.model.terrain
                             }
                             else if (r.Next(50) == 1)
                             {
-                                Y++;
-                                chunk.SetBlock(X, (byte)Y, Z, new Block(BlockType.XYZ_RedFlower));
+                                chunk.SetBlock(X, (byte)(Y + 1), Z, new Block(BlockType.XYZ_RedFlower));
                             }
                         }
                     }
