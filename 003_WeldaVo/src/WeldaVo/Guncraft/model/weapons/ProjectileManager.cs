@@ -1045,6 +1045,10 @@ namespace WeldaVo.Guncraft.model.weapons
                     {
                         projectile.GenerateExplode(true, gameTime);
                     }
+                    else if (projectile.WeaponInfo.Projectile.DoesDamageOnHit)
+                    {
+                        CurrentGame.Server.AddHit(hitItem, 0, projectile);
+                    }
                     // Every projectile that hit an entity is released here, whether it exploded,
                     // spawned enemies or did neither.
                     ReleaseProjectile(projectile);
