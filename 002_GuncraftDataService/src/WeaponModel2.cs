@@ -190,7 +190,7 @@ internal sealed class WeaponModel2 : AssetBase
           ushort[] data = indexList.ToArray();
           if (source.Length > 0)
           {
-            VertexBuffer vertexBuffer;
+            VertexBuffer vertexBuffer = null;
             IndexBuffer indexBuffer;
             try
             {
@@ -199,6 +199,8 @@ internal sealed class WeaponModel2 : AssetBase
             }
             catch (Exception ex)
             {
+              if (vertexBuffer != null)
+                vertexBuffer.Dispose();
               GameState2.Log.LogError("Error reading vertex buffers, no memory for drawing!");
               return;
             }
