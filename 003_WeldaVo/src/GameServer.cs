@@ -280,9 +280,10 @@ internal sealed partial class GameServer
           away = Vector3.Forward;
         away.Normalize();
         int step = 3;
+        Vector3 origin = best.asVector3();
         do
         {
-          best = new BlockPos(best.asVector3() - away * step);
+          best = new BlockPos(origin - away * step);
           --step;
         }
         while (!ChunkQueries.IsInsideLoadedChunk(best.X, best.Y, best.Z) && step >= 0);
