@@ -1203,6 +1203,11 @@ internal sealed partial class GameServer
           }
         }
       }
+      if (newPlayer == null)
+      {
+        hm.SenderConnection.Disconnect("");
+        return byte.MaxValue;
+      }
       zo(newPlayer.Connection.RemoteUniqueIdentifier.ToString() + StringTable.ckg(-916696581) + (object) newPlayer.Connection.RemoteEndPoint.Address + StringTable.ckg(-916697786));
       zo(StringTable.ckg(-916696609) + nextPlayerId.ToString());
       foreach (NetworkPlayer player in Match.players.Values)
