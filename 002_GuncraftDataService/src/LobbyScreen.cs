@@ -1148,7 +1148,7 @@ internal sealed class LobbyScreen : ChatScreen
                 PrimaryMenu.SetFirstVisibleIndex(0);
                 return;
             }
-            PrimaryMenu.SetFirstVisibleIndex(Math.Max(PrimaryMenu.Items.Count - Menu.VisibleCount, Math.Max(0, PrimaryMenu.selectedIndex - (Menu.VisibleCount / 2))));
+            PrimaryMenu.SetFirstVisibleIndex(Math.Max(0, Math.Min(PrimaryMenu.Items.Count - Menu.VisibleCount, PrimaryMenu.selectedIndex - (Menu.VisibleCount / 2))));
             if (PrimaryMenu.GetFirstVisibleIndex() < 0)
             {
                 GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474078229) + PrimaryMenu.GetFirstVisibleIndex());
