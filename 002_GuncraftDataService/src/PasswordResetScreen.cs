@@ -38,8 +38,8 @@ internal sealed class PasswordResetScreen : MenuScreen3
         try
         {
             using (UserAuthenticationClient client = new UserAuthenticationClient(ResourceStrings.ResolveString(474078204), GameState2.GetClientDataPath()))
+            using (HMACSHA1 hmacsha = new HMACSHA1(Encoding.UTF8.GetBytes(AuthConfig.HashKey)))
             {
-                HMACSHA1 hmacsha = new HMACSHA1(Encoding.UTF8.GetBytes(AuthConfig.HashKey));
                 UserInfo userInfo = new UserInfo
                 {
                     user_name = this.username,
