@@ -66,6 +66,29 @@ public class HostTests
         }
     }
 
+    // The map menu's tabs: a click on the tab already shown, then on the other tab, leaves the other tab shown.
+    [Fact]
+    public void TheMapMenusSecondTabOpensAfterAClickOnTheFirst()
+    {
+        GameHost2 server = HostLanGame(client);
+        try
+        {
+            client.WaitFor(() => GameContext.Session.IsDiscovering && GameContext.Session.Players.Count == 1, 60);
+            Click(client, 640, 150);     // the map preview opens the map menu
+            client.WaitFor(() => client.Top<MapSelectScreen>() != null);
+            MapSelectScreen maps = client.Top<MapSelectScreen>();
+            FieldInfo firstTabShown = typeof(MapSelectScreen).GetField("primaryTabActive", BindingFlags.NonPublic | BindingFlags.Instance);
+            Click(client, 340, 26);      // the first tab, already shown
+            Click(client, 940, 26);      // the second tab
+            Assert.False(client.Do(() => (bool)firstTabShown.GetValue(maps)));
+        }
+        finally
+        {
+            client.Show(() => new MainMenuScreen2()); // leaving the session stops the host
+            SpinWait.SpinUntil(() => server.Server.Status == NetPeerStatus.NotRunning, 20000);
+        }
+    }
+
     // Main menu -> multiplayer -> LAN -> Host: the client's host starts and its lobby opens; returns the host.
     internal static GameHost2 HostLanGame(ClientHarness client)
     {
