@@ -196,7 +196,7 @@ internal sealed partial class ModelEditorScreen : MenuScreen3
 				return;
 			}
 			string tempDirectory = System.IO.Path.GetTempPath();
-			string modelPath = System.IO.Path.Combine(tempDirectory, nameField.Text + ResourceStrings.ResolveString(474062769));
+			string modelPath = System.IO.Path.Combine(tempDirectory, string.Join("_", nameField.Text.Split(System.IO.Path.GetInvalidFileNameChars())) + ResourceStrings.ResolveString(474062769));
 			try
 			{
 				WriteModelFile(modelPath);
