@@ -234,6 +234,7 @@ internal sealed class SettingsScreen : MenuScreen3
             showHints = hintsToggle.ShowIcon = false;
             uiScale = uiScaleSlider.Value = GameSession.DefaultUiScale;
             fullscreenToggle.ShowIcon = false;
+            GameSession.SetIsFullscreen(false);
             showNames = namesToggle.ShowIcon = false;
             crosshairToggle.ShowIcon = true;
             GameSession.ShowCrosshair = true;
