@@ -478,6 +478,8 @@ public sealed partial class WorldMapForm : Form
     {
         this.Path = path;
         this.World = NbtWorld.Open(System.IO.Path.GetDirectoryName(path));
+        if (this.WorldPreview != null)
+            this.WorldPreview.Dispose();
         if (this.World == null)
         {
             this.WorldPreview = (Bitmap) null;
