@@ -88,6 +88,7 @@ internal sealed class TextureEditorScreen : MenuScreen3
                 else
                 {
                     this.errMessage = string.Format(ResourceStrings2.PrimaryTextureSizeError(), TextureSize);
+                    txU.Dispose();
                 }
             }
         }
@@ -312,6 +313,7 @@ internal sealed class TextureEditorScreen : MenuScreen3
                 else
                 {
                     this.errMessage = string.Format(ResourceStrings2.MaskTextureSizeError(), TextureSize);
+                    txU.Dispose();
                 }
             }
         }
