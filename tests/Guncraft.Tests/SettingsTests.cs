@@ -108,6 +108,32 @@ public class SettingsTests
         finally { client.Do(() => InputBindings.Bindings[6] = kept); }
     }
 
+    // Reset shows the defaults and Apply stores what the screen shows: the look-inversion ("hints") and names toggles
+    // turned on, then Reset and Apply, leave both settings off.
+    [Fact]
+    public void ResetThenApplyStoresTheDefaultsTheScreenShows()
+    {
+        byte[] saved = SavedFile(client);
+        ClassLoadout[] loadouts = client.Do(() => GameSession.Profile.Loadouts.ToArray());
+        bool hints = client.Do(() => GameSession.ShowHints), names = client.Do(() => GameSession.ShowNames);
+        try
+        {
+            client.Do(() => { GameSession.ShowHints = false; GameSession.ShowNames = false; });
+            SettingsScreen settings = client.Show(() => new SettingsScreen());
+            client.Do(() => settings.OnItemSelected(3, PlayerIndex.One));       // the hints toggle: on
+            client.Do(() => settings.OnItemSelected(6, PlayerIndex.One));       // the names toggle: on
+            client.Do(() => settings.OnItemSelected(10, PlayerIndex.One));      // Reset
+            client.Do(() => settings.OnItemSelected(11, PlayerIndex.One));      // Apply
+            Assert.False(client.Do(() => GameSession.ShowHints));
+            Assert.False(client.Do(() => GameSession.ShowNames));
+        }
+        finally
+        {
+            Restore(client, saved, loadouts);
+            client.Do(() => { GameSession.ShowHints = hints; GameSession.ShowNames = names; });
+        }
+    }
+
     // WeaponKind is named in both the client and the server assembly; the test reads the client's through a value.
     static T Named<T>(T kind, string name)
     {
