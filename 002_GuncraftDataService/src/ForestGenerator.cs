@@ -103,7 +103,6 @@ internal sealed class ForestGenerator : TerrainGenerator4
 		}
 	}
 
-	// Every column is scanned down from the last column's upper height, as in the server's generator.
 	private void AddTreesAndFlowers(Chunk chunk)
 	{
 		for (byte x = 0; x < Chunk.ChunkSize.X; x++)
@@ -111,7 +110,7 @@ internal sealed class ForestGenerator : TerrainGenerator4
 			for (byte z = 0; z < Chunk.ChunkSize.Z; z++)
 			{
 				int column = x * Chunk.XStride + z * Chunk.ChunkSize.Y;
-				for (int y = upperGroundHeight + 1; y > WaterLevel; y--)
+				for (int y = Chunk.MaxLocal.Y - 1; y > WaterLevel; y--)
 				{
 					if (chunk.Blocks[column + y].Type == BlockType.XYZ_Grass)
 					{
