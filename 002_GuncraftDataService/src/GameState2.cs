@@ -1599,11 +1599,11 @@ internal static partial class GameState2
         {
             if (entry.Color == Team.XYZ_Red)
             {
-                dictionary3.Add(entry.Id, Tuple.Create<int, int>((int)((float)values.Count * 25f * ((float)num / (float)(num2 + num)) * dictionary[entry.Value]), (int)((float)values.Count * 25f * ((float)num2 / (float)(num2 + num)) * ((float)entry.Value / (float)num2))));
+                dictionary3.Add(entry.Id, Tuple.Create<int, int>((int)((float)values.Count * 25f * ((num2 + num == 0) ? 0f : (float)num / (float)(num2 + num)) * dictionary[entry.Value]), (int)((float)values.Count * 25f * ((num2 + num == 0) ? 0f : (float)num2 / (float)(num2 + num)) * ((num2 == 0) ? 0f : (float)entry.Value / (float)num2))));
             }
             else if (entry.Color == Team.XYZ_Blue)
             {
-                dictionary3.Add(entry.Id, Tuple.Create<int, int>((int)((float)values.Count * 25f * ((float)num2 / (float)(num2 + num)) * dictionary2[entry.Value]), (int)((float)values.Count * 25f * ((float)num / (float)(num2 + num)) * ((float)entry.Value / (float)num))));
+                dictionary3.Add(entry.Id, Tuple.Create<int, int>((int)((float)values.Count * 25f * ((num2 + num == 0) ? 0f : (float)num2 / (float)(num2 + num)) * dictionary2[entry.Value]), (int)((float)values.Count * 25f * ((num2 + num == 0) ? 0f : (float)num / (float)(num2 + num)) * ((num == 0) ? 0f : (float)entry.Value / (float)num))));
             }
         }
         return dictionary3;
@@ -1632,8 +1632,8 @@ internal static partial class GameState2
         list4.Sort(default(DescendingSecondItemComparer));
         for (int i = 0; i < playerTuples.Count; i++)
         {
-            list2.Add((float)list4[i].Item2 / (float)num);
-            list3.Add((float)list4[playerTuples.Count - i - 1].Item2 / (float)num);
+            list2.Add((num == 0) ? 0f : (float)list4[i].Item2 / (float)num);
+            list3.Add((num == 0) ? 0f : (float)list4[playerTuples.Count - i - 1].Item2 / (float)num);
         }
         int num2 = -1;
         int num3 = 0;
@@ -1675,14 +1675,14 @@ internal static partial class GameState2
             for (int i = list4.Count - num3; i < list4.Count; i++)
             {
                 value += list2[i];
-                value2 += list3[list4.Count - i - 1];
+                value2 += list3[i];
             }
             value /= (float)num3;
             value2 /= (float)num3;
             for (int i = list4.Count - num3; i < list4.Count; i++)
             {
                 list2[i] = value;
-                list3[list4.Count - i - 1] = value2;
+                list3[i] = value2;
             }
         }
         List<float> list5 = new List<float>();
