@@ -530,14 +530,14 @@ internal sealed partial class GameHost2
 				offset += blocksToWrite;
 				if (buildMessage.LengthBytes > connection.Peer.Configuration.MaximumTransmissionUnit - 10)
 				{
-					Broadcast(MessageType.Build, buildMessage, Server.Connections, NetDeliveryMethod.ReliableOrdered, 1);
+					SendTo(MessageType.Build, buildMessage, connection, NetDeliveryMethod.ReliableOrdered, 1);
 					buildMessage = null;
 				}
 			}
 		}
 		if (buildMessage != null)
 		{
-			Broadcast(MessageType.Build, buildMessage, Server.Connections, NetDeliveryMethod.ReliableOrdered, 1);
+			SendTo(MessageType.Build, buildMessage, connection, NetDeliveryMethod.ReliableOrdered, 1);
 		}
 	}
 
