@@ -398,4 +398,29 @@ public sealed partial class HostGameTests : IDisposable
             Thread.Sleep(10);
         Assert.Equal(NetPeerStatus.NotRunning, server.Server.Status);
     }
+
+    // Host Game with no mode selected: the window shows its own message for that and stops the server, instead of throwing.
+    [Fact]
+    public void HostingWithNoModeSelectedShowsTheMessageInsteadOfThrowing()
+    {
+        string map = WindowTests.WriteMap();
+        try
+        {
+            AppState.StartWatchers();
+            using (LobbyForm form = new LobbyForm())
+            {
+                form.Show();
+                Application.DoEvents();
+                WindowTests.Field<CheckBox>(form, "local_game_choice").Checked = true;
+                WindowTests.Field<ListBox>(form, "avaliable_game_types").SelectedItems.Clear();
+                WindowTests.Field<Button>(form, "host_game_button").PerformClick();
+                server = WindowTests.Field<GameServer>(form, "server_obj");
+                Assert.Equal(StringTable.Get(-916652041), WindowTests.Field<Label>(form, "host_status_label").Text);
+            }
+        }
+        finally
+        {
+            File.Delete(map);
+        }
+    }
 }
