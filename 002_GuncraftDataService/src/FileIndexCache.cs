@@ -67,47 +67,54 @@ internal sealed class FileIndexCache<T> where T : AssetBase, new()
 
                     BinaryReader br = new BinaryReader(fs);
 
-                    br.ReadInt32();
-
-                    uint collectionCount = br.ReadUInt32();
-                    for (int i = 0; i < collectionCount; i++)
+                    try
                     {
-                        // Read entry
-                        uint id = br.ReadUInt32();
-                        string assetName = br.ReadString();
-                        string assetPath = br.ReadString();
-                        DateTime creationTime = new DateTime(br.ReadInt64());
+                        br.ReadInt32();
 
-                        // Construct path
-                        string path = Path.Combine(directory, assetPath);
-
-                        // Determine if asset exist
-                        if (AllFiles.Contains(path))
+                        uint collectionCount = br.ReadUInt32();
+                        for (int i = 0; i < collectionCount; i++)
                         {
-                            // Determine if asset has been modified since last time
-                            FileInfo fi = new FileInfo(path);
-                            if (fi.LastWriteTime <= creationTime || !canWrite || !loadAssets)
-                            {
-                                // Asset is up to date, load it
-                                AllFiles.Remove(path);
-                                T asset = new T();
-                                asset.FilePath = path;
-                                asset.Id = id;
-                                asset.name = assetName;
-                                asset.Modified = creationTime;
+                            // Read entry
+                            uint id = br.ReadUInt32();
+                            string assetName = br.ReadString();
+                            string assetPath = br.ReadString();
+                            DateTime creationTime = new DateTime(br.ReadInt64());
 
-                                newAssets.Add(id, asset);
+                            // Construct path
+                            string path = Path.Combine(directory, assetPath);
+
+                            // Determine if asset exist
+                            if (AllFiles.Contains(path))
+                            {
+                                // Determine if asset has been modified since last time
+                                FileInfo fi = new FileInfo(path);
+                                if (fi.LastWriteTime <= creationTime || !canWrite || !loadAssets)
+                                {
+                                    // Asset is up to date, load it
+                                    AllFiles.Remove(path);
+                                    T asset = new T();
+                                    asset.FilePath = path;
+                                    asset.Id = id;
+                                    asset.name = assetName;
+                                    asset.Modified = creationTime;
+
+                                    newAssets.Add(id, asset);
+                                }
+                            }
+                            else
+                            {
+                                cacheIsUpToDate = false;
                             }
                         }
-                        else
-                        {
-                            cacheIsUpToDate = false;
-                        }
-                    }
 
-                    // Close cache file
-                    br.Close();
-                    fs.Close();
+                        // Close cache file
+                        br.Close();
+                        fs.Close();
+                    }
+                    catch (EndOfStreamException)
+                    {
+                        cacheIsUpToDate = false;
+                    }
                 }
 
                 // Load remaining assets
