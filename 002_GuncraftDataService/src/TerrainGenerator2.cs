@@ -10,9 +10,9 @@ internal sealed class TerrainGenerator2 : TerrainGenerator4
         {
             height = 1;
         }
-        else if (height > 128)
+        else if (height > Chunk.MaxLocal.Y)
         {
-            height = 96;
+            height = Chunk.MaxLocal.Y;
         }
 
         bool isSurface = true;
