@@ -125,6 +125,43 @@ public sealed partial class HostGameTests
             Assert.Equal(winner, over.ReadByte());
     }
 
+    // Two racers finish the same lap at the same checkpoint; the one with the faster time wins the race.
+    [Fact]
+    public void RaceTiedOnLapAndCheckpointGoesToTheFasterTime()
+    {
+        Host(string.Empty, GameMode.Race, 16, 1);
+        lock (server.SyncRoot)
+            server.Match.reconnectSeconds = 0;
+        client = StartClient();
+        second = StartClient();
+        byte a = Join(client, "Alpha");
+        byte b = Join(second, "Bravo");
+        foreach (Tuple<NetClient, byte> p in new[] { Tuple.Create(client, a), Tuple.Create(second, b) })
+        {
+            Send(p.Item1, MessageType.DataSyncEnd, p.Item2, m => { });
+            Data(p.Item1, MessageType.CustomGunList);
+            Send(p.Item1, MessageType.CustomGunList, p.Item2, m => { });
+            Send(p.Item1, MessageType.Team, p.Item2, m => { m.Write((byte) TeamSide.XYZ_Solo); m.Write((byte) 0); m.Write(false); });
+            Data(p.Item1, MessageType.Team);
+        }
+        Send(client, MessageType.EmptyMap, a, m => { m.Write(2U); m.Write(2U); m.Write(false); m.Write(false); m.Write(false); });
+        Data(client, MessageType.EmptyMap);
+        StartMatch(new[] { client, second }, new[] { a, b });
+        Send(client, MessageType.ChooseInitialClass, a, m => { m.Write(false); m.Write((byte) 0); });
+        Send(second, MessageType.ChooseInitialClass, b, m => { m.Write(false); m.Write((byte) 0); });
+        Send(client, MessageType.Checkpoint, a, m => { m.Write(1); m.Write(0); m.Write(false); m.Write(true); m.Write(50f); });
+        Send(second, MessageType.Checkpoint, b, m => { m.Write(1); m.Write(0); m.Write(false); m.Write(true); m.Write(40f); });
+        foreach (Tuple<NetClient, byte> p in new[] { Tuple.Create(client, a), Tuple.Create(second, b) })
+            Send(p.Item1, MessageType.Team, p.Item2, m => { m.Write((byte) TeamSide.XYZ_Spectator); m.Write((byte) 0); m.Write(true); });
+
+        NetIncomingMessage over = Data(client, MessageType.GameOver);
+        over.ReadByte();
+        Assert.Equal(MatchResult.IndividualWin, (MatchResult) over.ReadByte());
+        over.ReadFloat();
+        Assert.True(over.ReadBoolean());
+        Assert.Equal(b, over.ReadByte());
+    }
+
     // One player in the lobby on the empty map, then the match starts.
     private byte PlayAlone(GameMode mode)
     {
