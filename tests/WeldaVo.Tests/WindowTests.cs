@@ -60,4 +60,22 @@ public sealed class WindowTests
                 File.WriteAllText(settings, saved);
         }
     }
+
+    // Before any game is hosted, the allowed-accounts box adds a typed name (as the server keeps names: upper case) and removes it again.
+    [Fact]
+    public void AllowedAccountIsAddedAndRemovedBeforeHosting()
+    {
+        using (LobbyForm form = new LobbyForm())
+        {
+            form.Show();
+            Application.DoEvents();
+            ListBox allowed = Field<ListBox>(form, "allowed_profile");
+            Field<TextBox>(form, "block_account").Text = "Friend";
+            Field<Button>(form, "add_allowed_button").PerformClick();
+            Assert.Contains("FRIEND", allowed.Items.Cast<object>());
+            allowed.SelectedItem = "FRIEND";
+            Field<Button>(form, "remove_allowed_profile").PerformClick();
+            Assert.DoesNotContain("FRIEND", allowed.Items.Cast<object>());
+        }
+    }
 }
