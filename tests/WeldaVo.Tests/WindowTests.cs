@@ -78,4 +78,28 @@ public sealed class WindowTests
             Assert.DoesNotContain("FRIEND", allowed.Items.Cast<object>());
         }
     }
+
+    // The maps folder's index file cut short (a save that was interrupted): the start still loads the maps and the window lists the map.
+    [Fact]
+    public void WindowOpensWithATruncatedMapIndex()
+    {
+        string map = WriteMap();
+        string index = Path.Combine(Path.GetDirectoryName(map), StringTable.ckg(-916700211));
+        File.WriteAllBytes(index, new byte[] { 1, 0, 0, 0, 1, 0, 0, 0 }); // version, one entry, and nothing of it
+        try
+        {
+            AppState.StartWatchers();
+            using (LobbyForm form = new LobbyForm())
+            {
+                form.Show();
+                Application.DoEvents();
+                Assert.Contains("World", Field<ListBox>(form, "worlds_choice").Items.Cast<object>().Select(item => item.ToString()));
+            }
+        }
+        finally
+        {
+            File.Delete(map);
+            File.Delete(index);
+        }
+    }
 }
