@@ -263,6 +263,8 @@ internal sealed partial class GameServer
     }
     if (!IsLocalOnly)
       SendMasterPing();
+    if (fileSender != null)
+      fileSender.Dispose();
     Server.Shutdown("Server shutdown");
     SharedClock.LogStatus("Server thread stopped");
   }
