@@ -479,6 +479,10 @@ internal sealed partial class GameHost2
         {
             roundManager = null;
         }
+        if (activeVote != null)
+        {
+            activeVote.Dispose();
+        }
         Server.Shutdown(ResourceStrings.ResolveString(474049291));
         Log.BufferStatus(ResourceStrings.ResolveString(474049880));
         Log.BufferStatus(ResourceStrings.ResolveString(474049313));
