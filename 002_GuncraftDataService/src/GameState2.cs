@@ -974,6 +974,7 @@ internal static partial class GameState2
                     isInstalled = new bool?(true);
                 }
             }
+            registryKey.Close();
         }
     }
 
