@@ -463,9 +463,9 @@ internal sealed partial class Entity : NetEntity
         // All three packed angles hold the encoding of zero, so the object starts unrotated.
         newRotX = newRotY = newRotZ = AppState.EncodeAngle(0f);
 
-        // Each coordinate is a 16-bit half-precision float; HalfSingle unpacks it to a float.
-        Position = new Vector3(new HalfSingle { PackedValue = newX1 }.ToSingle(),
-            new HalfSingle { PackedValue = newY1 }.ToSingle(), new HalfSingle { PackedValue = newZ1 }.ToSingle());
+        // Each coordinate is a 16-bit half-precision float offset from ChunkQueries.MapCenter.
+        Position = new Vector3(new HalfSingle { PackedValue = newX1 }.ToSingle() + ChunkQueries.MapCenter.X,
+            new HalfSingle { PackedValue = newY1 }.ToSingle() + ChunkQueries.MapCenter.Y, new HalfSingle { PackedValue = newZ1 }.ToSingle() + ChunkQueries.MapCenter.Z);
         State = 0;
 
         //Chained kinds get a variable number of segments
