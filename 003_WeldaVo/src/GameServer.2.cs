@@ -237,7 +237,8 @@ internal sealed partial class GameServer
         AppState.CleanTempArchives();
         wi.Clear();
         foreach (uint key in AppState.TempArchives.GetKeys())
-          wi.Add(key, AppState.TempArchives.Get(key).Path);
+          if (AppState.TempArchives.Get(key) != null)
+            wi.Add(key, AppState.TempArchives.Get(key).Path);
         AppState.ChangesDetected = false;
       }
       if (MapId != AppState.NextFileId)
@@ -1149,7 +1150,7 @@ internal sealed partial class GameServer
   private void PlayerSpawned(byte index, NetworkPlayer player, NetIncomingMessage message)
   {
     MapInfo2 map = AppState.TempArchives.Get(MapId);
-    if (mode() != GameMode.Race || !map.VehiclesOnly)
+    if (mode() != GameMode.Race || map == null || !map.VehiclesOnly)
     {
       message.Position = message.LengthBits;
       return;
