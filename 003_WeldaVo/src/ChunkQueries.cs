@@ -726,11 +726,11 @@ ChunkQueries.SpawnPoints[BlockType.XYZ_RedSpawn].Count == 0 || ChunkQueries.Spaw
             if (redbigger == null)
             {
                 redbigger = ChunkQueries.SpawnAxis == Axis.Z && spawn.Z > ChunkQueries.SpawnAnchor.Z ||
-                    spawn.X > ChunkQueries.SpawnAnchor.X;
+                    ChunkQueries.SpawnAxis != Axis.Z && spawn.X > ChunkQueries.SpawnAnchor.X;
             }
             else if ((redbigger == true && (ChunkQueries.SpawnAxis == Axis.Z && spawn.Z < ChunkQueries.SpawnAnchor.Z ||
-                spawn.X < ChunkQueries.SpawnAnchor.X)) || (redbigger == false && (ChunkQueries.SpawnAxis == Axis.Z && spawn.Z > ChunkQueries.SpawnAnchor.Z ||
-                spawn.X > ChunkQueries.SpawnAnchor.X)))
+                ChunkQueries.SpawnAxis != Axis.Z && spawn.X < ChunkQueries.SpawnAnchor.X)) || (redbigger == false && (ChunkQueries.SpawnAxis == Axis.Z && spawn.Z > ChunkQueries.SpawnAnchor.Z ||
+                ChunkQueries.SpawnAxis != Axis.Z && spawn.X > ChunkQueries.SpawnAnchor.X)))
             {
                 ChunkQueries.SpawnStatus = SetupStatus.Misplaced;
                 return false;
@@ -739,8 +739,8 @@ ChunkQueries.SpawnPoints[BlockType.XYZ_RedSpawn].Count == 0 || ChunkQueries.Spaw
         foreach (BlockPos spawn in ChunkQueries.SpawnPoints[BlockType.XYZ_BlueSpawn])
         {
             if ((redbigger == true && (ChunkQueries.SpawnAxis == Axis.Z && spawn.Z > ChunkQueries.SpawnAnchor.Z ||
-                spawn.X > ChunkQueries.SpawnAnchor.X)) || (redbigger == false && (ChunkQueries.SpawnAxis == Axis.Z && spawn.Z < ChunkQueries.SpawnAnchor.Z ||
-                spawn.X < ChunkQueries.SpawnAnchor.X)))
+                ChunkQueries.SpawnAxis != Axis.Z && spawn.X > ChunkQueries.SpawnAnchor.X)) || (redbigger == false && (ChunkQueries.SpawnAxis == Axis.Z && spawn.Z < ChunkQueries.SpawnAnchor.Z ||
+                ChunkQueries.SpawnAxis != Axis.Z && spawn.X < ChunkQueries.SpawnAnchor.X)))
             {
                 ChunkQueries.SpawnStatus = SetupStatus.Misplaced;
                 return false;
@@ -785,7 +785,7 @@ ChunkQueries.SpawnPoints[BlockType.XYZ_RedSpawn].Count == 0 || ChunkQueries.Spaw
         if (!t.Started)
         {
             t.Started = true;
-            if (t.CurrentVoxel.Y < 0.0f)
+            if (t.RayOrigin.Y < 0.0f)
             {
                 t.Finished = true;
                 return new BlockPos();
@@ -930,7 +930,10 @@ ChunkQueries.SpawnPoints[BlockType.XYZ_RedSpawn].Count == 0 || ChunkQueries.Spaw
         if (GlobalState.DefaultInput.StartingKitIndex > 0)
         {
             if (GlobalState.DefaultInput.Mode == GameMode.SiegeMode || GlobalState.DefaultInput.Mode == GameMode.CaptureTheFlag)
+            {
+                RecalculateMapBounds();
                 ComputeSpawnAnchor();
+            }
         }
         RecalculateMapBounds();
     }
