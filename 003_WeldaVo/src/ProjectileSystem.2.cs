@@ -245,6 +245,10 @@ internal static partial class ProjectileSystem
                             {
                                 projectile.Finish(true, gameTime);
                             }
+                            else if (projectile.Owner.Rules.Friendly)
+                            {
+                                GlobalState.Current.QueueDamageEvent(hit, 0, projectile);
+                            }
                             MarkForRemoval(projectile);
                         }
                     }
