@@ -128,8 +128,7 @@ internal sealed class ForestBiomeGenerator : TerrainGeneratorBase
                         }
                         else if (RandomSource.Next(50) == 1)
                         {
-                            y += 1;
-                            map.SetBlock(x, (byte)y, z, new BlockState(BlockType.XYZ_RedFlower));
+                            map.SetBlock(x, (byte)(y + 1), z, new BlockState(BlockType.XYZ_RedFlower));
                         }
                     }
                 }
