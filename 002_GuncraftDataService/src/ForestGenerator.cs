@@ -120,8 +120,7 @@ internal sealed class ForestGenerator : TerrainGenerator4
 						}
 						else if (Random.Next(50) == 1)
 						{
-							y++;
-							chunk.SetBlockNow(x, (byte)y, z, new BlockState(BlockType.XYZ_RedFlower));
+							chunk.SetBlockNow(x, (byte)(y + 1), z, new BlockState(BlockType.XYZ_RedFlower));
 						}
 					}
 				}
