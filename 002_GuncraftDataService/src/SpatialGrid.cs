@@ -77,7 +77,7 @@ internal sealed class SpatialGrid
 			{
 				for (int i = 0; i < result.Length; i++)
 				{
-					result[i].Sphere.Center = earlier.Hitboxes[i].Sphere.Center + (result[i].Sphere.Center - earlier.Hitboxes[i].Sphere.Center) * (float)((previousTime - time) / (previousTime - earlier.Time));
+					result[i].Sphere.Center = earlier.Hitboxes[i].Sphere.Center + (result[i].Sphere.Center - earlier.Hitboxes[i].Sphere.Center) * (float)((time - earlier.Time) / (previousTime - earlier.Time));
 				}
 			}
 		}
