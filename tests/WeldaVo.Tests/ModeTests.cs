@@ -188,6 +188,19 @@ public sealed partial class HostGameTests
         Data(client, MessageType.Respawn, 1);
     }
 
+    // A racer spawns (PlayerSpawned, as the client sends it) while the map is not in the server's map archive: the server
+    // keeps answering.
+    [Fact]
+    public void RaceSpawnOnAMapOutsideTheArchiveKeepsTheServerRunning()
+    {
+        byte me = PlayAlone(GameMode.Race);
+        Send(client, MessageType.PlayerSpawned, me, m => { });
+        Send(client, MessageType.Chat, me, m => { m.Write("still there"); m.Write(false); });
+        NetIncomingMessage chat = Data(client, MessageType.Chat);
+        chat.ReadBytes(2);
+        Assert.Equal("still there", chat.ReadString());
+    }
+
     [Fact]
     public void OnslaughtSendsTheWavesOfTheShippedStages()
     {
