@@ -527,6 +527,7 @@ internal sealed class MainMenuScreen : MenuScreen3
 internal sealed class PlayerMover : PhysicsBody
 {
     private bool wasMoving;
+    private float boostDrainCarry;
     private Microsoft.Xna.Framework.Vector3 moveInput = Microsoft.Xna.Framework.Vector3.Zero;
     internal PlayerMover(Door door, PlayerCharacter player = null) : base(door, player)
     {
@@ -593,7 +594,10 @@ internal sealed class PlayerMover : PhysicsBody
                     {
                         this.moveInput *= 2f;
                         float drain = 12.5f + (racers.Count - rank - 1) * (37.5f / racers.Count);
-                        GameContext.Session.GetLocalPlayer().RemainingLife = (int)Math.Max(GameContext.Session.GetLocalPlayer().RemainingLife - drain * (float)gameTime.ElapsedGameTime.TotalSeconds, 5f);
+                        this.boostDrainCarry += drain * (float)gameTime.ElapsedGameTime.TotalSeconds;
+                        int drained = (int)this.boostDrainCarry;
+                        this.boostDrainCarry -= drained;
+                        GameContext.Session.GetLocalPlayer().RemainingLife = Math.Max(GameContext.Session.GetLocalPlayer().RemainingLife - drained, 5);
                         GameContext.Session.GetLocalPlayer().IsCountingDown = false;
                     }
                 }
