@@ -105,7 +105,7 @@ internal sealed class HoverDroneVehicle : Vehicle {
             }
 
             foreach (Occupant slot in GameContext.Session.GetLocalPlayer().WeaponSlots) {
-                if (slot.Item.ItemType == VehicleKind.XYZ_HoverDrone) {
+                if (slot != null && slot.Item.ItemType == VehicleKind.XYZ_HoverDrone) {
                     slot.Item.SendDropRequest(GameContext.Session.GetLocalPlayer());
                     slot.IsActive = false;
                     slot.IsOwned = false;
