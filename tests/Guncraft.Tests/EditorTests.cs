@@ -230,6 +230,70 @@ public class EditorTests
         }
     }
 
+    // Prefab editor, looking along the world's X axis (yaw 0): a block built one cell beside the aimed cell, the box widened
+    // across the view (Right: three cells), copied (Ctrl+C) and pasted elsewhere (Ctrl+V) lands beside the new cell on the
+    // same side, as it was copied.
+    [Fact]
+    public void APrefabRegionAcrossTheViewIsPastedAsItWasCopied()
+    {
+        HostGameScreen host = OpenHostGameMenu();
+        client.Do(() => host.Menu.Items[1].Select(PlayerIndex.One));
+        Form form = (Form)Control.FromHandle(client.Game.Window.Handle);
+        Action<Keys, bool> hold = (key, down) => client.Do(() => typeof(Control).GetMethod(down ? "OnKeyDown" : "OnKeyUp",
+            BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { new System.Windows.Forms.KeyEventArgs(key) }));
+        try
+        {
+            client.WaitFor(() => GameState.IsPaused && GameContext.Session.IsConnected, 60);
+            PlayerCharacter player = client.Do(() => GameContext.Session.GetLocalPlayer());
+            BlockBuildTool tool = client.Do(() => player.GetBuildTool());
+            Key(Keys.H, () => player.IsRespawning);
+            Func<uint, uint, GridPoint> aim = (x, z) =>
+            {
+                GridPoint cell = client.Do(() =>
+                {
+                    Chunk chunk = WorldManager.GetChunkAt(new Vector3(1000f * Chunk.ChunkSize.X, 0f, 1000f * Chunk.ChunkSize.Z));
+                    GridPoint ground = new GridPoint(chunk.Origin.X + x, chunk.GetTopSolidY((byte)x, (byte)z), chunk.Origin.Z + z);
+                    player.SetPosition(ground.ToVector3() + new Vector3(0.5f, 4f, 0.5f));
+                    GameContext.Session.Camera.SetYaw(0f);
+                    GameContext.Session.Camera.SetPitch(-MathHelper.PiOver2);
+                    return new GridPoint(ground.X, ground.Y + 1u, ground.Z);
+                });
+                client.WaitFor(() => player.SecondaryTarget.HasValue && player.SecondaryTarget.Value.Model.X == cell.X && player.SecondaryTarget.Value.Model.Z == cell.Z);
+                return cell;
+            };
+            // A column beside which the ground lies at the same height, so that the aimed cell and the cell beside it are level.
+            byte[] spot = client.Do(() =>
+            {
+                Chunk chunk = WorldManager.GetChunkAt(new Vector3(1000f * Chunk.ChunkSize.X, 0f, 1000f * Chunk.ChunkSize.Z));
+                for (byte z = 2; z < 13; z++)
+                    for (byte x = 2; x < 7; x++)
+                        if (chunk.GetTopSolidY(x, z) == chunk.GetTopSolidY(x, (byte)(z + 1))) return new[] { x, z };
+                return null;
+            });
+            Assert.NotNull(spot);
+            GridPoint side = aim(spot[0], spot[1] + 1u);
+            var built = client.Do(() => tool.SelectedBlockType());
+            var centre = client.Do(() => GameContext.GetViewport().Bounds.Center);
+            Press("OnMouseDown", "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, centre.X, centre.Y, 0), () => WorldManager.GetBlockAtPosition(side).Type == built);
+            GridPoint a = aim(spot[0], spot[1]);
+            Assert.Equal(a.Y, side.Y);
+            Key(Keys.Right, () => tool.GetExtents().X == 2);
+            var clipboard = (System.Collections.IList)typeof(BlockBuildTool).GetField("clipboard", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tool);
+            hold(Keys.ControlKey, true);
+            Key(Keys.C, () => clipboard.Count == 3);
+            GridPoint b = aim(spot[0] + 8u, spot[1]);
+            Key(Keys.V, () => WorldManager.GetBlockAtPosition(new GridPoint(b.X, b.Y, b.Z + 1u)).Type == built);
+            Assert.NotEqual(built, client.Do(() => WorldManager.GetBlockAtPosition(new GridPoint(b.X - 1u, b.Y, b.Z)).Type));
+            hold(Keys.ControlKey, false);
+            LeaveEditor(true);
+        }
+        finally
+        {
+            hold(Keys.ControlKey, false);
+            StopHost();
+        }
+    }
+
     // Items in an editor session: the host runs no round there, yet keeps the items its clients add (spawners of a loaded
     // map, vehicles), as the dedicated server does in single player.
     [Fact]
