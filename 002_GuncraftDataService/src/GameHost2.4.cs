@@ -144,6 +144,11 @@ internal sealed partial class GameHost2
 					}
 				}
 			}
+			if (player == null)
+			{
+				msg.SenderConnection.Disconnect(string.Empty);
+				return playerId;
+			}
 			AppendLog(string.Concat(new object[] { player.Connection.RemoteUniqueIdentifier, ResourceStrings.ResolveString(474051060), player.Connection.RemoteEndPoint.Address, ResourceStrings.ResolveString(474052089) }));
 			AppendLog(string.Concat(ResourceStrings.ResolveString(474051024), nextPlayerId));
 			foreach (RemotePlayer value3 in roundManager.players.Values)
@@ -525,14 +530,14 @@ internal sealed partial class GameHost2
 				offset += blocksToWrite;
 				if (buildMessage.LengthBytes > connection.Peer.Configuration.MaximumTransmissionUnit - 10)
 				{
-					Broadcast(MessageType.Build, buildMessage, Server.Connections, NetDeliveryMethod.ReliableOrdered, 1);
+					SendTo(MessageType.Build, buildMessage, connection, NetDeliveryMethod.ReliableOrdered, 1);
 					buildMessage = null;
 				}
 			}
 		}
 		if (buildMessage != null)
 		{
-			Broadcast(MessageType.Build, buildMessage, Server.Connections, NetDeliveryMethod.ReliableOrdered, 1);
+			SendTo(MessageType.Build, buildMessage, connection, NetDeliveryMethod.ReliableOrdered, 1);
 		}
 	}
 

@@ -237,7 +237,8 @@ internal sealed partial class GameServer
         AppState.CleanTempArchives();
         wi.Clear();
         foreach (uint key in AppState.TempArchives.GetKeys())
-          wi.Add(key, AppState.TempArchives.Get(key).Path);
+          if (AppState.TempArchives.Get(key) != null)
+            wi.Add(key, AppState.TempArchives.Get(key).Path);
         AppState.ChangesDetected = false;
       }
       if (MapId != AppState.NextFileId)
@@ -263,6 +264,8 @@ internal sealed partial class GameServer
     }
     if (!IsLocalOnly)
       SendMasterPing();
+    if (fileSender != null)
+      fileSender.Dispose();
     Server.Shutdown("Server shutdown");
     SharedClock.LogStatus("Server thread stopped");
   }
@@ -1147,7 +1150,7 @@ internal sealed partial class GameServer
   private void PlayerSpawned(byte index, NetworkPlayer player, NetIncomingMessage message)
   {
     MapInfo2 map = AppState.TempArchives.Get(MapId);
-    if (mode() != GameMode.Race || !map.VehiclesOnly)
+    if (mode() != GameMode.Race || map == null || !map.VehiclesOnly)
     {
       message.Position = message.LengthBits;
       return;

@@ -280,9 +280,10 @@ internal sealed partial class GameServer
           away = Vector3.Forward;
         away.Normalize();
         int step = 3;
+        Vector3 origin = best.asVector3();
         do
         {
-          best = new BlockPos(best.asVector3() - away * step);
+          best = new BlockPos(origin - away * step);
           --step;
         }
         while (!ChunkQueries.IsInsideLoadedChunk(best.X, best.Y, best.Z) && step >= 0);
@@ -609,7 +610,7 @@ internal sealed partial class GameServer
         {
           if (list[index].CurrentClass != TeamSide.XYZ_Spectator && list[index].IsAlive)
           {
-            TeamSide team = num1 > num2 ? TeamSide.XYZ_Red : TeamSide.XYZ_Blue;
+            TeamSide team = num1 > num2 ? TeamSide.XYZ_Blue : TeamSide.XYZ_Red;
             if (team == TeamSide.XYZ_Red)
             {
               if (redSlots <= 0)
@@ -1202,6 +1203,11 @@ internal sealed partial class GameServer
           }
         }
       }
+      if (newPlayer == null)
+      {
+        hm.SenderConnection.Disconnect("");
+        return byte.MaxValue;
+      }
       zo(newPlayer.Connection.RemoteUniqueIdentifier.ToString() + StringTable.ckg(-916696581) + (object) newPlayer.Connection.RemoteEndPoint.Address + StringTable.ckg(-916697786));
       zo(StringTable.ckg(-916696609) + nextPlayerId.ToString());
       foreach (NetworkPlayer player in Match.players.Values)
@@ -1471,14 +1477,14 @@ internal sealed partial class GameServer
         index += (int) num;
         if (nom.LengthBytes > hm.Peer.Configuration.MaximumTransmissionUnit - 10)
         {
-          SendToConnections((MessageType) 0, nom, Server.Connections, NetDeliveryMethod.ReliableOrdered, 1);
+          SendToConnection((MessageType) 0, nom, hm, NetDeliveryMethod.ReliableOrdered, 1);
           nom = null;
         }
       }
     }
     if (nom == null)
       return;
-    SendToConnections((MessageType) 0, nom, Server.Connections, NetDeliveryMethod.ReliableOrdered, 1);
+    SendToConnection((MessageType) 0, nom, hm, NetDeliveryMethod.ReliableOrdered, 1);
   }
 
   private void TouchPlayer(byte playerId)

@@ -245,6 +245,10 @@ internal static partial class ProjectileSystem
                             {
                                 projectile.Finish(true, gameTime);
                             }
+                            else if (projectile.Owner.Rules.Friendly)
+                            {
+                                GlobalState.Current.QueueDamageEvent(hit, 0, projectile);
+                            }
                             MarkForRemoval(projectile);
                         }
                     }
@@ -282,6 +286,7 @@ internal static partial class ProjectileSystem
                 {
                     MarkForRemoval(projectile);
                 }
+                return true;
             }
         }
         BlockState block = ChunkQueries.GetBlockAt(point);

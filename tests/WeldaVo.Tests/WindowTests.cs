@@ -60,4 +60,46 @@ public sealed class WindowTests
                 File.WriteAllText(settings, saved);
         }
     }
+
+    // Before any game is hosted, the allowed-accounts box adds a typed name (as the server keeps names: upper case) and removes it again.
+    [Fact]
+    public void AllowedAccountIsAddedAndRemovedBeforeHosting()
+    {
+        using (LobbyForm form = new LobbyForm())
+        {
+            form.Show();
+            Application.DoEvents();
+            ListBox allowed = Field<ListBox>(form, "allowed_profile");
+            Field<TextBox>(form, "block_account").Text = "Friend";
+            Field<Button>(form, "add_allowed_button").PerformClick();
+            Assert.Contains("FRIEND", allowed.Items.Cast<object>());
+            allowed.SelectedItem = "FRIEND";
+            Field<Button>(form, "remove_allowed_profile").PerformClick();
+            Assert.DoesNotContain("FRIEND", allowed.Items.Cast<object>());
+        }
+    }
+
+    // The maps folder's index file cut short (a save that was interrupted): the start still loads the maps and the window lists the map.
+    [Fact]
+    public void WindowOpensWithATruncatedMapIndex()
+    {
+        string map = WriteMap();
+        string index = Path.Combine(Path.GetDirectoryName(map), StringTable.ckg(-916700211));
+        File.WriteAllBytes(index, new byte[] { 1, 0, 0, 0, 1, 0, 0, 0 }); // version, one entry, and nothing of it
+        try
+        {
+            AppState.StartWatchers();
+            using (LobbyForm form = new LobbyForm())
+            {
+                form.Show();
+                Application.DoEvents();
+                Assert.Contains("World", Field<ListBox>(form, "worlds_choice").Items.Cast<object>().Select(item => item.ToString()));
+            }
+        }
+        finally
+        {
+            File.Delete(map);
+            File.Delete(index);
+        }
+    }
 }
