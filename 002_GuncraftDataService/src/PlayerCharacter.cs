@@ -160,9 +160,9 @@ internal sealed partial class PlayerCharacter : SceneObject
     internal bool EditorMinSelectionZ;
     internal bool ShowLabelsThroughWalls;
     internal bool ejn;
-    /// <summary>Damage cracks over the 1280x720 HUD, one cell per crack tile (HudRenderer.5 reads value v as tier (v-1)/3+1, sprite (v-1)%3+1).</summary>
+    /// <summary>Damage cracks over the 1280x720 HUD, one cell per crack tile (HudRenderer.BlocksAndAmmo reads value v as tier (v-1)/3+1, sprite (v-1)%3+1).</summary>
     internal readonly int[,] CrackGrid = new int[(1280 + SpriteAtlas.CrackTile.Width - 1) / SpriteAtlas.CrackTile.Width, (720 + SpriteAtlas.CrackTile.Height - 1) / SpriteAtlas.CrackTile.Height];
-    /// <summary>Star tiles of the dizzy overlay (HudRenderer.10 DrawStarfield: 1 and 2 pick the sprite).</summary>
+    /// <summary>Star tiles of the dizzy overlay (HudRenderer.Widgets DrawStarfield: 1 and 2 pick the sprite).</summary>
     internal readonly int[,] eih = new int[(1280 + SpriteAtlas.jno.Width - 1) / SpriteAtlas.jno.Width, (720 + SpriteAtlas.jno.Height - 1) / SpriteAtlas.jno.Height];
 
     // Rendering
