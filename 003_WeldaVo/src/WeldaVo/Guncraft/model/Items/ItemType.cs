@@ -41,7 +41,7 @@ namespace WeldaVo.Guncraft.model.Items
         XYZ_JavelinMissile,
 
         // Names that callers use for kinds above; the values follow the other copy's checks at
-        // the same places (ExplosionHelper.2.cs, ProjectileSystem.cs) and the race vehicle seats.
+        // the same places (ExplosionHelper.Explode.cs, ProjectileSystem.cs) and the race vehicle seats.
         XYZ_Truck = XYZ_Helicopter,
         XYZ_HeavyMech = XYZ_Helicopter,
         XYZ_HideAndSeekSeeker = XYZ_AC1337,
