@@ -57,11 +57,8 @@ internal sealed class BufferedLogger
 	[Conditional("LOG")] internal void Write(object message) { this.BufferInfo(message); }
 	[Conditional("LOG")] internal void Info(object message) { this.BufferInfo(message); }
 	[Conditional("LOG")] internal void Debug(object message) { this.BufferInfo(message); }
-	[Conditional("LOG")] internal void iec(object message) { this.BufferInfo(message); }
 	[Conditional("LOG")] internal void Error(object message) { this.BufferError(message); }
 	[Conditional("LOG")] internal void LogError(object message) { this.BufferError(message); }
 	[Conditional("LOG")] internal void LogException(object message) { this.BufferError(message); }
-	[Conditional("LOG")] internal void iee(object message) { this.BufferError(message); }
 	[Conditional("LOG")] internal void Flush() { this.FlushToFile(); }
-	[Conditional("LOG")] internal void ief() { this.FlushToFile(); }
 }

@@ -165,7 +165,7 @@ internal static class GameSession
 					ClanMembers = rs;
 			}
 		} catch (Exception ex) {
-			GameState2.Log.iec(ex);
+			GameState2.Log.BufferInfo(ex);
 		}
     }
     
@@ -217,7 +217,7 @@ internal static class GameSession
 					Friends = fs;
 			}
 		} catch (Exception ex) {
-			GameState2.Log.iec(ex);
+			GameState2.Log.BufferInfo(ex);
 		}
     }
     
@@ -256,7 +256,7 @@ internal static class GameSession
 					CachePlayerClanTag(username, ret);
 			}
 		} catch (Exception ex) {
-			GameState2.Log.iec(ex);
+			GameState2.Log.BufferInfo(ex);
 		}
     }
 
@@ -555,7 +555,7 @@ internal static class GameSession
 				BlockedUsers = csc.GetBlockedList(GameState2.ClientId);
 			}
 		} catch (Exception ex) {
-			GameState2.Log.iec(ex);
+			GameState2.Log.BufferInfo(ex);
 			BlockedUsers = null;
 		}
     }
@@ -575,7 +575,7 @@ internal static class GameSession
 				if (UserInfo != null)
 					IsPreorderOwner = UserInfo.preorder;
 			} catch (Exception ex) {
-				GameState2.Log.iee(ex);
+				GameState2.Log.BufferError(ex);
 				UserInfo = null;
 				IsPreorderOwner = false;
 			}
@@ -589,7 +589,7 @@ internal static class GameSession
 				FounderLevels = csc.GetFounderLevelList(GameState2.ClientId);
 			}
 		} catch (Exception ex) {
-			GameState2.Log.iec(ex);
+			GameState2.Log.BufferInfo(ex);
 		}
 		
 		try
@@ -611,7 +611,7 @@ internal static class GameSession
 				}
 			}
 		} catch (Exception ex) {
-			GameState2.Log.iec(ex);
+			GameState2.Log.BufferInfo(ex);
 		}
 
 		foreach (var ID in ApprovedGunHashes)
@@ -623,7 +623,7 @@ internal static class GameSession
 				}
 				catch (Exception ex)
 				{
-					GameState2.Log.iec(ex);
+					GameState2.Log.BufferInfo(ex);
 				}
 			}
 
@@ -636,7 +636,7 @@ internal static class GameSession
 				}
 				catch (Exception ex)
 				{
-					GameState2.Log.iec(ex);
+					GameState2.Log.BufferInfo(ex);
 				}
 			}
 		
@@ -936,18 +936,18 @@ internal static class GameSession
 					writer.WriteLine(((byte)loadout.Skin).ToString(CultureInfo.InvariantCulture));
 				foreach (Entity item in loadout.Equipment)
 					writer.WriteLine(((byte)item.ItemType).ToString(CultureInfo.InvariantCulture));
-				GameState2.Log.iec(ResourceStrings.ResolveString(474077842) + loadout.Name);
-				GameState2.Log.iec(ResourceStrings.ResolveString(474074870) + loadout.PrimaryWeapon);
-				GameState2.Log.iec(ResourceStrings.ResolveString(474074765) + loadout.SecondaryWeapon);
-				GameState2.Log.iec(ResourceStrings.ResolveString(474074790) + loadout.MeleeWeapon);
-				GameState2.Log.iec(ResourceStrings.ResolveString(474074803) + loadout.Grenades[0]);
-				GameState2.Log.iec(ResourceStrings.ResolveString(474074696) + loadout.Grenades[1]);
-				GameState2.Log.iec(ResourceStrings.ResolveString(474074725) + loadout.Gear);
-				GameState2.Log.iec(ResourceStrings.ResolveString(474074738) + loadout.PlayerClass);
-				GameState2.Log.iec(ResourceStrings.ResolveString(474074645) + loadout.Skin);
-				GameState2.Log.iec(ResourceStrings.ResolveString(474074650) + loadout.Equipment[0]);
-				GameState2.Log.iec(ResourceStrings.ResolveString(474074678) + loadout.Equipment[1]);
-				GameState2.Log.iec(ResourceStrings.ResolveString(474073538) + loadout.Equipment[2]);
+				GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474077842) + loadout.Name);
+				GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474074870) + loadout.PrimaryWeapon);
+				GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474074765) + loadout.SecondaryWeapon);
+				GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474074790) + loadout.MeleeWeapon);
+				GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474074803) + loadout.Grenades[0]);
+				GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474074696) + loadout.Grenades[1]);
+				GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474074725) + loadout.Gear);
+				GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474074738) + loadout.PlayerClass);
+				GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474074645) + loadout.Skin);
+				GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474074650) + loadout.Equipment[0]);
+				GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474074678) + loadout.Equipment[1]);
+				GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474073538) + loadout.Equipment[2]);
 			}
 			writer.WriteLine(EffectsVolume.ToString(CultureInfo.InvariantCulture));
 			writer.WriteLine(MasterVolume.ToString(CultureInfo.InvariantCulture));

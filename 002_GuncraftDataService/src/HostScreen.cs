@@ -58,7 +58,7 @@ internal sealed class HostScreen : Screen
                 }
                 else
                 {
-                    GameState2.Log.iec("FAILED TO FIND SOCKET, ERROR CODE: " + (System.Net.Sockets.SocketError)ufo.ErrorCode);
+                    GameState2.Log.BufferInfo("FAILED TO FIND SOCKET, ERROR CODE: " + (System.Net.Sockets.SocketError)ufo.ErrorCode);
                 }
             }
 
@@ -209,8 +209,8 @@ internal sealed class HostScreen : Screen
 
         if (!this.options.IsLocal)
         {
-            GameState2.Log.iec(v);
-            GameState2.Log.ief();
+            GameState2.Log.BufferInfo(v);
+            GameState2.Log.FlushToFile();
             DebugOverlay ip = new DebugOverlay();
             GetScreenManager().AddScreen(ip, PlayerIndex.One);
             LobbyScreen lobbyScreen = new LobbyScreen();
@@ -369,7 +369,7 @@ internal sealed class HostScreen : Screen
                 GameContext.LastTick = -1L;
             }
 
-            GameState2.Log.iec("D");
+            GameState2.Log.BufferInfo("D");
             GameContext.Session.Disconnect("DEALLOCATING RESOURCES...");
         }
 

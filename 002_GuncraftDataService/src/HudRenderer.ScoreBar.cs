@@ -8,7 +8,7 @@ internal sealed partial class HudRenderer
     {
         if (Font == null)
         {
-            GameState2.Log.iec(ResourceStrings.ResolveString(474062575));
+            GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474062575));
         }
 
         switch (GameContext.Session.GetCurrentMatch().Mode)

@@ -84,7 +84,7 @@ internal sealed class LogUploader
 		}
 		catch (System.Exception exception)
 		{
-			GameState2.Log.iee(exception);
+			GameState2.Log.BufferError(exception);
 			System.Windows.Forms.MessageBox.Show(ResourceStrings2.bsy());
 			LogUploader.dialog.Close();
 		}
@@ -94,7 +94,7 @@ internal sealed class LogUploader
 	{
 		if (args.Error != null)
 		{
-			GameState2.Log.iee(args.Error);
+			GameState2.Log.BufferError(args.Error);
 			System.Windows.Forms.MessageBox.Show(ResourceStrings2.bsy());
 			LogUploader.dialog.Close();
 			return;
@@ -121,7 +121,7 @@ internal sealed class LogUploader
 			}
 			catch (System.Exception exception)
 			{
-				GameState2.Log.iee(exception);
+				GameState2.Log.BufferError(exception);
 				System.Windows.Forms.MessageBox.Show(ResourceStrings2.bsy());
 				LogUploader.dialog.Close();
 			}

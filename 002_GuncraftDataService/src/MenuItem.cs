@@ -54,7 +54,7 @@ internal class MenuItem {
         if (selected == null)
             return;
         if (!GameSession.IsSoundEnabled && !GameSession.GetIsFullscreen()) {
-            GameState2.Log.iec(ResourceStrings.ResolveString(474068580) + GameSession.ClickSound.IsDisposed);
+            GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474068580) + GameSession.ClickSound.IsDisposed);
             GameSession.ClickSound.Play();
         }
         selected.Invoke(this, new ClickEventArgs(playerIndex));

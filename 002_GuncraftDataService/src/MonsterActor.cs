@@ -349,7 +349,7 @@ internal sealed class MonsterActor : UnitBase {
 
     public void SendRemoval()
     {
-        GameHost2.Log.iec(ResourceStrings.ResolveString(474042752) + this.Slot);
+        GameHost2.Log.BufferInfo(ResourceStrings.ResolveString(474042752) + this.Slot);
         NetOutgoingMessage msg = this.Host.Server.CreateMessage();
         msg.Write((byte)27);
         msg.Write(this.Slot);

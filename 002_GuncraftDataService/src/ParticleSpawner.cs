@@ -18,14 +18,14 @@ internal sealed class ParticleSpawner: IDisposable, IParticleSource
     {
         if (pool == null)
         {
-            GameState2.Log.iee(ResourceStrings.ResolveString(474072827));
+            GameState2.Log.BufferError(ResourceStrings.ResolveString(474072827));
         }
        
         ParticleSpawner spawner = pool.Rent();
 
         if (spawner == null)
         {
-            GameState2.Log.iee(ResourceStrings.ResolveString(474072723));
+            GameState2.Log.BufferError(ResourceStrings.ResolveString(474072723));
         }
 
         spawner.position = position;

@@ -72,10 +72,10 @@ class Projectile
 		Vector3 center = new Vector3(x, y, z);
 
 		if (item == null)
-			GameState2.Log.iec(ResourceStrings.ResolveString(474042255));
+			GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474042255));
 
 		if (GameState.CurrentInput == null)
-			GameState2.Log.iec(ResourceStrings.ResolveString(474042272));
+			GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474042272));
 
 		if (isServer)
 		{
@@ -158,7 +158,7 @@ class Projectile
 				Hitbox[] hitboxes = player.QueryNearby(time);
 
 				if (hitboxes == null)
-					GameState2.Log.iec(ResourceStrings.ResolveString(474042177));
+					GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474042177));
 
 				float distance = float.MaxValue;
 
@@ -197,7 +197,7 @@ class Projectile
 					Hitbox[] hitboxes = monster.QueryNearby(time);
 
 					if (hitboxes == null)
-						GameState2.Log.iec(ResourceStrings.ResolveString(474042177));
+						GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474042177));
 
 					float distance = float.MaxValue;
 

@@ -272,7 +272,7 @@ internal sealed class WeaponController {
                 }
                 if (weapon.Data.Kind != WeaponKind.Catapult) {
                     if (weapon.Data.Kind == WeaponKind.HookShot && (int)this.owner.CarriedObjectState != 0) {
-                        GameState2.Log.iec(ResourceStrings.ResolveString(474041073));
+                        GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474041073));
                         this.owner.SetGrappling(false);
                     }
                     for (int shot = 0; shot < weapon.Data.SpawnInfo.Stride && (shot < weapon.Rows || unlimitedAmmo); shot++) {

@@ -462,19 +462,19 @@ internal sealed class WeaponSoundPlayer
     {
         if (WeaponSoundPlayer.heavyEquipSound == null)
         {
-            GameState2.Log.iec(ResourceStrings.ResolveString(474067986));
+            GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474067986));
         }
         if (WeaponSoundPlayer.lightEquipSound == null)
         {
-            GameState2.Log.iec(ResourceStrings.ResolveString(474068016));
+            GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474068016));
         }
         if (this.owner == null)
         {
-            GameState2.Log.iec(ResourceStrings.ResolveString(474068950));
+            GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474068950));
         }
         if (GameContext.Session.GetLocalPlayer() == null)
         {
-            GameState2.Log.iec(ResourceStrings.ResolveString(474068979));
+            GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474068979));
         }
         switch (weapon)
         {
@@ -492,7 +492,7 @@ internal sealed class WeaponSoundPlayer
                 }
                 if (list.Count == 0)
                 {
-                    GameState2.Log.iec(ResourceStrings.ResolveString(474068900) + weapon);
+                    GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474068900) + weapon);
                     return;
                 }
                 GraphicsSettings.fed(WeaponSoundPlayer.lightEquipSound, GameContext.Session.GetLocalPlayer(), list[0], false, 0.5f, true);
@@ -507,7 +507,7 @@ internal sealed class WeaponSoundPlayer
                 }
                 if (list.Count == 0)
                 {
-                    GameState2.Log.iec(ResourceStrings.ResolveString(474068814) + weapon);
+                    GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474068814) + weapon);
                     return;
                 }
                 GraphicsSettings.fed(WeaponSoundPlayer.heavyEquipSound, GameContext.Session.GetLocalPlayer(), list[0], false, 0.5f, true);

@@ -201,11 +201,11 @@ internal sealed class WeaponViewModel
     internal void ResolveAttachments()
     {
         if (this.loadout == null) {
-            GameState2.Log.iec(ResourceStrings.ResolveString(474038694));
+            GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474038694));
         }
 
         if (this.weaponModels == null) {
-            GameState2.Log.iec(ResourceStrings.ResolveString(474038608));
+            GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474038608));
         }
 
         if (this.loadout.HasCustomWeapon && GameState2.SkinPackages.alp(this.loadout.CustomWeaponId) != null)
@@ -293,7 +293,7 @@ internal sealed class WeaponViewModel
         }
 
         if (this.loadout.Grenades == null) {
-            GameState2.Log.iec(ResourceStrings.ResolveString(474038530));
+            GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474038530));
         }
 
         switch (this.loadout.Grenades[0])
@@ -492,15 +492,15 @@ internal sealed class WeaponViewModel
         }
 
         if (part == null) {
-            GameState2.Log.iec(ResourceStrings.ResolveString(474038464));
+            GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474038464));
         }
 
         if (skinning == null) {
-            GameState2.Log.iec(ResourceStrings.ResolveString(474038496));
+            GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474038496));
         }
 
         if (player == null) {
-            GameState2.Log.iec(ResourceStrings.ResolveString(474038414));
+            GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474038414));
         }
 
         Matrix matrix2 = this.ComputeAttachmentWorld(skinning, player, part, parent, world, partScale);
