@@ -20,12 +20,6 @@ internal sealed class ClassDescriptor
         this.Name = name;
     }
 
-    internal string fvh { get { return this.Name; } set { this.Name = value; } }
-
-    internal string fvi { get { return this.PlayerName; } set { this.PlayerName = value; } }
-
-    internal string fvj { get { return this.AccountName; } set { this.AccountName = value; } }
-
     internal string LastLoginName { get { return this.Name; } set { this.Name = value; } }
 
     internal string ActiveName { get { return this.Name; } set { this.Name = value; } }
@@ -37,8 +31,6 @@ internal sealed class ClassDescriptor
     internal string UserName { get { return this.AccountName; } set { this.AccountName = value; } }
 
     internal string Username { get { return this.AccountName; } set { this.AccountName = value; } }
-
-    internal List<ClassLoadout> fvk { get { return this.Loadouts; } }
 
     internal List<ClassLoadout> Classes { get { return this.Loadouts; } }
 

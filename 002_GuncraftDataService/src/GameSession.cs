@@ -280,7 +280,7 @@ internal static class GameSession
 		    	else
 		    		clanTags.Add(username, String.Empty);
 			}
-			else if (username != Profile.fvh)
+			else if (username != Profile.Name)
 				clanTags.Add(username, ResourceStrings.ResolveString(474077228));
 		}
     }
@@ -332,12 +332,12 @@ internal static class GameSession
     {
     	if (!TextUtility.IsBlank(DisplayName))
     		return DisplayName;
-    	if (!TextUtility.IsBlank(Profile.fvh) && Profile.fvh != ResourceStrings.ResolveString(474077298))
-    		return Profile.fvh;
-    	if (!TextUtility.IsBlank(Profile.fvj) && Profile.fvj != ResourceStrings.ResolveString(474077298))
-    		return Profile.fvj;
-    	if (!TextUtility.IsBlank(Profile.fvi) && Profile.fvi != ResourceStrings.ResolveString(474077298))
-    		return Profile.fvi;
+    	if (!TextUtility.IsBlank(Profile.Name) && Profile.Name != ResourceStrings.ResolveString(474077298))
+    		return Profile.Name;
+    	if (!TextUtility.IsBlank(Profile.AccountName) && Profile.AccountName != ResourceStrings.ResolveString(474077298))
+    		return Profile.AccountName;
+    	if (!TextUtility.IsBlank(Profile.PlayerName) && Profile.PlayerName != ResourceStrings.ResolveString(474077298))
+    		return Profile.PlayerName;
     	return String.Empty;
     }
     
@@ -540,9 +540,9 @@ internal static class GameSession
     internal static void ConnectChat()
     {
 		ChatSession = new IrcSession();
-		string nickname = Profile.fvj;
+		string nickname = Profile.AccountName;
 		ChatSession.Open(ResourceStrings.ResolveString(474078167), 6667, false,
-			nickname, Profile.fvj, ResourceStrings.ResolveString(474078191), true, null, false, true, null);
+			nickname, Profile.AccountName, ResourceStrings.ResolveString(474078191), true, null, false, true, null);
 			
 		ChatSession.PrivateMessaged +=
 			new EventHandler<IrcMessageEventArgs>(OnPrivateMessage);
@@ -646,7 +646,7 @@ internal static class GameSession
 
 	internal static void MarkApprovedGuns()
 	{
-		foreach (ClassLoadout ig in Profile.fvk)
+		foreach (ClassLoadout ig in Profile.Loadouts)
 		{
 			if (ig.HasCustomWeapon && !ApprovedGunHashes.Contains(ig.CustomWeaponId))
 			{
@@ -913,9 +913,9 @@ internal static class GameSession
 		using (var writer = new StreamWriter(gzip))
 		{
 			writer.WriteLine(21.ToString(CultureInfo.InvariantCulture));
-			writer.WriteLine(Profile.fvi);
-			writer.WriteLine(Profile.fvk.Count.ToString(CultureInfo.InvariantCulture));
-			foreach (ClassLoadout loadout in Profile.fvk)
+			writer.WriteLine(Profile.PlayerName);
+			writer.WriteLine(Profile.Loadouts.Count.ToString(CultureInfo.InvariantCulture));
+			foreach (ClassLoadout loadout in Profile.Loadouts)
 			{
 				writer.WriteLine(loadout.Name);
 				writer.WriteLine(loadout.HasCustomWeapon);

@@ -71,7 +71,7 @@ internal sealed partial class GameSession2
 		var message = CreateOutgoingMessage();
 		message.Write((byte)62);
 		message.Write(GetLocalTeamId());
-		foreach (var entry in GameSession.Profile.fvk)
+		foreach (var entry in GameSession.Profile.Loadouts)
 		{
 			if (!(loadout = entry).HasCustomWeapon) continue;
 			message.Write(loadout.CustomWeaponId);
@@ -85,7 +85,7 @@ internal sealed partial class GameSession2
 		var message = CreateOutgoingMessage();
 		message.Write((byte)65);
 		message.Write(GetLocalTeamId());
-		foreach (var entry in GameSession.Profile.fvk)
+		foreach (var entry in GameSession.Profile.Loadouts)
 		{
 			if (!(loadout = entry).HasCustomSkin) continue;
 			message.Write(loadout.CustomSkinId);
@@ -126,7 +126,7 @@ internal sealed partial class GameSession2
 		}
 		else
 		{
-			Players[playerId].Profile.fvh = name;
+			Players[playerId].Profile.Name = name;
 			Players[playerId].Team = (Team)teamId;
 			Players[playerId].__n26dc9e90beacc92f4f28254e();
 			Players[playerId].ResetState();
@@ -138,10 +138,10 @@ internal sealed partial class GameSession2
 		Players[playerId].emk = flag;
 		Players[playerId].emq = 0;
 		Players[playerId].enj = Chunk.ChunkSize.X * 4;
-		if (!GameSession.HasCachedClanTag(Players[playerId].Profile.fvh) && !Config.IsLocal)
+		if (!GameSession.HasCachedClanTag(Players[playerId].Profile.Name) && !Config.IsLocal)
 		{
 			var names = new string[1];
-			names[0] = Players[playerId].Profile.fvh;
+			names[0] = Players[playerId].Profile.Name;
 			GameSession.LoadPlayerClanTags(names);
 		}
 		if (GameState.IsPaused) IsActive = GameState.IsPaused;
@@ -149,8 +149,8 @@ internal sealed partial class GameSession2
 
 	string GetPlayerName(byte playerId)
 	{
-		var name = Players[playerId].Profile.fvh;
-		if (!Config.IsLocal) name = GameSession.FormatPlayerName(Players[playerId].Profile.fvh, true);
+		var name = Players[playerId].Profile.Name;
+		if (!Config.IsLocal) name = GameSession.FormatPlayerName(Players[playerId].Profile.Name, true);
 		return name;
 	}
 

@@ -210,11 +210,11 @@ sealed partial class GameSession2
 
         if (Config.IsHost)
         {
-            Config.ServerKey = GameSession.Profile.fvh;
+            Config.ServerKey = GameSession.Profile.Name;
 
             GameState.CurrentInput = new GameHost2(Config, false);
 
-            GameState.CurrentInput.AddAdminByName(GameSession.Profile.fvh);
+            GameState.CurrentInput.AddAdminByName(GameSession.Profile.Name);
         }
         else
             GameState.CurrentInput = null;
@@ -697,7 +697,7 @@ sealed partial class GameSession2
 
         // Create the message
         var message = Client.CreateMessage();
-        message.Write(GameSession.Profile.fvh);
+        message.Write(GameSession.Profile.Name);
         message.Write(GameSession.IsPreorderOwner);
         message.Write(Config.IsHost);
 

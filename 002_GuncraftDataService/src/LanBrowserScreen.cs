@@ -36,7 +36,7 @@ internal sealed class LanBrowserScreen : MenuScreen3
         GameSession.GameNetwork = null;
         client.Start();
 
-        hostnameItem = AddButton(GameContext.WithSuffix(ResourceStrings2.cvs()), GameSession.Profile.fvh, ReceiveHostname);
+        hostnameItem = AddButton(GameContext.WithSuffix(ResourceStrings2.cvs()), GameSession.Profile.Name, ReceiveHostname);
         hostnameItem.BeginEdit();
 
         passwordItem = AddButton(GameContext.WithSuffix(ResourceStrings2.coo()), string.Empty, ReceiveHostname);

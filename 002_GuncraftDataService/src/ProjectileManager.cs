@@ -170,7 +170,7 @@ internal static class ProjectileManager {
                 ResourceStrings.ResolveString(474042227),
                 player.PlayerId,
                 ResourceStrings.ResolveString(474075632),
-                player.Profile.fvh,
+                player.Profile.Name,
                 ResourceStrings.ResolveString(474071202)));
         }
 
@@ -1957,7 +1957,7 @@ internal static class ProjectileManager {
                     }
 
                     activeProjectiles.RemoveAt(activeProjectiles.Count - 1);
-                    GameState2.Log.BufferInfo(string.Concat(ResourceStrings.ResolveString(474040344), projectile.Definition.Kind, ResourceStrings.ResolveString(474040379), projectile.OwnerSlot, ResourceStrings.ResolveString(474075632), GameContext.Session.Players[projectile.OwnerSlot].Profile.fvh, ResourceStrings.ResolveString(474071202)));
+                    GameState2.Log.BufferInfo(string.Concat(ResourceStrings.ResolveString(474040344), projectile.Definition.Kind, ResourceStrings.ResolveString(474040379), projectile.OwnerSlot, ResourceStrings.ResolveString(474075632), GameContext.Session.Players[projectile.OwnerSlot].Profile.Name, ResourceStrings.ResolveString(474071202)));
                 }
             }
         }
@@ -2030,7 +2030,7 @@ internal static class ProjectileManager {
                                 474040344), projectile.Definition.Kind,
                             ResourceStrings.ResolveString(474040379), projectile.OwnerSlot,
                             ResourceStrings.ResolveString(474075632),
-                            GameContext.Session.Players[projectile.OwnerSlot].Profile.fvh,
+                            GameContext.Session.Players[projectile.OwnerSlot].Profile.Name,
                             ResourceStrings.ResolveString(474071202)));
                 }
             }

@@ -17,7 +17,7 @@ internal sealed class RoundScreen : CaptionPanel
          }
       else
          {
-         foreach (ClassLoadout loadout in GameSession.Profile.fvk)
+         foreach (ClassLoadout loadout in GameSession.Profile.Loadouts)
             {
             this.AddItem(loadout.Name, new EventHandler<ClickEventArgs>(this.OnLoadoutSelected));
             }
@@ -124,33 +124,33 @@ internal sealed class RoundScreen : CaptionPanel
       {
       this.DrawShadowedString(spriteBatch, ResourceStrings2.crg()+ResourceStrings.ResolveString(474071618), new Vector2(600f, 196f), Color.OrangeRed);
       string text;
-      if (GameSession.Profile.fvk[this.Menu.selectedIndex].HasCustomWeapon)
+      if (GameSession.Profile.Loadouts[this.Menu.selectedIndex].HasCustomWeapon)
          {
-         text=GameState2.SkinPackages.alp(GameSession.Profile.fvk[this.Menu.selectedIndex].CustomWeaponId).Name;
+         text=GameState2.SkinPackages.alp(GameSession.Profile.Loadouts[this.Menu.selectedIndex].CustomWeaponId).Name;
          }
       else
          {
-         text=GameState2.WeaponDefinitions[GameSession.Profile.fvk[this.Menu.selectedIndex].PrimaryWeapon].Name;
+         text=GameState2.WeaponDefinitions[GameSession.Profile.Loadouts[this.Menu.selectedIndex].PrimaryWeapon].Name;
          }
       this.DrawShadowedString(spriteBatch, text, new Vector2(835f, 196f), Color.White);
       this.DrawShadowedString(spriteBatch, ResourceStrings2.cve()+ResourceStrings.ResolveString(474071618), new Vector2(600f, 228f), Color.OrangeRed);
-      text=GameState2.WeaponDefinitions[GameSession.Profile.fvk[this.Menu.selectedIndex].SecondaryWeapon].Name;
+      text=GameState2.WeaponDefinitions[GameSession.Profile.Loadouts[this.Menu.selectedIndex].SecondaryWeapon].Name;
       this.DrawShadowedString(spriteBatch, text, new Vector2(835f, 228f), Color.White);
       this.DrawShadowedString(spriteBatch, ResourceStrings2.ckn()+ResourceStrings.ResolveString(474071618), new Vector2(600f, 260f), Color.OrangeRed);
-      text=GameState2.WeaponDefinitions[GameSession.Profile.fvk[this.Menu.selectedIndex].MeleeWeapon].Name;
+      text=GameState2.WeaponDefinitions[GameSession.Profile.Loadouts[this.Menu.selectedIndex].MeleeWeapon].Name;
       this.DrawShadowedString(spriteBatch, text, new Vector2(835f, 260f), Color.White);
       this.DrawShadowedString(spriteBatch, ResourceStrings2.bvi()+ResourceStrings.ResolveString(474071618), new Vector2(600f, 292f), Color.OrangeRed);
-      this.DrawShadowedString(spriteBatch, GameState2.GrenadeDefinitions[GameSession.Profile.fvk[this.Menu.selectedIndex].Grenades[0]].text, new Vector2(835f, 292f), Color.White);
+      this.DrawShadowedString(spriteBatch, GameState2.GrenadeDefinitions[GameSession.Profile.Loadouts[this.Menu.selectedIndex].Grenades[0]].text, new Vector2(835f, 292f), Color.White);
       this.DrawShadowedString(spriteBatch, ResourceStrings2.bvj()+ResourceStrings.ResolveString(474071618), new Vector2(600f, 324f), Color.OrangeRed);
-      this.DrawShadowedString(spriteBatch, GameState2.GrenadeDefinitions[GameSession.Profile.fvk[this.Menu.selectedIndex].Grenades[1]].text, new Vector2(835f, 324f), Color.White);
+      this.DrawShadowedString(spriteBatch, GameState2.GrenadeDefinitions[GameSession.Profile.Loadouts[this.Menu.selectedIndex].Grenades[1]].text, new Vector2(835f, 324f), Color.White);
       this.DrawShadowedString(spriteBatch, ResourceStrings2.buz()+ResourceStrings.ResolveString(474071618), new Vector2(600f, 356f), Color.OrangeRed);
-      this.DrawShadowedString(spriteBatch, GameState2.ClassDefinitions[(int)GameSession.Profile.fvk[this.Menu.selectedIndex].Gear].DisplayName, new Vector2(835f, 356f), Color.White);
+      this.DrawShadowedString(spriteBatch, GameState2.ClassDefinitions[(int)GameSession.Profile.Loadouts[this.Menu.selectedIndex].Gear].DisplayName, new Vector2(835f, 356f), Color.White);
       this.DrawShadowedString(spriteBatch, ResourceStrings2.bvh()+ResourceStrings.ResolveString(474071618), new Vector2(600f, 388f), Color.OrangeRed);
-      this.DrawShadowedString(spriteBatch, GameState2.TradeDefinitions[(int)GameSession.Profile.fvk[this.Menu.selectedIndex].PlayerClass].DisplayName, new Vector2(835f, 388f), Color.White);
+      this.DrawShadowedString(spriteBatch, GameState2.TradeDefinitions[(int)GameSession.Profile.Loadouts[this.Menu.selectedIndex].PlayerClass].DisplayName, new Vector2(835f, 388f), Color.White);
       this.DrawShadowedString(spriteBatch, ResourceStrings2.cox(), new Vector2(600f, 420f), Color.OrangeRed);
-      for (int index=GameSession.Profile.fvk[this.Menu.selectedIndex].Equipment.Length-1; index>=0; index--)
+      for (int index=GameSession.Profile.Loadouts[this.Menu.selectedIndex].Equipment.Length-1; index>=0; index--)
          {
-         this.DrawShadowedString(spriteBatch, index+1+ResourceStrings.ResolveString(474073590)+GameSession.Profile.fvk[this.Menu.selectedIndex].Equipment[index].localizedName, new Vector2(835f, (float)(196+(GameSession.Profile.fvk[this.Menu.selectedIndex].Equipment.Length-1-index+7)*32)), Color.White);
+         this.DrawShadowedString(spriteBatch, index+1+ResourceStrings.ResolveString(474073590)+GameSession.Profile.Loadouts[this.Menu.selectedIndex].Equipment[index].localizedName, new Vector2(835f, (float)(196+(GameSession.Profile.Loadouts[this.Menu.selectedIndex].Equipment.Length-1-index+7)*32)), Color.White);
          }
       }
 
@@ -172,7 +172,7 @@ internal sealed class RoundScreen : CaptionPanel
       base.Draw3(gameTime);
       SpriteBatch spriteBatch=this.GetScreenManager().GetSpriteBatch();
       spriteBatch.Begin();
-      if (this.Menu.selectedIndex<GameSession.Profile.fvk.Count)
+      if (this.Menu.selectedIndex<GameSession.Profile.Loadouts.Count)
          {
          this.DrawLoadoutDetails(spriteBatch);
          }

@@ -50,7 +50,7 @@ internal sealed class TitleScreen : MenuScreen3
             if(InputBindings.IsMouseLeftDown())
             {
                 GameContext.OpenUrl(ResourceStrings.ResolveString(474053892));
-                GameState2.LogInBackground(ResourceStrings.ResolveString(474053853), GameSession.Profile.fvh);
+                GameState2.LogInBackground(ResourceStrings.ResolveString(474053853), GameSession.Profile.Name);
             }
         }            
         else
