@@ -72,7 +72,7 @@ internal class AimingCharacter : Unit
             {
                 foreach (Hitbox tip in targetChar.Primitives)
                 {
-                    if (!HasClearLineOfSight(tip.fdl.Transform(targetChar.GetWorldMatrix()).Center - vector2, vector2))
+                    if (!HasClearLineOfSight(tip.Sphere.Transform(targetChar.GetWorldMatrix()).Center - vector2, vector2))
                     {
                         CurrentTarget = targetChar;
                         return true;

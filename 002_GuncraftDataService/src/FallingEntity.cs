@@ -57,7 +57,7 @@ sealed class FallingEntity : ModeRule
 
     internal bool IsPathClear(PlayerCharacter player)
     {
-        Vector3 offset = Vector3.Up * enemy.OverlayPrimitives[0].fdl.Radius;
+        Vector3 offset = Vector3.Up * enemy.OverlayPrimitives[0].Sphere.Radius;
         foreach (TargetPair block in WorldManager.EnumerateRayCells(enemy.Position + offset, player.Position + offset))
         {
             if (TileTable.Tiles[(byte)block.Target.Type].ShowGrid)
@@ -73,7 +73,7 @@ sealed class FallingEntity : ModeRule
         foreach (Hitbox hitbox in enemy.OverlayPrimitives)
         {
             Matrix transform = Matrix.CreateFromQuaternion(enemy.Rotation) * Matrix.CreateTranslation(position);
-            Vector3? contact = WorldManager.GetSphereContactNormal(hitbox.fdl.Transform(transform), false);
+            Vector3? contact = WorldManager.GetSphereContactNormal(hitbox.Sphere.Transform(transform), false);
             if (contact == null)
             {
                 continue;

@@ -15,7 +15,4 @@ internal class Hitbox
     }
 
     internal ref BoundingSphere Bounds => ref Sphere;
-    internal ref BoundingSphere fdl => ref Sphere;
-    internal HitboxKind fdm => Kind;
-    internal float fdn => DamageMultiplier;
 }

@@ -22,13 +22,13 @@ sealed class HomingController : ModeRule
 			{ 
 				float mostInnerRadius = 0f; 
 
-				BoundingSphere obj = missile.Target.Primitives[0].fdl; 
+				BoundingSphere obj = missile.Target.Primitives[0].Sphere; 
 				foreach (Hitbox collisionBall in missile.Target.Primitives)
 				{ 
-					if (collisionBall.fdl.Radius > mostInnerRadius)
+					if (collisionBall.Sphere.Radius > mostInnerRadius)
 					{ 
-						mostInnerRadius = collisionBall.fdl.Radius; 
-						obj = collisionBall.fdl; 
+						mostInnerRadius = collisionBall.Sphere.Radius; 
+						obj = collisionBall.Sphere; 
 					} 
 				} 
 				toward = obj.Center + missile.Target.Position - missile.Position; 
@@ -101,7 +101,7 @@ sealed class HomingController : ModeRule
 
 			foreach (Hitbox ball in mutanFantasma.Primitives)
 			{ 
-				boundingBall = ball.fdl.Transform(mutanFantasma.GetWorldMatrix()); 
+				boundingBall = ball.Sphere.Transform(mutanFantasma.GetWorldMatrix()); 
 
 				if (boundingBall.Intersects(projectileBall))
 					return true; 

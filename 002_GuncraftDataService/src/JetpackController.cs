@@ -63,7 +63,7 @@ sealed class JetpackController : ModeRule
 
         foreach (var mod in unit.OverlayPrimitives)
         {
-            locVector3 = WorldManager.GetSphereContactNormal(mod.fdl.Transform( ier ) , IsEnabled); 
+            locVector3 = WorldManager.GetSphereContactNormal(mod.Sphere.Transform( ier ) , IsEnabled); 
 
             if (locVector3.HasValue)
             {
@@ -158,7 +158,7 @@ sealed class JetpackController : ModeRule
 
         foreach (Hitbox mod in unit.OverlayPrimitives)
         {
-            BoundingSphere mybs = mod.fdl.Transform( boundToWorld );
+            BoundingSphere mybs = mod.Sphere.Transform( boundToWorld );
 
             if ( TileTable.Tiles[ (int)(byte)WorldManager.GetBlockAt( mybs.Center - new Vector3( 0, mybs.Radius + 0.01f, 0 ) ).Type ].kbs == false )
             {

@@ -97,18 +97,18 @@ internal sealed class MonsterActor : UnitBase {
             Vector3 offset = this.Position - previousPosition;
             for (int index = 1; index < this.Primitives.Count; ++index)
             {
-                ref BoundingSphere sphere = ref this.Primitives[index].fdl;
+                ref BoundingSphere sphere = ref this.Primitives[index].Sphere;
 
                 sphere.Center = sphere.Center - offset;
             }
             float num = this.Kind == CreatureKind.XYZ_GraboidBoss ? 1f : 0.5f;
             for (int index = 1; index < this.Primitives.Count; ++index)
             {
-                if ((double)Vector3.DistanceSquared(this.Primitives[index - 1].fdl.Center, this.Primitives[index].fdl.Center) > 4.0 * (double)num * (double)num)
+                if ((double)Vector3.DistanceSquared(this.Primitives[index - 1].Sphere.Center, this.Primitives[index].Sphere.Center) > 4.0 * (double)num * (double)num)
                 {
-                    Vector3 direction = Vector3.Normalize(this.Primitives[index].fdl.Center - this.Primitives[index - 1].fdl.Center);
-                    Vector3 position = this.Primitives[index - 1].fdl.Center + direction * 2f * num;
-                    this.Primitives[index].fdl = new BoundingSphere(position, num);
+                    Vector3 direction = Vector3.Normalize(this.Primitives[index].Sphere.Center - this.Primitives[index - 1].Sphere.Center);
+                    Vector3 position = this.Primitives[index - 1].Sphere.Center + direction * 2f * num;
+                    this.Primitives[index].Sphere = new BoundingSphere(position, num);
                 }
             }
         }

@@ -163,7 +163,7 @@ class Projectile
 				float distance = float.MaxValue;
 
 				foreach (Hitbox hitbox in hitboxes)
-					distance = Math.Max(Math.Min(Vector3.Distance(hitbox.fdl.Center, position) - hitbox.fdl.Radius, distance), 0f);
+					distance = Math.Max(Math.Min(Vector3.Distance(hitbox.Sphere.Center, position) - hitbox.Sphere.Radius, distance), 0f);
 
 				if (distance < range && item.Stats.knd != 0 && player.RespawnTime < gameTime.TotalGameTime.TotalSeconds && !player.HasRadar)
 					GameState.CurrentInput.AddSimpleRecord(player, (byte)ownerSlot, 0, item, (int)(damage * (1f - distance / range)));
@@ -202,7 +202,7 @@ class Projectile
 					float distance = float.MaxValue;
 
 					foreach (Hitbox hitbox in hitboxes)
-						distance = Math.Max(Math.Min(Vector3.Distance(hitbox.fdl.Center, position) - hitbox.fdl.Radius, distance), 0f);
+						distance = Math.Max(Math.Min(Vector3.Distance(hitbox.Sphere.Center, position) - hitbox.Sphere.Radius, distance), 0f);
 
 					if (distance <= range)
 						GameState.CurrentInput.AddSimpleRecord(monster, (byte)ownerSlot, 0, item, (int)(splashDamage * (1f - distance / range)));

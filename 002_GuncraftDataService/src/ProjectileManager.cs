@@ -488,9 +488,9 @@ internal static class ProjectileManager {
                         var hitbox = hitboxes[i];
                         nearest = Math.Min(
                             Vector3.Distance(
-                                hitbox.fdl.Center,
+                                hitbox.Sphere.Center,
                                 center)
-                            - hitbox.fdl.Radius,
+                            - hitbox.Sphere.Radius,
                             nearest);
                     }
 
@@ -508,9 +508,9 @@ internal static class ProjectileManager {
                 var hitbox = hitboxes[j];
                 nearest = Math.Min(
                     Vector3.Distance(
-                        hitbox.fdl.Center,
+                        hitbox.Sphere.Center,
                         center)
-                    - hitbox.fdl.Radius,
+                    - hitbox.Sphere.Radius,
                     nearest);
             }
 
@@ -817,7 +817,7 @@ internal static class ProjectileManager {
         bool result = false;
         for (int i = 0; i < hitboxes.Length; i++) {
             var hitbox = hitboxes[i];
-            var sphere = hitbox.fdl;
+            var sphere = hitbox.Sphere;
             float? num;
             if (GameState2.IsMeleeTool(projectile.Definition.Kind)) {
                 num = IntersectSphereCone(
@@ -1145,7 +1145,7 @@ internal static class ProjectileManager {
             projectile.Definition.Stats.kna / 2f);
         var matrix = candidate.GetWorldMatrix();
         foreach (var box in candidate.Primitives) {
-            var sphere = box.fdl.Transform(matrix);
+            var sphere = box.Sphere.Transform(matrix);
             bool intersects;
             if (projectile.Definition.Kind == WeaponKind.XYZ_TankGun) {
                 float? num = ray.Intersects(sphere);

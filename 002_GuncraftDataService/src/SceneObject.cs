@@ -146,14 +146,14 @@ internal abstract class SceneObject
             {
                 if (!doLoop)
                 {
-                    this.Bounds = light.fdl;
+                    this.Bounds = light.Sphere;
                     doLoop = true;
                 }
                 else
                 {
                     BoundingSphere.CreateMerged(
                         ref this.Bounds,
-                        ref light.fdl,
+                        ref light.Sphere,
                         out this.Bounds);
                 }
             }
@@ -162,14 +162,14 @@ internal abstract class SceneObject
             {
                 if (!doLoop)
                 {
-                    this.Bounds = light.fdl;
+                    this.Bounds = light.Sphere;
                     doLoop = true;
                 }
                 else
                 {
                     BoundingSphere.CreateMerged(
                         ref this.Bounds,
-                        ref light.fdl,
+                        ref light.Sphere,
                         out this.Bounds);
                 }
             }
@@ -251,7 +251,7 @@ internal abstract class SceneObject
                     thisVehicle.Particles.Add(new WeaponSpec(
                         attacker,
                         amount,
-                        hitbox != null ? (HitboxKind)hitbox.fdm : HitboxKind.hfg,
+                        hitbox != null ? (HitboxKind)hitbox.Kind : HitboxKind.hfg,
                         item.NetworkId));
                 }
                 else
@@ -259,7 +259,7 @@ internal abstract class SceneObject
                     thisVehicle.Particles.Add(new WeaponSpec(
                         attacker,
                         amount,
-                        hitbox != null ? (HitboxKind)hitbox.fdm : HitboxKind.hfg,
+                        hitbox != null ? (HitboxKind)hitbox.Kind : HitboxKind.hfg,
                         item.Kind));
                 }
             }
@@ -273,7 +273,7 @@ internal abstract class SceneObject
                     thisPlayer.Particles.Add(new WeaponSpec(
                         attacker,
                         amount,
-                        hitbox != null ? (HitboxKind)hitbox.fdm : HitboxKind.hfg,
+                        hitbox != null ? (HitboxKind)hitbox.Kind : HitboxKind.hfg,
                         item.NetworkId));
                 }
                 else
@@ -281,7 +281,7 @@ internal abstract class SceneObject
                     thisPlayer.Particles.Add(new WeaponSpec(
                         attacker,
                         amount,
-                        hitbox != null ? (HitboxKind)hitbox.fdm : HitboxKind.hfg,
+                        hitbox != null ? (HitboxKind)hitbox.Kind : HitboxKind.hfg,
                         item.Kind));
                 }
 

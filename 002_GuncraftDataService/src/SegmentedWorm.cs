@@ -91,7 +91,7 @@ internal abstract class SegmentedWorm : PathWalker
             Matrix playerMatrix = player.GetWorldMatrix();
             foreach (Hitbox current in player.Primitives)
             {
-                BoundingSphere boundingSphere = current.fdl.Transform(playerMatrix);
+                BoundingSphere boundingSphere = current.Sphere.Transform(playerMatrix);
                 foreach (WormSegment segment in segments)
                 {
                     if (Vector3.DistanceSquared(boundingSphere.Center, segment.Position) <= (segmentRadius + boundingSphere.Radius) * (segmentRadius + boundingSphere.Radius))

@@ -328,8 +328,8 @@ internal abstract class Unit : SceneObject
         if (!GameState.IsPaused) {
             if (Kind != CreatureKind.XYZ_AerialAIEnemy && Kind != CreatureKind.XYZ_SoldierAIEnemy && Kind != CreatureKind.XYZ_GroundAIEnemy && Kind != CreatureKind.XYZ_BossAIEnemy) {
                 foreach (Hitbox hitbox in OverlayPrimitives) {
-                    int size = (int)Math.Ceiling(hitbox.fdl.Radius * 1.75f);
-                    Projectile.Explode(Position + hitbox.fdl.Center, OwnerId, size, GameState2.WeaponDefinitions[WeaponKind.FireDamage], 25 * size * size, 10 * size, 25 * size * size, ushort.MaxValue, ushort.MaxValue, (float)NetTime.Now, false, true, gameTime);
+                    int size = (int)Math.Ceiling(hitbox.Sphere.Radius * 1.75f);
+                    Projectile.Explode(Position + hitbox.Sphere.Center, OwnerId, size, GameState2.WeaponDefinitions[WeaponKind.FireDamage], 25 * size * size, 10 * size, 25 * size * size, ushort.MaxValue, ushort.MaxValue, (float)NetTime.Now, false, true, gameTime);
                 }
             }
         }
@@ -339,7 +339,7 @@ internal abstract class Unit : SceneObject
         if (hitbox == null) {
             return;
         }
-        Vector3 position = Vector3.Transform(hitbox.fdl.Center, GetWorldMatrix());
+        Vector3 position = Vector3.Transform(hitbox.Sphere.Center, GetWorldMatrix());
         GameContext.Session.Effects.Emit(new ParticleEmitter(position, (Slots[GetState()].SourceModel.Meshes[0].Effects[0] as SkinnedEffect).Texture));
         for (int i = 1; i < 2; i++) {
             GameContext.Session.Lobby.AddParticle(position, Vector3.Zero);
@@ -436,7 +436,7 @@ internal abstract class Unit : SceneObject
             Hitbox[] hitboxes = new Hitbox[Primitives.Count];
             Matrix world = GetWorldMatrix();
             for (int i = 0; i < Primitives.Count; i++) {
-                hitboxes[i] = new Hitbox(Primitives[i].fdm, Primitives[i].fdl.Transform(world), Primitives[i].fdn);
+                hitboxes[i] = new Hitbox(Primitives[i].Kind, Primitives[i].Sphere.Transform(world), Primitives[i].DamageMultiplier);
             }
             return hitboxes;
         }

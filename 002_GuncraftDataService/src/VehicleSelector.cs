@@ -184,8 +184,8 @@ internal sealed class VehicleSelector : GameScreen
         {
             foreach (Hitbox ownBox in GetCurrentVehicle().OverlayPrimitives)
             {
-                BoundingSphere moved = new BoundingSphere(ownBox.fdl.Center + (position - other.Position), ownBox.fdl.Radius);
-                if (otherBox.fdl.Contains(moved) != ContainmentType.Disjoint)
+                BoundingSphere moved = new BoundingSphere(ownBox.Sphere.Center + (position - other.Position), ownBox.Sphere.Radius);
+                if (otherBox.Sphere.Contains(moved) != ContainmentType.Disjoint)
                 {
                     return true;
                 }
