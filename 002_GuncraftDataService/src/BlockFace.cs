@@ -18,7 +18,6 @@ internal struct BlockFace : IEquatable<BlockFace>
 	internal static readonly BlockFace None = One;
 	internal static readonly BlockFace Normal = One;
 	internal static readonly BlockFace Top = One;
-	internal static readonly BlockFace jjd = Zero;
 
 	internal BlockFace(int x, int y, int z)
 	{
@@ -26,10 +25,6 @@ internal struct BlockFace : IEquatable<BlockFace>
 		Y = y;
 		Z = z;
 	}
-
-	internal int jjf { get { return X; } }
-	internal int jjg { get { return Y; } }
-	internal int jjh { get { return Z; } }
 
 	internal Vector3 ToVector3()
 	{

@@ -82,15 +82,15 @@ internal abstract class PathWalker : Unit
             }
             this.PathCells.Clear();
             BlockFace offset = destination - current;
-            while (offset != BlockFace.jjd)
+            while (offset != BlockFace.Zero)
             {
                 this.PathCells.Add(current + offset);
                 bool flag2;
-                if (offset.jjf != 0 && offset.jjh != 0)
+                if (offset.X != 0 && offset.Z != 0)
                 {
-                    flag2 = (SceneObject.RandomSource.Next(0, Math.Abs(offset.jjf) + Math.Abs(offset.jjh)) < Math.Abs(offset.jjf));
+                    flag2 = (SceneObject.RandomSource.Next(0, Math.Abs(offset.X) + Math.Abs(offset.Z)) < Math.Abs(offset.X));
                 }
-                else if (offset.jjf != 0)
+                else if (offset.X != 0)
                 {
                     flag2 = true;
                 }
@@ -100,24 +100,24 @@ internal abstract class PathWalker : Unit
                 }
                 if (flag2)
                 {
-                    if (offset.jjf > 0)
+                    if (offset.X > 0)
                     {
-                        offset = new BlockFace(offset.jjf - 1, offset.jjg, offset.jjh);
+                        offset = new BlockFace(offset.X - 1, offset.Y, offset.Z);
                     }
                     else
                     {
-                        offset = new BlockFace(offset.jjf + 1, offset.jjg, offset.jjh);
+                        offset = new BlockFace(offset.X + 1, offset.Y, offset.Z);
                     }
                 }
                 else
                 {
-                    if (offset.jjh > 0)
+                    if (offset.Z > 0)
                     {
-                        offset = new BlockFace(offset.jjf, offset.jjg, offset.jjh - 1);
+                        offset = new BlockFace(offset.X, offset.Y, offset.Z - 1);
                     }
                     else
                     {
-                        offset = new BlockFace(offset.jjf, offset.jjg, offset.jjh + 1);
+                        offset = new BlockFace(offset.X, offset.Y, offset.Z + 1);
                     }
                 }
             }
@@ -161,9 +161,9 @@ internal abstract class PathWalker : Unit
                             offset = waypoint - start;
                             this.PathNodes.Add(new PathfindingService.PathStep
                             {
-                                Position = new GridPoint((uint)((long)start.X + offset.jjf), 0u, (uint)((long)start.Z + offset.jjh))
+                                Position = new GridPoint((uint)((long)start.X + offset.X), 0u, (uint)((long)start.Z + offset.Z))
                             });
-                            offset = new BlockFace(offset.jjf + 1, 0, offset.jjh);
+                            offset = new BlockFace(offset.X + 1, 0, offset.Z);
                         }
                         else
                         {
@@ -171,9 +171,9 @@ internal abstract class PathWalker : Unit
                             offset = waypoint - start;
                             this.PathNodes.Add(new PathfindingService.PathStep
                             {
-                                Position = new GridPoint((uint)((long)start.X + offset.jjf), 0u, (uint)((long)start.Z + offset.jjh))
+                                Position = new GridPoint((uint)((long)start.X + offset.X), 0u, (uint)((long)start.Z + offset.Z))
                             });
-                            offset = new BlockFace(offset.jjf - 1, 0, offset.jjh);
+                            offset = new BlockFace(offset.X - 1, 0, offset.Z);
                         }
                     }
                     else
@@ -185,9 +185,9 @@ internal abstract class PathWalker : Unit
                             offset = waypoint - start;
                             this.PathNodes.Add(new PathfindingService.PathStep
                             {
-                                Position = new GridPoint((uint)((long)start.X + offset.jjf), 0u, (uint)((long)start.Z + offset.jjh))
+                                Position = new GridPoint((uint)((long)start.X + offset.X), 0u, (uint)((long)start.Z + offset.Z))
                             });
-                            offset = new BlockFace(offset.jjf, 0, offset.jjh + 1);
+                            offset = new BlockFace(offset.X, 0, offset.Z + 1);
                         }
                         else
                         {
@@ -195,9 +195,9 @@ internal abstract class PathWalker : Unit
                             offset = waypoint - start;
                             this.PathNodes.Add(new PathfindingService.PathStep
                             {
-                                Position = new GridPoint((uint)((long)start.X + offset.jjf), 0u, (uint)((long)start.Z + offset.jjh))
+                                Position = new GridPoint((uint)((long)start.X + offset.X), 0u, (uint)((long)start.Z + offset.Z))
                             });
-                            offset = new BlockFace(offset.jjf, 0, offset.jjh - 1);
+                            offset = new BlockFace(offset.X, 0, offset.Z - 1);
                         }
                     }
                 }
@@ -208,16 +208,16 @@ internal abstract class PathWalker : Unit
                 }
                 this.PathNodes.Add(new PathfindingService.PathStep
                 {
-                    Position = new GridPoint((uint)((long)start.X + offset.jjf), 0u, (uint)((long)start.Z + offset.jjh))
+                    Position = new GridPoint((uint)((long)start.X + offset.X), 0u, (uint)((long)start.Z + offset.Z))
                 });
-                while (offset.jjf != 0 || offset.jjh != 0)
+                while (offset.X != 0 || offset.Z != 0)
                 {
                     bool flag7;
-                    if (offset.jjf != 0 && offset.jjh != 0)
+                    if (offset.X != 0 && offset.Z != 0)
                     {
-                        flag7 = (SceneObject.RandomSource.Next(0, Math.Abs(offset.jjf) + Math.Abs(offset.jjh)) < Math.Abs(offset.jjf));
+                        flag7 = (SceneObject.RandomSource.Next(0, Math.Abs(offset.X) + Math.Abs(offset.Z)) < Math.Abs(offset.X));
                     }
-                    else if (offset.jjf != 0)
+                    else if (offset.X != 0)
                     {
                         flag7 = true;
                     }
@@ -227,24 +227,24 @@ internal abstract class PathWalker : Unit
                     }
                     if (flag7)
                     {
-                        if (offset.jjf > 0)
+                        if (offset.X > 0)
                         {
-                            offset = new BlockFace(offset.jjf - 1, offset.jjg, offset.jjh);
+                            offset = new BlockFace(offset.X - 1, offset.Y, offset.Z);
                         }
                         else
                         {
-                            offset = new BlockFace(offset.jjf + 1, offset.jjg, offset.jjh);
+                            offset = new BlockFace(offset.X + 1, offset.Y, offset.Z);
                         }
                     }
                     else
                     {
-                        if (offset.jjh > 0)
+                        if (offset.Z > 0)
                         {
-                            offset = new BlockFace(offset.jjf, offset.jjg, offset.jjh - 1);
+                            offset = new BlockFace(offset.X, offset.Y, offset.Z - 1);
                         }
                         else
                         {
-                            offset = new BlockFace(offset.jjf, offset.jjg, offset.jjh + 1);
+                            offset = new BlockFace(offset.X, offset.Y, offset.Z + 1);
                         }
                     }
                     GridPoint cell = start + offset;

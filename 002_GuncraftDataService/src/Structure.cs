@@ -116,7 +116,7 @@ internal sealed class Structure : AssetBase
         {
             this.jbl = System.IO.Path.GetFileNameWithoutExtension(this.jbk);
             this.SetMaxHeight(0u);
-            this.SetCenter(BlockFace.jjd);
+            this.SetCenter(BlockFace.Zero);
             using (FileStream fileStream = File.Open(this.jbk, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
                 using (GZipStream gzipStream = new GZipStream(fileStream, CompressionMode.Decompress, CompressionLevel.Level6, false))
@@ -139,20 +139,20 @@ internal sealed class Structure : AssetBase
                             for (;;)
                             {
                                 BlockFace position = new BlockFace(binaryReader.ReadInt32(), binaryReader.ReadInt32(), binaryReader.ReadInt32());
-                                this.SetMaxHeight(Math.Max((uint)position.jjg, this.GetMaxHeight()));
+                                this.SetMaxHeight(Math.Max((uint)position.Y, this.GetMaxHeight()));
                                 if (firstBlock)
                                 {
-                                    this.minX = this.maxX = position.jjf;
-                                    this.minY = this.maxY = position.jjg;
-                                    this.minZ = this.maxZ = position.jjh;
+                                    this.minX = this.maxX = position.X;
+                                    this.minY = this.maxY = position.Y;
+                                    this.minZ = this.maxZ = position.Z;
                                     firstBlock = false;
                                 }
-                                this.minX = Math.Min(position.jjf, this.minX);
-                                this.minY = Math.Min(position.jjg, this.minY);
-                                this.minZ = Math.Min(position.jjh, this.minZ);
-                                this.maxX = Math.Max(position.jjf, this.maxX);
-                                this.maxY = Math.Max(position.jjg, this.maxY);
-                                this.maxZ = Math.Max(position.jjh, this.maxZ);
+                                this.minX = Math.Min(position.X, this.minX);
+                                this.minY = Math.Min(position.Y, this.minY);
+                                this.minZ = Math.Min(position.Z, this.minZ);
+                                this.maxX = Math.Max(position.X, this.maxX);
+                                this.maxY = Math.Max(position.Y, this.maxY);
+                                this.maxZ = Math.Max(position.Z, this.maxZ);
                                 byte kind = binaryReader.ReadByte();
                                 byte variant = 0;
                                 bool flag3 = version >= 3u;

@@ -44,7 +44,7 @@ internal sealed class WeaponSelector : GameScreen
             GridPoint boxSize = new GridPoint(GetSelectedWeapon().GetSizeX(), GetSelectedWeapon().GetSizeY(), GetSelectedWeapon().GetSizeZ());
             BlastFlags mat = GameContext.Session.Camera.GetHeading();
             DrawGhost(GameScreen.RotateOffset(mat, GetSelectedWeapon().GetCenter()), GameScreen.RotateOffset(mat, new BlockFace(1, 0, 1)), boxSize);
-            DrawGhost(BlockFace.jjd, BlockFace.jjd, GridPoint.One);
+            DrawGhost(BlockFace.Zero, BlockFace.Zero, GridPoint.One);
         }
     }
 
