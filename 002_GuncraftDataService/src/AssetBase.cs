@@ -18,13 +18,7 @@ internal abstract class AssetBase
 
     internal DateTime Modified;
 
-    internal uint jbj { get { return this.Id; } set { this.Id = value; } }
-
-    internal string jbk { get { return this.FilePath; } set { this.FilePath = value; } }
-
     internal string name { get { return this.Name; } set { this.Name = value; } }
-
-    internal string jbl { get { return this.Name; } set { this.Name = value; } }
 
     internal void Load()
     {

@@ -885,7 +885,7 @@ internal static class GameSession
 				if (GameState2.ModPackages.alu() > 0)
 				{
 					GameContext.Session.ServerIndex = GameState2.ModPackages.alr()[0];
-					GameContext.Session.LocalPlayerName = GameState2.ModPackages.alp(GameContext.Session.ServerIndex).jbl;
+					GameContext.Session.LocalPlayerName = GameState2.ModPackages.alp(GameContext.Session.ServerIndex).Name;
 					GameContext.Session.Loadout = 0;
 				}
 			}
@@ -901,10 +901,10 @@ internal static class GameSession
 		    foreach (MapInfo og in GameState2.ModPackages.als())
 		    {
 		        if (og.IsPlayableIn(slr))
-					return og.jbj;
+					return og.Id;
 		    }
 	    }
-	    return gun.jbj;
+	    return gun.Id;
 	}
 
 	private static void WriteProfile(Stream stream)

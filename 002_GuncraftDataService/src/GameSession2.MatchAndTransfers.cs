@@ -468,8 +468,8 @@ internal sealed partial class GameSession2
 					return;
 				case JoinState.Pending:
 					AssetBase asset = GameState2.ModPackages.alp(IncomingFiles[0].Id);
-					activeMapFile = new FileTransferSender(Client.ServerConnection, asset.jbk);
-					GameContext.GetGame().AddLogMessage(string.Format(ResourceStrings2.ResourceText070(), Path.GetFileNameWithoutExtension(asset.jbk)));
+					activeMapFile = new FileTransferSender(Client.ServerConnection, asset.FilePath);
+					GameContext.GetGame().AddLogMessage(string.Format(ResourceStrings2.ResourceText070(), Path.GetFileNameWithoutExtension(asset.FilePath)));
 					IncomingFiles[0].Link = JoinState.Transferring;
 					break;
 			}

@@ -297,8 +297,8 @@ sealed partial class GameSession2
             {
                 if (!map.IsSpleefMap && !map.IsRaceMap)
                 {
-                    ServerIndex = map.jbj;
-                    LocalPlayerName = map.jbl;
+                    ServerIndex = map.Id;
+                    LocalPlayerName = map.Name;
                     break;
                 }
             }

@@ -230,7 +230,7 @@ internal sealed partial class HudRenderer
             int pu = (int)((float)casted.GetSelectedWeapon().GetWeight() * GetLocalPlayer().ReloadRate.GetRangeMultiplier());
 
 
-            SpriteHelper.DrawCenteredString(spritebatch, this.Font, casted.GetSelectedWeapon().jbl + ResourceStrings.ResolveString(474075632) + pu + ResourceStrings.ResolveString(474071202), new Vector2(this.TextX, this.BottomEdge - 20 - 25), Color.White, Color.Black);
+            SpriteHelper.DrawCenteredString(spritebatch, this.Font, casted.GetSelectedWeapon().Name + ResourceStrings.ResolveString(474075632) + pu + ResourceStrings.ResolveString(474071202), new Vector2(this.TextX, this.BottomEdge - 20 - 25), Color.White, Color.Black);
 
             if (!GameState.IsPaused && casted.GetSelectedWeapon().Scale > 0) {
                 SpriteHelper.DrawTime(spritebatch, Font, (int)casted.GetSelectedWeapon().Scale, new Vector2(this.TextX, this.BottomEdge - 20 - 15), Color.White, Color.Black);

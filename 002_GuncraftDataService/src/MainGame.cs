@@ -543,7 +543,7 @@ internal sealed class MainGame : Game
 						}
 						if (!asset.IsLoaded)
 						{
-							failedIds.Add(asset.jbj);
+							failedIds.Add(asset.Id);
 						}
 					}
 				}
@@ -585,7 +585,7 @@ internal sealed class MainGame : Game
 							{
 								GameContext.Session.Disconnect(ResourceStrings.ResolveString(474086403));
 							}
-							failedIds2.Add(model.jbj);
+							failedIds2.Add(model.Id);
 						}
 					}
 				}

@@ -114,10 +114,10 @@ internal sealed class Structure : AssetBase
         bool flag = !this.loaded;
         if (flag)
         {
-            this.jbl = System.IO.Path.GetFileNameWithoutExtension(this.jbk);
+            this.Name = System.IO.Path.GetFileNameWithoutExtension(this.FilePath);
             this.SetMaxHeight(0u);
             this.SetCenter(BlockFace.Zero);
-            using (FileStream fileStream = File.Open(this.jbk, FileMode.Open, FileAccess.Read, FileShare.Read))
+            using (FileStream fileStream = File.Open(this.FilePath, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
                 using (GZipStream gzipStream = new GZipStream(fileStream, CompressionMode.Decompress, CompressionLevel.Level6, false))
                 {
@@ -127,11 +127,11 @@ internal sealed class Structure : AssetBase
                         bool flag2 = version >= 2u;
                         if (flag2)
                         {
-                            this.jbl = binaryReader.ReadString();
+                            this.Name = binaryReader.ReadString();
                         }
                         else
                         {
-                            this.jbl = System.IO.Path.GetFileNameWithoutExtension(this.jbk);
+                            this.Name = System.IO.Path.GetFileNameWithoutExtension(this.FilePath);
                         }
                         bool firstBlock = true;
                         try
@@ -189,7 +189,7 @@ internal sealed class Structure : AssetBase
 
     internal override void LoadHeader()
     {
-        using (FileStream fileStream = File.Open(this.jbk, FileMode.Open, FileAccess.Read, FileShare.Read))
+        using (FileStream fileStream = File.Open(this.FilePath, FileMode.Open, FileAccess.Read, FileShare.Read))
         {
             using (GZipStream gzipStream = new GZipStream(fileStream, CompressionMode.Decompress, CompressionLevel.Level6, false))
             {
@@ -199,11 +199,11 @@ internal sealed class Structure : AssetBase
                     bool flag = version >= 2;
                     if (flag)
                     {
-                        this.jbl = binaryReader.ReadString();
+                        this.Name = binaryReader.ReadString();
                     }
                     else
                     {
-                        this.jbl = System.IO.Path.GetFileNameWithoutExtension(this.jbk);
+                        this.Name = System.IO.Path.GetFileNameWithoutExtension(this.FilePath);
                     }
                     gzipStream.CopyTo(Stream.Null); // DotNetZip checks the trailer's CRC on close: read to the end first.
                     binaryReader.Close();
