@@ -264,10 +264,10 @@ internal sealed partial class HudRenderer
 
         Vector2 position = new Vector2(640, 360);
 
-        position -= this.Font.MeasureString(this.GetPanelState().Value.fcl) / 2.0f;
+        position -= this.Font.MeasureString(this.GetPanelState().Value.Text) / 2.0f;
         position.Y -= 30;
 
-        SpriteHelper.DrawOutlinedString(spritebatch, this.Font, this.GetPanelState().Value.fcl, position, this.GetPanelState().Value.fcm == Team.XYZ_Red ? Color.Red : Color.Blue, Color.Black);
+        SpriteHelper.DrawOutlinedString(spritebatch, this.Font, this.GetPanelState().Value.Text, position, this.GetPanelState().Value.Team == Team.XYZ_Red ? Color.Red : Color.Blue, Color.Black);
     }
 
     private void DrawHealthIcon(SpriteBatch spritebatch) {

@@ -63,8 +63,6 @@ internal sealed partial class HudRenderer
     {
         internal string Text;
         internal Team Team;
-        internal string fcl => Text;
-        internal Team fcm => Team;
     }
     private float MessageTimer;
     internal ColorSlider Inventory = new ColorSlider(new Rectangle(640, 100, 200, 200));
