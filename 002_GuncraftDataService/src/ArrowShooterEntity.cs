@@ -33,10 +33,10 @@ internal sealed class ArrowShooterEntity : Unit
 			if (blockType != BlockType.XYZ_GSCans) {
 				this.RemainingLife = 0;
 			} else {
-				GameContext.Session.GetLocalPlayer().GetWeapons().FireShots(this.Position + Vector3.Forward, Vector3.Forward, GameState2.WeaponDefinitions[WeaponKind.XYZ_Arrow], false, GameState2.WeaponDefinitions[WeaponKind.XYZ_Arrow].Stats.knm(), 0f, (float)Lidgren.Network.NetTime.Now, 0, null);
-				GameContext.Session.GetLocalPlayer().GetWeapons().FireShots(this.Position + Vector3.Backward, Vector3.Backward, GameState2.WeaponDefinitions[WeaponKind.XYZ_Arrow], false, GameState2.WeaponDefinitions[WeaponKind.XYZ_Arrow].Stats.knm(), 0f, (float)Lidgren.Network.NetTime.Now, 0, null);
-				GameContext.Session.GetLocalPlayer().GetWeapons().FireShots(this.Position + Vector3.Left, Vector3.Left, GameState2.WeaponDefinitions[WeaponKind.XYZ_Arrow], false, GameState2.WeaponDefinitions[WeaponKind.XYZ_Arrow].Stats.knm(), 0f, (float)Lidgren.Network.NetTime.Now, 0, null);
-				GameContext.Session.GetLocalPlayer().GetWeapons().FireShots(this.Position + Vector3.Right, Vector3.Right, GameState2.WeaponDefinitions[WeaponKind.XYZ_Arrow], false, GameState2.WeaponDefinitions[WeaponKind.XYZ_Arrow].Stats.knm(), 0f, (float)Lidgren.Network.NetTime.Now, 0, null);
+				GameContext.Session.GetLocalPlayer().GetWeapons().FireShots(this.Position + Vector3.Forward, Vector3.Forward, GameState2.WeaponDefinitions[WeaponKind.XYZ_Arrow], false, GameState2.WeaponDefinitions[WeaponKind.XYZ_Arrow].Stats.GetScaledSize(), 0f, (float)Lidgren.Network.NetTime.Now, 0, null);
+				GameContext.Session.GetLocalPlayer().GetWeapons().FireShots(this.Position + Vector3.Backward, Vector3.Backward, GameState2.WeaponDefinitions[WeaponKind.XYZ_Arrow], false, GameState2.WeaponDefinitions[WeaponKind.XYZ_Arrow].Stats.GetScaledSize(), 0f, (float)Lidgren.Network.NetTime.Now, 0, null);
+				GameContext.Session.GetLocalPlayer().GetWeapons().FireShots(this.Position + Vector3.Left, Vector3.Left, GameState2.WeaponDefinitions[WeaponKind.XYZ_Arrow], false, GameState2.WeaponDefinitions[WeaponKind.XYZ_Arrow].Stats.GetScaledSize(), 0f, (float)Lidgren.Network.NetTime.Now, 0, null);
+				GameContext.Session.GetLocalPlayer().GetWeapons().FireShots(this.Position + Vector3.Right, Vector3.Right, GameState2.WeaponDefinitions[WeaponKind.XYZ_Arrow], false, GameState2.WeaponDefinitions[WeaponKind.XYZ_Arrow].Stats.GetScaledSize(), 0f, (float)Lidgren.Network.NetTime.Now, 0, null);
 
 				this.shotCooldown = 1;
 			}

@@ -38,7 +38,7 @@ class Projectile
 	internal virtual void Initialize(ItemDefinition item)
 	{
 		IsRemoved = false; 
-		IsEnabled = item.Stats.knk; 
+		IsEnabled = item.Stats.IsHoming; 
 		IsTriggered = false; 
 		Target = null; 
 	}
@@ -165,7 +165,7 @@ class Projectile
 				foreach (Hitbox hitbox in hitboxes)
 					distance = Math.Max(Math.Min(Vector3.Distance(hitbox.Sphere.Center, position) - hitbox.Sphere.Radius, distance), 0f);
 
-				if (distance < range && item.Stats.knd != 0 && player.RespawnTime < gameTime.TotalGameTime.TotalSeconds && !player.HasRadar)
+				if (distance < range && item.Stats.cost != 0 && player.RespawnTime < gameTime.TotalGameTime.TotalSeconds && !player.HasRadar)
 					GameState.CurrentInput.AddSimpleRecord(player, (byte)ownerSlot, 0, item, (int)(damage * (1f - distance / range)));
 			}
 

@@ -254,7 +254,7 @@ internal static class ProjectileManager {
             GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474042074));
         }
 
-        projectile.Speed = item.Stats.kna;
+        projectile.Speed = item.Stats.weight;
 
         projectile.Definition = item;
         if (item.SpawnInfo == null) {
@@ -263,27 +263,27 @@ internal static class ProjectileManager {
 
         if (item.SpawnInfo.Visible) {
             projectile.Damage = (int)Math.Round(
-                (item.Stats.knd / (float)item.SpawnInfo.Stride));
+                (item.Stats.cost / (float)item.SpawnInfo.Stride));
             projectile.Force = (int)Math.Round(
-                (item.Stats.kne / item.SpawnInfo.Stride));
+                (item.Stats.delay / item.SpawnInfo.Stride));
             projectile.SplashDamage = (int)Math.Round(
-                (item.Stats.knf / (float)item.SpawnInfo.Stride));
+                (item.Stats.charges / (float)item.SpawnInfo.Stride));
         } else {
-            projectile.Damage = item.Stats.knd;
-            projectile.Force = (int)item.Stats.kne;
-            projectile.SplashDamage = item.Stats.knf;
+            projectile.Damage = item.Stats.cost;
+            projectile.Force = (int)item.Stats.delay;
+            projectile.SplashDamage = item.Stats.charges;
         }
 
-        if (item.Stats.kni > 0f) {
-            projectile.Lifetime = item.Stats.kni - elapsed;
+        if (item.Stats.spread > 0f) {
+            projectile.Lifetime = item.Stats.spread - elapsed;
         }
 
         projectile.Weight = weight;
         projectile.OwnerSlot = player != null ? player.PlayerId : remote.PlayerId;
         projectile.IsGrounded = grounded;
         projectile.Offset = Vector3.Zero;
-        projectile.Range = item.Stats.knj;
-        projectile.Count = item.Stats.knl;
+        projectile.Range = item.Stats.burstCount;
+        projectile.Count = item.Stats.ammo;
         projectile.IsRemoved = false;
         projectile.Transform = Matrix.CreateRotationX(-1.5707964f)
                 * Matrix.CreateWorld(Vector3.Zero, projectile.Direction, Vector3.Up);
@@ -718,8 +718,8 @@ internal static class ProjectileManager {
                             cell);
                     }
 
-                    var force = item.Stats.kne;
-                    if (item.Stats.knh) {
+                    var force = item.Stats.delay;
+                    if (item.Stats.IsPiercing) {
                         force *= remote.Body.GetCombinedRate();
                     } else {
                         force *= remote.Body.GetCombinedScale();
@@ -747,7 +747,7 @@ internal static class ProjectileManager {
         SceneObject hit = null;
         Vector3 origin = projectile.Position;
         Vector3 direction = projectile.Direction;
-        float closest = projectile.Definition.Stats.kmz;
+        float closest = projectile.Definition.Stats.Level;
 
         byte hitIndex = 255;
         var ray = new Ray(
@@ -766,7 +766,7 @@ internal static class ProjectileManager {
             }
         }
 
-        float distance = projectile.Definition.Stats.kmz;
+        float distance = projectile.Definition.Stats.Level;
         if (hit != null) {
             distance = closest;
         }
@@ -842,7 +842,7 @@ internal static class ProjectileManager {
     internal static void HandleGlueHit(Projectile projectile) {
         SceneObject hit = null;
         Vector3 position = projectile.Position;
-        float closest = projectile.Definition.Stats.kmz;
+        float closest = projectile.Definition.Stats.Level;
         Vector3 value = projectile.Direction;
         var ray = new Ray(
             position,
@@ -856,7 +856,7 @@ internal static class ProjectileManager {
             }
         }
 
-        float distance = projectile.Definition.Stats.kmz;
+        float distance = projectile.Definition.Stats.Level;
         if (hit != null) {
             distance = closest;
         }
@@ -1036,7 +1036,7 @@ internal static class ProjectileManager {
         Projectile projectile,
         BoundingSphere boundingSphere,
         float range) {
-        return (boundingSphere.Center - projectile.Position).Length() > projectile.Definition.Stats.kmz
+        return (boundingSphere.Center - projectile.Position).Length() > projectile.Definition.Stats.Level
             ? (float?)null
             : boundingSphere.Intersects(
                 new Ray(
@@ -1066,7 +1066,7 @@ internal static class ProjectileManager {
                 && WorldManager.IsMovingOutward(projectile.Position, projectile.Direction)
                 && WorldManager.DistanceOutsideBounds(projectile.Position) > 16f)
                 || offset.Length()
-                > projectile.Definition.Stats.kmz) {
+                > projectile.Definition.Stats.Level) {
             if (projectile.Definition.Kind == WeaponKind.XYZ_HookShot) {
                 if (remote != null && remote.Model != PlayerModel.XYZ_Returning) {
                     projectile.Direction *= -2f;
@@ -1142,7 +1142,7 @@ internal static class ProjectileManager {
         ref Hitbox hitbox) {
         var bounds = new BoundingSphere(
             projectile.Position,
-            projectile.Definition.Stats.kna / 2f);
+            projectile.Definition.Stats.weight / 2f);
         var matrix = candidate.GetWorldMatrix();
         foreach (var box in candidate.Primitives) {
             var sphere = box.Sphere.Transform(matrix);
@@ -1232,7 +1232,7 @@ internal static class ProjectileManager {
             return;
         }
 
-        if (projectile.Definition.Stats.kng || projectile is TargetAttachment || projectile is Mine) {
+        if (projectile.Definition.Stats.IsAutomatic || projectile is TargetAttachment || projectile is Mine) {
             SceneObject hit = null;
             Hitbox hitbox = null;
             var ray = new Ray(
@@ -1297,7 +1297,7 @@ internal static class ProjectileManager {
             if (hit != null) {
                 if (projectile.Definition.Kind == WeaponKind.XYZ_BossGroundSpawner) {
                     SpawnBossGroundEnemies(projectile);
-                } else if (projectile.Definition.Stats.knh) {
+                } else if (projectile.Definition.Stats.IsPiercing) {
                     projectile.Detonate(true, gameTime);
                 } else {
                     GameState.CurrentInput.AddRecord(hit, 0, projectile);
@@ -1387,7 +1387,7 @@ internal static class ProjectileManager {
             return;
         }
 
-        if (projectile.Definition.Stats.kng || projectile is TargetAttachment || projectile is Mine) {
+        if (projectile.Definition.Stats.IsAutomatic || projectile is TargetAttachment || projectile is Mine) {
             SceneObject hit = null;
             Hitbox hitbox = null;
             var ray = new Ray(
@@ -1829,7 +1829,7 @@ internal static class ProjectileManager {
 
                 if (projectile.Count <= 0) {
                     MarkForRemoval(projectile);
-                    if (projectile.Definition.Stats.knh) {
+                    if (projectile.Definition.Stats.IsPiercing) {
                         if (isServer) {
                             if (projectile.Definition.Kind == WeaponKind.XYZ_Meteor
                                 || projectile.Definition.Kind == WeaponKind.XYZ_SuperMeteor) {
@@ -1923,7 +1923,7 @@ internal static class ProjectileManager {
                                     PlayerCharacter owner = GameContext.Session.Players[projectile.OwnerSlot];
                                     var offset = projectile.Position - owner.Position;
                                     if (offset.LengthSquared() > 1f) {
-                                        projectile.Position -= (float)gameTime.ElapsedGameTime.TotalSeconds * projectile.Definition.Stats.knm() * Vector3.Normalize(offset);
+                                        projectile.Position -= (float)gameTime.ElapsedGameTime.TotalSeconds * projectile.Definition.Stats.GetScaledSize() * Vector3.Normalize(offset);
                                     } else {
                                         projectile.Position = owner.Position;
                                     }
@@ -1979,7 +1979,7 @@ internal static class ProjectileManager {
                                 var owner = GameState.CurrentInput.roundManager.players[projectile.OwnerSlot];
                                 Vector3 offset = projectile.Position - owner.Position;
                                 if (offset.LengthSquared() > 1f) {
-                                    projectile.Position -= (float)gameTime.ElapsedGameTime.TotalSeconds * projectile.Definition.Stats.knm() * Vector3.Normalize(offset);
+                                    projectile.Position -= (float)gameTime.ElapsedGameTime.TotalSeconds * projectile.Definition.Stats.GetScaledSize() * Vector3.Normalize(offset);
                                 } else {
                                     projectile.Position = owner.Position;
                                 }

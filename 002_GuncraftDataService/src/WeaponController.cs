@@ -110,7 +110,7 @@ internal sealed class WeaponController {
     internal void Reload() {
         WeaponInstance weapon = this.owner.Vehicle == null || this.owner.Vehicle.GetDriver() != this.owner ? this.Current : this.owner.Vehicle.GetSeat();
         ModifierSet modifiers = this.owner.FireRate;
-        if (weapon.Rows != weapon.Data.Model.RowCount && (weapon.Capacity > 0 || (modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfinitePrimary) && weapon.Data.Icon == Faction.Primary || (modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfiniteSecondary) && weapon.Data.Icon == Faction.Secondary || (modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfiniteSpecial) && !weapon.Data.Stats.knh || modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfiniteExplosives) && weapon.Data.Kind == WeaponKind.None))))) {
+        if (weapon.Rows != weapon.Data.Model.RowCount && (weapon.Capacity > 0 || (modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfinitePrimary) && weapon.Data.Icon == Faction.Primary || (modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfiniteSecondary) && weapon.Data.Icon == Faction.Secondary || (modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfiniteSpecial) && !weapon.Data.Stats.IsPiercing || modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfiniteExplosives) && weapon.Data.Kind == WeaponKind.None))))) {
             this.owner.eib = true;
             if (this.IsZoomed) {
                 this.ExitZoom();
@@ -132,7 +132,7 @@ internal sealed class WeaponController {
                 }
             } else {
                 weapon.Rows += transferred;
-                if (modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfinitePrimary) && weapon.Data.Icon == Faction.Primary || (modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfiniteSecondary) && weapon.Data.Icon == Faction.Secondary || (modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfiniteSpecial) && !weapon.Data.Stats.knh || modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfiniteExplosives) && weapon.Data.Kind == WeaponKind.None))) {
+                if (modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfinitePrimary) && weapon.Data.Icon == Faction.Primary || (modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfiniteSecondary) && weapon.Data.Icon == Faction.Secondary || (modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfiniteSpecial) && !weapon.Data.Stats.IsPiercing || modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfiniteExplosives) && weapon.Data.Kind == WeaponKind.None))) {
                     weapon.Capacity = weapon.Data.Model.RowCount * (weapon.Data.Model.ColumnCount - 1);
                 } else {
                     weapon.Capacity -= transferred;
@@ -191,7 +191,7 @@ internal sealed class WeaponController {
     internal bool TryFire(WeaponInstance weapon, Microsoft.Xna.Framework.Vector3 origin, Microsoft.Xna.Framework.Vector3 direction, float range, Microsoft.Xna.Framework.GameTime gameTime, System.Collections.Generic.List<Microsoft.Xna.Framework.Vector3> muzzlePositions) {
         if (weapon.Data.Kind == WeaponKind.C4 && this.PlantedExplosive != null) {
             ProjectileManager.DetonateProjectile(this.PlantedExplosive, false, gameTime);
-            Projectile.Explode(this.PlantedExplosive.Position, this.owner.PlayerId, this.PlantedExplosive.Definition.Stats.knj, this.PlantedExplosive.Definition, this.PlantedExplosive.Definition.Stats.knd, (int)this.PlantedExplosive.Definition.Stats.kne, this.PlantedExplosive.Definition.Stats.knf, this.PlantedExplosive.Id, this.PlantedExplosive.Id, (float)(Lidgren.Network.NetTime.Now), false, true, gameTime);
+            Projectile.Explode(this.PlantedExplosive.Position, this.owner.PlayerId, this.PlantedExplosive.Definition.Stats.burstCount, this.PlantedExplosive.Definition, this.PlantedExplosive.Definition.Stats.cost, (int)this.PlantedExplosive.Definition.Stats.delay, this.PlantedExplosive.Definition.Stats.charges, this.PlantedExplosive.Id, this.PlantedExplosive.Id, (float)(Lidgren.Network.NetTime.Now), false, true, gameTime);
             this.PlantedExplosive = null;
             return false;
         }
@@ -200,8 +200,8 @@ internal sealed class WeaponController {
             bool unlimitedAmmo = (weapon.Data.SpawnInfo.HasNoAmmo || (GameSession.IsPrerelease || (modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfiniteThrowables) && weapon.Data.Icon == Faction.Throwable || modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfiniteExplosives) && weapon.Data.Kind == WeaponKind.C4))) && !(weapon.Data.Kind == WeaponKind.Empty);
             if (weapon.Rows > 0 || unlimitedAmmo && weapon.Data.Kind != WeaponKind.Medkit) {
                 if (InputBindings.ActivePlayer != InputMode.KeyboardMouse) {
-                    if (weapon.Data.Stats.knd < 100) {
-                        VibrationManager.Vibrate((Microsoft.Xna.Framework.PlayerIndex)InputBindings.ActivePlayer, weapon.Data.Stats.knd / 100f, weapon.Data.Stats.knd / 100f, 0.25f);
+                    if (weapon.Data.Stats.cost < 100) {
+                        VibrationManager.Vibrate((Microsoft.Xna.Framework.PlayerIndex)InputBindings.ActivePlayer, weapon.Data.Stats.cost / 100f, weapon.Data.Stats.cost / 100f, 0.25f);
                     }
                     else {
                         VibrationManager.Vibrate((Microsoft.Xna.Framework.PlayerIndex)InputBindings.ActivePlayer, 1f, 1f, 0.25f);
@@ -257,13 +257,13 @@ internal sealed class WeaponController {
                 bool isProjectile = Faction.Heavy == weapon.Data.Icon && (modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.ExplosiveAmmo) || GameState.Session.FriendlyFire);
                 float damage;
                 if (this.owner.Vehicle is Catapult) {
-                    damage = ((Catapult)this.owner.Vehicle).GetLaunchPower() * weapon.Data.Stats.knm();
+                    damage = ((Catapult)this.owner.Vehicle).GetLaunchPower() * weapon.Data.Stats.GetScaledSize();
                 }
                 else if (weapon.Data.Kind == WeaponKind.Meteor) {
-                    damage = weapon.Data.Stats.knm() + GameState2.RandomSource.Next(-10, 11);
+                    damage = weapon.Data.Stats.GetScaledSize() + GameState2.RandomSource.Next(-10, 11);
                 }
                 else {
-                    damage = weapon.Data.Stats.knm();
+                    damage = weapon.Data.Stats.GetScaledSize();
                 }
                 if (weapon.Data.Kind == WeaponKind.HomingMissile) {
                     VehicleSelector.SendSpawnMessage(CreatureKind.HomingMissile, GameContext.Session.Camera.GetYaw(), -GameContext.Session.Camera.GetPitch(), this.owner.Alpha, 0, shotOrigin, this.owner, 0, 0, this.owner.Team, false);

@@ -196,20 +196,8 @@ sealed class ProjectileSettings
 		return this.baseSize;
 	}
 
-	// The names other classes use for the members above (obfuscated, in declaration order).
-	internal int kmz { get { return this.Level; } }
-	internal float kna { get { return this.weight; } }
-	internal int knd { get { return this.cost; } }
-	internal float kne { get { return this.delay; } }
-	internal int knf { get { return this.charges; } }
-	internal bool kng { get { return this.IsAutomatic; } }
-	internal bool knh { get { return this.IsPiercing; } }
+	// The name other classes use for IsPiercing.
 	internal bool PiercesArmor { get { return this.IsPiercing; } }
-	internal float kni { get { return this.spread; } }
-	internal int knj { get { return this.burstCount; } }
-	internal bool knk { get { return this.IsHoming; } }
-	internal int knl { get { return this.ammo; } }
-	internal float knm() { return this.GetScaledSize(); }
 }
 
 internal sealed class EmptyItem : Entity
