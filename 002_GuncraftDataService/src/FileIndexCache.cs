@@ -322,12 +322,10 @@ internal sealed class FileIndexCache<T> where T : AssetBase, new()
         }
     }
 
-    // The names callers use for the members above (obfuscated al.. names and others).
-    internal uint[] alk { get { return Keys; } }
+    // The names callers use for the members above.
     internal uint[] Ids { get { return Keys; } }
     internal uint[] MapIds { get { return Keys; } }
     internal int Count() { return GetCount(); }
-    internal T alp(uint id) { return Find(id); }
     internal T Get(uint id) { return Find(id); }
     internal T GetById(uint id) { return Find(id); }
     internal T GetByNumber(uint id) { return Find(id); }
@@ -335,12 +333,9 @@ internal sealed class FileIndexCache<T> where T : AssetBase, new()
     internal T FindMap(uint id) { return Find(id); }
     internal T GetPackage(uint id) { return Find(id); }
     internal T GetStructure(uint id) { return Find(id); }
-    internal uint[] alr() { return GetKeys(); }
     internal uint[] GetIds() { return GetKeys(); }
-    internal T[] als() { return GetValues(); }
     internal T[] GetAll() { return GetValues(); }
     internal T[] GetMaps() { return GetValues(); }
-    internal int alu() { return GetCount(); }
     internal void Register(string assetPath) { AddFile(assetPath); }
     internal void Add(uint id, T asset) { Put(id, asset); }
 

@@ -88,7 +88,7 @@ internal sealed partial class GameLobbyScreen
             mapOrderToggle = new ClickableRegion(teamDropdown.GetBounds().X, mapPreview.Bounds.Bottom + 5, num, (int)lineHeight);
         }
         MapImages.Clear();
-        foreach (MapInfo team in GameState2.ModPackages.als())
+        foreach (MapInfo team in GameState2.ModPackages.GetValues())
         {
             string path = Path.Combine(Path.GetDirectoryName(team.FilePath), Path.GetFileNameWithoutExtension(team.FilePath) + ".png");
             if (File.Exists(path))
@@ -536,7 +536,7 @@ internal sealed partial class GameLobbyScreen
                 GameContext.SoundPlayer.AddMessage(ResourceStrings2.czr(), 255, new GameTime());
                 return;
             }
-            if (GameState2.ModPackages.alp(GameContext.Session.ServerIndex) == null && !GameContext.Session.IsDead && GameContext.Session.Loadout == 0)
+            if (GameState2.ModPackages.Find(GameContext.Session.ServerIndex) == null && !GameContext.Session.IsDead && GameContext.Session.Loadout == 0)
             {
                 GameContext.SoundPlayer.AddMessage(ResourceStrings2.bxl(), 255, new GameTime());
                 return;
@@ -908,7 +908,7 @@ internal sealed partial class GameLobbyScreen
         {
             spriteBatch.Draw(MapImages[GameContext.Session.ServerIndex], mapPreview.Bounds, Color.White);//map > thumbnail
         }
-        MapInfo map = GameState2.ModPackages.alp(GameContext.Session.ServerIndex);
+        MapInfo map = GameState2.ModPackages.Find(GameContext.Session.ServerIndex);
         if (map != null && map.MinPlayers != -1)
         {
             SpriteHelper.FillRect(spriteBatch, new Rectangle(mapPreview.Bounds.Left, mapPreview.Bounds.Top, mapPreview.Bounds.Width, 24), Color.Black * 0.5f);
@@ -979,7 +979,7 @@ internal sealed partial class GameLobbyScreen
     {
         Vector2 vector = new Vector2((float)(settingsPanel.X + 8), (float)(settingsPanel.Y + 10));
         Vector2 vector2 = new Vector2((float)(settingsPanel.Right - 8), (float)(settingsPanel.Y + 10));
-        MapInfo map = GameState2.ModPackages.alp(GameContext.Session.ServerIndex);
+        MapInfo map = GameState2.ModPackages.Find(GameContext.Session.ServerIndex);
         if (modeDropdown != null)
         {
             modeDropdown.Draw(spriteBatch, font, Color.ForestGreen, (InputBindings.ActivePlayer != InputMode.Lost && focus == ControlFocus.GameModeDropdown && modeDropdown.IsCollapsed()) ? Color.Green : Color.Black, Color.White);
@@ -1143,9 +1143,9 @@ internal sealed partial class GameLobbyScreen
     {
         uint num = GameSession.ResolveSpawnHash(GameState.Session.Mode);
         GameContext.Session.ServerIndex = num;
-        if (GameState2.ModPackages.alp(num) != null)
+        if (GameState2.ModPackages.Find(num) != null)
         {
-            GameContext.Session.LocalPlayerName = GameState2.ModPackages.alp(num).Name;
+            GameContext.Session.LocalPlayerName = GameState2.ModPackages.Find(num).Name;
         }
         else
         {

@@ -197,7 +197,7 @@ sealed class GameModeMenuScreen : MenuScreen3 {
 			timeLimitField.VerticalOffset = -10;
 		}
 
-		MapInfo map = GameState2.ModPackages.alp(GameContext.Session.ServerIndex);
+		MapInfo map = GameState2.ModPackages.Find(GameContext.Session.ServerIndex);
 		if (settings.Mode == GameMode.Onslaught || settings.Mode == GameMode.HideAndACeek ||
 		    map != null && map.AllowsPrepPhase && (settings.Mode == GameMode.CaptureTheFlag || settings.Mode == GameMode.SiegeMode)) {
 			roundCountField = (TextInputField)itemList.AddItem(new TextInputField(ResourceStrings2.cqi() + ResourceStrings.ResolveString(474071618), settings.PrepTimeMinutes.ToString(), HighlightFont)
@@ -367,7 +367,7 @@ sealed class GameModeMenuScreen : MenuScreen3 {
 	internal void ApplyMode() {
 		UInt32 spawnHash = GameSession.ResolveSpawnHash(settings.Mode);
 		GameContext.Session.ServerIndex = spawnHash;
-		GameContext.Session.LocalPlayerName = GameState2.ModPackages.alp(spawnHash) != null ? GameState2.ModPackages.alp(spawnHash).Name : String.Empty;
+		GameContext.Session.LocalPlayerName = GameState2.ModPackages.Find(spawnHash) != null ? GameState2.ModPackages.Find(spawnHash).Name : String.Empty;
 		GameContext.Session.SendStatusUpdate();
 
 		lobbyScreen.RefitNameButton();

@@ -615,11 +615,11 @@ internal static class GameSession
 		}
 
 		foreach (var ID in ApprovedGunHashes)
-			if (GameState2.SkinPackages.alp(ID) == null && GameState2.DownloadSkinPackage(ID))
+			if (GameState2.SkinPackages.Find(ID) == null && GameState2.DownloadSkinPackage(ID))
 			{
 				try
 				{
-					GameState2.SkinPackages.alp(ID).LoadModel();
+					GameState2.SkinPackages.Find(ID).LoadModel();
 				}
 				catch (Exception ex)
 				{
@@ -628,11 +628,11 @@ internal static class GameSession
 			}
 
 		foreach (var ID in ApprovedSkinHashes)
-			if (GameState2.CosmeticPackages.alp(ID) == null && GameSession2.DownloadAndLoadMap(ID))
+			if (GameState2.CosmeticPackages.Find(ID) == null && GameSession2.DownloadAndLoadMap(ID))
 			{
 				try
 				{
-					GameState2.CosmeticPackages.alp(ID).LoadModel();
+					GameState2.CosmeticPackages.Find(ID).LoadModel();
 				}
 				catch (Exception ex)
 				{
@@ -874,7 +874,7 @@ internal static class GameSession
 			&& GameContext.Session.IsDead)
 		{
 			GameContext.Session.IsDead = false;
-			GameContext.Session.ServerIndex = GameState2.ModPackages.alk[0];
+			GameContext.Session.ServerIndex = GameState2.ModPackages.Keys[0];
 		}
 		
 		if (GameContext.Session.Loadout != 0)
@@ -882,23 +882,23 @@ internal static class GameSession
 			if (slr == GameMode.Race
 				|| slr == GameMode.Spleef)
 			{
-				if (GameState2.ModPackages.alu() > 0)
+				if (GameState2.ModPackages.GetCount() > 0)
 				{
-					GameContext.Session.ServerIndex = GameState2.ModPackages.alr()[0];
-					GameContext.Session.LocalPlayerName = GameState2.ModPackages.alp(GameContext.Session.ServerIndex).Name;
+					GameContext.Session.ServerIndex = GameState2.ModPackages.GetKeys()[0];
+					GameContext.Session.LocalPlayerName = GameState2.ModPackages.Find(GameContext.Session.ServerIndex).Name;
 					GameContext.Session.Loadout = 0;
 				}
 			}
 		}
 		
-		MapInfo gun = GameState2.ModPackages.alp(GameContext.Session.ServerIndex);
+		MapInfo gun = GameState2.ModPackages.Find(GameContext.Session.ServerIndex);
 		
 		if (gun == null)
 			return 0;
 		
 	    if (!gun.IsPlayableIn(slr))
 	    {
-		    foreach (MapInfo og in GameState2.ModPackages.als())
+		    foreach (MapInfo og in GameState2.ModPackages.GetValues())
 		    {
 		        if (og.IsPlayableIn(slr))
 					return og.Id;

@@ -218,7 +218,7 @@ internal sealed partial class GameSession2
 		{
 			if (!IsDead && Loadout == default(ColorChoice))
 			{
-				GameState2.Log.BufferInfo(LocalPlayerName + ResourceStrings.ResolveString(474071193) + ServerIndex + ResourceStrings.ResolveString(474085273) + (GameState2.ModPackages.alp(ServerIndex) != null));
+				GameState2.Log.BufferInfo(LocalPlayerName + ResourceStrings.ResolveString(474071193) + ServerIndex + ResourceStrings.ResolveString(474085273) + (GameState2.ModPackages.Find(ServerIndex) != null));
 			}
 			WorldManager.LoadWorld(IsDead, IsChatOpen, HasPendingRespawn, Loadout, ServerIndex);
 		}
@@ -467,7 +467,7 @@ internal sealed partial class GameSession2
 					}
 					return;
 				case JoinState.Pending:
-					AssetBase asset = GameState2.ModPackages.alp(IncomingFiles[0].Id);
+					AssetBase asset = GameState2.ModPackages.Find(IncomingFiles[0].Id);
 					activeMapFile = new FileTransferSender(Client.ServerConnection, asset.FilePath);
 					GameContext.GetGame().AddLogMessage(string.Format(ResourceStrings2.ResourceText070(), Path.GetFileNameWithoutExtension(asset.FilePath)));
 					IncomingFiles[0].Link = JoinState.Transferring;

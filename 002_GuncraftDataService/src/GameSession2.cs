@@ -291,9 +291,9 @@ sealed partial class GameSession2
             GameSession.LoadFriendsInBackground();
         }
 
-        if (GameState2.ModPackages.alu() > 0)
+        if (GameState2.ModPackages.GetCount() > 0)
         {
-            foreach (MapInfo map in GameState2.ModPackages.als())
+            foreach (MapInfo map in GameState2.ModPackages.GetValues())
             {
                 if (!map.IsSpleefMap && !map.IsRaceMap)
                 {

@@ -534,7 +534,7 @@ internal static class ProjectileManager {
         ushort sourceId,
         ushort shotIndex,
         float time) {
-        var skin = GameState2.SkinPackages.alp(skinId);
+        var skin = GameState2.SkinPackages.Find(skinId);
         ItemDefinition item;
         if (skin == null) {
             item = GameState2.WeaponDefinitions[WeaponKind.XYZ_Cannon];

@@ -126,7 +126,7 @@ internal sealed class RoundScreen : CaptionPanel
       string text;
       if (GameSession.Profile.Loadouts[this.Menu.selectedIndex].HasCustomWeapon)
          {
-         text=GameState2.SkinPackages.alp(GameSession.Profile.Loadouts[this.Menu.selectedIndex].CustomWeaponId).Name;
+         text=GameState2.SkinPackages.Find(GameSession.Profile.Loadouts[this.Menu.selectedIndex].CustomWeaponId).Name;
          }
       else
          {

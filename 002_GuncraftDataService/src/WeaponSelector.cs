@@ -115,7 +115,7 @@ internal sealed class WeaponSelector : GameScreen
         weapons.Clear();
         if (GameState.IsPaused)
         {
-            foreach (Structure structure in GameState2.ContentPackages.als())
+            foreach (Structure structure in GameState2.ContentPackages.GetValues())
             {
                 weapons.Add(structure);
             }
@@ -124,7 +124,7 @@ internal sealed class WeaponSelector : GameScreen
         {
             for (int i = 0; i < GameSession.ChecksumTable.Length; i++)
             {
-                Structure weapon = GameState2.ContentPackages.alp(GameSession.ChecksumTable[i]);
+                Structure weapon = GameState2.ContentPackages.Find(GameSession.ChecksumTable[i]);
                 if (weapon != null)
                 {
                     weapons.Add(weapon);

@@ -208,9 +208,9 @@ internal sealed class WeaponViewModel
             GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474038608));
         }
 
-        if (this.loadout.HasCustomWeapon && GameState2.SkinPackages.alp(this.loadout.CustomWeaponId) != null)
+        if (this.loadout.HasCustomWeapon && GameState2.SkinPackages.Find(this.loadout.CustomWeaponId) != null)
         {
-            this.mainWeaponPart = GameState2.SkinPackages.alp(this.loadout.CustomWeaponId);
+            this.mainWeaponPart = GameState2.SkinPackages.Find(this.loadout.CustomWeaponId);
 
             this.mainWeaponModel = null;
         }
@@ -271,9 +271,9 @@ internal sealed class WeaponViewModel
             this.tertiaryWeaponPart = null;
         }
 
-        if (this.loadout.HasCustomWeapon && GameState2.SkinPackages.alp(this.loadout.CustomWeaponId) != null)
+        if (this.loadout.HasCustomWeapon && GameState2.SkinPackages.Find(this.loadout.CustomWeaponId) != null)
         {
-            this.SwitchSecondaryModel(GameState2.SkinPackages.alp(this.loadout.CustomWeaponId).Profile.Sound);
+            this.SwitchSecondaryModel(GameState2.SkinPackages.Find(this.loadout.CustomWeaponId).Profile.Sound);
         }
         else
         {
