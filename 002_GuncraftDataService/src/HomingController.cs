@@ -60,7 +60,7 @@ sealed class HomingController : ModeRule
 	{
 		BlockState currentBlock = WorldManager.GetBlockAt(missile.Position);
 
-		if (TileTable.Tiles[(int)currentBlock.Type].kbu) return true;
+		if (TileTable.Tiles[(int)currentBlock.Type].IsSolid) return true;
 
 		PlayerCharacter gob = GameContext.Session.Players[missile.OwnerId];
 

@@ -193,7 +193,7 @@ internal sealed partial class HudRenderer
                 spritebatch.Draw(SpriteHelper.secondaryTexture, new Vector2(gridPosition.Left - 11, gridPosition.Top - 12), SpriteAtlas.jme, GetLocalPlayer().GetNameColor());
             }
 
-            int maxXp = Math.Max(0, (int)TileTable.Tiles[(byte)WorldManager.ActiveBlockTypes[huddieReferece.SelectedIndex()]].kbr + GetLocalPlayer().ReloadRate.GetTotalBonus());
+            int maxXp = Math.Max(0, (int)TileTable.Tiles[(byte)WorldManager.ActiveBlockTypes[huddieReferece.SelectedIndex()]].Durability + GetLocalPlayer().ReloadRate.GetTotalBonus());
 
             string puschart = huddieReferece.SelectedBlockType() != BlockType.XYZ_SolidColorGC
                ? CategoryLabels.fyj[(byte)WorldManager.ActiveBlockTypes[huddieReferece.SelectedIndex()]]

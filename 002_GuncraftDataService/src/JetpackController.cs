@@ -160,7 +160,7 @@ sealed class JetpackController : ModeRule
         {
             BoundingSphere mybs = mod.Sphere.Transform( boundToWorld );
 
-            if ( TileTable.Tiles[ (int)(byte)WorldManager.GetBlockAt( mybs.Center - new Vector3( 0, mybs.Radius + 0.01f, 0 ) ).Type ].kbs == false )
+            if ( TileTable.Tiles[ (int)(byte)WorldManager.GetBlockAt( mybs.Center - new Vector3( 0, mybs.Radius + 0.01f, 0 ) ).Type ].ShowGrid == false )
             {
                 grounded = false;
                 return;

@@ -26,14 +26,14 @@ internal sealed class Minimap {
                     do {
                         height--;
                         block = chunk.GetLocalBlock(x, height, z, true);
-                    } while (height > 0 && (TileTable.Tiles[(byte)block.Type].kcn || mipColors[
+                    } while (height > 0 && (TileTable.Tiles[(byte)block.Type].IsEmpty || mipColors[
                         (int)BlockTextureMapper.GetTextureIndex(block.Type, FaceDirection.Top, 0)].A == 0));
                     GridPoint point = chunk.Origin + new GridPoint(x, 0U, z);
                     uint pixelX = point.X - (uint)WorldManager.WorldBounds.Min.X;
                     uint pixelY = point.Z - (uint)WorldManager.WorldBounds.Min.Z;
                     uint index = pixelX + pixelY * (uint)(WorldManager.WorldBounds.Max.X -
                         WorldManager.WorldBounds.Min.X);
-                    if (!TileTable.Tiles[(byte)block.Type].kcn) {
+                    if (!TileTable.Tiles[(byte)block.Type].IsEmpty) {
                         TextureId textureIndex = BlockTextureMapper.GetTextureIndex(block.Type, FaceDirection.Top, 0);
                         Color color = mipColors[(int)textureIndex];
                         color.A = 255;

@@ -447,7 +447,7 @@ internal abstract class PathWalker : Unit
             {
                 return false;
             }
-            return TileTable.Tiles[(int)(byte)WorldManager.GetBlock(node.Position.X, node.Position.Y, node.Parent.Position.Z).Type].kbs || TileTable.Tiles[(int)(byte)WorldManager.GetBlock(node.Position.X, node.Parent.Position.Y, node.Position.Z).Type].kbs;
+            return TileTable.Tiles[(int)(byte)WorldManager.GetBlock(node.Position.X, node.Position.Y, node.Parent.Position.Z).Type].ShowGrid || TileTable.Tiles[(int)(byte)WorldManager.GetBlock(node.Position.X, node.Parent.Position.Y, node.Position.Z).Type].ShowGrid;
         }
         if (node.Position.Y == node.Parent.Position.Y)
         {
@@ -455,9 +455,9 @@ internal abstract class PathWalker : Unit
             {
                 return false;
             }
-            return TileTable.Tiles[(int)(byte)WorldManager.GetBlock(node.Parent.Position.X, node.Position.Y, node.Position.Z).Type].kbs || TileTable.Tiles[(int)(byte)WorldManager.GetBlock(node.Position.X, node.Position.Y, node.Parent.Position.Z).Type].kbs;
+            return TileTable.Tiles[(int)(byte)WorldManager.GetBlock(node.Parent.Position.X, node.Position.Y, node.Position.Z).Type].ShowGrid || TileTable.Tiles[(int)(byte)WorldManager.GetBlock(node.Position.X, node.Position.Y, node.Parent.Position.Z).Type].ShowGrid;
         }
-        return node.Position.Z != node.Parent.Position.Z || (TileTable.Tiles[(int)(byte)WorldManager.GetBlock(node.Parent.Position.X, node.Position.Y, node.Position.Z).Type].kbs || TileTable.Tiles[(int)(byte)WorldManager.GetBlock(node.Position.X, node.Parent.Position.Y, node.Position.Z).Type].kbs);
+        return node.Position.Z != node.Parent.Position.Z || (TileTable.Tiles[(int)(byte)WorldManager.GetBlock(node.Parent.Position.X, node.Position.Y, node.Position.Z).Type].ShowGrid || TileTable.Tiles[(int)(byte)WorldManager.GetBlock(node.Position.X, node.Parent.Position.Y, node.Position.Z).Type].ShowGrid);
     }
 
     internal virtual bool IsPassable(PathfindingService.PathNode node)

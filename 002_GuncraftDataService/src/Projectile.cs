@@ -225,7 +225,7 @@ class Projectile
 
 	static void PlaceMagma(int x, int y, int z, float lavaProbability, float obsidianThreshold)
 	{
-		if (!TileTable.Tiles[(int)WorldManager.GetBlockAt(new Vector3(x, y, z)).Type].kbs)
+		if (!TileTable.Tiles[(int)WorldManager.GetBlockAt(new Vector3(x, y, z)).Type].ShowGrid)
 			return;
 
 		double roll = GameState2.RandomSource.NextDouble();
@@ -358,10 +358,10 @@ class Projectile
 
 		BlockState block = WorldManager.GetBlockAt(position); 
 
-		if (TileTable.Tiles[(int)block.Type].kcn || block.IsOpen()) 
+		if (TileTable.Tiles[(int)block.Type].IsEmpty || block.IsOpen()) 
 			return false; 
 
-		float explodeRadius = TileTable.Tiles[(int)block.Type].kbr * GameState.Session.BlockStrengthModifier; 
+		float explodeRadius = TileTable.Tiles[(int)block.Type].Durability * GameState.Session.BlockStrengthModifier; 
 		float distance = Vector3.DistanceSquared(at, position); 
 
 		if (radius * (1f / distance) >= explodeRadius) 

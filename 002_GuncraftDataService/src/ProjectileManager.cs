@@ -631,7 +631,7 @@ internal static class ProjectileManager {
                 }
             }
 
-            if (TileTable.Tiles[(int)(byte)block.Type].kbt) {
+            if (TileTable.Tiles[(int)(byte)block.Type].ShowBorders) {
                 float tx = Math.Min(
                     ((cell.X - start.X) / delta.X),
                     ((cell.X + 1u - start.X) / delta.X));
@@ -714,7 +714,7 @@ internal static class ProjectileManager {
 
                     if (blockDamage[ownerSlot][slot] == null || blockDamage[ownerSlot][slot].Target != cell) {
                         blockDamage[ownerSlot][slot] = new BlockDamage(
-                            TileTable.Tiles[(int)(byte)block.Type].kbr * GameState.Session.BlockStrengthModifier,
+                            TileTable.Tiles[(int)(byte)block.Type].Durability * GameState.Session.BlockStrengthModifier,
                             cell);
                     }
 
@@ -1777,7 +1777,7 @@ internal static class ProjectileManager {
         }
 
         var block = WorldManager.GetBlockAt(cell);
-        if (TileTable.Tiles[(int)(byte)block.Type].kbu) {
+        if (TileTable.Tiles[(int)(byte)block.Type].IsSolid) {
             if (projectile.Definition.Sound == FireMode.XYZ_Grenade
                 || projectile.Definition.Kind == WeaponKind.XYZ_HookShot) {
                 Vector3 contact;
@@ -1816,7 +1816,7 @@ internal static class ProjectileManager {
                     return true;
                 }
             } else {
-                projectile.Count -= (int)TileTable.Tiles[(int)(byte)block.Type].kbr;
+                projectile.Count -= (int)TileTable.Tiles[(int)(byte)block.Type].Durability;
                 if (block.IsOpen()) {
                     projectile.Count = 0;
                 }

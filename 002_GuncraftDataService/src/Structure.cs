@@ -160,7 +160,7 @@ internal sealed class Structure : AssetBase
                                 {
                                     variant = binaryReader.ReadByte();
                                 }
-                                this.SetWeight(this.GetWeight() + TileTable.Tiles[(int)kind].kbr);
+                                this.SetWeight(this.GetWeight() + TileTable.Tiles[(int)kind].Durability);
                                 this.SetBlockCount(this.GetBlockCount() + 1);
                                 this.blocks.Add(position, new Structure.BlockEntry
                                 {

@@ -37,7 +37,6 @@ internal sealed partial class OptionFlags
     internal bool NeedsSupport { get { return Particles; } }
     internal uint Durability { get { return SampleCount; } }
     internal uint Weight { get { return SampleCount; } }
-    internal uint kbr { get { return SampleCount; } }
     internal bool Breakable { get { return EnableSound; } }
     internal bool Removable { get { return EnableSound; } }
     internal bool IsCrossModel { get { return ShowChat; } }
@@ -51,9 +50,5 @@ internal sealed partial class OptionFlags
     internal bool InsetLeftRight { get { return Bloom; } }
     internal bool noCollsion { get { return !ShowGrid; } }
     internal bool IsPassable { get { return !ShowGrid; } }
-    internal bool kcn { get { return Subtitles; } }
-    internal bool kbs { get { return ShowGrid; } }
-    internal bool kbt { get { return ShowBorders; } }
-    internal bool kbu { get { return ShowLabels; } }
     internal bool IsHidden { get { return Subtitles; } }
 }
