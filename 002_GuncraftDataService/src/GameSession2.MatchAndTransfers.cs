@@ -303,7 +303,7 @@ internal sealed partial class GameSession2
 
 	internal void UpdateMatch(GameTime gameTime, Screen screen)
 	{
-		if (IsActive && GameContext.GetGame().IsActive && !GetLocalPlayer().eid && !GetLocalPlayer().IsChatOpen)
+		if (IsActive && GameContext.GetGame().IsActive && !GetLocalPlayer().IsCursorOpen && !GetLocalPlayer().IsChatOpen)
 		{
 			HandleInput(screen.GetScreenManager());
 		}
@@ -349,7 +349,7 @@ internal sealed partial class GameSession2
 			}
 			if (GetLocalPlayer() != null)
 			{
-				GetLocalPlayer().eid = false;
+				GetLocalPlayer().IsCursorOpen = false;
 			}
 			GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474085085));
 			RoundStarted = true;

@@ -67,7 +67,7 @@ internal sealed class HostScreen : Screen
 
         GameContext.Session.ResetMatch(false);
 
-        GameContext.Session.GetLocalPlayer().eid = cursor.IsOpen();
+        GameContext.Session.GetLocalPlayer().IsCursorOpen = cursor.IsOpen();
 
         if (!this.options.IsHost)
         {
@@ -163,7 +163,7 @@ internal sealed class HostScreen : Screen
             GameActive = true;
             cursor.SetOpen(true);
 
-            GameContext.Session.GetLocalPlayer().eid = true;
+            GameContext.Session.GetLocalPlayer().IsCursorOpen = true;
 
             if (this.options.IsHost)
             {         
@@ -259,7 +259,7 @@ internal sealed class HostScreen : Screen
         if (support.WasStartOrEscapePressed(new PlayerIndex?(i)) || flag)
         {
             GameContext.Session.GetLocalPlayer().Batcher.StopAllSounds();
-            GameContext.Session.GetLocalPlayer().eid = flag;
+            GameContext.Session.GetLocalPlayer().IsCursorOpen = flag;
             GameContext.Session.GetLocalPlayer().IsChatOpen = false;   // Esc closes the chat console, as its Enter does
 
             this.cursor.SetOpen(false);

@@ -125,7 +125,7 @@ internal sealed partial class PlayerCharacter
     /// The per-frame update of a player in play. The local player runs its movement behaviour (without input while dead: the
     /// behaviour's ground contact clears the dead state on input, which holds until the Respawn), its
     /// weapons (out of free build binding 13 fires the held one from the camera, binding 14 held aims, binding 23 switches between the primary and secondary weapon and binding 16 takes the melee weapon;
-    /// binding 17 or 18 held runs the clock of the lethal or tactical grenade slot, elg or elh, and its release throws that slot's grenade with the time held, which TryFire takes off the fuse), in the editor (free build) its build tool (binding 0 places), the scoreboard while binding 48 is held, and its death check, and sends its state; a remote player moves towards the state last received.
+    /// binding 17 or 18 held runs the clock of the lethal or tactical grenade slot, LethalGrenadeHeld or TacticalGrenadeHeld, and its release throws that slot's grenade with the time held, which TryFire takes off the fuse), in the editor (free build) its build tool (binding 0 places), the scoreboard while binding 48 is held, and its death check, and sends its state; a remote player moves towards the state last received.
     /// </summary>
     internal void UpdateMovement(GameTime gameTime)
     {
@@ -136,7 +136,7 @@ internal sealed partial class PlayerCharacter
             return;
         }
 
-        bool inputActive = this.InputEnabled && !this.IsChatOpen && !this.eid && GameContext.GetGame().IsActive && !this.IsDeadState;
+        bool inputActive = this.InputEnabled && !this.IsChatOpen && !this.IsCursorOpen && GameContext.GetGame().IsActive && !this.IsDeadState;
         if (this.Camera != null && this.cameraAttached)
         {
             this.Camera.UpdateRotation(gameTime, inputActive);
@@ -153,9 +153,9 @@ internal sealed partial class PlayerCharacter
         this.weapons.Current.Update(gameTime);
         this.GrenadeSlots[0].Update(gameTime);
         this.GrenadeSlots[1].Update(gameTime);
-        if (this.eib && this.weapons.Current.ReloadTime >= this.weapons.Current.Data.SpawnInfo.Offset)
+        if (this.Reloading && this.weapons.Current.ReloadTime >= this.weapons.Current.Data.SpawnInfo.Offset)
         {
-            this.eib = false;
+            this.Reloading = false;
             this.Animator.SetMotionState(Animation.Idle);
         }
         this.UpdateTargetBlock(false);
@@ -175,7 +175,7 @@ internal sealed partial class PlayerCharacter
         else if (inputActive && this.Vehicle == null && InputBindings.IsBinding15Released())
         {
             this.weapons.Reload();
-            if (this.eib)
+            if (this.Reloading)
             {
                 this.weapons.Current.ReloadTime = 0f;
                 this.Animator.SetMotionState(this.IsCrouching ? Animation.XYZ_CrouchReload : Animation.XYZ_Reload);
@@ -195,11 +195,11 @@ internal sealed partial class PlayerCharacter
         else if (inputActive && (InputBindings.IsBinding17Released() || InputBindings.IsBinding18Released()))
         {
             bool lethal = InputBindings.IsBinding17Released();
-            this.weapons.TryFire(this.GrenadeSlots[lethal ? this.eje : (this.eje + 1) % 2], GameContext.Session.Camera.GetPosition(), GameContext.Session.Camera.GetForward(), lethal ? this.elg : this.elh, gameTime, this.GetPositions());
+            this.weapons.TryFire(this.GrenadeSlots[lethal ? this.LethalGrenadeSlot : (this.LethalGrenadeSlot + 1) % 2], GameContext.Session.Camera.GetPosition(), GameContext.Session.Camera.GetForward(), lethal ? this.LethalGrenadeHeld : this.TacticalGrenadeHeld, gameTime, this.GetPositions());
         }
         float held = (float)gameTime.ElapsedGameTime.TotalSeconds;
-        this.elg = InputBindings.IsBinding17Pressed() ? this.elg + held : 0f;
-        this.elh = InputBindings.IsBinding18Pressed() ? this.elh + held : 0f;
+        this.LethalGrenadeHeld = InputBindings.IsBinding17Pressed() ? this.LethalGrenadeHeld + held : 0f;
+        this.TacticalGrenadeHeld = InputBindings.IsBinding18Pressed() ? this.TacticalGrenadeHeld + held : 0f;
         this.IsScoreboardRequested = InputBindings.IsBinding48Pressed();
         if (inputActive && this.Vehicle == null && InputBindings.IsBinding14Active(false) && this.weapons.Current.Data.Rules.SupportsAim && this.GetMode() == PlayerMode.Default)
         {
@@ -624,7 +624,7 @@ internal sealed partial class PlayerCharacter
     internal void ShowHitFeedback(Vector3 position)
     {
         this.HasHitTarget = true;
-        this.eiy = true;
+        this.HitMarkerPending = true;
     }
 
     /// <summary>

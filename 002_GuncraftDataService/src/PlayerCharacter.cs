@@ -84,7 +84,7 @@ internal sealed partial class PlayerCharacter : SceneObject
     internal double ElapsedMilliseconds;
     internal float IdleTime;
     internal float ReachDistance = 15f;
-    internal bool eid;
+    internal bool IsCursorOpen;
     internal bool eiq;
     internal bool ehx;
     internal bool ehz;
@@ -104,9 +104,9 @@ internal sealed partial class PlayerCharacter : SceneObject
     internal WeaponInstance MeleeWeapon;
     internal WeaponInstance Weapon;
     internal readonly WeaponInstance[] GrenadeSlots = new WeaponInstance[2];
-    internal int eje;
-    internal float elg;
-    internal float elh;
+    internal int LethalGrenadeSlot;
+    internal float LethalGrenadeHeld;
+    internal float TacticalGrenadeHeld;
     internal readonly Occupant[] WeaponSlots = new Occupant[3];
     internal ClassLoadout CurrentClass;
     internal int ClassIndex = -1;
@@ -117,8 +117,8 @@ internal sealed partial class PlayerCharacter : SceneObject
     internal bool IsPrimarySelected = true;
     internal bool IsThrowingGrenade;
     internal bool HasHitTarget;
-    internal bool eib;
-    internal bool eiy;
+    internal bool Reloading;
+    internal bool HitMarkerPending;
     internal bool eiz;
     internal bool ejk;
     internal bool emo;
@@ -163,7 +163,7 @@ internal sealed partial class PlayerCharacter : SceneObject
     /// <summary>Damage cracks over the 1280x720 HUD, one cell per crack tile (HudRenderer.BlocksAndAmmo reads value v as tier (v-1)/3+1, sprite (v-1)%3+1).</summary>
     internal readonly int[,] CrackGrid = new int[(1280 + SpriteAtlas.CrackTile.Width - 1) / SpriteAtlas.CrackTile.Width, (720 + SpriteAtlas.CrackTile.Height - 1) / SpriteAtlas.CrackTile.Height];
     /// <summary>Star tiles of the dizzy overlay (HudRenderer.Widgets DrawStarfield: 1 and 2 pick the sprite).</summary>
-    internal readonly int[,] eih = new int[(1280 + SpriteAtlas.jno.Width - 1) / SpriteAtlas.jno.Width, (720 + SpriteAtlas.jno.Height - 1) / SpriteAtlas.jno.Height];
+    internal readonly int[,] DizzyStars = new int[(1280 + SpriteAtlas.jno.Width - 1) / SpriteAtlas.jno.Width, (720 + SpriteAtlas.jno.Height - 1) / SpriteAtlas.jno.Height];
 
     // Rendering
     internal WeaponViewModel2 Animator;
@@ -282,7 +282,7 @@ internal sealed partial class PlayerCharacter : SceneObject
 
     internal bool IsReloading()
     {
-        return this.eib;
+        return this.Reloading;
     }
 
     internal bool IsSwitchingWeapon()

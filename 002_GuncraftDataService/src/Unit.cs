@@ -103,7 +103,7 @@ internal abstract class Unit : SceneObject
             if (GetBehaviour() == null) {
                 GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474070795));
             }
-            if (!GameContext.Session.GetLocalPlayer().IsChatOpen && !GameContext.Session.GetLocalPlayer().eid && !GameContext.Session.IsCollisionEnabled && GameContext.GetGame().IsActive) {
+            if (!GameContext.Session.GetLocalPlayer().IsChatOpen && !GameContext.Session.GetLocalPlayer().IsCursorOpen && !GameContext.Session.IsCollisionEnabled && GameContext.GetGame().IsActive) {
                 GetBehaviour().Update(gameTime, true);
             } else {
                 GetBehaviour().Update(gameTime, false);

@@ -60,10 +60,10 @@ internal sealed class WeaponController {
     }
     internal void UpdateWeaponState(Microsoft.Xna.Framework.GameTime gameTime) {
         this.owner.esf(gameTime);
-        if (this.owner.eiy) {
+        if (this.owner.HitMarkerPending) {
             this.hitMarkerActive = true;
             this.hitMarkerAlpha = 1f;
-            this.owner.eiy = false;
+            this.owner.HitMarkerPending = false;
         }
         if (this.hitMarkerActive && this.hitMarkerAlpha > 0f) {
             hitMarkerTimer += gameTime.ElapsedGameTime.TotalMilliseconds;
@@ -111,7 +111,7 @@ internal sealed class WeaponController {
         WeaponInstance weapon = this.owner.Vehicle == null || this.owner.Vehicle.GetDriver() != this.owner ? this.Current : this.owner.Vehicle.GetSeat();
         ModifierSet modifiers = this.owner.FireRate;
         if (weapon.Rows != weapon.Data.Model.RowCount && (weapon.Capacity > 0 || (modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfinitePrimary) && weapon.Data.Icon == Faction.Primary || (modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfiniteSecondary) && weapon.Data.Icon == Faction.Secondary || (modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfiniteSpecial) && !weapon.Data.Stats.IsPiercing || modifiers.ContainsModifierFlag(LocalizedEntry.ModifierFlag.InfiniteExplosives) && weapon.Data.Kind == WeaponKind.None))))) {
-            this.owner.eib = true;
+            this.owner.Reloading = true;
             if (this.IsZoomed) {
                 this.ExitZoom();
             }
@@ -184,7 +184,7 @@ internal sealed class WeaponController {
                     this.owner.Batcher.PlayWeaponFire(weapon.Data.Kind);
                 }
             }
-            this.owner.eib = true;
+            this.owner.Reloading = true;
         }
         weapon.Burst = 0;
     }
@@ -441,11 +441,11 @@ internal sealed class WeaponController {
     private void DrawSpreadLines(Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch) {
         if ((!GameSession.IsUpdateAvailable && !GameSession.IsRegistering)) {
             int spread;
-            if ((object)this.owner == (object)GameContext.Session.GetLocalPlayer() && !this.owner.IsSprinting && !this.owner.eib && (int)this.owner.GetMode() == 0 && InputBindings.IsBinding17Pressed() && GameState2.GrenadeDefinitions[GameContext.Session.GetLocalPlayer().CurrentClass.Grenades[this.owner.eje]].isVisible && (this.owner.GrenadeSlots[this.owner.eje].Rows > 0 || GameSession.IsPrerelease)) {
-                spread = (int)(25f + 95f * (this.owner.elg - (int)this.owner.elg));
+            if ((object)this.owner == (object)GameContext.Session.GetLocalPlayer() && !this.owner.IsSprinting && !this.owner.Reloading && (int)this.owner.GetMode() == 0 && InputBindings.IsBinding17Pressed() && GameState2.GrenadeDefinitions[GameContext.Session.GetLocalPlayer().CurrentClass.Grenades[this.owner.LethalGrenadeSlot]].isVisible && (this.owner.GrenadeSlots[this.owner.LethalGrenadeSlot].Rows > 0 || GameSession.IsPrerelease)) {
+                spread = (int)(25f + 95f * (this.owner.LethalGrenadeHeld - (int)this.owner.LethalGrenadeHeld));
             }
-            else if ((object)this.owner == (object)GameContext.Session.GetLocalPlayer() && !this.owner.IsSprinting && !this.owner.eib && (int)this.owner.GetMode() == 0 && InputBindings.IsBinding18Pressed() && GameState2.GrenadeDefinitions[GameContext.Session.GetLocalPlayer().CurrentClass.Grenades[(this.owner.eje + 1) % 2]].isVisible && (this.owner.GrenadeSlots[(this.owner.eje + 1) % 2].Rows > 0 || GameSession.IsPrerelease)) {
-                spread = (int)(25f + 95f * (this.owner.elh - (int)this.owner.elh));
+            else if ((object)this.owner == (object)GameContext.Session.GetLocalPlayer() && !this.owner.IsSprinting && !this.owner.Reloading && (int)this.owner.GetMode() == 0 && InputBindings.IsBinding18Pressed() && GameState2.GrenadeDefinitions[GameContext.Session.GetLocalPlayer().CurrentClass.Grenades[(this.owner.LethalGrenadeSlot + 1) % 2]].isVisible && (this.owner.GrenadeSlots[(this.owner.LethalGrenadeSlot + 1) % 2].Rows > 0 || GameSession.IsPrerelease)) {
+                spread = (int)(25f + 95f * (this.owner.TacticalGrenadeHeld - (int)this.owner.TacticalGrenadeHeld));
             }
             else {
                 spread = this.Current.Ammo;
@@ -468,7 +468,7 @@ internal sealed class WeaponController {
     }
     internal void DrawWeaponIcon(Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch) {
         if (this.owner.Animator.GetModelId() != null) {
-            if (this.IsZoomed && !this.owner.eib && !this.owner.ehu && this.owner.Animator.GetViewMode() != CameraMode.ThirdPerson && !this.owner.IsDeadState && this.owner.Team != Team.XYZ_Spectator) {
+            if (this.IsZoomed && !this.owner.Reloading && !this.owner.ehu && this.owner.Animator.GetViewMode() != CameraMode.ThirdPerson && !this.owner.IsDeadState && this.owner.Team != Team.XYZ_Spectator) {
                 WeaponModel2 skin = GameState2.SkinPackages.Find(this.owner.Animator.GetModelId().Value);
                 if (skin.GetOverrideTexture() != null) {
                     int scale;
@@ -494,7 +494,7 @@ internal sealed class WeaponController {
         }
         WeaponKind kind = (object)this.owner == (object)GameContext.Session.GetLocalPlayer() ? this.Current.Data.Kind : this.owner.Animator.GetWeaponType();
         if (this.IsZoomed) {
-            if (!this.owner.eib && !this.owner.ehu && this.owner.Animator.GetViewMode() != CameraMode.ThirdPerson && !this.owner.IsDeadState && this.owner.Team != Team.XYZ_Spectator && weaponIcons[(int)(byte)kind] != null) {
+            if (!this.owner.Reloading && !this.owner.ehu && this.owner.Animator.GetViewMode() != CameraMode.ThirdPerson && !this.owner.IsDeadState && this.owner.Team != Team.XYZ_Spectator && weaponIcons[(int)(byte)kind] != null) {
                 spriteBatch.Begin(Microsoft.Xna.Framework.Graphics.SpriteSortMode.Deferred, null, Microsoft.Xna.Framework.Graphics.SamplerState.PointClamp, null, null);
                 Microsoft.Xna.Framework.Rectangle bounds = new Microsoft.Xna.Framework.Rectangle(640 - weaponIcons[(int)(byte)kind].Width * 8 - this.Current.Ammo / 2, 720 - weaponIcons[(int)(byte)kind].Height * 16 - this.Current.Ammo / 4, weaponIcons[(int)(byte)kind].Width * 16 + this.Current.Ammo, weaponIcons[(int)(byte)kind].Height * 16 + this.Current.Ammo);
                 spriteBatch.Draw(weaponIcons[(int)(byte)kind], bounds, Microsoft.Xna.Framework.Color.White);

@@ -92,17 +92,17 @@ public class ActionKeyTests : IDisposable
         return fire.ReadByte();
     }
 
-    // G held runs the lethal grenade's clock (the throw preview's elg); its release throws the grenade with the time held:
+    // G held runs the lethal grenade's clock (the throw preview's LethalGrenadeHeld); its release throws the grenade with the time held:
     // the slot's count drops and the second client gets the host's Fire with it. Each press throws one until none is left,
     // then a press throws nothing.
     [Fact]
     public void TheGrenadeKeyThrowsTheLethalGrenadeOnRelease()
     {
         StartRound();
-        WeaponInstance slot = client.Do(() => GameContext.Session.GetLocalPlayer().GrenadeSlots[GameContext.Session.GetLocalPlayer().eje]);
+        WeaponInstance slot = client.Do(() => GameContext.Session.GetLocalPlayer().GrenadeSlots[GameContext.Session.GetLocalPlayer().LethalGrenadeSlot]);
         for (int rows = client.Do(() => slot.Rows); rows > 0; rows--)
         {
-            MenuTests.PressKey(client, Keys.G, () => GameContext.Session.GetLocalPlayer().elg > 0.3f);
+            MenuTests.PressKey(client, Keys.G, () => GameContext.Session.GetLocalPlayer().LethalGrenadeHeld > 0.3f);
             client.WaitFor(() => slot.Rows == rows - 1);
             NetIncomingMessage fire;
             Assert.Equal(client.Do(() => (byte)slot.Data.Kind), FiredWeapon(out fire)); // the frag grenade of the first class
@@ -110,7 +110,7 @@ public class ActionKeyTests : IDisposable
             fire.ReadFloat();
             Assert.InRange(fire.ReadFloat(), 0.3f, 2.5f); // the time held, taken off the grenade's fuse
         }
-        MenuTests.PressKey(client, Keys.G, () => GameContext.Session.GetLocalPlayer().elg > 0.3f);
+        MenuTests.PressKey(client, Keys.G, () => GameContext.Session.GetLocalPlayer().LethalGrenadeHeld > 0.3f);
         Thread.Sleep(1000);
         for (NetIncomingMessage m; (m = other.ReadMessage()) != null; )
             Assert.False(m.MessageType == NetIncomingMessageType.Data && m.ReadByte() == (byte)MessageType.Fire && m.ReadByte() == host);
