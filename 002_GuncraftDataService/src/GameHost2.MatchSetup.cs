@@ -65,7 +65,7 @@ internal sealed partial class GameHost2
     {
         this.TimerPending = false;
         this.frozenPlayers.Clear();
-        this.entryListD.Clear();
+        this.kills.Clear();
         foreach (RemotePlayer player in this.roundManager.players.Values)
         {
             player.SendExtendedInfo = false;
@@ -80,8 +80,8 @@ internal sealed partial class GameHost2
         }
         this.deaths.Clear();
         this.buildQueues.Clear();
-        this.entryListB.Clear();
-        this.entryListA.Clear();
+        this.shots.Clear();
+        this.hits.Clear();
         this.pendingFlush = false;
         this.payloadA.Clear();
         this.byteListC.Clear();

@@ -237,7 +237,7 @@ internal sealed partial class GameHost2
         record.IsDefault = projectile.IsGrounded;
         int damage = target is RemotePlayer ? projectile.Damage : projectile.SplashDamage;
         record.Score = (int)(damage * target.Primitives[slot].DamageMultiplier);
-        entryListA.Add(record);
+        hits.Add(record);
     }
 
     /// <summary>
@@ -261,7 +261,7 @@ internal sealed partial class GameHost2
         record.Team = slot;
         record.IsDefault = false;
         record.Score = score;
-        entryListA.Add(record);
+        hits.Add(record);
     }
 
     /// <summary>

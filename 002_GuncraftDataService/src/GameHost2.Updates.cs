@@ -261,32 +261,32 @@ internal sealed partial class GameHost2
                 }
             }
 
-            for (int lap = 0; lap < this.entryListD.Count; lap++)
+            for (int lap = 0; lap < this.kills.Count; lap++)
             {
-                if (lap <= 0 || this.entryListD[lap].Red != this.entryListD[lap - 1].Red || this.entryListD[lap].Green != this.entryListD[lap - 1].Green)
+                if (lap <= 0 || this.kills[lap].Red != this.kills[lap - 1].Red || this.kills[lap].Green != this.kills[lap - 1].Green)
                 {
                     netOutgoingMessage1 = this.Server.CreateMessage();
                     netOutgoingMessage1.Write((byte)MessageType.Kill);
-                    netOutgoingMessage1.Write(this.entryListD[lap].Red);
-                    netOutgoingMessage1.Write(this.entryListD[lap].Green);
-                    netOutgoingMessage1.Write(this.entryListD[lap].Blue);
-                    netOutgoingMessage1.Write(this.entryListD[lap].Flags);
-                    netOutgoingMessage1.Write(this.entryListD[lap].IsSet);
+                    netOutgoingMessage1.Write(this.kills[lap].Red);
+                    netOutgoingMessage1.Write(this.kills[lap].Green);
+                    netOutgoingMessage1.Write(this.kills[lap].Blue);
+                    netOutgoingMessage1.Write(this.kills[lap].Flags);
+                    netOutgoingMessage1.Write(this.kills[lap].IsSet);
 
-                    if (this.entryListD[lap].IsSet)
+                    if (this.kills[lap].IsSet)
                     {
-                        netOutgoingMessage1.Write(this.entryListD[lap].Stamp);
+                        netOutgoingMessage1.Write(this.kills[lap].Stamp);
                     }
                     else
                     {
-                        netOutgoingMessage1.Write(this.entryListD[lap].Alpha);
+                        netOutgoingMessage1.Write(this.kills[lap].Alpha);
                     }
 
                     this.Broadcast(MessageType.Kill, netOutgoingMessage1, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 2);
                 }
             }
 
-            this.entryListD.Clear();
+            this.kills.Clear();
             NetOutgoingMessage netOutgoingMessage2 = null;
 
             foreach (RemotePlayer current4 in this.roundManager.players.Values)
@@ -424,7 +424,7 @@ internal sealed partial class GameHost2
             }
 
             NetOutgoingMessage netOutgoingMessage4 = null;
-            for (int j = 0; j < this.entryListB.Count; j++)
+            for (int j = 0; j < this.shots.Count; j++)
             {
                 if (netOutgoingMessage4 == null)
                 {
@@ -432,13 +432,13 @@ internal sealed partial class GameHost2
                     netOutgoingMessage4.Write((byte)MessageType.Fire);
                 }
 
-                if (this.entryListB[j].IsLocked)
+                if (this.shots[j].IsLocked)
                 {
-                    this.WriteSlotFlag(this.entryListB[j].Kind, netOutgoingMessage4);
+                    this.WriteSlotFlag(this.shots[j].Kind, netOutgoingMessage4);
                 }
                 else
                 {
-                    this.WriteEntity(this.entryListB[j], netOutgoingMessage4);
+                    this.WriteEntity(this.shots[j], netOutgoingMessage4);
                 }
 
                 if (netOutgoingMessage4.LengthBits > num0 - 64)
@@ -453,32 +453,32 @@ internal sealed partial class GameHost2
                 this.Broadcast(MessageType.Fire, netOutgoingMessage4, this.Server.Connections, NetDeliveryMethod.ReliableOrdered, 0);
             }
 
-            this.entryListB.Clear();
-            for (int k = 0; k < this.entryListA.Count; k++)
+            this.shots.Clear();
+            for (int k = 0; k < this.hits.Count; k++)
             {
                 netOutgoingMessage1 = this.Server.CreateMessage();
                 netOutgoingMessage1.Write((byte)MessageType.Hit);
-                netOutgoingMessage1.Write(this.entryListA[k].Angle);
-                netOutgoingMessage1.Write(this.entryListA[k].IsFlipped);
-                netOutgoingMessage1.Write(this.entryListA[k].Direction);
-                netOutgoingMessage1.Write(this.entryListA[k].IsHidden);
+                netOutgoingMessage1.Write(this.hits[k].Angle);
+                netOutgoingMessage1.Write(this.hits[k].IsFlipped);
+                netOutgoingMessage1.Write(this.hits[k].Direction);
+                netOutgoingMessage1.Write(this.hits[k].IsHidden);
 
-                if (this.entryListA[k].IsHidden)
+                if (this.hits[k].IsHidden)
                 {
-                    netOutgoingMessage1.Write(this.entryListA[k].Tick);
+                    netOutgoingMessage1.Write(this.hits[k].Tick);
                 }
                 else
                 {
-                    netOutgoingMessage1.Write(this.entryListA[k].Slot);
+                    netOutgoingMessage1.Write(this.hits[k].Slot);
                 }
 
-                netOutgoingMessage1.Write(this.entryListA[k].Team);
-                netOutgoingMessage1.Write(this.entryListA[k].Score);
-                netOutgoingMessage1.Write(this.entryListA[k].IsDefault);
+                netOutgoingMessage1.Write(this.hits[k].Team);
+                netOutgoingMessage1.Write(this.hits[k].Score);
+                netOutgoingMessage1.Write(this.hits[k].IsDefault);
                 this.Broadcast(MessageType.Hit, netOutgoingMessage1, this.Server.Connections, NetDeliveryMethod.Unreliable, 0);
             }
 
-            this.entryListA.Clear();
+            this.hits.Clear();
             for (int l = 0; l < this.payloadA.Count; l++)
             {
                 netOutgoingMessage0 = this.Server.CreateMessage();

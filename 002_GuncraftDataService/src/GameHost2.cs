@@ -66,11 +66,11 @@ internal sealed partial class GameHost2
     private readonly List<IdentifiedRecord> pendingJoins = new List<IdentifiedRecord>();
     private readonly List<IdentifiedRecord> joinQueue = new List<IdentifiedRecord>();
     private readonly Dictionary<uint, string> mapNames = new Dictionary<uint, string>();
-    private readonly List<HitRecord> entryListA = new List<HitRecord>();
-    private readonly List<ChatEntry> entryListB = new List<ChatEntry>();
+    private readonly List<HitRecord> hits = new List<HitRecord>();
+    private readonly List<ChatEntry> shots = new List<ChatEntry>();
     private readonly List<DeathEvent> deaths = new List<DeathEvent>();
     private readonly Dictionary<uint, ListPoolHandle> buildQueues = new Dictionary<uint, ListPoolHandle>();
-    private readonly List<KeyframeData> entryListD = new List<KeyframeData>();
+    private readonly List<KeyframeData> kills = new List<KeyframeData>();
     private readonly List<Tuple<byte, byte>> frozenPlayers = new List<Tuple<byte, byte>>();
     private readonly List<byte> byteListA = new List<byte>();
     private readonly List<byte> byteListB = new List<byte>();
@@ -1072,7 +1072,7 @@ internal sealed partial class GameHost2
                 ReceiveFire(index, player, message);
                 break;
             case MessageType.KillHookshot:
-                entryListB.Add(new ChatEntry { Kind = index, IsLocked = true });
+                shots.Add(new ChatEntry { Kind = index, IsLocked = true });
                 player.Model = PlayerModel.XYZ_None;
                 break;
             case MessageType.Explode:
@@ -1117,7 +1117,7 @@ internal sealed partial class GameHost2
                 {
                     kill.Alpha = message.ReadByte();
                 }
-                entryListD.Add(kill);
+                kills.Add(kill);
                 roundManager.RegisterKill(roundManager.players[kill.Green], player, kill.Blue == 255 ? null : roundManager.players[kill.Blue]);
                 PlayerDied(index, player);
                 CheckLives(player);
@@ -1376,7 +1376,7 @@ internal sealed partial class GameHost2
             shot.Width = message.ReadFloat();
             shot.Height = message.ReadFloat();
             shot.Depth = (float)message.ReadTime(false) - message.SenderConnection.AverageRoundtripTime / 2f;
-            entryListB.Add(shot);
+            shots.Add(shot);
             if (shot.Team == (byte)WeaponKind.C4)
             {
                 if (!roundManager.loadouts.ContainsKey(index))
