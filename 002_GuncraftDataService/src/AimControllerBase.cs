@@ -33,9 +33,9 @@ internal abstract class AimControllerBase
 			bool flag2 = InputBindings.ActivePlayer != InputMode.KeyboardMouse;
 			if (flag2)
 			{
-				float hqm = GameSession.MasterVolume;
-				this.deltaX = (float)InputBindings.GetRightThumbStick().X / ((float)this.dragScale * (1f / hqm));
-				this.deltaY = (float)(-(float)InputBindings.GetRightThumbStick().Y) / ((float)this.dragScale * (1f / hqm));
+				float sensitivity = GameSession.MasterVolume;
+				this.deltaX = (float)InputBindings.GetRightThumbStick().X / ((float)this.dragScale * (1f / sensitivity));
+				this.deltaY = (float)(-(float)InputBindings.GetRightThumbStick().Y) / ((float)this.dragScale * (1f / sensitivity));
 				bool flag3 = GameSession.ShowNames;
 				if (flag3)
 				{
@@ -44,10 +44,10 @@ internal abstract class AimControllerBase
 			}
 			else
 			{
-				float hqn = GameSession.EffectsVolume;
+				float sensitivity = GameSession.EffectsVolume;
 				MouseState state = Mouse.GetState();
-				this.deltaX = (float)(state.X - this.lastMouse.X) / (500f * (1f / hqn));
-				this.deltaY = (float)(state.Y - this.lastMouse.Y) / (500f * (1f / hqn));
+				this.deltaX = (float)(state.X - this.lastMouse.X) / (500f * (1f / sensitivity));
+				this.deltaY = (float)(state.Y - this.lastMouse.Y) / (500f * (1f / sensitivity));
 				bool flag4 = GameContext.Session.GetLocalPlayer().FireRate.ContainsModifierFlag(LocalizedEntry.ModifierFlag.Zoom) && GameContext.Session.GetLocalPlayer().eot();
 				if (flag4)
 				{

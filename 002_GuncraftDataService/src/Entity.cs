@@ -84,8 +84,7 @@ internal abstract class Entity
 					}
 				}
 			}
-			bool dwa = GameContext.Session.GetCurrentMatch().UsesStock;
-			if (dwa)
+			if (GameContext.Session.GetCurrentMatch().UsesStock)
 			{
 				bool flag3 = refill;
 				if (flag3)
@@ -132,8 +131,7 @@ internal abstract class Entity
 				bool flag2 = player.WeaponSlots[i].Item.ItemType == this.ItemType;
 				if (flag2)
 				{
-					bool fzo = player.WeaponSlots[i].IsOwned;
-					if (fzo)
+					if (player.WeaponSlots[i].IsOwned)
 					{
 						player.WeaponSlots[i].IsOwned = false;
 						bool flag3 = player.CurrentClass.Equipment[i].ItemType == VehicleKind.XYZ_PandorasBox;

@@ -915,9 +915,9 @@ internal static partial class GameState2
         backgroundWorker.RunWorkerAsync(request);
     }
 
-    private static void SendLogRequest(object sender, DoWorkEventArgs eea)
+    private static void SendLogRequest(object sender, DoWorkEventArgs e)
     {
-        LogRequest request = (LogRequest)eea.Argument;
+        LogRequest request = (LogRequest)e.Argument;
         try
         {
             UserAuthenticationClient userAuthenticationClient = new UserAuthenticationClient(ResourceStrings.ResolveString(474078204), GetClientDataPath());

@@ -291,22 +291,22 @@ internal sealed class HostScreen : Screen
         }
     }
 
-    internal override void Draw3(GameTime fwy)
+    internal override void Draw3(GameTime gameTime)
     {
         SpriteBatch rlg = GetScreenManager().GetSpriteBatch();
 
         if (GameHasBegun)
         {
-            GameContext.Session.RenderFrame(fwy, rlg);
+            GameContext.Session.RenderFrame(gameTime, rlg);
         }
         else if (GameActive)
         {
-            this.lobby.Draw(rlg, fwy);
+            this.lobby.Draw(rlg, gameTime);
         }
 
         if (!GameSession.IsUpdateAvailable && !GameSession.IsRegistering)
         {
-            this.cursor.Draw(rlg, fwy);
+            this.cursor.Draw(rlg, gameTime);
         }
 
     }

@@ -378,11 +378,11 @@ internal sealed partial class HudRenderer
         SpriteHelper.FillRect(spritebatch, body, Color.Yellow);
     }
 
-    internal void Update(GameTime comarcaPalanciana) {
+    internal void Update(GameTime gameTime) {
         this.UpdateTierEffects();
 
         if (Overlay != null) {
-            Overlay.UpdateBlips(comarcaPalanciana);
+            Overlay.UpdateBlips(gameTime);
         }
 
         if (GameState.IsPaused && GetLocalPlayer().ejn) {
@@ -390,7 +390,7 @@ internal sealed partial class HudRenderer
                 this.Inventory.HandleInput();
 
                 this.Lobby.LayoutItems(0.0f, RoundOption.XYZ_Everything);
-                this.Lobby.Update(comarcaPalanciana, GameContext.GetGame().IsActive);
+                this.Lobby.Update(gameTime, GameContext.GetGame().IsActive);
 
                 this.Lobby.HandleInput(null, GameContext.GetGame().GetScreenManager().inputState, null);
 
@@ -420,14 +420,14 @@ internal sealed partial class HudRenderer
         }
 
         if (this.MessageTimer > 0.0f) {
-            this.MessageTimer -= (float)comarcaPalanciana.ElapsedGameTime.TotalSeconds;
+            this.MessageTimer -= (float)gameTime.ElapsedGameTime.TotalSeconds;
             if (this.MessageTimer <= 0f) {
                 this.SetPanelState(null);
             }
         }
 
         if (!GameContext.Session.IsPaused) {
-            this.GetFeed().Update(comarcaPalanciana);
+            this.GetFeed().Update(gameTime);
         }
     }
 

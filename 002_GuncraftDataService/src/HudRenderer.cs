@@ -111,9 +111,9 @@ internal sealed partial class HudRenderer
     {
         return radarPanel;
     }
-    private void SetRadarPanel(MessageFeed eld)
+    private void SetRadarPanel(MessageFeed feed)
     {
-        this.radarPanel = eld;
+        this.radarPanel = feed;
     }
 
     private readonly Vector2[] menuPoints = new Vector2[3];

@@ -58,12 +58,12 @@ sealed class JetpackController : ModeRule
         bool collisionOccurredThisFrame = false;
         Vector3 averageNormalOfCollison = Vector3.Zero;
 
-        Matrix ier = unit.GetWorldMatrix();
+        Matrix world = unit.GetWorldMatrix();
         Nullable<Vector3> locVector3;
 
         foreach (var mod in unit.OverlayPrimitives)
         {
-            locVector3 = WorldManager.GetSphereContactNormal(mod.Sphere.Transform( ier ) , IsEnabled); 
+            locVector3 = WorldManager.GetSphereContactNormal(mod.Sphere.Transform( world ) , IsEnabled); 
 
             if (locVector3.HasValue)
             {

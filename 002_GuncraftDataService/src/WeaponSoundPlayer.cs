@@ -446,10 +446,10 @@ internal sealed class WeaponSoundPlayer
         {
             return;
         }
-        int axw = GameState2.WeaponDefinitions[weapon].SpawnInfo.Offset;
+        int offset = GameState2.WeaponDefinitions[weapon].SpawnInfo.Offset;
         if (array[0] != null && array[1] != null)
         {
-            GraphicsSettings.feb(array[0], array[1], GameContext.Session.GetLocalPlayer(), this.owner.GetPositions()[0], axw);
+            GraphicsSettings.feb(array[0], array[1], GameContext.Session.GetLocalPlayer(), this.owner.GetPositions()[0], offset);
             return;
         }
         if (array[0] != null)

@@ -260,31 +260,31 @@ internal partial class ExplosionHelper
             if (wd.Weapon != WeaponKind.XYZ_ItemExplode)
             {
                 // objects caught in the explosion
-                foreach (Entity pca in GlobalState.Current.Match.leaderboard.Values)
+                foreach (Entity entity in GlobalState.Current.Match.leaderboard.Values)
                 {
-                    if (CrossesFlagLine(position, pca.Position))
+                    if (CrossesFlagLine(position, entity.Position))
                         continue;
                     if (
                         !GlobalState.Current.Match.players.ContainsKey((byte)playerID) ||
-                        !GlobalState.Current.Match.players.ContainsKey(pca.Owner) ||
-                        ((!GlobalState.DefaultInput.IsModeEnabled() || GlobalState.Current.Match.players[pca.Owner].CurrentClass != GlobalState.Current.Match.players[(byte)playerID].CurrentClass) &&
-                        (GlobalState.DefaultInput.Mode != GameMode.Race || GlobalState.Current.Match.players[pca.Owner].CurrentEquipment != GlobalState.Current.Match.players[(byte)playerID].CurrentEquipment ||
-                        (int)(GlobalState.Current.Match.players[pca.Owner].CurrentEquipment) == 0)))
-                        if (pca.Owner == 255 ||
+                        !GlobalState.Current.Match.players.ContainsKey(entity.Owner) ||
+                        ((!GlobalState.DefaultInput.IsModeEnabled() || GlobalState.Current.Match.players[entity.Owner].CurrentClass != GlobalState.Current.Match.players[(byte)playerID].CurrentClass) &&
+                        (GlobalState.DefaultInput.Mode != GameMode.Race || GlobalState.Current.Match.players[entity.Owner].CurrentEquipment != GlobalState.Current.Match.players[(byte)playerID].CurrentEquipment ||
+                        (int)(GlobalState.Current.Match.players[entity.Owner].CurrentEquipment) == 0)))
+                        if (entity.Owner == 255 ||
                              (GlobalState.DefaultInput.Mode != GameMode.Onslaught ||
                             AppState.IsEnemyKind(wd.Weapon)))
-                            if (!AppState.IsEnemyKind(wd.Weapon) || pca == null || (pca.Kind != EffectSource.Turret &&
-                                pca.Kind != EffectSource.RepairStation &&
-                                pca.Kind != EffectSource.Crate &&
-                                pca.Kind != EffectSource.OffStation &&
-                                pca.Kind != EffectSource.Spawner &&
-                                pca.Kind != EffectSource.Turret &&
-                                pca.Kind != EffectSource.Shield &&
-                                pca.Kind != EffectSource.Snowman &&
-                                pca.Kind != EffectSource.Sniper &&
-                                pca.Kind != EffectSource.Mortar))
+                            if (!AppState.IsEnemyKind(wd.Weapon) || entity == null || (entity.Kind != EffectSource.Turret &&
+                                entity.Kind != EffectSource.RepairStation &&
+                                entity.Kind != EffectSource.Crate &&
+                                entity.Kind != EffectSource.OffStation &&
+                                entity.Kind != EffectSource.Spawner &&
+                                entity.Kind != EffectSource.Turret &&
+                                entity.Kind != EffectSource.Shield &&
+                                entity.Kind != EffectSource.Snowman &&
+                                entity.Kind != EffectSource.Sniper &&
+                                entity.Kind != EffectSource.Mortar))
                             {
-                                HitBox[] OCs = pca.GetHitBoxes(dimension);
+                                HitBox[] OCs = entity.GetHitBoxes(dimension);
 
                                 if (OCs == null) AppState.StorageFile.LogInfo(@"OCs == null");
 
@@ -298,7 +298,7 @@ internal partial class ExplosionHelper
 
                                 if (MinDistOC <= range)
                                 {
-                                    GlobalState.Current.QueueEffectEvent((Actor)pca, 0, (byte)playerID, wd,
+                                    GlobalState.Current.QueueEffectEvent((Actor)entity, 0, (byte)playerID, wd,
                                         (int)(entityDamage * (1f - MinDistOC / range)));
                                 }
 
