@@ -89,9 +89,9 @@ internal sealed partial class PlayerCharacter : SceneObject
     internal bool ehx;
     internal bool ehz;
     internal bool eir;
-    internal double ela;
-    internal float elb;
-    internal double elf;
+    internal double BlipFadeTimer;
+    internal float BlipAlpha;
+    internal double StillTime;
     private bool allowSprint = true;
     private bool isJammed;
     private bool cameraAttached = true;

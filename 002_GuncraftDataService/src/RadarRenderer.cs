@@ -45,14 +45,14 @@ internal sealed class RadarRenderer
 			{
 				continue;
 			}
-			if (player.elb > 0f)
+			if (player.BlipAlpha > 0f)
 			{
-				player.ela = player.ela + gameTime.ElapsedGameTime.TotalMilliseconds;
-				if (player.ela >= (double)this.fadeInterval)
+				player.BlipFadeTimer = player.BlipFadeTimer + gameTime.ElapsedGameTime.TotalMilliseconds;
+				if (player.BlipFadeTimer >= (double)this.fadeInterval)
 				{
-					player.elb = player.elb - (float)gameTime.ElapsedGameTime.TotalSeconds;
-					player.ela = player.ela - player.ela;
-					if (player.elb <= 0f)
+					player.BlipAlpha = player.BlipAlpha - (float)gameTime.ElapsedGameTime.TotalSeconds;
+					player.BlipFadeTimer = player.BlipFadeTimer - player.BlipFadeTimer;
+					if (player.BlipAlpha <= 0f)
 					{
 						player.IsRunning = false;
 					}
@@ -62,12 +62,12 @@ internal sealed class RadarRenderer
 			{
 				if (player.Position != player.EndPosition)
 				{
-					player.elf = 0;
+					player.StillTime = 0;
 					player.EndPosition = player.Position;
 				}
 				else
 				{
-					player.elf = player.elf + gameTime.ElapsedGameTime.TotalMilliseconds;
+					player.StillTime = player.StillTime + gameTime.ElapsedGameTime.TotalMilliseconds;
 				}
 			}
 			if (player != GameContext.Session.GetLocalPlayer())
@@ -137,7 +137,7 @@ internal sealed class RadarRenderer
 			{
 				continue;
 			}
-			if (!value.IsEliminated && value != localPlayer && (!value.ehz && value.eiq && value.elf < 2000 && value.Team != Team.XYZ_Spectator || GameState.Session.IsEnabledForMode() && value.Team == localPlayer.Team || localPlayer.Team == Team.XYZ_Spectator))
+			if (!value.IsEliminated && value != localPlayer && (!value.ehz && value.eiq && value.StillTime < 2000 && value.Team != Team.XYZ_Spectator || GameState.Session.IsEnabledForMode() && value.Team == localPlayer.Team || localPlayer.Team == Team.XYZ_Spectator))
 			{
 				float single = value.Position.Y - cameraPosition.Y;
 				Microsoft.Xna.Framework.Rectangle rectangle;
@@ -157,23 +157,23 @@ internal sealed class RadarRenderer
 				this.spriteBatch.Draw(SpriteHelper.secondaryTexture, new Microsoft.Xna.Framework.Vector2(value.Position.X, value.Position.Z), new Microsoft.Xna.Framework.Rectangle?(rectangle), value.GetNameColor(), -rotation, origin, 0.6666667f, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0f);
 				continue;
 			}
-			if (!value.ehz && value.eiq && value.elf <= 0 && !value.IsRunning)
+			if (!value.ehz && value.eiq && value.StillTime <= 0 && !value.IsRunning)
 			{
 				continue;
 			}
 			if (value.IsRunning)
 			{
-				value.elb = 0.5f;
+				value.BlipAlpha = 0.5f;
 				value.IsRunning = false;
 			}
-			if (value.elb <= 0f)
+			if (value.BlipAlpha <= 0f)
 			{
 				continue;
 			}
 			float single1 = value.Position.Y - cameraPosition.Y;
 			Microsoft.Xna.Framework.Rectangle rectangle1 = (single1 > 5f ? SpriteAtlas.jlw : (single1 >= -5f ? SpriteAtlas.jlv : SpriteAtlas.jlx));
 			Microsoft.Xna.Framework.Vector2 origin1 = (single1 > 5f ? new Microsoft.Xna.Framework.Vector2(5f, 10f) : new Microsoft.Xna.Framework.Vector2(5f, 5f));
-			this.spriteBatch.Draw(SpriteHelper.secondaryTexture, new Microsoft.Xna.Framework.Vector2(value.Position.X, value.Position.Z), new Microsoft.Xna.Framework.Rectangle?(rectangle1), value.GetNameColor() * value.elb, -rotation, origin1, 0.6666667f, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0f);
+			this.spriteBatch.Draw(SpriteHelper.secondaryTexture, new Microsoft.Xna.Framework.Vector2(value.Position.X, value.Position.Z), new Microsoft.Xna.Framework.Rectangle?(rectangle1), value.GetNameColor() * value.BlipAlpha, -rotation, origin1, 0.6666667f, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0f);
 		}
 		foreach (Unit unit in GameContext.Session.Camera2.Values)
 		{
