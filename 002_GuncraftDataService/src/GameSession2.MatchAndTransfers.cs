@@ -229,7 +229,7 @@ internal sealed partial class GameSession2
 		if (!Config.IsLocal && GameContext.Session.GameId != -1L)
 		{
 			GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474085297));
-			var statistics = GetLocalPlayer().esi();
+			var statistics = GetLocalPlayer().GetStatistics();
 			statistics.game_id = GameContext.Session.GameId;
 			statistics.time_played = (float)FrameTimer.Elapsed.TotalMinutes;
 			statistics.game_type = (byte)GameState.Session.Mode;

@@ -252,7 +252,7 @@ internal sealed class MainGame : Game
 			GameSession.ClickSound = base.Content.Load<SoundEffect>(ResourceStrings.ResolveString(474083885));
 			GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474086873) + GameSession.ClickSound.IsDisposed);
 		}
-		PlayerCharacter.ept(this.spriteBatch);
+		PlayerCharacter.CreateSharedGraphics(this.spriteBatch);
 		Unit.LoadTextures();
 		SpriteHelper.LoadTextures();
 		this.smallFont = GameContext.GetContent().Load<SpriteFont>(ResourceStrings.ResolveString(474080264));

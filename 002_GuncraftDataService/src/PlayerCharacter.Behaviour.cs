@@ -64,7 +64,7 @@ internal sealed partial class PlayerCharacter
     /// <summary>
     /// Create the graphics the players share once the device exists.
     /// </summary>
-    internal static void ept(SpriteBatch spriteBatch)
+    internal static void CreateSharedGraphics(SpriteBatch spriteBatch)
     {
         HudTexture = new Texture2D(spriteBatch.GraphicsDevice, 1, 1);
         HudTexture.SetData(new Color[] { Color.White });
@@ -227,7 +227,7 @@ internal sealed partial class PlayerCharacter
     /// <summary>
     /// Count the timers of the player down; called by the weapon controller every frame.
     /// </summary>
-    internal void esf(GameTime gameTime)
+    internal void UpdateTimers(GameTime gameTime)
     {
         float elapsed = (float)gameTime.ElapsedGameTime.TotalSeconds;
         this.StunTime = Math.Max(0f, this.StunTime - elapsed);
@@ -498,7 +498,7 @@ internal sealed partial class PlayerCharacter
     /// <summary>
     /// Resources 44: change the resources of the player's team by <paramref name="delta"/>.
     /// </summary>
-    internal void esg(int delta)
+    internal void SendResourceChange(int delta)
     {
         NetOutgoingMessage message = GameContext.Session.CreateOutgoingMessage();
         message.Write((byte)MessageType.Resources);
@@ -513,7 +513,7 @@ internal sealed partial class PlayerCharacter
         this.Resources = value;
         if (send)
         {
-            this.esg(delta);
+            this.SendResourceChange(delta);
         }
     }
 
@@ -525,7 +525,7 @@ internal sealed partial class PlayerCharacter
         this.Resources = cost > this.Resources ? 0u : this.Resources - cost;
         if (GameState.Session.Mode == GameMode.SiegeMode)
         {
-            this.esg(-(int)cost);
+            this.SendResourceChange(-(int)cost);
         }
     }
 
@@ -587,12 +587,12 @@ internal sealed partial class PlayerCharacter
         return this.Score;
     }
 
-    internal int eop()
+    internal int GetLives()
     {
         return this.Lives;
     }
 
-    internal GuncraftDataService.GameStatistics esi()
+    internal GuncraftDataService.GameStatistics GetStatistics()
     {
         return this.Statistics.CreateSnapshot();
     }
@@ -682,7 +682,7 @@ internal sealed partial class PlayerCharacter
     /// <summary>
     /// The unit the camera looks at within reach, or null (the editor removes it with a key).
     /// </summary>
-    internal Unit epg()
+    internal Unit GetUnitInReach()
     {
         CameraRig2 camera = GameContext.Session.Camera;
         Ray ray = new Ray(camera.GetPosition(), camera.GetForward());

@@ -750,13 +750,13 @@ internal sealed partial class PlayerCharacter : SceneObject
     }
 
     /// <summary>Glued by a glue grenade: the player cannot jump.</summary>
-    internal void eoy(bool glued)
+    internal void SetGlued(bool glued)
     {
         this.IsHeavy = glued;
     }
 
     /// <summary>Hit by a gunk grenade: the local view blurs.</summary>
-    internal void eow(bool gunked)
+    internal void SetGunked(bool gunked)
     {
         GameContext.Session.EnableBlur = gunked;
     }

@@ -495,7 +495,7 @@ internal static class ProjectileManager {
                     }
 
                     if (nearest < radius) {
-                        player.eoy(true);
+                        player.SetGlued(true);
                     }
                 }
             }
@@ -515,7 +515,7 @@ internal static class ProjectileManager {
             }
 
             if (nearest < radius) {
-                GameContext.Session.GetLocalPlayer().eow(true);
+                GameContext.Session.GetLocalPlayer().SetGunked(true);
             }
         } else if (kind == WeaponKind.XYZ_Meteor || kind == WeaponKind.XYZ_SuperMeteor) {
             GameContext.Session.GetLocalPlayer().RestoreStock(1u, false);

@@ -153,9 +153,9 @@ internal sealed class VehicleSelector : GameScreen
         GetCurrentVehicle().UpdateSpatialIndex(gt);
         base.HandleButtons(gt);
 
-        if (GameState.IsPaused && InputBindings.IsBinding1Active(false) && player.epg() != null)
+        if (GameState.IsPaused && InputBindings.IsBinding1Active(false) && player.GetUnitInReach() != null)
         {
-            player.epg().Deactivate(gt);
+            player.GetUnitInReach().Deactivate(gt);
         }
     }
 

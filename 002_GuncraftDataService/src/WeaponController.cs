@@ -59,7 +59,7 @@ internal sealed class WeaponController {
         weaponIcons[42] = GameContext.GetContent().Load<Microsoft.Xna.Framework.Graphics.Texture2D>(ResourceStrings.ResolveString(474041046));
     }
     internal void UpdateWeaponState(Microsoft.Xna.Framework.GameTime gameTime) {
-        this.owner.esf(gameTime);
+        this.owner.UpdateTimers(gameTime);
         if (this.owner.HitMarkerPending) {
             this.hitMarkerActive = true;
             this.hitMarkerAlpha = 1f;
@@ -124,7 +124,7 @@ internal sealed class WeaponController {
                     weapon.Capacity = 0;
                     this.owner.Resources -= (uint)cost;
                     if (GameState.Session.Mode == GameMode.SiegeMode) {
-                        this.owner.esg(-(int)cost);
+                        this.owner.SendResourceChange(-(int)cost);
                     }
                 } else {
                     weapon.Rows += weapon.Capacity;
@@ -162,7 +162,7 @@ internal sealed class WeaponController {
                 weapon.Rows = weapon.Data.Model.RowCount;
                 this.owner.Resources -= (uint)refillCost;
                 if (GameState.Session.Mode == GameMode.SiegeMode) {
-                    this.owner.esg(-(int)refillCost);
+                    this.owner.SendResourceChange(-(int)refillCost);
                 }
                 if (weapon.Data.IsNetworked) {
                     this.owner.Batcher.PlayWeaponFire(GameState2.SkinPackages.Find(weapon.Data.NetworkId).WeaponType);
@@ -174,7 +174,7 @@ internal sealed class WeaponController {
             else if (this.owner.Resources > 0) {
                 weapon.Rows += (int)((float)weapon.Data.Model.RowCount * (float)this.owner.Resources / this.RepairRate);
                 if (GameState.Session.Mode == GameMode.SiegeMode) {
-                    this.owner.esg(-(int)this.owner.Resources);
+                    this.owner.SendResourceChange(-(int)this.owner.Resources);
                 }
                 this.owner.Resources = 0;
                 if (weapon.Data.IsNetworked) {
