@@ -65,9 +65,9 @@ internal sealed partial class GameLobbyScreen
             string[] names = new string[modeOptions.Length];
             for (int i = 0; i < names.Length; i++)
             {
-                names[i] = CategoryLabels.fyk[(int)modeOptions[i]];
+                names[i] = CategoryLabels.GameModeNames[(int)modeOptions[i]];
             }
-            modeDropdown = new DropdownMenu(names, CategoryLabels.fyk[(int)GameState.Session.Mode], new Rectangle(settingsPanel.X + 8, settingsPanel.Y + 10, 250, 24), true);
+            modeDropdown = new DropdownMenu(names, CategoryLabels.GameModeNames[(int)GameState.Session.Mode], new Rectangle(settingsPanel.X + 8, settingsPanel.Y + 10, 250, 24), true);
         }
     }
 
@@ -291,7 +291,7 @@ internal sealed partial class GameLobbyScreen
                 }
             }
         }
-        teamDropdown.SelectedValue = ((GameState.Session.Mode == GameMode.Race) ? CategoryLabels.fym[(int)GameContext.Session.GetLocalPlayer().TeamIndex] : CategoryLabels.fyl[(int)GameContext.Session.GetLocalPlayer().Team]);
+        teamDropdown.SelectedValue = ((GameState.Session.Mode == GameMode.Race) ? CategoryLabels.LoadoutLabels[(int)GameContext.Session.GetLocalPlayer().TeamIndex] : CategoryLabels.TeamLabels[(int)GameContext.Session.GetLocalPlayer().Team]);
         if (GameContext.Session.GetLocalPlayer().IsLocked)
         {
             teamDropdown.Close();
@@ -454,30 +454,30 @@ internal sealed partial class GameLobbyScreen
             array = new string[raceLoadouts.Length];
             for (int i = 0; i < raceLoadouts.Length; i++)
             {
-                array[i] = CategoryLabels.fym[(int)raceLoadouts[i]];
+                array[i] = CategoryLabels.LoadoutLabels[(int)raceLoadouts[i]];
             }
             teamMode = TeamMode.Race;
-            text = CategoryLabels.fym[(int)GameContext.Session.GetLocalPlayer().TeamIndex];
+            text = CategoryLabels.LoadoutLabels[(int)GameContext.Session.GetLocalPlayer().TeamIndex];
         }
         else if (GameState.Session.IsEnabledForMode())
         {
             array = new string[teamOptions.Length];
             for (int j = 0; j < teamOptions.Length; j++)
             {
-                array[j] = CategoryLabels.fyl[(int)teamOptions[j]];
+                array[j] = CategoryLabels.TeamLabels[(int)teamOptions[j]];
             }
             teamMode = TeamMode.Teams;
-            text = CategoryLabels.fyl[(int)GameContext.Session.GetLocalPlayer().Team];
+            text = CategoryLabels.TeamLabels[(int)GameContext.Session.GetLocalPlayer().Team];
         }
         else
         {
             array = new string[soloTeams.Length];
             for (int k = 0; k < soloTeams.Length; k++)
             {
-                array[k] = CategoryLabels.fyl[(int)soloTeams[k]];
+                array[k] = CategoryLabels.TeamLabels[(int)soloTeams[k]];
             }
             teamMode = TeamMode.FreeForAll;
-            text = CategoryLabels.fyl[(int)GameContext.Session.GetLocalPlayer().Team];
+            text = CategoryLabels.TeamLabels[(int)GameContext.Session.GetLocalPlayer().Team];
         }
         if (teamDropdown == null)
         {
@@ -648,7 +648,7 @@ internal sealed partial class GameLobbyScreen
         spriteBatch.Draw(SpriteHelper.atlasTexture, new Rectangle(19, 0, 4, 720), HudSourceRects.IconSmallStrip, Color.Lime);
         SpriteHelper.DrawSelectionFrame(spriteBatch, new Rectangle(51, 30, 1177, 20), true, true);
         spriteBatch.DrawString(font, GameContext.Session.Config.ServerName, new Vector2(60f, 30f), Color.White);
-        SpriteHelper.DrawRightAlignedString(spriteBatch, font, CategoryLabels.fyk[(int)GameState.Session.Mode], new Vector2(1220f, 30f), Color.White, null);//game mode
+        SpriteHelper.DrawRightAlignedString(spriteBatch, font, CategoryLabels.GameModeNames[(int)GameState.Session.Mode], new Vector2(1220f, 30f), Color.White, null);//game mode
         DrawPlayerSlots(spriteBatch);
         DrawMapPanel(spriteBatch);
         DrawMapControls(spriteBatch);
@@ -900,7 +900,7 @@ internal sealed partial class GameLobbyScreen
             }
             else
             {
-                text2 = CategoryLabels.fyi[(int)GameContext.Session.Loadout];
+                text2 = CategoryLabels.ColorLabels[(int)GameContext.Session.Loadout];
             }
             SpriteHelper.DrawOutlinedString(spriteBatch, font, GameContext.WithSuffix(text2) + text, new Vector2((float)(mapPreview.Bounds.Left + 50), (float)(mapPreview.Bounds.Bottom - 25)), Color.White, Color.DarkGreen);
         }
@@ -986,7 +986,7 @@ internal sealed partial class GameLobbyScreen
         }
         else
         {
-            spriteBatch.DrawString(font, CategoryLabels.fyk[(int)GameState.Session.Mode], vector, Color.White);
+            spriteBatch.DrawString(font, CategoryLabels.GameModeNames[(int)GameState.Session.Mode], vector, Color.White);
         }
         SpriteHelper.DrawArrow(spriteBatch, new Rectangle((int)vector.X + 3, (int)vector.Y, 0, (int)lineHeight));
         vector.Y += lineHeight;

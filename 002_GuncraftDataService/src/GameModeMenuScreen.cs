@@ -79,12 +79,12 @@ sealed class GameModeMenuScreen : MenuScreen3 {
 
 		var items = new String[modes.Length];
 		for (int i = 0; i < items.Length; i++) {
-			items[i] = CategoryLabels.fyk[(Byte)modes[i]];
+			items[i] = CategoryLabels.GameModeNames[(Byte)modes[i]];
 			if (modes[i] == settings.Mode)
 				modeIndex = i;
 		}
 
-		modeDropdown = new DropdownMenu(items, CategoryLabels.fyk[(Byte)settings.Mode], new Rectangle(0, 0, 250, 32), true);
+		modeDropdown = new DropdownMenu(items, CategoryLabels.GameModeNames[(Byte)settings.Mode], new Rectangle(0, 0, 250, 32), true);
 
 		RefreshMenu();
 		SetTransitionOnTime(TimeSpan.Zero);
@@ -148,7 +148,7 @@ sealed class GameModeMenuScreen : MenuScreen3 {
 				}
 			});
 
-		modeDropdown.SelectedValue = CategoryLabels.fyk[(Byte)settings.Mode];
+		modeDropdown.SelectedValue = CategoryLabels.GameModeNames[(Byte)settings.Mode];
 
 		itemList.AddItem(new SeparatorItem(HighlightFont));
 

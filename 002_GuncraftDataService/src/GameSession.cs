@@ -732,7 +732,7 @@ internal static class GameSession
    			foreach (ItemDefinition2 mr in item.Parts)
    				mr.LoadDescription();
    		}
-   		CategoryLabels.fyv();
+   		CategoryLabels.Reload();
    		GameContext.GetGame().GetScreenManager().jsx();
    		MainGame.InitializeTips();
    		MainGame.InitializeCategoryLabels();

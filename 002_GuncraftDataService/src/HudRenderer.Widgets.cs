@@ -196,7 +196,7 @@ internal sealed partial class HudRenderer
             int maxXp = Math.Max(0, (int)TileTable.Tiles[(byte)WorldManager.ActiveBlockTypes[huddieReferece.SelectedIndex()]].Durability + GetLocalPlayer().ReloadRate.GetTotalBonus());
 
             string puschart = huddieReferece.SelectedBlockType() != BlockType.XYZ_SolidColorGC
-               ? CategoryLabels.fyj[(byte)WorldManager.ActiveBlockTypes[huddieReferece.SelectedIndex()]]
+               ? CategoryLabels.BlockNames[(byte)WorldManager.ActiveBlockTypes[huddieReferece.SelectedIndex()]]
                : $"{GameContext.Session.Palette[GameContext.Session.GetLocalPlayer().GetBuildTool().SelectedIndex()]}";
 
             if (!GameState.IsPaused) {

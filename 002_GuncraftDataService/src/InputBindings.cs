@@ -1091,7 +1091,7 @@ internal static class InputBindings
             {   return ResourceStrings2.clj(); }
 
             if( Bindings[ (int) context ].MouseButton != 0 )
-            {   return CategoryLabels.fye[ (int) Bindings[ (int) context ].MouseButton ] + ResourceStrings2.clg(); }
+            {   return CategoryLabels.MouseButtonLabels[ (int) Bindings[ (int) context ].MouseButton ] + ResourceStrings2.clg(); }
 
             return ResourceStrings2.cnf();
         }

@@ -936,7 +936,7 @@ internal sealed class MainGame : Game
 		spriteBatch_.Draw(SpriteHelper.atlasTexture, new Rectangle(rectangle.Right, rectangle.Top, 3, rectangle.Height), new Rectangle?(HudSourceRects.BulletStripSmall), Color.Lime, 0f, Vector2.Zero, SpriteEffects.FlipHorizontally, 0f);
 		spriteBatch_.Draw(SpriteHelper.atlasTexture, new Rectangle(rectangle.Right, rectangle.Bottom, 3, 3), new Rectangle?(HudSourceRects.BulletSquareSmall), Color.Lime, 0f, Vector2.Zero, SpriteEffects.FlipHorizontally | SpriteEffects.FlipVertically, 0f);
 		spriteBatch_.Draw(SpriteHelper.atlasTexture, new Rectangle(rectangle.Right - 4, rectangle.Bottom, 4, 3), new Rectangle?(HudSourceRects.BulletStripTall), Color.Lime, 0f, Vector2.Zero, SpriteEffects.FlipVertically, 0f);
-		SpriteHelper.DrawCenteredString(spriteBatch_, this.smallFont, CategoryLabels.fyk[(int)gameMode_], new Vector2((float)rectangle.Center.X, (float)rectangle.Center.Y), Color.White, null);
+		SpriteHelper.DrawCenteredString(spriteBatch_, this.smallFont, CategoryLabels.GameModeNames[(int)gameMode_], new Vector2((float)rectangle.Center.X, (float)rectangle.Center.Y), Color.White, null);
 		if (MainGame.categoryLabels[(int)gameMode_] != null)
 		{
 			spriteBatch_.Draw(SpriteHelper.atlasTexture, new Rectangle(74, 0, 4, 515), new Rectangle?(HudSourceRects.IconSmallStrip), Color.Lime);
