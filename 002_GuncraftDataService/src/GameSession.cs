@@ -129,7 +129,7 @@ internal static class GameSession
 	
 	private static void ApplyDisplaySettings()
 	{
-	    GraphicsSettings.fdv();
+	    GraphicsSettings.UpdateVolumes();
 	    MusicPlayer.ApplyVolume();
 	}
 	

@@ -24,7 +24,7 @@ internal static class GraphicsSettings
     }
 
     /// <summary>Plays a sound coming from an object; unless several may overlap, one already playing from it is left alone.</summary>
-    internal static void fec(SoundEffect sound, SceneObject listener, SceneObject source, bool loop, float volume, bool overlap)
+    internal static void PlayFrom(SoundEffect sound, SceneObject listener, SceneObject source, bool loop, float volume, bool overlap)
     {
         if (!overlap && Find(sound, source, null) != null)
             return;
@@ -32,7 +32,7 @@ internal static class GraphicsSettings
     }
 
     /// <summary>Plays a sound at a place; unless several may overlap, one already playing there is left alone.</summary>
-    internal static void fed(SoundEffect sound, SceneObject listener, Vector3 position, bool loop, float volume, bool overlap)
+    internal static void PlayAt(SoundEffect sound, SceneObject listener, Vector3 position, bool loop, float volume, bool overlap)
     {
         if (!overlap && Find(sound, null, position) != null)
             return;
@@ -40,26 +40,26 @@ internal static class GraphicsSettings
     }
 
     /// <summary>A shot: the near sound within range of the listener, the far one beyond it.</summary>
-    internal static void feb(SoundEffect near, SoundEffect far, SceneObject listener, Vector3 position, int range)
+    internal static void PlayShot(SoundEffect near, SoundEffect far, SceneObject listener, Vector3 position, int range)
     {
         bool isNear = listener == null || Vector3.Distance(listener.Position, position) <= range;
         Start(isNear ? near : far, null, position, isNear ? Falloff(listener, position, range) : Falloff(listener, position, range * 2f), false, 0.5f);
     }
 
     /// <summary>Stops the sound coming from an object.</summary>
-    internal static void fea(SoundEffect sound, SceneObject source)
+    internal static void StopFrom(SoundEffect sound, SceneObject source)
     {
         Stop(Find(sound, source, null));
     }
 
     /// <summary>Stops the sound playing at a place.</summary>
-    internal static void fee(SoundEffect sound, Vector3 position)
+    internal static void StopAt(SoundEffect sound, Vector3 position)
     {
         Stop(Find(sound, null, position));
     }
 
     /// <summary>Stops every sound coming from an object.</summary>
-    internal static void fdy(SceneObject source)
+    internal static void StopAllFrom(SceneObject source)
     {
         foreach (List<SoundHandle> list in ActiveSounds.Values)
         {
@@ -72,7 +72,7 @@ internal static class GraphicsSettings
     }
 
     /// <summary>Sets the playing sounds to the current effects volume.</summary>
-    internal static void fdv()
+    internal static void UpdateVolumes()
     {
         foreach (List<SoundHandle> list in ActiveSounds.Values)
         {

@@ -239,24 +239,24 @@ internal sealed class WeaponSoundPlayer
 
     internal void PlayDryFire()
     {
-        GraphicsSettings.fec(WeaponSoundPlayer.dryFireSound, GameContext.Session.GetLocalPlayer(), this.owner, false, 0.5f, false);
+        GraphicsSettings.PlayFrom(WeaponSoundPlayer.dryFireSound, GameContext.Session.GetLocalPlayer(), this.owner, false, 0.5f, false);
     }
 
     internal void StopDryFire()
     {
-        GraphicsSettings.fea(WeaponSoundPlayer.dryFireSound, this.owner);
+        GraphicsSettings.StopFrom(WeaponSoundPlayer.dryFireSound, this.owner);
     }
 
     internal void BeginFragUse()
     {
         this.SendSoundEvent(NetEvent.BX_MiniGun, true);
-        GraphicsSettings.fec(WeaponSoundPlayer.fragUseSound, GameContext.Session.GetLocalPlayer(), this.owner, true, 0.5f, false);
+        GraphicsSettings.PlayFrom(WeaponSoundPlayer.fragUseSound, GameContext.Session.GetLocalPlayer(), this.owner, true, 0.5f, false);
     }
 
     public void EndFragUse()
     {
         this.SendSoundEvent(NetEvent.BX_MiniGun, false);
-        GraphicsSettings.fea(WeaponSoundPlayer.fragUseSound, this.owner);
+        GraphicsSettings.StopFrom(WeaponSoundPlayer.fragUseSound, this.owner);
     }
 
     private void SendSoundEvent(NetEvent netEvent, bool started)
@@ -275,124 +275,124 @@ internal sealed class WeaponSoundPlayer
     internal void BeginStickyUse()
     {
         this.SendSoundEvent(NetEvent.BX_MiniGun28mm, true);
-        GraphicsSettings.fec(WeaponSoundPlayer.stickyUseSound, GameContext.Session.GetLocalPlayer(), this.owner, true, 0.5f, false);
+        GraphicsSettings.PlayFrom(WeaponSoundPlayer.stickyUseSound, GameContext.Session.GetLocalPlayer(), this.owner, true, 0.5f, false);
     }
 
     public void EndStickyUse()
     {
         this.SendSoundEvent(NetEvent.BX_MiniGun28mm, false);
-        GraphicsSettings.fea(WeaponSoundPlayer.stickyUseSound, this.owner);
+        GraphicsSettings.StopFrom(WeaponSoundPlayer.stickyUseSound, this.owner);
     }
 
     internal void BeginKickUse()
     {
         this.SendSoundEvent(NetEvent.BX_Blowtorch, true);
-        GraphicsSettings.fec(WeaponSoundPlayer.kickUseSound, GameContext.Session.GetLocalPlayer(), this.owner, true, 0.5f, false);
+        GraphicsSettings.PlayFrom(WeaponSoundPlayer.kickUseSound, GameContext.Session.GetLocalPlayer(), this.owner, true, 0.5f, false);
     }
 
     public void EndKickUse()
     {
         this.SendSoundEvent(NetEvent.BX_Blowtorch, false);
-        GraphicsSettings.fea(WeaponSoundPlayer.kickUseSound, this.owner);
+        GraphicsSettings.StopFrom(WeaponSoundPlayer.kickUseSound, this.owner);
     }
 
     public void BeginBombUse()
     {
         this.SendSoundEvent(NetEvent.BX_IronCannon, true);
-        GraphicsSettings.fec(WeaponSoundPlayer.bombUseSound, GameContext.Session.GetLocalPlayer(), this.owner, true, 0.5f, false);
+        GraphicsSettings.PlayFrom(WeaponSoundPlayer.bombUseSound, GameContext.Session.GetLocalPlayer(), this.owner, true, 0.5f, false);
     }
 
     public void EndBombUse()
     {
         this.SendSoundEvent(NetEvent.BX_IronCannon, false);
-        GraphicsSettings.fea(WeaponSoundPlayer.bombUseSound, this.owner);
+        GraphicsSettings.StopFrom(WeaponSoundPlayer.bombUseSound, this.owner);
     }
 
     public void BeginMeleeUse()
     {
         this.SendSoundEvent(NetEvent.BX_Incinerator, true);
-        GraphicsSettings.fec(WeaponSoundPlayer.meleeUseSound, GameContext.Session.GetLocalPlayer(), this.owner, true, 0.5f, false);
+        GraphicsSettings.PlayFrom(WeaponSoundPlayer.meleeUseSound, GameContext.Session.GetLocalPlayer(), this.owner, true, 0.5f, false);
     }
 
     public void EndMeleeUse()
     {
         this.SendSoundEvent(NetEvent.BX_Incinerator, false);
-        GraphicsSettings.fea(WeaponSoundPlayer.meleeUseSound, this.owner);
+        GraphicsSettings.StopFrom(WeaponSoundPlayer.meleeUseSound, this.owner);
     }
 
     internal void PlayThrowSound(BunkerBusterVehicle vehicle)
     {
         if (GameContext.Session.GetLocalPlayer() == vehicle.GetDriver())
         {
-            GraphicsSettings.fec(WeaponSoundPlayer.throwSound, vehicle, vehicle, false, 0.5f, false);
+            GraphicsSettings.PlayFrom(WeaponSoundPlayer.throwSound, vehicle, vehicle, false, 0.5f, false);
             return;
         }
-        GraphicsSettings.fec(WeaponSoundPlayer.throwSound, GameContext.Session.GetLocalPlayer(), vehicle, false, 0.5f, false);
+        GraphicsSettings.PlayFrom(WeaponSoundPlayer.throwSound, GameContext.Session.GetLocalPlayer(), vehicle, false, 0.5f, false);
     }
 
     internal void StopThrowSound(BunkerBusterVehicle vehicle)
     {
-        GraphicsSettings.fea(WeaponSoundPlayer.throwSound, vehicle);
+        GraphicsSettings.StopFrom(WeaponSoundPlayer.throwSound, vehicle);
     }
 
     internal void PlayLaunchSound(Vector3 position)
     {
-        GraphicsSettings.fed(WeaponSoundPlayer.launchSound, GameContext.Session.GetLocalPlayer(), position, false, 0.5f, true);
+        GraphicsSettings.PlayAt(WeaponSoundPlayer.launchSound, GameContext.Session.GetLocalPlayer(), position, false, 0.5f, true);
     }
 
     internal void PlayToggleSound(bool enabled)
     {
-        GraphicsSettings.fed((!enabled) ? WeaponSoundPlayer.toggleOffSound : WeaponSoundPlayer.toggleOnSound, GameContext.Session.GetLocalPlayer(), this.owner.Position, false, 0.5f, true);
+        GraphicsSettings.PlayAt((!enabled) ? WeaponSoundPlayer.toggleOffSound : WeaponSoundPlayer.toggleOnSound, GameContext.Session.GetLocalPlayer(), this.owner.Position, false, 0.5f, true);
     }
 
     internal void PlayAmbience()
     {
-        GraphicsSettings.fed(WeaponSoundPlayer.ambienceSound, GameContext.Session.GetLocalPlayer(), this.owner.Position, false, 0.5f, true);
+        GraphicsSettings.PlayAt(WeaponSoundPlayer.ambienceSound, GameContext.Session.GetLocalPlayer(), this.owner.Position, false, 0.5f, true);
     }
 
     internal void PlayRandomSound()
     {
         int num = this.NextRandom(0, WeaponSoundPlayer.randomSounds.Length);
-        GraphicsSettings.fed(WeaponSoundPlayer.randomSounds[num], GameContext.Session.GetLocalPlayer(), this.owner.Position, false, 0.5f, true);
+        GraphicsSettings.PlayAt(WeaponSoundPlayer.randomSounds[num], GameContext.Session.GetLocalPlayer(), this.owner.Position, false, 0.5f, true);
     }
 
     internal void PlayChargeSound()
     {
-        GraphicsSettings.fed(WeaponSoundPlayer.chargeSound, GameContext.Session.GetLocalPlayer(), this.owner.Position, false, 0.5f, true);
+        GraphicsSettings.PlayAt(WeaponSoundPlayer.chargeSound, GameContext.Session.GetLocalPlayer(), this.owner.Position, false, 0.5f, true);
     }
 
     internal void PlayNextCycleSound()
     {
         if (WeaponSoundPlayer.cycleSounds != null)
         {
-            GraphicsSettings.fed(WeaponSoundPlayer.cycleSounds[this.cycleIndex], GameContext.Session.GetLocalPlayer(), this.owner.Position, false, 0.25f, true);
+            GraphicsSettings.PlayAt(WeaponSoundPlayer.cycleSounds[this.cycleIndex], GameContext.Session.GetLocalPlayer(), this.owner.Position, false, 0.25f, true);
             this.cycleIndex = (this.cycleIndex + 1) % WeaponSoundPlayer.cycleSounds.Length;
         }
     }
 
     internal void PlayStartSound()
     {
-        GraphicsSettings.fed(WeaponSoundPlayer.startSound, GameContext.Session.GetLocalPlayer(), GameContext.Session.GetLocalPlayer().Position, false, 0.5f, true);
+        GraphicsSettings.PlayAt(WeaponSoundPlayer.startSound, GameContext.Session.GetLocalPlayer(), GameContext.Session.GetLocalPlayer().Position, false, 0.5f, true);
     }
 
     internal void PlayLandSound(Vector3 position)
     {
-        GraphicsSettings.fed(WeaponSoundPlayer.landSound, GameContext.Session.GetLocalPlayer(), position, false, 0.5f, true);
+        GraphicsSettings.PlayAt(WeaponSoundPlayer.landSound, GameContext.Session.GetLocalPlayer(), position, false, 0.5f, true);
     }
 
     internal void PlaySlideSound(Vector3 position)
     {
-        GraphicsSettings.fed(WeaponSoundPlayer.slideSound, GameContext.Session.GetLocalPlayer(), position, false, 0.5f, true);
+        GraphicsSettings.PlayAt(WeaponSoundPlayer.slideSound, GameContext.Session.GetLocalPlayer(), position, false, 0.5f, true);
     }
 
     internal void PlayClimbSound(Vector3 position)
     {
-        GraphicsSettings.fed(WeaponSoundPlayer.climbSound, GameContext.Session.GetLocalPlayer(), position, false, 0.5f, true);
+        GraphicsSettings.PlayAt(WeaponSoundPlayer.climbSound, GameContext.Session.GetLocalPlayer(), position, false, 0.5f, true);
     }
 
     internal void PlaySwingSound(Vector3 position)
     {
-        GraphicsSettings.fed(WeaponSoundPlayer.swingSound, GameContext.Session.GetLocalPlayer(), position, false, 0.5f, true);
+        GraphicsSettings.PlayAt(WeaponSoundPlayer.swingSound, GameContext.Session.GetLocalPlayer(), position, false, 0.5f, true);
     }
 
     internal void StopAllSounds()
@@ -403,7 +403,7 @@ internal sealed class WeaponSoundPlayer
         this.SendSoundEvent(NetEvent.BX_MiniGun28mm, false);
         this.SendSoundEvent(NetEvent.BX_IronCannon, false);
         this.SendSoundEvent(NetEvent.BX_Incinerator, false);
-        GraphicsSettings.fdy(this.owner);
+        GraphicsSettings.StopAllFrom(this.owner);
         this.EndKickUse();
         this.EndMeleeUse();
         this.EndFragUse();
@@ -449,12 +449,12 @@ internal sealed class WeaponSoundPlayer
         int offset = GameState2.WeaponDefinitions[weapon].SpawnInfo.Offset;
         if (array[0] != null && array[1] != null)
         {
-            GraphicsSettings.feb(array[0], array[1], GameContext.Session.GetLocalPlayer(), this.owner.GetPositions()[0], offset);
+            GraphicsSettings.PlayShot(array[0], array[1], GameContext.Session.GetLocalPlayer(), this.owner.GetPositions()[0], offset);
             return;
         }
         if (array[0] != null)
         {
-            GraphicsSettings.fed(array[0], GameContext.Session.GetLocalPlayer(), this.owner.GetPositions()[0], false, 0.5f, true);
+            GraphicsSettings.PlayAt(array[0], GameContext.Session.GetLocalPlayer(), this.owner.GetPositions()[0], false, 0.5f, true);
         }
     }
 
@@ -495,7 +495,7 @@ internal sealed class WeaponSoundPlayer
                     GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474068900) + weapon);
                     return;
                 }
-                GraphicsSettings.fed(WeaponSoundPlayer.lightEquipSound, GameContext.Session.GetLocalPlayer(), list[0], false, 0.5f, true);
+                GraphicsSettings.PlayAt(WeaponSoundPlayer.lightEquipSound, GameContext.Session.GetLocalPlayer(), list[0], false, 0.5f, true);
                 break;
             }
         default:
@@ -510,7 +510,7 @@ internal sealed class WeaponSoundPlayer
                     GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474068814) + weapon);
                     return;
                 }
-                GraphicsSettings.fed(WeaponSoundPlayer.heavyEquipSound, GameContext.Session.GetLocalPlayer(), list[0], false, 0.5f, true);
+                GraphicsSettings.PlayAt(WeaponSoundPlayer.heavyEquipSound, GameContext.Session.GetLocalPlayer(), list[0], false, 0.5f, true);
                 break;
             }
         }
@@ -521,7 +521,7 @@ internal sealed class WeaponSoundPlayer
         SoundEffect sfx = WeaponSoundPlayer.GetWeaponSound(weapon);
         if (sfx != null)
         {
-            GraphicsSettings.fed(sfx, GameContext.Session.GetLocalPlayer(), (!position.HasValue) ? this.owner.Position : position.Value, false, 0.5f, true);
+            GraphicsSettings.PlayAt(sfx, GameContext.Session.GetLocalPlayer(), (!position.HasValue) ? this.owner.Position : position.Value, false, 0.5f, true);
         }
     }
 
@@ -531,7 +531,7 @@ internal sealed class WeaponSoundPlayer
         if (sfx != null)
         {
             this.SendSoundEvent((NetEvent)weapon, true);
-            GraphicsSettings.fec(sfx, GameContext.Session.GetLocalPlayer(), target, true, 0.5f, true);
+            GraphicsSettings.PlayFrom(sfx, GameContext.Session.GetLocalPlayer(), target, true, 0.5f, true);
         }
     }
 
@@ -541,7 +541,7 @@ internal sealed class WeaponSoundPlayer
         if (sfx != null)
         {
             this.SendSoundEvent((NetEvent)weapon, false);
-            GraphicsSettings.fea(sfx, target);
+            GraphicsSettings.StopFrom(sfx, target);
         }
     }
 
@@ -600,12 +600,12 @@ internal sealed class WeaponSoundPlayer
 
     internal void PlayHitWallSound(Vector3 position)
     {
-        GraphicsSettings.fed(WeaponSoundPlayer.hitWallSound, GameContext.Session.GetLocalPlayer(), position, true, 1f, false);
+        GraphicsSettings.PlayAt(WeaponSoundPlayer.hitWallSound, GameContext.Session.GetLocalPlayer(), position, true, 1f, false);
     }
 
     internal void StopHitWallSound(Vector3 position)
     {
-        GraphicsSettings.fee(WeaponSoundPlayer.hitWallSound, position);
+        GraphicsSettings.StopAt(WeaponSoundPlayer.hitWallSound, position);
     }
 
     private int NextRandom(int min, int max)
@@ -615,27 +615,27 @@ internal sealed class WeaponSoundPlayer
 
     internal void PlayReloadSound(Vector3 position)
     {
-        GraphicsSettings.fed(WeaponSoundPlayer.reloadSound, GameContext.Session.GetLocalPlayer(), position, false, 0.5f, true);
+        GraphicsSettings.PlayAt(WeaponSoundPlayer.reloadSound, GameContext.Session.GetLocalPlayer(), position, false, 0.5f, true);
     }
 
     internal void PlayProjectileSound(SegmentedWorm worm)
     {
-        GraphicsSettings.fec(WeaponSoundPlayer.projectileSound, GameContext.Session.GetLocalPlayer(), worm, true, 0.5f, false);
+        GraphicsSettings.PlayFrom(WeaponSoundPlayer.projectileSound, GameContext.Session.GetLocalPlayer(), worm, true, 0.5f, false);
     }
 
     internal void StopProjectileSound(SegmentedWorm worm)
     {
-        GraphicsSettings.fea(WeaponSoundPlayer.projectileSound, worm);
+        GraphicsSettings.StopFrom(WeaponSoundPlayer.projectileSound, worm);
     }
 
     internal void PlayRicochetSound(Vector3 position)
     {
-        GraphicsSettings.fed(WeaponSoundPlayer.ricochetSounds[GameState2.RandomSource.Next(WeaponSoundPlayer.ricochetSounds.Length)], GameContext.Session.GetLocalPlayer(), position, false, 0.5f, true);
+        GraphicsSettings.PlayAt(WeaponSoundPlayer.ricochetSounds[GameState2.RandomSource.Next(WeaponSoundPlayer.ricochetSounds.Length)], GameContext.Session.GetLocalPlayer(), position, false, 0.5f, true);
     }
 
     internal void PlayDebrisSound(Vector3 position)
     {
-        GraphicsSettings.fed(WeaponSoundPlayer.debrisSounds[GameState2.RandomSource.Next(WeaponSoundPlayer.debrisSounds.Length)], GameContext.Session.GetLocalPlayer(), position, false, 0.5f, true);
+        GraphicsSettings.PlayAt(WeaponSoundPlayer.debrisSounds[GameState2.RandomSource.Next(WeaponSoundPlayer.debrisSounds.Length)], GameContext.Session.GetLocalPlayer(), position, false, 0.5f, true);
     }
 
     internal void DispatchItemEvent(NetEvent netEvent, bool started)
@@ -715,12 +715,12 @@ internal sealed class WeaponSoundPlayer
 
     internal void PlayDropSound()
     {
-        GraphicsSettings.fec(WeaponSoundPlayer.dropSound, GameContext.Session.GetLocalPlayer(), this.owner, true, 0.3f, false);
+        GraphicsSettings.PlayFrom(WeaponSoundPlayer.dropSound, GameContext.Session.GetLocalPlayer(), this.owner, true, 0.3f, false);
     }
 
     internal void StopDropSound()
     {
-        GraphicsSettings.fea(WeaponSoundPlayer.dropSound, this.owner);
+        GraphicsSettings.StopFrom(WeaponSoundPlayer.dropSound, this.owner);
     }
 
     private readonly SceneObject owner;
