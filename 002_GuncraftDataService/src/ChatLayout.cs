@@ -5,10 +5,10 @@ using Microsoft.Xna.Framework;
 
 // The lobby chat channel seen by a ChatScreen: its log, its user list and the bounds they are drawn in.
 internal sealed class ChatLayout {
-    internal static Rectangle ivz;
-    internal Rectangle iwa;
+    internal static Rectangle LogBounds;
+    internal Rectangle UserListBounds;
     internal readonly TextLogPanel Channel = new TextLogPanel();
-    internal readonly List<ScopedName> ivx = new List<ScopedName>();
+    internal readonly List<ScopedName> UserList = new List<ScopedName>();
     private readonly Queue<IrcMessage> incoming = new Queue<IrcMessage>();
     private readonly string channelName = ResourceStrings.ResolveString(474061024);
 
@@ -19,7 +19,7 @@ internal sealed class ChatLayout {
         }
     }
 
-    // IRC events come on the session's thread; they are handled in ixd.
+    // IRC events come on the session's thread; they are handled in ProcessIncoming.
     private void OnRawMessage(object sender, IrcEventArgs e) {
         lock (incoming) {
             incoming.Enqueue(e.Message);
@@ -27,14 +27,14 @@ internal sealed class ChatLayout {
     }
 
     // Stops taking the channel's messages (the view is left).
-    internal void iyd() {
+    internal void Leave() {
         if (GameSession.ChatSession != null) {
             GameSession.ChatSession.RawMessageReceived -= OnRawMessage;
         }
     }
 
     // Takes the messages received since the last call into the log and the user list.
-    internal void ixd() {
+    internal void ProcessIncoming() {
         lock (incoming) {
             while (incoming.Count > 0) {
                 Handle(incoming.Dequeue());
@@ -50,7 +50,7 @@ internal sealed class ChatLayout {
         switch (message.Command) {
             case "PRIVMSG":
                 if (parameters.Length > 1 && parameters[0] == channelName) {
-                    Channel.AddLogMessage(new ChatMessage(0, nickname, parameters[1], (ChatKind)0), ivz.Width, ixl(nickname), ixk(nickname));
+                    Channel.AddLogMessage(new ChatMessage(0, nickname, parameters[1], (ChatKind)0), LogBounds.Width, GetNameColor(nickname), GetTextColor(nickname));
                 }
                 break;
             case "353":
@@ -84,25 +84,25 @@ internal sealed class ChatLayout {
             flags = ScopeFlags.Local;
         }
         name = name.TrimStart('@', '+');
-        lock (ivx) {
+        lock (UserList) {
             RemoveUser(name);
-            ivx.Add(new ScopedName(flags, name));
-            ivx.Sort();
+            UserList.Add(new ScopedName(flags, name));
+            UserList.Sort();
         }
     }
 
     private void RemoveUser(string name) {
-        lock (ivx) {
-            ivx.RemoveAll(user => user.CompareTo(name) == 0);
+        lock (UserList) {
+            UserList.RemoveAll(user => user.CompareTo(name) == 0);
         }
     }
 
     // Sends a line to the channel and shows it in the log; a command line is run instead and its answer shown.
-    internal void ixc(string text) {
+    internal void Send(string text) {
         List<string> answer = ChatConsole.ExecuteCommandText(text);
         if (answer != null) {
             foreach (string line in answer) {
-                Channel.AddLogMessage(new ChatMessage(0, null, line, (ChatKind)0), ivz.Width, Color.Orange, Color.Orange);
+                Channel.AddLogMessage(new ChatMessage(0, null, line, (ChatKind)0), LogBounds.Width, Color.Orange, Color.Orange);
             }
             return;
         }
@@ -111,11 +111,11 @@ internal sealed class ChatLayout {
         }
         GameSession.ChatSession.PrivateMessage(new IrcTarget(channelName), text);
         string nickname = GameSession.ChatSession.Nickname;
-        Channel.AddLogMessage(new ChatMessage(0, nickname, text, (ChatKind)0), ivz.Width, ixl(nickname), ixk(nickname));
+        Channel.AddLogMessage(new ChatMessage(0, nickname, text, (ChatKind)0), LogBounds.Width, GetNameColor(nickname), GetTextColor(nickname));
     }
 
     // Colour of a player's name: founders (GameSession.FounderLevels) stand out.
-    internal static Color ixl(string name) {
+    internal static Color GetNameColor(string name) {
         if (GameSession.FounderLevels != null) {
             foreach (GuncraftDataService.FounderInfo founder in GameSession.FounderLevels) {
                 if (founder.founder_level > 0 && string.Equals(founder.user_name, name, StringComparison.InvariantCultureIgnoreCase)) {
@@ -127,7 +127,7 @@ internal sealed class ChatLayout {
     }
 
     // Colour of the text a player writes.
-    internal static Color ixk(string name) {
+    internal static Color GetTextColor(string name) {
         return Color.White;
     }
 

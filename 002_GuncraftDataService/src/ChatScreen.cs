@@ -77,7 +77,7 @@ internal class ChatScreen : MenuScreen3
 		this.ApplyItemFonts();
 		this.inputMenu.ResetItems();
 		ChatLayout chatLayout = new ChatLayout();
-		chatLayout.iwa = new Rectangle(1113, (int)this.SecondaryMenu.ListPosition.Y, 159, this.slideshowRegion.Bounds.Height + 8);
+		chatLayout.UserListBounds = new Rectangle(1113, (int)this.SecondaryMenu.ListPosition.Y, 159, this.slideshowRegion.Bounds.Height + 8);
 		this.Chat = chatLayout;
 		this.Users = this.Chat.Channel;
 		GameSession.GameChat = this.Users;
@@ -126,7 +126,7 @@ internal class ChatScreen : MenuScreen3
 			else if (this.userListBounds.Contains(InputBindings.GetMousePosition()))
 			{
 				this.userListScroll += ts;
-				this.userListScroll = Math.Min(Math.Max(this.userListScroll, 0), Math.Max(0, this.Chat.ivx.Count - 14));
+				this.userListScroll = Math.Min(Math.Max(this.userListScroll, 0), Math.Max(0, this.Chat.UserList.Count - 14));
 			}
 			else if (this.privateChatListBounds.Contains(InputBindings.GetMousePosition()))
 			{
@@ -174,11 +174,11 @@ internal class ChatScreen : MenuScreen3
 		Point point = InputBindings.GetMousePosition();
 		for (int i = 0; i < 14; i++)
 		{
-			if (i + this.userListScroll < this.Chat.ivx.Count)
+			if (i + this.userListScroll < this.Chat.UserList.Count)
 			{
 				if (new Rectangle(this.userListBounds.X, this.userListBounds.Y + i * 17, this.userListBounds.Width, 17).Contains(point))
 				{
-					this.Input.Text = ResourceStrings.ResolveString(474050085) + this.Chat.ivx[i + this.userListScroll].GetName() + ResourceStrings.ResolveString(474071252);
+					this.Input.Text = ResourceStrings.ResolveString(474050085) + this.Chat.UserList[i + this.userListScroll].GetName() + ResourceStrings.ResolveString(474071252);
 					this.Input.BeginEdit();
 					return;
 				}
@@ -221,7 +221,7 @@ internal class ChatScreen : MenuScreen3
 
 	protected void ResetChatView()
 	{
-		this.Chat.iyd();
+		this.Chat.Leave();
 	}
 
 	protected virtual void ResetInput()
@@ -333,16 +333,16 @@ internal class ChatScreen : MenuScreen3
 		{
 			this.IsDirty = true;
 		}
-		this.Chat.ixd();
+		this.Chat.ProcessIncoming();
 	}
 
 	private void DrawChatArea(SpriteBatch spriteBatch)
 	{
-		ChatLayout.ivz = new Rectangle(this.slideshowRegion.Bounds.Right + 10, this.slideshowRegion.Bounds.Y, 1280 - this.slideshowRegion.Bounds.Right - this.Chat.iwa.Width - 30, this.slideshowRegion.Bounds.Height);
-		SpriteHelper.FillRect(spriteBatch, new Rectangle(ChatLayout.ivz.X, this.DividerBounds.Bottom + 2, ChatLayout.ivz.Width, (int)this.inputMenu.ListPosition.Y - this.DividerBounds.Bottom - 8), Color.Black);
-		spriteBatch.Draw(SpriteHelper.atlasTexture, new Rectangle(ChatLayout.ivz.X - 4, this.DividerBounds.Bottom + 2, 4, (int)this.inputMenu.ListPosition.Y - this.DividerBounds.Bottom - 8), new Rectangle?(HudSourceRects.IconSmallStrip), Color.Lime);
-		spriteBatch.Draw(SpriteHelper.atlasTexture, new Rectangle(ChatLayout.ivz.Right, this.DividerBounds.Bottom + 2, 4, (int)this.inputMenu.ListPosition.Y - this.DividerBounds.Bottom - 8), new Rectangle?(HudSourceRects.IconSmallStrip), Color.Lime);
-		SpriteHelper.FillRect(spriteBatch, new Rectangle(ChatLayout.ivz.Right + 4, this.DividerBounds.Bottom + 2, 1280 - ChatLayout.ivz.Right - 4, (int)this.inputMenu.ListPosition.Y - this.DividerBounds.Bottom - 8), Color.Black);
+		ChatLayout.LogBounds = new Rectangle(this.slideshowRegion.Bounds.Right + 10, this.slideshowRegion.Bounds.Y, 1280 - this.slideshowRegion.Bounds.Right - this.Chat.UserListBounds.Width - 30, this.slideshowRegion.Bounds.Height);
+		SpriteHelper.FillRect(spriteBatch, new Rectangle(ChatLayout.LogBounds.X, this.DividerBounds.Bottom + 2, ChatLayout.LogBounds.Width, (int)this.inputMenu.ListPosition.Y - this.DividerBounds.Bottom - 8), Color.Black);
+		spriteBatch.Draw(SpriteHelper.atlasTexture, new Rectangle(ChatLayout.LogBounds.X - 4, this.DividerBounds.Bottom + 2, 4, (int)this.inputMenu.ListPosition.Y - this.DividerBounds.Bottom - 8), new Rectangle?(HudSourceRects.IconSmallStrip), Color.Lime);
+		spriteBatch.Draw(SpriteHelper.atlasTexture, new Rectangle(ChatLayout.LogBounds.Right, this.DividerBounds.Bottom + 2, 4, (int)this.inputMenu.ListPosition.Y - this.DividerBounds.Bottom - 8), new Rectangle?(HudSourceRects.IconSmallStrip), Color.Lime);
+		SpriteHelper.FillRect(spriteBatch, new Rectangle(ChatLayout.LogBounds.Right + 4, this.DividerBounds.Bottom + 2, 1280 - ChatLayout.LogBounds.Right - 4, (int)this.inputMenu.ListPosition.Y - this.DividerBounds.Bottom - 8), Color.Black);
 		if (!GameSession.PlayMusic)
 		{
 			string text = IrcSessionState.Disconnected.ToString();
@@ -372,23 +372,23 @@ internal class ChatScreen : MenuScreen3
 
 	private void DrawChatLog(SpriteBatch spriteBatch)
 	{
-		this.Users.DrawLog(spriteBatch, ChatLayout.ivz);
+		this.Users.DrawLog(spriteBatch, ChatLayout.LogBounds);
 	}
 
 	private void DrawUserList(SpriteBatch spriteBatch)
 	{
 		object syncRoot;
-		Monitor.Enter(syncRoot = this.Chat.ivx);
+		Monitor.Enter(syncRoot = this.Chat.UserList);
 		try
 		{
-			if (this.Chat.ivx.Count > 0)
+			if (this.Chat.UserList.Count > 0)
 			{
-				for (int i = this.userListScroll; i < this.Chat.ivx.Count; i++)
+				for (int i = this.userListScroll; i < this.Chat.UserList.Count; i++)
 				{
-					if (i >= this.userListScroll && i < this.userListScroll + 14 && i < this.Chat.ivx.Count)
+					if (i >= this.userListScroll && i < this.userListScroll + 14 && i < this.Chat.UserList.Count)
 					{
-						string text = GameSession.FormatPlayerName(this.Chat.ivx[i].GetName(), false);
-						spriteBatch.DrawString(this.HighlightFont, text, new Vector2((float)this.Chat.iwa.X, (float)(this.Chat.iwa.Y + (i - this.userListScroll) * 17)), ChatLayout.ixl(this.Chat.ivx[i].GetName()));
+						string text = GameSession.FormatPlayerName(this.Chat.UserList[i].GetName(), false);
+						spriteBatch.DrawString(this.HighlightFont, text, new Vector2((float)this.Chat.UserListBounds.X, (float)(this.Chat.UserListBounds.Y + (i - this.userListScroll) * 17)), ChatLayout.GetNameColor(this.Chat.UserList[i].GetName()));
 					}
 				}
 			}
@@ -538,7 +538,7 @@ internal class ChatScreen : MenuScreen3
 		{
 			if (this.Users == this.Chat.Channel)
 			{
-				this.Chat.ixc(this.Input.Text);
+				this.Chat.Send(this.Input.Text);
 				this.Input.Text = string.Empty;
 				return;
 			}
@@ -617,7 +617,7 @@ internal class ChatScreen : MenuScreen3
 		{
 			if (this.Users == this.Chat.Channel)
 			{
-				this.Chat.ixc(this.Input.Text);
+				this.Chat.Send(this.Input.Text);
 				this.Input.Text = string.Empty;
 				return;
 			}

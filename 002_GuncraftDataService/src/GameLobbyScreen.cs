@@ -748,12 +748,12 @@ internal sealed partial class GameLobbyScreen
                 string text = GameContext.Session.Config.IsLocal ? player.Profile.Name : GameSession.FormatPlayerName(player.Profile.Name, true);
                 if (flag)
                 {
-                    SpriteHelper.DrawRightAlignedString(spriteBatch, font, text, vector + new Vector2((float)(-2 * HudSourceRects.ButtonCellAlt.Width), 0f), ChatLayout.ixl(player.Profile.Name), Color.Black);
+                    SpriteHelper.DrawRightAlignedString(spriteBatch, font, text, vector + new Vector2((float)(-2 * HudSourceRects.ButtonCellAlt.Width), 0f), ChatLayout.GetNameColor(player.Profile.Name), Color.Black);
                     DrawSignal(spriteBatch, player.PlayerId, vector + new Vector2((float)(-3 * HudSourceRects.ButtonCellAlt.Width) - font.MeasureString(text).X, 5f));
                 }
                 else
                 {
-                    SpriteHelper.DrawOutlinedString(spriteBatch, font, text, vector + new Vector2((float)(2 * HudSourceRects.ButtonCellAlt.Width), 0f), ChatLayout.ixl(player.Profile.Name), Color.Black);
+                    SpriteHelper.DrawOutlinedString(spriteBatch, font, text, vector + new Vector2((float)(2 * HudSourceRects.ButtonCellAlt.Width), 0f), ChatLayout.GetNameColor(player.Profile.Name), Color.Black);
                     DrawSignal(spriteBatch, player.PlayerId, vector + new Vector2((float)HudSourceRects.ButtonCellAlt.Width, 5f));
                 }
                 if (player.emq != -1 && GameState.Session.IsRanked)
@@ -843,12 +843,12 @@ internal sealed partial class GameLobbyScreen
             string text2 = GameContext.Session.Config.IsLocal ? player.Profile.Name : GameSession.FormatPlayerName(player.Profile.Name, true);
             if (flag2)
             {
-                SpriteHelper.DrawRightAlignedString(spriteBatch, font, text2, vector2 + new Vector2((float)(-2 * HudSourceRects.ButtonCellAlt.Width), 0f), ChatLayout.ixl(player.Profile.Name), Color.Black);
+                SpriteHelper.DrawRightAlignedString(spriteBatch, font, text2, vector2 + new Vector2((float)(-2 * HudSourceRects.ButtonCellAlt.Width), 0f), ChatLayout.GetNameColor(player.Profile.Name), Color.Black);
                 DrawSignal(spriteBatch, player.PlayerId, vector2 + new Vector2((float)(-3 * HudSourceRects.ButtonCellAlt.Width) - font.MeasureString(text2).X, 5f));
             }
             else
             {
-                SpriteHelper.DrawOutlinedString(spriteBatch, font, text2, vector2 + new Vector2((float)(2 * HudSourceRects.ButtonCellAlt.Width), 0f), ChatLayout.ixl(player.Profile.Name), Color.Black);
+                SpriteHelper.DrawOutlinedString(spriteBatch, font, text2, vector2 + new Vector2((float)(2 * HudSourceRects.ButtonCellAlt.Width), 0f), ChatLayout.GetNameColor(player.Profile.Name), Color.Black);
                 DrawSignal(spriteBatch, player.PlayerId, vector2 + new Vector2((float)HudSourceRects.ButtonCellAlt.Width, 5f));
             }
             if (player.emq != -1 && GameState.Session.IsRanked)
@@ -1113,10 +1113,10 @@ internal sealed partial class GameLobbyScreen
             string text = string.Format("B{0}: {1}/{2}", player.emq, tuple.Item1, tuple.Item2);
             if (alignRight)
             {
-                SpriteHelper.DrawRightAlignedString(spriteBatch, font, text, position + new Vector2((float)(-2 * HudSourceRects.ButtonCellHover.Width), (float)HudSourceRects.ButtonCellHover.Height), ChatLayout.ixl(player.Profile.Name), null);
+                SpriteHelper.DrawRightAlignedString(spriteBatch, font, text, position + new Vector2((float)(-2 * HudSourceRects.ButtonCellHover.Width), (float)HudSourceRects.ButtonCellHover.Height), ChatLayout.GetNameColor(player.Profile.Name), null);
                 return;
             }
-            spriteBatch.DrawString(font, text, position + new Vector2((float)(2 * HudSourceRects.ButtonCellHover.Width), (float)HudSourceRects.ButtonCellHover.Height), ChatLayout.ixl(player.Profile.Name));
+            spriteBatch.DrawString(font, text, position + new Vector2((float)(2 * HudSourceRects.ButtonCellHover.Width), (float)HudSourceRects.ButtonCellHover.Height), ChatLayout.GetNameColor(player.Profile.Name));
             return;
         }
         else if (GameState.Session.IsEnabledForMode() && GameContext.Session.ChunkOffsets.ContainsKey(player.PlayerId))
@@ -1125,10 +1125,10 @@ internal sealed partial class GameLobbyScreen
             string text2 = string.Format("B{0}: {1}/{2}", player.emq, tuple2.Item1, tuple2.Item2);
             if (alignRight)
             {
-                SpriteHelper.DrawRightAlignedString(spriteBatch, font, text2, position + new Vector2((float)(-2 * HudSourceRects.ButtonCellHover.Width), (float)HudSourceRects.ButtonCellHover.Height), ChatLayout.ixl(player.Profile.Name), null);
+                SpriteHelper.DrawRightAlignedString(spriteBatch, font, text2, position + new Vector2((float)(-2 * HudSourceRects.ButtonCellHover.Width), (float)HudSourceRects.ButtonCellHover.Height), ChatLayout.GetNameColor(player.Profile.Name), null);
                 return;
             }
-            spriteBatch.DrawString(font, text2, position + new Vector2((float)(2 * HudSourceRects.ButtonCellHover.Width), (float)HudSourceRects.ButtonCellHover.Height), ChatLayout.ixl(player.Profile.Name));
+            spriteBatch.DrawString(font, text2, position + new Vector2((float)(2 * HudSourceRects.ButtonCellHover.Width), (float)HudSourceRects.ButtonCellHover.Height), ChatLayout.GetNameColor(player.Profile.Name));
         }
     }
 

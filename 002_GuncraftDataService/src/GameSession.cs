@@ -472,14 +472,14 @@ internal static class GameSession
     	var msg = new ChatMessage(e.GetHashCode(), e.From.Nickname,
     		e.Text, (ChatKind)1);
     	if (GameChat != null)
-			GameChat.AddLogMessage(msg, ChatLayout.ivz.Width,
-				ChatLayout.ixl(msg.GetSender()), Color.Orange);
+			GameChat.AddLogMessage(msg, ChatLayout.LogBounds.Width,
+				ChatLayout.GetNameColor(msg.GetSender()), Color.Orange);
     	foreach (var conv in PrivateChats)
     	{
     		if (conv.Nickname == e.From.Nickname)
     		{
-    			conv.AddMessage(msg, ChatLayout.ivz.Width,
-    				ChatLayout.ixl(msg.GetSender()), Color.Orange);
+    			conv.AddMessage(msg, ChatLayout.LogBounds.Width,
+    				ChatLayout.GetNameColor(msg.GetSender()), Color.Orange);
     			if (GameContext.SoundPlayer != null)
     			{
     				GameContext.SoundPlayer.AddMessage(GameContext.WithSuffix(e.From.Nickname) + e.Text, 255, new GameTime());
@@ -489,8 +489,8 @@ internal static class GameSession
     		}
     	}
     	PrivateChats.Add(new PrivateChat(e.From.Nickname));
-    	PrivateChats[PrivateChats.Count - 1].AddMessage(msg, ChatLayout.ivz.Width,
-    		ChatLayout.ixl(msg.GetSender()), Color.Orange);
+    	PrivateChats[PrivateChats.Count - 1].AddMessage(msg, ChatLayout.LogBounds.Width,
+    		ChatLayout.GetNameColor(msg.GetSender()), Color.Orange);
     	if (GameContext.SoundPlayer != null)
     	{
     		GameContext.SoundPlayer.AddMessage(GameContext.WithSuffix(e.From.Nickname) + e.Text, 255, new GameTime());
@@ -512,7 +512,7 @@ internal static class GameSession
     			{
     				conv.AddMessage(new ChatMessage(0, ResourceStrings2.byx(),
     					ResourceStrings2.dca(), 0),
-    					ChatLayout.ivz.Width, Color.Orange, Color.Orange);
+    					ChatLayout.LogBounds.Width, Color.Orange, Color.Orange);
     			}
     		}
     	}
@@ -526,15 +526,15 @@ internal static class GameSession
     		if (conv.Nickname == recipient.Name)
     		{
     			conv.AddMessage(new ChatMessage(0, null, String.Format(ResourceStrings.ResolveString(474071334),
-    				recipient, message), 0), ChatLayout.ivz.Width, ChatLayout.ixl(recipient.Name),
-    					ChatLayout.ixk(recipient.Name));
+    				recipient, message), 0), ChatLayout.LogBounds.Width, ChatLayout.GetNameColor(recipient.Name),
+    					ChatLayout.GetTextColor(recipient.Name));
     			return;
     		}
     	}
     	PrivateChats.Add(new PrivateChat(recipient.Name));
     	PrivateChats[PrivateChats.Count - 1].AddMessage(new ChatMessage(0, null, String.Format(ResourceStrings.ResolveString(474071334),
-    		recipient, message), 0), ChatLayout.ivz.Width, ChatLayout.ixl(recipient.Name),
-    			ChatLayout.ixk(recipient.Name));
+    		recipient, message), 0), ChatLayout.LogBounds.Width, ChatLayout.GetNameColor(recipient.Name),
+    			ChatLayout.GetTextColor(recipient.Name));
     }
     
     internal static void ConnectChat()

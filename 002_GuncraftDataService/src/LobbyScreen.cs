@@ -1191,7 +1191,7 @@ internal sealed class LobbyScreen : ChatScreen
 
             if (latestVersion != null && Convert.ToDecimal(latestVersion.Trim(), CultureInfo.InvariantCulture.NumberFormat) > Convert.ToDecimal(GameState2.GetShortVersion(), CultureInfo.InvariantCulture.NumberFormat))
             {
-                Users.AddLogMessage(new ChatMessage(0, null, ResourceStrings2.cmg(), default(ChatKind)), ChatLayout.ivz.Width, Color.Orange, Color.Orange);
+                Users.AddLogMessage(new ChatMessage(0, null, ResourceStrings2.cmg(), default(ChatKind)), ChatLayout.LogBounds.Width, Color.Orange, Color.Orange);
             }
         }
         catch (Exception ex)
