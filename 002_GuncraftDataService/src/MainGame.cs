@@ -281,9 +281,9 @@ internal sealed class MainGame : Game
 		TextLogPanel.LoadFont();
 		foreach (ItemDefinition weapon in GameState2.WeaponDefinitions.Values)
 		{
-			if (weapon.Effects.ize != null && !GameSession.ItemDefinitions.ContainsKey(weapon.Effects.ize))
+			if (weapon.Effects.AssetName != null && !GameSession.ItemDefinitions.ContainsKey(weapon.Effects.AssetName))
 			{
-				GameSession.ItemDefinitions.Add(weapon.Effects.ize, new WeaponModel2());
+				GameSession.ItemDefinitions.Add(weapon.Effects.AssetName, new WeaponModel2());
 			}
 		}
 		if (this.IsLoading())

@@ -248,7 +248,7 @@ internal static class ProjectileManager {
             GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474042052));
         }
 
-        projectile.Tint = item.Effects.izb;
+        projectile.Tint = item.Effects.Tint;
 
         if (item.Stats == null) {
             GameState2.Log.BufferInfo(ResourceStrings.ResolveString(474042074));
@@ -393,7 +393,7 @@ internal static class ProjectileManager {
             boneTransforms[WeaponKind.XYZ_AC1337Bot]);
         // The weapons whose projectile is drawn as a model that none of the above is (the block buster's rocket): a blank model.
         foreach (ItemDefinition weapon in GameState2.WeaponDefinitions.Values) {
-            if (!weapon.Model.isVisible && !weapon.Effects.izc && !projectileModels.ContainsKey(weapon.Kind)) {
+            if (!weapon.Model.isVisible && !weapon.Effects.DrawsSphere && !projectileModels.ContainsKey(weapon.Kind)) {
                 projectileModels.Add(weapon.Kind, new Model(GameContext.GetDevice(), new List<ModelBone>(), new List<ModelMesh>()));
                 boneTransforms.Add(weapon.Kind, new Matrix[0]);
             }
@@ -1557,11 +1557,11 @@ internal static class ProjectileManager {
             GameContext.GetDevice().RasterizerState = RasterizerState.CullCounterClockwise;
             GameContext.GetDevice().DepthStencilState = DepthStencilState.Default;
             foreach (var projectile in activeProjectiles) {
-                if (!projectile.IsRemoved && projectile.Definition.Effects.izc) {
+                if (!projectile.IsRemoved && projectile.Definition.Effects.DrawsSphere) {
                     QueueSphere(projectile.Position, projectile.Speed, projectile.Tint);
                 }
 
-                if (projectile.Definition.Effects.izd) {
+                if (projectile.Definition.Effects.LeavesTrail) {
                     bulletTrailEmitter.AddParticle(projectile.Position, Vector3.Zero);
                 }
 
@@ -1596,7 +1596,7 @@ internal static class ProjectileManager {
                     }
                 }
 
-                if (!projectile.Definition.Model.isVisible && !projectile.Definition.Effects.izc) {
+                if (!projectile.Definition.Model.isVisible && !projectile.Definition.Effects.DrawsSphere) {
                     TargetAttachment sticky = projectile as TargetAttachment;
                     if (sticky != null && sticky.attachment.HasValue && sticky.attachment.Value.isEntity
                             && sticky.attachment.Value.targetId == GameContext.Session.GetLocalTeamId()) {
@@ -1912,7 +1912,7 @@ internal static class ProjectileManager {
                         HandleGlueHit(projectile);
                         MarkForRemoval(projectile);
                     } else {
-                        if (projectile.Definition.Effects.izd) {
+                        if (projectile.Definition.Effects.LeavesTrail) {
                             bulletTrailEmitter.AddParticle(projectile.Position, Vector3.Zero);
                         }
 

@@ -282,11 +282,11 @@ using System.Collections.Generic;
 
         protected void DrawSkinnedMesh(SkinningData skinningData, AnimationPlayer animPlayer, Color color, Vector4 vec)
         {
-            if (modelId.HasValue || GameState2.WeaponDefinitions[weaponType].Effects.ize != null)
+            if (modelId.HasValue || GameState2.WeaponDefinitions[weaponType].Effects.AssetName != null)
             {
                 WeaponModel2 model = modelId.HasValue
                     ? GameState2.SkinPackages.GetPackage(modelId.Value)
-                    : GameSession.ItemDefinitions[GameState2.WeaponDefinitions[weaponType].Effects.ize];
+                    : GameSession.ItemDefinitions[GameState2.WeaponDefinitions[weaponType].Effects.AssetName];
                 if (model == null || model.GetVertexBuffer() == null || model.GetIndexBuffer() == null)
                     return;
 

@@ -214,9 +214,9 @@ internal sealed class WeaponViewModel
 
             this.mainWeaponModel = null;
         }
-        else if (GameState2.WeaponDefinitions[this.loadout.PrimaryWeapon].Effects.ize != null)
+        else if (GameState2.WeaponDefinitions[this.loadout.PrimaryWeapon].Effects.AssetName != null)
         {
-            this.mainWeaponPart = GameSession.ItemDefinitions[GameState2.WeaponDefinitions[this.loadout.PrimaryWeapon].Effects.ize];
+            this.mainWeaponPart = GameSession.ItemDefinitions[GameState2.WeaponDefinitions[this.loadout.PrimaryWeapon].Effects.AssetName];
 
             this.mainWeaponModel = null;
         }
@@ -234,9 +234,9 @@ internal sealed class WeaponViewModel
         }
 
 
-        if (GameState2.WeaponDefinitions[this.loadout.SecondaryWeapon].Effects.ize != null)
+        if (GameState2.WeaponDefinitions[this.loadout.SecondaryWeapon].Effects.AssetName != null)
         {
-            this.sideWeaponPart = GameSession.ItemDefinitions[GameState2.WeaponDefinitions[this.loadout.SecondaryWeapon].Effects.ize];
+            this.sideWeaponPart = GameSession.ItemDefinitions[GameState2.WeaponDefinitions[this.loadout.SecondaryWeapon].Effects.AssetName];
 
             this.sideWeaponModel = null;
         }
@@ -252,9 +252,9 @@ internal sealed class WeaponViewModel
         }
 
 
-        if (GameState2.WeaponDefinitions[this.loadout.MeleeWeapon].Effects.ize != null)
+        if (GameState2.WeaponDefinitions[this.loadout.MeleeWeapon].Effects.AssetName != null)
         {
-            this.tertiaryWeaponPart = GameSession.ItemDefinitions[GameState2.WeaponDefinitions[this.loadout.MeleeWeapon].Effects.ize];
+            this.tertiaryWeaponPart = GameSession.ItemDefinitions[GameState2.WeaponDefinitions[this.loadout.MeleeWeapon].Effects.AssetName];
 
             this.tertiaryWeaponModel = null;
         }

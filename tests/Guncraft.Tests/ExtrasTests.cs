@@ -90,7 +90,7 @@ public class ExtrasTests
             LoadoutScreen2 editor = client.Top<LoadoutScreen2>();
             client.Do(() => editor.Menu.Items[4].Select(PlayerIndex.One));         // the melee picker
             PlayerHud picker = client.Top<PlayerHud>();
-            var shovel = client.Do(() => GameState2.WeaponDefinitions.Values.Single(d => d.Effects.ize != null).Kind);   // the one part model
+            var shovel = client.Do(() => GameState2.WeaponDefinitions.Values.Single(d => d.Effects.AssetName != null).Kind);   // the one part model
             client.Do(() => picker.OnItemSelected(picker.Menu.Items.FindIndex(i => i.GetText() == GameState2.WeaponDefinitions[shovel].Name), PlayerIndex.One));
             Assert.Equal(shovel, client.Do(() => editor.Loadout.MeleeWeapon));
             Assert.NotNull(client.Do(() => editor.Preview.tertiaryWeaponPart));
