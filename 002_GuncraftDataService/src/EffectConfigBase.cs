@@ -44,7 +44,7 @@ internal abstract class EffectConfigBase
 	}
 
 	/// <summary>Loads the texture and the shared effect (again after the device was reset).</summary>
-	internal void kfs()
+	internal void LoadContent()
 	{
 		texture = GameContext.GetContent().Load<Texture2D>(settings.TextureName);
 		if (effect == null)
@@ -56,7 +56,7 @@ internal abstract class EffectConfigBase
 	}
 
 	/// <summary>Sets the camera the particles face.</summary>
-	internal void kfz(Matrix view, Matrix projection)
+	internal void SetCamera(Matrix view, Matrix projection)
 	{
 		this.view = view;
 		this.projection = projection;
@@ -90,7 +90,7 @@ internal abstract class EffectConfigBase
 	}
 
 	/// <summary>Moves and ages the particles and retires those past their lifetime.</summary>
-	internal void kfu(GameTime gameTime)
+	internal void Update(GameTime gameTime)
 	{
 		float seconds = (float)gameTime.ElapsedGameTime.TotalSeconds;
 		float lifetime = (float)settings.Lifetime.TotalSeconds;
@@ -115,7 +115,7 @@ internal abstract class EffectConfigBase
 	}
 
 	/// <summary>Draws the live particles as quads facing the camera.</summary>
-	internal void kfx(GameTime gameTime)
+	internal void Draw(GameTime gameTime)
 	{
 		if (count == 0 || texture == null)
 		{

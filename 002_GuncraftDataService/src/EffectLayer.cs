@@ -37,11 +37,11 @@ internal sealed class EffectLayer : Layer
     {
         foreach (EffectConfigBase sprite in foregroundSprites)
         {
-            sprite.kfs();
+            sprite.LoadContent();
         }
         foreach (EffectConfigBase sprite in backgroundSprites)
         {
-            sprite.kfs();
+            sprite.LoadContent();
         }
     }
 
@@ -63,13 +63,13 @@ internal sealed class EffectLayer : Layer
         }
         foreach (EffectConfigBase sprite in foregroundSprites)
         {
-            sprite.kfz(GameContext.Session.Camera.GetView(), GameContext.Session.Camera.GetProjection());
-            sprite.kfu(gameTime);
+            sprite.SetCamera(GameContext.Session.Camera.GetView(), GameContext.Session.Camera.GetProjection());
+            sprite.Update(gameTime);
         }
         foreach (EffectConfigBase sprite in backgroundSprites)
         {
-            sprite.kfz(GameContext.Session.Camera.GetView(), GameContext.Session.Camera.GetProjection());
-            sprite.kfu(gameTime);
+            sprite.SetCamera(GameContext.Session.Camera.GetView(), GameContext.Session.Camera.GetProjection());
+            sprite.Update(gameTime);
         }
     }
 
@@ -77,7 +77,7 @@ internal sealed class EffectLayer : Layer
     {
         foreach (EffectConfigBase sprite in foregroundSprites)
         {
-            sprite.kfx(gameTime);
+            sprite.Draw(gameTime);
         }
     }
 
@@ -85,7 +85,7 @@ internal sealed class EffectLayer : Layer
     {
         foreach (EffectConfigBase sprite in backgroundSprites)
         {
-            sprite.kfx(gameTime);
+            sprite.Draw(gameTime);
         }
     }
 
