@@ -187,7 +187,7 @@ internal static class ProjectileManager {
 
         case WeaponKind.XYZ_BouncingBetty: {
             var mine = Rent<Mine>();
-            mine.kgb = Vector3.Zero;
+            mine.SurfaceNormal = Vector3.Zero;
             projectile = mine;
             break;
         }
@@ -1454,7 +1454,7 @@ internal static class ProjectileManager {
         Projectile projectile,
         Vector3 collisionPoint,
         out Vector3 nearestPoint) {
-        if (projectile is Mine && ((Mine)projectile).kgd) {
+        if (projectile is Mine && ((Mine)projectile).IsSprung) {
             nearestPoint = Vector3.Zero;
             return false;
         }
@@ -1533,7 +1533,7 @@ internal static class ProjectileManager {
                 projectile.IsEnabled = false;
                 nearestPoint -= (normal * 0.001f);
                 projectile.Position = nearestPoint;
-                ((Mine)projectile).kgb = normal;
+                ((Mine)projectile).SurfaceNormal = normal;
             } else {
                 if (projectile.Definition.Kind == WeaponKind.XYZ_HookShot || projectile is TargetAttachment) {
                     projectile.IsTriggered = true;
@@ -1792,7 +1792,7 @@ internal static class ProjectileManager {
 
                         sticky.IsEnabled = false;
                     } else if (projectile is Mine) {
-                        projectile.Position = projectile.Position - ((Mine)projectile).kgb * 0.35f;
+                        projectile.Position = projectile.Position - ((Mine)projectile).SurfaceNormal * 0.35f;
                         projectile.Offset = contact;
                     } else if (projectile.Definition.Kind == WeaponKind.XYZ_GunkGrenade
                         || projectile.Definition.Kind == WeaponKind.XYZ_GlueGrenade) {
