@@ -2,7 +2,7 @@ using Microsoft.Xna.Framework;
 
 /// <summary>
 /// The helicopter: flies like the hover drone (CameraController) and gives its driver the
-/// helicopter's gun; missiles leave from under its nose (hyu).
+/// helicopter's gun; missiles leave from under its nose (GetMissileOrigin).
 /// </summary>
 internal sealed class Crate : Vehicle
 {
@@ -21,7 +21,7 @@ internal sealed class Crate : Vehicle
 	}
 
 	/// <summary>Where the helicopter's missiles start: below and ahead of the body.</summary>
-	internal Vector3 hyu()
+	internal Vector3 GetMissileOrigin()
 	{
 		return Position + Vector3.Transform(new Vector3(0f, -0.5f, 1.5f), Matrix.CreateRotationY(Yaw));
 	}

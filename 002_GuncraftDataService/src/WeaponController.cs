@@ -209,7 +209,7 @@ internal sealed class WeaponController {
                 }
                 Microsoft.Xna.Framework.Vector3 shotOrigin;
                 if ((this.owner.Vehicle is Crate && weapon.Data.Kind == WeaponKind.HelicopterMissile)) {
-                    shotOrigin = ((Crate)this.owner.Vehicle).hyu();
+                    shotOrigin = ((Crate)this.owner.Vehicle).GetMissileOrigin();
                 }
                 else {
                     shotOrigin = origin;
