@@ -78,7 +78,7 @@ internal abstract class Entity
 				{
 					if (player.WeaponSlots[i].IsOwned || GameSession.IsPrerelease)
 					{
-						player.WeaponSlots[i].fzn = player.WeaponSlots[i].Item.respawnSeconds;
+						player.WeaponSlots[i].Cooldown = player.WeaponSlots[i].Item.respawnSeconds;
 						player.WeaponSlots[i].IsActive = true;
 						break;
 					}

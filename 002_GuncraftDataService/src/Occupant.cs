@@ -7,5 +7,5 @@ internal sealed class Occupant
 	internal Entity Item;
 	internal bool IsOwned;
 	internal bool IsActive;
-	internal double fzn;
+	internal double Cooldown;
 }

@@ -149,7 +149,7 @@ internal sealed class PandorasBoxEffect : Entity
                 GameContext.Session.GetLocalPlayer().WeaponSlots[boxSlot].Item = Entity.CreateItem(NeedThisFK);
                 GameContext.Session.GetLocalPlayer().WeaponSlots[boxSlot].IsActive = false;
                 GameContext.Session.GetLocalPlayer().WeaponSlots[boxSlot].IsOwned = true;
-                GameContext.Session.GetLocalPlayer().WeaponSlots[boxSlot].fzn = 0.0;
+                GameContext.Session.GetLocalPlayer().WeaponSlots[boxSlot].Cooldown = 0.0;
 
                 oilAnd = false;
             }
