@@ -733,7 +733,7 @@ internal static class GameSession
    				mr.LoadDescription();
    		}
    		CategoryLabels.Reload();
-   		GameContext.GetGame().GetScreenManager().jsx();
+   		GameContext.GetGame().GetScreenManager().RebuildMenus();
    		MainGame.InitializeTips();
    		MainGame.InitializeCategoryLabels();
 	}

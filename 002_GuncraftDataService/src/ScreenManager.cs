@@ -201,7 +201,7 @@ sealed class ScreenManager : DrawableGameComponent
   }
 
   // Rebuilds the items of every menu (after the language changed).
-  internal void jsx()
+  internal void RebuildMenus()
   {
     foreach (Screen screen in this.screens)
     {
