@@ -51,7 +51,7 @@ public sealed class ErrorDialog : Form {
 		this.ResumeLayout(false);
 	}
 
-	internal ProgressBar avr() {
+	internal ProgressBar GetProgressBar() {
 		return this.progressBar;
 	}
 }

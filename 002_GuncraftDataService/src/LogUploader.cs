@@ -134,6 +134,6 @@ internal sealed class LogUploader
 
 	private static void OnUploadProgressChanged(object sender, System.Net.UploadProgressChangedEventArgs args)
 	{
-		LogUploader.dialog.avr().Value = args.ProgressPercentage;
+		LogUploader.dialog.GetProgressBar().Value = args.ProgressPercentage;
 	}
 }
