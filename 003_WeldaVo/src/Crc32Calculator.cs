@@ -57,7 +57,7 @@ internal sealed partial class Crc32Calculator
 	/// <summary>
 	/// The checksum of all bytes added since the last Reset.
 	/// </summary>
-	internal uint cwh()
+	internal uint GetChecksum()
 	{
 		return crc ^ 0xffffffff;
 	}

@@ -49,6 +49,6 @@ abstract class FileEntry
             stream.Close();
         }
         crc.ih(buffer.Buffer, 0, buffer.Length);
-        Hash = crc.cwh();
+        Hash = crc.GetChecksum();
     }
 }

@@ -62,7 +62,7 @@ namespace WeldaVo.Guncraft.model
             }
 
             Crc.ih(Checksum.Buffer, 0, Checksum.Length);
-            Hash = Crc.cwh();
+            Hash = Crc.GetChecksum();
         }
     }
 }
