@@ -3,6 +3,6 @@ internal enum HitboxKind
 {
     Head, Body, Legs, Vehicle,
     Torso = 5, Flag, XYZ_BST_PowerUp = 8, Sphere,
-    XYZ_BigGranade = 13, hfg,
+    XYZ_BigGranade = 13, None,
     XYZ_Head = Head, XYZ_Body = Body, XYZ_Legs = Legs, XYZ_Torso = Torso, XYZ_BST_PowerUpBase = Torso, NoExplode = Torso
 }

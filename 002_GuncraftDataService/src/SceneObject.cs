@@ -251,7 +251,7 @@ internal abstract class SceneObject
                     thisVehicle.Particles.Add(new WeaponSpec(
                         attacker,
                         amount,
-                        hitbox != null ? (HitboxKind)hitbox.Kind : HitboxKind.hfg,
+                        hitbox != null ? (HitboxKind)hitbox.Kind : HitboxKind.None,
                         item.NetworkId));
                 }
                 else
@@ -259,7 +259,7 @@ internal abstract class SceneObject
                     thisVehicle.Particles.Add(new WeaponSpec(
                         attacker,
                         amount,
-                        hitbox != null ? (HitboxKind)hitbox.Kind : HitboxKind.hfg,
+                        hitbox != null ? (HitboxKind)hitbox.Kind : HitboxKind.None,
                         item.Kind));
                 }
             }
@@ -273,7 +273,7 @@ internal abstract class SceneObject
                     thisPlayer.Particles.Add(new WeaponSpec(
                         attacker,
                         amount,
-                        hitbox != null ? (HitboxKind)hitbox.Kind : HitboxKind.hfg,
+                        hitbox != null ? (HitboxKind)hitbox.Kind : HitboxKind.None,
                         item.NetworkId));
                 }
                 else
@@ -281,7 +281,7 @@ internal abstract class SceneObject
                     thisPlayer.Particles.Add(new WeaponSpec(
                         attacker,
                         amount,
-                        hitbox != null ? (HitboxKind)hitbox.Kind : HitboxKind.hfg,
+                        hitbox != null ? (HitboxKind)hitbox.Kind : HitboxKind.None,
                         item.Kind));
                 }
 
