@@ -4,7 +4,7 @@ internal sealed class ItemDefinition2
     internal enum Controls
     {
         CheapBuild = 1,
-        aak = 2,
+        MaxPrefabTimer = 2,
         WomStyle = 4
     }
 
