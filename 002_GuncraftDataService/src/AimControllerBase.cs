@@ -48,7 +48,7 @@ internal abstract class AimControllerBase
 				MouseState state = Mouse.GetState();
 				this.deltaX = (float)(state.X - this.lastMouse.X) / (500f * (1f / sensitivity));
 				this.deltaY = (float)(state.Y - this.lastMouse.Y) / (500f * (1f / sensitivity));
-				bool flag4 = GameContext.Session.GetLocalPlayer().FireRate.ContainsModifierFlag(LocalizedEntry.ModifierFlag.Zoom) && GameContext.Session.GetLocalPlayer().eot();
+				bool flag4 = GameContext.Session.GetLocalPlayer().FireRate.ContainsModifierFlag(LocalizedEntry.ModifierFlag.Zoom) && GameContext.Session.GetLocalPlayer().IsScoped();
 				if (flag4)
 				{
 					this.deltaX /= 4f;

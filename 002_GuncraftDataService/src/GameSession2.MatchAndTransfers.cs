@@ -128,7 +128,7 @@ internal sealed partial class GameSession2
 		{
 			Players[playerId].Profile.Name = name;
 			Players[playerId].Team = (Team)teamId;
-			Players[playerId].__n26dc9e90beacc92f4f28254e();
+			Players[playerId].ResetRoundCounters();
 			Players[playerId].ResetState();
 			Players[playerId].ejh = false;
 		}
@@ -500,7 +500,7 @@ internal sealed partial class GameSession2
 		elapsedMilliseconds = 0f;
 		foreach (var player in Players.Values)
 		{
-			player.__n26dc9e90beacc92f4f28254e();
+			player.ResetRoundCounters();
 			player.IsEliminated = false;
 			player.ejh = false;
 		}

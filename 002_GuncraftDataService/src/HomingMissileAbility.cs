@@ -33,7 +33,7 @@ internal sealed class HomingMissileAbility : Entity
 
     internal override void SendDropRequest(PlayerCharacter player)
     {
-        player.erb();
+        player.PutAwayHomingMissile();
         for (int slot = 0; slot < 3; slot++)
         {
             if (player.WeaponSlots[slot].Item.ItemType == ItemType)

@@ -393,7 +393,7 @@ internal sealed partial class PlayerCharacter
     /// </summary>
     private void SendFlags()
     {
-        bool[] flags = new bool[] { this.IsDeadState, this.IsCrouching, this.isSpectating, this.eot(), this.IsDisarmed, this.IsInvisible, this.IsMuted };
+        bool[] flags = new bool[] { this.IsDeadState, this.IsCrouching, this.isSpectating, this.IsScoped(), this.IsDisarmed, this.IsInvisible, this.IsMuted };
         int bits = 0;
         for (int i = 0; i < flags.Length; i++)
         {
@@ -631,7 +631,7 @@ internal sealed partial class PlayerCharacter
     /// Note a hit the player took from <paramref name="attacker"/>: the local player's hit indicator
     /// (one of the eight border tiles, clockwise from the front) lights up.
     /// </summary>
-    internal void erv(PlayerCharacter attacker, PlayerCharacter victim)
+    internal void NoteHitTaken(PlayerCharacter attacker, PlayerCharacter victim)
     {
         victim.IdleTime = 0f;
         victim.HealthChanged = true;

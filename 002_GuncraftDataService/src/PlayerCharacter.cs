@@ -341,7 +341,7 @@ internal sealed partial class PlayerCharacter : SceneObject
         this.isJammed = value;
     }
 
-    internal bool eoz()
+    internal bool IsJammed()
     {
         return this.isJammed;
     }
@@ -427,7 +427,7 @@ internal sealed partial class PlayerCharacter : SceneObject
     }
 
     /// <summary>True while the player looks through a scope.</summary>
-    internal bool eot()
+    internal bool IsScoped()
     {
         return this.weapons.IsZoomed;
     }
@@ -741,7 +741,7 @@ internal sealed partial class PlayerCharacter : SceneObject
     /// <summary>
     /// Put the homing missile away and take the weapon held before it.
     /// </summary>
-    internal void erb()
+    internal void PutAwayHomingMissile()
     {
         if (this.weapons.Current.Data.Kind == WeaponKind.HomingMissile)
         {
@@ -762,7 +762,7 @@ internal sealed partial class PlayerCharacter : SceneObject
     }
 
     /// <summary>Build time factor of structures: the bonus item shortens it by its ratio.</summary>
-    internal float esd()
+    internal float GetBuildTimeFactor()
     {
         return 1f - this.BonusRatio;
     }
@@ -770,7 +770,7 @@ internal sealed partial class PlayerCharacter : SceneObject
     /// <summary>
     /// Clear the per-round counters and the race progress.
     /// </summary>
-    internal void __n26dc9e90beacc92f4f28254e()
+    internal void ResetRoundCounters()
     {
         this.Kills = 0;
         this.Deaths = 0;

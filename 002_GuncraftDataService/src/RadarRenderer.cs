@@ -74,7 +74,7 @@ internal sealed class RadarRenderer
 			{
 				continue;
 			}
-			if (player.eoz())
+			if (player.IsJammed())
 			{
 				this.AdvanceFrame(gameTime);
 			}
@@ -113,7 +113,7 @@ internal sealed class RadarRenderer
 		this.spriteBatch.Draw(SpriteHelper.secondaryTexture, this.bounds, new Microsoft.Xna.Framework.Rectangle?(SpriteAtlas.jlp), Microsoft.Xna.Framework.Color.White * 0.75f);
 		this.spriteBatch.End();
 		PlayerCharacter localPlayer = GameContext.Session.GetLocalPlayer();
-		if (localPlayer.eoz() && localPlayer.Team != Team.XYZ_Spectator)
+		if (localPlayer.IsJammed() && localPlayer.Team != Team.XYZ_Spectator)
 		{
 			this.spriteBatch.Begin();
 			this.spriteBatch.Draw(SpriteHelper.secondaryTexture, this.innerBounds, new Microsoft.Xna.Framework.Rectangle?(SpriteAtlas.jnr[this.currentFrame]), Microsoft.Xna.Framework.Color.White);

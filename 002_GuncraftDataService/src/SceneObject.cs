@@ -285,7 +285,7 @@ internal abstract class SceneObject
                         item.Kind));
                 }
 
-                thisPlayer.erv(
+                thisPlayer.NoteHitTaken(
                     attacker,
                     thisPlayer);
                 thisPlayer.IsCountingDown = false;

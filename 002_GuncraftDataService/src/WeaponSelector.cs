@@ -26,7 +26,7 @@ internal sealed class WeaponSelector : GameScreen
             GridPoint target = player.TargetBlock.Value.Model;
             GameContext.Session.GetLocalPlayer().Batcher.PlayClimbSound(target.ToVector3());
             GameContext.Session.ChunkRequests.Add(new GameSession2.ChunkRequest { OriginX = target.X, OriginY = target.Y, OriginZ = target.Z, SourceId = GetSelectedWeapon().Id, Limit = GetSelectedWeapon().GetMaxHeight(), Context = GameContext.Session.Camera.GetHeading(), LocalSlot = player.PlayerId, CurrentTime = (!GameState.IsPaused && (player.ReloadRate.GetMaxLevel() < price)) ? 2f : ((float) 0), LastTick = 0.0, FrameIndex = 0u });
-            GetSelectedWeapon().Scale = (int) (GetSelectedWeapon().GetBlockCount() * GameContext.Session.GetLocalPlayer().esd());
+            GetSelectedWeapon().Scale = (int) (GetSelectedWeapon().GetBlockCount() * GameContext.Session.GetLocalPlayer().GetBuildTimeFactor());
             if (player.ReloadRate.HasFlag(ItemDefinition2.Controls.MaxPrefabTimer))
             {
                 GetSelectedWeapon().Scale = Math.Min((double) 120.0, (double) GetSelectedWeapon().Scale);
