@@ -320,11 +320,11 @@ internal static class GameSession
     
     internal static void SubscribeToServer()
     {
-    	if (Server != null && Server.__ne2a154ac3b1956cafdb153eb())
+    	if (Server != null && Server.IsReady())
     	{
     		if (saveCallback == null)
     			saveCallback = new LoadCallback(WriteProfile);
-    		Server.__n63a70de8a7946f487bd40e0d(SaveChannel, SaveHandlerName, saveCallback);
+    		Server.Save(SaveChannel, SaveHandlerName, saveCallback);
     	}
     }
     

@@ -29,7 +29,7 @@ public sealed class IsolatedStorageService : NetworkService, IFileService
         this.pendingLock = new object();
     }
 
-    public bool __ne2a154ac3b1956cafdb153eb()
+    public bool IsReady()
     {
         return true;
     }
@@ -193,7 +193,7 @@ public sealed class IsolatedStorageService : NetworkService, IFileService
         this.WriteFile(folder, fileName, delegate (Stream stream) { source.CopyTo(stream); });
     }
 
-    void IFileService.__n63a70de8a7946f487bd40e0d(string folder, string fileName, LoadCallback callback)
+    void IFileService.Save(string folder, string fileName, LoadCallback callback)
     {
         this.WriteFile(folder, fileName, callback);
     }

@@ -65,12 +65,12 @@ public abstract class SaveHost : IGameComponent, NetworkService
         }
     }
 
-    public bool __ne2a154ac3b1956cafdb153eb()
+    public bool IsReady()
     {
         return this.device != null && this.device.IsConnected;
     }
 
-    public void __n63a70de8a7946f487bd40e0d(string folder, string fileName, LoadCallback callback)
+    public void Save(string folder, string fileName, LoadCallback callback)
     {
         using (StorageContainer container = this.OpenContainer(folder))
         {
@@ -83,7 +83,7 @@ public abstract class SaveHost : IGameComponent, NetworkService
 
     public void WriteFile(Stream source, string folder, string fileName)
     {
-        this.__n63a70de8a7946f487bd40e0d(folder, fileName, delegate (Stream stream) { source.CopyTo(stream); });
+        this.Save(folder, fileName, delegate (Stream stream) { source.CopyTo(stream); });
     }
 
     public void ReadFile(string folder, string fileName, LoadCallback callback)

@@ -19,9 +19,9 @@ public interface NetworkService : IFileService
 public interface IFileService
 {
     // Whether the device is ready.
-    bool __ne2a154ac3b1956cafdb153eb();
+    bool IsReady();
     // Saves a file synchronously: the callback writes its contents (WriteFile).
-    void __n63a70de8a7946f487bd40e0d(string folder, string fileName, LoadCallback callback);
+    void Save(string folder, string fileName, LoadCallback callback);
     void ReadFile(string folder, string fileName, LoadCallback callback);
     void DeleteFile(string folder, string fileName);
     bool FileExists(string folder, string fileName);
