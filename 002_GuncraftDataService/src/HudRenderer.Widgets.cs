@@ -281,17 +281,17 @@ internal sealed partial class HudRenderer
         newTimer = newTimer * newTimer;
 
         for (int j = GetLocalPlayer().DizzyStars.GetLength(1) - 1; j >= 0; j--) {
-            int destHeight = (int)Math.Max(0.0f, (1 - GetLocalPlayer().AimTimer / 3) * 820 * (1 - j * (SpriteAtlas.jno.Height - 100) / 820f));
+            int destHeight = (int)Math.Max(0.0f, (1 - GetLocalPlayer().AimTimer / 3) * 820 * (1 - j * (SpriteAtlas.DizzyStar.Height - 100) / 820f));
 
             for (int i = 0; i < GetLocalPlayer().DizzyStars.GetLength(0); i++) {
-                int offset = (int)(Math.Max(0.0f, 1.0f - GetLocalPlayer().AimTimer / 3) * 3 * Math.Sin(i * j) * Math.Cos(i * j) * SpriteAtlas.jno.Height);
+                int offset = (int)(Math.Max(0.0f, 1.0f - GetLocalPlayer().AimTimer / 3) * 3 * Math.Sin(i * j) * Math.Cos(i * j) * SpriteAtlas.DizzyStar.Height);
 
                 if (GetLocalPlayer().DizzyStars[i, j] == 1) {
-                    spritebatch.Draw(SpriteHelper.secondaryTexture, new Rectangle(i * SpriteAtlas.jno.Width, j * SpriteAtlas.jno.Height + destHeight + offset, SpriteAtlas.jno.Width, SpriteAtlas.jno.Height), SpriteAtlas.jno, Color.White *
+                    spritebatch.Draw(SpriteHelper.secondaryTexture, new Rectangle(i * SpriteAtlas.DizzyStar.Width, j * SpriteAtlas.DizzyStar.Height + destHeight + offset, SpriteAtlas.DizzyStar.Width, SpriteAtlas.DizzyStar.Height), SpriteAtlas.DizzyStar, Color.White *
                     newTimer);
                 }
                 else if (GetLocalPlayer().DizzyStars[i, j] == 2) {
-                    spritebatch.Draw(SpriteHelper.secondaryTexture, new Rectangle(i * SpriteAtlas.jno.Width, j * SpriteAtlas.jno.Height + destHeight, SpriteAtlas.jno.Width, SpriteAtlas.jno.Height),
+                    spritebatch.Draw(SpriteHelper.secondaryTexture, new Rectangle(i * SpriteAtlas.DizzyStar.Width, j * SpriteAtlas.DizzyStar.Height + destHeight, SpriteAtlas.DizzyStar.Width, SpriteAtlas.DizzyStar.Height),
                     SpriteAtlas.jnn,
                     Color.White *
                     newTimer);

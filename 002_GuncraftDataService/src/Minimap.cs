@@ -80,19 +80,19 @@ internal sealed class Minimap {
             }
             if (player.Team != Team.XYZ_Spectator && player != GameContext.Session.GetLocalPlayer()) {
                 spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(player.Position.X, player.Position.Z),
-                    SpriteAtlas.jlv, Color.Black, 0f, new Vector2(SpriteAtlas.jlv.Width / 2,
-                    SpriteAtlas.jlv.Height / 2), 1.25f, SpriteEffects.None, 0f);
+                    SpriteAtlas.BlipLevel, Color.Black, 0f, new Vector2(SpriteAtlas.BlipLevel.Width / 2,
+                    SpriteAtlas.BlipLevel.Height / 2), 1.25f, SpriteEffects.None, 0f);
                 spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(player.Position.X, player.Position.Z),
-                    SpriteAtlas.jlv, player.GetRaceColor(), 0f, new Vector2(SpriteAtlas.jlv.Width / 2,
-                    SpriteAtlas.jlv.Height / 2), 1f, SpriteEffects.None, 0f);
+                    SpriteAtlas.BlipLevel, player.GetRaceColor(), 0f, new Vector2(SpriteAtlas.BlipLevel.Width / 2,
+                    SpriteAtlas.BlipLevel.Height / 2), 1f, SpriteEffects.None, 0f);
             }
         }
-        spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(GameContext.Session.GetLocalPlayer().Position.X, GameContext.Session.GetLocalPlayer().Position.Z), SpriteAtlas.jlv,
-            Color.Black, 0f, new Vector2(SpriteAtlas.jlv.Width / 2, SpriteAtlas.jlv.Height /
+        spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(GameContext.Session.GetLocalPlayer().Position.X, GameContext.Session.GetLocalPlayer().Position.Z), SpriteAtlas.BlipLevel,
+            Color.Black, 0f, new Vector2(SpriteAtlas.BlipLevel.Width / 2, SpriteAtlas.BlipLevel.Height /
             2), 1.5f, SpriteEffects.None, 0f);
-        spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(GameContext.Session.GetLocalPlayer().Position.X, GameContext.Session.GetLocalPlayer().Position.Z), SpriteAtlas.jlv,
-            GameContext.Session.GetLocalPlayer().GetRaceColor(), 0f, new Vector2(SpriteAtlas.jlv.Width / 2,
-            SpriteAtlas.jlv.Height / 2), 1.25f, SpriteEffects.None, 0f);
+        spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(GameContext.Session.GetLocalPlayer().Position.X, GameContext.Session.GetLocalPlayer().Position.Z), SpriteAtlas.BlipLevel,
+            GameContext.Session.GetLocalPlayer().GetRaceColor(), 0f, new Vector2(SpriteAtlas.BlipLevel.Width / 2,
+            SpriteAtlas.BlipLevel.Height / 2), 1.25f, SpriteEffects.None, 0f);
         spriteBatch.End();
         spriteBatch.GraphicsDevice.ScissorRectangle = oldScissor;
     }

@@ -163,7 +163,7 @@ internal sealed partial class PlayerCharacter : SceneObject
     /// <summary>Damage cracks over the 1280x720 HUD, one cell per crack tile (HudRenderer.BlocksAndAmmo reads value v as tier (v-1)/3+1, sprite (v-1)%3+1).</summary>
     internal readonly int[,] CrackGrid = new int[(1280 + SpriteAtlas.CrackTile.Width - 1) / SpriteAtlas.CrackTile.Width, (720 + SpriteAtlas.CrackTile.Height - 1) / SpriteAtlas.CrackTile.Height];
     /// <summary>Star tiles of the dizzy overlay (HudRenderer.Widgets DrawStarfield: 1 and 2 pick the sprite).</summary>
-    internal readonly int[,] DizzyStars = new int[(1280 + SpriteAtlas.jno.Width - 1) / SpriteAtlas.jno.Width, (720 + SpriteAtlas.jno.Height - 1) / SpriteAtlas.jno.Height];
+    internal readonly int[,] DizzyStars = new int[(1280 + SpriteAtlas.DizzyStar.Width - 1) / SpriteAtlas.DizzyStar.Width, (720 + SpriteAtlas.DizzyStar.Height - 1) / SpriteAtlas.DizzyStar.Height];
 
     // Rendering
     internal WeaponViewModel2 Animator;

@@ -110,13 +110,13 @@ internal sealed class RadarRenderer
 		float rotation;
 		Microsoft.Xna.Framework.Rectangle scissorRectangle = this.spriteBatch.GraphicsDevice.ScissorRectangle;
 		this.spriteBatch.Begin();
-		this.spriteBatch.Draw(SpriteHelper.secondaryTexture, this.bounds, new Microsoft.Xna.Framework.Rectangle?(SpriteAtlas.jlp), Microsoft.Xna.Framework.Color.White * 0.75f);
+		this.spriteBatch.Draw(SpriteHelper.secondaryTexture, this.bounds, new Microsoft.Xna.Framework.Rectangle?(SpriteAtlas.RadarBackground), Microsoft.Xna.Framework.Color.White * 0.75f);
 		this.spriteBatch.End();
 		PlayerCharacter localPlayer = GameContext.Session.GetLocalPlayer();
 		if (localPlayer.IsJammed() && localPlayer.Team != Team.XYZ_Spectator)
 		{
 			this.spriteBatch.Begin();
-			this.spriteBatch.Draw(SpriteHelper.secondaryTexture, this.innerBounds, new Microsoft.Xna.Framework.Rectangle?(SpriteAtlas.jnr[this.currentFrame]), Microsoft.Xna.Framework.Color.White);
+			this.spriteBatch.Draw(SpriteHelper.secondaryTexture, this.innerBounds, new Microsoft.Xna.Framework.Rectangle?(SpriteAtlas.RadarJamFrames[this.currentFrame]), Microsoft.Xna.Framework.Color.White);
 			this.spriteBatch.End();
 			return;
 		}
@@ -143,15 +143,15 @@ internal sealed class RadarRenderer
 				Microsoft.Xna.Framework.Rectangle rectangle;
 				if (single > 5f)
 				{
-					rectangle = SpriteAtlas.jlw;
+					rectangle = SpriteAtlas.BlipAbove;
 				}
 				else if (single < -5f)
 				{
-					rectangle = SpriteAtlas.jlx;
+					rectangle = SpriteAtlas.BlipBelow;
 				}
 				else
 				{
-					rectangle = SpriteAtlas.jlv;
+					rectangle = SpriteAtlas.BlipLevel;
 				}
 				Microsoft.Xna.Framework.Vector2 origin = (single > 5f ? new Microsoft.Xna.Framework.Vector2(5f, 11f) : new Microsoft.Xna.Framework.Vector2(5f, 5f));
 				this.spriteBatch.Draw(SpriteHelper.secondaryTexture, new Microsoft.Xna.Framework.Vector2(value.Position.X, value.Position.Z), new Microsoft.Xna.Framework.Rectangle?(rectangle), value.GetNameColor(), -rotation, origin, 0.6666667f, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0f);
@@ -171,7 +171,7 @@ internal sealed class RadarRenderer
 				continue;
 			}
 			float single1 = value.Position.Y - cameraPosition.Y;
-			Microsoft.Xna.Framework.Rectangle rectangle1 = (single1 > 5f ? SpriteAtlas.jlw : (single1 >= -5f ? SpriteAtlas.jlv : SpriteAtlas.jlx));
+			Microsoft.Xna.Framework.Rectangle rectangle1 = (single1 > 5f ? SpriteAtlas.BlipAbove : (single1 >= -5f ? SpriteAtlas.BlipLevel : SpriteAtlas.BlipBelow));
 			Microsoft.Xna.Framework.Vector2 origin1 = (single1 > 5f ? new Microsoft.Xna.Framework.Vector2(5f, 10f) : new Microsoft.Xna.Framework.Vector2(5f, 5f));
 			this.spriteBatch.Draw(SpriteHelper.secondaryTexture, new Microsoft.Xna.Framework.Vector2(value.Position.X, value.Position.Z), new Microsoft.Xna.Framework.Rectangle?(rectangle1), value.GetNameColor() * value.BlipAlpha, -rotation, origin1, 0.6666667f, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0f);
 		}
@@ -179,12 +179,12 @@ internal sealed class RadarRenderer
 		{
 			if (unit is FlagCarrier)
 			{
-				this.spriteBatch.Draw(SpriteHelper.secondaryTexture, new Microsoft.Xna.Framework.Vector2(unit.Position.X, unit.Position.Z), new Microsoft.Xna.Framework.Rectangle?(SpriteAtlas.jmv), unit.GetMode() == Team.XYZ_Red ? Microsoft.Xna.Framework.Color.Red : Microsoft.Xna.Framework.Color.Blue, -rotation, new Microsoft.Xna.Framework.Vector2((float)(SpriteAtlas.jmv.Width / 2), (float)(SpriteAtlas.jmv.Height / 2)), 0.6666667f, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0f);
+				this.spriteBatch.Draw(SpriteHelper.secondaryTexture, new Microsoft.Xna.Framework.Vector2(unit.Position.X, unit.Position.Z), new Microsoft.Xna.Framework.Rectangle?(SpriteAtlas.FlagBlip), unit.GetMode() == Team.XYZ_Red ? Microsoft.Xna.Framework.Color.Red : Microsoft.Xna.Framework.Color.Blue, -rotation, new Microsoft.Xna.Framework.Vector2((float)(SpriteAtlas.FlagBlip.Width / 2), (float)(SpriteAtlas.FlagBlip.Height / 2)), 0.6666667f, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0f);
 			}
 			else if (unit.IsFrozen && (!(unit is Vehicle) || unit != localPlayer.Vehicle))
 			{
 				float single2 = unit.Position.Y - cameraPosition.Y;
-				Microsoft.Xna.Framework.Rectangle rectangle2 = (unit.IsHidden ? SpriteAtlas.jly : (single2 > 5f ? SpriteAtlas.jlw : (single2 >= -5f ? SpriteAtlas.jlv : SpriteAtlas.jlx)));
+				Microsoft.Xna.Framework.Rectangle rectangle2 = (unit.IsHidden ? SpriteAtlas.BlipHidden : (single2 > 5f ? SpriteAtlas.BlipAbove : (single2 >= -5f ? SpriteAtlas.BlipLevel : SpriteAtlas.BlipBelow)));
 				Microsoft.Xna.Framework.Vector2 origin2 = (unit.IsHidden ? new Microsoft.Xna.Framework.Vector2(7f, 10f) : (single2 > 5f ? new Microsoft.Xna.Framework.Vector2(5f, 10f) : new Microsoft.Xna.Framework.Vector2(5f, 5f)));
 				Team team = (unit is Vehicle && ((Vehicle)unit).GetDriver() != null ? ((Vehicle)unit).GetDriver().Team : unit.GetMode());
 				Microsoft.Xna.Framework.Color blue = (team == Team.XYZ_Blue ? Microsoft.Xna.Framework.Color.Blue : (team == Team.XYZ_Red ? Microsoft.Xna.Framework.Color.Red : Microsoft.Xna.Framework.Color.White));
@@ -193,7 +193,7 @@ internal sealed class RadarRenderer
 		}
 		this.spriteBatch.End();
 		this.spriteBatch.Begin();
-		this.spriteBatch.Draw(SpriteHelper.secondaryTexture, this.center, new Microsoft.Xna.Framework.Rectangle?(SpriteAtlas.jlv), localPlayer.GetNameColor(), 0f, new Microsoft.Xna.Framework.Vector2(5f, 5f), 1f, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0f);
+		this.spriteBatch.Draw(SpriteHelper.secondaryTexture, this.center, new Microsoft.Xna.Framework.Rectangle?(SpriteAtlas.BlipLevel), localPlayer.GetNameColor(), 0f, new Microsoft.Xna.Framework.Vector2(5f, 5f), 1f, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0f);
 		this.spriteBatch.End();
 		this.spriteBatch.GraphicsDevice.ScissorRectangle = scissorRectangle;
 	}

@@ -41,26 +41,26 @@ internal static class SpriteAtlas
 	internal static readonly Rectangle StatusBar = new Rectangle(832, 64, 64, 64);
 	internal static readonly Rectangle TankHullSource = new Rectangle(896, 64, 64, 64);
 	internal static readonly Rectangle TankTurretSource = new Rectangle(960, 64, 64, 64);
-	internal static readonly Rectangle jlp = new Rectangle(0, 128, 64, 64);
+	internal static readonly Rectangle RadarBackground = new Rectangle(0, 128, 64, 64);
 	internal static readonly Rectangle jlq = new Rectangle(64, 128, 64, 64);
 	internal static readonly Rectangle jlr = new Rectangle(128, 128, 64, 64);
-	internal static readonly Rectangle jlv = new Rectangle(192, 128, 64, 64);
-	internal static readonly Rectangle jlw = new Rectangle(256, 128, 64, 64);
-	internal static readonly Rectangle jlx = new Rectangle(320, 128, 64, 64);
-	internal static readonly Rectangle jly = new Rectangle(384, 128, 64, 64);
+	internal static readonly Rectangle BlipLevel = new Rectangle(192, 128, 64, 64);
+	internal static readonly Rectangle BlipAbove = new Rectangle(256, 128, 64, 64);
+	internal static readonly Rectangle BlipBelow = new Rectangle(320, 128, 64, 64);
+	internal static readonly Rectangle BlipHidden = new Rectangle(384, 128, 64, 64);
 	internal static readonly Rectangle jma = new Rectangle(448, 128, 64, 64);
 	internal static readonly Rectangle jmb = new Rectangle(512, 128, 64, 64);
 	internal static readonly Rectangle jme = new Rectangle(576, 128, 64, 64);
 	internal static readonly Rectangle jmf = new Rectangle(640, 128, 64, 64);
 	internal static readonly Rectangle jmg = new Rectangle(704, 128, 64, 64);
-	internal static readonly Rectangle jmv = new Rectangle(768, 128, 64, 64);
+	internal static readonly Rectangle FlagBlip = new Rectangle(768, 128, 64, 64);
 	internal static readonly Rectangle jnd = new Rectangle(832, 128, 64, 64);
 	internal static readonly Rectangle jnf = new Rectangle(896, 128, 64, 64);
 	internal static readonly Rectangle jng = new Rectangle(960, 128, 64, 64);
 	internal static readonly Rectangle jnh = new Rectangle(0, 192, 64, 64);
 	internal static readonly Rectangle jni = new Rectangle(64, 192, 64, 64);
 	internal static readonly Rectangle jnn = new Rectangle(128, 192, 64, 64);
-	internal static readonly Rectangle jno = new Rectangle(192, 192, 64, 64);
+	internal static readonly Rectangle DizzyStar = new Rectangle(192, 192, 64, 64);
 
 	internal static readonly Rectangle[] ClassIcons = IconSet(256);
 	internal static readonly Rectangle[] Frames = IconSet(768);
@@ -75,7 +75,7 @@ internal static class SpriteAtlas
 	internal static readonly Rectangle[] SecondaryLevelIcons = IconSet(5376);
 	internal static readonly Rectangle[] StatIcons = IconSet(5888);
 	internal static readonly Rectangle[] WeaponIcons = IconSet(6400);
-	internal static readonly Rectangle[] jnr = IconSet(6912);
+	internal static readonly Rectangle[] RadarJamFrames = IconSet(6912);
 
 	// 256 icons of 32 x 32 in rows of 16, starting at the given row of pixels.
 	private static Rectangle[] IconSet(int top)
