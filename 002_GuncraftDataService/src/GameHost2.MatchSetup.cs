@@ -49,7 +49,7 @@ internal sealed partial class GameHost2
     private void SendChatMessage(byte playerId, string text, bool flag, NetConnection connection)
     {
         NetOutgoingMessage message = this.Server.CreateMessage();
-        message.Write((byte)2);
+        message.Write((byte)MessageType.Chat);
         message.Write(playerId);
         message.Write(text);
         message.Write(flag);
@@ -263,7 +263,7 @@ internal sealed partial class GameHost2
             player.DataIsSyncd = false;
         }
         NetOutgoingMessage message = this.Server.CreateMessage();
-        message.Write((byte)34);
+        message.Write((byte)MessageType.DataSyncStart);
         message.Write(this.AllowWeapons);
         message.Write((byte)this.Options);
         if (this.AllowWeapons)
@@ -297,7 +297,7 @@ internal sealed partial class GameHost2
         foreach (RemotePlayer player in this.roundManager.players.Values)
         {
             message = this.Server.CreateMessage();
-            message.Write((byte)22);
+            message.Write((byte)MessageType.ChooseInitialClass);
             message.Write(playerId);
             message.Write(this.roundManager.players[playerId].HasCustomSkin);
             if (!this.roundManager.players[playerId].HasCustomSkin)
@@ -315,7 +315,7 @@ internal sealed partial class GameHost2
     private void SendIndexReply(byte index, NetIncomingMessage request)
     {
         NetOutgoingMessage message = this.Server.CreateMessage();
-        message.Write((byte)8);
+        message.Write((byte)MessageType.Index);
         message.Write(index);
         this.SendTo(MessageType.Index, message, request.SenderConnection, NetDeliveryMethod.ReliableOrdered, 7);
     }
@@ -326,7 +326,7 @@ internal sealed partial class GameHost2
         foreach (RemotePlayer player in this.roundManager.players.Values)
         {
             message = this.Server.CreateMessage();
-            message.Write((byte)40);
+            message.Write((byte)MessageType.FlagMessage);
             message.Write(flagId);
             message.Write(value);
             this.SendTo(MessageType.FlagMessage, message, player.Connection, NetDeliveryMethod.ReliableOrdered, 12);
@@ -339,7 +339,7 @@ internal sealed partial class GameHost2
         foreach (RemotePlayer player in this.roundManager.players.Values)
         {
             NetOutgoingMessage message = this.Server.CreateMessage();
-            message.Write((byte)42);
+            message.Write((byte)MessageType.GameItemUsed);
             message.Write(itemId);
             this.SendTo(MessageType.GameItemUsed, message, player.Connection, NetDeliveryMethod.ReliableOrdered, 30);
         }

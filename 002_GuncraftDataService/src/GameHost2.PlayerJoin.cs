@@ -181,7 +181,7 @@ internal sealed partial class GameHost2
 				if (gunIdsByPlayer[key3].Count > 0)
 				{
 					NetOutgoingMessage gunListMessage = Server.CreateMessage();
-					gunListMessage.Write((byte)62);
+					gunListMessage.Write((byte)MessageType.CustomGunList);
 					gunListMessage.Write(key3);
 					foreach (uint item in gunIdsByPlayer[key3])
 					{
@@ -197,7 +197,7 @@ internal sealed partial class GameHost2
 			if (skinIdsByPlayer[key4].Count > 0)
 			{
 				NetOutgoingMessage skinListMessage = Server.CreateMessage();
-				skinListMessage.Write((byte)65);
+				skinListMessage.Write((byte)MessageType.CustomSkinList);
 				skinListMessage.Write(key4);
 				foreach (uint item2 in skinIdsByPlayer[key4])
 				{
@@ -213,7 +213,7 @@ internal sealed partial class GameHost2
 			if (key5 != playerId)
 			{
 				NetOutgoingMessage joinMessage = Server.CreateMessage();
-				joinMessage.Write((byte)13);
+				joinMessage.Write((byte)MessageType.Join);
 				joinMessage.Write(key5);
 				joinMessage.Write(roundManager.players[key5].Name);
 				joinMessage.Write((byte)roundManager.players[key5].CurrentTeam);
@@ -227,7 +227,7 @@ internal sealed partial class GameHost2
 			else
 			{
 				NetOutgoingMessage ownJoinMessage = Server.CreateMessage();
-				ownJoinMessage.Write((byte)13);
+				ownJoinMessage.Write((byte)MessageType.Join);
 				ownJoinMessage.Write(key5);
 				ownJoinMessage.Write(roundManager.players[key5].Name);
 				ownJoinMessage.Write((byte)roundManager.players[key5].CurrentTeam);
@@ -242,7 +242,7 @@ internal sealed partial class GameHost2
 		foreach (byte key6 in roundManager.players.Keys)
 		{
 			NetOutgoingMessage lockedMessage = Server.CreateMessage();
-			lockedMessage.Write((byte)29);
+			lockedMessage.Write((byte)MessageType.Locked);
 			lockedMessage.Write(key6);
 			lockedMessage.Write(roundManager.players[key6].IsSprinting);
 			SendTo(MessageType.Locked, lockedMessage, connection, NetDeliveryMethod.ReliableOrdered, 7);
@@ -252,7 +252,7 @@ internal sealed partial class GameHost2
 			if (roundManager.players[key7].ChooseInitialClass)
 			{
 				NetOutgoingMessage classMessage = Server.CreateMessage();
-				classMessage.Write((byte)22);
+				classMessage.Write((byte)MessageType.ChooseInitialClass);
 				classMessage.Write(roundManager.players[key7].PlayerId);
 				classMessage.Write(roundManager.players[key7].HasCustomSkin);
 				if (roundManager.players[key7].HasCustomSkin)
@@ -269,7 +269,7 @@ internal sealed partial class GameHost2
 		if (GameState.Session != null)
 		{
 			NetOutgoingMessage settingsMessage = Server.CreateMessage();
-			settingsMessage.Write((byte)6);
+			settingsMessage.Write((byte)MessageType.GameSettings);
 			settingsMessage.Write((byte)GameState.Session.Mode);
 			settingsMessage.Write(GameState.Session.MaxPlayers);
 			settingsMessage.Write(GameState.Session.IsTimed);
@@ -327,7 +327,7 @@ internal sealed partial class GameHost2
 			}
 			SendTo(MessageType.GameSettings, settingsMessage, connection, NetDeliveryMethod.ReliableOrdered, 1);
 			NetOutgoingMessage overrideMessage = Server.CreateMessage();
-			overrideMessage.Write((byte)70);
+			overrideMessage.Write((byte)MessageType.ClassOverride);
 			foreach (ClassLoadout classOverride in GameState.Session.ClassOverrides)
 			{
 				overrideMessage.Write(classOverride.Name);
@@ -368,7 +368,7 @@ internal sealed partial class GameHost2
 			if (AllowWeapons)
 			{
 				mapMessage = Server.CreateMessage();
-				mapMessage.Write((byte)57);
+				mapMessage.Write((byte)MessageType.EmptyMap);
 				mapMessage.Write(MapWidth);
 				mapMessage.Write(CurrentVersion);
 				mapMessage.Write(HasPlayers);
@@ -390,7 +390,7 @@ internal sealed partial class GameHost2
 			else
 			{
 				mapMessage = Server.CreateMessage();
-				mapMessage.Write((byte)11);
+				mapMessage.Write((byte)MessageType.Map);
 				mapMessage.Write(MapId);
 				mapMessage.Write(MapName);
 				SendTo(MessageType.Map, mapMessage, connection, NetDeliveryMethod.ReliableOrdered, 1);
@@ -400,7 +400,7 @@ internal sealed partial class GameHost2
 		{
 			roundManager.players[playerId].DataIsSyncd = false;
 			NetOutgoingMessage syncMessage = Server.CreateMessage();
-			syncMessage.Write((byte)34);
+			syncMessage.Write((byte)MessageType.DataSyncStart);
 			syncMessage.Write(AllowWeapons);
 			syncMessage.Write((byte)Options);
 			if (AllowWeapons)
@@ -454,7 +454,7 @@ internal sealed partial class GameHost2
 			if (stateMessage == null)
 			{
 				stateMessage = Server.CreateMessage();
-				stateMessage.Write((byte)39);
+				stateMessage.Write((byte)MessageType.PlayerState);
 			}
 			roundManager.players[key].WriteExtendedState(stateMessage, true);
 			roundManager.players[key].SendPerks(NetDeliveryMethod.ReliableOrdered, connection);
@@ -482,7 +482,7 @@ internal sealed partial class GameHost2
 			Log.BufferInfo(ResourceStrings.ResolveString(474050921));
 		}
 		NetOutgoingMessage joinMessage = Server.CreateMessage();
-		joinMessage.Write((byte)9);
+		joinMessage.Write((byte)MessageType.JoinGameInProgress);
 		joinMessage.Write(roundManager.GameId);
 		SendTo(MessageType.JoinGameInProgress, joinMessage, connection, NetDeliveryMethod.ReliableOrdered, 7);
 		SendBuildData(connection);
@@ -513,7 +513,7 @@ internal sealed partial class GameHost2
 				if (buildMessage == null)
 				{
 					buildMessage = Server.CreateMessage();
-					buildMessage.Write((byte)0);
+					buildMessage.Write((byte)MessageType.Build);
 					buildMessage.Write((byte)1);
 				}
 				byte blocksToWrite = (byte)Math.Min(Math.Min(255, build.Items.Count - offset), (connection.Peer.Configuration.MaximumTransmissionUnit - 7 - buildMessage.LengthBytes) / 4);

@@ -110,7 +110,7 @@ internal sealed partial class GameHost2
                 if (netOutgoingMessage == null)
                 {
                     netOutgoingMessage = this.Server.CreateMessage();
-                    netOutgoingMessage.Write((byte)5);
+                    netOutgoingMessage.Write((byte)MessageType.Fire);
                 }
                 this.WriteEntity(current, netOutgoingMessage);
                 if (netOutgoingMessage.LengthBits > connection.Peer.Configuration.MaximumTransmissionUnit - 64)
@@ -213,7 +213,7 @@ internal sealed partial class GameHost2
         }
         this.SyncClock.Start();
         Lidgren.Network.NetOutgoingMessage netOutgoingMessage = this.Server.CreateMessage();
-        netOutgoingMessage.Write((byte)15);
+        netOutgoingMessage.Write((byte)MessageType.StartGame);
         netOutgoingMessage.Write(this.roundManager.GameId);
         this.Broadcast(MessageType.StartGame, netOutgoingMessage, this.Server.Connections, Lidgren.Network.NetDeliveryMethod.ReliableOrdered, 15);
         GameHost2.Log.BufferInfo(ResourceStrings.ResolveString(474051566));
@@ -222,7 +222,7 @@ internal sealed partial class GameHost2
     private void SendTrebuchetStatus(Team team, byte section, bool isBuilt, bool isDestroyed, Lidgren.Network.NetConnection connection)
     {
         Lidgren.Network.NetOutgoingMessage netOutgoingMessage = this.Server.CreateMessage();
-        netOutgoingMessage.Write((byte)52);
+        netOutgoingMessage.Write((byte)MessageType.TrebuchetSection);
         netOutgoingMessage.Write((byte)team);
         netOutgoingMessage.Write(section);
         netOutgoingMessage.Write(isBuilt);
@@ -293,7 +293,7 @@ internal sealed partial class GameHost2
     internal void SendMapInfo(Lidgren.Network.NetConnection connection)
     {
         Lidgren.Network.NetOutgoingMessage netOutgoingMessage = this.Server.CreateMessage();
-        netOutgoingMessage.Write((byte)55);
+        netOutgoingMessage.Write((byte)MessageType.SkipMap);
         netOutgoingMessage.Write(this.SpawnSlots.Count);
         netOutgoingMessage.Write(this.PlayerLimit < 2);
         if (connection == null)
@@ -307,7 +307,7 @@ internal sealed partial class GameHost2
     internal void SendAdminList()
     {
         Lidgren.Network.NetOutgoingMessage netOutgoingMessage = this.Server.CreateMessage();
-        netOutgoingMessage.Write((byte)56);
+        netOutgoingMessage.Write((byte)MessageType.PlayerAdmin);
         foreach (RemotePlayer player in this.roundManager.players.Values)
         {
             netOutgoingMessage.Write(player.PlayerId);
@@ -365,7 +365,7 @@ internal sealed partial class GameHost2
             this.isTeamMode = false;
         }
         Lidgren.Network.NetOutgoingMessage netOutgoingMessage = this.Server.CreateMessage();
-        netOutgoingMessage.Write((byte)64);
+        netOutgoingMessage.Write((byte)MessageType.Ranks);
         foreach (RemotePlayer player in this.roundManager.players.Values)
         {
             if (player.StillConnected)
@@ -476,7 +476,7 @@ internal sealed partial class GameHost2
             return;
         }
         Lidgren.Network.NetOutgoingMessage netOutgoingMessage = this.Server.CreateMessage();
-        netOutgoingMessage.Write((byte)65);
+        netOutgoingMessage.Write((byte)MessageType.CustomSkinList);
         netOutgoingMessage.Write((byte)255);
         if (GameState.Session.IsPaused)
         {

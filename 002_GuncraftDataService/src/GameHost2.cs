@@ -435,7 +435,7 @@ internal sealed partial class GameHost2
                                     roundManager.ElectControllingPlayer();
                                 }
                                 NetOutgoingMessage message = Server.CreateMessage();
-                                message.Write((byte)30);
+                                message.Write((byte)MessageType.Kicked);
                                 message.Write(player.PlayerId);
                                 message.Write(ResourceStrings.ResolveString(474049360));
                                 Broadcast(MessageType.Kicked, message, Server.Connections, NetDeliveryMethod.ReliableOrdered, 4);
@@ -817,7 +817,7 @@ internal sealed partial class GameHost2
                 {
                     List<uint> guns = new List<uint>();
                     NetOutgoingMessage gunList = Server.CreateMessage();
-                    gunList.Write((byte)62);
+                    gunList.Write((byte)MessageType.CustomGunList);
                     gunList.Write(index);
                     while (message.Position != message.LengthBits)
                     {
@@ -878,7 +878,7 @@ internal sealed partial class GameHost2
                 {
                     List<uint> skins = new List<uint>();
                     NetOutgoingMessage skinList = Server.CreateMessage();
-                    skinList.Write((byte)65);
+                    skinList.Write((byte)MessageType.CustomSkinList);
                     skinList.Write(index);
                     while (message.Position != message.LengthBits)
                     {
@@ -1173,7 +1173,7 @@ internal sealed partial class GameHost2
                 abandonClock.Reset();
                 abandonClock.Start();
                 NetOutgoingMessage forceStart = Server.CreateMessage();
-                forceStart.Write((byte)58);
+                forceStart.Write((byte)MessageType.ForceStart);
                 Broadcast(MessageType.ForceStart, forceStart, Server.Connections, NetDeliveryMethod.ReliableOrdered, 5);
                 break;
             }
@@ -1184,7 +1184,7 @@ internal sealed partial class GameHost2
                 player.IsSpawnQueued = message.ReadBoolean();
                 player.SpawnTimer = message.ReadBoolean() ? message.ReadFloat() : (float)roundManager.FreeBuildTimer.Elapsed.TotalSeconds;
                 NetOutgoingMessage checkpoint = Server.CreateMessage();
-                checkpoint.Write((byte)60);
+                checkpoint.Write((byte)MessageType.Checkpoint);
                 checkpoint.Write(index);
                 checkpoint.Write(player.SpawnTimerTicks);
                 checkpoint.Write(player.SpawnDelayTicks);
@@ -1628,7 +1628,7 @@ internal sealed partial class GameHost2
     {
         joinQueue[0].Link = JoinState.Requested;
         NetOutgoingMessage message = Server.CreateMessage();
-        message.Write((byte)35);
+        message.Write((byte)MessageType.DataSyncRequest);
         message.Write(joinQueue[0].Id);
         SendTo(MessageType.DataSyncRequest, message, roundManager.players[roundManager.MapIndex].Connection, NetDeliveryMethod.ReliableOrdered, 10);
     }

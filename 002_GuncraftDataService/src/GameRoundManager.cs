@@ -841,7 +841,7 @@ internal sealed class GameRoundManager
 			player.Respawn(0f);
 		}
 		var message = host.Server.CreateMessage();
-		message.Write((byte)53);
+		message.Write((byte)MessageType.StartSpleefRound);
 		host.Broadcast(MessageType.StartSpleefRound, message, host.Server.Connections, NetDeliveryMethod.ReliableOrdered, 20);
 		IsSpleefActive = true;
 		SpleefTimer.Reset();

@@ -120,7 +120,7 @@ internal sealed class ItemUpdateRegistry : Dictionary<short, MonsterActor>
             if (message==null)
                {
                message=this.host.Server.CreateMessage();
-               message.Write((byte)28);
+               message.Write((byte)MessageType.ItemUpdate);
                }
             message.Write(value.ItemId);
             message.Write(value.ItemKind);

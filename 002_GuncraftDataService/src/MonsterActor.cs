@@ -351,7 +351,7 @@ internal sealed class MonsterActor : UnitBase {
     {
         GameHost2.Log.BufferInfo(ResourceStrings.ResolveString(474042752) + this.Slot);
         NetOutgoingMessage msg = this.Host.Server.CreateMessage();
-        msg.Write((byte)27);
+        msg.Write((byte)MessageType.ItemRemove);
         msg.Write(this.Slot);
         MonsterActor.Send(MessageType.ItemRemove, msg, NetDeliveryMethod.ReliableOrdered, 30, this.Host, null);
     }
@@ -431,7 +431,7 @@ internal sealed class MonsterActor : UnitBase {
     internal static void SendExit(short gotId, byte kirId, GameHost2 core)
     {
         NetOutgoingMessage msg = core.Server.CreateMessage();
-        msg.Write((byte)32);
+        msg.Write((byte)MessageType.Exit);
         msg.Write(kirId);
         msg.Write(gotId);
         MonsterActor.Send(MessageType.Exit, msg, NetDeliveryMethod.ReliableOrdered, 14, core, null);

@@ -292,7 +292,7 @@ sealed class RemotePlayer : UnitBase {
     }
     internal void SendState(NetDeliveryMethod deliveryMethod, NetConnection recipient) {
         NetOutgoingMessage outgoing = host.Server.CreateMessage();
-        outgoing.Write((byte)25);
+        outgoing.Write((byte)MessageType.Flags);
         outgoing.Write(PlayerId);
         outgoing.Write(HasJetpack);
         outgoing.Write(HasShield);
@@ -306,7 +306,7 @@ sealed class RemotePlayer : UnitBase {
     internal void SendPerks(NetDeliveryMethod deliveryMethod, NetConnection recipient) {
         foreach (byte perk in this.PerkQueue) {
             NetOutgoingMessage perkMessage = host.Server.CreateMessage();
-            perkMessage.Write((byte)20);
+            perkMessage.Write((byte)MessageType.ActivatePerk);
             perkMessage.Write(PlayerId);
             perkMessage.Write(perk);
             SendMessage(MessageType.ActivatePerk, perkMessage, deliveryMethod, 16, recipient);
@@ -340,7 +340,7 @@ sealed class RemotePlayer : UnitBase {
     internal void SendSkinChange(NetDeliveryMethod deliveryMethod, NetConnection recipient) {
         if (SkinChangePending) {
             NetOutgoingMessage skinMessage = host.Server.CreateMessage();
-            skinMessage.Write((byte)50);
+            skinMessage.Write((byte)MessageType.SkinChange);
             skinMessage.Write(PlayerId);
             skinMessage.Write(HasCustomSkin);
             if (HasCustomSkin) {
@@ -390,7 +390,7 @@ sealed class RemotePlayer : UnitBase {
         }
         Position = host.ChooseSpawnPosition(this);
         NetOutgoingMessage outgoing = host.Server.CreateMessage();
-        outgoing.Write((byte)69);
+        outgoing.Write((byte)MessageType.Respawn);
         outgoing.Write((byte)CurrentTeam);
         outgoing.Write(SpawnPointIndex);
         outgoing.Write(Position.X);
@@ -413,7 +413,7 @@ sealed class RemotePlayer : UnitBase {
     internal float RespawnTime;
     internal void SendGameSummary() {
         NetOutgoingMessage outgoing = host.Server.CreateMessage();
-        outgoing.Write((byte)72);
+        outgoing.Write((byte)MessageType.GameSummary);
         outgoing.Write(RoundScore);
         SendMessage(MessageType.GameSummary, outgoing, NetDeliveryMethod.ReliableOrdered, 6, Connection);
     }

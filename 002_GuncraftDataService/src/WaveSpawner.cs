@@ -117,7 +117,7 @@ internal sealed class WaveSpawner
 
 		CounterSet entry = waves[waveIndex].Entries[stepIndex];
 		NetOutgoingMessage message = _world.Server.CreateMessage();
-		message.Write((byte)48);
+		message.Write((byte)MessageType.SpawnEnemy);
 		message.Write(waveIndex);
 		message.Write(stepIndex);
 		message.Write((byte)waves[waveIndex].Entries.Count);
