@@ -106,7 +106,7 @@ internal partial class ExplosionHelper
 	internal static void SendObjectiveUpdate(int playerId, Vector3 position, byte team, MapInfo map, ushort setting1, ushort setting2, ushort setting3, float time, ushort objectiveId, ushort score)
 	{
 		NetOutgoingMessage netOutgoingMessage = GlobalState.Current.Server.CreateMessage();
-		netOutgoingMessage.Write((byte)4);
+		netOutgoingMessage.Write((byte)MessageType.Explode);
 		netOutgoingMessage.Write((byte)playerId);
 		netOutgoingMessage.Write((short)(position.X - (float)ChunkQueries.MapCenter.X));
 		netOutgoingMessage.Write((short)(position.Y - (float)ChunkQueries.MapCenter.Y));

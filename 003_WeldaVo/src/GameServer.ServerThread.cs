@@ -1218,7 +1218,7 @@ internal sealed partial class GameServer
       if (state == null)
       {
         state = Server.CreateMessage();
-        state.Write((byte) 39);
+        state.Write((byte)MessageType.PlayerState);
       }
       Match.players[key].WriteState(state, true);
       Match.players[key].SendPendingFlags(NetDeliveryMethod.ReliableOrdered, connection);
@@ -1235,7 +1235,7 @@ internal sealed partial class GameServer
     Match.SendRoundState();
     Match.SendHostId(connection);
     NetOutgoingMessage join = Server.CreateMessage();
-    join.Write((byte) 9);
+    join.Write((byte)MessageType.JoinGameInProgress);
     join.Write(Match.gameId);
     SendToConnection(MessageType.JoinGameInProgress, join, connection, NetDeliveryMethod.ReliableOrdered, 7);
     SendAllChunkBuffers(connection);

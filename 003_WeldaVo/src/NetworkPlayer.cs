@@ -472,7 +472,7 @@ internal sealed class NetworkPlayer : NetEntity
     internal void SendFlags(Lidgren.Network.NetDeliveryMethod method, Lidgren.Network.NetConnection connection)
     {
         Lidgren.Network.NetOutgoingMessage message = this.gameServer.Server.CreateMessage();
-        message.Write((byte)25);
+        message.Write((byte)MessageType.Flags);
         message.Write(this.PlayerId);
         message.Write(this.IsCrouched);
         message.Write(this.IsProne);
@@ -489,7 +489,7 @@ internal sealed class NetworkPlayer : NetEntity
         foreach (byte flag in this.PendingFlags)
         {
             Lidgren.Network.NetOutgoingMessage message = this.gameServer.Server.CreateMessage();
-            message.Write((byte)20);
+            message.Write((byte)MessageType.ActivatePerk);
             message.Write(this.PlayerId);
             message.Write(flag);
             this.Send(MessageType.ActivatePerk, message, method, 16, connection);
@@ -534,7 +534,7 @@ internal sealed class NetworkPlayer : NetEntity
             return;
         }
         Lidgren.Network.NetOutgoingMessage message = this.gameServer.Server.CreateMessage();
-        message.Write((byte)50);
+        message.Write((byte)MessageType.SkinChange);
         message.Write(this.PlayerId);
         message.Write(this.AmmoIsExact);
         if (this.AmmoIsExact)
@@ -597,7 +597,7 @@ internal sealed class NetworkPlayer : NetEntity
         }
         this.Position = this.gameServer.zn(this);
         Lidgren.Network.NetOutgoingMessage message = this.gameServer.Server.CreateMessage();
-        message.Write((byte)69);
+        message.Write((byte)MessageType.Respawn);
         message.Write((byte)this.CurrentClass);
         message.Write(this.TeamIndex);
         message.Write(this.Position.X);

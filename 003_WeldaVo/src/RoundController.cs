@@ -142,7 +142,7 @@ internal sealed partial class RoundController
     internal void SendSiegeState()
     {
         NetOutgoingMessage msg = this.group.CreateMessage();
-        msg.Write((byte)44);
+        msg.Write((byte)MessageType.Resources);
         msg.Write((byte)GlobalState.DefaultInput.Mode);
         msg.Write(this.mapRound);
         msg.Write(this.mapSubRound);
@@ -173,7 +173,7 @@ internal sealed partial class RoundController
         {
             // Clients Need To Know Who Is Host
             NetOutgoingMessage msg = group.CreateMessage();
-            msg.Write((byte)45);
+            msg.Write((byte)MessageType.ControllingPlayerIndex);
             msg.Write(GlobalState.Mode);
             if (conn != null)
             {
@@ -200,7 +200,7 @@ internal sealed partial class RoundController
     internal void SendPlayerPing(NetworkPlayer player)
     {
         NetOutgoingMessage msg = group.CreateMessage();
-        msg.Write((byte)43);
+        msg.Write((byte)MessageType.Ping);
         msg.Write(player.PlayerId);
         msg.Write(player.Connection.AverageRoundtripTime * 1000f);
         this.owner.SendToConnections(MessageType.Ping, msg, group.Connections, NetDeliveryMethod.ReliableOrdered, 7);
@@ -209,7 +209,7 @@ internal sealed partial class RoundController
     internal void SendRoundState()
     {
         NetOutgoingMessage msg = group.CreateMessage();
-        msg.Write((byte)24);
+        msg.Write((byte)MessageType.Score);
         msg.Write((byte)GlobalState.DefaultInput.Mode);
         msg.Write(this.redScore);
         msg.Write(this.blueScore);
@@ -228,7 +228,7 @@ internal sealed partial class RoundController
                 if (player.RespawnTimer != 0)
                 {
                     msg = group.CreateMessage();
-                    msg.Write((byte)44);
+                    msg.Write((byte)MessageType.Resources);
                     msg.Write((byte)GlobalState.DefaultInput.Mode);
                     msg.Write(player.RespawnTimer);
                     this.owner.SendToConnection(MessageType.Resources, msg, player.Connection, NetDeliveryMethod.ReliableOrdered, 12);
@@ -653,7 +653,7 @@ internal sealed partial class RoundController
 
         // Send Notice to client of who won
         NetOutgoingMessage msg = this.group.CreateMessage();
-        msg.Write((byte)23);
+        msg.Write((byte)MessageType.GameOver);
         msg.Write((byte)winner);
         msg.Write((float)this.matchTimer.Elapsed.TotalMinutes);
         msg.Write(v2Ended);
@@ -938,7 +938,7 @@ internal sealed partial class RoundController
 
         {
             NetOutgoingMessage msg = this.owner.Server.CreateMessage();
-            msg.Write((byte)53);
+            msg.Write((byte)MessageType.StartSpleefRound);
             this.owner.SendToConnections(MessageType.StartSpleefRound, msg, this.owner.Server.Connections, NetDeliveryMethod.ReliableOrdered, 20);
         }
 
