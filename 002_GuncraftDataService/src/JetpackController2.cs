@@ -7,7 +7,7 @@ using Lidgren.Network;
 
 sealed class JetpackController2 : Unit
 {
-    private readonly RayProbe dag;
+    private readonly RayProbe particles;
     private float dagTime;
     private float _dagValue;
     private bool particleFillerDag = true;
@@ -22,9 +22,9 @@ sealed class JetpackController2 : Unit
         SetBehaviour(new CooldownResetter(this));
         RemainingLife = InitialLife;
 
-        dag = new RayProbe();
-        dag.CreateDefaultDisplay();
-        GameContext.Session.GetBootstrapper().GetForegroundSprites().Add(dag);
+        particles = new RayProbe();
+        particles.CreateDefaultDisplay();
+        GameContext.Session.GetBootstrapper().GetForegroundSprites().Add(particles);
 
         _DagSet(100);
         dagTime = 1;
@@ -193,7 +193,7 @@ sealed class JetpackController2 : Unit
         {
             Vector3 Direction = Vector3.Transform(Vector3.Forward, Matrix.CreateRotationY(GameContext.Session.Players[SpawnOwnerId].Yaw));
 
-            dag.AddParticle(GameContext.Session.Players[SpawnOwnerId].Position - (Direction * 0.25f) - new Vector3(0, 0.5f, 0), Vector3.Down);
+            particles.AddParticle(GameContext.Session.Players[SpawnOwnerId].Position - (Direction * 0.25f) - new Vector3(0, 0.5f, 0), Vector3.Down);
         }
     }
     internal override void OnAnimate(float amount)
