@@ -23,7 +23,7 @@ internal sealed class AttachedProjectile : Objective
         if (Active)
         {
             if (!Attachment.HasValue &&
-                !BlockTable.pc[(byte)ChunkQueries.GetBlockAt(ZonePosition).BlockType].pg)
+                !BlockTable.Blocks[(byte)ChunkQueries.GetBlockAt(ZonePosition).BlockType].IsSolid)
             {
                 Finish(arg2, gameTime);
                 return false;

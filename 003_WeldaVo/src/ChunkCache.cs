@@ -38,7 +38,7 @@ sealed partial class ChunkCache : KeyedChunkMap<Chunk>
         for (var byteIndex = 0; byteIndex < data.Length; byteIndex++)
         {
             chunk.Blocks[blockIndex++].BlockType = (WeldaVo.Guncraft.model.BlockType)data[byteIndex];
-            chunk.IsDirty = chunk.IsDirty && BlockTable.pc[data[byteIndex]].pz;
+            chunk.IsDirty = chunk.IsDirty && BlockTable.Blocks[data[byteIndex]].IsEmpty;
             if (version >= 3)
             {
                 continue;

@@ -256,9 +256,9 @@ static partial class ChunkQueries
             byte lZ = (byte)(z % Chunk.Size.Z);
             GetBlockState(x, y, z);
             chunk.SetBlock(lX, lY, lZ, new BlockState(block.BlockType) { Bits = block.Bits });
-            if (!BlockTable.pc[(int)block.BlockType].pe)
+            if (!BlockTable.Blocks[(int)block.BlockType].IsRayCastable)
             {
-                if (BlockTable.pc[(int)GetBlockState(x, y + 1, z).BlockType].py)
+                if (BlockTable.Blocks[(int)GetBlockState(x, y + 1, z).BlockType].NeedsSupport)
                 {
                     SetBlockStateAt(x, y + 1, z, BlockState.EmptyState);
                 }
@@ -497,7 +497,7 @@ static partial class ChunkQueries
                     {
                         var bt = GetBlockState(x, y, z);
                         var type = bt.BlockType;
-                        if (BlockTable.pc[(int)type].pe)
+                        if (BlockTable.Blocks[(int)type].IsRayCastable)
                         {
                             s = vecAAA - largeBox.Center;
                             s = Vector3.Normalize(s) * (largeBox.Radius - s.Length());

@@ -136,11 +136,11 @@ internal partial class ExplosionHelper
 			return false;
 		}
 		BlockState state = ChunkQueries.GetBlockAt(target);
-		if (BlockTable.pc[(byte)state.BlockType].pz || state.IsVisible())
+		if (BlockTable.Blocks[(byte)state.BlockType].IsEmpty || state.IsVisible())
 		{
 			return false;
 		}
-		float item = BlockTable.pc[(byte)state.BlockType].pd * GlobalState.DefaultInput.Difficulty;
+		float item = BlockTable.Blocks[(byte)state.BlockType].Hardness * GlobalState.DefaultInput.Difficulty;
 		float single = Vector3.DistanceSquared(origin, target);
 		if (power * (1f / single) >= item)
 		{

@@ -170,7 +170,7 @@ internal static partial class ProjectileSystem
                 }
             }
 
-            if (!BlockTable.pc[(byte)blockState.BlockType].pf)
+            if (!BlockTable.Blocks[(byte)blockState.BlockType].ShowBorders)
             {
                 continue;
             }
@@ -212,7 +212,7 @@ internal static partial class ProjectileSystem
                 }
                 if (stuckSlots[id][num6] == null || stuckSlots[id][num6].blockPos != block)
                 {
-                    stuckSlots[id][num6] = new StuckSlot((long)BlockTable.pc[(byte)blockState.BlockType].pd * GlobalState.DefaultInput.Difficulty,
+                    stuckSlots[id][num6] = new StuckSlot((long)BlockTable.Blocks[(byte)blockState.BlockType].Hardness * GlobalState.DefaultInput.Difficulty,
                                                          block);
                 }
                 float num7 = gun.Rules.Spread;

@@ -27,14 +27,14 @@ internal sealed class ProximityObjective : Objective
 	{
 		BlockState state = ChunkQueries.GetBlockAt(this.Position);
 		BlockType blockType = state.BlockType;
-		if (blockType == BlockType.XYZ_RedFlagCapture || blockType == BlockType.XYZ_BlueFlagCapture || BlockTable.pc[(byte)blockType].pg && state.IsVisible())
+		if (blockType == BlockType.XYZ_RedFlagCapture || blockType == BlockType.XYZ_BlueFlagCapture || BlockTable.Blocks[(byte)blockType].IsSolid && state.IsVisible())
 		{
 			this.Finish(send, gameTime);
 			return false;
 		}
 		if (this.Active && !this.Contested)
 		{
-			if (!BlockTable.pc[(byte)ChunkQueries.GetBlockAt(this.ZonePosition).BlockType].pg)
+			if (!BlockTable.Blocks[(byte)ChunkQueries.GetBlockAt(this.ZonePosition).BlockType].IsSolid)
 			{
 				this.Finish(send, gameTime);
 				return false;

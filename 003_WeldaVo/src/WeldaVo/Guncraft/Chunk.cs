@@ -294,7 +294,7 @@ namespace WeldaVo.Guncraft
                     for (byte z = 0; z < Size.Z; z = (byte) (z + 1))
                     {
                         WeldaVo.Guncraft.model.BlockType type = this.Blocks[rowBase + (z * Size.Y)].BlockType;
-                        if ((type == WeldaVo.Guncraft.model.BlockType.XYZ_Water) || BlockTable.pc[(int) type].ph)
+                        if ((type == WeldaVo.Guncraft.model.BlockType.XYZ_Water) || BlockTable.Blocks[(int) type].IsTransparent)
                         {
                             this.LowestSolid = new WeldaVo.Guncraft.Vector3byte(x, y, z);
                             found = true;
@@ -312,7 +312,7 @@ namespace WeldaVo.Guncraft
                     for (byte z = 0; z < Size.Z; z = (byte) (z + 1))
                     {
                         WeldaVo.Guncraft.model.BlockType type = this.Blocks[rowBase + (z * Size.Y)].BlockType;
-                        if (!BlockTable.pc[(int) type].pz)
+                        if (!BlockTable.Blocks[(int) type].IsEmpty)
                         {
                             this.HighestSolid = new WeldaVo.Guncraft.Vector3byte(x, (byte) top, z);
                             found = true;
@@ -329,11 +329,11 @@ namespace WeldaVo.Guncraft
             {
                 this.LowestSolid = new WeldaVo.Guncraft.Vector3byte(x, y, z);
             }
-            if (BlockTable.pc[(int) block.BlockType].ph && (this.LowestSolid.Y > y))
+            if (BlockTable.Blocks[(int) block.BlockType].IsTransparent && (this.LowestSolid.Y > y))
             {
                 this.LowestSolid = new WeldaVo.Guncraft.Vector3byte(x, y, z);
             }
-            if (!BlockTable.pc[(int) block.BlockType].pz && (this.HighestSolid.Y < y))
+            if (!BlockTable.Blocks[(int) block.BlockType].IsEmpty && (this.HighestSolid.Y < y))
             {
                 this.HighestSolid = new WeldaVo.Guncraft.Vector3byte(x, y, z);
             }
@@ -382,7 +382,7 @@ namespace WeldaVo.Guncraft
         {
             for (byte y = this.HighestSolid.Y; y > 0; y = (byte) (y - 1))
             {
-                if (BlockTable.pc[(int) this.BlockAt(x, y, z, false).BlockType].pe)
+                if (BlockTable.Blocks[(int) this.BlockAt(x, y, z, false).BlockType].IsRayCastable)
                 {
                     return y;
                 }
@@ -394,7 +394,7 @@ namespace WeldaVo.Guncraft
         {
             for (byte y = 0; y < Size.Y; y = (byte) (y + 1))
             {
-                if (BlockTable.pc[(int) this.BlockAt(x, y, z, false).BlockType].pe)
+                if (BlockTable.Blocks[(int) this.BlockAt(x, y, z, false).BlockType].IsRayCastable)
                 {
                     return y;
                 }
