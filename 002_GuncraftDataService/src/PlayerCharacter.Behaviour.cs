@@ -70,7 +70,7 @@ internal sealed partial class PlayerCharacter
         HudTexture.SetData(new Color[] { Color.White });
     }
 
-    internal static Vector4 eps(AcquisitionMethod skin)
+    internal static Vector4 GetSkinShade(AcquisitionMethod skin)
     {
         return Vector4.One;
     }

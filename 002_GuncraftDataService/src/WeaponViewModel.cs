@@ -353,9 +353,9 @@ internal sealed class WeaponViewModel
 
         GameContext.GetDevice().BlendState = BlendState.Opaque;
 
-        this.DrawSkinnedModel(this.primaryModel, PlayerCharacter.BlockTextures[(byte)method], method, PlayerCharacter.eps(method), this.primaryPlayer, world, this.camera.GetView(), this.camera.GetProjection(), drawAttachments, partScale);
+        this.DrawSkinnedModel(this.primaryModel, PlayerCharacter.BlockTextures[(byte)method], method, PlayerCharacter.GetSkinShade(method), this.primaryPlayer, world, this.camera.GetView(), this.camera.GetProjection(), drawAttachments, partScale);
 
-        this.DrawSkinnedModel(this.secondaryModel, PlayerCharacter.BlockTextures[(byte)method], method, PlayerCharacter.eps(method), this.secondaryPlayer, world, this.camera.GetView(), this.camera.GetProjection(), drawAttachments, partScale);
+        this.DrawSkinnedModel(this.secondaryModel, PlayerCharacter.BlockTextures[(byte)method], method, PlayerCharacter.GetSkinShade(method), this.secondaryPlayer, world, this.camera.GetView(), this.camera.GetProjection(), drawAttachments, partScale);
     }
 
     internal void DrawPreview(GameTime gameTime, Texture2D texture, Vector4 shade, Matrix world, bool drawAttachments, float partScale)
