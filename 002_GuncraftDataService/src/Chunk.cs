@@ -310,7 +310,7 @@ internal sealed class Chunk
         return this.singleChunkBox;
     }
 
-    internal bool IsInside(byte x, byte y, byte z)
+    internal bool IsOutside(byte x, byte y, byte z)
     {
         return x >= ChunkSize.X || y >= ChunkSize.Y || z >= ChunkSize.Z;
     }

@@ -70,7 +70,7 @@ internal class TerrainGenerator4 : GeneratorBase
 			int num2 = (int)x + this.Random.Next(num) - this.Random.Next(num);
 			int num3 = (int)y + (int)b + this.Random.Next(num) - this.Random.Next(num);
 			int num4 = (int)z + this.Random.Next(num) - this.Random.Next(num);
-			if (!chunk.IsInside((byte)num2, (byte)num3, (byte)num4) && chunk.Blocks[num2 * Chunk.XStride + num4 * Chunk.ChunkSize.Y + num3].Type == BlockType.XYZ_None)
+			if (!chunk.IsOutside((byte)num2, (byte)num3, (byte)num4) && chunk.Blocks[num2 * Chunk.XStride + num4 * Chunk.ChunkSize.Y + num3].Type == BlockType.XYZ_None)
 			{
 				chunk.SetBlockNow((byte)num2, (byte)num3, (byte)num4, new BlockState(BlockType.XYZ_Leaves));
 			}
@@ -106,7 +106,7 @@ internal class TerrainGenerator4 : GeneratorBase
 			{
 				for (int k = -num5; k < num5 + 1; k++)
 				{
-					if (!chunk.IsInside((byte)(treeX + j), (byte)i, (byte)(treeZ + k)))
+					if (!chunk.IsOutside((byte)(treeX + j), (byte)i, (byte)(treeZ + k)))
 					{
 						chunk.SetBlockNow((byte)(treeX + j), (byte)i, (byte)(treeZ + k), new BlockState(BlockType.XYZ_Leaves));
 					}
