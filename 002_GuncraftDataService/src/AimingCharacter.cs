@@ -72,7 +72,7 @@ internal class AimingCharacter : Unit
             {
                 foreach (Hitbox tip in targetChar.Primitives)
                 {
-                    if (!HasClearLineOfSight(tip.Sphere.Transform(targetChar.GetWorldMatrix()).Center - vector2, vector2))
+                    if (!IsLineOfSightBlocked(tip.Sphere.Transform(targetChar.GetWorldMatrix()).Center - vector2, vector2))
                     {
                         CurrentTarget = targetChar;
                         return true;
@@ -81,7 +81,7 @@ internal class AimingCharacter : Unit
             }
             else
             {
-                if (!HasClearLineOfSight(targetChar.Position - vector2, vector2))
+                if (!IsLineOfSightBlocked(targetChar.Position - vector2, vector2))
                 {
                     CurrentTarget = targetChar;
                     return true;
@@ -147,7 +147,7 @@ internal class AimingCharacter : Unit
         return new string[] { ResourceStrings.ResolveString(474069241) };
     }
 
-    internal static bool HasClearLineOfSight(Vector3 direction, Vector3 origin)
+    internal static bool IsLineOfSightBlocked(Vector3 direction, Vector3 origin)
     {
         for (float t = 0f; t < 1f; t += 1f / direction.Length())
         {

@@ -117,7 +117,7 @@ internal sealed class HomingMissile : Unit
                     aimPoint = best.Position + hitbox.Sphere.Center;
                 }
             }
-            if (!AimingCharacter.HasClearLineOfSight(aimPoint - origin, origin))
+            if (!AimingCharacter.IsLineOfSightBlocked(aimPoint - origin, origin))
                 return best;
         }
         return null;

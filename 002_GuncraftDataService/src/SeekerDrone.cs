@@ -177,7 +177,7 @@ internal sealed class SeekerDrone : AimingCharacter
         {
             return false;
         }
-        if (alignment >= Math.Cos(NearestDistance) && !HasClearLineOfSight(target.Position - Position, Position) && height < 0f)
+        if (alignment >= Math.Cos(NearestDistance) && !IsLineOfSightBlocked(target.Position - Position, Position) && height < 0f)
         {
             return CanAttackFrom(target as Vehicle) || target is JetpackController2 || target is PathWalker || target is BossEnemy;
         }

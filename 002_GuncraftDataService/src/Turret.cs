@@ -171,7 +171,7 @@ internal sealed class Turret : AimingCharacter
 			return false;
 		}
 
-		if (AimingCharacter.HasClearLineOfSight(obj.Position - this.Position, this.Position))
+		if (AimingCharacter.IsLineOfSightBlocked(obj.Position - this.Position, this.Position))
 		{
 			return false;
 		}
