@@ -113,6 +113,7 @@ internal sealed class FileIndexCache<T> where T : AssetBase, new()
                     }
                     catch (EndOfStreamException)
                     {
+                        br.Close();
                         cacheIsUpToDate = false;
                     }
                 }
