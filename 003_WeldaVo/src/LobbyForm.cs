@@ -1821,7 +1821,7 @@ public sealed class LobbyForm : Form
                 int number;
                 bool flag;
 
-                if (!int.TryParse (reader.ReadLine (), out version) || version > 3)
+                if (!int.TryParse (reader.ReadLine (), out version) || version > 4)
                     return null;
 
                 CultureInfo culture = version >= 2 ? CultureInfo.InvariantCulture : CultureInfo.CurrentCulture;
@@ -1834,7 +1834,7 @@ public sealed class LobbyForm : Form
                 if (bool.TryParse (reader.ReadLine (), out flag))
                     local_game_choice.Checked = flag;
                 failsafe_user_t.Text = reader.ReadLine ();
-                failsafe_password.Text = reader.ReadLine ();
+                failsafe_password.Text = version >= 4 ? Encoding.UTF8.GetString (ProtectedData.Unprotect (Convert.FromBase64String (reader.ReadLine ()), null, DataProtectionScope.CurrentUser)) : reader.ReadLine ();
                 if (int.TryParse (reader.ReadLine (), NumberStyles.Any, culture, out number))
                     game_player_count.Value = number;
                 if (int.TryParse (reader.ReadLine (), NumberStyles.Any, culture, out number))
@@ -1949,13 +1949,13 @@ public sealed class LobbyForm : Form
     {
         using (StreamWriter writer = new StreamWriter (Path.Combine (AppState.GetDataFolder (), StringTable.Get (-916652293))))
         {
-            writer.WriteLine (3.ToString (CultureInfo.InvariantCulture));
+            writer.WriteLine (4.ToString (CultureInfo.InvariantCulture));
             writer.WriteLine (game_name.Text);
             writer.WriteLine (game_pw.Text);
             writer.WriteLine (server_host_ip_choice.SelectedIndex.ToString (CultureInfo.InvariantCulture));
             writer.WriteLine (local_game_choice.Checked);
             writer.WriteLine (failsafe_user_t.Text);
-            writer.WriteLine (failsafe_password.Text);
+            writer.WriteLine (Convert.ToBase64String (ProtectedData.Protect (Encoding.UTF8.GetBytes (failsafe_password.Text), null, DataProtectionScope.CurrentUser)));
             writer.WriteLine (game_player_count.Value.ToString (CultureInfo.InvariantCulture));
             writer.WriteLine (player_count.Value.ToString (CultureInfo.InvariantCulture));
             writer.WriteLine (allow_gunblade_PC.Checked);

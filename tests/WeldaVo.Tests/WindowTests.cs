@@ -61,6 +61,39 @@ public sealed class WindowTests
         }
     }
 
+    // The hosting account's password is kept in the settings file only in protected form, and the next window fills it in again.
+    [Fact]
+    public void SavedAccountPasswordIsNotInTheSettingsFileAndFillsInAgain()
+    {
+        string settings = Path.Combine(AppState.GetDataFolder(), StringTable.Get(-916652293));
+        Directory.CreateDirectory(AppState.GetDataFolder());
+        string saved = File.Exists(settings) ? File.ReadAllText(settings) : null;
+        try
+        {
+            using (LobbyForm form = new LobbyForm())
+            {
+                form.Show();
+                Application.DoEvents();
+                Field<TextBox>(form, "failsafe_password").Text = "Hunter2Pass";
+                form.Close();
+            }
+            Assert.DoesNotContain("Hunter2Pass", File.ReadAllText(settings));
+            using (LobbyForm form = new LobbyForm())
+            {
+                form.Show();
+                Application.DoEvents();
+                Assert.Equal("Hunter2Pass", Field<TextBox>(form, "failsafe_password").Text);
+            }
+        }
+        finally
+        {
+            if (saved == null)
+                File.Delete(settings);
+            else
+                File.WriteAllText(settings, saved);
+        }
+    }
+
     // Before any game is hosted, the allowed-accounts box adds a typed name (as the server keeps names: upper case) and removes it again.
     [Fact]
     public void AllowedAccountIsAddedAndRemovedBeforeHosting()
