@@ -127,7 +127,7 @@ internal abstract class PathWalker : Unit
 
     protected internal virtual void UpdatePath()
     {
-        bool flag = this.Target == null || this.PathCells.Count == 0;
+        bool flag = this.Target == null;
         if (!flag)
         {
             bool lockTaken = false;

@@ -66,6 +66,34 @@ public class HostTests
         }
     }
 
+    // In a round, a ground enemy on its target's cell (the host's player), after a landing's BuildPath and UpdatePath
+    // (FallingEntity), has a path that ends at the target.
+    [Fact]
+    public void AGroundEnemyInItsTargetsChunkGetsAPathToIt()
+    {
+        GameHost2 server = HostLanGame(client);
+        try
+        {
+            StartRound(client, 0);
+            client.WaitFor(() => new GroundEnemyAI(0, 0, 1f).GetTarget() == GameContext.Session.GetLocalPlayer());
+            GridPoint end = client.Do(() =>
+            {
+                GroundEnemyAI enemy = new GroundEnemyAI(0, 0, 1f);
+                enemy.Position = enemy.GetTarget().Position;
+                enemy.BuildPath();
+                enemy.UpdatePath();
+                return enemy.PathReady ? enemy.PathNodes[enemy.PathNodes.Count - 1].Position : GridPoint.Zero;
+            });
+            GridPoint target = client.Do(() => new GridPoint(GameContext.Session.GetLocalPlayer().Position));
+            Assert.Equal(new GridPoint(target.X, 0u, target.Z), end);
+        }
+        finally
+        {
+            client.Show(() => new MainMenuScreen2()); // leaving the session stops the host
+            SpinWait.SpinUntil(() => server.Server.Status == NetPeerStatus.NotRunning, 20000);
+        }
+    }
+
     // The map menu's tabs: a click on the tab already shown, then on the other tab, leaves the other tab shown.
     [Fact]
     public void TheMapMenusSecondTabOpensAfterAClickOnTheFirst()
