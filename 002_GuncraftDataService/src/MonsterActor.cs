@@ -45,7 +45,7 @@ internal sealed class MonsterActor : UnitBase {
         this.Tier = y;
         this.Rank = z;
         this.Flags = this.Facing = this.Stance = GameState2.AngleToByte(0f);
-        this.Position = new Vector3(new HalfSingle { PackedValue = this.Level }.ToSingle(), new HalfSingle { PackedValue = this.Tier }.ToSingle(), new HalfSingle { PackedValue = this.Rank }.ToSingle());
+        this.Position = new Vector3(new HalfSingle { PackedValue = this.Level }.ToSingle() + WorldManager.WorldCenter.X, new HalfSingle { PackedValue = this.Tier }.ToSingle() + WorldManager.WorldCenter.Y, new HalfSingle { PackedValue = this.Rank }.ToSingle() + WorldManager.WorldCenter.Z);
         this.Stage = 0;
         this.AddHitboxes();
         this.Render((float)NetTime.Now);

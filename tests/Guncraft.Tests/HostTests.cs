@@ -3,6 +3,7 @@ using System.Threading;
 using System.Windows.Forms;
 using Lidgren.Network;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics.PackedVector;
 using Xunit;
 
 // Hosting: the client's own host, GameHost2, at the address the HostAddress setting gives (this machine), and the local
@@ -86,6 +87,27 @@ public class HostTests
             });
             GridPoint target = client.Do(() => new GridPoint(GameContext.Session.GetLocalPlayer().Position));
             Assert.Equal(new GridPoint(target.X, 0u, target.Z), end);
+        }
+        finally
+        {
+            client.Show(() => new MainMenuScreen2()); // leaving the session stops the host
+            SpinWait.SpinUntil(() => server.Server.Status == NetPeerStatus.NotRunning, 20000);
+        }
+    }
+
+    // A monster the host places from coordinates (offsets from the world's centre, as the host's spawns give them) stands
+    // at that point of the world, as one placed from an update does.
+    [Fact]
+    public void AMonsterPlacedFromCoordinatesStandsAtItsPointOfTheWorld()
+    {
+        GameHost2 server = HostLanGame(client);
+        try
+        {
+            StartRound(client, 0);
+            Vector3 center = client.Do(() => WorldManager.WorldCenter);
+            Assert.NotEqual(Vector3.Zero, center);
+            Vector3 placed = client.Do(() => new MonsterActor(0, new HalfSingle(2f).PackedValue, new HalfSingle(3f).PackedValue, new HalfSingle(4f).PackedValue, CreatureKind.Flag, server).Position);
+            Assert.Equal(center + new Vector3(2f, 3f, 4f), placed);
         }
         finally
         {
