@@ -143,7 +143,7 @@ internal sealed class FileIndexCache<T> where T : AssetBase, new()
                         }
                         catch (Exception e)
                         {
-                            if (e is IOException || e is InvalidDataException)
+                            if (e is IOException || e is InvalidDataException || e is Ionic.Zlib.ZlibException)
                             {
                                 // Failed to load asset, it is probably broken
                                 GameState2.Log.Write(e);

@@ -47,4 +47,24 @@ public class MapFolderTests
             client.Do(() => GameState2.InitializeContent());
         }
     }
+
+    // A broken file in the maps folder (no gzip stream, as a cut-off download can leave one) is passed over by the start's
+    // content scan: the scan ends and lists no map for it.
+    [Fact]
+    public void ABrokenFileInTheMapsFolderIsPassedOverByTheContentScan()
+    {
+        string path = Path.Combine(client.Do(() => GameState2.GetDocumentsDirectory()), ResourceStrings.ResolveString(474085249), ResourceStrings.ResolveString(474059646));
+        try
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, "not a map");
+            client.Do(() => GameState2.InitializeContent());
+            Assert.DoesNotContain(client.Do(() => GameState2.ModPackages.GetMaps()), m => m.FilePath == path);
+        }
+        finally
+        {
+            File.Delete(path);
+            client.Do(() => GameState2.InitializeContent());
+        }
+    }
 }
