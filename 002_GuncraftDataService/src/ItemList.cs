@@ -208,7 +208,7 @@ internal sealed class ItemList {
                         if (parentScreen != null) {
                             parentScreen.HandleMenuItemListWrapping(inputState, playerIndex);
                         } else {
-                            selectedIndex = 0;
+                            selectedIndex = select;
                         }
                     }
                 } while ((Items[selectedIndex] is SeparatorItem) && (selectedIndex != select));
