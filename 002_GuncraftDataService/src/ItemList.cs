@@ -242,7 +242,7 @@ internal sealed class ItemList {
                         if (parentScreen != null) {                                
                             parentScreen.HandleMenuItemListWrapping(inputState, playerIndex);
                         } else {
-                            selectedIndex = Items.Count - 1;
+                            selectedIndex = select;
                         }
                     }
 
