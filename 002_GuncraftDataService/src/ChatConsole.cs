@@ -886,6 +886,7 @@ internal sealed class ChatConsole
                 try
                 {
                     client.BlockUser(GameState2.ClientId, commandString);
+                    ResultList.Add(string.Format(ResourceStrings2.SuccessfullyBlockedUser(), commandString));
                 }
                 catch (System.ServiceModel.FaultException<GuncraftDataService.DataServiceCustomException> ex)
                 {
@@ -921,8 +922,6 @@ internal sealed class ChatConsole
                 catch (Exception)
                 {
                 }
-
-                ResultList.Add(string.Format(ResourceStrings2.SuccessfullyBlockedUser(), commandString));
             }
             return ResultList;
         }
