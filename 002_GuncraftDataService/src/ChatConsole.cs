@@ -933,6 +933,7 @@ internal sealed class ChatConsole
                 try
                 {
                     client.UnblockUser(GameState2.ClientId, commandString);
+                    ResultList.Add(string.Format(ResourceStrings2.SuccessfullyUnblockedX(), commandString));
                 }
                 catch (System.ServiceModel.FaultException<GuncraftDataService.DataServiceCustomException> ex)
                 {
@@ -958,7 +959,6 @@ internal sealed class ChatConsole
                 catch (Exception)
                 {
                 }
-                ResultList.Add(string.Format(ResourceStrings2.SuccessfullyUnblockedX(), commandString));
             }
             return ResultList;
         }
