@@ -880,85 +880,99 @@ internal sealed class ChatConsole
         }
         if (command == ResourceStrings.ResolveString(474071095))
         {
-            using (CommunityFeaturesClient client =
-                new CommunityFeaturesClient(ResourceStrings.ResolveString(474071266), GameState2.GetClientDataPath()))
+            try
             {
-                try
+                using (CommunityFeaturesClient client =
+                    new CommunityFeaturesClient(ResourceStrings.ResolveString(474071266), GameState2.GetClientDataPath()))
                 {
-                    client.BlockUser(GameState2.ClientId, commandString);
-                    ResultList.Add(string.Format(ResourceStrings2.SuccessfullyBlockedUser(), commandString));
-                }
-                catch (System.ServiceModel.FaultException<GuncraftDataService.DataServiceCustomException> ex)
-                {
-                    GuncraftDataService.DataServiceCustomException.Error error = ex.Detail.ErrorType;
-                    switch (error)
+                    try
                     {
-                        case GuncraftDataService.DataServiceCustomException.Error.InvalidUsername:
-                            {
-                                ResultList.Add(ResourceStrings2.NoUserForAddFriend());
-                                break;
-                            }
-                        case GuncraftDataService.DataServiceCustomException.Error.CannotBlockSelf:
-                            {
-                                ResultList.Add(ResourceStrings2.CannotBlockYourself());
-                                break;
-                            }
-                        default:
-                            {
-                                ResultList.Add(ResourceStrings2.ErrorPlayerBlock());
-                                break;
-                            }
+                        client.BlockUser(GameState2.ClientId, commandString);
+                        ResultList.Add(string.Format(ResourceStrings2.SuccessfullyBlockedUser(), commandString));
+                    }
+                    catch (System.ServiceModel.FaultException<GuncraftDataService.DataServiceCustomException> ex)
+                    {
+                        GuncraftDataService.DataServiceCustomException.Error error = ex.Detail.ErrorType;
+                        switch (error)
+                        {
+                            case GuncraftDataService.DataServiceCustomException.Error.InvalidUsername:
+                                {
+                                    ResultList.Add(ResourceStrings2.NoUserForAddFriend());
+                                    break;
+                                }
+                            case GuncraftDataService.DataServiceCustomException.Error.CannotBlockSelf:
+                                {
+                                    ResultList.Add(ResourceStrings2.CannotBlockYourself());
+                                    break;
+                                }
+                            default:
+                                {
+                                    ResultList.Add(ResourceStrings2.ErrorPlayerBlock());
+                                    break;
+                                }
+                        }
+                    }
+                    catch (Exception)
+                    {
+                        ResultList.Add(ResourceStrings2.ErrorPlayerBlock());
+                    }
+                    GameSession.IsFriendsLoading = true;
+                    try
+                    {
+                        GameSession.BlockedUsers = client.GetBlockedList(GameState2.ClientId);
+                    }
+                    catch (Exception)
+                    {
                     }
                 }
-                catch (Exception)
-                {
-                    ResultList.Add(ResourceStrings2.ErrorPlayerBlock());
-                }
-                GameSession.IsFriendsLoading = true;
-                try
-                {
-                    GameSession.BlockedUsers = client.GetBlockedList(GameState2.ClientId);
-                }
-                catch (Exception)
-                {
-                }
+            }
+            catch (Exception)
+            {
+                ResultList.Add(ResourceStrings2.ErrorPlayerBlock());
             }
             return ResultList;
         }
         if (command == ResourceStrings.ResolveString(474071099))
         {
-            using (CommunityFeaturesClient client =
-                new CommunityFeaturesClient(ResourceStrings.ResolveString(474071266), GameState2.GetClientDataPath()))
+            try
             {
-                try
+                using (CommunityFeaturesClient client =
+                    new CommunityFeaturesClient(ResourceStrings.ResolveString(474071266), GameState2.GetClientDataPath()))
                 {
-                    client.UnblockUser(GameState2.ClientId, commandString);
-                    ResultList.Add(string.Format(ResourceStrings2.SuccessfullyUnblockedX(), commandString));
-                }
-                catch (System.ServiceModel.FaultException<GuncraftDataService.DataServiceCustomException> ex)
-                {
-                    GuncraftDataService.DataServiceCustomException.Error error = ex.Detail.ErrorType;
-                    if (error == GuncraftDataService.DataServiceCustomException.Error.InvalidUsername)
+                    try
                     {
-                        ResultList.Add(ResourceStrings2.NoUserForAddFriend());
+                        client.UnblockUser(GameState2.ClientId, commandString);
+                        ResultList.Add(string.Format(ResourceStrings2.SuccessfullyUnblockedX(), commandString));
                     }
-                    else
+                    catch (System.ServiceModel.FaultException<GuncraftDataService.DataServiceCustomException> ex)
+                    {
+                        GuncraftDataService.DataServiceCustomException.Error error = ex.Detail.ErrorType;
+                        if (error == GuncraftDataService.DataServiceCustomException.Error.InvalidUsername)
+                        {
+                            ResultList.Add(ResourceStrings2.NoUserForAddFriend());
+                        }
+                        else
+                        {
+                            ResultList.Add(ResourceStrings2.ErrorUnblockingPlayer());
+                        }
+                    }
+                    catch (Exception)
                     {
                         ResultList.Add(ResourceStrings2.ErrorUnblockingPlayer());
                     }
+                    GameSession.IsFriendsLoading = true;
+                    try
+                    {
+                        GameSession.BlockedUsers = client.GetBlockedList(GameState2.ClientId);
+                    }
+                    catch (Exception)
+                    {
+                    }
                 }
-                catch (Exception)
-                {
-                    ResultList.Add(ResourceStrings2.ErrorUnblockingPlayer());
-                }
-                GameSession.IsFriendsLoading = true;
-                try
-                {
-                    GameSession.BlockedUsers = client.GetBlockedList(GameState2.ClientId);
-                }
-                catch (Exception)
-                {
-                }
+            }
+            catch (Exception)
+            {
+                ResultList.Add(ResourceStrings2.ErrorUnblockingPlayer());
             }
             return ResultList;
         }

@@ -23,6 +23,15 @@ public class ChatTests
         Assert.Contains(Type(lobby, "/" + ResourceStrings.ResolveString(474071225) + " bob"), entry => entry.PostfixStr == ResourceStrings2.ErrorFriendRequest());
     }
 
+    // a block or an unblock whose web service cannot be reached (its address is hidden) shows its error in the log
+    [Fact]
+    public void ABlockAndAnUnblockTheServiceCannotTakeShowTheirErrors()
+    {
+        FriendsMenu lobby = ServiceTests.ShowChatScreen(client, () => new FriendsMenu());
+        Assert.Equal(ResourceStrings2.ErrorPlayerBlock(), Type(lobby, "/" + ResourceStrings.ResolveString(474071095) + " bob").Last().PostfixStr);
+        Assert.Equal(ResourceStrings2.ErrorUnblockingPlayer(), Type(lobby, "/" + ResourceStrings.ResolveString(474071099) + " bob").Last().PostfixStr);
+    }
+
     [Fact]
     public void APrivateConversationPickedFromTheListTakesTheLinesTyped()
     {
