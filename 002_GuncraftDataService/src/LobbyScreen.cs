@@ -354,7 +354,7 @@ internal sealed class LobbyScreen : ChatScreen
                                 {
                                     for (int i = 0; i < PrimaryMenu.Items.Count; i++)
                                     {
-                                        if (((DetailEntry)PrimaryMenu.Items[i]).GetItem().EndPoints[0].Equals(previousEndPoint))
+                                        if (((DetailEntry)PrimaryMenu.Items[i]).GetItem().EndPoints[1].Equals(previousEndPoint))
                                         {
                                             PrimaryMenu.selectedIndex = i;
                                             break;
@@ -1134,7 +1134,7 @@ internal sealed class LobbyScreen : ChatScreen
         PrimaryMenu.Items.Sort(CompareServers);
         for (int i = 0; i < PrimaryMenu.Items.Count; i++)
         {
-            if (((DetailEntry)PrimaryMenu.Items[i]).GetItem().EndPoints[0].Equals(endPoint))
+            if (((DetailEntry)PrimaryMenu.Items[i]).GetItem().EndPoints[1].Equals(endPoint))
             {
                 PrimaryMenu.selectedIndex = i;
                 break;

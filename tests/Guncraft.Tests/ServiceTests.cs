@@ -74,6 +74,25 @@ public class ServiceTests
         client.WaitFor(() => clan.StatusText == ResourceStrings2.ErrorLoadingClanText());
     }
 
+    // The online lobby's server list, as the master server's answer fills it (both servers behind the same router: one
+    // internal address), keeps the picked server picked when a click on the name column sorts it. The master server's
+    // address comes from a hidden host name, so the lobby asks this machine's (where none answers).
+    [Fact]
+    public void SortingTheOnlineListKeepsThePickedServer()
+    {
+        LobbyScreen lobby = ShowChatScreen(client, () => { NetworkDiagnostics.LocalAddress = "127.0.0.1"; return new LobbyScreen(); });
+        client.Do(() =>
+        {
+            NetworkDiagnostics.LocalAddress = string.Empty;
+            foreach (string name in new[] { "b", "a" })
+                lobby.Menu.AddItem(new DetailEntry(new QueuedEvent { Name = name, Detail = "map", EndPoints = new[] { new System.Net.IPEndPoint(System.Net.IPAddress.Parse("192.168.0.2"), 25565), new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, name == "a" ? 25565 : 25566) } }, lobby.HighlightFont));
+            lobby.Menu.selectedIndex = 0;
+            ((ClickableRegion)Field(lobby, "sortByNameRegion")).Toggled = true;
+        });
+        client.WaitFor(() => !((ClickableRegion)Field(lobby, "sortByNameRegion")).Toggled);
+        Assert.Equal("b", client.Do(() => lobby.Menu.Items[lobby.Menu.selectedIndex].GetText()));
+    }
+
     [Fact]
     public void FriendsShowTheLoadErrorAndTheClanButtonStopsAtTheService()
     {
