@@ -136,8 +136,8 @@ sealed class MenuScreen : CaptionPanel
             GetScreenManager().GetSpriteBatch().End();
         }
 
-        if (WorldManager.Checkpoints.Count <= 0 && WorldManager.SpawnPoints[BlockType.XYZ_Spleef].Count > 0
-            && WorldManager.Checkpoints.Count > 0 && !GameContext.Session.HasPendingRespawn)
+        if (WorldManager.Checkpoints.Count <= 0 && WorldManager.SpawnPoints[BlockType.XYZ_Spleef].Count <= 0
+            && !GameContext.Session.HasPendingRespawn)
         {
             if (WorldManager.TrebuchetState != SpawnStatus.Valid
                 || !WorldManager.FlagPositions.ContainsKey(BlockType.XYZ_RedFlag) || !WorldManager.FlagPositions.ContainsKey(BlockType.XYZ_BlueFlag))
