@@ -305,7 +305,7 @@ internal sealed partial class HudRenderer
                         spriteBatch.Draw(SpriteHelper.secondaryTexture, new Vector2(barBounds.Left - 8, barBounds.Top - 70), SpriteAtlas.jma, GetLocalPlayer().GetNameColor());
                         if (leftPlayers.Count > 1)
                         {
-                            if (leftPlayers[0].LapTimes.Count > GameContext.Session.GetCurrentMatch().LapLimit)
+                            if (leftPlayers[1].LapTimes.Count > GameContext.Session.GetCurrentMatch().LapLimit)
                             {
                                 label = ResourceStrings2.cbo();
                                 pulseTimer = barBounds.Width - 5;
