@@ -159,6 +159,7 @@ internal sealed class WeaponController {
             int needed = weapon.Data.Model.RowCount - weapon.Rows;
             float refillCost = (float)System.Math.Ceiling((double)needed / (double)weapon.Data.Model.RowCount * this.RepairRate);
             if ((float)this.owner.Resources >= refillCost || !string.IsNullOrEmpty(GameContext.Session.MapName)) {
+                refillCost = System.Math.Min(refillCost, (float)this.owner.Resources);
                 weapon.Rows = weapon.Data.Model.RowCount;
                 this.owner.Resources -= (uint)refillCost;
                 if (GameState.Session.Mode == GameMode.SiegeMode) {

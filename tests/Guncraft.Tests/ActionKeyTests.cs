@@ -137,6 +137,24 @@ public class ActionKeyTests : IDisposable
         FiredWeapon(out _);
     }
 
+    // With a map name set (the model editor's test of a gun) R fills the emptied magazine with no reserve left even when
+    // the resources fall short of the refill's cost: what there is pays, and the resources end at zero.
+    [Fact]
+    public void RInAGunTestWithTooFewResourcesFillsTheMagazineAndLeavesNoResources()
+    {
+        StartRound();
+        PlayerCharacter player = client.Do(() => GameContext.Session.GetLocalPlayer());
+        WeaponInstance weapon = client.Do(() => player.CurrentWeapon);
+        client.Do(() => { weapon.Rows = 0; weapon.Capacity = 0; player.Resources = 1; GameContext.Session.MapName = "gun test"; });
+        try
+        {
+            MenuTests.PressKey(client, Keys.R, () => InputBindings.State.CurrentKeyboard.IsKeyDown(Microsoft.Xna.Framework.Input.Keys.R));
+            client.WaitFor(() => weapon.Rows == weapon.Data.Model.RowCount);
+            Assert.Equal(0u, client.Do(() => player.Resources));
+        }
+        finally { client.Do(() => GameContext.Session.MapName = null); }
+    }
+
     // Holds a mouse button (over the window's centre) until the condition holds, then releases it and waits until the game
     // has read the release, as MenuTests.PressKey does for a key.
     void HoldButton(MouseButtons button, Func<bool> until)
