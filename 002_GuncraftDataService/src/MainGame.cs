@@ -593,6 +593,13 @@ internal sealed class MainGame : Game
 				{
 					GameState2.SkinPackages.Remove(current3);
 				}
+				foreach (WeaponModel2 model in GameSession.ItemDefinitions.Values)
+				{
+					if (!model.IsLoaded)
+					{
+						model.LoadModel();
+					}
+				}
 			}
 			finally
 			{
