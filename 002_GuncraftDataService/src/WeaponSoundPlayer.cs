@@ -35,6 +35,8 @@ internal sealed class WeaponSoundPlayer
         WeaponSoundPlayer.shotgunFireSounds = new SoundEffect[2];
         WeaponSoundPlayer.submachineGunFireSounds = new SoundEffect[2];
         WeaponSoundPlayer.sniperRifleFireSounds = new SoundEffect[2];
+        WeaponSoundPlayer.ricochetSounds = new SoundEffect[2];
+        WeaponSoundPlayer.debrisSounds = new SoundEffect[2];
     }
 
     internal void LoadSounds()

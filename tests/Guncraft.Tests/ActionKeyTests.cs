@@ -155,6 +155,16 @@ public class ActionKeyTests : IDisposable
         finally { client.Do(() => GameContext.Session.MapName = null); }
     }
 
+    // A boss's death (BossEnemy.Deactivate) plays the ricochet sound at it, and a walking monster's (PathWalker) the
+    // debris sound, through the local player's sound player; with no sound loaded (no audio device) neither plays nor throws.
+    [Fact]
+    public void TheRicochetAndDebrisSoundsWithNoSoundLoadedPlayNothing()
+    {
+        StartRound();
+        client.Do(() => GameContext.Session.GetLocalPlayer().Batcher.PlayRicochetSound(GameContext.Session.GetLocalPlayer().Position));
+        client.Do(() => GameContext.Session.GetLocalPlayer().Batcher.PlayDebrisSound(GameContext.Session.GetLocalPlayer().Position));
+    }
+
     // Holds a mouse button (over the window's centre) until the condition holds, then releases it and waits until the game
     // has read the release, as MenuTests.PressKey does for a key.
     void HoldButton(MouseButtons button, Func<bool> until)
