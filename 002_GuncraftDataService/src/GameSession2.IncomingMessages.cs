@@ -652,6 +652,7 @@ sealed partial class GameSession2
                                         message.ReadFloat();
                                         message.ReadFloat();
                                         message.ReadTime(false);
+                                        message.ReadUInt16();
                                         continue;
                                     }
                                 }

@@ -213,6 +213,30 @@ public class JoinTests : IDisposable
         do fire = Data(other, MessageType.Fire); while (fire.ReadByte() != host);
     }
 
+    // The second client fires a custom gun this machine does not have, then a built-in one: the host relays both in one
+    // batch, and the host's session skips the first shot whole (its shot id too), reads the second and goes on to its move.
+    [Fact]
+    public void AShotWithACustomGunNotInstalledHereIsSkippedWhole()
+    {
+        byte index = HostAndJoin(client, out other);
+        StartRound(client, other, index);
+        Send(other, MessageType.Fire, index, m =>
+        {
+            m.WriteTime(false);
+            foreach (bool custom in new[] { true, false })
+            {
+                for (int i = 0; i < 6; i++) m.Write(1f);
+                m.Write(custom);
+                if (custom) m.Write(123456789u); else m.Write((byte)1);
+                m.Write(false); m.Write((ushort)1); m.Write(0f); m.Write(0f); m.WriteTime(false);
+            }
+        });
+        Assert.Equal(index, Data(other, MessageType.Fire).ReadByte());
+        ushort three = new Microsoft.Xna.Framework.Graphics.PackedVector.HalfSingle(3f).PackedValue;
+        Send(other, MessageType.PlayerState, index, m => { m.Write(three); m.Write(three); m.Write(three); m.Write(new byte[4]); m.Write(false); m.Write((byte)0); });
+        client.WaitFor(() => GameContext.Session.Players[index].StartPosition == WorldManager.WorldCenter + new Vector3(3f));
+    }
+
     // In free build a left click below the centre looks down and places the block tool's block where the player looks;
     // the host sends it to the second client.
     [Fact]
