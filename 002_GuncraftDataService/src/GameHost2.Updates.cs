@@ -543,6 +543,11 @@ internal sealed partial class GameHost2
                         }
                     }
 
+                    if (b2 == 0)
+                    {
+                        return;
+                    }
+
                     byte b3 = (byte)(16 % b2);
                     this.maxTeamSize = (byte)((int)this.maxTeamSize % b2);
                     netOutgoingMessage0 = this.Server.CreateMessage();
