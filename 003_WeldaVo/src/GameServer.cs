@@ -1889,6 +1889,8 @@ internal sealed partial class GameServer
         if (player.IsAlive)
           ++aliveCount;
       }
+      if (aliveCount == 0)
+        return;
       int step = 16 % aliveCount;
       meteorOffset = (byte) (meteorOffset % aliveCount);
       bool flag = (double) nextWaveTime <= Match.matchTimer.Elapsed.TotalSeconds;

@@ -201,6 +201,22 @@ public sealed partial class HostGameTests
         Assert.Equal("still there", chat.ReadString());
     }
 
+    // The only player of a meteor round is kicked (its custom gun cannot be downloaded) and is still connected when
+    // the next meteors are due: with nobody to aim them over, the server sends none and keeps answering.
+    [Fact]
+    public void MeteorRoundWithItsOnlyPlayerKickedKeepsTheServerRunning()
+    {
+        byte me = PlayAlone(GameMode.MeteorSurvival);
+        Data(client, MessageType.SpawnMeteors);
+        Send(client, MessageType.CustomGunList, me, m => m.Write(0xBADF00DU));
+        Data(client, MessageType.Kicked);
+        System.Threading.Thread.Sleep(TimeSpan.FromSeconds(server.GetSurvivalInterval() + 1));
+        Send(client, MessageType.Chat, me, m => { m.Write("still there"); m.Write(false); });
+        NetIncomingMessage chat = Data(client, MessageType.Chat);
+        chat.ReadBytes(2);
+        Assert.Equal("still there", chat.ReadString());
+    }
+
     [Fact]
     public void OnslaughtSendsTheWavesOfTheShippedStages()
     {
