@@ -128,7 +128,7 @@ internal sealed class FileIndexCache<T> where T : AssetBase, new()
                             // Create asset
                             FileInfo fi = new FileInfo(file);
                             T asset = new T();
-                            asset.FilePath = Path.Combine(directory, file);
+                            asset.FilePath = file;
                             asset.Modified = fi.LastWriteTime;
 
                             // Load asset

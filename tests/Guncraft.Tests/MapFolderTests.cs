@@ -67,4 +67,28 @@ public class MapFolderTests
             client.Do(() => GameState2.InitializeContent());
         }
     }
+
+    // A content folder given by a relative path (as the temp folder is when TMPDIR is one) loads its files from where
+    // the folder's listing names them.
+    [Fact]
+    public void AContentFolderGivenByARelativePathLoadsItsFiles()
+    {
+        string dir = "relative-content";
+        try
+        {
+            Directory.CreateDirectory(dir);
+            using (var w = new BinaryWriter(new Ionic.Zlib.GZipStream(File.Create(Path.Combine(dir, "a.tex")), Ionic.Zlib.CompressionMode.Compress)))
+            {
+                w.Write(1);
+                w.Write("Stripes");
+            }
+            var textures = new FileIndexCache<TextureAsset>();
+            client.Do(() => textures.LoadFromDirectory(dir, "*.tex", true));
+            Assert.Equal(Path.Combine(dir, "a.tex"), textures.GetMaps().Single(t => t.Name == "Stripes").FilePath);
+        }
+        finally
+        {
+            Directory.Delete(dir, true);
+        }
+    }
 }
