@@ -97,7 +97,7 @@ internal sealed class LobbyScreen : ChatScreen
                 {
                     QueuedEvent server = ((DetailEntry)PrimaryMenu.Items[i]).GetItem();
                     server.IsPinged = true;
-                    if (e.Reply.Status == IPStatus.Success)
+                    if (e.Reply != null && e.Reply.Status == IPStatus.Success)
                     {
                         server.Latency = e.Reply.RoundtripTime / 1000f;
                     }

@@ -102,4 +102,22 @@ public class ServiceTests
         Assert.Equal(ResourceStrings2.ClanLoadErrorText(), client.Do(() => friends.StatusText));
         Assert.Same(friends, client.Top<FriendsMenu>());
     }
+
+    // A ping of a listed server that ends in an error (no route to its address) marks that server pinged, and the next
+    // server in the list is pinged after it.
+    [Fact]
+    public void APingThatEndsInAnErrorLetsTheNextServerBePinged()
+    {
+        LobbyScreen lobby = ShowChatScreen(client, () => { NetworkDiagnostics.LocalAddress = "127.0.0.1"; return new LobbyScreen(); });
+        client.Do(() =>
+        {
+            NetworkDiagnostics.LocalAddress = string.Empty;
+            foreach (string address in new[] { "198.51.100.7", "127.0.0.1" })
+            {
+                var endPoint = new System.Net.IPEndPoint(System.Net.IPAddress.Parse(address), 25565);
+                lobby.Menu.AddItem(new DetailEntry(new QueuedEvent { Name = address, Detail = "map", EndPoints = new[] { endPoint, endPoint } }, lobby.HighlightFont));
+            }
+        });
+        client.WaitFor(() => ((DetailEntry)lobby.Menu.Items[1]).GetItem().IsPinged, 20);
+    }
 }
