@@ -545,7 +545,7 @@ internal sealed class WeaponViewModel2 : WeaponModel
 		}
 		else if (GetWeaponType() == WeaponKind.None)
 		{
-			lOffset = GameContext.Session.Camera.GetPosition();
+			lOffset = Vector3.Zero;
 		}
 		else
 		{
