@@ -332,6 +332,9 @@ sealed class FlagCarrier : Unit
         {
             PlayerCharacter.NotifyVehicleExit(ObjectId, carrier.PlayerId);
             carrier.RefreshLoadout();
+            carrier.Objective = null;
+            carrier = null;
+            GetBehaviour().Owner = null;
         }
 
         if (!Silent && !IsPaused())
