@@ -275,7 +275,7 @@ sealed class FlagCarrier : Unit
             }
 
             if (carrier != null)
-                carrier.DropObjective();
+                carrier.RefreshLoadout();
         }
 
         switch (GetMode())
