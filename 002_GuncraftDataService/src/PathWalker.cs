@@ -365,7 +365,7 @@ internal abstract class PathWalker : Unit
                     bool flag5 = this.PathCells[this.PathCells.Count - 1].X < currentChunk.X;
                     if (flag5)
                     {
-                        uint val = Math.Min(origin.Z + Chunk.ChunkSize.Z, Math.Max(origin.Z - 1u, (uint)this.Target.Position.Z));
+                        uint val = Math.Min(origin.Z + Chunk.ChunkSize.Z, Math.Max(Math.Max(origin.Z, 1u) - 1u, (uint)this.Target.Position.Z));
                         bool flag6 = flag4;
                         if (flag6)
                         {
@@ -378,7 +378,7 @@ internal abstract class PathWalker : Unit
                     }
                     else
                     {
-                        uint val2 = Math.Min(origin.Z + Chunk.ChunkSize.Z, Math.Max(origin.Z - 1u, (uint)this.Target.Position.Z));
+                        uint val2 = Math.Min(origin.Z + Chunk.ChunkSize.Z, Math.Max(Math.Max(origin.Z, 1u) - 1u, (uint)this.Target.Position.Z));
                         bool flag7 = flag4;
                         if (flag7)
                         {
@@ -395,7 +395,7 @@ internal abstract class PathWalker : Unit
                     bool flag8 = this.PathCells[this.PathCells.Count - 1].Z < currentChunk.Z;
                     if (flag8)
                     {
-                        uint val3 = Math.Min(origin.X + Chunk.ChunkSize.X, Math.Max(origin.X - 1u, (uint)this.Target.Position.X));
+                        uint val3 = Math.Min(origin.X + Chunk.ChunkSize.X, Math.Max(Math.Max(origin.X, 1u) - 1u, (uint)this.Target.Position.X));
                         bool flag9 = flag4;
                         if (flag9)
                         {
@@ -408,7 +408,7 @@ internal abstract class PathWalker : Unit
                     }
                     else
                     {
-                        uint val4 = Math.Min(origin.X + Chunk.ChunkSize.X, Math.Max(origin.X - 1u, (uint)this.Target.Position.X));
+                        uint val4 = Math.Min(origin.X + Chunk.ChunkSize.X, Math.Max(Math.Max(origin.X, 1u) - 1u, (uint)this.Target.Position.X));
                         bool flag10 = flag4;
                         if (flag10)
                         {

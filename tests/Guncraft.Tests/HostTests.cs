@@ -95,6 +95,44 @@ public class HostTests
         }
     }
 
+    // A ground enemy and its target (the host's player, moved there) in the first chunk row of the grid (origin Z zero), the
+    // enemy one chunk along X: it heads for the edge of its chunk on the target's row, not for the chunk's far Z edge; and
+    // likewise along Z in the first chunk column (origin X zero).
+    [Fact]
+    public void AGroundEnemyInTheGridsFirstChunkRowHeadsForItsTargetsRow()
+    {
+        GameHost2 server = HostLanGame(client);
+        try
+        {
+            StartRound(client, 0);
+            client.WaitFor(() => new GroundEnemyAI(0, 0, 1f).GetTarget() == GameContext.Session.GetLocalPlayer());
+            GridPoint[] waypoints = client.Do(() =>
+            {
+                PlayerCharacter target = GameContext.Session.GetLocalPlayer();
+                Vector3 home = target.Position;
+                GroundEnemyAI[] enemies = { new GroundEnemyAI(0, 0, 1f), new GroundEnemyAI(0, 0, 1f) }; // they pick their target where it stands
+                try
+                {
+                    target.Position = new Vector3(5.5f, home.Y, 5.5f);
+                    return System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(new[] { Vector3.UnitX, Vector3.UnitZ }, (along, i) =>
+                    {
+                        GroundEnemyAI enemy = enemies[i];
+                        enemy.Position = target.Position + along * Chunk.ChunkSize.X;
+                        enemy.BuildPath();
+                        return enemy.NextWaypoint();
+                    }));
+                }
+                finally { target.Position = home; }
+            });
+            Assert.Equal(new[] { new GridPoint(16u, 0u, 5u), new GridPoint(5u, 0u, 16u) }, waypoints);
+        }
+        finally
+        {
+            client.Show(() => new MainMenuScreen2()); // leaving the session stops the host
+            SpinWait.SpinUntil(() => server.Server.Status == NetPeerStatus.NotRunning, 20000);
+        }
+    }
+
     // A monster the host places from coordinates (offsets from the world's centre, as the host's spawns give them) stands
     // at that point of the world, as one placed from an update does.
     [Fact]
