@@ -559,7 +559,7 @@ sealed class GroundEnemyAI : PathWalker
 		lock (pathLock)
 		{
 			GridPoint first = PathNodes[0].Position;
-			GridPoint offset = new GridPoint((UInt32) Position.X - first.X, 0, (UInt32) Position.Z - first.Z);
+			GridPoint offset = new GridPoint((UInt32) Math.Abs((Int64) Position.X - first.X), 0, (UInt32) Math.Abs((Int64) Position.Z - first.Z));
 			if (PathNodes.Count == 1 && offset.X <= 1 && offset.Z <= 1 && Target != null && first.X == (UInt32) Target.Position.X && first.Z == (UInt32) Target.Position.Z && (UInt32) Position.Y != (UInt32) (Target.GetPosition().Y + 0.1f))
 			{
 				TurnForVerticalTravel(gameTime);

@@ -133,6 +133,36 @@ public class HostTests
         }
     }
 
+    // In a round, a ground enemy walking its last path node, at its target's column, from the cell beside it on the smaller X
+    // or Z side and above the target, stops the flat walk there to turn for the vertical travel, as it does from the larger side.
+    [Fact]
+    public void AGroundEnemyBesideItsTargetsColumnOnTheSmallerSideTurnsForVerticalTravel()
+    {
+        GameHost2 server = HostLanGame(client);
+        try
+        {
+            StartRound(client, 0);
+            client.WaitFor(() => new GroundEnemyAI(0, 0, 1f).GetTarget() == GameContext.Session.GetLocalPlayer());
+            MethodInfo flatTravel = typeof(GroundEnemyAI).GetMethod("FlatTravelState", BindingFlags.NonPublic | BindingFlags.Instance);
+            bool[] stillWalking = client.Do(() => System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(new[] { -Vector3.UnitX, Vector3.UnitX, -Vector3.UnitZ, Vector3.UnitZ }, side =>
+            {
+                GroundEnemyAI enemy = new GroundEnemyAI(0, 0, 1f);
+                GridPoint column = new GridPoint(enemy.GetTarget().Position);
+                enemy.PathNodes.Add(new PathfindingService.PathStep { Position = new GridPoint(column.X, 0u, column.Z) });
+                enemy.Position = column.ToVector3() + new Vector3(0.5f, 3f, 0.5f) + side;
+                enemy.PathDirty = true;
+                flatTravel.Invoke(enemy, new object[] { new GameTime(System.TimeSpan.Zero, System.TimeSpan.FromSeconds(1.0 / 60)) });
+                return enemy.PathDirty;
+            })));
+            Assert.Equal(new[] { false, false, false, false }, stillWalking);
+        }
+        finally
+        {
+            client.Show(() => new MainMenuScreen2()); // leaving the session stops the host
+            SpinWait.SpinUntil(() => server.Server.Status == NetPeerStatus.NotRunning, 20000);
+        }
+    }
+
     // A monster the host places from coordinates (offsets from the world's centre, as the host's spawns give them) stands
     // at that point of the world, as one placed from an update does.
     [Fact]
