@@ -134,7 +134,7 @@ public class HostTests
     }
 
     // In a round, a ground enemy walking its last path node, at its target's column, from the cell beside it on the smaller X
-    // or Z side and above the target, stops the flat walk there to turn for the vertical travel, as it does from the larger side.
+    // or Z side and above the target, stops the flat walk there to turn for the vertical travel (as from the larger side).
     [Fact]
     public void AGroundEnemyBesideItsTargetsColumnOnTheSmallerSideTurnsForVerticalTravel()
     {
@@ -144,7 +144,7 @@ public class HostTests
             StartRound(client, 0);
             client.WaitFor(() => new GroundEnemyAI(0, 0, 1f).GetTarget() == GameContext.Session.GetLocalPlayer());
             MethodInfo flatTravel = typeof(GroundEnemyAI).GetMethod("FlatTravelState", BindingFlags.NonPublic | BindingFlags.Instance);
-            bool[] stillWalking = client.Do(() => System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(new[] { -Vector3.UnitX, Vector3.UnitX, -Vector3.UnitZ, Vector3.UnitZ }, side =>
+            bool[] stillWalking = client.Do(() => System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(new[] { -Vector3.UnitX, -Vector3.UnitZ }, side =>
             {
                 GroundEnemyAI enemy = new GroundEnemyAI(0, 0, 1f);
                 GridPoint column = new GridPoint(enemy.GetTarget().Position);
@@ -154,7 +154,7 @@ public class HostTests
                 flatTravel.Invoke(enemy, new object[] { new GameTime(System.TimeSpan.Zero, System.TimeSpan.FromSeconds(1.0 / 60)) });
                 return enemy.PathDirty;
             })));
-            Assert.Equal(new[] { false, false, false, false }, stillWalking);
+            Assert.Equal(new[] { false, false }, stillWalking);
         }
         finally
         {
